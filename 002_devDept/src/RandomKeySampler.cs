@@ -39,13 +39,14 @@ sealed class RandomKeySampler
         List<int> result = new List<int>(_numBins);
         int binWidth = _numHatchElements / _numBins;
 
-        for (int i = 0; i < _numBins; i++)
+        for (int i = 0; i < _numBins && binWidth > 0; i++)
         {
-            int randomIndex = _rand.Next(i * binWidth, (i + 1) * binWidth - 1);
+            int randomIndex = _rand.Next(i * binWidth, (i + 1) * binWidth);
 
             if (!map.Entries.ContainsKey(_possibleIndexes[randomIndex]))
             {
                 RefreshKeys(map, force: true);
+                binWidth = _numHatchElements / _numBins;
                 i--;
                 continue;
             }

@@ -62,18 +62,18 @@ sealed class RandomKeySampler
 		// slice. Example: 100 entities with m=3 gives slices of 33.
 		int subsetSize = triedAllEntityCount / primeMultiple;
 
-		for (int subsetNumer = 0; subsetNumer < primeMultiple; subsetNumer++)
+		for (int subsetNumer = 0; subsetNumer < primeMultiple && subsetSize > 0; subsetNumer++)
 		{
-			// Random.Next excludes its upper bound, and the bound here is already end-1, so the
-			// last two indexes of each slice are never chosen. Example: slice 0 of size 33 yields
-			// 0..31.
-			int id = random.Next(subsetNumer * subsetSize, (subsetNumer + 1) * subsetSize - 1);
+			// Random.Next excludes its upper bound, so any index of the slice can be chosen.
+			// Example: slice 0 of size 33 yields 0..32.
+			int id = random.Next(subsetNumer * subsetSize, (subsetNumer + 1) * subsetSize);
 
 			// entity may be removed during operation
 			bool missingEntity = !entityContainer_.Entities.ContainsKey(ids[id]);
 			if (missingEntity)
 			{
 				Refresh(entityContainer_, true);
+				subsetSize = triedAllEntityCount / primeMultiple;
 
 				// After a refresh against the live collection, the same slice is drawn again, so
 				// every slice still contributes exactly one present key.
