@@ -18,7 +18,7 @@ internal sealed class RestoreStateOperator : IReportExporter
         // Needs a count from the context greater than 1, otherwise throws
         // InvalidOperationException.
         if (a.GetStateDepth() > 1)
-            a.SaveState();
+            a.RestoreState();
         else
             throw new InvalidOperationException("cannot close figure if no other points");
     }

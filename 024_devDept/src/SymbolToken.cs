@@ -21,11 +21,11 @@ internal sealed class SymbolToken : IBlobSerializer
 
 	public void SaveTo(IDrawingContext context)
 	{
-		// Saving is allowed only when the context depth is above one. At depth one or less it
+		// Restoring is allowed only when the context depth is above one. At depth one or less it
 		// throws.
 		if (context.GetDepth() > 1)
 		{
-			context.Save();
+			context.Restore();
 			return;
 		}
 
