@@ -15,7 +15,7 @@ internal static class ShapeFileReader
 	/// Multiline mode lets the identifier sit on any line of the header, with only spaces around
 	/// it.
 	/// </summary>
-	private static readonly Regex shapeFileFormatRegex = new Regex(@"(?m)^ *(" + String.Join("|", Array.ConvertAll(shapeFileFormatIDs, Regex.Escape)) + @") *$");
+	private static readonly Regex shapeFileFormatRegex = new Regex(@"(?m)^ *(" + String.Join("|", Array.ConvertAll(shapeFileFormatIDs, Regex.Escape)) + @") *(?=\r?$)");
 
 	/// <summary>
 	/// Attempt to create a ShapeFile object from a stream.
