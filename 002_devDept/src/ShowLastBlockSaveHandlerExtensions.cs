@@ -517,7 +517,7 @@ internal static class ShowLastBlockSaveHandlerExtensions
 	{
 		string extension = Path.GetExtension(path).Replace(".", string.Empty);
 
-		using (Bitmap bitmap = ResizeToPowerOfTwo(new Bitmap(path)))
+		using (Bitmap bitmap = new Bitmap(path))
 		{
 			return EncodeImage(bitmap, extension);
 		}
