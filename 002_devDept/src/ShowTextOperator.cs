@@ -82,6 +82,8 @@ internal sealed class ShowTextOperator : IReportExporter
         else
             StreamWriterExtensions.WriteText(a, StringTable.plg(-908939393) + Text + StringTable.plg(-908939401), false);
 
+        StreamWriterExtensions.WriteSeparator(a);
+        StreamWriterExtensions.WriteText(a, Symbol, false);
         StreamWriterExtensions.WriteTerminator(a);
     }
     public override String ToString()
