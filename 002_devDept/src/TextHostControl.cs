@@ -141,7 +141,7 @@ internal sealed class TextHostControl : System.Windows.Forms.Control
 				var hDC = e.Graphics.GetHdc();
 				// When the panel is in use, the print request is passed on to the panel's window.
 				// The flag is then cleared in both cases.
-				NativeMethods.hfv(panel.Handle, 791, System.IntPtr.Zero, (System.IntPtr)(22));
+				NativeMethods.hfv(panel.Handle, 791, hDC, (System.IntPtr)(22));
 				e.Graphics.ReleaseHdc(hDC);
 			}
 			printRequested = false;

@@ -146,7 +146,7 @@ sealed class DualTextControl : Control
 
                 // Forwards WM_PRINT to the content view while the HDC is held; the flags value 22
                 // is passed unchanged.
-                NativeMethods2.gyy(contentView.Handle, 791, IntPtr.Zero, (IntPtr)(22));
+                NativeMethods2.gyy(contentView.Handle, 791, hDC, (IntPtr)(22));
                 e.Graphics.ReleaseHdc(hDC);
             }
             printPending = false;
