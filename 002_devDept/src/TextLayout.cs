@@ -21,10 +21,10 @@ internal static class TextLayout
             Annotation2 symbol = line.GetEntries()[i];
             if (!string.IsNullOrEmpty(symbol.GetText()))
             {
-                if (symbol.GetText() == " " && !flag)
+                if (symbol.GetText() == " ")
                 {
                     bool flag3;
-                    if ((previous == null) || !IsWordSpacing(previous, symbol, line, out flag3))
+                    if (!flag && ((previous == null) || !IsWordSpacing(previous, symbol, line, out flag3)))
                     {
                         stringBuilder.Append(' ');
                         previous = symbol;
