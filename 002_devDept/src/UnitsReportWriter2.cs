@@ -108,6 +108,11 @@ internal sealed class UnitsReportWriter2
 			return 0;
 		}
 
+		if (linearUnits != devDept.Geometry.linearUnitsType.Millimeters)
+		{
+			return WriteUnitHeader(linearUnits, devDept.Geometry.angularUnitsType.DecimalDegrees);
+		}
+
 		string format;
 		string angleLine = string.Empty;
 		int angleUnitId = GeometryExporter.WriteLabel(StringTable.Get(-908881494), ref angleLine);

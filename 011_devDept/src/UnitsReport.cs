@@ -79,6 +79,10 @@ internal sealed class UnitsReport {
 			return 0;
 		}
 
+		if (a != devDept.Geometry.linearUnitsType.Millimeters) {
+			return UnitsReport.WriteUnits(a, devDept.Geometry.angularUnitsType.Degrees, b);
+		}
+
 		string c;
 		int d;
 		string e;

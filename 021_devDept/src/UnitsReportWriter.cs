@@ -108,8 +108,9 @@ internal sealed class UnitsReportWriter
     }
 
     /// <summary>
-    /// Writes the fixed unit set: plane angle, dimensions, a converted measure of the plane angle,
-    /// solid angle and length, then uncertainty on length and the context that ties them together.
+    /// Writes the millimetre unit set: plane angle, dimensions, a converted measure of the plane
+    /// angle, solid angle and length, then uncertainty on length and the context that ties them
+    /// together. Other length units go to the overload that takes the angle unit, in degrees.
     /// Every record id must exist before a later record cites it, so the order matters.
     /// </summary>
     internal static int WriteUnitsHeader(linearUnitsType linearUnits)
@@ -118,6 +119,9 @@ internal sealed class UnitsReportWriter
         // Returns 0 with no output, so callers then cite context 0.
         if (output == null)
             return 0;
+
+        if (linearUnits != linearUnitsType.Millimeters)
+            return WriteUnitsHeader(linearUnits, angularUnitsType.DecimalDegrees);
 
         string format;
 
