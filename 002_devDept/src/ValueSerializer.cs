@@ -204,14 +204,22 @@ internal sealed class ValueSerializer
 			throw new System.NotSupportedException(StringTable.Get(-909059575));
 		}
 
-		// The subsection always begins at object 0. Its count is entries plus one to cover the
-		// free entry written first. This matches the table only when the numbers start at 1.
+		// The subsection begins at object 0 with the free entry. Numbers that start at 1 follow in
+		// the same subsection; otherwise a second subsection begins at the lowest object number.
 		WriteInt64(0L, stream);
 		WriteSpace(stream);
-		WriteInt64(offsets.Count + 1, stream);
+		WriteInt64(first == 1 ? offsets.Count + 1 : 1L, stream);
 		WriteSpace(stream);
 		WriteLineEnd(stream);
 		WriteFreeEntry(stream);
+		if (first != 1)
+		{
+			WriteInt64(first, stream);
+			WriteSpace(stream);
+			WriteInt64(offsets.Count, stream);
+			WriteSpace(stream);
+			WriteLineEnd(stream);
+		}
 		// Entries are written in object-number order so that line position matches object number.
 		foreach (System.Collections.Generic.KeyValuePair<CompositeKey, long> entry in System.Linq.Enumerable.OrderBy(offsets, SortKeySelectors.OrderSelector ?? (SortKeySelectors.OrderSelector = new System.Func<System.Collections.Generic.KeyValuePair<CompositeKey, long>, long>(SortKeySelectors.Instance.SelectOrderKey))))
 		{
@@ -241,10 +249,10 @@ internal sealed class ValueSerializer
 		guid = System.Guid.NewGuid();
 		secondTarget[secondIndex] = new ByteStringValue(guid.ToString(StringTable.Get(-908950506)).ToCharArray());
 		ExpressionList identifierList = new ExpressionList(identifiers);
-		// The size value is entries plus one, counting the free entry 0.
+		// The size value is one past the highest object number.
 		System.Collections.Generic.Dictionary<PdfName, Expression2> trailer = new System.Collections.Generic.Dictionary<PdfName, Expression2>()
 		{
-			{ PdfName.Size, new ArgumentNode((decimal)(offsets.Count + 1)) },
+			{ PdfName.Size, new ArgumentNode((decimal)(first + offsets.Count)) },
 			{ PdfName.Root, new PdfReference(root) },
 			{ PdfName.Id, identifierList }
 		};
@@ -440,12 +448,11 @@ internal sealed class ValueSerializer
 					text = new ITextArgument(text.GetItem().Insert(index++, StringTable.Get(-908951051)), text.GetEncoding());
 				}
 
-				// A character above 250 switches the whole string to Unicode and stops escaping,
-				// so any delimiters after it are left unescaped.
+				// A character above 250 switches the whole string to Unicode. Escaping continues,
+				// so delimiters after it are escaped too.
 				if (current > 250)
 				{
 					needsUnicode = true;
-					break;
 				}
 			}
 
