@@ -40,6 +40,9 @@ internal sealed class VertexSubset
 
     public IList<double> GetNormals()
     {
+        if (normals == null)
+            return null;
+
         IList<double> list = normals.GetNormals();
         IList<double> list2 = new List<double>();
 

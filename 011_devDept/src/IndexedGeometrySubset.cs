@@ -39,6 +39,10 @@ internal sealed class IndexedGeometrySubset
 
 	public System.Collections.Generic.IList<double> GetFilteredCoordinates()
 	{
+		if (this.coordinateSource == null)
+		{
+			return null;
+		}
 		System.Collections.Generic.IList<double> source = this.coordinateSource.GetCoordinates();
 		System.Collections.Generic.IList<double> filtered = new System.Collections.Generic.List<double>();
 		foreach (int index in this.indices)

@@ -34,6 +34,9 @@ internal sealed class VertexSubset
 
 	public IList<double> GetSelectedNormals()
 	{
+		if (normals == null)
+			return null;
+
 		IList<double> source = normals.GetValues();
 		IList<double> result = new List<double>();
 		foreach (int index in indices)

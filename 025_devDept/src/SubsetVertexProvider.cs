@@ -38,10 +38,15 @@ internal sealed class SubsetVertexProvider
 	}
 
 	/// <summary>
-	/// Throws when the provider was read without normals, since the normal source is then null.
+	/// Gives null when the provider was read without normals.
 	/// </summary>
 	public IList<double> GetNormals()
 	{
+		if (normalSource == null)
+		{
+			return null;
+		}
+
 		var source = normalSource.GetNormals();
 		IList<double> result = new List<double>();
 		foreach (var index in indices)
