@@ -414,7 +414,7 @@ internal class ViewControl : UserControl
 
     protected internal virtual void ApplyTheme()
     {
-        if (Context == null) { return; }
+        if (Context == null || Context.GetTheme() == null) { return; }
 
         this.BackColor = Context.GetTheme().GetColorMap()[StringTable.GetString(-908951133), new string[] { StringTable.GetString(-908951145) }];
 
@@ -511,7 +511,7 @@ internal class ViewControl : UserControl
     /// </summary>
     protected Color GetThemeColor(Color defaultColor, String name, String[] frameworkColors)
     {
-        if (Context == null)
+        if (Context == null || Context.GetTheme() == null)
             return defaultColor;
         else
         {
