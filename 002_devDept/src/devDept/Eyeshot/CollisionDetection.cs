@@ -23,7 +23,7 @@ namespace devDept.Eyeshot
         /// <param name="checkMethod">Collision check method.</param>
         /// <param name="maxTrianglesNumForOctreeNode">Limit the number of triangles stored in each octree node.</param>
         public CollisionDetection(IList<Entity> list1, IList<Entity> list2, BlockKeyedCollection blocksCollection, bool firstOnly = true, collisionCheckType checkMethod = collisionCheckType.OB, int maxTrianglesNumForOctreeNode = 0)
-            : base(list1, list2, blocksCollection, firstOnly, checkMethod, 0) { }
+            : base(list1, list2, blocksCollection, firstOnly, checkMethod, maxTrianglesNumForOctreeNode) { }
 
         /// <summary>
         /// Collision detection class.
@@ -185,24 +185,27 @@ namespace devDept.Eyeshot
                             //Check if a subdivision tree is available for List1[i]
                             if (this.CheckMethod == collisionCheckType.OBWithSubdivisionTree || this.CheckMethod == collisionCheckType.SubdivisionTree)
                             {
-                                // In the tree modes, a member without a tree ends the scan of this
-                                // reference with false.
+                                // In the tree modes, a member without a tree is skipped and the
+                                // scan goes on with the next member.
                                 if (list1Entities[i].subdivisionTree == null)
-                                    return false;
+                                    continue;
                             }
 
                             // A Ghost placeholder carries the member's tree and its placed box, so
                             // the block member itself is never transformed.
                             Entity tempEnt1 = new Ghost((string)null);
                             Octree octree1 = (Octree)list1Entities[i].subdivisionTree;
+                            Geometry.Transformation placeTr = tr;
                             //cannot use the subdivision tree on the scaled entity
                             if (tr.IsScaled && !tr.IsScaleFactorUniform())
                             {
+                                tempEnt1 = (Entity)list1Entities[i].Clone();
                                 tempEnt1.TransformBy(tr);
                                 if (tempEnt1 is Mesh)
                                 {
                                     ((Mesh)tempEnt1).BuildOctree(0);
-                                    octree1 = (Octree)tempEnt1.subdivisionTree;
+                                    octree1 = ((Mesh)tempEnt1).Octree;
+                                    placeTr = new Geometry.Identity();
                                 }
                                 else
                                     log.AppendLine("Can't compute OB on non-mesh entity using subdivision tree. Consider using a full accurate octree.");
@@ -214,10 +217,10 @@ namespace devDept.Eyeshot
                             if (octree1 != null)
                             {
                                 tempEnt1.subdivisionTree = octree1;
-                                // The box is built from the tree's local bounds and then moved by
-                                // tr. This places the member without transforming its triangles.
+                                // The box is built from the tree's bounds and then moved by
+                                // placeTr, which is tr unless the tree was rebuilt on the placed mesh.
                                 tempEnt1.OrientedBounding = new Geometry.OrientedBoundingBox((Point3D)minBox1, (maxBox1 - minBox1).X, (maxBox1 - minBox1).Y, ((Point3D)maxBox1 - (Point3D)minBox1).Z);
-                                tempEnt1.OrientedBounding.AccumulateTransformation(tr);
+                                tempEnt1.OrientedBounding.AccumulateTransformation(placeTr);
                             }
                             else
                             {
@@ -434,7 +437,7 @@ namespace devDept.Eyeshot
         /// </summary>
         protected override bool ComputeAccurateVolume(Entity ent1, devDept.Geometry.Transformation t1, Entity ent2, devDept.Geometry.Transformation t2, ref List<Entity> intersectionData)
         {
-            bool result = true;
+            bool result = false;
             // A null or Identity transformation means the clone is left in place.
             var tr1present = !((t1 == null) || (t1 is devDept.Geometry.Identity));
             Mesh m1, m2;
@@ -503,6 +506,16 @@ namespace devDept.Eyeshot
             // The triangle tests run on the meshes held by the octrees.
             m1 = (Mesh)oct1.Entity;
             m2 = (Mesh)oct2.Entity;
+            if (!((t1 == null) || (t1 is devDept.Geometry.Identity)))
+            {
+                m1 = (Mesh)m1.Clone();
+                m1.TransformBy(t1);
+            }
+            if (!((t2 == null) || (t2 is devDept.Geometry.Identity)))
+            {
+                m2 = (Mesh)m2.Clone();
+                m2.TransformBy(t2);
+            }
 
             List<devDept.Geometry.Point3D> intPoints = new List<devDept.Geometry.Point3D>();
             bool result2;

@@ -24,7 +24,7 @@ namespace devDept.Eyeshot
         /// <param name="checkMethod">The collision check method.</param>
         /// <param name="maxTrianglesNumForOctreeNode">Maximum number of triangles per octree node. If zero the value is the standard limit.</param>
         public CollisionDetection(IList<Entity> list1, IList<Entity> list2, BlockKeyedCollection blocksCollection, bool firstOnly = true, collisionCheckType checkMethod = collisionCheckType.OB, int maxTrianglesNumForOctreeNode = 0)
-            : base(list1, list2, blocksCollection, firstOnly, checkMethod, 0)
+            : base(list1, list2, blocksCollection, firstOnly, checkMethod, maxTrianglesNumForOctreeNode)
         {
         }
 
@@ -291,12 +291,12 @@ namespace devDept.Eyeshot
                         }
                         else
                         {
-                            // Under the subdivision-tree methods, a child without a tree ends this
-                            // block's test with false. Later children are not tested.
+                            // Under the subdivision-tree methods, a child without a tree is
+                            // skipped and the test goes on with the next child.
                             if (CheckMethod == collisionCheckType.OBWithSubdivisionTree || CheckMethod == collisionCheckType.SubdivisionTree)
                             {
                                 if (current.EntityTree == null)
-                                    return false;
+                                    continue;
                             }
 
                             // A ghost stands in for the child, so the entity inside the block
