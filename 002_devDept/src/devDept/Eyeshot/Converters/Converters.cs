@@ -428,7 +428,7 @@ namespace devDept.Eyeshot.Converters
 
                 // Slots 0 to 2 come from the base helper with slot 1 replaced, so the
                 // rotate-specific values start at 3; the order here must follow the RotateSettings
-                // constructor, which differs from the order CreateInstance passes its arguments
+                // constructor, which is also the order CreateInstance passes its arguments
                 // in.
                 int ix = 3;
                 types[ix] = typeof(double); properties[ix++] = rot.Speed;
@@ -450,15 +450,15 @@ namespace devDept.Eyeshot.Converters
 
         public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
         {
-            // Arguments are passed as MouseButton, Speed, Enabled, KeysStep, which is not the
-            // order written by ConvertTo; both must still agree with a RotateSettings constructor
+            // Arguments are passed as MouseButton, KeysStep, Enabled, Speed, which is the
+            // order written by ConvertTo; both must agree with a RotateSettings constructor
             // of matching types, since Speed and KeysStep are both double and a swap would compile
             // but exchange the values.
             return new RotateSettings(
                     (MouseButton)propertyValues["MouseButton"],
-                    (double)propertyValues["Speed"],
-                    (bool)propertyValues["Enabled"],
                     (double)propertyValues["KeysStep"],
+                    (bool)propertyValues["Enabled"],
+                    (double)propertyValues["Speed"],
                     (rotationType)propertyValues["RotationMode"],
                     (rotationCenterType)propertyValues["RotationCenter"],
                     (Point3D)propertyValues["Center"],
