@@ -402,12 +402,12 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public void FlipOutward()
         {
-            // The scan starts at i = 1, so triangle 0 is only chosen as the default, never by its
-            // height. An empty triangle array throws at the _triangles[curIndex] read.
+            // The scan covers every triangle, starting from triangle 0. An empty triangle array
+            // throws at the _triangles[curIndex] read.
             double maxZ = double.MinValue, curMaxZ;
             int curIndex = 0;
 
-            for (int i = 1; i < _triangles.Length; i++)
+            for (int i = 0; i < _triangles.Length; i++)
             {
                 IndexTriangle curTri = _triangles[i];
 
@@ -611,7 +611,7 @@ namespace devDept.Eyeshot.Entities
                             _texCoords = new PointF[tLength];
                             for (int i = 0; i < _triangles.Length; i++)
                             {
-                                RichSmoothTriangle face = (RichSmoothTriangle)_triangles[i];
+                                ITriangleSupportsTextureCoords face = (ITriangleSupportsTextureCoords)_triangles[i];
 
                                 if (face.T1 > -1)
                                 {

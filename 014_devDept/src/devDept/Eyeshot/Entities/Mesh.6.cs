@@ -142,8 +142,7 @@ namespace devDept.Eyeshot.Entities
 
 					for (m = 0; m < _triangles.Length; m++)
 					{
-						// The RichPlain nature is also cast to RichSmoothTriangle here.
-						RichSmoothTriangle richTriangle = (RichSmoothTriangle)_triangles[m];
+						ITriangleSupportsTextureCoords richTriangle = (ITriangleSupportsTextureCoords)_triangles[m];
 						if (richTriangle.T1 > -1)
 						{
 							richTriangle.T1 = ReindexTexCoord(richTriangle.T1, texCoords, _texCoords, indexMap, ref next);

@@ -357,9 +357,9 @@ namespace devDept.Eyeshot.Entities
 		{
 			double maxZ = double.MinValue;
 			int topIndex = 0;
-			// Triangle 0 is never scanned, so topIndex 0 only wins by default. An empty triangle
-			// array throws at the indexing below.
-			for (int i = 1; i < _triangles.Length; i++)
+			// Every triangle is scanned, starting from triangle 0. An empty triangle array throws
+			// at the indexing below.
+			for (int i = 0; i < _triangles.Length; i++)
 			{
 				IndexTriangle tri = _triangles[i];
 				if (opa[tri.V1].Z > maxZ)
@@ -526,7 +526,7 @@ namespace devDept.Eyeshot.Entities
 					_texCoords = new PointF[texCoordCount];
 					for (int i = 0; i < _triangles.Length; i++)
 					{
-						RichSmoothTriangle rich = (RichSmoothTriangle)_triangles[i];
+						ITriangleSupportsTextureCoords rich = (ITriangleSupportsTextureCoords)_triangles[i];
 						// T1 of -1 marks an untextured triangle, and its texture indices are
 						// skipped.
 						if (rich.T1 > -1)
