@@ -997,7 +997,7 @@ namespace devDept.Eyeshot
 		{
 			// The texture can be allocated larger than the source bitmap. In that case the
 			// on-screen quad uses the bitmap's size, not the padded texture size.
-			Size rectSize = texture.BitmapSize.Width < texture.Size.Width ? texture.BitmapSize : texture.Size;
+			Size rectSize = new Size(Math.Min(texture.BitmapSize.Width, texture.Size.Width), Math.Min(texture.BitmapSize.Height, texture.Size.Height));
 
 			ComputeAlignedOrigin(context, x, y, rectSize.Width, rectSize.Height, align, out float textX, out float textY);
 

@@ -1215,7 +1215,7 @@ namespace devDept.Eyeshot {
             // was padded wider than the bitmap, the quad is sized to the bitmap.
             var width = bitmapSize.Width > texture.Size.Width ? texture.Size.Width : bitmapSize.Width;
 
-            var r = width < texture.Size.Width ? texture.BitmapSize : texture.Size;
+            var r = new Size(width, Math.Min(bitmapSize.Height, texture.Size.Height));
 
             float posX, posY;
 

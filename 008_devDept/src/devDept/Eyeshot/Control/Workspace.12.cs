@@ -443,9 +443,9 @@ namespace devDept.Eyeshot.Control
         internal static void DrawTextureAligned(RenderContextBase context, TextureBase texture, int x, int y, ContentAlignment align,
                                              bool flipY, bool setBlendState, out Rectangle bounds)
         {
-            // A texture may be padded to a larger size than its bitmap. When the bitmap is
-            // narrower, only the bitmap area is drawn, so the padding never shows on screen.
-            Size s = texture.BitmapSize.Width < texture.Size.Width ? texture.BitmapSize : texture.Size;
+            // A texture may be padded to a larger size than its bitmap. Only the bitmap area is
+            // drawn, so the padding never shows on screen.
+            Size s = new Size(Math.Min(texture.BitmapSize.Width, texture.Size.Width), Math.Min(texture.BitmapSize.Height, texture.Size.Height));
             ComputeAlignedPosition(context, x, y, s.Width, s.Height, align, out float mLeft, out float mTop);
             context.SetShader(shaderType.ScreenSpaceTextureMapping, null, false);
 
