@@ -155,16 +155,15 @@ namespace devDept.Eyeshot
 			// any other backface method culls back faces.
 			if (BackfaceSettings.ColorMethod == backfaceColorMethodType.SameAsFrontFace)
 			{
-				// SettingsShowEdges is read before the null test on settings, so a null settings
-				// object still fails here; the null check only guards ShowInternalWires. Polygon
+				// A null settings object counts as neither edges nor internal wires. Polygon
 				// offset is picked whenever edges, internal wires or forceOffset are on, so faces
 				// are pushed back and lines drawn later at the same depth still pass the depth
 				// test.
-				rasterizerState = (((settings.ShowEdges || (settings != null && settings.ShowInternalWires)) | forceOffset) ? rasterizerStateType.NoCullPolygonOffset : rasterizerStateType.NoCull);
+				rasterizerState = (((settings != null && (settings.ShowEdges || settings.ShowInternalWires)) | forceOffset) ? rasterizerStateType.NoCullPolygonOffset : rasterizerStateType.NoCull);
 			}
 			else
 			{
-				rasterizerState = (((settings.ShowEdges || (settings != null && settings.ShowInternalWires)) | forceOffset) ? rasterizerStateType.CullBackPolygonOffset : rasterizerStateType.CullBack);
+				rasterizerState = (((settings != null && (settings.ShowEdges || settings.ShowInternalWires)) | forceOffset) ? rasterizerStateType.CullBackPolygonOffset : rasterizerStateType.CullBack);
 			}
 			// The chosen state is stored in rasterizerState as well as applied, because
 			// ApplyPrimitiveState restores it for every triangle entity after line or point

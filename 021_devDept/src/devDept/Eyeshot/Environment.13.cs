@@ -168,7 +168,7 @@ namespace devDept.Eyeshot
         {
             if (BackfaceOptions.ColorMethod == backfaceColorMethodType.allSame)
             {
-                if (settings.ShowEdges || (settings != null && settings.ShowInternalWires) || isFlat)
+                if ((settings != null && (settings.ShowEdges || settings.ShowInternalWires)) || isFlat)
                 {
                     RasterizerState = rasterizerStateType.FrontBackfillWireframe;
                 }
@@ -179,7 +179,7 @@ namespace devDept.Eyeshot
             }
             else
             {
-                if (settings.ShowEdges || (settings != null && settings.ShowInternalWires) || isFlat)
+                if ((settings != null && (settings.ShowEdges || settings.ShowInternalWires)) || isFlat)
                 {
                     RasterizerState = rasterizerStateType.ShadedWireframe;
                 }
