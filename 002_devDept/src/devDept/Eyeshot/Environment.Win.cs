@@ -265,8 +265,7 @@ namespace devDept.Eyeshot
             var outer = new Point2D[outerLoop.Count];
             for (j = 0; j < outerLoop.Count; ++j)
             {
-                var Point3DAsDouble = ((Point2D)vertexList[outerLoop[j]]).ToArray();
-                outer[j] = T * new Point3D(Point3DAsDouble[0], Point3DAsDouble[1]);
+                outer[j] = T * vertexList[outerLoop[j]];
             }
 
             // Converts the inner loops vertexes in xy plane
@@ -280,8 +279,7 @@ namespace devDept.Eyeshot
                     inners.Add(new Point2D[innerLoops[j].Count]);
                     for (k = 0; k < innerLoops[j].Count; ++k)
                     {
-                        var Point3DAsDouble = ((Point2D)vertexList[innerLoops[j][k]]).ToArray();
-                        inners[j][k] = T * new Point2D(Point3DAsDouble[0], Point3DAsDouble[1]);
+                        inners[j][k] = T * vertexList[innerLoops[j][k]];
                     }
                 }
             }

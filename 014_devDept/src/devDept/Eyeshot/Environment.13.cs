@@ -241,8 +241,7 @@ namespace devDept.Eyeshot
 
       for (j = 0; j < outerLoop.Count; j++)
       {
-        double[] l = ((Point2D)vertexList[outerLoop[j]]).ToArray();
-        outerLoop2D[j] = (Point2D)(tr * new Point3D(l[0], l[1]));
+        outerLoop2D[j] = (Point2D)(tr * vertexList[outerLoop[j]]);
       }
 
       IList<IList<Point2D>> innerLoop2Ds = null;
@@ -255,8 +254,7 @@ namespace devDept.Eyeshot
           innerLoop2Ds.Add(new Point2D[innerLoops[i].Count]);
           for (k = 0; k < innerLoops[i].Count; k++)
           {
-            double[] l = ((Point2D)vertexList[innerLoops[i][k]]).ToArray();
-            innerLoop2Ds[i][k] = (Point2D)(tr * new Point2D(l[0], l[1]));
+            innerLoop2Ds[i][k] = (Point2D)(tr * vertexList[innerLoops[i][k]]);
           }
         }
       }

@@ -146,10 +146,7 @@ namespace devDept.Eyeshot
             Point2D[] outerPts = new Point2D[outerLoop.Count];
             for (int j = 0; j < outerLoop.Count; j++)
             {
-                // The point is cast to Point2D before the rotation, so only X and Y of each vertex
-                // enter the transform and Z is treated as zero.
-                double[] temp = ((Point2D)vertexList[outerLoop[j]]).ToArray();
-                outerPts[j] = t * new Point3D(temp[0], temp[1]);
+                outerPts[j] = t * vertexList[outerLoop[j]];
             }
 
             // Stays null when no inner loops are given, and is handed to the triangulator as null
@@ -165,8 +162,7 @@ namespace devDept.Eyeshot
 
                     for (int j = 0; j < innerLoops[i].Count; j++)
                     {
-                        double[] temp = ((Point2D)vertexList[innerLoops[i][j]]).ToArray();
-                        innerPts[i][j] = t * new Point2D(temp[0], temp[1]);
+                        innerPts[i][j] = t * vertexList[innerLoops[i][j]];
                     }
                 }
             }
