@@ -484,8 +484,10 @@ namespace devDept.Eyeshot
          // all four channels afterwards.
          if(IsZBufferPassActive()) {
             renderContext.SetColorMask(colorMaskFlags.None);
+            bool zBufferOnly=drawParams.drawZBufferOnly;
             drawParams.drawZBufferOnly=true;
             callback(drawParams);
+            drawParams.drawZBufferOnly=zBufferOnly;
             renderContext.SetColorMask(colorMaskFlags.Red | colorMaskFlags.Green | colorMaskFlags.Blue | colorMaskFlags.Alpha);
          }
       }

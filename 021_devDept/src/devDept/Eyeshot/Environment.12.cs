@@ -455,9 +455,11 @@ namespace devDept.Eyeshot
 			if (IsDepthPass())
 			{
 				renderContext.SetColorMask(colorMaskFlags.None);
+				bool zBufferOnly = drawEntitiesParams.drawZBufferOnly;
 				drawEntitiesParams.drawZBufferOnly = true;
 
 				drawCallback(drawEntitiesParams);
+				drawEntitiesParams.drawZBufferOnly = zBufferOnly;
 
 				renderContext.SetColorMask(colorMaskFlags.All);
 			}
