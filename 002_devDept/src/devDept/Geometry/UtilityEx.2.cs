@@ -528,12 +528,12 @@ namespace devDept.Geometry
         #endregion
 
         /// <summary>
-        /// Point comparisons use the length of curve1 as tolerance, while radii and sweep lengths
-        /// are compared against 1e-12 absolute. Only pairs of the same curve kind are compared.
+        /// Points, radii and sweep lengths are compared against 1e-12 absolute. Only pairs of
+        /// the same curve kind are compared.
         /// </summary>
         internal static bool AreCurvesEquivalent(ICurve curve1, ICurve curve2, bool oppositeDirection)
         {
-            var ccTol = curve1.Length();
+            var ccTol = 1.0e-12;
 
             if (curve1 is Line && curve2 is Line)
             {

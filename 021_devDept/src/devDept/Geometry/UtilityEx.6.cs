@@ -552,13 +552,12 @@ namespace devDept.Geometry
 
 		/// <summary>
 		/// Tells whether two curves of the same kind trace the same geometry. When reversed is
-		/// true, the second curve must run the opposite way. Point comparisons use the first
-		/// curve's length as their tolerance, so longer curves accept larger point offsets. Radii
-		/// and angle spans must match within 1E-12. Pairs of different kinds always give false.
+		/// true, the second curve must run the opposite way. Points, radii and angle spans must
+		/// match within 1E-12. Pairs of different kinds always give false.
 		/// </summary>
 		internal static bool AreCurvesEquivalent(ICurve first, ICurve second, bool reversed)
 		{
-			double num = first.Length();
+			double num = 1E-12;
 			if (first is Line line && second is Line line2)
 			{
 				if (reversed && Point3D.AreEqual(line.Vertices[0], line2.Vertices[1], num) && Point3D.AreEqual(line.Vertices[1], line2.Vertices[0], num))
