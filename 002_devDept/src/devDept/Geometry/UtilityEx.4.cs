@@ -878,7 +878,7 @@ namespace devDept.Geometry
                     ComputeTangentCirclesOrdered(c1, c2, radius, 3, 1, c1biggerC2, out var c3_1Array);
                     circleArray[0] = c3_1Array[0];
                     circleArray[1] = c3_1Array[1];
-                    var c = smallerC + (distance - c2SmallR) * centerDirection;
+                    var c = smallerC + distance * centerDirection;
                     Vector3D normal2 = (!c1biggerC2) ? new Vector3D((Point3D)c.Clone(), (Point3D)c1.Center.Clone()) : new Vector3D((Point3D)c1.Center.Clone(), (Point3D)c.Clone());
                     var plane = new Plane(c, normal2, Vector3D.Cross(c1.Plane.AxisZ, normal2));
                     circleArray[2] = new Circle(plane, (Point3D)c.Clone(), dist1);
