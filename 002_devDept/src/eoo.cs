@@ -181,12 +181,11 @@ internal sealed class VectorPairReport : CachedNode
             case ParseState2.Unparsed: // Get DEPENDENCIES
                 {
                     string script = this.Body;
-                    // Strips every '$' by always removing the first character, not the '$' itself.
-                    // This only gives the intended result when all '$' signs are leading.
+                    // Strips every '$' wherever it appears in the body.
                     int i = script.IndexOf("$");
                     while (i > -1)
                     {
-                        script = script.Remove(0, 1);
+                        script = script.Remove(i, 1);
                         i = script.IndexOf("$");
                     }
                     i = script.IndexOf("}");
