@@ -141,7 +141,7 @@ namespace devDept.Eyeshot.Translators
 			ICurve c = ConvertBulgedCurve(cp, entType, (int)cp.numVerts(), pl, cp.hasBulges(), blockData);
 
 			// if thickness != 0 return the extrusion.
-			if (cp.thickness() != 0 && ExtrudeByThickness)
+			if (c != null && cp.thickness() != 0 && ExtrudeByThickness)
 			{
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetEntityTolerance(e);
@@ -269,7 +269,7 @@ namespace devDept.Eyeshot.Translators
 			ICurve c = ConvertBulgedCurve(cp, entType, cont, pl, hasBulges, blockData);
 
 			// if thickness != 0 return the extrusion.
-			if (cp.thickness() != 0 && ExtrudeByThickness)
+			if (c != null && cp.thickness() != 0 && ExtrudeByThickness)
 			{
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetEntityTolerance(e);
@@ -437,7 +437,7 @@ namespace devDept.Eyeshot.Translators
 						p2 = new Point2D(ToCoordinates3d(points3D[(i + 1) % numberOfVertex]));
 					}
 
-					if (Point2D.AreEqual(p1, p2, maxLength))
+					if (Vector2D.Subtract(p2, p1).Length == 0)
 						continue;
 
 					double bulge = bulges[i];
