@@ -639,9 +639,8 @@ namespace devDept.Eyeshot.Translators
             var xLine2 = new Point3D(ToCoordinates3d(dim.xLine2Point()));
             var radius = center.DistanceTo(xLine1);
 
-            // The distance tolerance is the radius itself. For example, with a radius of 10,
-            // extension points within 10 units of each other cause the dimension to be discarded.
-            if (Point3D.AreEqual(xLine1, xLine2, radius))
+            // Extension points that coincide within 1e-12 cause the dimension to be discarded.
+            if (Point3D.AreEqual(xLine1, xLine2, 1e-12))
             {
                 errorLog.AppendLine(string.Format("{0}: Minimum radius criteria not met. Dimension has been discarded.", GetHandleString(e)));
                 return null;
