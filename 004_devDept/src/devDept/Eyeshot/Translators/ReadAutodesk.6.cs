@@ -204,7 +204,7 @@ namespace devDept.Eyeshot.Translators
                 try {
                     // On a tilted solid the 2D crossing is mapped back from plane coordinates into
                     // 3D.
-                    center = isFlat ? new Point3D(intersection.X, intersection.Y, 0.0) : plane.PointAt(intersection);
+                    center = isFlat ? new Point3D(intersection.X, intersection.Y, mesh.Vertices[0].Z) : plane.PointAt(intersection);
                 } catch (Exception) { }
 
                 // The crossing becomes vertex 4, and each wing of the bow-tie is one triangle
@@ -222,7 +222,7 @@ namespace devDept.Eyeshot.Translators
                 diagonal2 = new Segment2D((Point2D)flatPoints[2], (Point2D)flatPoints[3]);
                 if (Segment2D.Intersection(side1, diagonal2, out intersection))
                 {
-                    Point3D crossing = isFlat ? new Point3D(intersection.X, intersection.Y, 0.0) : plane.PointAt(intersection);
+                    Point3D crossing = isFlat ? new Point3D(intersection.X, intersection.Y, mesh.Vertices[0].Z) : plane.PointAt(intersection);
 
                     // The wings here are 0-2 and 1-3, each closed at the crossing vertex 4.
                     mesh.Vertices =
@@ -233,10 +233,10 @@ namespace devDept.Eyeshot.Translators
                 }
                 else
                 {
-                    // A plain, untwisted quad is extruded when it has positive thickness or when
-                    // ExtrudeByThickness is off. The outline repeats vertex 0 so that the path is
+                    // A plain, untwisted quad is extruded when it has positive thickness and
+                    // ExtrudeByThickness is on. The outline repeats vertex 0 so that the path is
                     // closed.
-                    if (solid.thickness() > 0.0 || !this.ExtrudeByThickness)
+                    if (solid.thickness() > 0.0 && this.ExtrudeByThickness)
                     {
                         // The tessellation tolerance depends on the entity.
                         double tolerance = GetEntityTolerance(entity);
