@@ -211,7 +211,7 @@ namespace devDept.Eyeshot.Translators
                                     // The outer equator circle is one seam of the torus. It is a
                                     // closed edge, so its start and end use the same vertex index.
                                     var c1 = new Circle(cPln, tS.MajorRadius + tS.MinorRadius);
-                                    edges.Add(new Entities.Brep.Edge(c1, 0, 0));
+                                    edges.Add(new Entities.Brep.Edge(c1, vertices.Count - 1, vertices.Count - 1));
                                     int i1 = edges.Count - 1;
 
                                     // This plane contains the symmetry axis, so a circle in it at
@@ -220,7 +220,7 @@ namespace devDept.Eyeshot.Translators
                                     Point3D cC2 = cPln.Origin + cPln.AxisX * tS.MajorRadius;
 
                                     var c2 = new Circle(cPln2, cC2, tS.MinorRadius);
-                                    edges.Add(new Entities.Brep.Edge(c2, 0, 0));
+                                    edges.Add(new Entities.Brep.Edge(c2, vertices.Count - 1, vertices.Count - 1));
                                     int i2 = edges.Count - 1;
 
                                     // Each seam is walked forward and then backward. This gives a
@@ -251,7 +251,7 @@ namespace devDept.Eyeshot.Translators
                                     // reference axis from one pole to the other. Its length is π
                                     // times the radius.
                                     var c3 = new Arc(pln2, pln2.Origin, (sS).Radius, 1.5 * Math.PI, 2.5 * Math.PI);
-                                    edges.Add(new Entities.Brep.Edge(c3, 0, 1));
+                                    edges.Add(new Entities.Brep.Edge(c3, vertices.Count - 2, vertices.Count - 1));
                                     int i1 = edges.Count - 1;
 
                                         
@@ -347,9 +347,10 @@ namespace devDept.Eyeshot.Translators
                             axisOfSym.Negate();
                         }
 
-                        // A half angle or base radius below 1e-6 describes a degenerate cone. No
-                        // analytic surface is produced and the face is skipped by the caller.
-                        if (tempAngle < 0.000001 || cone.baseRadius() < 0.000001) 
+                        // A half angle of magnitude below 1e-6, or a base radius below 1e-6,
+                        // describes a degenerate cone. No analytic surface is produced and the
+                        // face is skipped by the caller.
+                        if (Math.Abs(tempAngle) < 0.000001 || cone.baseRadius() < 0.000001) 
                             return null;
                         
                         return new ConicalSurf(baseCenter, axisOfSym, refAxis, cone.baseRadius(), tempAngle, surfaceIndex);
