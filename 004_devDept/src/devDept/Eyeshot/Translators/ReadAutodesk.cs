@@ -358,12 +358,18 @@ namespace devDept.Eyeshot.Translators
             {
                 Directory.SetCurrentDirectory(Path);
             }
-            ReadFile(Stream, out entities, out fileUnits, out failedToLoad, out min, out max, backgroundWorker, doWorkEventArgs);
-			if (!string.IsNullOrEmpty(Path))
-			{
-				// The directory the process had before the read is put back.
-				Directory.SetCurrentDirectory(currentPath);
-			}
+            try
+            {
+                ReadFile(Stream, out entities, out fileUnits, out failedToLoad, out min, out max, backgroundWorker, doWorkEventArgs);
+            }
+            finally
+            {
+                if (!string.IsNullOrEmpty(Path))
+                {
+                    // The directory the process had before the read is put back.
+                    Directory.SetCurrentDirectory(currentPath);
+                }
+            }
 		}
 
         /// <summary>
