@@ -7,7 +7,7 @@ internal static class ArrayRangeFiller
 		TItem valueToSet) {
 			if (self == null) throw new ArgumentNullException(ResourceStrings.GetString(984677432));
 			if (sourceIndex < 0 || sourceIndex >= length) throw new ArgumentOutOfRangeException(ResourceStrings.GetString(984677421));
-			if (length >= self.Length) throw new ArgumentOutOfRangeException(ResourceStrings.GetString(984677414));
+			if (length > self.Length) throw new ArgumentOutOfRangeException(ResourceStrings.GetString(984677414));
 
 			// length acts as an exclusive end index, not a count: FillRange(a, 2, 5, v) sets a[2],
 			// a[3] and a[4].
