@@ -210,7 +210,7 @@ internal struct BoolVector4 : IEquatable<BoolVector4>, IFormattable
 	/// </summary>
 	public string ToString(string format, IFormatProvider formatProvider)
 	{
-		return string.Format(formatProvider, format, new object[]
+		return string.Format(formatProvider, format ?? ResourceStrings.GetString(984713520), new object[]
 		{
 			this.GetX(),
 			this.GetY(),

@@ -133,7 +133,7 @@ internal struct BoolFlags4 : System.IEquatable<BoolFlags4>, System.IFormattable 
 		return global::System.String.Format(global::System.Globalization.CultureInfo.CurrentCulture, StringTable.GetString(873904290), GetFirst(), GetSecond(), GetThird(), GetFourth());
 	}
 	public string ToString(string format, global::System.IFormatProvider formatProvider) {
-		return global::System.String.Format(formatProvider, format, GetFirst(), GetSecond(), GetThird(), GetFourth());
+		return global::System.String.Format(formatProvider, format ?? StringTable.GetString(873904290), GetFirst(), GetSecond(), GetThird(), GetFourth());
 	}
 	/// <summary>
 	/// Uses the stored ints directly. For All: ((1*397^1)*397^1)*397^1 = 62413560.
