@@ -44,9 +44,9 @@ internal sealed class BracedListParser : IEntryLookup
         {
             if (char.IsNumber(token[0]) || token[0] == '-')
             {
-                // AllowLeadingSign alone rejects a decimal point, so "1.5" or a lone "-" becomes
+                // A token that does not parse as a number, such as a lone "-", becomes
                 // an identifier.
-                if (decimal.TryParse(token, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var @decimal))
+                if (decimal.TryParse(token, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var @decimal))
                 {
                     list.Add(new NumericObject(@decimal));
                 }
