@@ -105,7 +105,7 @@ internal static class BrushConverter
     /// </summary>
     private static ColorBlend ToColorBlend(GradientBrush brush)
     {
-        var gradientStopCollection = new List<GradientStop>(brush.GradientStops);
+        var gradientStopCollection = new List<GradientStop>(brush.GradientStops.Clone());
         gradientStopCollection.Sort(((first, second) => first.Offset.CompareTo(second.Offset)));
 
         if (gradientStopCollection[0].Offset > 0d)
@@ -364,9 +364,13 @@ internal static class BrushConverter
         // Matrix33 scales the alpha channel, applying brush opacity to the texture.
         attributes.SetColorMatrix(new ColorMatrix { Matrix33 = (float)brush.Opacity });
 
+        var drawingImage = imageSource.ToDrawingImage();
+        if (drawingImage == null)
+            return new SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
+
         TextureBrush textureBrush;
         {
-            textureBrush = new TextureBrush(imageSource.ToDrawingImage(), PointConverter.ToDrawing(viewbox), attributes);
+            textureBrush = new TextureBrush(drawingImage, PointConverter.ToDrawing(viewbox), attributes);
             textureBrush.WrapMode = brush.TileMode.ToWrapMode();
             textureBrush.TranslateTransform((float)viewport.X, (float)viewport.Y);
             // Maps the viewbox tile onto the viewport; a viewbox 100 wide in a 50 wide viewport

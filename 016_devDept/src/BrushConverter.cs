@@ -201,7 +201,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 	/// </summary>
 	private static System.Drawing.Drawing2D.ColorBlend ToColorBlend(System.Windows.Media.GradientBrush wpfBrush)
 	{
-		var stops = new List<System.Windows.Media.GradientStop>(wpfBrush.GradientStops);
+		var stops = new List<System.Windows.Media.GradientStop>(wpfBrush.GradientStops.Clone());
 		stops.Sort((a, b) => a.Offset.CompareTo(b.Offset));
 
 		if (stops[0].Offset > 0)
@@ -438,7 +438,12 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 		var imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		// A new ColorMatrix is the identity, so only alpha is scaled, by the brush opacity.
 		imageAttributes.SetColorMatrix(new System.Drawing.Imaging.ColorMatrix { Matrix33 = (float)wpfBrush.Opacity });
-		var winFormsBrush = new System.Drawing.TextureBrush(brushImageSource.ToDrawingImage(), relativeOrAbsoluteViewbox.ToRectangleF(), imageAttributes);
+		var drawingImage = brushImageSource.ToDrawingImage();
+		if (drawingImage == null)
+		{
+			return new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
+		}
+		var winFormsBrush = new System.Drawing.TextureBrush(drawingImage, relativeOrAbsoluteViewbox.ToRectangleF(), imageAttributes);
 		winFormsBrush.WrapMode = wpfBrush.TileMode.ToWrapMode();
 		// Both calls prepend, so the viewbox is first scaled to the viewport size and then moved
 		// to its position. Example: a viewbox 200 wide in a viewport 100 wide gives a scale of
