@@ -37,7 +37,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
         // Render a single vertex buffer
         vertexBufferData = new List<devDept.Graphics.vertexBufferData>();
         // Adds one entry with a single zero-count chunk so vertexBufferData is not empty after
-        // construction and Draw does not return early.
+        // construction.
         var meshVertexInfo = new devDept.Graphics.vertexBufferData();
         meshVertexInfo.SetVertexBuffer(SharpDX.Direct3D.PrimitiveTopology.Undefined);
         meshVertexInfo.nElementsPerChunk.Add(0);
@@ -153,7 +153,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
     /// </summary>
     public override void Draw(D3DRenderContext renderContext, int chunk, uint? indexCount = null, uint? instanceCount = null)
     {
-        if (vertexBufferData.Count == 0)
+        if (vertexBufferData.Count == 0 || vb.Count == 0)
             return;
 
         renderContext.UpdateConstantBufferPerObject();

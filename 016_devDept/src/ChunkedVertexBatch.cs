@@ -119,7 +119,7 @@ class ChunkedVertexBatch : VertexBatchBase {
     }
 
     public override void Render(D3DRenderContext d3dRenderContext, int chunk, uint? indexStart = null, uint? nElementsPerChunk = null) {
-        if (chunks.Count == 0)
+        if (chunks.Count == 0 || vertexData.Count == 0)
             return;        
 
         d3dRenderContext.UpdateConstantBufferPerObject();
