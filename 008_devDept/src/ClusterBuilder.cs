@@ -43,12 +43,12 @@ internal static class ClusterBuilder {
                     // Right; those members are then removed, so no member lands in two sections.
                     var elementsBefore = orderedItems.Where(targetItem => targetItem.BoundingBox.Left < item.BoundingBox.Right).ToList();
                     // Pieces smaller than the minimum are dropped, not merged into the next piece.
-                    if(elementsBefore.Count >= minimumSectionObjects){
+                    if(elementsBefore.Count > 0 && elementsBefore.Count >= minimumSectionObjects){
                         output[grouping.Key].Add(elementsBefore);
                     }
                     orderedItems = orderedItems.Except(elementsBefore).ToList();
                 }
-                if (orderedItems.Count >= minimumSectionObjects) {
+                if (orderedItems.Count > 0 && orderedItems.Count >= minimumSectionObjects) {
                     output[grouping.Key].Add(orderedItems);
                 }
             }
