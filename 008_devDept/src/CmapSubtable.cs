@@ -61,22 +61,28 @@ internal sealed class CmapSubtable : IRecordSource {
 		var offset2 = reader.Position();
 		for (var i = 0; i < descriptors.Length; i++) {
 			var descriptor = descriptors[i];
-			reader.Seek(offset2 + descriptor.IdRangeOffset());
-			for (var j = 0; j < descriptor.EndCode(); j++) {
-				// The segment index becomes the high byte. Example: segment 1 and code 0x41 give
-				// 0x141.
-				var character_code = (i << 8) + (descriptor.StartCode() + j);
-				int glyph_index = reader.ReadUInt16();
-				if (glyph_index > 0) {
-					// Zero means "missing" and is kept as 0; other values are shifted by the delta
-					// and wrapped into 16 bits.
-					glyph_index = (glyph_index + descriptor.IdDelta()) % 65536;
+			for (var high = 0; high < 256; high++) {
+				if (i == 0 ? high != 0 : index_sub_table_offsets[high] / 8 != i) {
+					continue;
 				}
 
-				// The maximal index will be `num_glyphs`.
-				// Only keep glyphs whose indices are less than `num_glyphs` because only these glyphs can be rendered.
-				if (glyph_index < glyphCount) {
-					map[character_code] = glyph_index;
+				reader.Seek(offset2 + descriptor.IdRangeOffset());
+				for (var j = 0; j < descriptor.EndCode(); j++) {
+					// Each high byte keyed to this segment becomes the high byte of the code. Example:
+					// high byte 1 and code 0x41 give 0x141.
+					var character_code = (high << 8) + (descriptor.StartCode() + j);
+					int glyph_index = reader.ReadUInt16();
+					if (glyph_index > 0) {
+						// Zero means "missing" and is kept as 0; other values are shifted by the delta
+						// and wrapped into 16 bits.
+						glyph_index = (glyph_index + descriptor.IdDelta()) % 65536;
+					}
+
+					// The maximal index will be `num_glyphs`.
+					// Only keep glyphs whose indices are less than `num_glyphs` because only these glyphs can be rendered.
+					if (glyph_index < glyphCount) {
+						map[character_code] = glyph_index;
+					}
 				}
 			}
 		}

@@ -78,21 +78,30 @@ internal sealed class CharacterMap : IShapeInfo
         for (int i = 0; i < headerCount; i++)
         {
             SegmentHeader header = headers[i];
-            reader.Seek(start + header.IdRangeOffset());
 
-            // EndCode holds the entry count, so j runs over the entries of the segment.
-            for (int j = 0; j < header.EndCode(); j++)
+            // Each high byte keyed to this subheader becomes the high byte of the code; subheader
+            // 0 holds the one-byte codes.
+            for (int high = 0; high < 256; high++)
             {
-                int character = (i << 8) + (header.StartCode() + j);
-                int glyph = reader.ReadUInt16();
+                if (i == 0 ? high != 0 : subHeaderKeys[high] / 8 != i)
+                    continue;
 
-                // Glyph 0 stays 0. Any other glyph gets the delta added modulo 65536, and results
-                // that are not below glyphCount are dropped.
-                if (glyph > 0)
-                    glyph = (glyph + header.IdDelta()) % 65536;
+                reader.Seek(start + header.IdRangeOffset());
 
-                if (glyph < glyphCount)
-                    map[character] = glyph;
+                // EndCode holds the entry count, so j runs over the entries of the segment.
+                for (int j = 0; j < header.EndCode(); j++)
+                {
+                    int character = (high << 8) + (header.StartCode() + j);
+                    int glyph = reader.ReadUInt16();
+
+                    // Glyph 0 stays 0. Any other glyph gets the delta added modulo 65536, and results
+                    // that are not below glyphCount are dropped.
+                    if (glyph > 0)
+                        glyph = (glyph + header.IdDelta()) % 65536;
+
+                    if (glyph < glyphCount)
+                        map[character] = glyph;
+                }
             }
         }
 
