@@ -703,6 +703,7 @@ internal sealed class GlyphLoader : INamedNode
   private readonly IReadOnlyList<uint> offsets;
   private readonly BoundingBox bounds;
   private BigEndianReader reader;
+  private readonly BigEndianReader metricsReader;
   private readonly GlyphTableRecord record;
   private readonly Lazy<IReadOnlyList<oe>> glyphs;
 
@@ -711,6 +712,7 @@ internal sealed class GlyphLoader : INamedNode
     this.offsets = offsets;
     this.bounds = bounds;
     this.reader = reader;
+    metricsReader = reader;
     this.record = record;
     if (reader == null)
     {
@@ -761,13 +763,13 @@ internal sealed class GlyphLoader : INamedNode
       box = new BoundingBox((short)0, (short)0, (short)0, (short)0);
       return true;
     }
-    reader.Seek(offset);
+    metricsReader.Seek(offset);
     // This skips the contour count, which is not needed for the box.
-    reader.ReadInt16();
-    short xMin = reader.ReadInt16();
-    short yMin = reader.ReadInt16();
-    short xMax = reader.ReadInt16();
-    short yMax = reader.ReadInt16();
+    metricsReader.ReadInt16();
+    short xMin = metricsReader.ReadInt16();
+    short yMin = metricsReader.ReadInt16();
+    short xMax = metricsReader.ReadInt16();
+    short yMax = metricsReader.ReadInt16();
     box = new BoundingBox(xMin, yMin, xMax, yMax);
     return true;
   }
@@ -825,8 +827,8 @@ internal sealed class GlyphLoader : INamedNode
     {
       result[pair.Key] = ReadCompositeGlyph(source, pair.Value, composites, result, empty);
     }
-    // Once the list is built, the reader is released and Lazy keeps the result. A second run of
-    // this method would throw.
+    // Once the list is built, reader is cleared (TryGetMetrics reads through metricsReader) and
+    // Lazy keeps the result. A second run of this method would throw.
     reader = null;
     return result;
   }
@@ -912,9 +914,9 @@ internal sealed class GlyphLoader : INamedNode
       }
       else
       {
-        // The byte form of the arguments is read as unsigned, 0 to 255.
-        argument1 = reader.ReadByte();
-        argument2 = reader.ReadByte();
+        // The byte form of the arguments is read as signed, -128 to 127.
+        argument1 = (sbyte)reader.ReadByte();
+        argument2 = (sbyte)reader.ReadByte();
       }
       double scaleX = 1d;
       double skew0 = 0d;
@@ -1212,7 +1214,7 @@ internal partial class NativeBuffer2 : SharpDX.ComObject
     GCHandle handle = GCHandle.Alloc(values, GCHandleType.Pinned);
     try
     {
-      odv(name, handle.AddrOfPinnedObject(), StringMarshaller.absi<T>());
+      odv(name, handle.AddrOfPinnedObject(), StringMarshaller.absi<T>() * count);
       return values;
     }
     finally
