@@ -232,7 +232,7 @@ internal sealed class CursorCollection : Dictionary<cursorType, Cursor>, IDispos
     /// </summary>
     public void SetActiveCursorFromStream(Stream input)
     {
-        if (workspace.Cursor != workspace.CurrentCursor)
+        if (workspace.Cursor != workspace.CurrentCursor && !ContainsValue(workspace.Cursor))
             RemoveInputCursor(workspace.Cursor);
         InputCursorEntry entry = new InputCursorEntry(input);
         workspace.Cursor = entry.InputCursor;
@@ -240,7 +240,7 @@ internal sealed class CursorCollection : Dictionary<cursorType, Cursor>, IDispos
         if (!workspace.IsWpfOnly())
         {
             // FormsHost is assumed non-null here, unlike in SetDefaultCursor.
-            if (workspace.FormsHost.Cursor != DefaultCursor)
+            if (workspace.FormsHost.Cursor != DefaultCursor && !GetCursorMap().ContainsValue(workspace.FormsHost.Cursor))
                 RemoveFormsCursor(workspace.FormsHost.Cursor);
             workspace.FormsHost.Cursor = new System.Windows.Forms.Cursor(input);
             formsEntries.Add(new FormsCursorEntry(workspace.FormsHost.Cursor, input));
