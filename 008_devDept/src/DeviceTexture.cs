@@ -46,8 +46,13 @@ internal sealed partial class DeviceTexture : NativeHandleWrapper2
 
     public static ViewState QueryDescription(DocumentHandle3 device, int width, int height, int depth, int mipLevels, BufferLayout layout, Brush2 brush, ExtraData extra)
     {
-        // Starts zeroed so any field the native call leaves untouched stays 0.
+        // Starts from the requested values, which the native call may adjust.
         ViewState state = default(ViewState);
+        state.Left = width;
+        state.Top = height;
+        state.Depth = depth;
+        state.Rotation = mipLevels;
+        state.Extent = brush;
         NativeBridge.GetTextureDescription(device, ref state.Left, ref state.Top, ref state.Depth, ref state.Rotation, (int)layout, ref state.Extent, extra);
         return state;
     }
