@@ -368,7 +368,7 @@ internal sealed class DicomFileReader
 			vmTag.acop(reader.BaseStream.Position);
 			var vm16 = ReadUInt16(vmByteOrder);
 			var vm16_2 = ReadUInt16(vmByteOrder);
-			vmTag.acod(String.Format(ResourceStrings.GetString(984771288), vm16.ToString(ResourceStrings.GetString(984770980)), vm16_2.ToString(ResourceStrings.GetString(984770980))));
+			vmTag.acon(String.Format(ResourceStrings.GetString(984771288), vm16.ToString(ResourceStrings.GetString(984770980)), vm16_2.ToString(ResourceStrings.GetString(984770980))));
 			vmTag.acoj(1L);
 		}
 		else if (vmVr == ResourceStrings.GetString(984623692))
