@@ -41,9 +41,8 @@ internal sealed class KerningTable
             // Records the subtable's start for the format 2 reader.
             long start = reader.Position();
             ushort version = reader.ReadUInt16();
-            // The subtable length is read and ignored; the reader advances only by what the format
-            // reader consumes.
-            reader.ReadUInt16();
+            // The subtable length is used to move past subtables that are not format 0.
+            ushort length = reader.ReadUInt16();
             ushort coverage = reader.ReadUInt16();
             RecordKind kind = (RecordKind)coverage;
             // The format is the high byte of coverage; for example, 0x0201 gives format 2.
@@ -59,6 +58,10 @@ internal sealed class KerningTable
                 case 2:
                     groups[index] = ReadFormat2(version, reader, kind, start);
                     break;
+            }
+            if (format != 0)
+            {
+                reader.Seek(start + length);
             }
         }
         return new KerningTable(groups);
