@@ -78,7 +78,7 @@ internal static class GeometryQueries
     {
         float dot;
         Vector3.Dot(ref plane.normal, ref point, out dot);
-        float offset = dot - plane.distance;
+        float offset = dot + plane.distance;
         result = point - offset * plane.normal;
     }
 
@@ -114,7 +114,7 @@ internal static class GeometryQueries
     {
         float dot;
         Vector3.Dot(ref plane.normal, ref point, out dot);
-        return dot - plane.distance;
+        return dot + plane.distance;
     }
 
     /// <summary>
