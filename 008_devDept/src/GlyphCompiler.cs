@@ -184,10 +184,10 @@ internal static class GlyphCompiler
                 {
                     var references = ReadComponents(reader);
                     var next = glyphOffsets.yjq()[i + 1];
-                    // The composite length is taken from the next loca entry minus one, not from
+                    // The composite length is taken from the next loca entry, not from
                     // the parsed components, so any instructions after the components stay inside
                     // the copied bytes.
-                    reader.Seek(record.sll() + next - 1u);
+                    reader.Seek(record.sll() + next);
                     blocks[i] = new CodeBlock(start, kind, (int)(reader.Position() - start), references);
                 }
             }

@@ -163,9 +163,9 @@ internal static partial class ImageBuilder
 			{
 				IReadOnlyList<ReferenceEntry> references = ReadReferences(reader);
 				uint next = locations.yff()[i + 1];
-				// A composite's length is taken from the next location, ending at the byte before
-				// it rather than where parsing stopped.
-				reader.uyq(chunk.GetSecondValue() + next - 1u);
+				// A composite's length is taken from the next location rather than where parsing
+				// stopped.
+				reader.uyq(chunk.GetSecondValue() + next);
 				regions[i] = new RegionDescriptor(start, kind, (int)(reader.uye() - start), references);
 			}
 		}
