@@ -167,6 +167,11 @@ internal sealed class Identifier2 : IValueProvider<string>, Expression2, IEquata
 		return GetValue() == identifier.GetValue();
 	}
 
+	public override bool Equals(object obj)
+	{
+		return Equals(obj as Expression2);
+	}
+
 	public override int GetHashCode()
 	{
 		return GetValue().GetHashCode();
