@@ -188,7 +188,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 		// This needs at least one item on the face, and a non-empty aaou list on that item;
 		// otherwise the indexing throws.
 		double lowestZValue = (double)face.GetItems()[0].aaou()[0].xec().aaqh();
-		lowestZValue = (double)face.GetQuad().sgq() - lowestZValue;
+		highestZValue = (double)face.GetQuad().sgq() - lowestZValue;
 		string text = this.Indent(level) + ResourceStrings.GetString(984735272) + elementCount + ResourceStrings.GetString(984735132) + faceCount + ResourceStrings.GetString(984735124) + this.FormatBounds(face.GetQuad(), height) + ResourceStrings.GetString(984735425) + highestZValue + ResourceStrings.GetString(984735475);
 		foreach (ResourceSource loop in face.GetItems())
 		{
