@@ -253,7 +253,7 @@ internal sealed class IntervalGraphBuilder : INodeMapper
 
     /// <summary>
     /// Relates a's X extent to b's, with tolerance widening b's edges. Example with tolerance 5 and
-    /// b.MinX 10: a.MaxX 3 gives Before (3 &lt; 5), and a.MaxX 6 gives After.
+    /// b.MinX 10: a.MaxX 3 gives Before (3 &lt; 5), and a.MaxX 6 gives Meets (5 &lt;= 6 &lt;= 15).
     /// </summary>
     private static AllenRelation GetX_RelativePosition(ResourceRecord a, ResourceRecord b, double tolerance)
     {
@@ -262,7 +262,7 @@ internal sealed class IntervalGraphBuilder : INodeMapper
             return AllenRelation.Before;
         }
 
-        if (a.GetBounds().GetMaxX() >= b.GetBounds().GetMinX() - tolerance)
+        if (a.GetBounds().GetMinX() > b.GetBounds().GetMaxX() + tolerance)
         {
             return AllenRelation.After;
         }
@@ -359,7 +359,7 @@ internal sealed class IntervalGraphBuilder : INodeMapper
             return AllenRelation.After;
         }
 
-        if (a.GetBounds().GetMaxY() >= b.GetBounds().GetMinY() - tolerance)
+        if (a.GetBounds().GetMinY() > b.GetBounds().GetMaxY() + tolerance)
         {
             return AllenRelation.Before;
         }

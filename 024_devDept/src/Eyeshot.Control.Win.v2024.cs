@@ -310,9 +310,8 @@ internal sealed class ProximityGrouper : IItemSequenceMapper
         double absoluteDelta
     )
     {
-        // This test and the next one are exact complements, so one of them always returns here.
         if (a.yhd().MaxX() < b.yhd().MinX() - absoluteDelta) return GraphLocationRelativePosition.Before;
-        if (a.yhd().MaxX() >= b.yhd().MinX() - absoluteDelta) return GraphLocationRelativePosition.After;
+        if (a.yhd().MinX() > b.yhd().MaxX() + absoluteDelta) return GraphLocationRelativePosition.After;
         if ((b.yhd().MinX() - absoluteDelta <= a.yhd().MaxX()) &&
             (a.yhd().MaxX() <= b.yhd().MinX() + absoluteDelta))
             return GraphLocationRelativePosition.Meets;
@@ -369,7 +368,7 @@ internal sealed class ProximityGrouper : IItemSequenceMapper
     )
     {
         if (a.yhd().MaxY() < b.yhd().MinY() - absoluteDelta) return GraphLocationRelativePosition.After;
-        if (a.yhd().MaxY() >= b.yhd().MinY() - absoluteDelta) return GraphLocationRelativePosition.Before;
+        if (a.yhd().MinY() > b.yhd().MaxY() + absoluteDelta) return GraphLocationRelativePosition.Before;
         if ((b.yhd().MinY() - absoluteDelta <= a.yhd().MaxY()) &&
             (a.yhd().MaxY() <= b.yhd().MinY() + absoluteDelta))
             return GraphLocationRelativePosition.MetBy;
