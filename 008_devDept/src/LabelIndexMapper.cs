@@ -51,7 +51,7 @@ internal sealed class LabelIndexMapper : TableContext
 			map = ResourceRegistry.GetSymbolMap();
 		}
 
-		if (!FontMap.TryGet(name, out map))
+		if (map == null && !FontMap.TryGet(name, out map))
 		{
 			return false;
 		}
