@@ -61,11 +61,10 @@ internal sealed class ListBoxControl : FormFieldBase
     }
 
     /// <summary>
-    /// True only when the flags equal MultiSelect exactly, not when MultiSelect is one of several
-    /// set flags.
+    /// True whenever MultiSelect is set, even alongside other flags.
     /// </summary>
     public bool IsMultiColumn()
     {
-        return GetStyle().Equals(FieldFlags.MultiSelect);
+        return (GetStyle() & FieldFlags.MultiSelect) == FieldFlags.MultiSelect;
     }
 }

@@ -55,11 +55,11 @@ internal sealed class ListBoxField : DescriptorBase
     }
 
     /// <summary>
-    /// This is an exact comparison, so it is false whenever any other flag is set alongside
-    /// MultiSelect.
+    /// This tests the MultiSelect bit, so it is true whenever MultiSelect is set, even alongside
+    /// other flags.
     /// </summary>
     public bool HasMultiSelect()
     {
-        return GetFlags2().Equals(FieldFlags.MultiSelect);
+        return (GetFlags2() & FieldFlags.MultiSelect) == FieldFlags.MultiSelect;
     }
 }
