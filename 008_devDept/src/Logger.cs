@@ -53,8 +53,8 @@ internal sealed class DrawingHelper
 						// instead of the metafile's own handle.
 						IntPtr result = SetClipboardData(14u, hEmfClipboard);
 						success = result.Equals(hEmfClipboard);
-						CloseClipboard();
 					}
+					CloseClipboard();
 				}
 			}
 			// GetHenhmetafile leaves mf unusable. Its handle is deleted here whether or not the
@@ -74,7 +74,7 @@ internal sealed class DrawingHelper
 				IntPtr hEmf = GetClipboardData(14u);
 				if (!hEmf.Equals(IntPtr.Zero))
 				{
-					metaFile = new Metafile(hEmf, true);
+					metaFile = new Metafile(CopyEnhMetaFile(hEmf, IntPtr.Zero), true);
 				}
 			}
 			// Reached whenever the open succeeded, even when no metafile was found.

@@ -44,11 +44,14 @@ internal sealed class ClipboardMetafile
             IntPtr hEmfClipboard = CopyEnhMetaFile(hEmf, new IntPtr(0));
             // Short-circuit order means the clipboard is only opened once the copy exists, and
             // only emptied once it is open.
-            if (!hEmfClipboard.Equals(new IntPtr(0)) && OpenClipboard(hWnd) && EmptyClipboard())
+            if (!hEmfClipboard.Equals(new IntPtr(0)) && OpenClipboard(hWnd))
             {
-                IntPtr hRes = SetClipboardData(14 /*CF_ENHMETAFILE*/, hEmfClipboard);
-                // Success means SetClipboardData handed back the same copied handle.
-                result = hRes.Equals(hEmfClipboard);
+                if (EmptyClipboard())
+                {
+                    IntPtr hRes = SetClipboardData(14 /*CF_ENHMETAFILE*/, hEmfClipboard);
+                    // Success means SetClipboardData handed back the same copied handle.
+                    result = hRes.Equals(hEmfClipboard);
+                }
                 CloseClipboard();
             }
             // The source handle is deleted whether or not the clipboard accepted the copy.
@@ -70,7 +73,7 @@ internal sealed class ClipboardMetafile
                 var clipData = GetClipboardData(14/*CF_ENHMETAFILE*/);
                 if (!clipData.Equals(IntPtr.Zero))
                 {
-                    mf = new Metafile(clipData, true);
+                    mf = new Metafile(CopyEnhMetaFile(clipData, IntPtr.Zero), true);
                 }
             }
 
