@@ -233,11 +233,11 @@ internal sealed class Mouse3DNavigator
 			step = (Transformation)pivot * step * pivotInverse;
 			cameraTransform *= step;
 			workspace.GetActiveViewport().Camera.UpdateTarget(cameraTransform);
-			// In parallel projection, moving along X cannot change apparent size, so the X
+			// In parallel projection, moving along Z cannot change apparent size, so the Z
 			// translation also drives the zoom factor.
 			if (workspace.GetActiveViewport().Camera.ProjectionMode != projectionType.Perspective)
 			{
-				Zoom(translation[0]);
+				Zoom(translation[2]);
 			}
 		}
 

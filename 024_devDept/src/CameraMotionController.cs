@@ -287,7 +287,7 @@ internal sealed class CameraMotionController
 			workspace.GetActiveViewport().Camera.UpdateTarget(objectWorld);
 			if (workspace.GetActiveViewport().Camera.ProjectionMode != projectionType.Orthographic)
 			{
-				M3DMotionApplyZoom(vector2[0]);
+				M3DMotionApplyZoom(vector2[2]);
 			}
 		}
 
