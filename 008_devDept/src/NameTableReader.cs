@@ -89,7 +89,7 @@ internal sealed class NameTableReader : INodeBuilder<NameTable>
         }
     }
     /// <summary>
-    /// A Windows entry with language 409 returns at once. Otherwise the last Windows match wins,
+    /// A Windows entry with language 0x409 returns at once. Otherwise the last Windows match wins,
     /// then the last match from any platform, else null.
     /// </summary>
     private static string FindName(int nameId, NameEntry[] entries)
@@ -101,7 +101,7 @@ internal sealed class NameTableReader : INodeBuilder<NameTable>
             NameEntry entry = entries[i];
             if (entry != null && entry.GetNameId() == nameId)
             {
-                if (entry.GetPlatformId() == CharacterEncoding.Windows && entry.GetLanguageId() == 409)
+                if (entry.GetPlatformId() == CharacterEncoding.Windows && entry.GetLanguageId() == 0x409)
                 {
                     return entry.GetValue();
                 }
