@@ -114,11 +114,11 @@ internal abstract class NativeCollectionBase : SharpDX.CppObject
 
     public void SetRowsRange(int index, int count, TypedCollection<NativeRow> rows)
     {
-        this.FillRowPointers(index, count, rows.GetPointer());
+        this.FillRowPointers(index, count, rows == null ? System.IntPtr.Zero : rows.GetPointer());
     }
 
     public void SetElementsRange(int index, int count, TypedCollection<NativeElement> elements)
     {
-        this.FillElementPointers(index, count, elements.GetPointer());
+        this.FillElementPointers(index, count, elements == null ? System.IntPtr.Zero : elements.GetPointer());
     }
 }
