@@ -45,8 +45,8 @@ internal sealed partial class NativeTextureResource : SharpDX.ComObject
     public unsafe void Dispatch(Color4Bytes[] colors, System.Nullable<ViewportRect> viewport, System.IntPtr context, Brush2 brush, int first, int second, Color4Bytes[] extraColors, ViewportRect bounds, ImageFormat2 format, NativeResult result)
     {
         ViewportRect viewportValue;
-        // When no viewport is given, the local is left unassigned and its address is still passed,
-        // so the native call receives whatever the stack slot holds.
+        // When no viewport is given, the local is left unassigned and a zero pointer is passed
+        // instead of its address.
         if (viewport.HasValue)
         {
             viewportValue = viewport.Value;
@@ -54,7 +54,7 @@ internal sealed partial class NativeTextureResource : SharpDX.ComObject
 
         // The result value is reinterpreted as a 32-bit integer, which only holds while that type
         // is four bytes wide.
-        NativeBridge.DispatchNative(this, colors, new System.IntPtr((void*)(&viewportValue)), context, brush, first, second, extraColors, new System.IntPtr((void*)(&bounds)), format, *(int*)(&result));
+        NativeBridge.DispatchNative(this, colors, viewport.HasValue ? new System.IntPtr((void*)(&viewportValue)) : System.IntPtr.Zero, context, brush, first, second, extraColors, new System.IntPtr((void*)(&bounds)), format, *(int*)(&result));
     }
 
     public static void Run(NativeTextureResource target, string path, ImageFormat2 format, int options)
