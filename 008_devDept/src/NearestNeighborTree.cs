@@ -81,10 +81,10 @@ internal class NearestNeighborTree<T>
 		}
 
 		var coordinate = selector(data);
-		var best = node;
-		// The split node itself is the first candidate, even if it equals the query item;
+		var best = node.GetItem().Equals(data) ? null : node;
+		// The split node itself is the first candidate unless it equals the query item;
 		// TakeIfCloser only filters child results.
-		var bestDistance = metric(node.GetPoint(), coordinate);
+		var bestDistance = best == null ? double.PositiveInfinity : metric(node.GetPoint(), coordinate);
 		TreeNode<T> result = null;
 		double? distance = null;
 		var searchValue = node.GetSplitsOnX() ? coordinate.GetX() : coordinate.GetY();
@@ -123,7 +123,7 @@ internal class NearestNeighborTree<T>
 		// harmlessly.
 		TakeIfCloser();
 
-		return (best, bestDistance);
+		return (best, best == null ? (double?)null : bestDistance);
 	}
 
 	public IReadOnlyList<(T, int, double)> FindKNearest(T data, int count, Func<T, Point2D2> selector, Func<Point2D2, Point2D2, double> metric)
@@ -164,7 +164,7 @@ internal class NearestNeighborTree<T>
 		var best = node;
 		var bestDistance = metric(node.GetPoint(), coordinate);
 
-		// Unlike Search, the split node is offered only when it is not the query item itself.
+		// As in Search, the split node is offered only when it is not the query item itself.
 		if ((!list.IsFull() || bestDistance <= list.GetFurthestDistance()) && !node.GetItem().Equals(data))
 		{
 			list.Offer(bestDistance, best);
