@@ -101,6 +101,8 @@ internal sealed class NumericObject : IValueProvider<Decimal>, Expression2, IEqu
     return this.GetValue() == number.GetValue();
   }
 
+  public override bool Equals(object obj) => this.Equals(obj as Expression2);
+
   public override int GetHashCode() => this.GetValue().GetHashCode();
 
   public override string ToString()
