@@ -94,7 +94,7 @@ internal sealed class ObjectValue2 : VariantValue {
 	}
 
 	public override VariantValue Clone() {
-		ObjectValue2 copy = new ObjectValue2(this.value);
+		ObjectValue2 copy = new ObjectValue2(global::System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(this.value));
 		copy.SetSourceType(this.GetSourceType());
 		return copy;
 	}
