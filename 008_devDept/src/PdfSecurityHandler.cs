@@ -92,9 +92,9 @@ internal sealed class PdfSecurityHandler : IConverter2
 			encoding = Encoding.UTF8;
 		}
 
-		// Version 1 always uses a 40-bit key (5 bytes). Otherwise the length is given in bits, so
-		// a missing length gives 0 bytes.
-		int keyLength = encryption.GetVersion() == EncryptionVersion.Standard40Bit ? 5 : encryption.GetLength().GetValueOrDefault() / 8;
+		// Version 1 always uses a 40-bit key (5 bytes). Otherwise the length is given in bits, and
+		// a missing length falls back to 128 bits for crypt filters and 40 bits otherwise.
+		int keyLength = encryption.GetVersion() == EncryptionVersion.Standard40Bit ? 5 : encryption.GetLength().GetValueOrDefault(encryption.GetVersion() == EncryptionVersion.CryptFilters ? 128 : 40) / 8;
 
 		bool found = false;
 		foreach (string password in passwords)
@@ -357,6 +357,12 @@ internal sealed class PdfSecurityHandler : IConverter2
 		var textItem = value as TextItem;
 		if (textItem != null)
 		{
+			if (_cryptFilters?.GetStringFilter()?.IsIdentity() == true
+				|| _cryptFilters?.GetStringFilter()?.GetMethod() == CryptFilter.CryptMethod.None)
+			{
+				return value;
+			}
+
 			byte[] bytes = textItem.GetBytes().ToArray();
 			return new TextItem(AnsiText.FromBytes(DecryptBytes(bytes, key)).ToCharArray());
 		}
