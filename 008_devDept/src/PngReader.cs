@@ -149,8 +149,8 @@ internal static class PngReader
 	{
 		chunk = default(bxb);
 		// The position is taken before the header bytes are read, so it marks where the chunk
-		// begins.
-		long position = stream.Position;
+		// begins. A non-seekable stream cannot report it, so -1 is used there.
+		long position = stream.CanSeek ? stream.Position : -1L;
 		if (!xs.loe(stream, out var bytes))
 		{
 			return false;
