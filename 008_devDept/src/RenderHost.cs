@@ -51,6 +51,7 @@ internal sealed class RenderHost : IDisposable
         }
         this.context = driver;
         this.renderBuffer = renderBuffer;
+        this.renderBufferTarget = renderBufferTarget;
         this.device = new NativeWrapper();
         // PresentInterval Immediate does not wait for vertical sync; pacing comes from the frame
         // timer in OnRendering.
