@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml;
@@ -15,7 +16,7 @@ internal sealed class ReportBuilder : ReportBase {
     private static readonly Dictionary<string, string> DrxStandards = new Dictionary<string, string> { { ResourceStrings.GetString(984735531), ResourceStrings.GetString(984735705) } };
 
     public string GenerateDrxXml(ReportElement report) {
-        StringBuilder sb = new StringBuilder(string.Format(ResourceStrings.GetString(984735741), report.GetPrimaryExtent(), report.GetSecondaryExtent()));
+        StringBuilder sb = new StringBuilder(string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984735741), report.GetPrimaryExtent(), report.GetSecondaryExtent()));
 
         // Groups are emitted before text, so every note is drawn on top of the paths.
         foreach (EntryGroup group in report.Grouping.GetGroups())
@@ -55,7 +56,7 @@ internal sealed class ReportBuilder : ReportBase {
         // inverted in the output.
         if (bounds.GetOffset() != 0d)
         {
-            offset = string.Format(ResourceStrings.GetString(984731740), Math.Round(-bounds.GetOffset(), 4), Math.Round(bounds.GetMin().GetX(), 4), Math.Round(height - bounds.GetMax().GetY(), 4));
+            offset = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984731740), Math.Round(-bounds.GetOffset(), 4), Math.Round(bounds.GetMin().GetX(), 4), Math.Round(height - bounds.GetMax().GetY(), 4));
         }
 
         string size;
@@ -63,11 +64,11 @@ internal sealed class ReportBuilder : ReportBase {
         // as is.
         if (element.GetScale() == 1d)
         {
-            size = string.Format(ResourceStrings.GetString(984731765), Math.Round(bounds.GetSize(), 2));
+            size = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984731765), Math.Round(bounds.GetSize(), 2));
         }
         else
         {
-            size = string.Format(ResourceStrings.GetString(984731675), element.GetScale());
+            size = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984731675), element.GetScale());
         }
 
         string text = EscapeText(element, doc);
@@ -76,7 +77,7 @@ internal sealed class ReportBuilder : ReportBase {
         double x = Math.Round(start.GetX(), 4);
         double y = Math.Round(height - start.GetY(), 4);
 
-        return string.Format(ResourceStrings.GetString(984731651), x, y, offset, fontFamily, modifier, weight, size, FormatColor(element.GetPrimaryFill()), text) + Environment.NewLine;
+        return string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984731651), x, y, offset, fontFamily, modifier, weight, size, FormatColor(element.GetPrimaryFill()), text) + Environment.NewLine;
     }
 
     /// <summary>
@@ -198,12 +199,12 @@ internal sealed class ReportBuilder : ReportBase {
         if (group.HasStroke())
         {
             stroke = ResourceStrings.GetString(984731904) + FormatColor(group.GetStrokeColor()) + ResourceStrings.GetString(984722790);
-            strokeWidth = string.Format(ResourceStrings.GetString(984731952), group.GetStrokeWidth());
+            strokeWidth = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(984731952), group.GetStrokeWidth());
 
             WeightSet? weights = group.GetWeights();
             if (weights.HasValue && weights.Value.Values.Count > 0)
             {
-                dashes = ResourceStrings.GetString(984732122) + string.Join<decimal>(ResourceStrings.GetString(984740881), weights.Value.Values) + ResourceStrings.GetString(984722790);
+                dashes = ResourceStrings.GetString(984732122) + string.Join(ResourceStrings.GetString(984740881), weights.Value.Values.Select(v => v.ToString(CultureInfo.InvariantCulture))) + ResourceStrings.GetString(984722790);
             }
 
             if (group.GetLineCap() != LineCapStyle.Butt)
