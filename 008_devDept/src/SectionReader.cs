@@ -129,7 +129,7 @@ internal sealed class SectionReader
             // Glyph 0 gets no entry, so reading starts at glyph index 1.
             for (int index = 1; index < charStrings.Count; index++)
             {
-                int id = source.ReadInt16();
+                int id = source.ReadUInt16();
                 entries.Add((index, id, GetStringName(id, strings)));
             }
 
@@ -141,7 +141,7 @@ internal sealed class SectionReader
             var ranges = new List<(int, int, string)>();
             for (int index = 1; index < charStrings.Count; index++)
             {
-                int first = source.ReadInt16();
+                int first = source.ReadUInt16();
                 // Format 1 stores the extra count in one byte and format 2 in two bytes.
                 ushort remaining = format == 1 ? source.ReadByte() : source.ReadUInt16();
                 ranges.Add((index, first, GetStringName(first, strings)));
