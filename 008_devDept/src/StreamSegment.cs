@@ -94,7 +94,17 @@ internal sealed class StreamSegment
 		// read at the same time.
 		this.GetStream().Position = GetOffset();
 		// The checked cast throws OverflowException for lengths above int.MaxValue.
-		this.GetStream().Read(array, 0, checked((int)GetLength()));
+		int total = checked((int)GetLength());
+		int read = 0;
+		while (read < total)
+		{
+			int n = this.GetStream().Read(array, read, total - read);
+			if (n == 0)
+			{
+				throw new EndOfStreamException();
+			}
+			read += n;
+		}
 		return array;
 	}
 
