@@ -84,7 +84,8 @@ internal sealed class TilingPattern : BindingBase, IEquatable<TilingPattern>
     public override int GetHashCode()
     {
         return (GetSource(), GetContext(), GetSecond(), GetColorSpace(), GetFunctionSet(), GetBounds(),
-            GetTileWidth(), GetTileHeight(), GetTransformData(), GetPayload()).GetHashCode();
+            GetTileWidth(), GetTileHeight(), GetTransformData(),
+            GetPayload().Aggregate(17, (h, b) => unchecked(h * 31 + b))).GetHashCode();
     }
 
     public override string ToString()
