@@ -246,7 +246,7 @@ internal static class TokenReader
         System.Boolean flag;
         try
         {
-            System.Text.Decoder decoder = System.Text.Encoding.UTF8.GetDecoder();
+            System.Text.Decoder decoder = new System.Text.UTF8Encoding(false, true).GetDecoder();
             System.Int32 charCount = decoder.GetCharCount(a, 0, a.Length);
             System.Char[] array = new System.Char[charCount];
             decoder.Convert(a, 0, a.Length, array, 0, charCount, true, out System.Int32 _, out System.Int32 _, out flag);
