@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -93,20 +94,11 @@ internal sealed class VolumeSliceRenderer : VolumeRenderingBase<ushort>
         BitmapData bmData = result.LockBits(new Rectangle(0, 0, imgCols, imgRows), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
         // The window is applied to every sample, giving three equal bytes per pixel.
         byte[] pixels = ApplyWindowToBytes(data, imageCenter, imageWidth);
-        int index = 0;
         int columnsCount = data.GetLength(1) / 2;
         for (int row = 0; row < data.GetLength(0); row++)
         {
-            int byteIndex = 0;
-            for (int column = 0; column < columnsCount; column++)
-            {
-                ushort value = (ushort)((data[row, byteIndex++] << 8) | data[row, byteIndex++]);
-                pixels[index++] = (byte)value;
-                pixels[index++] = (byte)value;
-                pixels[index++] = (byte)value;
-            }
+            Marshal.Copy(pixels, row * columnsCount * 3, IntPtr.Add(bmData.Scan0, row * bmData.Stride), columnsCount * 3);
         }
-        Marshal.Copy(pixels, 0, bmData.Scan0, pixels.Length);
         result.UnlockBits(bmData);
         return result;
     }
