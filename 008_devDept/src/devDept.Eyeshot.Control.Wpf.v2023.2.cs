@@ -111,10 +111,10 @@ internal sealed class WorkspaceController : global::System.IDisposable {
 			// and report no error.
 			switch (workspace.GetActiveViewport().DisplayMode) {
 			case global::devDept.Eyeshot.displayType.Shaded:
-				workspace.ShadedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.AllObjects;
+				workspace.ShadedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.None;
 				break;
 			case global::devDept.Eyeshot.displayType.Rendered:
-				workspace.RenderedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.AllObjects;
+				workspace.RenderedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.None;
 				break;
 			}
 			break;
@@ -131,10 +131,10 @@ internal sealed class WorkspaceController : global::System.IDisposable {
 		case global::devDept.Eyeshot.UIAutomation.Actions.SetShadowModeAllObjects:
 			switch (workspace.GetActiveViewport().DisplayMode) {
 			case global::devDept.Eyeshot.displayType.Shaded:
-				workspace.ShadedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.None;
+				workspace.ShadedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.AllObjects;
 				break;
 			case global::devDept.Eyeshot.displayType.Rendered:
-				workspace.RenderedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.None;
+				workspace.RenderedDisplaySettings.ShadowMode = global::devDept.Graphics.shadowType.AllObjects;
 				break;
 			}
 			break;
@@ -735,13 +735,14 @@ internal sealed class WorkspaceController : global::System.IDisposable {
 		case global::devDept.Eyeshot.viewportLayoutType.Vertical2Viewports:
 			num = 2;
 			break;
-		case global::devDept.Eyeshot.viewportLayoutType.Horizontal4Viewports:
-		case global::devDept.Eyeshot.viewportLayoutType.Vertical4Viewports:
 		case global::devDept.Eyeshot.viewportLayoutType.OnePlusTwoViewports:
-		case global::devDept.Eyeshot.viewportLayoutType.OnePlusThreeViewports:
+		case global::devDept.Eyeshot.viewportLayoutType.TwoPlusOneViewports:
 			num = 3;
 			break;
-		case global::devDept.Eyeshot.viewportLayoutType.TwoPlusOneViewports:
+		case global::devDept.Eyeshot.viewportLayoutType.Horizontal4Viewports:
+		case global::devDept.Eyeshot.viewportLayoutType.Vertical4Viewports:
+		case global::devDept.Eyeshot.viewportLayoutType.OnePlusThreeViewports:
+		case global::devDept.Eyeshot.viewportLayoutType.ThreePlusOneViewports:
 			num = 4;
 			break;
 		}
