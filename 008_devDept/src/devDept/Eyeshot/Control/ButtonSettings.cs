@@ -89,7 +89,7 @@ namespace devDept.Eyeshot.Control
 
 		internal bool IsSizeModified()
         {
-				return !((Size == GetDefaultSize()));
+				return !((_buttonSize == GetDefaultSize()));
         }
 
 		/// <summary>
@@ -193,7 +193,7 @@ namespace devDept.Eyeshot.Control
 		{
 			// The ToArgb comparison ignores the colour's name, so any colour with Crimson's ARGB
 			// value counts as unmodified.
-			return (this.Size != GetDefaultSize()
+			return (_buttonSize != GetDefaultSize()
 					|| this.CornerRadius != GetDefaultCornerRadius()
 					|| _buttonHighlightColor.ToArgb() != GetDefaultHighlightColor().ToArgb()
 					|| this.Gap != GetDefaultGap()
