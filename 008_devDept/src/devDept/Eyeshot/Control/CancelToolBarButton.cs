@@ -38,9 +38,9 @@ namespace devDept.Eyeshot.Control
 		/// <param name="enabled">Specifies whether the button is enabled.</param>
 		public CancelToolBarButton(string toolTipText, ToolBarButton.styleType style, bool visible, bool enabled) : base(DefaultImageSource, DefaultName, toolTipText, style, visible, enabled)
 		{
-			// Every constructor path goes through here, so all instances are checkable, including
-			// those the designer rebuilds.
-			IsCheckable = true;
+			// Every constructor path goes through here, so no instance is checkable, including those
+			// the designer rebuilds.
+			IsCheckable = false;
 		}
 		
 		/// <summary>
