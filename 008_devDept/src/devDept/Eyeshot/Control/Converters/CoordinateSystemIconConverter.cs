@@ -96,13 +96,13 @@ namespace devDept.Eyeshot.Control.Converters
 		public override object CreateInstance(ITypeDescriptorContext context, System.Collections.IDictionary propertyValues)
 		{
 			return new CoordinateSystemIcon((Font)propertyValues["Font"],
+				(Color)propertyValues["LabelColorName"],
 				(Color)propertyValues["LabelColorX"],
 				(Color)propertyValues["LabelColorY"],
 				(Color)propertyValues["LabelColorZ"],
 				(Color)propertyValues["ArrowColorX"],
 				(Color)propertyValues["ArrowColorY"],
 				(Color)propertyValues["ArrowColorZ"],
-				(Color)propertyValues["LabelColorName"],
 				(string)propertyValues["LabelOrigin"],
 				(string)propertyValues["LabelAxisX"],
 				(string)propertyValues["LabelAxisY"],
