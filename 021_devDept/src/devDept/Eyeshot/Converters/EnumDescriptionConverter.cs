@@ -13,12 +13,11 @@ namespace devDept.Eyeshot.Converters
     public class EnumDescriptionConverter : EnumConverter
     {
         /// <summary>
-        /// The enum type used for every description lookup, kept separately from the type given to
-        /// the base.
+        /// The enum type used for every description lookup.
         /// </summary>
         protected Type myType;
 
-        public EnumDescriptionConverter(Type type) : base(type.GetType()) {
+        public EnumDescriptionConverter(Type type) : base(type) {
             myType = type;
         }
 

@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Control.Converters
 		/// </summary>
 		protected Type myType;
 
-		public EnumDescriptionConverter(Type type) : base(type.GetType())
+		public EnumDescriptionConverter(Type type) : base(type)
 		{
 			myType = type;
 		}

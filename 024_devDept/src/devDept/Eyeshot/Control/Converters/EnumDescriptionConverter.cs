@@ -19,11 +19,7 @@ namespace devDept.Eyeshot.Control.Converters
         #endregion
 
         #region Constructors
-        /// <summary>
-        /// The base receives the Type of the Type object, not the enum type, so description lookups
-        /// go through myType.
-        /// </summary>
-        public EnumDescriptionConverter(Type type) : base(type.GetType()) { myType = type; }
+        public EnumDescriptionConverter(Type type) : base(type) { myType = type; }
         #endregion
 
         #region Methods
