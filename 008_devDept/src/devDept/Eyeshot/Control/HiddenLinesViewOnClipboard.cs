@@ -642,8 +642,8 @@ namespace devDept.Eyeshot.Control
             if (minXWithPenRadius < outMinY)
                 outMinY = minXWithPenRadius;
 
-            if (minYWithPenRadius < outMinX)
-                outMinX = -minYWithPenRadius;
+            if (-(hdlCurve.Center.Y + hdlCurve.Radius) < outMinX)
+                outMinX = -(hdlCurve.Center.Y + hdlCurve.Radius);
         }
 
         private static void AdaptToZero(HdlLinearPath hdlCurve, ref double outMinY, ref double outMinX)
