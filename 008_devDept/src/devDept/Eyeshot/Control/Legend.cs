@@ -2042,8 +2042,8 @@ namespace devDept.Eyeshot.Control
             // The font dependency properties (FontFamily, FontStyle, FontWeight, FontSize and
             // TitleFontSize) are not carried over by this call.
             var l = (Legend)another;
-            Initialize(l.Min, l.Max, l._title, l._subTitle, l.Position, l.ItemSize, l.IsSlave, l.Visible, l.AlignValuesRight, l.FormatString,
-                        l._textBackgroundColor, l._titleColor, l._textColor, l.TitleFont, l.TextFont, l.ColorTable, l._lighting, l.AlignValuesVerticalMiddle);
+            Initialize(l.Min, l.Max, l.Title, l.Subtitle, l.Position, l.ItemSize, l.IsSlave, l.Visible, l.AlignValuesRight, l.FormatString,
+                        l._textBackgroundColor, l._titleColor, l._textColor, l.TitleFont, l.TextFont, l.ColorTable, l.Lighting, l.AlignValuesVerticalMiddle);
         }
 
         /// <summary>
