@@ -557,7 +557,7 @@ internal sealed class SketchTrimmer
         {
             if (!(constraint is LengthConstraint))
             {
-                var constraint2 = Utility.CloneConstraintAtRightParameter(constraint, oldCurve, firstCurve, secondCurve, firstSketchCurve, secondSketchCurve, oldSketchCurve);
+                var constraint2 = Utility.CloneConstraintAtRightParameter(constraint, oldCurve, firstCurve, secondCurve, oldSketchCurve, firstSketchCurve, secondSketchCurve);
                 if (constraint2 != null) {
                     if (!_sketch.IsValid(constraint2))
                     {

@@ -302,7 +302,7 @@ namespace devDept.Eyeshot.Control
 
                         this.RemoveEntityAndDependents(a, false);
 
-                        this.ReapplyConstraints(attachedConstraints, a, arc1, arc2, firstArc, secondArc, sketchElltFromAssociatedItem);
+                        this.ReapplyConstraints(attachedConstraints, a, arc1, arc2, sketchElltFromAssociatedItem, firstArc, secondArc);
                     }
                     else
                     {

@@ -143,7 +143,7 @@ namespace devDept.Eyeshot.Control
 
 
 					// Rearrange constraint to a1 and a2
-					ReapplyConstraints(oldConstr, arc, a1, a2, aSketchArc1, aSketchArc2, aSketch);
+					ReapplyConstraints(oldConstr, arc, a1, a2, aSketch, aSketchArc1, aSketchArc2);
 
 					CreateEqualConstraint(a1, a2, true);
 				}
@@ -480,7 +480,7 @@ namespace devDept.Eyeshot.Control
 
 					RemoveEntityAndDependents(curve, false);
 
-					ReapplyConstraints(oldConstraints, curve, firstPart, secondPart, firstSketch, secondSketch, sketchSpline);
+					ReapplyConstraints(oldConstraints, curve, firstPart, secondPart, sketchSpline, firstSketch, secondSketch);
 				}
 				else
 				{
