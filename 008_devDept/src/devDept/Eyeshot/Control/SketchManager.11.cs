@@ -223,12 +223,14 @@ namespace devDept.Eyeshot.Control
 			Point3D screenPoint = design.ActiveViewport.WorldToScreen(worldPoint);
 			// A large pick box lets a point given in plane coordinates still hit its curve after
 			// conversion to screen.
+			var oldPickBoxSize = design.PickBoxSize;
 			design.PickBoxSize = 128;
 
 			// The screen Y is flipped with the viewport height to make mouse coordinates.
 			var mousePos = new System.Drawing.Point(Convert.ToInt32(screenPoint.X), design.ActiveViewport.Size.Height - Convert.ToInt32(screenPoint.Y));
 
 			SelectedItem item = design.GetItemUnderMouseCursor(mousePos, true);
+			design.PickBoxSize = oldPickBoxSize;
 			if (item == null || item.Item == null)
 				return false;
 
