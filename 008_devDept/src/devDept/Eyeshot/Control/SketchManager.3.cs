@@ -96,7 +96,7 @@ namespace devDept.Eyeshot.Control
 					// origin. The default text sits halfway between the first and third points.
 					SketchPoint sketchPoint = entities[2] as SketchPoint;
 					AngularDim angularDim = new AngularDim(new Plane(((SketchPoint)entities[1]).Position, SketchPlane.AxisX, SketchPlane.AxisY), point2.Position,
-						((SketchPoint)entities[1]).Position, dimPos ?? Point3D.MidPoint(point2.Position, sketchPoint.Position), TextHeight);
+						sketchPoint.Position, dimPos ?? Point3D.MidPoint(point2.Position, sketchPoint.Position), TextHeight);
 					visualConstraint = new AngleVisualConstraint(viewport, angularDim, angleConstraint2);
 					dimension = angularDim;
 				}
