@@ -44,9 +44,8 @@ namespace devDept.Eyeshot.Control
 			// the 4 points laying on major and minor axis
 			for (double angle = 0; angle < 1; angle += 0.25)
 			{
-				// This scales by 2π instead of by the arc's own domain, so for a partial arc the
-				// samples may fall outside the drawn portion.
-				Point point = new Point(ent.PointAt(angle * 2 * Math.PI));
+				// Samples are spread over the arc's own domain, so they stay on the drawn portion.
+				Point point = new Point(ent.PointAt(ent.Domain.Low + angle * ent.Domain.Length));
 				AddPoint(point);
 				points.Add(point);
 				if (!fix)
@@ -341,7 +340,7 @@ namespace devDept.Eyeshot.Control
 			foreach (GConstraint.Constraint constr in sketchPoint.Constraints)
 			{
 				if (constr is GConstraint.PointFixedConstraint)
-					((GConstraint.PointFixedConstraint)constr).UpdateCoordinate(position.X, position.Y);
+					((GConstraint.PointFixedConstraint)constr).UpdateCoordinate(sketchPoint.PlanePosition.X, sketchPoint.PlanePosition.Y);
 			}
 		}
 
@@ -414,6 +413,12 @@ namespace devDept.Eyeshot.Control
 			{
 				if (constr is GConstraint.PointFixedConstraint)
 					((GConstraint.PointFixedConstraint)constr).UpdateCoordinate(sketchArc.StartPoint.PlanePosition.X, sketchArc.StartPoint.PlanePosition.Y);
+			}
+
+			foreach (GConstraint.Constraint constr in sketchArc.EndPoint.Constraints)
+			{
+				if (constr is GConstraint.PointFixedConstraint)
+					((GConstraint.PointFixedConstraint)constr).UpdateCoordinate(sketchArc.EndPoint.PlanePosition.X, sketchArc.EndPoint.PlanePosition.Y);
 			}
 
 			foreach (GConstraint.Constraint constr in sketchArc.Center.Constraints)
