@@ -73,7 +73,7 @@ namespace devDept.Eyeshot.Control
 			// Any value >= 0 gives a dimensional constraint on the arc's sweep. Any negative value
 			// gives the geometric overload.
 			AngleConstraint cons = value >= 0? SketchEntity.Sketch.AddConstraintAngle(GetSketchCurve(arc) as SketchArc, value) : SketchEntity.Sketch.AddConstraintAngle(GetSketchCurve(arc) as SketchArc);
-			cons.Reference = false;
+			cons.Reference = reference;
 
 			AngularDim ad;
 
@@ -323,7 +323,7 @@ namespace devDept.Eyeshot.Control
 			// No value parameter exists here, so the distance is always the geometric form taken
 			// from the current circles.
 			ConcentricCirclesDistanceConstraint cons = SketchEntity.Sketch.AddConstraintConcentricDistance(Map<SketchCircle>(c1), Map<SketchCircle>(c2));
-			cons.Reference=false;
+			cons.Reference=reference;
 			
 			// The point at mid-domain of c1 is projected onto c2. With concentric circles the
 			// segment between them is radial, so its length is the difference of the radii.
