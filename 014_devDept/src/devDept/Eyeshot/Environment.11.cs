@@ -140,10 +140,10 @@ namespace devDept.Eyeshot
 
 		internal static Color ResolveEntityMaterialColor(devDept.Eyeshot.Entities.Entity entity, devDept.Eyeshot.Entities.Entity parent, LayerKeyedCollection layers, devDept.Eyeshot.Material material)
 		{
-			// The collection holds only the given material, and only when the entity names one;
-			// every name looked up by the other overload must then resolve to this material.
+			// The collection holds only the given material, whenever one is given; every name
+			// looked up by the other overload must then resolve to this material.
 			MaterialKeyedCollection materials = new MaterialKeyedCollection();
-			if (!string.IsNullOrEmpty(entity.MaterialName))
+			if (material != null)
 				materials.Add(material);
 			return ResolveEntityMaterialColor(entity, parent, layers, materials);
 		}

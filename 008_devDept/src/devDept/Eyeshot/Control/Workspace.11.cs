@@ -183,9 +183,9 @@ namespace devDept.Eyeshot.Control
         internal static Color ResolveEntityColor(Entity entity, Entity parent, LayerKeyedCollection layers, Material material)
         {
             // This builds a one-item collection so the collection-based overload can be reused.
-            // The material is added only when the entity names one.
+            // The material is added whenever one is given.
             MaterialKeyedCollection materials = new MaterialKeyedCollection();
-            if (!string.IsNullOrEmpty(entity.MaterialName))
+            if (material != null)
                 materials.Add(material);
 
             return ResolveEntityColor(entity, parent, layers, materials);
@@ -383,6 +383,7 @@ namespace devDept.Eyeshot.Control
                     targetChanged = true;
                 }
 
+                if (viewport.OriginSymbols != null)
                 foreach (OriginSymbol os in viewport.OriginSymbols)
                 {
                     if (!os.Visible) continue;

@@ -123,6 +123,7 @@ namespace devDept.Eyeshot.Control
                     ActiveRenderContext.smoothUICompositing.SetMSTarget();
                     compositing = true;
                 }
+                if (viewport.OriginSymbols != null)
                 foreach (OriginSymbol symbol in viewport.OriginSymbols)
                 {
                     if (symbol.Visible)

@@ -114,6 +114,7 @@ namespace devDept.Eyeshot.Control
                     isSmoothUICompositingInUse = true;
                 }
 
+                if (vp.OriginSymbols != null)
                 foreach (OriginSymbol originSymbol in vp.OriginSymbols)
                 {
                     if (!originSymbol.Visible)
@@ -954,6 +955,7 @@ namespace devDept.Eyeshot.Control
             if (myParams.DrawLabels)
             {
                 // Origin
+                if (vp.OriginSymbols != null)
                 foreach (OriginSymbol originSymbol in vp.OriginSymbols)
                 {
                     if (!originSymbol.Visible)
