@@ -133,6 +133,8 @@ namespace devDept.Eyeshot.Control
                 // become current first and each later reference nests inside the previous one.
                 BlockReference[] parentsArray = parents.Reverse().ToArray();
 
+                ExitAllBlockReferences(false);
+
                 foreach (BlockReference blockReference in parentsArray)
                 {
                     // The box is updated once after the loop rather than at every level.
@@ -535,7 +537,7 @@ namespace devDept.Eyeshot.Control
         /// Gets a value indicating whether isolate is available.
         /// </summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public bool IsolateAvailable => UseShaderTransparency();
+        public bool IsolateAvailable => !Document.isBoundingBoxDirty;
 
         /// <summary>
         /// Isolates the provided collection of blocks.

@@ -203,6 +203,8 @@ namespace devDept.Eyeshot.Control
             var reversedHierarchy = parents.Reverse().ToArray();
             int i = reversedHierarchy.Length - 1;
 
+            ExitAllBlockReferences(false);
+
             foreach (var item in reversedHierarchy)
             {
                 SetCurrent(item, false);

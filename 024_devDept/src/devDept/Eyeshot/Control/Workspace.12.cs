@@ -605,6 +605,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// Stack enumeration runs from top to bottom, so reversing enters the outermost reference
 		// first.
 		BlockReference[] references = parents.Reverse().ToArray();
+		ExitAllBlockReferences(false);
 		foreach (BlockReference reference in references)
 		{
 			SetCurrent(reference, false);
