@@ -643,10 +643,10 @@ namespace devDept.Eyeshot.Control
 						}
 						else
 						{
-							// Non-leaf blocks restart from the base wire attributes, not from the
-							// propagated ones.
+							// Non-leaf blocks pass down the attributes propagated from this
+							// block reference.
 							FlattenBlockEntities(childEntities, blocks, parentBlockReferenceChain, owner * br.GetFullTransformation(blocks, null),
-											  WireAttributes, level + 1, isSelectedSt2, false, hasActiveTransparencyAbove, isSmallParams, preservedGroup, currentBlockReferenceEntity,
+											  thisGeoAttributes, level + 1, isSelectedSt2, false, hasActiveTransparencyAbove, isSmallParams, preservedGroup, currentBlockReferenceEntity,
 											  preRenList);
 						}
 						parentBlockReferenceChain.Pop();
