@@ -166,8 +166,9 @@ namespace devDept.Eyeshot.Control
 			{
                 // This runs on the timer's own callback. Later queued ticks may still arrive after
                 // Dispose.
-                anxq.Dispose();
-                anxq = null;
+                System.Threading.Timer timer = Interlocked.Exchange( ref anxq, null );
+                if ( timer != null )
+                    timer.Dispose();
                 anxp = false;
 			}
 
@@ -895,7 +896,8 @@ namespace devDept.Eyeshot.Control
 				if (ActionMode == actionType.None)
 				{
 					this.Cursor = this.CurrentCursor;
-					ParentForm.Cursor = GetCursorTypes().DefaultCursor;
+					if (ParentForm != null)
+						ParentForm.Cursor = GetCursorTypes().DefaultCursor;
                     return;
 
 				}
@@ -1131,7 +1133,7 @@ namespace devDept.Eyeshot.Control
         protected bool IsDragAction()
 		{
 			// The modes listed here track a dragged rectangle or polygon, not a single click.
-			return anxz == actionType.ZoomWindow || anxz == actionType.SelectVisibleByBox || anxz == actionType.SelectByBox || anxz == actionType.SelectVisibleByBoxEnclosed || IsSelectByPolygonAction();
+			return anxz == actionType.ZoomWindow || anxz == actionType.SelectVisibleByBox || anxz == actionType.SelectByBox || anxz == actionType.SelectByBoxEnclosed || anxz == actionType.SelectVisibleByBoxEnclosed || IsSelectByPolygonAction();
 		}
 	}
 }
