@@ -174,9 +174,12 @@ namespace devDept.Eyeshot.Control
             // from the new settings.
             set
             {
-                if (this.renderContext.aoCompositing != null)
-                    ((CompositingBase)this.renderContext.aoCompositing).Dispose();
-                this.renderContext.aoCompositing = null;
+                if (this.renderContext != null)
+                {
+                    if (this.renderContext.aoCompositing != null)
+                        ((CompositingBase)this.renderContext.aoCompositing).Dispose();
+                    this.renderContext.aoCompositing = null;
+                }
 
                 this.ambientOcclusion = value;
 
