@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.Control
 			var topLevelItems = GetCrossingIndices(selectionBox, entList, firstOnly, selectableOnly, accParentTransform, out infos);
 
 			if(assemblySelection == assemblySelectionType.Leaf)
-				return infos.ToArray();
+				return infos?.ToArray() ?? new SelectedItem[0];
 
 			return SelectedItem.ConvertIndicesToItems(topLevelItems, smallBlockReferenceParents, GetSelectionEntities()).ToArray();
 		}
@@ -227,6 +227,13 @@ namespace devDept.Eyeshot.Control
 			// Segments are not needed here: enclosure only tests vertices against the planes, so
 			// wireframe mode and zero line weight are passed.
 			var cleanVersion = viewport.GetFrustumPlanes(selectionBox, out _);
+
+			if(cleanVersion == null)
+			{
+				infos = new List<SelectedItem>();
+				return result.ToArray();
+			}
+
 			var ents = GetSelectionEntities();
 
 			var paramsValue = new FrustumParams(cleanVersion, null, displayType.Wireframe, 0, null, MaxPatternRepetitions, this, GetSelectionTransformation())
@@ -341,10 +348,7 @@ namespace devDept.Eyeshot.Control
 
 				if(!myParams.SelectableOnly || entity.GetSelectability(parentsBoolean) && !Layers.GetItemFast(entity.LayerName).Locked)
 				{
-					if(myParams.smallParams != null && entity.IsSmall(myParams.smallParams))
-						continue;
-
-					if(entity.IsVisibleAndInFrustum(parentsFrustumVisibility, Layers, AttributeReferenceVisibilityMode))
+					if((myParams.smallParams == null || !entity.IsSmall(myParams.smallParams)) && entity.IsVisibleAndInFrustum(parentsFrustumVisibility, Layers, AttributeReferenceVisibilityMode))
 					{
 						if(!PropagateAttributesAndProcessBlockReferenceForSelection(myParams, entity, parentsAttr, DrawForSelection))
 							continue;
