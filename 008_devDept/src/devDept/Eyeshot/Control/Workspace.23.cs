@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Control
             // cached image was built with a different selectableOnly flag; otherwise the cached
             // image and its id map are reused.
             if (selectEntities || isInnerSelectionActive && (viewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage == null) || this.ActionMode == devDept.Eyeshot.actionType.ZoomWindow || viewport.Camera.ZBufferData.ChangedView(viewport.Camera.GetModelViewProjectionMatrix(false), autoComputeMatrix) ||
-                (!isInnerSelectionActive && selectableOnly != viewport.Camera.ZBufferData.SelectionImage.SelectableOnly))
+                (selectableOnly != viewport.Camera.ZBufferData.SelectionImage.SelectableOnly))
             {
                 DrawSelectionPass(viewport, entities, viewport.DisplayMode, selectionFilterMode, ref map, selectableOnly, selectSubEntities, autoComputeMatrix);
 
