@@ -340,10 +340,12 @@ namespace devDept.Eyeshot.Control
             if (IsZBufferPassEnabled() || IsSecondaryPassEnabled())
             {
                 rc.SetColorMask(colorMaskFlags.None);
-                // drawZBufferOnly is left set on e after this call; a caller that reuses e for
-                // colour drawing must reset it.
+                // drawZBufferOnly is set on e only for this depth-only draw and then put back to
+                // its previous value.
+                bool prevZBufferOnly = e.drawZBufferOnly;
                 e.drawZBufferOnly = true;
                 drawCallback(e);
+                e.drawZBufferOnly = prevZBufferOnly;
                 rc.SetColorMask(colorMaskFlags.All);
             }
         }
