@@ -725,7 +725,8 @@ namespace devDept.Eyeshot.Control
 			// shader setup.
 			if (p.drawZBufferOnly)
 			{
-				ent.DrawSelected(p.DrawParams);
+				if (!IsSkippedForZBuffer(ent, p))
+					ent.DrawSelected(p.DrawParams);
 				return true;
 			}
 

@@ -386,7 +386,8 @@ namespace devDept.Eyeshot.Control
 			// are never given to the fast transparency callback.
 			if (drawEntitiesParams.drawZBufferOnly)
 			{
-				ent.DrawSelected(drawEntitiesParams.DrawParams);
+				if (!IsSkippedForZBuffer(ent, drawEntitiesParams))
+					ent.DrawSelected(drawEntitiesParams.DrawParams);
 				return true;
 			}
 
