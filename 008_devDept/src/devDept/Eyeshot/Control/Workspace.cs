@@ -730,7 +730,9 @@ namespace devDept.Eyeshot.Control
 
         private void WireMouse3DMenuEvents()
         {
+            rotateMenu.Click -= ToggleRotateEnabled;
             rotateMenu.Click += ToggleRotateEnabled;
+            mouse3DMenuItem.Click -= ToggleMouse3DEnabled;
             mouse3DMenuItem.Click += ToggleMouse3DEnabled;
 
             String header = String.Empty;
@@ -789,6 +791,7 @@ namespace devDept.Eyeshot.Control
             };
             alwaysShowCenterOfRotation.Click += SetCenterOfRotationAlways;
 
+            lockHorizon.Click -= ToggleLockHorizon;
             lockHorizon.Click += new RoutedEventHandler(ToggleLockHorizon);
 
             // update menu items
