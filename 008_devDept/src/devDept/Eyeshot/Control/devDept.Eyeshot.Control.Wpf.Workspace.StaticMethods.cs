@@ -581,9 +581,9 @@ namespace devDept.Eyeshot.Control
                     readFile.AddTo(gen.Document);
                     gen.ZoomFit();
                     
-                    // The image bytes are taken from this workspace's active viewport, not from
-                    // gen. An empty background color falls back to white.
-                    UpdateThumbnail updateThumbnail = new UpdateThumbnail(file, readFile.FileSerializer, myDesign.ActiveViewport.GetThumbnailBytes(256, thumbnailBackgroundColor.IsEmpty ? System.Drawing.Color.White : thumbnailBackgroundColor));
+                    // The image bytes are taken from gen's active viewport, which holds the
+                    // loaded file. An empty background color falls back to white.
+                    UpdateThumbnail updateThumbnail = new UpdateThumbnail(file, readFile.FileSerializer, gen.ActiveViewport.GetThumbnailBytes(256, thumbnailBackgroundColor.IsEmpty ? System.Drawing.Color.White : thumbnailBackgroundColor));
                     updateThumbnail.DoWork();
                     if (!string.IsNullOrEmpty(updateThumbnail.Log))
                         sb.AppendLine(updateThumbnail.Log);

@@ -354,7 +354,7 @@ namespace devDept.Eyeshot.Control
                     readMultiFile.AddTo(updateDoc.Document, null);
                     updateDoc.ZoomFit();
                     var updateThumbnail = new UpdateThumbnail(filename, readMultiFile.FileSerializer,
-                        design.ActiveViewport.GetThumbnailBytes(256, backgroundColor.IsEmpty ? Color.White : backgroundColor));
+                        updateDoc.ActiveViewport.GetThumbnailBytes(256, backgroundColor.IsEmpty ? Color.White : backgroundColor));
                     updateThumbnail.DoWork();
                     if (!string.IsNullOrEmpty(updateThumbnail.Log))
                         log.AppendLine(updateThumbnail.Log);

@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Control
 				workspaceThumbnails.ZoomFit();
 
 				// The scene is captured at 256 pixels; an empty logo color falls back to white.
-				var updateThumbnail = new ThumbnailSaveWork(file, readMulti.FileSerializer, workspace.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
+				var updateThumbnail = new ThumbnailSaveWork(file, readMulti.FileSerializer, workspaceThumbnails.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
 				updateThumbnail.DoWork();
 				if (!string.IsNullOrEmpty(updateThumbnail.Log))
 					sbLog.AppendLine(updateThumbnail.Log);
