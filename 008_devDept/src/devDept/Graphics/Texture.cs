@@ -73,12 +73,12 @@ namespace devDept.Graphics
 
 			var image = UtilityEx.ConvertImageToBytes(bitmapImage);
 			SetImage(image);
-			if (Bitmap != null)
+			if (bitmapImage != null)
 				FirstPixelColor = Color.FromArgb(255, bitmapImage.GetPixel(0, 0));
 			else
 				FirstPixelColor = Color.Black;
 			if (disposeBitmap)
-				bitmapImage.Dispose();
+				bitmapImage?.Dispose();
 		}
 
 		public override void Load(RenderContextBase renderContext, IDisposable bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
