@@ -95,7 +95,7 @@ namespace DocumentOpenXML
                     Type = HeaderFooterValues.Default,
                     Id = "HeaderId"
                 };
-                documentProperties.Append(newHeader);
+                documentProperties.PrependChild(newHeader);
             }
 
             if (footerPart != null)
@@ -106,7 +106,7 @@ namespace DocumentOpenXML
                     Type = HeaderFooterValues.Default,
                     Id = "FooterId"
                 };
-                documentProperties.Append(newFooter);
+                documentProperties.PrependChild(newFooter);
             }
 
             // Close writes the package to disk. No part can be changed after this.
@@ -275,7 +275,8 @@ namespace DocumentOpenXML
                     justify.Val = JustificationValues.Distribute;
 
 
-                paragraphProperty.Justification = justify;
+                if (justify.Val != null)
+                    paragraphProperty.Justification = justify;
                 paragraph.ParagraphProperties = paragraphProperty;
             }
         }
@@ -299,7 +300,12 @@ namespace DocumentOpenXML
             // Like text, an image goes into the current table cell while a table is open.
             if (table == null)
             {
-                document.MainDocumentPart.Document.Body.AppendChild(paragraphImage);
+                if (header != null)
+                    header.AppendChild(paragraphImage);
+                else if (footer != null)
+                    footer.AppendChild(paragraphImage);
+                else
+                    document.MainDocumentPart.Document.Body.AppendChild(paragraphImage);
             }
             else
             {                
@@ -676,7 +682,7 @@ namespace DocumentOpenXML
         {
             // This reads properties that AlignParagraph has already set, so alignment has to be
             // applied before the style.
-            ParagraphProperties property = paragraph.ParagraphProperties;
+            ParagraphProperties property = paragraph.ParagraphProperties ?? (paragraph.ParagraphProperties = new ParagraphProperties());
 
             property.ParagraphStyleId = new ParagraphStyleId()
             {
