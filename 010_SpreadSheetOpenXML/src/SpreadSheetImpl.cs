@@ -1081,6 +1081,7 @@ public class SpreadSheetImpl
 			foreach (Row row in sheetData.Elements<Row>())
 			{
                 rowCount++;
+                colCount = 0;
 
 				foreach (Cell cell in row.Elements<Cell>())
 				{
@@ -1088,13 +1089,13 @@ public class SpreadSheetImpl
 
                     if (rowCount >= formatedCell.cellRowRef &&
 					    colCount >= formatedCell.cellColRef &&
-					    colCount <= formatedCell.cellRowTarget &&
+					    rowCount <= formatedCell.cellRowTarget &&
 					    colCount <= formatedCell.cellColTarget)
 					{
 						int styleIndex = Convert.ToInt32(cell.StyleIndex.Value);
 						CellFormat cellFormat = (CellFormat)spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.CellFormats.ElementAt(styleIndex);
 						
-						Borders borders = new Borders();
+						Borders borders = spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders;
 						Border cellBorders = null;
 						string cellReference = cell.CellReference.Value;
 						cellReference = cellReference.Remove((cellReference.Length - rowCount.ToString().Length));
@@ -1116,18 +1117,17 @@ public class SpreadSheetImpl
 						}
 
 						borders.Append(cellBorders);
-						spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders = borders;
 
 						spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.CellFormats.Append(new CellFormat()
 						{
 							FormatId = cellFormat.FormatId,
 							FontId = cellFormat.FontId,
-							BorderId = 0,
+							BorderId = Convert.ToUInt32(borders.Count() - 1),
 							FillId = cellFormat.FillId,
 							ApplyFill = true
 						});
 						
-						styleIndex = spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.CellFormats.Count();
+						styleIndex = spreadsheetDocument.WorkbookPart.WorkbookStylesPart.Stylesheet.CellFormats.Count() - 1;
 						cell.StyleIndex = Convert.ToUInt32(styleIndex);
 					}
 				}
@@ -1267,8 +1267,8 @@ public class SpreadSheetImpl
 	}
 
 	/// <summary>
-	/// Order matters. The sheet and its columns come first, then all rows and cells. Merges and
-	/// borders run before values, and the values then replace the placeholder cells. Row heights
+	/// Order matters. The sheet and its columns come first, then all rows and cells. Merges run
+	/// before values, the values then replace the placeholder cells, and borders follow them. Row heights
 	/// come last, since they need the rows to exist.
 	/// </summary>
 	void FillSpreadSheetValues(SpreadsheetDocument spreadsheetDocument, string spreadSheetName)
@@ -1279,7 +1279,6 @@ public class SpreadSheetImpl
 		InitTable(spreadsheetDocument, tableRowCount, tableColumnCount);
 
 		UpdateMergedCells(spreadsheetDocument);
-		UpdateFormatedCells(spreadsheetDocument);
 
 		// cellList includes the empty cells queued by MergeCells, so merged ranges receive their
 		// style here as well.
@@ -1288,6 +1287,8 @@ public class SpreadSheetImpl
 		{
 			UpdateCellValues(spreadsheetDocument, cellList.ElementAt(i), spreadSheetName);
 		}
+
+		UpdateFormatedCells(spreadsheetDocument);
 
 		UpdateRowsHeigth(spreadsheetDocument);
 	}
