@@ -16,11 +16,12 @@ namespace SpreadSheetOpenXML
         {
             // create default cell format style first with id = 0
             DocumentFormat.OpenXml.Spreadsheet.CellFormats spCellFormats = new DocumentFormat.OpenXml.Spreadsheet.CellFormats();
-            // The default format at index 0 references id 0 in each part. That id is the first
-            // font, the none-pattern fill, the all-None border and the text number format "@".
+            // The default format at index 0 references id 0 in the font, fill and border parts and
+            // id 164 in number formats. These are the default font, the none-pattern fill, the
+            // all-None border and the text number format "@".
             DocumentFormat.OpenXml.Spreadsheet.CellFormat spCellFormatDefault = new DocumentFormat.OpenXml.Spreadsheet.CellFormat()
             {
-                NumberFormatId = 0,
+                NumberFormatId = 164,
                 FontId = 0,
                 FillId = 0,
                 BorderId = 0,
@@ -44,7 +45,7 @@ namespace SpreadSheetOpenXML
                 // third record is style 3.
                 DocumentFormat.OpenXml.Spreadsheet.CellFormat spCellFormat = new DocumentFormat.OpenXml.Spreadsheet.CellFormat()
                 {
-                    NumberFormatId = Convert.ToUInt32(x.customFormatId),
+                    NumberFormatId = Convert.ToUInt32(x.customFormatId + 164),
                     FontId = Convert.ToUInt32(x.customFontId),
                     FillId = Convert.ToUInt32(x.customFillId),
                     BorderId = Convert.ToUInt32(x.customBorderId),
@@ -171,10 +172,10 @@ namespace SpreadSheetOpenXML
                 KnownFonts = true,
             };
 
-            // Unlike borders and fills, fonts get no default entry, so the first record's font
-            // takes id 0. An empty list yields an empty Fonts element, while the default cell
-            // format still points at FontId 0.
-            int fontId = 0;
+            // Like borders, fonts get a default entry with id 0, so the first record's font
+            // takes id 1. The default cell format points at FontId 0.
+            fonts.Append(new DocumentFormat.OpenXml.Spreadsheet.Font());
+            int fontId = 1;
 
             foreach (var x in list)
             {
@@ -201,7 +202,7 @@ namespace SpreadSheetOpenXML
                 DocumentFormat.OpenXml.Spreadsheet.FontName fontName = new DocumentFormat.OpenXml.Spreadsheet.FontName() { Val = x.fontName };
                 font.Append(fontName);
 
-                // The id follows the position in the list: the fifth record gets font 4.
+                // The id follows the position in the list: the fifth record gets font 5.
                 // Reordering or filtering the list between this call and CreateCellStyleFormat
                 // makes the ids point at the wrong fonts.
                 x.customFontId = fontId++;
@@ -214,24 +215,24 @@ namespace SpreadSheetOpenXML
         {
             DocumentFormat.OpenXml.Spreadsheet.NumberingFormats numberingFormats = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormats();
 
-            // These are the only ids a record's customFormatId may reference. Id 0 is text ("@"),
-            // ids 1-7 are thousands-separated with 0 to 6 decimals, and ids 8-14 are percentages
-            // with 0 to 6 decimals.
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 0, FormatCode = "@" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 1, FormatCode = "#,##0" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 2, FormatCode = "#,##0.0" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 3, FormatCode = "#,##0.00" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 4, FormatCode = "#,##0.000" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 5, FormatCode = "#,##0.0000" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 6, FormatCode = "#,##0.00000" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 7, FormatCode = "#,##0.000000" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 8, FormatCode = "0%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 9, FormatCode = "0.0%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 10, FormatCode = "0.00%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 11, FormatCode = "0.000%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 12, FormatCode = "0.0000%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 13, FormatCode = "0.00000%" } });
-            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 14, FormatCode = "0.000000%" } });
+            // A record's customFormatId may only be 0-14, and code n is written as id 164 + n.
+            // Code 0 is text ("@"), codes 1-7 are thousands-separated with 0 to 6 decimals, and
+            // codes 8-14 are percentages with 0 to 6 decimals.
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 164, FormatCode = "@" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 165, FormatCode = "#,##0" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 166, FormatCode = "#,##0.0" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 167, FormatCode = "#,##0.00" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 168, FormatCode = "#,##0.000" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 169, FormatCode = "#,##0.0000" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 170, FormatCode = "#,##0.00000" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 171, FormatCode = "#,##0.000000" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 172, FormatCode = "0%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 173, FormatCode = "0.0%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 174, FormatCode = "0.00%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 175, FormatCode = "0.000%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 176, FormatCode = "0.0000%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 177, FormatCode = "0.00000%" } });
+            numberingFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 178, FormatCode = "0.000000%" } });
 
             return numberingFormats;
         }
