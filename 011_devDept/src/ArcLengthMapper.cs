@@ -156,7 +156,7 @@ internal sealed class ArcLengthMapper
         double kt = s < ktu.Length ? ktu[s] : 1;
         // The integer part is the span index and the fraction is the position inside that span.
         // With knots {0,2,3}, u=1 maps to 0+1*0.5=0.5 and u=2.5 maps to 1+0.5*1=1.5.
-        return (s + (u - knots[s]) * kt);
+        return (u == knots[s] ? s : s + (u - knots[s]) * kt);
     }
     /// <summary>
     /// Converts a value from params-space to uv-space 
