@@ -44,19 +44,19 @@ internal sealed partial class ArgumentDecoder
         }
         if (TextUtilities.MatchesExactly(gapType, "uint"))
         {
-            dwordCount = 4;
+            dwordCount = count;
             uintValues = ((count != 0) ? new uint[dwordCount] : null);
             arrContainer = ((count != 0) ? new object[dwordCount] : null);
         }
         else if (TextUtilities.MatchesExactly(gapType, "ulong"))
         {
-            dwordCount = 8;
+            dwordCount = count;
             longValues = ((count != 0) ? new long[dwordCount] : null);
             arrContainer = ((count != 0) ? new object[dwordCount] : null);
         }
         else if (TextUtilities.MatchesExactly(gapType, "double"))
         {
-            dwordCount = 8;
+            dwordCount = count;
             doubleValues = ((count != 0) ? new double[dwordCount] : null);
             arrContainer = ((count != 0) ? new object[dwordCount] : null);
         }
@@ -66,21 +66,21 @@ internal sealed partial class ArgumentDecoder
             // token is left in place for the caller.
             if (!TextUtilities.MatchesExactly(gapType, "string"))
                 return null;
-            dwordCount = CodeTables.RecordSize007;
+            dwordCount = count;
             stringValues = ((count != 0) ? new string[dwordCount] : null);
             arrContainer = ((count != 0) ? new object[dwordCount] : null);
         }
         if (count == 0)
-            Log2.LogWriter3.Write("        Loading {0} = {1} [{2}]", name, gapType);
+            Log2.LogWriter3.Write("        Loading {0} = {1} [{2}]", (object)name, (object)count, (object)gapType);
         // Steps past the array header so the cursor sits on the first element.
         topLevelIndex.Count++;
         for (int i = 0; i < count; i++)
         {
             TraceIndex(topLevelIndex);
             token = topLevelIndex.Items[(int)topLevelIndex.Count];
-            // If an element is not a primitive, that element is skipped and reading stops. Any
+            // If an element is not of the expected kind, that element is skipped and reading stops. Any
             // later elements stay unread.
-            if (token.Kind != TokenKind.Primitive)
+            if (token.Kind != (TextUtilities.MatchesExactly(gapType, "string") ? TokenKind.String : TokenKind.Primitive))
             {
                 SkipToken(context, topLevelIndex, token.Kind, 0U);
                 return arrContainer;
@@ -88,6 +88,7 @@ internal sealed partial class ArgumentDecoder
             if (TextUtilities.MatchesExactly(gapType, "string"))
             {
                 stringValues[i] = ReadName(context, topLevelIndex);
+                ((object[])arrContainer)[i] = stringValues[i];
                 TraceIndex(topLevelIndex);
                 Log2.LogWriter3.Write("        Loading gs.{0}[{1}] = {2} [{3}]", new object[4]
                 {
@@ -101,6 +102,7 @@ internal sealed partial class ArgumentDecoder
             if (TextUtilities.MatchesExactly(gapType, "double"))
             {
                 doubleValues[i] = ReadDouble(context, topLevelIndex);
+                ((object[])arrContainer)[i] = doubleValues[i];
                 Log2.LogWriter3.Write("        Loading gs.{0}[{1}] = {2} [{3}]", new object[4]
                 {
           name,
@@ -113,6 +115,7 @@ internal sealed partial class ArgumentDecoder
             if (TextUtilities.MatchesExactly(gapType, "ulong"))
             {
                 longValues[i] = ReadInt64(context, topLevelIndex);
+                ((object[])arrContainer)[i] = longValues[i];
                 Log2.LogWriter3.Write("        Loading gs.{0}[{1}] = {2} [{3}]", new object[4]
                 {
           name,
@@ -125,6 +128,7 @@ internal sealed partial class ArgumentDecoder
             if (TextUtilities.MatchesExactly(gapType, "uint"))
             {
                 uintValues[i] = (uint)ReadInt64(context, topLevelIndex);
+                ((object[])arrContainer)[i] = uintValues[i];
                 Log2.LogWriter3.Write("        Loading gs.{0}[{1}] = {2} [{3}]", new object[4]
                 {
           name,
@@ -176,7 +180,7 @@ internal sealed partial class ArgumentDecoder
 
     /// <summary>
     /// Writes a zero byte at the token's end into the shared data buffer, which alters context.Data
-    /// in place. The whole buffer is then decoded and cut at the first null character.
+    /// in place. The token's bytes are then decoded and cut at the first null character.
     /// </summary>
     private static char[] ReadAsciiChars(WriteContext context, ItemBatch topLevelIndex)
     {
@@ -189,7 +193,7 @@ internal sealed partial class ArgumentDecoder
         topLevelIndex.Count++;
         TraceIndex(topLevelIndex);
         context.Data[token.End] = 0;
-        return PrimitiveReader.TruncateAtNull(System.Text.Encoding.ASCII.GetString(context.Data).ToCharArray());
+        return PrimitiveReader.TruncateAtNull(System.Text.Encoding.ASCII.GetString(context.Data, token.Start, token.End - token.Start).ToCharArray());
     }
 
     /// <summary>
@@ -216,9 +220,12 @@ internal sealed partial class ArgumentDecoder
         }
         else
         {
-            // For a zero-length string, this returns without advancing the cursor.
+            // For a zero-length string, this advances the cursor and returns without copying.
             if (len <= 0)
+            {
+                topLevelIndex.Count++;
                 return;
+            }
             Array.Resize<char>(ref buffer, len);
             TextUtilities.CopyCharsFromBytes(ref buffer, 0, context.Data, token.Start, len);
             topLevelIndex.Count++;
@@ -233,7 +240,7 @@ internal sealed partial class ArgumentDecoder
 
     private static void ReadCharField(string field, WriteContext context, ItemBatch topLevelIndex, ref ushort value, string key, int index)
     {
-        WriteScalarField(field, context, topLevelIndex, ref value, key, "char");
+        WriteScalarField(field, context, topLevelIndex, ref value, key, "ushort");
     }
 
     private static void ReadUIntField(string field, WriteContext context, ItemBatch topLevelIndex, ref uint value, string key, int index)
@@ -243,12 +250,12 @@ internal sealed partial class ArgumentDecoder
 
     private static void ReadUIntField(string field, WriteContext context, ItemBatch topLevelIndex, ref ushort value, string key, int index)
     {
-        WriteScalarField(field, context, topLevelIndex, ref value, key, "uint");
+        WriteScalarField(field, context, topLevelIndex, ref value, key, "ushort");
     }
 
     private static void ReadUIntField(string field, WriteContext context, ItemBatch topLevelIndex, ref char value, string key, int index)
     {
-        WriteScalarField(field, context, topLevelIndex, ref value, key, "uint");
+        WriteScalarField(field, context, topLevelIndex, ref value, key, "char");
     }
 
     private static void ReadUIntField(string field, WriteContext context, ItemBatch topLevelIndex, ref int value, string key, int index)
@@ -277,7 +284,7 @@ internal sealed partial class ArgumentDecoder
         if (!TextUtilities.MatchesExactly(field, key))
             return;
         ulong size = 0;
-        value = Convert.ToString(ReadBytes(context, topLevelIndex, value, ref size));
+        value = System.Text.Encoding.ASCII.GetString(ReadBytes(context, topLevelIndex, value, ref size), 0, (int)size);
         TraceValue(topLevelIndex);
     }
 
