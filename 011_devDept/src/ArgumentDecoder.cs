@@ -33,7 +33,7 @@ internal sealed partial class ArgumentDecoder {
                 int kind = (int)ObjectFactory.nbu(node.Level);
                 switch (kind) {
                 case 1:
-                    string text = ReadName(context, batch);
+                    string text = ReadName(context, batch) ?? string.Empty;
                     int length = text.Length;
                     yaj(batch);
                     node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd = (short)length;
@@ -121,7 +121,7 @@ internal sealed partial class ArgumentDecoder {
                     ulong byteCount = 0uL;
                     byte[] array = ybb(context, batch, StringResources.GetString(922972396), ref byteCount);
                     yaj(batch);
-                    node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd = Encoding.ASCII.GetString(array).ToCharArray();
+                    node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd = Array.ConvertAll(array, b => (char)b);
                     node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd = (short)byteCount;
                     // Binary payloads cost their byte count plus one length byte; 5 bytes add 6.
                     size += (uint)(byteCount + 1);
@@ -328,6 +328,7 @@ internal sealed partial class ArgumentDecoder {
             TextUtilities.PickSecond(array, StringResources.GetString(922970560).ToCharArray());
         }
 
+        bool swapped = false;
         while (true) {
             for (int i = 0; i < entries.Length; i++) {
                 entry = entries[i];
@@ -339,28 +340,31 @@ internal sealed partial class ArgumentDecoder {
                 }
             }
 
+            if (swapped) break;
+            swapped = true;
+
             if (TextUtilities.MatchesExactly(name, StringResources.GetString(923258963))) {
-                TextUtilities.PickSecond(array, StringResources.GetString(922937778).ToCharArray());
+                array = TextUtilities.PickSecond(array, StringResources.GetString(922937778).ToCharArray());
                 continue;
             }
 
             if (TextUtilities.MatchesExactly(name, StringResources.GetString(922923685))) {
-                TextUtilities.PickSecond(array, StringResources.GetString(922923701).ToCharArray());
+                array = TextUtilities.PickSecond(array, StringResources.GetString(922923701).ToCharArray());
                 continue;
             }
 
             if (TextUtilities.MatchesExactly(name, StringResources.GetString(922923614))) {
-                TextUtilities.PickSecond(array, StringResources.GetString(922923631).ToCharArray());
+                array = TextUtilities.PickSecond(array, StringResources.GetString(922923631).ToCharArray());
                 continue;
             }
 
             if (TextUtilities.MatchesExactly(name, StringResources.GetString(922923738))) {
-                TextUtilities.PickSecond(array, StringResources.GetString(922923762).ToCharArray());
+                array = TextUtilities.PickSecond(array, StringResources.GetString(922923762).ToCharArray());
                 continue;
             }
 
             if (TextUtilities.MatchesExactly(name, StringResources.GetString(922942895))) {
-                TextUtilities.PickSecond(array, StringResources.GetString(922923673).ToCharArray());
+                array = TextUtilities.PickSecond(array, StringResources.GetString(922923673).ToCharArray());
                 continue;
             }
 
@@ -371,7 +375,7 @@ internal sealed partial class ArgumentDecoder {
                 string text4 = StringResources.GetString(922924694);
                 if (TextUtilities.IsNotEqual(text3, text4)) {
                     Array.Resize(ref array, TextUtilities.GetLength(text4));
-                    TextUtilities.PickSecond(array, StringResources.GetString(922924694).ToCharArray());
+                    array = TextUtilities.PickSecond(array, StringResources.GetString(922924694).ToCharArray());
                     continue;
                 }
             }
@@ -592,7 +596,7 @@ internal sealed partial class ArgumentDecoder {
         yai(batch);
         var height = record.dje_zZYN5WRTX_ejd - record.dje_zB56UR68B_ejd;
         // For a non-string token the error is reported, yai runs a second time, and null is
-        // returned; the caller in ExecuteBlock then reads Length on that null.
+        // returned; the caller in ExecuteBlock then uses an empty string instead.
         if (record.dje_z6FR5S9VG_ejd != (TokenKind)3)
         {
             yaz(context, batch, record.dje_z6FR5S9VG_ejd, 0);
