@@ -178,6 +178,7 @@ internal sealed partial class ArgumentDecoder
                                 SetNamedValue(target, fields, memberName, (uint)count);
                             }
                             TextUtilities.CopyCharRange(ref shortName, 0, text.ToCharArray(), 0, 8);
+                            NativeTypeResolver.SetFieldValue(font, target, field, text, true, memberName);
                             #endregion
 
                             break;
@@ -679,6 +680,7 @@ internal sealed partial class ArgumentDecoder
                         && count != 4)
                     {
                         buffer = new char[Math.Max(4, count)];
+                        items = ServiceResolver.CreateInstances(typeName, memberName, count, target);
 
 
                         Log2.LogWriter3.Write(StringResources.GetString(922946602));
