@@ -123,7 +123,7 @@ internal sealed class BandwidthReorderer
 						for (; firstNew < slot; slot--)
 						{
 							int previous = perm[offset + slot - 1];
-							if (degrees[previous - 1] <= degrees[current - 1])
+							if (degrees[previous] <= degrees[current])
 							{
 								break;
 							}
@@ -166,8 +166,8 @@ internal sealed class BandwidthReorderer
 				{
 					int node = perm[offset + k - 1];
 					int degree = 0;
-					int edgeStart = xadj[node - 1];
-					int edgeEnd = xadj[node] - 1;
+					int edgeStart = xadj[node];
+					int edgeEnd = xadj[node + 1] - 1;
 					for (int j = edgeStart; j <= edgeEnd; j++)
 					{
 						int neighbor = adjncy[j - 1];
