@@ -53,8 +53,7 @@ internal sealed class Key6
 			return false;
 		}
 
-		// Equality compares all six parts, but the hash code stays the reference hash, so equal
-		// keys may hash differently.
+		// Equality compares all six parts, and the hash code combines the same six parts.
 		if (left.part1 == right.part1 && left.part2 == right.part2 && left.part3 == right.part3 && left.part4 == right.part4 && left.part5 == right.part5)
 		{
 			return left.part6 == right.part6;
@@ -86,6 +85,14 @@ internal sealed class Key6
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		unchecked
+		{
+			int hash = part1.GetHashCode();
+			hash = hash * 31 + part2.GetHashCode();
+			hash = hash * 31 + part3.GetHashCode();
+			hash = hash * 31 + part4.GetHashCode();
+			hash = hash * 31 + part5.GetHashCode();
+			return hash * 31 + part6.GetHashCode();
+		}
 	}
 }
