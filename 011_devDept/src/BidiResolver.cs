@@ -24,6 +24,8 @@ internal static class BidiResolver
 
         // The array passed by ref is replaced with a fresh one of the same length.
         ClassifyCharacters(text, ref auchTypes);
+        // The original classes are kept for the line-level whitespace rules.
+        byte[] initialTypes = (byte[])auchTypes.Clone();
 
         int[] matchingPdi;
         int[] matchingIsolateInitiator;
@@ -55,7 +57,7 @@ internal static class BidiResolver
 
         // With no line breaks the whole text is one line ending at its length.
         int[] indices = lineBreaks == null ? new int[] { auchTypes.Length } : lineBreaks;
-        int[] order = GetReordering(defaultEmbeddingLevel, auchTypes, auchBidiLevels, indices);
+        int[] order = GetReordering(defaultEmbeddingLevel, initialTypes, auchBidiLevels, indices);
 
         return ApplyReordering(text, order);
     }
@@ -139,9 +141,8 @@ internal static class BidiResolver
                 case BidiClass.RLI:
                 case BidiClass.FSI:
                     {
-                        // FSI is not counted here because its direction is not known yet; its own
-                        // level is left at the value filled in earlier.
-                        bool isIsolate = type == BidiClass.RLI || type == BidiClass.LRI;
+                        // FSI counts as an isolate too; its direction is settled just below.
+                        bool isIsolate = type == BidiClass.RLI || type == BidiClass.LRI || type == BidiClass.FSI;
                         if (isIsolate)
                         {
                             // An isolate initiator takes the level of the enclosing scope, not the
@@ -501,6 +502,10 @@ internal static class BidiResolver
         int[] paired_context_forward = new int[auchTypes.Length];
         BidiClass type;
         int[] paired_context_backward = new int[auchTypes.Length];
+        for (iIdx = 0; iIdx < auchTypes.Length; iIdx++)
+        {
+            paired_context_backward[iIdx] = -1;
+        }
         /* identify the matching pairs */
         for (iIdx = 0; iIdx < auchTypes.Length; iIdx++)
         {
@@ -547,7 +552,10 @@ internal static class BidiResolver
                 // Characters that are not initiators get -1 in both maps; backward entries for
                 // PDIs are set when their initiator matches.
                 paired_context_forward[iIdx] = -1;
-                paired_context_backward[iIdx] = -1;
+                if (initiator != BidiClass.PDI)
+                {
+                    paired_context_backward[iIdx] = -1;
+                }
             }
         }
 
@@ -686,9 +694,9 @@ internal static class BidiResolver
         BidiClass lastType = (BidiClass)x.Types[x.Length - 1];
         int lastChar = aCharListRef[x.Length - 1];
         byte lastLevel = auchBidiLev[lastChar];
-        // The next-level branch reads the last character's own level, so EndType depends only on
-        // lastLevel except at text end or after a PDI.
-        byte nextLevel = aCharListRef[x.Length - 1] + 1 < auchTypes.Length && lastType != BidiClass.PDI ? auchBidiLev[lastChar] : paragraphLevel;
+        // The next level is that of the character after the last one, or the paragraph level at
+        // text end or after a PDI.
+        byte nextLevel = aCharListRef[x.Length - 1] + 1 < auchTypes.Length && lastType != BidiClass.PDI ? auchBidiLev[lastChar + 1] : paragraphLevel;
         x.EndType = TypeForLevel(Math.Max(lastLevel, nextLevel));
     }
 
