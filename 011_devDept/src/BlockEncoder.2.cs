@@ -386,8 +386,11 @@ internal sealed partial class BlockEncoder
     {
         // Diagnostics are written here only if no end position has been recorded yet;
         // WriteDiagnostics sets EndTicks when it is zero.
+        // An empty separate section is released by WriteDiagnostics itself.
+        bool sectionReleased = false;
         if (document.EndTicks == 0)
         {
+            sectionReleased = section != output && PrimitiveReader.rlj(section) <= 0;
             EnsureDiagnostics(output, section, extra, document, font);
         }
 
@@ -401,7 +404,7 @@ internal sealed partial class BlockEncoder
 
         // A section that shares the output context must not be released, or the output itself
         // would be closed.
-        if (section != output)
+        if (section != output && !sectionReleased)
         {
             PrimitiveReader.rod(section);
         }
