@@ -42,7 +42,7 @@ internal sealed partial class BlockEncoder
 				buffer = new char[7];
 				TextUtilities.CopyChars(CodeTables.NameTable[(int)fontFile.CharMap.dje_zSSJR9MXT_ejd].ToCharArray(), buffer, 6);
 				string name = new string(buffer).Trim('\0');
-				lookup.dje_zSSJR9MXT_ejd = new char[7];
+				lookup.dje_zSSJR9MXT_ejd = new char[11];
 				Array.Copy(name.ToCharArray(), 0, lookup.dje_zSSJR9MXT_ejd, 0, Math.Min(name.Length, 7));
 				// Positions 7 to 10 are zeroed after the name; this relies on the array reaching
 				// index 10.
