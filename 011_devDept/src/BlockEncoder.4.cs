@@ -12,9 +12,9 @@ internal sealed partial class BlockEncoder
         // If Size already equals Shift, it stays as it is, even when it is below 8.
         if (font.VerticalData.Slot0 != null && table.Blocks[0].Size != font.VerticalData.Slot0.Value.Shift)
         {
-            // The Max with 8 makes a rewritten Size at least 8. For example, Shift 2 gives Size 8
+            // A rewritten Size equals the value's Shift. For example, Shift 2 gives Size 2
             // and Shift 12 gives Size 12.
-            table.Blocks[0].Size = (char)System.Math.Max(font.VerticalData.Slot0.Value.Shift, 8);
+            table.Blocks[0].Size = (char)font.VerticalData.Slot0.Value.Shift;
         }
         if (font.VerticalData.Slot0 != null)
         {
@@ -26,9 +26,9 @@ internal sealed partial class BlockEncoder
             // 0.
             WriteSized(ref context, ref font.VerticalData.Slot0.Value);
             table.Blocks[0].Name = StringResources.GetString(922891492).ToCharArray();
-            // Copies at most 8 bytes, the buffer's length. After the Max above, a rewritten Size
-            // always yields 8 here. A Size left unchanged below 8 copies only that many leading
-            // bytes. Buffer bytes past what WriteSized wrote are still zero.
+            // Copies at most 8 bytes, the buffer's length. A Size above 8 yields 8 here. A Size
+            // below 8 copies only that many leading bytes. Buffer bytes past what WriteSized
+            // wrote are still zero.
             for (int i = 0; i < System.Math.Min(table.Blocks[0].Size, 8); i++)
             {
                 table.Blocks[0].Data[i] = (char)context.Buffer[i];
@@ -40,7 +40,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[1].Index = (char)1;
         if (font.VerticalData.Slot1 != null && table.Blocks[1].Size != font.VerticalData.Slot1.Value.Shift)
         {
-            table.Blocks[1].Size = (char)System.Math.Max(font.VerticalData.Slot1.Value.Shift, 8);
+            table.Blocks[1].Size = (char)font.VerticalData.Slot1.Value.Shift;
         }
         if (font.VerticalData.Slot1 != null)
         {
@@ -56,7 +56,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[2].Index = (char)2;
         if (font.VerticalData.Slot2 != null && table.Blocks[2].Size != font.VerticalData.Slot2.Value.Shift)
         {
-            table.Blocks[2].Size = (char)System.Math.Max(font.VerticalData.Slot2.Value.Shift, 8);
+            table.Blocks[2].Size = (char)font.VerticalData.Slot2.Value.Shift;
         }
         if (font.VerticalData.Slot2 != null)
         {
@@ -72,7 +72,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[3].Index = (char)3;
         if (font.VerticalData.Slot3 != null && table.Blocks[3].Size != font.VerticalData.Slot3.Value.Shift)
         {
-            table.Blocks[3].Size = (char)System.Math.Max(font.VerticalData.Slot3.Value.Shift, 8);
+            table.Blocks[3].Size = (char)font.VerticalData.Slot3.Value.Shift;
         }
         if (font.VerticalData.Slot3 != null)
         {
@@ -88,7 +88,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[4].Index = (char)4;
         if (font.VerticalData.Slot4 != null && table.Blocks[4].Size != font.VerticalData.Slot4.Value.Shift)
         {
-            table.Blocks[4].Size = (char)System.Math.Max(font.VerticalData.Slot4.Value.Shift, 8);
+            table.Blocks[4].Size = (char)font.VerticalData.Slot4.Value.Shift;
         }
         if (font.VerticalData.Slot4 != null)
         {
@@ -104,7 +104,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[5].Index = (char)5;
         if (font.VerticalData.Slot5 != null && table.Blocks[5].Size != font.VerticalData.Slot5.Value.Shift)
         {
-            table.Blocks[5].Size = (char)System.Math.Max(font.VerticalData.Slot5.Value.Shift, 8);
+            table.Blocks[5].Size = (char)font.VerticalData.Slot5.Value.Shift;
         }
         if (font.VerticalData.Slot5 != null)
         {
@@ -120,7 +120,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[6].Index = (char)6;
         if (font.VerticalData.Slot6 != null && table.Blocks[6].Size != font.VerticalData.Slot6.Value.Shift)
         {
-            table.Blocks[6].Size = (char)System.Math.Max(font.VerticalData.Slot6.Value.Shift, 8);
+            table.Blocks[6].Size = (char)font.VerticalData.Slot6.Value.Shift;
         }
         if (font.VerticalData.Slot6 != null)
         {
@@ -136,7 +136,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[7].Index = (char)7;
         if (font.VerticalData.Slot7 != null && table.Blocks[7].Size != font.VerticalData.Slot7.Value.Shift)
         {
-            table.Blocks[7].Size = (char)System.Math.Max(font.VerticalData.Slot7.Value.Shift, 8);
+            table.Blocks[7].Size = (char)font.VerticalData.Slot7.Value.Shift;
         }
         if (font.VerticalData.Slot7 != null)
         {
@@ -152,7 +152,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[8].Index = (char)8;
         if (font.VerticalData.Slot8 != null && table.Blocks[8].Size != font.VerticalData.Slot8.Value.Shift)
         {
-            table.Blocks[8].Size = (char)System.Math.Max(font.VerticalData.Slot8.Value.Shift, 8);
+            table.Blocks[8].Size = (char)font.VerticalData.Slot8.Value.Shift;
         }
         if (font.VerticalData.Slot8 != null)
         {
@@ -168,7 +168,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[9].Index = (char)9;
         if (font.VerticalData.Slot9 != null && table.Blocks[9].Size != font.VerticalData.Slot9.Value.Shift)
         {
-            table.Blocks[9].Size = (char)System.Math.Max(font.VerticalData.Slot9.Value.Shift, 8);
+            table.Blocks[9].Size = (char)font.VerticalData.Slot9.Value.Shift;
         }
         if (font.VerticalData.Slot9 != null)
         {
@@ -184,7 +184,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[10].Index = (char)10;
         if (font.VerticalData.Slot10 != null && table.Blocks[10].Size != font.VerticalData.Slot10.Value.Shift)
         {
-            table.Blocks[10].Size = (char)System.Math.Max(font.VerticalData.Slot10.Value.Shift, 8);
+            table.Blocks[10].Size = (char)font.VerticalData.Slot10.Value.Shift;
         }
         if (font.VerticalData.Slot10 != null)
         {
@@ -200,7 +200,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[11].Index = (char)11;
         if (font.VerticalData.Slot11 != null && table.Blocks[11].Size != font.VerticalData.Slot11.Value.Shift)
         {
-            table.Blocks[11].Size = (char)System.Math.Max(font.VerticalData.Slot11.Value.Shift, 8);
+            table.Blocks[11].Size = (char)font.VerticalData.Slot11.Value.Shift;
         }
         if (font.VerticalData.Slot11 != null)
         {
@@ -216,7 +216,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[12].Index = (char)12;
         if (font.VerticalData.Slot12 != null && table.Blocks[12].Size != font.VerticalData.Slot12.Value.Shift)
         {
-            table.Blocks[12].Size = (char)System.Math.Max(font.VerticalData.Slot12.Value.Shift, 8);
+            table.Blocks[12].Size = (char)font.VerticalData.Slot12.Value.Shift;
         }
         if (font.VerticalData.Slot12 != null)
         {
@@ -232,7 +232,7 @@ internal sealed partial class BlockEncoder
         table.Blocks[13].Index = (char)13;
         if (font.VerticalData.Slot13 != null && table.Blocks[13].Size != font.VerticalData.Slot13.Value.Shift)
         {
-            table.Blocks[13].Size = (char)System.Math.Max(font.VerticalData.Slot13.Value.Shift, 8);
+            table.Blocks[13].Size = (char)font.VerticalData.Slot13.Value.Shift;
         }
         if (font.VerticalData.Slot13 != null)
         {
