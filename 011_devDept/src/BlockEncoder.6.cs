@@ -293,11 +293,11 @@ internal sealed partial class BlockEncoder
                     }
                     break;
                 case (CodeTables.CodeCategory)7:
-                    // Binary chunks use a 1-byte length. With no data and a length above 128, a
-                    // zero length byte is written and the data write is skipped.
+                    // Binary chunks use a 1-byte length. With no data, a zero length byte is
+                    // written and the data write is skipped.
                     if (context.vwg + node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd <= end)
                     {
-                        if (node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd == null && node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd > 128)
+                        if (node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd == null)
                         {
                             PrimitiveReader.rmv(context, '\0');
                         }
@@ -305,7 +305,7 @@ internal sealed partial class BlockEncoder
                         {
                             PrimitiveReader.rmv(context, Convert.ToChar(node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd));
                         }
-                        if (node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd != 0)
+                        if (node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd != 0 && node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd != null)
                         {
                             PrimitiveReader.rno(context, node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd, (uint)node.Details.dje_z3ATBC6UD_ejd.dje_zSCLB59M9_ejd);
                         }
@@ -491,7 +491,7 @@ internal sealed partial class BlockEncoder
             return 2;
         }
         result |= gaq(source, entry);
-        result = EntryCodec.PrintEntry(source, target, stream, channel, entry, font);
+        result |= EntryCodec.PrintEntry(source, target, stream, channel, entry, font);
         return result;
     }
 
