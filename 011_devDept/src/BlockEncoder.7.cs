@@ -424,7 +424,7 @@ internal sealed partial class BlockEncoder
                         previous.Entries.Key.dje_zZDCN8XJPXZF6NNQ_ejd = '\0';
                         previous.Entries.Key.dje_zWQGQ37MXFEY9GSQ_ejd = ObjectFactory.naq(owner, 4L, (ulong)record.Details.dje_zR7UXH43T_ejd, previous);
                         data.dje_zZDCN8XJPXZF6NNQ_ejd = '\0';
-                        data.dje_z3UCE6U8VZDSBCL2_ejd = ObjectFactory.naq(owner, 4L, (ulong)record.Details.dje_zR7UXH43T_ejd, previous);
+                        data.dje_z3UCE6U8VZDSBCL2_ejd = ObjectFactory.naq(owner, 4L, (ulong)previous.Details.dje_zR7UXH43T_ejd, previous);
                     }
                     else
                     {
