@@ -42,11 +42,11 @@ internal sealed partial class BlockEncoder
 	}
 
 	/// <summary>
-	/// This shares its key with WriteUInt16, so Convert.ToUInt16 throws on negative values.
+	/// This shares its key with WriteUInt16, so the value is passed as its 16-bit pattern: -2 is written as 0xFFFE.
 	/// </summary>
 	public static void WriteInt16(WriteContext writer, short value, string format, int indent)
 	{
-		WriteByFormat(writer, value, StringResources.GetString(922893993), 0);
+		WriteByFormat(writer, unchecked((ushort)value), StringResources.GetString(922893993), 0);
 	}
 
 	public static void WriteUInt32(WriteContext writer, uint value, string format, int indent)
@@ -402,9 +402,8 @@ internal sealed partial class BlockEncoder
 			for (int i = 0; i < count; i++)
 			{
 				WriteByFormat(writer, values[i], format, indent);
-				// A null element throws here at ToString, after WriteByFormat has already returned
-				// without writing anything.
-				Log2.LogWriter3.Write(StringResources.GetString(922968937), (long)i, values[i].ToString(), format, indent);
+				// A null element is logged as an empty string.
+				Log2.LogWriter3.Write(StringResources.GetString(922968937), (long)i, System.Convert.ToString(values[i]), format, indent);
 			}
 		}
 	}
