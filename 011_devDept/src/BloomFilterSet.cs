@@ -202,6 +202,13 @@ internal sealed class BloomFilterSet : SelectionIndex
         // still starts from a leaf.
         convert(0u, reference_point, index_coords);
         find_min_traversing_octree(reference_point, ref min_sq_dst, ref result, index_coords, ref lower_bound, ref upper_bound, ref root_idx, ref height, ref branch, filter);
+        if (result == uint.MaxValue) return result;
+        if (VectorMath.Contains(lower_bound, 0u))
+            copy_stride_to_bounds(index_coords, Math.Sqrt(min_sq_dst), lower_bound, upper_bound);
+        uint start_idx = root_idx;
+        uint[] path = new uint[item_count];
+        common_prefix_node(lower_bound, upper_bound, ref root_idx, ref height, ref branch, path);
+        closest_point_search(reference_point, ref min_sq_dst, ref result, index_coords, lower_bound, upper_bound, root_idx, height, branch, path, start_idx, 0, filter);
         return result;
     }
 
@@ -927,9 +934,9 @@ internal sealed class BloomFilterSet : SelectionIndex
     {
         count = 0;
         uint stored = grid.GetValueAt(slot);
-        // Only stored counts below 8 are taken as leaf entries; anything else yields an empty
+        // Only stored counts below 2^d are taken as leaf entries; anything else yields an empty
         // range.
-        if (stored < 8)
+        if (stored < (1u << Convert.ToInt32(item_count)))
         {
             count = stored;
             slot += 1;
