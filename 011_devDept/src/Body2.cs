@@ -52,7 +52,7 @@ internal sealed class Body2 : Element2
                 if (referenceId == 0)
                 {
                     StepValueHelper.SplitTopLevelComma(ref text, ref value);
-                    value = text.Trim();
+                    value = value.Trim();
                     value = value.Remove(0, 1);
                     int.TryParse(value, out second);
                     referenceId = second;

@@ -40,13 +40,12 @@ internal sealed class IndexedSection : Element2
                     token = token.Remove(0, 1);
                     int.TryParse(token, out first);
                     index = first;
-                    // An index of 0, or text that does not parse, falls back to the next item;
-                    // that one is taken from the rest of the text, not from the token.
+                    // An index of 0, or text that does not parse, falls back to the next item.
                     if (index == 0)
                     {
                         ValueTextHelper.SplitTopLevelComma(ref text, ref token);
-                        token = text.Trim();
-                        token = text.Remove(0, 1);
+                        token = token.Trim();
+                        token = token.Remove(0, 1);
                         int.TryParse(token, out second);
                         index = second;
                     }
