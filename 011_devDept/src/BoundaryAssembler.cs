@@ -2,9 +2,8 @@ using System;
 
 internal sealed class BoundaryAssembler : SolverBase3
 {
-	public BoundaryAssembler(double tolerance)
+	public BoundaryAssembler(double tolerance) : base(tolerance)
 	{
-		new SolverBase3(tolerance);
 	}
 
 	/// <summary>
