@@ -454,6 +454,8 @@ internal sealed class BoundaryPath
         uint nodePos = 4u * nodeCount - 4u;
         bool done; uint level = levelCount - 1u;
         result.Clear();
+        List<uint> stack = new List<uint>();
+        stack.Capacity = 16;
         done = false;
         while (!done)
         {
@@ -472,14 +474,14 @@ internal sealed class BoundaryPath
                     if (!done) continue;
                     break;
                 }
-                result.Add(index);
-                result.Add(level - 1u);
+                stack.Add(index);
+                stack.Add(level - 1u);
             }
-            if (result.Count > 1)
+            if (stack.Count > 1)
             {
-                level = result[result.Count - 1];
-                result.RemoveAt(result.Count - 1); nodePos = result[result.Count - 1];
-                result.RemoveAt(result.Count - 1);
+                level = stack[stack.Count - 1];
+                stack.RemoveAt(stack.Count - 1); nodePos = stack[stack.Count - 1];
+                stack.RemoveAt(stack.Count - 1);
             }
             else
             {
