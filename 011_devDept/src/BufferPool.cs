@@ -146,6 +146,7 @@ internal sealed class BufferPool
 		{
 			Source.FileHandle = new FileStream(Source.FilePath, FileMode.Open, FileAccess.Read);
 		}
+		slot.Key = 0UL;
 		slot.Data = new byte[checkpoint.Length + 1];
 		Source.SeekTo(key, PagedFile.AddressSpace.Logical);
 		Source.ReadBytes(ref slot.Data, checkpoint.Length + 1, 0L);
