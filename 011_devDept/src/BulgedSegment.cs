@@ -136,13 +136,14 @@ internal sealed class BulgedSegment
 	}
 
 	/// <summary>
-	/// Clears the flattened cache so it is rebuilt from the new curve. decomposedCurves is not
-	/// cleared, so pieces from an earlier curve stay cached.
+	/// Clears the flattened cache so it is rebuilt from the new curve. decomposedCurves is also
+	/// cleared, so pieces are rebuilt from the new curve.
 	/// </summary>
 	public void SetCurve(Curve value)
 	{
 		curve = value;
 		flatCurve = null;
+		decomposedCurves = null;
 	}
 
 	/// <summary>
