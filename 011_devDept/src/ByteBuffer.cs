@@ -23,8 +23,8 @@ internal sealed class ByteBuffer {
     ByteBuffer.BufferMode mode;
 
     System.IO.MemoryStream stream;
-    readonly System.IO.BinaryReader reader;
-    readonly System.IO.BinaryWriter writer;
+    System.IO.BinaryReader reader;
+    System.IO.BinaryWriter writer;
 
     internal ImportSession owner;
 
@@ -92,6 +92,8 @@ internal sealed class ByteBuffer {
         System.IO.MemoryStream compacted = new System.IO.MemoryStream (stream.Capacity);
         stream.CopyTo (compacted);
         stream = compacted;
+        reader = new System.IO.BinaryReader (stream);
+        writer = new System.IO.BinaryWriter (stream);
         return this;
     }
 

@@ -69,6 +69,8 @@ internal sealed partial class ByteBuffer {
         System.IO.MemoryStream newBuffer = new MemoryStream(this.buffer.Capacity);
         this.buffer.CopyTo(newBuffer);
         this.buffer = newBuffer;
+        this.reader = new BinaryReader(this.buffer);
+        this.writer = new BinaryWriter(this.buffer);
         return this;
     }
 
