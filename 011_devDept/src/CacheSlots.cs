@@ -124,7 +124,7 @@ internal sealed partial class CacheSlots
 		table.Add(tokens.Token120.GetToken(), new TableEntry(tokens.Token120, SlotRegistry.Slot029 ??= new CacheSlot(Handler053)));
 		// Like every other entry, this one is keyed by the value from GetToken() on the left-hand
 		// token. Lookups by that value return exactly the entry built on this line.
-		table.Add(tokens.Token210.GetToken(), new TableEntry(tokens.Token085, SlotRegistry.Slot203 ??= new CacheSlot(Handler226)));
+		table.Add(tokens.Token210.GetToken(), new TableEntry(tokens.Token210, SlotRegistry.Slot203 ??= new CacheSlot(Handler226)));
 		table.Add(tokens.Token181.GetToken(), new TableEntry(tokens.Token181, SlotRegistry.Slot124 ??= new CacheSlot(Handler052)));
 		table.Add(tokens.Token013.GetToken(), new TableEntry(tokens.Token013, SlotRegistry.Slot196 ??= new CacheSlot(Handler315)));
 		table.Add(tokens.Token213.GetToken(), new TableEntry(tokens.Token213, SlotRegistry.Slot036 ??= new CacheSlot(Handler288)));
