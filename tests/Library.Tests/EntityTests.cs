@@ -105,5 +105,15 @@ namespace Library.Tests
 			Assert.False(flat.IsLinear(0.001, out chord));
 			Assert.False(slot.IsLinear(0.01, out chord));
 		}
+
+		[Fact]
+		public void CurvesAreEquivalentOnlyWhenTheyCoincide()
+		{
+			Line line = new Line(0, 0, 0, 10, 0, 0);
+			Assert.True(UtilityEx.AreCurvesEquivalent(line, new Line(0, 0, 0, 10, 0, 0), false));
+			Assert.True(UtilityEx.AreCurvesEquivalent(line, new Line(10, 0, 0, 0, 0, 0), true));
+			// Ends 5 apart, well within the line's length, still make another line.
+			Assert.False(UtilityEx.AreCurvesEquivalent(line, new Line(5, 5, 0, 15, 5, 0), false));
+		}
 	}
 }

@@ -1,5 +1,9 @@
+using System.Collections;
+using System.ComponentModel.Design.Serialization;
 using System.IO;
 using devDept.Eyeshot;
+using devDept.Eyeshot.Converters;
+using devDept.Geometry;
 using devDept.Serialization;
 using ProtoBuf.Meta;
 using Xunit;
@@ -31,6 +35,24 @@ namespace Library.Tests
 			Assert.Equal(0.5f, read.LineWeight);
 			Assert.Equal("Dashed", read.LineTypeName);
 			Assert.Equal("Brick", read.MaterialName);
+		}
+
+		[Fact]
+		public void RotateSettingsKeepSpeedAndKeysStepThroughTheirConverter()
+		{
+			// Speed and KeysStep are both doubles, so a swap would build but exchange them.
+			var converter = new RotateConverter();
+			var rotate = new RotateSettings(new MouseButton(mouseButtonsZPR.Left, modifierKeys.None), 5, true, 2, default(rotationType), default(rotationCenterType), Point3D.Origin, false);
+			var code = (InstanceDescriptor)converter.ConvertTo(null, null, rotate, typeof(InstanceDescriptor));
+			var built = (RotateSettings)code.Invoke();
+			Assert.Equal(2, built.Speed);
+			Assert.Equal(5, built.KeysStep);
+
+			var values = new Hashtable { { "MouseButton", rotate.MouseButton }, { "Speed", 2.0 }, { "Enabled", true }, { "KeysStep", 5.0 },
+				{ "RotationMode", rotate.RotationMode }, { "RotationCenter", rotate.RotationCenter }, { "Center", Point3D.Origin }, { "ShowCenter", false } };
+			var created = (RotateSettings)converter.CreateInstance(null, values);
+			Assert.Equal(2, created.Speed);
+			Assert.Equal(5, created.KeysStep);
 		}
 	}
 }
