@@ -38,5 +38,17 @@ namespace Library.Tests
 			Assert.Equal(1, index);
 			Assert.Equal(Math.Sqrt(50), distance, 12);
 		}
+
+		[Fact]
+		public void StoredPointIsSkippedAsItsOwnNeighbourAtSplitNodes()
+		{
+			// (4, 6) is the root's split point: searching for it gives its nearest other point, not itself.
+			var points = new[] { new Point2D2(0, 0), new Point2D2(5, 5), new Point2D2(1, 1), new Point2D2(10, 0), new Point2D2(4, 6) };
+			var tree = new NearestNeighborTree<Point2D2>(points, p => p);
+
+			tree.FindNearest(new Point2D2(4, 6), p => p, Euclid, out int index, out double distance);
+			Assert.Equal(1, index);
+			Assert.Equal(Math.Sqrt(2), distance, 12);
+		}
 	}
 }
