@@ -3,9 +3,11 @@ using System;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DocumentOpenXML;
 using Xunit;
+using Sheet = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace OfficeOpenXML.Tests
 {
@@ -70,6 +72,36 @@ namespace OfficeOpenXML.Tests
         }
 
         [Fact]
+        public void WordFileWithHeaderAndAnyAlignmentIsValid()
+        {
+            string name = folder + "\\header.docx";
+            var doc = new DocumentOpenXMLImpl();
+            Assert.True(doc.GenerateFile(name));
+            doc.AddStyle("corpo", (int)TextStyle.CORPO_TEXTO, "Arial", 10, false, false, false);
+            doc.CreateHeader();
+            doc.CreateTable(10, (int)Alignment.CENTER);
+            doc.AddTableRow();
+            doc.AddTableCell(5);
+            doc.SetCurrentTableCell(0, 0);
+            doc.AddText("Header line", (int)Alignment.RIGHT, (int)TextStyle.CORPO_TEXTO);
+            doc.EndTable();
+            doc.EndHeader();
+            // Codes 4 (inherited) and -1 (unknown) set no justification of their own.
+            doc.AddText("Inherited", (int)Alignment.INHERETED, (int)TextStyle.CORPO_TEXTO);
+            doc.AddText("Unknown", (int)Alignment.UNKNOWN, (int)TextStyle.CORPO_TEXTO);
+            // The section properties close the body, so the page is set up last.
+            doc.SetDocumentProperties(21, 29, false, 2, 2, 2, 2);
+            Assert.True(doc.CloseFile());
+
+            using (var word = WordprocessingDocument.Open(name, false))
+            {
+                Assert.Empty(new OpenXmlValidator().Validate(word).Select(e => e.Description));
+                Assert.Equal(new[] { "Inherited", "Unknown" }, word.MainDocumentPart.Document.Body.Elements<Paragraph>()
+                    .Where(p => p.ParagraphProperties?.ParagraphStyleId != null).Select(p => p.InnerText));
+            }
+        }
+
+        [Fact]
         public void SheetWrittenBy010IsReadBackBy013()
         {
             string name = Path.Combine(folder, "sheet.xlsx");
@@ -84,6 +116,32 @@ namespace OfficeOpenXML.Tests
             var cells = sheet.pages.Single().cells.Select(c => (c.row, c.col, c.text)).ToList();
             // The reader counts from zero and skips empty cells.
             Assert.Equal(new[] { (0, 0, "name"), (0, 1, "1.5"), (1, 1, "last") }, cells);
+        }
+
+        [Fact]
+        public void FormatedBorderReachesEveryCellOfItsRange()
+        {
+            string name = Path.Combine(folder, "borders.xlsx");
+            var writer = new Writer::SpreadSheetImpl();
+            writer.AddCustomStyle("plain", "Arial", 10, 0, "255,255,255", "0,0,0", 0, 0, 0, 0, 0, 0, 0, 0, 2);
+            writer.AddCellTextByIndex(1, 1, "a1", "plain");
+            writer.AddCellTextByIndex(2, 2, "b2", "plain");
+            writer.AddFormatedBorder(1, 1, 2, 2);
+            Assert.True(writer.GenerateFile(name, "Data"));
+
+            using (var sheet = SpreadsheetDocument.Open(name, false))
+            {
+                var styles = sheet.WorkbookPart.WorkbookStylesPart.Stylesheet;
+                var formats = styles.CellFormats.Elements<Sheet.CellFormat>().ToList();
+                var borders = styles.Borders.Elements<Sheet.Border>().ToList();
+                Assert.All(formats, f => Assert.InRange((int)f.BorderId.Value, 0, borders.Count - 1));
+                foreach (var cell in sheet.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Sheet.Cell>())
+                {
+                    Assert.InRange((int)cell.StyleIndex.Value, 0, formats.Count - 1);
+                    var border = borders[(int)formats[(int)cell.StyleIndex.Value].BorderId.Value];
+                    Assert.Equal(Sheet.BorderStyleValues.Thin, border.BottomBorder.Style.Value);
+                }
+            }
         }
     }
 }
