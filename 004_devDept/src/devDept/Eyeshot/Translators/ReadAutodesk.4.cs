@@ -298,10 +298,6 @@ namespace devDept.Eyeshot.Translators
 			Point2D p1;
 			Point2D p2;
 
-			OdGeExtents3d bounds = new OdGeExtents3d();
-			e.getGeomExtents(bounds);
-			double maxLength = Point3D.Distance(ToPoint3D(bounds.minPoint()), ToPoint3D(bounds.maxPoint()));
-
 			if (!hasBulges)
 			{
 				int i;
@@ -437,7 +433,7 @@ namespace devDept.Eyeshot.Translators
 						p2 = new Point2D(ToCoordinates3d(points3D[(i + 1) % numberOfVertex]));
 					}
 
-					if (Vector2D.Subtract(p2, p1).Length == 0)
+					if (Point2D.AreEqual(p1, p2))
 						continue;
 
 					double bulge = bulges[i];
