@@ -117,7 +117,7 @@ internal sealed partial class ChannelTableBuilder
 		// stream positions are merged.
 		if (dwg.EndTicks == 0)
 		{
-			EmitAlternate(fh_dest, fh_src, hdl_dwg, dwg, obj);
+			EmitAlternate(fh_dest, hdl_dwg, fh_src, dwg, obj);
 		}
 		// The destination takes the larger of the two positions, which keeps data already written
 		// by the source stream from being cut off.
