@@ -63,6 +63,7 @@ internal sealed partial class ChannelTableBuilder
                             return null;
                         }
                         b.Description = c.Author;
+                        break;
                     }
                 }
                 else
@@ -283,7 +284,7 @@ internal sealed partial class ChannelTableBuilder
                             PrimitiveReader.WriteRawChar(a,
                                 System.Convert.ToChar(f.Details.Text
                                     .Codepage));
-                            if (f.Details.Text.Value.Data != null)
+                            if (o != null)
                             {
                                 PrimitiveReader.WriteRawBytes(a, o.ToCharArray(), (uint)p);
                             }
@@ -293,7 +294,7 @@ internal sealed partial class ChannelTableBuilder
                             }
 
                             Log2.LogWriter3.Write(StringResources.GetString(922949829), h,
-                                f.Details.Text.Value.Data.ToString(),
+                                f.Details.Text.Value.Data?.ToString(),
                                 p, f.Level);
                         }
                         else
@@ -314,7 +315,7 @@ internal sealed partial class ChannelTableBuilder
                             }
 
                             Log2.LogWriter3.Write(StringResources.GetString(922949829), h,
-                                f.Details.Text.Value.Data.ToString(),
+                                f.Details.Text.Value.Data?.ToString(),
                                 f.Details.Text.Size, f.Level);
                         }
                     }
