@@ -244,9 +244,9 @@ internal sealed partial class ChannelTableBuilder {
 			// 32 bits. For example, start 100 and position 300 give 216. This is filled in only
 			// after ExecuteSave, so it covers everything written after the opening key.
 			file.LookupData.Sequence = (uint)(context.Position - start + 16 & 0xFFFFFFFFu);
-			// Seeks back to start so the checksum over the header is written at the offset
-			// recorded before the save ran, with 0 as the initial value and 49345 as the seed.
-			BlockEncoder.Seek(context, start);
+			// Stays at the end of the header data so the checksum over the header, from the offset
+			// recorded before the save ran, follows it, with 0 as the initial value and 49345 as the seed.
+			BlockEncoder.Seek(context, context.Position);
 			PrimitiveReader.WriteCrc(context, 0u, start, 49345);
 			if (CodeTables.IsWithinRange(FormatVersion.Release14, FormatVersion.Release2000, context)) {
 				BlockEncoder.WriteFixedUInt32(context, (uint)lookup.Signature, StringResources.GetString(922893643), 0);
