@@ -36,9 +36,9 @@ internal sealed partial class ChannelTableBuilder {
 			table.Entries[index].Index = (char)index;
 
 			// The size is changed only for a present channel whose width differs from it. It is
-			// then raised to at least eight, so a width of 3 stores 8.
+			// then set to the width, so a width of 3 stores 3.
 			if (channel != null && table.Entries[index].Size != channel.Buffer.Shift)
-				table.Entries[index].Size = (char)Math.Max(channel.Buffer.Shift, 8);
+				table.Entries[index].Size = (char)channel.Buffer.Shift;
 
 			if (channel == null)
 				continue;
