@@ -486,12 +486,12 @@ internal sealed partial class ChannelTableBuilder
             for (int i = 0; i < count; i++)
             {
                 WriteTagged(context, items[i], kind, offset);
-                // Each element is logged after it is written; a null element makes ToString throw
-                // here, once WriteTagged has already run for it.
+                // Each element is logged after it is written; a null element is logged as an
+                // empty string.
                 Log2.LogWriter3.Write(StringResources.GetString(922968937), new object[]
                 {
                     (long)i,
-                    items[i].ToString(),
+                    Convert.ToString(items[i]),
                     kind,
                     offset
                 });
