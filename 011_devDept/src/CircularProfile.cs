@@ -90,7 +90,7 @@ internal sealed class CircularProfile : Cutter
 		double det = b * b - 4 * a * d;
 
 		// A near-zero discriminant is treated as a single tangent contact at the double root.
-		if (System.Math.Abs(det) < 1e-12)
+		if (System.Math.Abs(det) < 1e-12 && a > 0)
 		{
 			double t = -b / (2 * a);
 			if (ReportBallHit(t, start, DeltaP, chain, edge))
@@ -137,7 +137,7 @@ internal sealed class CircularProfile : Cutter
 
 		double det = b * b - 4 * a * d;
 
-		if (System.Math.Abs(det) < 1e-12)
+		if (System.Math.Abs(det) < 1e-12 && a > 0)
 		{
 			double t = -b / (2 * a);
 			ReportBallHit(t, start, DeltaP, chain, out firstParameter, out firstHit, out firstAbove);

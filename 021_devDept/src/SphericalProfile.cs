@@ -108,7 +108,7 @@ internal sealed class SphericalProfile : TriangleHitTester
 
         // A discriminant close to zero is treated as one touching root, which avoids emitting a
         // hit twice.
-        if (NumericHelpers.IsNearZero(b))
+        if (NumericHelpers.IsNearZero(b) && u > 0)
         {
             double l = -x / (2.0 * u);
             if (EmitHit(l, d, v, a, c)) { hit = true; }
