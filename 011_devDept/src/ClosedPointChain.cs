@@ -25,11 +25,12 @@ internal sealed class ClosedPointChain : ToolpathBase
 	}
 
 	/// <summary>
-	/// Copy constructor used by Clone, with no check on the points; restrict1Ref keeps its default
-	/// false.
+	/// Copy constructor used by Clone, with no check on the points; restrict1Ref is taken from a
+	/// ClosedPointChain source and is otherwise false.
 	/// </summary>
 	public ClosedPointChain(ToolpathBase spl) : base(spl)
 	{
+		this.restrict1Ref = (spl as ClosedPointChain)?.restrict1Ref ?? false;
 	}
 
 	public override bool IntersectsPath(Point3D[] pointCoords)
