@@ -700,9 +700,9 @@ internal sealed class CollisionTests
         devDept.Geometry.Point2D intersection;
         if (devDept.Geometry.Segment2D.IntersectionAndT(firstSegment, secondSegment, out intersection))
         {
-            // An intersection at any endpoint, within a tolerance of the first segment's length,
-            // is reported as touching rather than as a crossing.
-            if (devDept.Geometry.Point2D.AreEqual(intersection, firstSegment.P0, firstSegment.Length) || devDept.Geometry.Point2D.AreEqual(intersection, firstSegment.P1, firstSegment.Length) || devDept.Geometry.Point2D.AreEqual(intersection, secondSegment.P0, firstSegment.Length) || devDept.Geometry.Point2D.AreEqual(intersection, secondSegment.P1, firstSegment.Length))
+            // An intersection at any endpoint, within the library's zero tolerance, is reported
+            // as touching rather than as a crossing.
+            if (devDept.Geometry.Point2D.AreEqual(intersection, firstSegment.P0, devDept.Geometry.Utility.ZeroTolerance) || devDept.Geometry.Point2D.AreEqual(intersection, firstSegment.P1, devDept.Geometry.Utility.ZeroTolerance) || devDept.Geometry.Point2D.AreEqual(intersection, secondSegment.P0, devDept.Geometry.Utility.ZeroTolerance) || devDept.Geometry.Point2D.AreEqual(intersection, secondSegment.P1, devDept.Geometry.Utility.ZeroTolerance))
             {
                 touching = true;
             }

@@ -671,11 +671,11 @@ internal sealed class CollisionChecker
         var s2 = new Segment2D(secondPoints[0], secondPoints[1]);
         if (Segment2D.IntersectionAndT(s1, s2, out var p))
         {
-            // An intersection at any segment end point is treated as touching.
-            if (Point2D.AreEqual(p, s1.P0, s1.Length)
-                || Point2D.AreEqual(p, s1.P1, s1.Length)
-                || Point2D.AreEqual(p, s2.P0, s1.Length)
-                || Point2D.AreEqual(p, s2.P1, s1.Length))
+            // An intersection at any segment end point, within the zero tolerance, is touching.
+            if (Point2D.AreEqual(p, s1.P0, devDept.Geometry.Utility.ZeroTolerance)
+                || Point2D.AreEqual(p, s1.P1, devDept.Geometry.Utility.ZeroTolerance)
+                || Point2D.AreEqual(p, s2.P0, devDept.Geometry.Utility.ZeroTolerance)
+                || Point2D.AreEqual(p, s2.P1, devDept.Geometry.Utility.ZeroTolerance))
                 planar = true;
             return true;
         }
