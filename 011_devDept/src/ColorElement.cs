@@ -29,11 +29,10 @@ internal sealed class ColorElement: Entity2
 	public override void ProcessChildren(string line, List<Entity2> entities)
 	{
 		string[] array = Entity2.SplitFields(line);
-		// The cast truncates, so a product landing just below a whole number drops a step. A
-		// percentage above about 100.4 gives 256, which FromArgb rejects.
-		int red = (int)(Utility.DoubleParse(array[1]) * 255.0 / 100.0);
-		int green = (int)(Utility.DoubleParse(array[2]) * 255.0 / 100.0);
-		int blue = (int)(Utility.DoubleParse(array[3]) * 255.0 / 100.0);
+		// Each channel is rounded to the nearest step and capped at 255, the most FromArgb accepts.
+		int red = System.Math.Min(255, (int)System.Math.Round(Utility.DoubleParse(array[1]) * 255.0 / 100.0));
+		int green = System.Math.Min(255, (int)System.Math.Round(Utility.DoubleParse(array[2]) * 255.0 / 100.0));
+		int blue = System.Math.Min(255, (int)System.Math.Round(Utility.DoubleParse(array[3]) * 255.0 / 100.0));
 		Color = System.Drawing.Color.FromArgb(red, green, blue);
 	}
 
