@@ -456,7 +456,7 @@ internal sealed class ColumnBatchReader {
                     }
                     start = (int)(state.Position);
                     byte[] chunk = new byte[entry.Length];
-                    System.Array.Copy(entry, start, chunk, 0, entry.Length);
+                    System.Array.Copy(entry, start, chunk, 0, entry.Length - start);
                     remaining = (int)(length - (long)start);
                     if ((long)start + remaining > length) {
                         throw new Exception(StringResources.GetString(922956903) + remaining.ToString() + StringResources.GetString(922956866) + length.ToString());
