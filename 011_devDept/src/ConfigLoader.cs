@@ -551,14 +551,16 @@ internal sealed class ModelTextLoader
             index = index + 1;
         }
         // Removes every delimited comment, assuming two-character delimiters. If an end marker is
-        // missing, the negative length makes Remove throw.
+        // missing after a start marker, the remaining text is left as it is.
         int commentStart = statement.IndexOf(StringResources.GetString(923168615));
-        int commentEnd = statement.IndexOf(StringResources.GetString(923168606));
+        int commentEnd;
         while (commentStart != -1)
         {
+            commentEnd = statement.IndexOf(StringResources.GetString(923168606), commentStart + StringResources.GetString(923168615).Length);
+            if (commentEnd == -1)
+                break;
             statement = statement.Remove(commentStart, commentEnd - commentStart + 2);
             commentStart = statement.IndexOf(StringResources.GetString(923168615));
-            commentEnd = statement.IndexOf(StringResources.GetString(923168606));
         }
         // Always advances past the terminating line, so the caller's loop makes progress even when
         // the statement is empty.

@@ -804,15 +804,16 @@ namespace devDept.Eyeshot
 				position++;
 			}
 			int commentStart = statement.IndexOf(StringResolver.Lookup(966177495));
-			int commentEnd = statement.IndexOf(StringResolver.Lookup(966177440));
-			// Removes each delimited comment, including its two-character closing marker. The
-			// start and end positions are searched again after each removal because the text
-			// shifts.
+			int commentEnd;
+			// Removes each delimited comment, including its two-character closing marker. The end
+			// is searched after the start, and a comment with no end is left as it is.
 			while (commentStart != -1)
 			{
+				commentEnd = statement.IndexOf(StringResolver.Lookup(966177440), commentStart + StringResolver.Lookup(966177495).Length);
+				if (commentEnd == -1)
+					break;
 				statement = statement.Remove(commentStart, commentEnd - commentStart + 2);
 				commentStart = statement.IndexOf(StringResolver.Lookup(966177495));
-				commentEnd = statement.IndexOf(StringResolver.Lookup(966177440));
 			}
 			position++;
 			return statement;
