@@ -43,7 +43,7 @@ internal sealed class ConnectedEntry : Element2
                 linkIds = new List<int>();
                 // The link list is taken from between "((" and "))" and then split at top-level
                 // commas. Each unparseable item adds -1, so positions still match the text.
-                string temp2 = temp1.Substring(open + 1, close - open - 1);
+                string temp2 = temp1.Substring(open + 2, close - open - 2);
                 string temp3 = string.Empty;
                 while (temp2.Length > 0)
                 {
