@@ -89,7 +89,15 @@ internal sealed class ConstraintSystemSolver
 
     public void RemoveEquation(Scalar equation)
     {
-        Equations.Remove(equation);
+        int index = Equations.IndexOf(equation);
+        if (index >= 0)
+        {
+            Equations.RemoveAt(index);
+            if (index < EquationParams.Count)
+            {
+                EquationParams.RemoveAt(index);
+            }
+        }
         dirty = true;
     }
 
@@ -172,9 +180,9 @@ internal sealed class ConstraintSystemSolver
                 deltas[i] = -activeEquations[i].Evaluate();
             }
         }
-        for (int i = 0; i < Variables.Count; i++)
+        for (int i = 0; i < activeVariables.Count; i++)
         {
-            Variables[i].SetValue(steps[i]);
+            activeVariables[i].SetValue(steps[i]);
         }
     }
 
@@ -364,8 +372,9 @@ internal sealed class ConstraintSystemSolver
             // caller's Equations.
             activeEquations = Equations.Select(equation => (Scalar)equation.Clone()).ToList();
             activeVariables = Variables.ToList();
+            activeEquationParams = EquationParams.ToList();
             substitutions = BuildSubstitutions();
-            jacobian = BuildJacobian(EquationParams, activeEquations, activeVariables);
+            jacobian = BuildJacobian(activeEquationParams, activeEquations, activeVariables);
             dirty = false;
             jacobianValues = new double[activeEquations.Count, activeVariables.Count];
             residuals = new double[activeEquations.Count];
@@ -431,6 +440,10 @@ internal sealed class ConstraintSystemSolver
             }
             result[replaced] = keep;
             // i-- leaves the same index to be checked again, now holding the next equation.
+            if (i < activeEquationParams.Count)
+            {
+                activeEquationParams.RemoveAt(i);
+            }
             activeEquations.RemoveAt(i--);
             activeVariables.Remove(replaced);
             for (int j = 0; j < activeEquations.Count; j++)
