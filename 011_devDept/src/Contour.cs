@@ -154,7 +154,7 @@ internal sealed class Contour : ICloneable
 	/// </summary>
 	public void ApplySegments(ref double a, Contour b)
 	{
-		if (vertices.Count < 2)
+		if (vertices.Count == 0 || (vertices.Count == 1 && (!IsLoop() || vertices[0].GetSegmentKind() != 2)))
 		{
 			return;
 		}
@@ -233,7 +233,7 @@ internal sealed class Contour : ICloneable
 
 	internal void ApplySegments(Contour a, Bounds4 b)
 	{
-		if (vertices.Count < 2) return;
+		if (vertices.Count == 0 || (vertices.Count == 1 && (!IsLoop() || vertices[0].GetSegmentKind() != 2))) return;
 
 		uint start, end;
 		if (this.IsLoop())
@@ -531,13 +531,12 @@ internal sealed class Contour : ICloneable
 		}
 		else
 		{
-			// This overwrites d with the curve's own box instead of merging, so bounds collected
-			// from earlier segments are dropped.
+			// The curve's own box is merged into d, keeping bounds collected from earlier segments.
 			current.GetFlatCurve().GetTightBBox(out Point3D min, out Point3D max);
-			d.MinX = min.X;
-			d.MinY = min.Y;
-			d.MaxX = max.X;
-			d.MaxY = max.Y;
+			d.MinX = Math.Min(d.MinX, min.X);
+			d.MinY = Math.Min(d.MinY, min.Y);
+			d.MaxX = Math.Max(d.MaxX, max.X);
+			d.MaxY = Math.Max(d.MaxY, max.Y);
 		}
 		return true;
 	}
@@ -865,16 +864,15 @@ internal sealed class Contour : ICloneable
 			{
 				contour.SetClosed(a: true);
 			}
-			// An open outline has one box fewer than it has vertices. With 0 vertices,
-			// VertexCount() - 1u wraps around in uint.
-			uint capacity = contour.IsLoop() ? contour.VertexCount() : contour.VertexCount() - 1u;
+			// An open outline has one box fewer than it has vertices; an empty one has none.
+			uint capacity = (contour.IsLoop() || contour.VertexCount() == 0) ? contour.VertexCount() : contour.VertexCount() - 1u;
 			array[i] = new BoundaryPath(capacity);
-			for (uint j = 0u; j < contour.VertexCount() - 1u; j++)
+			for (uint j = 0u; j + 1u < contour.VertexCount(); j++)
 			{
 				Bounds4 box = CurveGeometry.ComputeBoundingBox(contour.vertices[(int)j], contour.vertices[(int)j + 1]);
 				array[i].AddBox(box.MinX, box.MinY, box.MaxX, box.MaxY);
 			}
-			if (contour.IsLoop())
+			if (contour.IsLoop() && contour.VertexCount() > 0)
 			{
 				Bounds4 box2 = CurveGeometry.ComputeBoundingBox(contour.TailVertex(), contour.vertices[0]);
 				array[i].AddBox(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
@@ -967,6 +965,7 @@ internal sealed class Contour : ICloneable
 		else if (Vector2.AreEqualWithTolerance(a.TailVertex().GetOrigin(), b.GetOrigin(), tolerance))
 		{
 			a.TailVertex().SetBulge(b.GetBulge());
+			a.TailVertex().SetCurve(b.GetCurve());
 			a.TailVertex().SetClosed(b.IsClosed());
 			a.TailVertex().SetStartAnchor(b.GetStartAnchor());
 			a.TailVertex().SetEndAnchor(b.GetEndAnchor());
@@ -1150,7 +1149,7 @@ internal sealed class Contour : ICloneable
 
 	public static double Length(Contour a)
 	{
-		if (a.VertexCount() < 2)
+		if (a.VertexCount() == 0 || (a.VertexCount() == 1 && (!a.IsLoop() || a[0].GetSegmentKind() != 2)))
 		{
 			return 0.0;
 		}

@@ -327,11 +327,12 @@ internal sealed class CurveGeometry
   /// <returns>Length.</returns>
   public static double ComputeLength(BulgedSegment start, BulgedSegment end)
   {
-    // Checked first for every kind, so arcs never reach ComputeArcCenter with a zero-length chord.
-    if (Vector2.AreEqual(start.GetOrigin(), end.GetOrigin()))
-      return 0.0;
+    // A curve is measured first, so a closed curve between coincident ends keeps its length; arcs
+    // never reach ComputeArcCenter with a zero-length chord.
     if (start.GetSegmentKind() == 2)
       return start.GetFlatCurve().Length();
+    if (Vector2.AreEqual(start.GetOrigin(), end.GetOrigin()))
+      return 0.0;
     if (start.GetSegmentKind() == 0)
       return Math.Sqrt(PlanarOps.SquaredDistance(start.GetOrigin(), end.GetOrigin()));
     ArcGeometry arc = ComputeArcCenter(start, end);

@@ -135,7 +135,7 @@ internal sealed class Contour : ICloneable
 	/// </summary>
 	public void VisitPairs(ref double length, Contour contour)
 	{
-		if (segments.Count < 2)
+		if (segments.Count == 0 || (segments.Count == 1 && (!GetClosed() || segments[0].GetKind() != 2)))
 			return;
 
 		uint current, previous;
@@ -210,7 +210,7 @@ internal sealed class Contour : ICloneable
 
 	internal void VisitPairs(Contour contour, Extents bounds)
 	{
-		if (segments.Count < 2)
+		if (segments.Count == 0 || (segments.Count == 1 && (!GetClosed() || segments[0].GetKind() != 2)))
 			return;
 
 		uint current, previous;
@@ -791,18 +791,17 @@ internal sealed class Contour : ICloneable
 			if (close)
 				contour.SetClosed(true);
 
-			// An open contour with no segments gives 0 - 1 in uint and wraps; the loop below has
-			// the same bound.
-			uint count = contour.IsClosed() ? contour.GetSegmentCount() : contour.GetSegmentCount() - 1u;
+			// An open contour has one box fewer than it has segments; an empty one has none.
+			uint count = (contour.IsClosed() || contour.GetSegmentCount() == 0u) ? contour.GetSegmentCount() : contour.GetSegmentCount() - 1u;
 			finders[i] = new IntersectionFinder(count);
 
-			for (uint j = 0u; j < contour.GetSegmentCount() - 1u; j++)
+			for (uint j = 0u; j + 1u < contour.GetSegmentCount(); j++)
 			{
 				Extents bounds = ArcFactory.GetBounds(contour.segments[(int)j], contour.segments[(int)j + 1]);
 				finders[i].AddBounds(bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY);
 			}
 
-			if (contour.IsClosed())
+			if (contour.IsClosed() && contour.GetSegmentCount() > 0u)
 			{
 				Extents bounds = ArcFactory.GetBounds(contour.GetLastSegment(), contour.segments[0]);
 				finders[i].AddBounds(bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY);
@@ -894,6 +893,7 @@ internal sealed class Contour : ICloneable
 		if (ByteBuffer2.AreEqual(contour.GetLastSegment().GetPoint(), segment.GetPoint(), tolerance))
 		{
 			contour.GetLastSegment().SetBulge(segment.GetBulge());
+			contour.GetLastSegment().SetCurve(segment.GetCurve());
 			contour.GetLastSegment().SetMarked(segment.IsMarked());
 			contour.GetLastSegment().SetStartData(segment.GetStartData());
 			contour.GetLastSegment().SetEndData(segment.GetEndData());
@@ -1071,7 +1071,7 @@ internal sealed class Contour : ICloneable
 
 	public static double ComputeLength(Contour contour)
 	{
-		if (contour.GetSegmentCount() < 2u)
+		if (contour.GetSegmentCount() == 0u || contour.GetSegmentCount() == 1u && (!contour.IsClosed() || contour[0].GetKind() != 2))
 			return 0d;
 
 		double length = 0d;
