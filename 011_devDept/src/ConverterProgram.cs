@@ -280,6 +280,11 @@ internal sealed class ConverterProgram
 			Log2.LogWriter6 = new System.IO.StreamWriter(basePath + StringResources.GetString(922878765), true);
 			ObjectFactory.nae(inputPath, font);
 			ObjectFactory.nbi(args[1], font);
+			Log2.LogWriter2.Close();
+			Log2.LogWriter3.Close();
+			Log2.LogWriter4.Close();
+			Log2.LogWriter5.Close();
+			Log2.LogWriter6.Close();
 			Console.WriteLine(StringResources.GetString(922878561));
 		}
 	}
