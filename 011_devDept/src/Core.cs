@@ -29,7 +29,7 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
     protected uint BitsPerSample;
     protected object SampleMask;
     protected static string SampleTypeName;
-    public SampleUnpacker(bool hasRange, uint stride, BufferAttribute buffer, long minValue, long signedOffset, double scaleFactor, double scaleBias, ulong limit, string sampleTypeName = "") : base(stride, buffer, SampleUnpacker<T0>.GetTypeSize(sampleTypeName), limit)
+    public SampleUnpacker(bool hasRange, uint stride, BufferAttribute buffer, long minValue, long signedOffset, double scaleFactor, double scaleBias, ulong limit, string sampleTypeName = "") : base(stride, buffer, (uint)(SampleUnpacker<T0>.SampleBits / 8ul), limit)
     {
         HasRange = hasRange;
         MinValue = minValue;
@@ -84,9 +84,9 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
         {
             count = Limit - Total;
         }
-        // One slot per packed word of T0. A trailing partial word, or a type name that GetTypeSize
-        // does not recognize, gives a size that does not match the bytes read below.
-        T0[] samples = new T0[data.Length / (long)SampleUnpacker<T0>.GetTypeSize(SampleUnpacker<T0>.SampleTypeName)];
+        // One slot per packed word of T0. A trailing partial word gives a size that does not
+        // match the bytes read below.
+        T0[] samples = new T0[data.Length / (long)(SampleUnpacker<T0>.SampleBits / 8ul)];
         int index = 0;
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream(data))
         using (System.IO.BinaryReader reader = new System.IO.BinaryReader(stream))
