@@ -254,7 +254,7 @@ internal sealed class CrossingResolver : OptimizationPass
 			splits = edge.Splits.ToArray();
 			for (index = splits.Length - 1; index > 0; index--)
 			{
-				if (splits[index].Item2 > probe.Item2)
+				if (splits[index].Item2 > probe.Item2 && splits[index - 1].Item2 < probe.Item2)
 				{
 					upper = splits[index].Item1;
 					lower = splits[index - 1].Item1;
