@@ -138,7 +138,7 @@ internal sealed class CurveGeometry
     // Both parts take the closed flag and anchors from the original segment.
     pair.SecondaryBuffer.SetClosed(segment.IsClosed());
     pair.SecondaryBuffer.SetStartAnchor(segment.GetStartAnchor());
-    pair.SecondaryBuffer.SetEndAnchor(segment.GetStartAnchor());
+    pair.SecondaryBuffer.SetEndAnchor(segment.GetEndAnchor());
     pair.PrimaryBuffer.SetClosed(segment.IsClosed());
     pair.PrimaryBuffer.SetStartAnchor(segment.GetStartAnchor());
     pair.PrimaryBuffer.SetEndAnchor(segment.GetEndAnchor());
@@ -601,7 +601,7 @@ internal sealed class CurveGeometry
     else if (found.Count > 1)
     {
       List<Point3D> points = new List<Point3D>();
-      // Points are collected with a tolerance equal to the shorter curve's length.
+      // Points are merged within a millionth of the shorter curve's length (AddUniquePoint scales it by 1e-6).
       double tolerance = Math.Min(first.Length(), second.Length());
       foreach (IntersectionResult intersection in found)
       {
