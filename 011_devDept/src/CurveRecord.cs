@@ -373,9 +373,9 @@ internal sealed partial class CurveRecord : Element2
                             CartesianPointData point = Element2.Find(pointIndex, elements) as CartesianPointData;
                             this.points.Add(point);
                         }
-                        // The record resolves only when every point slot has a matching weight;
-                        // otherwise it stays parsed and is tried again on a later pass.
-                        if (this.points.Count > 0 && this.weights.Count == this.points.Count)
+                        // The record resolves only when every point slot is found and has a matching
+                        // weight; otherwise it stays parsed and is tried again on a later pass.
+                        if (this.points.Count > 0 && this.weights.Count == this.points.Count && !this.points.Contains(null))
                         {
                             this.Visited = true;
                             this.Kind = ParseState2.Resolved;
