@@ -10,7 +10,7 @@ internal sealed class DimensionTag : InterpolationMath
 	{
 		SampleCount = sampleCount;
 		// DefaultSampleCount is static, so the last constructed instance sets it for all.
-		// Integrate sizes its endpoint buffers with it.
+		// BoundedWork and DimensionProvider read it; the instance methods use SampleCount.
 		DefaultSampleCount = SampleCount;
 	}
 
@@ -79,11 +79,11 @@ internal sealed class DimensionTag : InterpolationMath
 			double startWeight = weights[i];
 			double endWeight = weights[i + 1];
 			uint startOffset = points.ToOffset(startIndex);
-			double[] start = new double[DefaultSampleCount];
-			VectorKernels.CopyStrided(startOffset, (IDoubleVector)points, 0u, start, DefaultSampleCount);
+			double[] start = new double[SampleCount];
+			VectorKernels.CopyStrided(startOffset, (IDoubleVector)points, 0u, start, SampleCount);
 			uint endOffset = points.ToOffset(Convert.ToUInt32(endIndex));
-			double[] end = new double[DefaultSampleCount];
-			VectorKernels.CopyStrided(endOffset, (IDoubleVector)points, 0u, end, DefaultSampleCount);
+			double[] end = new double[SampleCount];
+			VectorKernels.CopyStrided(endOffset, (IDoubleVector)points, 0u, end, SampleCount);
 			double length = EvaluateWithBounds(start, end, startWeight, endWeight, false);
 			total += length;
 			cumulative.Add(total);
@@ -151,7 +151,7 @@ internal sealed class DimensionTag : InterpolationMath
 	public void IntegrateSamples(double[] start, double[] end, double startWeight, double endWeight, double length, bool even, uint minCount, uint maxCount, Geometry2 outPoints, BoundedWork outWeights)
 	{
 		uint multiple = Convert.ToUInt32(even ? 2 : 1);
-		double[] blended = new double[DefaultSampleCount];
+		double[] blended = new double[SampleCount];
 		outPoints.Clear();
 		outWeights.Clear();
 		// Same count rules as Integrate, but without the single-segment exit; one segment emits no
@@ -165,7 +165,7 @@ internal sealed class DimensionTag : InterpolationMath
 			segments++;
 		}
 		segments--;
-		if (!outPoints.TryReshapeFast(DefaultSampleCount, segments, 1u) || !outWeights.Reserve(segments, 1u))
+		if (!outPoints.TryReshapeFast(SampleCount, segments, 1u) || !outWeights.Reserve(segments, 1u))
 		{
 			return;
 		}
@@ -184,7 +184,7 @@ internal sealed class DimensionTag : InterpolationMath
 
 	public bool TryIntegrate(double[] start, double[] end, double startWeight, double endWeight, double fraction, double[] result, ref double weight)
 	{
-		double[] difference = new double[DefaultSampleCount];
+		double[] difference = new double[SampleCount];
 		VectorKernels.DiffAll(end, start, difference);
 		double factor = InterpolationMath.GrowthFactor(fraction, (double)new Sample(startWeight), (double)new Sample(endWeight));
 		weight = InterpolationMath.Lerp(factor, startWeight, endWeight);
