@@ -449,7 +449,7 @@ internal sealed partial class DwgReader
 		}
 		errors |= olm(context, file);
 		errors |= oln(context, file);
-		errors = olo(context, file);
+		errors |= olo(context, file);
 		if (file.CharMap.dje_zKP4WZT5TR7VHBP47Q6DDJ6EUE6BQ_ejd != 0)
 		{
 			errors |= olp(context, file);
@@ -467,7 +467,7 @@ internal sealed partial class DwgReader
 		}
 		errors |= oly(context, file);
 		errors |= ome(context, file);
-		return 0;
+		return errors;
 	}
 
 	public static int ReadFileHeader(WriteContext context, FontFile file, ObjectRecord message)
@@ -491,7 +491,7 @@ internal sealed partial class DwgReader
 		headerContext.vwg = 0L;
 		int result = RecordSerializer3.ReadRecord(headerContext, message, ref status);
 		file.dje_z7PFLP49NAUY65WWGYB9HC_ejd = status;
-		if (!TextUtilities.PrefixDiffers(new string(status.dje_zX38V2MBZMJWWV8Z_ejd), StringResources.GetString(922941683), 8))
+		if (TextUtilities.PrefixDiffers(new string(status.dje_zX38V2MBZMJWWV8Z_ejd), StringResources.GetString(922941683), 8))
 		{
 			return result | Convert.ToInt32(DwgErrorCode.DWG_ERR_INVALIDDWG);
 		}
