@@ -270,7 +270,13 @@ internal sealed class EdgeStitcher : OptimizationPass
 								break;
 						}
 						match.Current.Crossings.Insert(slot, vertical);
-						piece.Current.Crossings.Add(lastEntry);
+						slot = 0;
+						for (; slot < piece.Current.Crossings.Count; slot++)
+						{
+							if (piece.Current.Crossings[slot].Current.Start.Y > last.Start.Y)
+								break;
+						}
+						piece.Current.Crossings.Insert(slot, lastEntry);
 					}
 				}
 			}
