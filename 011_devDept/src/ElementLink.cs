@@ -39,7 +39,7 @@ internal sealed class ElementLink : Element2
                 int num1 = text.IndexOf('(');
                 while (num1 > -1)
                 {
-                    text = text.Remove(0, 1);
+                    text = text.Remove(num1, 1);
                     num1 = text.IndexOf('(');
                 }
                 int num2;
