@@ -65,6 +65,7 @@ internal sealed class EntryCodec {
             }
         }
         if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,reader)){
+            if(FlagSwitches.EnableFirstFlags)ServiceResolver.ReadSettings(reader,handleStream,entry.Settings,0);
             if(!FlagSwitches.EnableFirstFlags){
                 if(FeatureFlags.IsPassive()){
                     // In passive mode the checksum is read only while it differs from 256, so a
@@ -155,10 +156,11 @@ internal sealed class EntryCodec {
                 }
                 bool inRange=false;
                 // The range test prefers the section's sequence count when a section is given and
-                // falls back to the writer's length only when the section is null.
+                // falls back to the writer's length when the offset is not inside the section.
                 if(section is not null){
-                    if((int)entry.Timestamp<(long)(ulong)section.Sequence)inRange=true;
-                } else if ((writer is not null) && ((int)entry.Timestamp<writer.Length)) inRange=true;
+                    if((long)entry.Timestamp<(long)(ulong)section.Sequence)inRange=true;
+                }
+                if (!inRange && (writer is not null) && ((long)entry.Timestamp<writer.Length)) inRange=true;
                 // A negative or out-of-range offset skips the description text and sets status 64
                 // unless OptionFive is set, as on the read side.
                 if(((long)entry.Timestamp>=0L)&inRange)Emitter.EmitText(writer,entry.Description,(int)entry.Timestamp,StringResources.GetString(922928596),310);
