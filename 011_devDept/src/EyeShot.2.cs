@@ -407,7 +407,7 @@ internal sealed partial class ServiceResolver
             // 10.
             if (preR2007FileSize != 0 && (long)inptr.vwg + 24 > (long)preR2007FileSize)
             {
-                size = (ushort)((long)preR2007FileSize - (long)inptr.vwg);
+                size = (ushort)Math.Max(0L, (long)preR2007FileSize - (long)inptr.vwg);
             }
             PrimitiveReader.rmt(inptr, (uint)size);
             if (qro(FormatVersion.Release13, inptr))
