@@ -156,8 +156,8 @@ internal sealed class ContourBoolean {
 		}
 		for (int i = start; i < outer.Count; i++) {
 			for (int j = i + 1; j < outer.Count; j++) {
-				keep[j] &= !AllPointsOn(outer[i], outer[j]);
-				keep[i] &= !AllPointsOn(outer[j], outer[i]);
+				keep[j] &= !AllPointsOn(outer[j], outer[i]);
+				keep[i] &= !AllPointsOn(outer[i], outer[j]);
 			}
 		}
 		return keep;
