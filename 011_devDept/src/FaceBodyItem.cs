@@ -95,6 +95,7 @@ internal sealed class FaceBodyItem : Element2
 					}
 				}
 				ParentRef = Element2.Find(ParentId, elements);
+				Parent = ParentRef;
 				if (Children.Count > 0 && Parent != null)
 				{
 					Visited = true;
