@@ -210,10 +210,10 @@ internal sealed class FeatureFile
 		if (clView.HasKey(StringResources.GetString(922954775)))
 		{
 			GroupView cameraPos = new GroupView(clView.GetValue(StringResources.GetString(922954775)));
-			// BoundsTracker is created only in the Real branch. The Chunked branch writes into
-			// whatever ijm already holds.
+			// BoundsTracker is created in both the Chunked and the Real branch.
 			if (cameraPos.GetValue(StringResources.GetString(922954753)).GetHandle() == ValueKind.Chunked)
 			{
+				info.ijm = new BoundsTracker();
 				info.ijm.SetMinX(new MeasurementReader(cameraPos.GetValue(StringResources.GetString(922954753))).ThirdDouble());
 				info.ijm.SetMaxX(new MeasurementReader(cameraPos.GetValue(StringResources.GetString(922954738))).ThirdDouble());
 				info.ijm.SetMinY(new MeasurementReader(cameraPos.GetValue(StringResources.GetString(922954723))).ThirdDouble());
@@ -664,17 +664,25 @@ internal sealed class FeatureFile
 		double thirdHigh = 0.0;
 		// Each axis pair is written again from the per-property bounds, replacing whatever the
 		// transform block set for that pair. ReadBounds leaves both values untouched when the
-		// named property is missing. Because the locals start at 0.0, an absent property resets
-		// the pair to zero rather than keeping the transform values.
+		// named property is missing. A pair whose property is absent keeps the transform values.
 		ReadBounds(StringResources.GetString(922957406), clViewProperties, ref firstLow, ref firstHigh);
-		info.ijp.SetComponent1(firstLow);
-		info.ijp.SetComponent2(firstHigh);
+		if (clViewProperties.HasKey(StringResources.GetString(922957406)))
+		{
+			info.ijp.SetComponent1(firstLow);
+			info.ijp.SetComponent2(firstHigh);
+		}
 		ReadBounds(StringResources.GetString(922957391), clViewProperties, ref secondLow, ref secondHigh);
-		info.ijp.SetComponent3(secondLow);
-		info.ijp.SetComponent4(secondHigh);
+		if (clViewProperties.HasKey(StringResources.GetString(922957391)))
+		{
+			info.ijp.SetComponent3(secondLow);
+			info.ijp.SetComponent4(secondHigh);
+		}
 		ReadBounds(StringResources.GetString(922957374), clViewProperties, ref thirdLow, ref thirdHigh);
-		info.ijp.SetComponent5(thirdLow);
-		info.ijp.SetComponent6(thirdHigh);
+		if (clViewProperties.HasKey(StringResources.GetString(922957374)))
+		{
+			info.ijp.SetComponent5(thirdLow);
+			info.ijp.SetComponent6(thirdHigh);
+		}
 		// These three flags are read only when the source has the lookup key. CreateFeatureSet
 		// applies the same gate to the matching buffers.
 		if (source.TryLookup(StringResources.GetString(922954210)))
