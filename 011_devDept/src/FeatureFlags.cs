@@ -377,7 +377,7 @@ internal sealed class FeatureFlags
 			{
 				BlockEncoder.WriteObjectCore(writer, item.Code16, StringResources.GetString(922894110), 0);
 			}
-			WriteCharBuffer(writer, item.Note.ToCharArray(), 2, 0);
+			WriteCharBuffer(writer, item.Note.ToCharArray(), 32, 0);
 			BlockEncoder.WriteUInt16(writer, item.Shift, StringResources.GetString(922893993), 0);
 		}
 		else
