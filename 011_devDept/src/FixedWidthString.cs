@@ -298,9 +298,9 @@ internal sealed class FixedWidthString
 	/// <param name="pEnd">Last indice</param>
 	public void Clear(int pEnd) 
 	{ 
-		// Passes pEnd+1, so with Clear(int, int) treating its end as exclusive, positions 1 to
-		// pEnd+1 are blanked. Example: Clear(2) blanks the first 3 characters.
-		this.Clear(1, pEnd+1);
+		// Passes pEnd, so with Clear(int, int) treating its end as exclusive, positions 1 to
+		// pEnd are blanked. Example: Clear(2) blanks the first 2 characters.
+		this.Clear(1, pEnd);
 	}
 
 	/// <summary>
@@ -578,8 +578,8 @@ internal sealed class FixedWidthString
     /// <returns></returns>
     public override int GetHashCode()
     {
-        // Equal padded strings can return different hash codes here.
-        return base.GetHashCode();
+        // Trailing blanks are ignored, so padded-equal strings share a hash code.
+        return this.ToTrimmedString().GetHashCode();
     }
 
     /// <summary>
