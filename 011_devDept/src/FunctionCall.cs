@@ -175,9 +175,9 @@ internal sealed class FunctionCall : Element2
 	{
 		List<int> list = new List<int>();
 		_ = arguments.Count;
-		for (int i = 0; i < argumentIndices.Count; i++)
+		for (int i = 0; i < arguments.Count; i++)
 		{
-			Element2 element = Element2.Find(argumentIndices[i], null);
+			Element2 element = arguments[i];
 			if (element is SpectralSeries)
 			{
 				int item = (element as SpectralSeries).WriteEntry(exporter);
