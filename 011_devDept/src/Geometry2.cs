@@ -300,7 +300,7 @@ internal class Geometry2 : IDoubleVector
 			if (rowCount > oldRows)
 			{
 				position = GetStartIndex() + oldRows;
-				for (uint column = 0u; column < oldColumns; column++)
+				for (uint column = 0u; column < System.Math.Min(oldColumns, columnCount); column++)
 				{
 					VectorMath.FillRange(value, position, this, rowCount - oldRows);
 					position += stride;
@@ -448,7 +448,7 @@ internal class Geometry2 : IDoubleVector
 
 		public void SetValueAt(uint index, double value)
 		{
-			matrix.InsertAt(value, position + index);
+			matrix[position + index] = value;
 		}
 
 		/// <summary>
