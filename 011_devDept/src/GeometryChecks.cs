@@ -43,8 +43,8 @@ internal static class GeometryChecks
 				{
 					break;
 				}
-				// This checks the table position, not the stored value, against nodeCount.
-				result &= offset + col < nodeCount;
+				// This checks the stored value against nodeCount.
+				result &= geomInfo.GetValueAt(offset + col) < nodeCount;
 			}
 		}
 		return result;
@@ -71,7 +71,7 @@ internal static class GeometryChecks
 					}
 					break;
 				}
-				result &= offset + col < nodeCount;
+				result &= geomInfo.GetValueAt(offset + col) < nodeCount;
 			}
 		}
 		return result;
