@@ -158,7 +158,7 @@ internal sealed class GraphRefiner
 		}
 		// A zero budget makes every lower-level routine skip insertion, so the caller's budget is
 		// left at zero.
-		if (!insert)
+		if (!insert && !finalInsert)
 		{
 			nodeBudget = 0u;
 		}
@@ -249,7 +249,7 @@ internal sealed class GraphRefiner
 					{
 						// Nodes are projected into the selected elements only in the first round
 						// of a pass. The second round relaxes neighbours instead.
-						this.ProjectNodes(selected, nodeBudget, created, false);
+						this.ProjectNodesCharged(selected, ref nodeBudget, created, false);
 					}
 					if (insert && round == 1u)
 					{
@@ -263,7 +263,7 @@ internal sealed class GraphRefiner
 				{
 					this.Evaluator.SelectByThreshold(neighbourhood, this.nodeMask, selection, selected);
 					this.RemoveFixedNodes(selected);
-					this.ProjectNodes(selected, nodeBudget, created, false);
+					this.ProjectNodesCharged(selected, ref nodeBudget, created, false);
 				}
 				// Nodes created in this round are scored before they are marked as boundary below.
 				score = this.Scorer.MaxOverRange(created.GetBaseOffset(), created.GetEndOffset(), created, 1.0);
@@ -323,7 +323,7 @@ internal sealed class GraphRefiner
 			}
 			while (changed > 0u);
 			this.RemoveFixedNodes(selected);
-			this.ProjectNodes(selected, nodeBudget, inserted, true);
+			this.ProjectNodesCharged(selected, ref nodeBudget, inserted, true);
 			this.Scorer.MaxOverRange(inserted.GetBaseOffset(), inserted.GetEndOffset(), inserted, reference);
 		}
 		this.Profiler.Reset();
@@ -772,6 +772,10 @@ internal sealed class GraphRefiner
 		if (freeFirst)
 		{
 			this.Mesh.ComputeNeighborhood2(first, firstShell, ref firstValid, element);
+			if (!firstValid)
+			{
+				return false;
+			}
 			MeshHelpers.CollectBoundaryNodesInRange((PixelGrid)this.Mesh.GetAdjacency(), firstShell, firstRing.GetBaseOffset(), ref firstRing, first);
 			ArrayFiller.Sort(firstRing.GetBaseOffset(), firstRing.GetEndOffset(), firstRing);
 			firstRing.Resize(ArrayFiller.Unique(firstRing.GetBaseOffset(), firstRing.GetEndOffset(), firstRing) - firstRing.GetBaseOffset());
@@ -794,6 +798,10 @@ internal sealed class GraphRefiner
 		if (freeSecond)
 		{
 			this.Mesh.ComputeNeighborhood2(second, secondShell, ref secondValid, element);
+			if (!secondValid)
+			{
+				return false;
+			}
 			MeshHelpers.CollectBoundaryNodesInRange((PixelGrid)this.Mesh.GetAdjacency(), secondShell, secondRing.GetBaseOffset(), ref secondRing, second);
 			ArrayFiller.Sort(secondRing.GetBaseOffset(), secondRing.GetEndOffset(), secondRing);
 			secondRing.Resize(ArrayFiller.Unique(secondRing.GetBaseOffset(), secondRing.GetEndOffset(), secondRing) - secondRing.GetBaseOffset());
@@ -1160,6 +1168,17 @@ internal sealed class GraphRefiner
 		}
 		this.ProjectEdgeList(targets, ref budget, created);
 		this.RemoveFrozen(candidates);
+	}
+
+	private void ProjectNodesCharged(UIntVector candidates, ref uint budget, UIntVector created, bool force)
+	{
+		uint before = created.GetLength();
+		this.ProjectNodes(candidates, budget, created, force);
+		uint added = created.GetLength() - before;
+		if (budget != uint.MaxValue)
+		{
+			budget -= Math.Min(added, budget);
+		}
 	}
 
 	/// <summary>
