@@ -265,8 +265,8 @@ sealed class GreedySelector
                 cost = 0;
             }
 
-            // The search must strictly lower the cost, or the move is dropped.
-            accepted = step > 0.001 && cost < initialCost;
+            // A nonzero starting cost must be strictly lowered by the search, or the move is dropped.
+            accepted = step > 0.001 && (cost < initialCost || initialCost == 0);
         }
 
         if (accepted)
