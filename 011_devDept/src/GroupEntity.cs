@@ -83,6 +83,7 @@ internal sealed class GroupEntity : Element2
 		}
 		case ParseState2.Parsed:
 			Owner = Element2.Find(ownerId, entities) as ReferenceList2;
+			Members.Clear();
 			for (int i = 0; i < memberIds.Count; i++)
 			{
 				int key = memberIds[i];
