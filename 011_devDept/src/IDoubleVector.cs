@@ -253,7 +253,7 @@ internal class IDoubleVector
 	{
 		for (uint index = 0u; index < GetLength(); index++)
 		{
-			buffer.TryAppend(index, value);
+			buffer.TryAppend(offset + index, value);
 		}
 		return value;
 	}
