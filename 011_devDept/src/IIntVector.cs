@@ -79,7 +79,7 @@ internal sealed class IIntVector {
 
     public int Fill(int value) {
         for (uint index = 0; index < Size(); index++) {
-            storage.TryAppend(index, value);
+            storage.TryAppend(offset + index, value);
         }
         
         return value;

@@ -88,14 +88,11 @@ internal class UIntVector
 		return GetEndOffset();
 	}
 
-	/// <summary>
-	/// Writes from storage index 0, not from the offset.
-	/// </summary>
 	public uint Fill(uint value)
 	{
 		for (uint index = 0u; index < GetLength(); index++)
 		{
-			storage.TryAppend(index, value);
+			storage.TryAppend(offset + index, value);
 		}
 		return value;
 	}
