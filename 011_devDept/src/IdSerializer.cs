@@ -487,10 +487,10 @@ internal sealed class XmlModelReader
 			{
 				elementInfo.LowerBound = double.Parse(reader.GetAttribute(StringResources.GetString(922956371)), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 			}
-			// A bound still at 0 is widened to the float range in Exclusive mode and to the full
+			// An absent bound is widened to the float range in Exclusive mode and to the full
 			// double range otherwise. For example, Exclusive with no lower bound gives
 			// -3.4028235E+38.
-			if (elementInfo.LowerBound == 0)
+			else if (elementInfo.LowerBound == 0)
 			{
 				if (elementInfo.BoundMode == ClampMode.Exclusive)
 				{
@@ -505,7 +505,7 @@ internal sealed class XmlModelReader
 			{
 				elementInfo.UpperBound = double.Parse(reader.GetAttribute(StringResources.GetString(922956357)), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 			}
-			if (elementInfo.UpperBound == 0)
+			else if (elementInfo.UpperBound == 0)
 			{
 				if (elementInfo.BoundMode == ClampMode.Exclusive)
 				{
