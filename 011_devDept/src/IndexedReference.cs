@@ -53,8 +53,8 @@ internal sealed class IndexedReference : Element2
 				this.Visited = true;
 				this.Kind = ParseState2.Resolved;
 			}
-			// The secondary link is looked up with primaryId, not secondaryId.
-			this.SecondaryLink = (Element2.Find(this.primaryId, elements) as SecondaryTarget);
+			// The secondary link is looked up with secondaryId.
+			this.SecondaryLink = (Element2.Find(this.secondaryId, elements) as SecondaryTarget);
 			if (this.SecondaryLink != null)
 			{
 				this.Visited = true;
