@@ -83,7 +83,7 @@ internal sealed class DataSlice
 		{
 			if (index < ElementCount())
 			{
-				_ = storage.TryAppend(index, value);
+				_ = storage.TryAppend(offset + index, value);
 				index++;
 				continue;
 			}

@@ -93,7 +93,7 @@ internal sealed class ItemSequence
     {
         for (uint i = 0; i < this.GetSize(); i++)
         {
-            items.TryAppend(i, value);
+            items.TryAppend(offset + i, value);
         }
 
         return value;
