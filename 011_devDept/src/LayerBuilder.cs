@@ -245,9 +245,15 @@ internal sealed class LayerBuilder : TransformGroup
             {
                 return;
             }
-            if ((this.collected != null) && !this.collected.Contains(elem))
+            if (this.collected != null)
             {
-                this.collected.Add(elem);
+                lock (this.collected)
+                {
+                    if (!this.collected.Contains(elem))
+                    {
+                        this.collected.Add(elem);
+                    }
+                }
             }
             Edge2 nextRegion = new Edge2();
             // These sets are created on every call, so cached edge and vertex contacts are never
