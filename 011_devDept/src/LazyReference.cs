@@ -182,10 +182,10 @@ internal sealed class LazyReference : Element2
 		int counter = this.Targets.Count;
 
 		int i = 0;
-		for (i = 0; i < this.TargetIndices.Count; i++)
+		for (i = 0; i < counter; i++)
 		{
 
-			Element2 ifcobject = Element2.Find(TargetIndices[i], null);
+			Element2 ifcobject = this.Targets[i];
 
 			if (ifcobject is SpectralSeries)
 			{
