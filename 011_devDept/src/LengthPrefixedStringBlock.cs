@@ -4,7 +4,7 @@ using devDept.Geometry;
 
 internal sealed class LengthPrefixedStringBlock : BlockTransform
 {
-    protected Boolean readingLength;
+    protected Boolean readingLength = true;
     protected int lengthBytes = 1;
     protected int lengthBytesRead;
     protected byte[] lengthBuffer = new byte[8];
@@ -31,12 +31,12 @@ internal sealed class LengthPrefixedStringBlock : BlockTransform
                      bitsHandled < available_length && (this.lengthBytesRead == 0 || this.lengthBytesRead < this.lengthBytes);
                      bitsHandled++)
                 {
-                    int byte_off = 0;
+                    int byte_off = (int)bitsHandled;
 
                     if (this.lengthBytesRead == 0)
                     {
                         // see how many bytes to read for the string length
-                        if ((abits[ 0 ] & 0x01) != 0)
+                        if ((abits[ byte_off ] & 0x01) != 0)
                         {
                             // 2^56 will be enough for string length encoding
                             this.lengthBytes = 8;
@@ -93,7 +93,7 @@ internal sealed class LengthPrefixedStringBlock : BlockTransform
                     length = remaining;
                 }
 
-                this.currentString += Encoding.UTF8.GetString(abits, chars_off, (int)length);
+                this.currentString += Encoding.UTF8.GetString(abits, (int)bitsHandled, (int)length);
                 chars_off += (int)length;
                 bitsHandled += length;
                 this.bytesRead += length;
