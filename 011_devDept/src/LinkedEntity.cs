@@ -105,7 +105,7 @@ internal sealed class LinkedEntity : Element2
 					Owner = Element2.Find(OwnerId, idMap);
 					// An empty child list or a missing owner leaves the record Parsed, so a later
 					// pass can try again.
-					if (Children.Count > 0 && Owner != null)
+					if (Children.Count > 0 && !Children.Contains(null) && Owner != null)
 					{
 						Visited = true;
 						Kind = ParseState2.Resolved;
