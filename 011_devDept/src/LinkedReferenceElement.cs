@@ -51,7 +51,7 @@ internal sealed class LinkedReferenceElement : Element2
             case ParseState2.Parsed:
 
                 this.link = Element2.Find(this.objectId, instanceDock) as SingleLink;
-                if (this.link != null)
+                if (this.link != null && this.reference != null)
                 {
                     this.Visited = true;
                     this.Kind = ParseState2.Resolved;
