@@ -102,10 +102,7 @@ internal sealed partial class LookupTableBuilder {
         table.Add(source.Token019.GetId(), new TableEntry(source.Token019, Handler128));
         table.Add(source.Token198.GetId(), new TableEntry(source.Token198, Handler139));
         table.Add(source.Token025.GetId(), new TableEntry(source.Token025, Handler234));
-        // The key and the stored token are written separately on each line, so the entry found
-        // under an id is whatever token is passed to TableEntry. That token need not be the one
-        // whose GetId produced the key.
-        table.Add(source.Token043.GetId(), new TableEntry(source.Token081, Handler100));
+        table.Add(source.Token043.GetId(), new TableEntry(source.Token043, Handler100));
         table.Add(source.Token152.GetId(), new TableEntry(source.Token152, Handler133));
         table.Add(source.Token189.GetId(), new TableEntry(source.Token189, Handler232));
         table.Add(source.Token133.GetId(), new TableEntry(source.Token133, Handler017));
