@@ -333,7 +333,7 @@ internal static class MatrixAlgorithms
 			qrange.RemoveLast();
 			segment++;
 		}
-		while (segment < count - 1 && status > 0);
+		while (segment < count - 1 && status == 0);
 		qrange.Append(pars.Last());
 		// On any nonzero status, both the curve and qrange are rolled back to their sizes on
 		// entry.
