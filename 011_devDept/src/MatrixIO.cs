@@ -36,7 +36,7 @@ internal static class MatrixIO
 						num2 = Convert.ToInt32(array[0]);
 						if (array[1] == string.Empty)
 						{
-							num = 0;
+							num = 1;
 						}
 						// A header that also holds the closing marker ends reading at once.
 						if (text.Contains(StringResources.GetString(923228430)))
@@ -75,6 +75,10 @@ internal static class MatrixIO
 				}
 			}
 		}
+		foreach (double item in list)
+		{
+			x.Add(item);
+		}
 		if (list.Count != num * num2)
 		{
 			return -1;
@@ -105,7 +109,7 @@ internal static class MatrixIO
 						num2 = Convert.ToInt32(array[0]);
 						if (array[1] == string.Empty)
 						{
-							num = 0;
+							num = 1;
 						}
 						if (text.Contains(StringResources.GetString(923228430)))
 						{
@@ -135,6 +139,10 @@ internal static class MatrixIO
 					}
 				}
 			}
+		}
+		foreach (uint item in list)
+		{
+			v.Append(item);
 		}
 		if (list.Count != num * num2)
 		{
