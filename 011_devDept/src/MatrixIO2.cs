@@ -172,9 +172,11 @@ internal static class MatrixIO2
 		{
 			for (column = 0u; column < columns; column++)
 			{
-				// values is indexed without a count check, so a short list throws here instead of
-				// returning -1.
-				matrix.SetValue(column, row, values[index]);
+				// Cells beyond the values read are left as Reshape set them, and -1 is returned below.
+				if (index < values.Count)
+				{
+					matrix.SetValue(column, row, values[index]);
+				}
 				index++;
 			}
 		}
@@ -256,7 +258,10 @@ internal static class MatrixIO2
 		{
 			for (column = 0u; column < columns; column++)
 			{
-				grid.SetElement(column, row, values[index]);
+				if (index < values.Count)
+				{
+					grid.SetElement(column, row, values[index]);
+				}
 				index++;
 			}
 		}
