@@ -223,14 +223,14 @@ internal static class MatrixKernels
         if (alpha == 0.0 || right.IsEmpty())
             return;
 
-        // Products with at most 32 multiply steps take the full update. Larger ones update only
-        // the entries where row is at or below col.
+        // Products with at most 32 multiply steps take the full update. Larger ones take the
+        // same full update.
         if (left.RowCount() * left.ColumnCount() * right.ColumnCount() <= 32u)
         {
             AccumulateFull(alpha, left, right, result);
             return;
         }
-        AccumulateLower(alpha, left, right, result);
+        AccumulateFull(alpha, left, right, result);
     }
 
     public static void AccumulateScaled(Matrix2 left, Matrix2 right, Matrix2 result, uint options, int mode)
