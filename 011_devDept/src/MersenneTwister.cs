@@ -103,7 +103,7 @@ internal class MersenneTwister
 					// Each word comes from the one before it. The multiply wraps in uint because
 					// the code is unchecked by default, so it does not overflow; the added index i
 					// stops runs of identical words.
-					mt[i] = Convert.ToUInt32((1812433253 * (mtm[i-1] ^ (mtm[i-1] >> 30)))+i) & 0xffffffff;
+					mt[i] = Convert.ToUInt32((1812433253 * (mtm[i-1] ^ (mtm[i-1] >> 30)))+(uint)i) & 0xffffffff;
 				}
 
 			State = mt;
