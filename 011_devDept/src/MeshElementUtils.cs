@@ -116,7 +116,7 @@ internal static partial class MeshElementUtils
 
 		for (uint n = 0; flag && n < mySize; n++, s++)
 		{
-			flag = ((apt.GetValueAt(s) < 0) || ((uint)apt.GetValueAt(s) < maximum));
+			flag = ((apt.GetValueAt(s) == uint.MaxValue) || ((uint)apt.GetValueAt(s) < maximum));
 		}
 		return flag;
 	}
