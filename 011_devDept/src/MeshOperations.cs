@@ -356,7 +356,7 @@ internal static class MeshOperations {
                                 MeshHelpers.ApplyRangeLimits(index, position, tolerance, first, neighbours);
                                 for (x = 0; x < neighbours.GetLength(); x++) {
                                     second = neighbours.GetValueAt(x);
-                                    if (ArrayFiller.Find(rows, (int)rowStart, (int)rowEnd, second) != rowEnd) {
+                                    if (ArrayFiller.Find(rows, (int)rowStart, (int)rowEnd, second) == rowEnd) {
                                         distance = VectorKernels.DistSquaredAll(position, geometry.GetCursorAt(second));
                                         if (distance <= squaredTolerance)
                                             pairs.Add(new Tuple<double, uint, uint>(distance, first, second));
@@ -569,7 +569,7 @@ internal static class MeshOperations {
             return -199;
 
         for (f = 0; f < height; f++) {
-            VectorKernels.CopyVectorAll(grid.CreateCursor(), row);
+            VectorKernels.CopyStrided(grid.RowOffset(f), (UIntVector)grid, first, row, grid.GetWidth());
             ArrayFiller.Sort(first, last, row);
             duplicate = ArrayFiller.FindAdjacent(first, last, row);
 
@@ -580,8 +580,10 @@ internal static class MeshOperations {
                 keep = row.GetValueAt(duplicate) == uint.MaxValue && !rejectPadding;
 
             if (keep) {
-                kept++;
+                if (kept < f)
+                    VectorKernels.CopyStrided(grid.RowOffset(f), (UIntVector)grid, grid.RowOffset(kept), (UIntVector)grid, grid.GetWidth());
                 map.SetAt(f, kept);
+                kept++;
             }
         }
 
