@@ -396,6 +396,7 @@ internal sealed class MeshReconstructor {
         secondValue = new Sample();
         distance = 0d;
         for (index = 0u; index < edgeCount; index++) {
+            edge = new Segment2();
             element.ntv(index, edge);
             first = edge.NodeAt(0u);
             second = edge.NodeAt(1u);
