@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Mesh helpers: STL loading, point merging, element qualities, subentity counts, linkage checks
@@ -591,7 +592,7 @@ internal static class MeshUtilities
 			return -2;
 		}
 
-		line.ToLower();
+		line = line.ToLower();
 		if (!line.Contains(StringResources.GetString(923258999)))
 		{
 			return -2;
@@ -607,7 +608,7 @@ internal static class MeshUtilities
 				break;
 			}
 
-			line.ToLower();
+			line = line.ToLower();
 
 			if (line.Contains(StringResources.GetString(922883704)))
 			{
@@ -624,7 +625,7 @@ internal static class MeshUtilities
 					break;
 				}
 
-				line.ToLower();
+				line = line.ToLower();
 
 				if (line.Contains(StringResources.GetString(923258999)))
 				{
@@ -638,9 +639,9 @@ internal static class MeshUtilities
 			token = token.Where(s => !string.IsNullOrEmpty(s)).ToArray();
 			if(token.Count() > 0u)
 			{
-				Convert.ToDouble(token[2]);
-				Convert.ToDouble(token[3]);
-				Convert.ToDouble(token[4]);
+				Convert.ToDouble(token[2], CultureInfo.InvariantCulture);
+				Convert.ToDouble(token[3], CultureInfo.InvariantCulture);
+				Convert.ToDouble(token[4], CultureInfo.InvariantCulture);
 
 				foundData = 3;
 			}
@@ -661,7 +662,7 @@ internal static class MeshUtilities
 				break;
 			}
 
-			line.ToLower();
+			line = line.ToLower();
 
 			if (!line.Contains(StringResources.GetString(923186355)))
 			{
@@ -680,15 +681,15 @@ internal static class MeshUtilities
 					break;
 				}
 
-				line.ToLower();
+				line = line.ToLower();
 
 				token = line.Split(new char[] { '\r', ' ', '\t' });
 				token = token.Where(s => !string.IsNullOrEmpty(s)).ToArray();
 				if(token.Count() > 0u)
 				{
-					vertex[0] = Convert.ToDouble(token[1]);
-					vertex[1] = Convert.ToDouble(token[2]);
-					vertex[2] = Convert.ToDouble(token[3]);
+					vertex[0] = Convert.ToDouble(token[1], CultureInfo.InvariantCulture);
+					vertex[1] = Convert.ToDouble(token[2], CultureInfo.InvariantCulture);
+					vertex[2] = Convert.ToDouble(token[3], CultureInfo.InvariantCulture);
 					foundData = 3;
 				}
 				// Did we get a special record?
@@ -719,7 +720,7 @@ internal static class MeshUtilities
 				break;
 			}
 
-			line.ToLower();
+			line = line.ToLower();
 
 			if (!line.Contains(StringResources.GetString(923186324)))
 			{
@@ -736,7 +737,7 @@ internal static class MeshUtilities
 				break;
 			}
 
-			line.ToLower();
+			line = line.ToLower();
 
 			if (!line.Contains(StringResources.GetString(923186310)))
 			{
@@ -818,12 +819,12 @@ internal static class MeshUtilities
 
 		uint i;
 		int j, k;
-		for (j = 0; (result != 0) && (j < count); ++j)
+		for (j = 0; (result == 0) && (j < count); ++j)
 		{
 
-			for (i = 0; (result != 0) && (i < 3); i++)
+			for (i = 0; (result == 0) && (i < 3); i++)
 			{
-				if (ReadBinaryFloat(reader, ref value, swapBytes) == 0)
+				if (ReadBinaryFloat(reader, ref value, swapBytes) != 0)
 				{
 					normal[i] = value;
 				}
@@ -833,12 +834,12 @@ internal static class MeshUtilities
 				}
 			}
 
-			for (k = 0; (result != 0) && (k < 3); k++)
+			for (k = 0; (result == 0) && (k < 3); k++)
 			{
 
-				for (i = 0; (result != 0) && (i < 3); i++)
+				for (i = 0; (result == 0) && (i < 3); i++)
 				{
-					if (ReadBinaryFloat(reader, ref value, swapBytes) == 0)
+					if (ReadBinaryFloat(reader, ref value, swapBytes) != 0)
 					{
 						vertex[i] = value;
 					}
@@ -859,7 +860,7 @@ internal static class MeshUtilities
 				break;
 			}
 
-			if (reader.Read(binaryData, 2, 2) != 80)
+			if (reader.Read(binaryData, 2, 2) != 2)
 			{
 				result = -3;
 			}
@@ -903,7 +904,7 @@ internal static class MeshUtilities
 	{
 		byte[] binaryData = new byte[256];
 		// Length of the array 
-		if (br.Read(binaryData, 1, 4) != 1)
+		if (br.Read(binaryData, 0, 4) != 4)
 		{
 			return 0;
 		}
@@ -919,13 +920,14 @@ internal static class MeshUtilities
 			binaryData[2] = temp;
 		}
 
+		n = BitConverter.ToInt32(binaryData, 0);
 		return 1;
 	} //ReadBinaryInt
 
 	public static int ReadBinaryFloat(BinaryReader br, ref float f, Boolean swapBytes)
 	{
 		byte[] binaryData = new byte[256];
-		if (br.Read(binaryData, 1, 4) != 1)
+		if (br.Read(binaryData, 0, 4) != 4)
 		{
 			return 0;
 		}
@@ -941,6 +943,7 @@ internal static class MeshUtilities
 			binaryData[2] = temp;
 		}
 
+		f = BitConverter.ToSingle(binaryData, 0);
 		return 1;
 	} //ReadBinaryFloat
 
