@@ -180,6 +180,7 @@ internal sealed class ModelWriter : Element2
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 	}
 
@@ -286,16 +287,15 @@ internal sealed class ModelWriter : Element2
 	{
 		List<int> list = new List<int>();
 		this.WriteRootNode(ref rootId, exporter);
-		List<int> list2 = new List<int>();
 		foreach (FaceData node in this.Nodes)
 		{
+			List<int> list2 = new List<int>();
 			List<ModelWrapper> list3 = node.GetMarkers();
 			int num = 0;
 			foreach (ModelWrapper wrapper in list3)
 			{
 				wrapper.WriteElements(ref num, this.attributeIds, exporter);
-				// list2 is never cleared, so each node's list also holds the ids from every
-				// earlier node.
+				// list2 is created per node, so each node's list holds only its own ids.
 				list2.Add(num);
 			}
 			string value = string.Empty;
@@ -309,8 +309,8 @@ internal sealed class ModelWriter : Element2
 			streamWriter.WriteLine(value);
 			string value2 = string.Empty;
 			shellId = exporter.WriteEntity(StringResources.GetString(923145805), ref value2);
-			// Always refers to list[0], the first node's list entity, even for later nodes.
-			string s = string.Format(StringResources.GetString(923145776), list[0]);
+			// Refers to num2, this node's own list entity.
+			string s = string.Format(StringResources.GetString(923145776), num2);
 			value2 += s;
 			value2 += StringResources.GetString(923167892);
 			streamWriter.WriteLine(value2);
