@@ -218,7 +218,7 @@ internal sealed partial class NativeTypeResolver
 	{
 		if (!IsCheckEnabled())
 		{
-			if (target == null || layout == null || value != null)
+			if (target == null || layout == null || value == null)
 				return false;
 		}
 
@@ -232,7 +232,7 @@ internal sealed partial class NativeTypeResolver
 	{
 		if (!IsCheckEnabled())
 		{
-			if (target == null || layout == null || value != null)
+			if (target == null || layout == null || value == null)
 				return false;
 		}
 
