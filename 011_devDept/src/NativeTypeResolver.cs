@@ -306,7 +306,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -376,7 +376,7 @@ internal sealed partial class NativeTypeResolver
                             int index = 0;
                             {
                                 char[] chars = gzzArgument.ToCharArray();
-                                for (index = 0; chars[index] != 0; index++)
+                                for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                 {
                                 }
                             }
@@ -440,7 +440,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -513,7 +513,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -564,7 +564,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -619,7 +619,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -652,7 +652,7 @@ internal sealed partial class NativeTypeResolver
                 // and int branches need a non-negative value.
                 if (gzzFieldInfo.FieldType == typeof(short))
                 {
-                    short temp = (short)Convert.ToUInt64(gzzArgument);
+                    short temp = (short)Math.Min(Convert.ToUInt64(gzzArgument), (ulong)short.MaxValue);
 
                     if (temp < 0)
                         gzzFieldInfo.SetValue(gzzNativeInstance, temp);
@@ -733,7 +733,7 @@ internal sealed partial class NativeTypeResolver
                             int index = 0;
                             {
                                 char[] chars = gzzArgument.ToString().ToCharArray();
-                                for (index = 0; chars[index] != 0; index++)
+                                for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                 {
                                 }
                             }
@@ -800,7 +800,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -851,7 +851,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -906,7 +906,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -957,7 +957,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
@@ -1014,7 +1014,7 @@ internal sealed partial class NativeTypeResolver
                                 int index = 0;
                                 {
                                     char[] chars = gzzArgument.ToString().ToCharArray();
-                                    for (index = 0; chars[index] != 0; index++)
+                                    for (index = 0; index < chars.Length && chars[index] != 0; index++)
                                     {
                                     }
                                 }
