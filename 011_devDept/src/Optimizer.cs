@@ -175,8 +175,8 @@ internal sealed class Optimizer {
             }
             if (!found)
                 break;
-            // The largest folded ratio is the best matched edge, despite the variable's name.
-            System.Double worstShape = VectorMath.Max (ratios);
+            // The smallest folded ratio is the worst matched edge.
+            System.Double worstShape = VectorMath.Min (ratios);
             //checks element adequation
             System.Double elementQuality = -settings.Quality (points, samples, tetra);
             if (elementQuality < 1E-12) {
@@ -203,8 +203,8 @@ internal sealed class Optimizer {
                 quality = elementQuality;
             }
             if (found && maxChange > 1E-12) {
-                // The new point becomes the summed displacement alone, not the previous point plus
-                // it.
+                // newPoint still holds the new node's position from the loop above, and CopyWhole
+                // adds the summed displacement to it.
                 VectorKernels.CopyWhole (displacement, newPoint);
                 VectorKernels.CopyThree (0u, newPoint, points.ColumnOffset (newNode), points);
                 index = indices[(System.Int32)newNode];
