@@ -76,11 +76,15 @@ internal sealed class PairedLink : Element2
 				
 			case ParseState2.Parsed:
 				
-				// This state never moves to Linked, so every later Process call repeats the
-				// lookup; a failed cast leaves the field null.
+				// This state moves to Resolved once both lookups find the right types; a failed
+				// cast leaves the field null and the next pass tries again.
 				firstReference = Find(firstId, extractedInstances) as PlacementEntity;
 				secondReference = Find(secondId, extractedInstances) as Attribute2;
 				
+				if (firstReference == null || secondReference == null)
+					break;
+				Visited = true;
+				Kind = ParseState2.Resolved;
 				break;
 			case ParseState2.Resolved:
 				Visited = true;
