@@ -48,7 +48,7 @@ internal sealed class ParameterRange
         if (Math.Abs(MinX - MaxX) < 0.1)
             cachedCenterX = MinX;
         else
-            cachedCenterX = MinX + MaxX * 0.5;
+            cachedCenterX = (MinX + MaxX) * 0.5;
         return cachedCenterX.Value;
     }
 
@@ -59,7 +59,7 @@ internal sealed class ParameterRange
             if (Math.Abs(MinY - MaxY) < 0.1)
                 cachedCenterY = MinY;
             else
-                cachedCenterY = MinY + MaxY * 0.5;
+                cachedCenterY = (MinY + MaxY) * 0.5;
         }
         return cachedCenterY.Value;
     }
