@@ -164,7 +164,7 @@ internal sealed class PartialQuickSorter
             while (low < high);
             if (low > target)
                 this.SelectByX(first, low - 1, target);
-            if (high >= target - 1)
+            if (high >= target)
                 return;
             this.SelectByX(high + 1, last, target);
         }
@@ -216,7 +216,7 @@ internal sealed class PartialQuickSorter
             while (low < high);
             if (low > target)
                 this.SelectByY(first, low - 1, target);
-            if (high >= target - 1)
+            if (high >= target)
                 return;
             this.SelectByY(high + 1, last, target);
         }
