@@ -156,9 +156,9 @@ internal class PathNode : ArchiveNode
                 if (index == parts.Count - 1)
                     throw new Exception();
 
-                // Descent passes createMissing as false, so intermediates below an existing child
-                // are never created.
-                child.AttachChild(parts, index + 1, node, false);
+                // Descent passes createMissing on, so intermediates below an existing child are
+                // created when it is set.
+                child.AttachChild(parts, index + 1, node, createMissing);
                 return;
             }
         }
