@@ -380,7 +380,7 @@ internal sealed class PathSearch
 					else if (elementType.GetType() == typeof(TetraElement))
 						TetraElement.NodeIndicesFromNodeIndices(side, elementOffset, (UIntVector)elements, 0u, nodes);
 
-					ok = boundary.MatchesMask(nodes, 1u);
+					ok = ok && boundary.MatchesMask(nodes, 1u);
 				}
 			}
 
@@ -425,7 +425,7 @@ internal sealed class PathSearch
 						else if (elementType.GetType() == typeof(TetraElement))
 							TetraElement.NodeIndicesFromNodeIndices(side, elementOffset, (UIntVector)elements, 0u, nodes);
 
-						ok = boundary.MatchesMask(nodes, 1u);
+						ok = ok && boundary.MatchesMask(nodes, 1u);
 					}
 				}
 			}
@@ -493,7 +493,7 @@ internal sealed class PathSearch
 		end = sources.GetEndOffset();
 		for (i = sources.GetBaseOffset(); i != end; i++)
 		{
-			uint source = sources.GetValueAt(i);
+			uint source = sources[i];
 			VectorKernels.CopyVectorAll(geometry.GetCursorAt(source), point);
 			found.Clear();
 			MeshHelpers.ApplyRangeLimits(index, point, radius, source, found);
