@@ -13,6 +13,7 @@ internal sealed class Pipeline
     private LevelEstimator levelEstimator;
     private bool firstCall;
     private bool irregular;
+    private bool cachedRounds;
     private int radix;
     private int maxExponent;
     private int minExponent;
@@ -70,13 +71,14 @@ internal sealed class Pipeline
         two = 0.0;
         zero = 0.0;
         ieeeRounding = false;
-        rounds = false;
+        rounds = cachedRounds;
         if (firstCall)
         {
             zero = 0.0;
             one = 1.0;
             two = 2.0;
             machineParameters.Compute(ref radix, ref digits, ref rounds, ref ieeeRounding);
+            cachedRounds = rounds;
             temp = radix;
             // The first guess at epsilon is radix^-digits, for example 2^-53 for radix 2 and 53
             // digits.
