@@ -351,7 +351,7 @@ internal class PixelGrid : UIntVector
 		{
 			return true;
 		}
-		if (Resize(columns, rows))
+		if (Resize(Math.Max(columns, oldWidth), Math.Max(rows, oldHeight)))
 		{
 			return Resize(oldWidth, oldHeight);
 		}
@@ -419,7 +419,7 @@ internal class PixelGrid : UIntVector
 			if (columns > oldWidth)
 			{
 				uint start = GetBaseOffset() + oldWidth;
-				for (uint r = 0u; r < oldHeight; r++)
+				for (uint r = 0u; r < Math.Min(oldHeight, rows); r++)
 				{
 					VectorMath.FillRange(fill, start, (UIntVector)this, columns - oldWidth);
 					start += pitch;
