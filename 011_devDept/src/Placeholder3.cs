@@ -478,7 +478,7 @@ internal sealed partial class Placeholder3 {
       // stay after that read and before any later read from context. Any other value leaves the
       // handle field as it was.
       if ((int) file.VerticalData.dje_z3Z76TA7Q96TMVXDDDERSX_ejd == 3)
-        ServiceResolver.qsm(context, 5, file, owner, ref file.VerticalData.dje_z8PC2ML3ZGTF3682_ejd, 0);
+        ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_z8PC2ML3ZGTF3682_ejd, 0);
       // Read inline with code 2. The string-area block at the end reads the same two fields with
       // 1.
       if (ServiceResolver.IsBefore(FormatVersion.Release2007, context)) {
