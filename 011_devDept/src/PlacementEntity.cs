@@ -29,7 +29,7 @@ internal sealed class PlacementEntity : Element2
 
 	/// <summary>
 	/// Builds a placement directly from arrays. Passing refDirection as null leaves RefDirection
-	/// unset, and WriteEntity then writes it as a zero vector.
+	/// unset, and WriteEntity then writes a default direction that is not parallel to the axis.
 	/// </summary>
 	internal PlacementEntity(double[] location, double[] axis, double[] refDirection)
 	{
@@ -113,15 +113,15 @@ internal sealed class PlacementEntity : Element2
 			Location = Element2.Find(locationId, entities) as CartesianPointData;
 			Axis = Element2.Find(axisId, entities) as Vector3Record;
 			RefDirection = Element2.Find(refDirectionId, entities) as Vector3Record;
-			// A missing axis or reference direction is replaced with a zero vector. Resolution
+			// A missing axis or reference direction is replaced with the default direction. Resolution
 			// therefore waits only on Location being found.
 			if (Axis == null)
 			{
-				Axis = new Vector3Record(new double[3]);
+				Axis = new Vector3Record(new double[3] { 0.0, 0.0, 1.0 });
 			}
 			if (RefDirection == null)
 			{
-				RefDirection = new Vector3Record(new double[3]);
+				RefDirection = new Vector3Record(DefaultRefDirection(Axis.components));
 			}
 			if (Location != null && Axis != null && RefDirection != null)
 			{
@@ -137,7 +137,7 @@ internal sealed class PlacementEntity : Element2
 
 	/// <summary>
 	/// The point and both directions are written first, so their ids exist before this line refers
-	/// to them. A null RefDirection is written as (0,0,0).
+	/// to them. A null RefDirection is written as a default direction not parallel to the axis.
 	/// </summary>
 	internal int WriteEntity(StepExporter exporter)
 	{
@@ -147,7 +147,7 @@ internal sealed class PlacementEntity : Element2
 		int axisRef = 0;
 		WriteDirection(axis, ref axisRef, exporter);
 		int refDirectionRef = 0;
-		double[] refDirection = new double[3];
+		double[] refDirection = DefaultRefDirection(axis);
 		if (RefDirection != null)
 		{
 			refDirection = RefDirection.components;
@@ -169,6 +169,15 @@ internal sealed class PlacementEntity : Element2
 		line += StringResources.GetString(923167892);
 		exporter.GetWriter().WriteLine(line);
 		return id;
+	}
+
+	private static double[] DefaultRefDirection(double[] axis)
+	{
+		if (axis[1] == 0.0 && axis[2] == 0.0)
+		{
+			return new double[3] { 0.0, 1.0, 0.0 };
+		}
+		return new double[3] { 1.0, 0.0, 0.0 };
 	}
 
 	private void WriteDirection(double[] values, ref int id, StepExporter exporter)
