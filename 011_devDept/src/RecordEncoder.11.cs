@@ -47,7 +47,7 @@ internal sealed partial class RecordEncoder {
             }
             _ = FeatureFlags.ugb;
             _ = FeatureFlags.uga;
-            // Trigger picks how the three scale components are stored. With 0, the first is 1.0
+            // Trigger picks how the three scale components are stored. With 0, the first is read
             // and the other two are read as bit doubles defaulting to it. With 1, the first is 1.0
             // and the other two are read defaulting to 1.0. With 2, one value is read and copied
             // to all three. With 3, all three are 1.0.
@@ -84,7 +84,8 @@ internal sealed partial class RecordEncoder {
                         ServiceResolver.ReadBitDouble(ref table.dje_zUABT8SZK_ejd.dje_zB2MTLCU2_ejd, 1.0, chFile, 43);
                     }
                 } else {
-                    table.dje_zUABT8SZK_ejd.dje_zWEW6Y5WA_ejd = 1.0;
+                    ServiceResolver.ReadBoundedDouble(app, chFile, ref table.dje_zUABT8SZK_ejd.dje_zWEW6Y5WA_ejd,
+                        41);
                     ServiceResolver.ReadBitDouble(ref table.dje_zUABT8SZK_ejd.dje_zUAQ3FUNS_ejd,
                         table.dje_zUABT8SZK_ejd.dje_zWEW6Y5WA_ejd, chFile, 42);
                     ServiceResolver.ReadBitDouble(ref table.dje_zUABT8SZK_ejd.dje_zB2MTLCU2_ejd,
