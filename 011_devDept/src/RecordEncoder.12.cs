@@ -353,7 +353,6 @@ internal sealed partial class RecordEncoder
 				{
 					layout.Symbol = '\u0001';
 					ServiceResolver.ReadCharFlag(context, ref layout.Symbol, 0);
-					ServiceResolver.ReadBoundedDouble(record, context, ref layout.ScaleFactors.X, 41);
 					ServiceResolver.ReadBitDouble(ref layout.ScaleFactors.Y, layout.ScaleFactors.X, context, 42);
 					ServiceResolver.ReadBitDouble(ref layout.ScaleFactors.Z, layout.ScaleFactors.X, context, 43);
 				}
