@@ -401,7 +401,6 @@ internal sealed partial class RecordEncoder
                         ServiceResolver.qsm(docOutput, 5, dep, version, ref tblHeader.Clips[i].rkn, 0);
                         ServiceResolver.ReadRangedDouble(ref tblHeader.Clips[i].rkq, 46, dwgReader);
                         ServiceResolver.ReadRangedDouble(ref tblHeader.Clips[i].rkr, 50, dwgReader);
-                        tblHeader.Clips[i].rkr = PrimitiveReader.rma(dwgReader);
                         ServiceResolver.ReadBoundedDouble(version, dwgReader, ref tblHeader.Clips[i].rko, 0);
                         ServiceResolver.ReadBoundedDouble(version, dwgReader, ref tblHeader.Clips[i].rkp, 0);
                         // Bit 1 (value 2) of rks marks a clip that also carries a text value in
@@ -458,12 +457,13 @@ internal sealed partial class RecordEncoder
                 ServiceResolver.ReadStringFallback(dwgReader, version, 256u, ref tblHeader.Description, 0);
                 if (FeatureFlags.ufx)
                 {
+                    int num = 0;
                     for (uint i = 0u; i < tblHeader.Format; i++)
                     {
                         if ((tblHeader.Clips[i].rks & 2) != 0)
                         {
-                            int num = 0;
-                            tblHeader.Clips[i].rkt = tblHeader.Description[num].ToString();
+                            int end = tblHeader.Description.IndexOf('\0', num);
+                            tblHeader.Clips[i].rkt = (end < 0) ? tblHeader.Description.Substring(num) : tblHeader.Description.Substring(num, end - num);
                             num += tblHeader.Clips[i].rkt.Length + 1;
                         }
                     }
@@ -475,12 +475,13 @@ internal sealed partial class RecordEncoder
             Emitter.mps(dwgReader, tblHeader.Description, 512, StringResources.GetString(922937965), 0);
             if (FeatureFlags.ufx)
             {
+                int num = 0;
                 for (uint i = 0u; i < tblHeader.Format; i++)
                 {
                     if ((tblHeader.Clips[i].rks & 2) != 0)
                     {
-                        int num = 0;
-                        tblHeader.Clips[i].rkt = tblHeader.Description[num].ToString();
+                        int end = tblHeader.Description.IndexOf('\0', num);
+                        tblHeader.Clips[i].rkt = (end < 0) ? tblHeader.Description.Substring(num) : tblHeader.Description.Substring(num, end - num);
                         num += tblHeader.Clips[i].rkt.Length + 1;
                         num += PrimitiveReader.rmy(System.Convert.ToString(tblHeader.Clips[i].rkt));
                     }
