@@ -67,7 +67,7 @@ internal sealed partial class RecordEncoder
             if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
             {
                 Emitter.WriteLegacyReal(context, StringResources.GetString(922935640), state.PosX, 40);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935625), state.PosX, 41);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935625), state.PosZ, 41);
                 Emitter.WritePoint2D(context, state.Hitbox, StringResources.GetString(922935606), 12);
                 Emitter.WriteLegacyPoint3D(context, state.Forward, StringResources.GetString(922935592), 17);
                 Emitter.WriteLegacyPoint3D(context, state.Up, StringResources.GetString(922935574), 16);
