@@ -367,12 +367,11 @@ internal sealed partial class RecordEncoder {
                 Emitter.mog(StringResources.GetString(922916246),
                     metrics.Pad,
                     context, 176);
-                // Extra goes out under code 77 here, although the earlier block gave it 76. That
-                // leaves Extra and Budget below both tagged 77, so a reader that keys on the code
-                // cannot tell them apart.
+                // Extra goes out under code 76 here, as in the earlier block, which keeps it apart
+                // from Budget below, tagged 77.
                 Emitter.moh(StringResources.GetString(922917045), metrics.Extra,
                     context,
-                    77);
+                    76);
                 Emitter.mog(StringResources.GetString(922916223),
                     metrics.Cost,
                     context, 176);
