@@ -299,9 +299,9 @@ internal sealed partial class RecordEncoder
         Emitter.BeginEntity(c, b, a, e, f, g);
         Segment3 h = b.Entries.Key.Slots.Upsilon;
         Emitter.WriteSubclass(StringResources.GetString(922913415), c);
-        // Releases up to R13 store 3D or 2D points depending on geometry flag 4. Extrusion and
+        // Releases before R13 store 3D or 2D points depending on geometry flag 4. Extrusion and
         // thickness are written here only when mask bits 1 and 2 are set.
-        if (ServiceResolver.IsAtMost(FormatVersion.Release13, c))
+        if (!ServiceResolver.IsAtLeast(FormatVersion.Release13, c))
         {
             if (FeatureFlags.GetFlags(b.Entries.Key, 4) != 0)
             {
@@ -379,7 +379,7 @@ internal sealed partial class RecordEncoder
             }
         }
         // From R13 on, thickness and extrusion always follow the points, using their own writers.
-        // At exactly R13 they can therefore appear after the conditional pair written above.
+        // The conditional pair above runs only before R13, so they are not written twice.
         if (ServiceResolver.IsAtLeast(FormatVersion.Release13, c))
         {
             Emitter.WriteThickness(StringResources.GetString(922939257), h.Length, c, 39);
