@@ -25,7 +25,7 @@ internal sealed partial class RecordEncoder {
                 Emitter.WriteLegacyInt16(StringResources.GetString(922913134), keyframe.Index, context, 75);
             }
             if (FeatureFlags.TestBit(record.Entries.Key, 8) != 0) {
-                Emitter.WriteLegacyDouble(context, StringResources.GetString(922913117), keyframe.Value, 40);
+                Emitter.WriteLegacyDouble(context, StringResources.GetString(922913117), keyframe.Value, 41);
             }
         }
         // The newer layout writes Flags and Index unconditionally, while Time, Value, Thickness
