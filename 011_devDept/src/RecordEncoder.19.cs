@@ -21,10 +21,10 @@ internal sealed partial class RecordEncoder {
         // Separator bit.
         if (FeatureFlags.SyncFlagBits) {
             char statusFlags = entry.PrimaryFont.StatusFlags;
-            // When bit 0 of Separator is set, bit 7 (128) of StatusFlags is set; otherwise the
-            // mask 191 clears bit 6 (64) and leaves bit 7 as it was. Example: flags 0xC0 with
-            // Separator 0 gives 0x80, not 0x40.
-            statusFlags = (char)((entry.Separator & 1) != 0 ? (ushort)(statusFlags | 128) : (ushort)(statusFlags & 191));
+            // When bit 0 of Separator is set, bit 7 (128) of StatusFlags is set; otherwise bit 7
+            // is cleared and the other bits are left as they were. Example: flags 0xC0 with
+            // Separator 0 gives 0x40.
+            statusFlags = (char)((entry.Separator & 1) != 0 ? (ushort)(statusFlags | 128) : (ushort)(statusFlags & ~128));
             entry.PrimaryFont.StatusFlags = statusFlags;
         }
         if (FeatureFlags.WriteExtendedData) {
