@@ -313,7 +313,7 @@ internal sealed partial class RecordEncoder
 					Emitter.WriteByte(StringResources.GetString(922913378), face.Shortcut, context, 0);
 				}
 				// Under extended data, the first corner goes out without its Z value. The reading
-				// branch below sets Z from Shortcut: 0 when Shortcut is non-zero, 30 otherwise.
+				// branch below sets Z from Shortcut: 0 when Shortcut is non-zero, read under code 30 otherwise.
 				Emitter.WriteFlatPoint(context, face.Anchor, StringResources.GetString(922924190), 10);
 			}
 			if (FeatureFlags.IsReading)
@@ -327,7 +327,7 @@ internal sealed partial class RecordEncoder
 				}
 				else
 				{
-					face.Anchor.Z = 30d;
+					ServiceResolver.ReadBoundedDouble(record, context, ref face.Anchor.Z, 30);
 				}
 			}
 			// The remaining corners are written relative to the first, so the first corner must be
