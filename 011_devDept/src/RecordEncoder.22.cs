@@ -420,7 +420,7 @@ internal sealed partial class RecordEncoder
             if (FeatureFlags.IsExtendedFormat())
             {
                 BlockEncoder.WriteDoubleAlt(context, light.Green, StringResources.GetString(922894092), 41);
-                BlockEncoder.WriteTriple(context, light.Direction, 41);
+                BlockEncoder.WriteTriple(context, light.Direction, 11);
             }
             BlockEncoder.WriteTriple(context, light.Position, 12);
             BlockEncoder.WriteTriple(context, light.Direction, 0);
@@ -463,7 +463,7 @@ internal sealed partial class RecordEncoder
                 BlockEncoder.WriteTriple(context, light.Right, 111);
                 BlockEncoder.WriteTriple(context, light.Forward, 112);
                 BlockEncoder.WriteDoubleAlt(context, light.Cookie, StringResources.GetString(922894092), 146);
-                BlockEncoder.WriteUInt16Alt(context, light.Priority, StringResources.GetString(922894110), 71);
+                BlockEncoder.WriteUInt16Alt(context, light.Priority, StringResources.GetString(922894110), 79);
                 BlockEncoder.WriteRecordForward(handleContext, light.Tangent, StringResources.GetString(922936269), 5, 346);
                 BlockEncoder.WriteRecordForward(handleContext, light.Bitangent, StringResources.GetString(922936254), 5, 345);
             }
