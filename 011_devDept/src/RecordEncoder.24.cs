@@ -202,7 +202,6 @@ internal sealed partial class RecordEncoder {
                 } else if (layout.Factors.X == 1d) {
                     layout.Symbol = System.Convert.ToChar(1);
                     Emitter.WriteBitPair(StringResources.GetString(922926873), layout.Symbol, context, 0);
-                    Emitter.WriteBitDouble(context, StringResources.GetString(922919253), layout.Factors.X, 41);
                     Emitter.WriteDoubleWithDefault(context, StringResources.GetString(922919281), layout.Factors.Y, 42);
                     Emitter.WriteDoubleWithDefault(context, StringResources.GetString(922919267), layout.Factors.Z, 43);
                 } else {
