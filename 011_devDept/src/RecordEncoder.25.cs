@@ -152,6 +152,10 @@ internal sealed partial class RecordEncoder
         {
             BlockEncoder.WriteUInt32Alt(context, range.Common.Count, StringResources.GetString(922894101), 0);
         }
+        else
+        {
+            BlockEncoder.WriteByFormatForward(context, range.Common.Count - 1, StringResources.GetString(922893828), 70);
+        }
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         // The item array is written after the diagnostics, using the same Count that was emitted
         // before them, so the header and the payload agree.
