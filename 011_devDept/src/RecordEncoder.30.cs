@@ -315,9 +315,8 @@ internal sealed partial class RecordEncoder
 		}
 		if ( CodeTables.IsAtOrAbove(FormatVersion.Release2004, bufferIn) )
 		{
-			// From Release2004 the child handles go into dataPackage, not the main buffer, while
-			// the owner handle still goes into bufferIn.
-			BlockEncoder.WriteRecordArrayForward(dataPackage, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 341);
+			// From Release2004 the child handles and the owner handle both go into bufferIn.
+			BlockEncoder.WriteRecordArrayForward(bufferIn, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 341);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Owner, StringResources.GetString(922923072), 5, 340);
 		}
 		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
