@@ -114,7 +114,6 @@ internal sealed partial class RecordEncoder
                 {
                     entry.Symbol = Convert.ToChar(1);
                     BlockEncoder.LogCharacter(context, entry.Symbol, StringResources.GetString(922928128), 0);
-                    BlockEncoder.WriteDouble(context, entry.Factors.X, StringResources.GetString(922927708), 41);
                     BlockEncoder.DumpDoubleResult(context, entry.Factors.Y, entry.Factors.X,
                         42);
                     BlockEncoder.DumpDoubleResult(context, entry.Factors.Z, entry.Factors.X,
