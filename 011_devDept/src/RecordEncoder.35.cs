@@ -227,19 +227,19 @@ internal sealed partial class RecordEncoder
                         if (b.Envelope.Tables.Groups[ic].ExtraMaterialCount > 0)
                         {
                             Emitter.BeginList(StringResources.GetString(922965361), b.Envelope.Tables.Groups[ic].ExtraMaterialCount, a);
-                            // Unlike the other lists, each extra material is written without
-                            // BeginEntry. EndEntry is still called for each one, so the begin and
-                            // end calls are not paired here.
+                            // Like the other lists, each extra material is written between
+                            // BeginEntry and EndEntry.
                             for (int l = 0; l < b.Envelope.Tables.Groups[ic].ExtraMaterialCount; l++)
                             {
+                                Emitter.BeginEntry(a);
                                 Emitter.WriteText(a, StringResources.GetString(923145239), b.Envelope.Tables.Groups[ic].ExtraMaterials[l].Name);
 
                                 result = ValidateInstruction(a, b.Envelope.Tables.Groups[ic].ExtraMaterials[l].Instruction);
-                                // This early exit closes two levels, not three as in the material
-                                // and step loops. The extra material list has no BeginEntry of its
-                                // own, so the entries open here are the range and the group.
+                                // This early exit closes three levels, as in the material and
+                                // step loops: the extra material, the range and the group.
                                 if ((result & 8) != 0)
                                 {
+                                    Emitter.CloseEntry(a);
                                     Emitter.CloseEntry(a);
                                     Emitter.CloseEntry(a);
                                     return result;
