@@ -258,8 +258,10 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WriteStringTo(context, Header.Album, context3, 4);
 			BlockEncoder.WriteStringTo(context, Header.Genre, context3, 6);
 		}
-		// Track is only checked at this point. It is written later, and only in extended mode.
+		// Track is checked and written at this point, where the reader takes it; in extended mode
+		// it is written again later, like Priority, Loop and Channels.
 		FeatureFlags.CheckCount(context, Header.Track, StringResources.GetString(922894110), 0);
+		BlockEncoder.WriteUInt16Alt(context, Header.Track, StringResources.GetString(922894110), 0);
 		BlockEncoder.WriteDoubleAlt(context, Header.Volume, StringResources.GetString(922894092), 40);
 		BlockEncoder.WriteDoubleAlt(context, Header.Pitch, StringResources.GetString(922894092), 41);
 		BlockEncoder.WriteDoubleAlt(context, Header.Pan, StringResources.GetString(922894092), 42);
