@@ -259,9 +259,12 @@ internal sealed partial class RecordEncoder
             }
             if (FeatureFlags.IsAtLeast(FormatVersion.Release2010, context))
             {
-                // Indices are written with no null check, so Indices must be set when the target
-                // is Release2010 or later.
-                BlockEncoder.WriteObjectArray(context, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<object>(curve.Indices)), StringResources.GetString(922894101), (int)curve.Order, 91);
+                // Indices are written only when the array exists and the target is Release2010
+                // or later.
+                if (curve.Indices != null)
+                {
+                    BlockEncoder.WriteObjectArray(context, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<object>(curve.Indices)), StringResources.GetString(922894101), (int)curve.Order, 91);
+                }
             }
             // Total must not exceed the length of Stops. Each stop writes its start and end width
             // under codes 40 and 41.
