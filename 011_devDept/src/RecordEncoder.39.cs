@@ -40,14 +40,13 @@ internal sealed partial class RecordEncoder {
             if ( !FeatureFlags.IsReading ) {
                BlockEncoder.WriteDoubleAlt ( context, item.Rotation, StringResources.GetString( 922894092 ), 40 );
                // A negative Rotation is flipped to positive and copied into Skew, and no value is
-               // written under code 41. Otherwise code 41 gets Rotation, not Skew, so only one
-               // stored value reaches the output either way.
+               // written under code 41. Otherwise code 41 gets Skew.
                if ( item.Rotation < 0d ) {
                   item.Rotation = -item.Rotation;
                   item.Skew = item.Rotation;
                }
                else {
-                  BlockEncoder.WriteDoubleAlt ( context, item.Rotation, StringResources.GetString( 922894092 ), 41 );
+                  BlockEncoder.WriteDoubleAlt ( context, item.Skew, StringResources.GetString( 922894092 ), 41 );
                }
             }
             if ( !FeatureFlags.IsExchangeFormat() ) {
@@ -220,9 +219,9 @@ internal sealed partial class RecordEncoder {
         if ( FeatureFlags.IsReading ) {
             code = entry.PrimaryFont.Code;
             // On read, bit 0 of Separator sets bit 128 (0x80) of the font code; when bit 0 is
-            // clear, the code is masked with 191 (0xBF), which clears 0x40 and 0x80. Example: code
-            // 0xC5 with an even Separator becomes 0x85.
-            code = (char)( ( entry.Separator & 1 ) != 0 ? code | 128 : code & 191 );
+            // clear, the code is masked with 127 (0x7F), which clears 0x80. Example: code
+            // 0xC5 with an even Separator becomes 0x45.
+            code = (char)( ( entry.Separator & 1 ) != 0 ? code | 128 : code & 127 );
             entry.PrimaryFont.Code = code;
         }
         BlockEncoder.ReportIfDiagnostic( context, start, active, obj, file, error );

@@ -340,7 +340,7 @@ internal sealed partial class RecordEncoder {
         if (FeatureFlags.IsDecoding)
         {
             char code = obj.PrimaryFont.Code;
-            code = (((obj.Separator & 1) == 0) ? ((char)(code & 0xBFu)) : ((char)(code | 0x80u)));
+            code = (((obj.Separator & 1) == 0) ? ((char)(code & 0x7Fu)) : ((char)(code | 0x80u)));
             obj.PrimaryFont.Code = code;
         }
         _ = FeatureFlags.IsJsonMode;
