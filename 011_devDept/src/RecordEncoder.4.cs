@@ -103,8 +103,11 @@ internal sealed partial class RecordEncoder {
 	/// codes, 2 writes a mode-dependent tail, and any other value writes nothing after Frames.
 	/// </summary>
 	public static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion) {
+		WriteSliceGroups(buf, ceHeader, p, tableEntryVersion, new WriteContext());
+	}
+
+	private static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion, WriteContext handleContext) {
 		ServiceResolver.ReadUShortField(buf, ref ceHeader.Frames, 277);
-		WriteContext handleContext = new WriteContext();
 		if (ceHeader.Frames == 0) {
 			WriteScalingPair(buf, ref ceHeader.Attack, 278, 460, 95);
 			WriteScalingPair(buf, ref ceHeader.Release, 279, 461, 96);
@@ -175,7 +178,7 @@ internal sealed partial class RecordEncoder {
 		if (lDimHeader.Channel == 1) {
 			ServiceResolver.ReadReference(buf, ref lDimHeader.Sound, model, handleBuf, alignedArrowIndexFlag);
 		} else if (lDimHeader.Channel == 2) {
-			WriteSliceGroups(buf, lDimHeader, p, 0);
+			WriteSliceGroups(buf, lDimHeader, p, 0, handleBuf);
 		}
 	}
 
