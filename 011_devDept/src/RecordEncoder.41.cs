@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
         NamedEntry2 entry = document.Entries.Key.Slots.Pads;
         Emitter.WriteHeading(StringResources.GetString(922963613), context);
-        Emitter.WriteUInt16(StringResources.GetString(922896368), entry.Length, context, 72);
+        Emitter.WriteUInt16(StringResources.GetString(922896368), entry.Length, context, 71);
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.WriteUInt16(StringResources.GetString(922917448), entry.Revision, context, 72);
@@ -94,7 +94,7 @@ internal sealed partial class RecordEncoder
         uint remaining = 0;
         // Non-ASCII characters become one replacement byte each, so the byte count matches the
         // character count.
-        byte[] nameBytes = System.Text.Encoding.ASCII.GetBytes(entry.Name);
+        byte[] nameBytes = System.Text.Encoding.ASCII.GetBytes(entry.Name ?? string.Empty);
         WriteContext buffer = new WriteContext();
         buffer.Marker = (char)(0);
         buffer.Offset = 0;
@@ -113,11 +113,10 @@ internal sealed partial class RecordEncoder
         buffer.Marker = (char)0;
         buffer.Offset = 0;
         buffer.Length = entry.Id;
-        if (entry.Id > 0)
+        if (entry.Id > 128)
         {
-            // Subtracts 128 unsigned, so an Id between 1 and 127 wraps to a very large count
-            // instead of going negative; only an Id above 128 gives a real tail, e.g. Id 200
-            // leaves 72 bytes.
+            // Only an Id above 128 gives a tail, e.g. Id 200 leaves 72 bytes; a smaller Id
+            // leaves none.
             remaining = entry.Id - 128;
         }
         if (remaining > 0)
@@ -197,8 +196,8 @@ internal sealed partial class RecordEncoder
         Emitter.WritePoint(context, command.Position, StringResources.GetString(922924278), 10);
         Emitter.WritePoint(context, command.Output, StringResources.GetString(922923601), 11);
         Emitter.WritePoint(context, command.Target, StringResources.GetString(922923590), 12);
-        // The glyph goes out under group 10 here, while the reader and the body writer use 13.
-        Emitter.WriteGlyph(context, command.Glyph, StringResources.GetString(922893222), 10);
+        // The glyph goes out under group 13 here, as in the reader and the body writer.
+        Emitter.WriteGlyph(context, command.Glyph, StringResources.GetString(922893222), 13);
         Emitter.WriteReference(sectionContext, command.Owner, StringResources.GetString(922923579), 5, 340);
         Emitter.WriteUInt16(StringResources.GetString(922923564), command.Priority, context, 70);
         Emitter.WriteChar(StringResources.GetString(922923544), command.Key, context, 280);
