@@ -379,11 +379,11 @@ internal sealed partial class RecordEncoder
 		{
 			ServiceResolver.qst(start, ref table.Chunks, (int)table.Limit, 4, fontFile, source);
 		}
-		// When OptionOne is off and the array exists, it is replaced by a new array of Limit empty
-		// slots, which discards the entries handled above.
+		// When OptionOne is off and the array exists, it is resized to Limit slots, which keeps
+		// the entries handled above.
 		if (!FlagSwitches.OptionOne && table.Chunks != null)
 		{
-			table.Chunks = new Frame2[(int)table.Limit];
+			Array.Resize<Frame2>(ref table.Chunks, (int)table.Limit);
 		}
 		return ServiceResolver.qsw(context, start, context, source, 0);
 	}
