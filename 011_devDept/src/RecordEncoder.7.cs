@@ -417,7 +417,7 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.ReadPoint3DChecked(ref obj.First, 13, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.Second, 14, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.Third, 15, context);
-        ServiceResolver.ReadPoint3DChecked(ref obj.Fourth, 15, context);
+        ServiceResolver.ReadPoint3DChecked(ref obj.Fourth, 16, context);
         ServiceResolver.ReadVersion13Data(context, record);
         ServiceResolver.ReadHandle(handleContext, 5, fontFile, record, ref obj.Origin.OwnerHandle, 0);
         ServiceResolver.ReadHandle(handleContext, 5, fontFile, record, ref obj.Origin.LayerHandle, 0);
