@@ -81,10 +81,13 @@ internal sealed partial class RecordEncoder
         if (isRelease2000)
         {
             _ = FeatureFlags.LegacyMode;
+            camera.Scale.X = 1.0;
+            camera.Scale.Y = 1.0;
+            camera.Scale.Z = 1.0;
             if (FeatureFlags.CheckScale)
             {
-                // The scale is read again here only when it differs from 1,1,1 after the earlier
-                // reads. An all-ones scale keeps its value and takes no bytes.
+                // The scale starts at 1,1,1 for this object, and is read again here only when it
+                // differs from that. An all-ones scale keeps its value and takes no bytes.
                 if (camera.Scale.X != 1.0 || camera.Scale.Y != 1.0 || camera.Scale.Z != 1.0)
                 {
                     ServiceResolver.ReadPoint3D(ref camera.Scale, 41, context);
