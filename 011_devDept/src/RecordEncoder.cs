@@ -114,7 +114,7 @@ public static int EncodeBlockH(string name,RecordStream stream,WriteContext cont
     ServiceResolver.BeginRecord(context,stream,name,objectType,dataContext,ref textContext);
     BlockRecord record=stream.Entries.Records.Entries.Block;
     record.Base.Count=PrimitiveReader.ReadShort(context);
-    FeatureFlags.CopyObjectHeader(stream,dataContext,context,file,ref stream.Entries.Records.ObjectHeader);
+    FeatureFlags.CopyObjectHeader(stream,context,dataContext,file,ref stream.Entries.Records.ObjectHeader);
     ServiceResolver.ReadReferenceArray(dataContext,ref record.Base.Items,record.Base.Count,4,file,stream);
     return ServiceResolver.EndRecord(context,dataContext,context,stream,0);
 }
