@@ -37,11 +37,15 @@ internal sealed class RecordSerializer
 		file.Metrics.Marker = new char[3];
 		ServiceResolver.ReadArray(context, file.Metrics.Marker, StringResources.GetString(922894083), 3);
 		file.Metrics.PrimaryCode = PrimitiveReader.ReadUInt16(context);
-		// The primary index is present in the stream only at Release2013 or earlier. It is read as
-		// 32 bits and truncated to 16, so any high bits are lost.
+		// At Release2013 or earlier the primary index is read as 32 bits and truncated to 16, so
+		// any high bits are lost. Later versions keep the full 32-bit value.
 		if (CodeTables.IsAtOrBelow(FormatVersion.Release2013, context))
 		{
 			file.Metrics.PrimaryIndex = (ushort)PrimitiveReader.ReadUInt32(context);
+		}
+		else
+		{
+			file.Metrics.PrimaryIndex = PrimitiveReader.ReadUInt32(context);
 		}
 		file.Metrics.HeaderWord = PrimitiveReader.ReadUInt32(context);
 		// The unsigned 32-bit length is cast to int, so values above int.MaxValue become negative.
@@ -50,9 +54,8 @@ internal sealed class RecordSerializer
 		file.Metrics.HighBound = PrimitiveReader.ReadUInt16(context);
 		file.Metrics.Flags = PrimitiveReader.ReadUInt32(context);
 		file.Metrics.StyleCode = PrimitiveReader.ReadUInt16(context);
-		// StyleIndex is read only at Release2013 or earlier. At later versions it keeps whatever
-		// value it had before.
-		if (CodeTables.IsAtOrBelow(FormatVersion.Release2013, context))
+		// StyleIndex is narrowed to 16 bits at Release2013 or earlier. Later versions keep the
+		// full 32-bit value.
 		{
 			if (CodeTables.IsAtOrBelow(FormatVersion.Release2013, context))
 			{
@@ -90,8 +93,11 @@ internal sealed class RecordSerializer
 		file.Metrics.Word4 = PrimitiveReader.ReadUInt32(context);
 		file.Metrics.Word5 = PrimitiveReader.ReadUInt32(context);
 		file.Metrics.Word6 = PrimitiveReader.ReadUInt32(context);
-		file.Metrics.Word7 = PrimitiveReader.ReadUInt32(context);
-		file.Metrics.Word8 = PrimitiveReader.ReadUInt32(context);
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
+		{
+			file.Metrics.Word7 = PrimitiveReader.ReadUInt32(context);
+			file.Metrics.Word8 = PrimitiveReader.ReadUInt32(context);
+		}
 		// The five extra words exist only from Version2018 on. For older streams ExtraWords is
 		// left untouched.
 		if (ServiceResolver.IsAtLeast(FormatVersion.Version2018, context))
@@ -279,8 +285,8 @@ internal sealed class RecordSerializer
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Version2018, context))
 		{
-			// Here only three of the ExtraWords entries are requested, not five.
-			BlockEncoder.WriteObjectArrayForward(context, header.ExtraWords.Cast<object>().ToArray(), StringResources.GetString(922893993), 3, 0);
+			// All five ExtraWords entries are requested.
+			BlockEncoder.WriteObjectArrayForward(context, header.ExtraWords.Cast<object>().ToArray(), StringResources.GetString(922893993), 5, 0);
 		}
 	}
 
