@@ -85,6 +85,13 @@ internal sealed class ReferenceGroup : Element2
                 curveGroup = null;
                 groupEntity = null;
                 attribute = null;
+                this.Tables.Clear();
+                this.Labels.Clear();
+                this.Queries.Clear();
+                this.Rules.Clear();
+                this.Gates.Clear();
+                this.Signals.Clear();
+                this.Wires.Clear();
                 for (index = 0; index < this.ChildIndices.Count; index++)
                 {
                     curveGroup = (Element2.Find(this.ChildIndices[index], entities)) as CurveGroup;
@@ -139,8 +146,7 @@ internal sealed class ReferenceGroup : Element2
 
                 this.Root = Element2.Find(this.RootIndex, entities);
                 // An empty child list keeps the record in Parsed even when the root is found, so a
-                // later pass runs this branch again and adds the same children to the lists a
-                // second time.
+                // later pass runs this branch again and rebuilds the child lists.
                 if (this.ChildIndices.Count > 0 && this.Root != null)
                 {
                     this.Visited = true;
