@@ -21,8 +21,8 @@ internal sealed class SaveFileWriter {
             }
         }
         font.CharMap.Id2 = PrimitiveReader.ReadChar(context);
-        // Release 13 and older store three 16-bit sizes; later versions store scale, offset, flags
-        // and a 16-bit step instead.
+        // Release 13 and older store three 16-bit sizes; later versions store scale, offset, flags,
+        // a 16-bit step and a 16-bit mode instead.
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             font.CharMap.Length2 = PrimitiveReader.ReadChar(context);
             font.CharMap.Sizes = new System.UInt16[3];
@@ -36,6 +36,7 @@ internal sealed class SaveFileWriter {
             font.CharMap.Offset2 = PrimitiveReader.ReadChar(context);
             font.CharMap.Flags = PrimitiveReader.ReadChar(context);
             font.CharMap.Step = PrimitiveReader.ReadUInt16(context);
+            font.CharMap.Mode = PrimitiveReader.ReadUInt16(context);
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
             // These defaults are overwritten by the reads below, so they only stand if a read
@@ -65,7 +66,7 @@ internal sealed class SaveFileWriter {
 
     /// <summary>
     /// Binary writer matching ReadModelRecord. The signature is not written here, and after Release
-    /// 13 an extra 16-bit Mode follows Step, which the reader does not consume.
+    /// 13 an extra 16-bit Mode follows Step.
     /// </summary>
     public static void WriteModelRecord(WriteContext context, FontFile.CharacterMapTable table) {
         Emitter.EmitChar(StringResources.GetString(922948368), table.Id2, context, 0);
