@@ -34,7 +34,7 @@ internal sealed class ScratchSet : UIntVector
             return false;
         }
 
-        indexByValue = other.indexByValue;
+        indexByValue = new Dictionary<uint, uint>(other.indexByValue);
         return true;
     }
 
