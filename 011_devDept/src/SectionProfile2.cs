@@ -18,7 +18,7 @@ internal sealed class SectionProfile2 : CompositeProfile
         coneEnd = shankDiameter / 2.0 / System.Math.Tan(angle) + tipOffset;
         AddChild(tip, tipDiameter / 2.0, start, 0.0);
         AddChild(cone, shankDiameter / 2.0, coneEnd, tipOffset);
-        AddChild(shank, shankDiameter / 2.0, shankDiameter / 2.0 / System.Math.Tan(angle) + 20.0, coneEnd);
+        AddChild(shank, shankDiameter / 2.0, coneEnd + 20.0, coneEnd);
         Radius3 = start + coneEnd + 10.0;
     }
 }
