@@ -50,9 +50,9 @@ internal sealed class SegmentSplitter
             if (!points[i].Equals(points[i + 1]))
             {
                 bool midInside = region.IsPointInside((points[i + 1] + points[i]) / 2.0);
-                // A new piece starts only when the inside state flips. The i > 0 guard stops the
-                // first interval from closing an empty piece.
-                if (i > 0 && inside != midInside)
+                // A new piece starts only when the inside state flips. The check against the piece
+                // start stops the first interval from closing an empty piece.
+                if (!partStart.Equals(points[i]) && inside != midInside)
                 {
                     parts.Add(new Tuple<Segment2D, bool>(new Segment2D(partStart, points[i]), inside));
                     partStart = points[i];
