@@ -88,10 +88,10 @@ internal sealed class SegmentView
 
 	public SpectralSearch.CandidateEntry FillWith(SpectralSearch.CandidateEntry value)
 	{
-		// Indices start at 0, not at offset, so a sliced view fills from the start of the buffer.
+		// Indices are shifted by offset, so a sliced view fills only its own items.
 		for (uint num = 0u; num < Count(); num += 1u)
 		{
-			buffer.TryAppend(num, value);
+			buffer.TryAppend(offset + num, value);
 		}
 		return value;
 	}
