@@ -27,7 +27,7 @@ internal sealed partial class ServiceResolver
       if (currType.Length > 3 && !TextUtilities.PrefixDiffers(currType, StringResources.GetString(922927174), 3))
       {
         char[] cstrarr = currType.ToCharArray();
-        imp.Description = copyType = cstrarr[1].ToString();
+        imp.Description = copyType = new string(cstrarr, 1, cstrarr.Length - 1);
         imp.Title = copyType;
       }
       else if (TextUtilities.MatchesExactly(currType, StringResources.GetString(922927164)))
@@ -48,7 +48,7 @@ internal sealed partial class ServiceResolver
         if (currType.Length > 3 && !TextUtilities.PrefixDiffers(currType, StringResources.GetString(922927174), 3))
         {
           char[] cstrarr2 = currType.ToCharArray();
-          imp.Title = cstrarr2[1].ToString();
+          imp.Title = new string(cstrarr2, 1, cstrarr2.Length - 1);
         }
         else
         {
@@ -168,14 +168,14 @@ internal sealed partial class ServiceResolver
   {
     object tmp = null;
     ReadTypedField(_dat, ref tmp, StringResources.GetString(923160805), micro);
-    valptr = (char)tmp;
+    valptr = (char)System.Convert.ToInt64(tmp);
   }
 
   public static void ReadCharFlag(WriteContext _dat, ref char valptr, int micro)
   {
     object tmp = null;
     ReadTypedField(_dat, ref tmp, StringResources.GetString(922928128), micro);
-    valptr = (char)tmp;
+    valptr = (char)System.Convert.ToInt32(tmp);
   }
 
   public static void ReadUShortField(WriteContext _dat, ref ushort valptr, int micro)
@@ -196,14 +196,14 @@ internal sealed partial class ServiceResolver
   {
     object tmp = null;
     ReadTypedField(_dat, ref tmp, StringResources.GetString(922893993), micro);
-    valptr = (ushort)tmp;
+    valptr = (ushort)System.Convert.ToInt32(tmp);
   }
 
   public static void ReadShortValue(WriteContext _dat, ref short valptr, int micro)
   {
     object tmp = null;
     ReadTypedField(_dat, ref tmp, StringResources.GetString(922893993), micro);
-    valptr = (short)tmp;
+    valptr = (short)System.Convert.ToInt32(tmp);
   }
 
   public static void ReadStringField(WriteContext _dat, ObjectRecord imp, uint hsize, ref string valptr, int micro)
