@@ -200,7 +200,7 @@ internal sealed partial class ShellGenerator
 			// full face.
 			for (; index < System.Convert.ToInt32(ShellTables.acf.ELFE_NBR_NODES); index++)
 			{
-				node = System.Convert.ToUInt32(array[iLocation + index]);
+				node = unchecked((uint)array[iLocation + index]);
 				if (node == uint.MaxValue)
 				{
 					break;
