@@ -18,11 +18,11 @@ internal sealed class SimplifiedPath<T0> : PathBuilderBase<T0> where T0 : Vector
 	}
 
 	/// <summary>
-	/// Fewer than two points are left as is. The first and last points are always kept.
+	/// Fewer than three points are left as is. The first and last points are always kept.
 	/// </summary>
 	public override void Simplify()
 	{
-		if (segments.Count < 2)
+		if (segments.Count < 3)
 		{
 			return;
 		}
