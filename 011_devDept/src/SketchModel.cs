@@ -114,6 +114,8 @@ public sealed partial class Sketch : SketchBase
 			IdAliases = original.IdAliases.ToDictionary(t => t.Key, t => t.Value);
 		}
 
+		WorkPlane = original.WorkPlane;
+
 		// Carries the id counter over so that new items added to the copy do not reuse ids already
 		// present.
 		idGenerator.lastID = original.idGenerator.lastID;
