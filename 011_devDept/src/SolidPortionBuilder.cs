@@ -680,9 +680,8 @@ internal sealed class SolidPortionBuilder
 	        }
 	        DetectCollapsedEdges(rowCount, columnCount);
 	    }
-	    // Flag 4 is the value 4, not 1, so columnStart becomes 4 when set. This is used as it
-	    // stands.
-	    columnStart = corners.Flags & 4;
+	    // Flag 4 is the value 4, not 1, so it is mapped to a start column of 1 when set.
+	    columnStart = (corners.Flags & 4) > 0 ? 1 : 0;
 	    rowStart = corners.Flags & 1;
 	    currentRow = rowStart;
 	    currentColumn = columnStart;
@@ -758,8 +757,8 @@ internal sealed class SolidPortionBuilder
 	    second = nodes[columns * (rows - 1) - 1];
 	    if (first == second)
 	    {
-	        // This assignment replaces the other flags instead of adding to them.
-	        corners.Flags = 8;
+	        // This assignment adds to the other flags.
+	        corners.Flags |= 8;
 	        corners.Corners[1].X = first.X;
 	        corners.Corners[1].Y = first.Y;
 	        corners.Corners[1].Z = first.Z;
@@ -773,11 +772,11 @@ internal sealed class SolidPortionBuilder
 	{
 	    List<MNODE> transposed = new List<MNODE>();
 	    int row, column, index;
-	    for (row = 0; row < rows; row++)
+	    for (column = 0; column < columns; column++)
 	    {
-	        for (column = 0; column < columns; column++)
+	        for (row = 0; row < rows; row++)
 	        {
-	            index = column * rows + row;
+	            index = row * columns + column;
 	            MNODE node = nodes[index];
 	            transposed.Add(node);
 	        }

@@ -12,8 +12,7 @@ using devDept.Geometry;
 internal sealed class SolidPortionBuilder
 {
     /// <summary>
-    /// Collapse flags are bit values so they can be combined in CornerInfo.Flags; FirstRowCollapsed
-    /// and FirstColumnCollapsed are also used as the start offsets 1 and 4.
+    /// Collapse flags are bit values so they can be combined in CornerInfo.Flags.
     /// </summary>
     private const int FirstRowCollapsed = 1;
     private const int LastRowCollapsed = 2;
@@ -725,9 +724,8 @@ internal sealed class SolidPortionBuilder
             SetSurroundingSurface(_rowCount, _columnCount);
         }
 
-        // Flag bits double as offsets: a collapsed first column skips 4 columns, a collapsed first
-        // row skips 1 row.
-        _firstColumn = _corners.Flags & FirstColumnCollapsed;
+        // A collapsed first column skips 1 column, a collapsed first row skips 1 row.
+        _firstColumn = (_corners.Flags & FirstColumnCollapsed) > 0 ? 1 : 0;
         _firstRow = _corners.Flags & FirstRowCollapsed;
         _row = _firstRow;
         _column = _firstColumn;
@@ -823,8 +821,7 @@ internal sealed class SolidPortionBuilder
 
         if (xnode == xnode2)
         {
-            // Plain assignment here clears any flags set above.
-            _corners.Flags = LastColumnCollapsed;
+            _corners.Flags |= LastColumnCollapsed;
 
             _corners.Corners[1].X = xnode.X;
             _corners.Corners[1].Y = xnode.Y;
@@ -881,13 +878,13 @@ internal sealed class SolidPortionBuilder
     bool collapseFor1Axis(ref int nNodesX, ref int nNodesY)
     {
         var newList = new List<MNODE>();
-        for (int i = 0; i < nNodesX; i++)
+        for (int j = 0; j < nNodesY; j++)
         {
-            for (int j = 0; j < nNodesY; j++)
+            for (int i = 0; i < nNodesX; i++)
             {
-                // Reads column-major as if the row length were nNodesX, producing the transposed
-                // grid; the counts are swapped to match.
-                int num = j * nNodesX + i;
+                // Reads the row-major grid column by column, producing the transposed grid; the
+                // counts are swapped to match.
+                int num = i * nNodesY + j;
                 MNODE node = _list[num];
                 newList.Add(node);
             }
