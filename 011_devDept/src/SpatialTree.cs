@@ -158,6 +158,7 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
             path.Pop();
             var parent = path.Peek() as TreeNode;
             parent.GetChildren().Remove(target);
+            this.SetItemCount(this.GetItemCount() - 1);
             while (path.Count > 0)
             {
                 var node = path.Peek() as TreeNode;
@@ -243,6 +244,10 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
     {
         var range = entry.GetContext();
         var path = this.ChoosePath(range, depth);
+        for (int i = 0; i < path.Count - 1; i++)
+        {
+            path[i].GetContext().Expand(range);
+        }
         path.Last().AddChild(entry);
 
         // Walks back up from the node that took the entry and splits any node over maxEntries. The
