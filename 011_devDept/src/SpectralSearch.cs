@@ -62,7 +62,7 @@ internal sealed partial class SpectralSearch
         ComputeSearchBox(point, ax, ints, outs);
 
         // Entries from the start index up to the end index are scanned, and qualifying ones are
-        // appended past the end; j counts the kept entries from the start index.
+        // moved down to position j; j counts the kept entries from the start index.
         for (i1 = j = res.GetStartIndex(); i1 != res.GetEndIndex(); i1++)
         {
             k = res[i1].Candidate.Item2;
@@ -74,7 +74,7 @@ internal sealed partial class SpectralSearch
                 deviation = DimensionTag.zzs(point, other, ax, ay, false);
                 if (deviation <= tolerance)
                 {
-                    res.Append(new CandidateEntry(new(deviation, k)));
+                    res[j].Candidate = new(deviation, k);
                     j++;
                 }
             }
@@ -195,7 +195,8 @@ internal sealed partial class SpectralSearch
 
     public bool CheckBeyondTolerance(uint vs, BoundedWork faceIn, BloomFilterSet tree)
     {
-        var xs = new double[(int)tree.GetDatabase().rif(vs)];
+        var xs = new double[(int)DimensionTag.zzr];
+        ArrayOps.zzb(xs, tree.GetDatabase().rif(vs));
 
         var pt = new Sample();
         faceIn.wyz(vs, pt);
