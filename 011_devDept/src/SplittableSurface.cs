@@ -80,6 +80,22 @@ internal sealed class SplittableSurface : Surface
 		aejr = other.aejr;
 		adki = other.adki;
 		aejs = other.aejs;
+		IsClosed = other.IsClosed;
+		IsSelected = other.IsSelected;
+		IsHidden = other.IsHidden;
+		IsLocked = other.IsLocked;
+		IsFlipped = other.IsFlipped;
+		IsReversed = other.IsReversed;
+		Tolerance = other.Tolerance;
+		Origin2D = other.Origin2D;
+		Neighbor1 = other.Neighbor1;
+		Neighbor2 = other.Neighbor2;
+		Neighbor3 = other.Neighbor3;
+		Neighbor4 = other.Neighbor4;
+		Offset2D = other.Offset2D;
+		Extent2D = other.Extent2D;
+		MinCorner = other.MinCorner;
+		MaxCorner = other.MaxCorner;
 	}
 
 	public override object Clone()
