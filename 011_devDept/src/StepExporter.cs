@@ -145,6 +145,9 @@ internal sealed class StepExporter : LoaderBase
 			WriteModelBuilders(linearUnits, angularUnits);
 		}
 
+		WriteGeometryGroups();
+		WriteSegmentGroups();
+		WriteModelWrappers(linearUnits, angularUnits);
 		WriteEntityGroups(linearUnits, angularUnits);
 	}
 
