@@ -1395,16 +1395,17 @@ internal sealed class SurfaceTrimmer
 				{
 					// On closed surfaces of higher degree, a two-point line is sampled at 0.333
 					// and 0.666 so the UV image follows the surface instead of a chord. The
-					// inversion results are used even when inversion fails.
+					// samples are added only when both inversions succeed.
 					Point3D firstThird = crv.PointAt(crv.Domain.ParameterAt(0.333));
 					Point3D secondThird = crv.PointAt(crv.Domain.ParameterAt(0.666));
-					TryInvertPoint(firstThird, minRadius, out PointTangent firstUv);
-					TryInvertPoint(secondThird, minRadius, out PointTangent secondUv);
-					Array.Resize(ref uvPts, 4);
-					uvPts[3] = uvPts[1];
-					uvPts[1] = firstUv;
-					uvPts[2] = secondUv;
-					AdjustSeamEnds(uvPts, 4);
+					if (TryInvertPoint(firstThird, minRadius, out PointTangent firstUv) && TryInvertPoint(secondThird, minRadius, out PointTangent secondUv))
+					{
+						Array.Resize(ref uvPts, 4);
+						uvPts[3] = uvPts[1];
+						uvPts[1] = firstUv;
+						uvPts[2] = secondUv;
+						AdjustSeamEnds(uvPts, 4);
+					}
 				}
 			}
 		}
@@ -2212,7 +2213,10 @@ internal sealed class SurfaceTrimmer
 			vHigh.Add(new TrimSample(u.Low, v.High));
 
 			AddConnectingTrims(loops, chordalError, angularTolerance, vLow, vHigh, true, boundaries, newTrim, referenceRadius, ref trimCurvesCount, out uCloseEnough);
-			TryCloseOrRebuild(loops, tol, newTrim, rejected, vLow, uHigh, vHigh, uLow, meshSizes, out contours, out rejectedTrims);
+			if (TryCloseOrRebuild(loops, tol, newTrim, rejected, vLow, uHigh, vHigh, uLow, meshSizes, out contours, out rejectedTrims))
+			{
+				return contours;
+			}
 		}
 		else if (uCloseEnough)
 		{
@@ -2222,7 +2226,10 @@ internal sealed class SurfaceTrimmer
 			uHigh.Add(new TrimSample(u.High, v.High));
 
 			AddConnectingTrims(loops, chordalError, angularTolerance, uLow, uHigh, false, boundaries, newTrim, referenceRadius, ref trimCurvesCount, out uCloseEnough);
-			TryCloseOrRebuild(loops, tol, newTrim, rejected, vLow, uHigh, vHigh, uLow, meshSizes, out contours, out rejectedTrims);
+			if (TryCloseOrRebuild(loops, tol, newTrim, rejected, vLow, uHigh, vHigh, uLow, meshSizes, out contours, out rejectedTrims))
+			{
+				return contours;
+			}
 		}
 
 		int direction = 0;
