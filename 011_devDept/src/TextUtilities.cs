@@ -525,11 +525,19 @@ internal sealed class TextUtilities
         f = a.Length < e; if (f)
         {
             System.Array.Resize<byte>(ref a, e);
-            System.Array.Copy(c, d, a, b, e);
+            int g;
+            for (g = 0; g < e; g++)
+            {
+                a[b + g] = (byte)c[d + g];
+            }
         }
         else
         {
-            System.Array.Copy(c, d, a, b, e);
+            int h;
+            for (h = 0; h < e; h++)
+            {
+                a[b + h] = (byte)c[d + h];
+            }
         }
     }
 
