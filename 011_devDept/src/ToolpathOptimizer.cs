@@ -126,7 +126,7 @@ internal sealed class ToolpathOptimizer
 		{
 			uint length = neighbors.GetLength();
 			MeshHelpers.CollectBoundaryNodes(grid, bufferB, first);
-			ArrayFiller.Sort(bufferB.GetBaseOffset() + length, bufferB.GetEndOffset() - length, bufferB);
+			ArrayFiller.Sort(bufferB.GetBaseOffset() + length, bufferB.GetEndOffset(), bufferB);
 			uint end = MeshUtilities2.MergeUnique(bufferB.GetBaseOffset(), bufferB.GetBaseOffset() + length, bufferB, bufferB.GetBaseOffset() + length, bufferB.GetEndOffset(), bufferB);
 			bufferB.Resize(end - bufferB.GetBaseOffset());
 		}
