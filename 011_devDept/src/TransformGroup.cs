@@ -167,10 +167,6 @@ internal class TransformGroup : ToolpathCommand
                 mua.hlj(Items[index], edge, triangle, points);
                 Items[index].AddPiece(edge);
                 System.Threading.Interlocked.Increment(ref processed);
-                if (edge != null)
-                {
-                    edge.Dispose();
-                }
             }
         }
         ); mty = (int)processed;
