@@ -93,6 +93,14 @@ internal sealed class TypedDataWriter
 		{
 			dataType = DataKind.Float;
 		}
+		else if (type == typeof(string))
+		{
+			dataType = DataKind.Text;
+			if (strings == null)
+			{
+				strings = new List<string>(new string[count]);
+			}
+		}
 		Validate();
 	}
 
