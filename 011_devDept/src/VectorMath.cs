@@ -732,8 +732,7 @@ internal static class VectorMath {
     }
 
     /// <summary>
-    /// Starts at cursor index 0, not at rjd(). Scale and MaxAbs start at rjd(), so callers mixing
-    /// them should keep this difference in mind.
+    /// Starts at cursor index 0, which GetValueAt reads relative to the cursor's start.
     /// </summary>
     public static double SquaredNormRange(Geometry2.BlockCursor Vector, uint length) {
         double accum = 0;
@@ -998,38 +997,38 @@ internal static class VectorMath {
     }
 
     /// <summary>
-    /// Returns true only when the range is non-empty and every element equals reference. An empty
-    /// range gives false. The loop stops at the first element that differs.
+    /// Returns true when at least one element in the range equals reference. An empty
+    /// range gives false. The loop stops at the first element that matches.
     /// </summary>
     public static bool ContainsRange(double[] Vector, uint length, double reference) {
-        bool result = length != 0;
+        bool result = false;
         // The comparison in the increment clause runs before the length test, so result always
         // holds the outcome for the element just checked.
-        for (uint i = 0; i < length && result; result = (Vector[i] == reference), ++i) {
+        for (uint i = 0; i < length && !result; result = (Vector[i] == reference), ++i) {
         }
 
         return result;
     }
 
     public static bool ContainsRange(uint[] Vector, uint length, uint reference) {
-        bool result = length != 0;
-        for (uint i = 0; i < length && result; result = (Vector[i] == reference), ++i) {
+        bool result = false;
+        for (uint i = 0; i < length && !result; result = (Vector[i] == reference), ++i) {
         }
 
         return result;
     }
 
     public static bool ContainsRange(IDoubleVector Vector, uint length, double reference) {
-        bool result = length != 0;
-        for (uint i = 0; i < length && result; result = (Vector[i] == reference), ++i) {
+        bool result = false;
+        for (uint i = 0; i < length && !result; result = (Vector[i] == reference), ++i) {
         }
 
         return result;
     }
 
     public static bool ContainsRange(UIntVector Vector, uint length, uint reference) {
-        bool result = length != 0;
-        for (uint i = 0; i < length && result; result = (Vector[i] == reference), ++i) {
+        bool result = false;
+        for (uint i = 0; i < length && !result; result = (Vector[i] == reference), ++i) {
         }
 
         return result;
@@ -1097,7 +1096,7 @@ internal static class VectorMath {
     ///     Returns The norm of a vector
     /// </summary>
     public static double Length(Geometry2.BlockCursor Vector) {
-        // SquaredNorm starts at cursor index 0 and covers rjf() elements.
+        // SquaredNorm starts at the cursor's start and covers rjf() elements.
         return System.Math.Sqrt(SquaredNorm(Vector));
     }
 
