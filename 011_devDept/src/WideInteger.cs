@@ -122,7 +122,7 @@ internal struct WideInteger
             {
                 return (double) a.high * 1.8446744073709552E+19;
             }
-            return -(~a.low + ~a.high * 1.8446744073709552E+19);
+            return -(~a.low + 1 + ~a.high * 1.8446744073709552E+19);
         }
         return a.low + (double) a.high * 1.8446744073709552E+19;
     }

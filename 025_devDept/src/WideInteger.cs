@@ -83,7 +83,7 @@ struct WideInteger {
 				// 1.8446744073709552E+19 is 2^64, the weight of the high word.
 				return a.high * 1.8446744073709552E+19;
 			}
-			return -(double)(~a.low + ~a.high * 1.8446744073709552E+19);
+			return -(double)(~a.low + 1ul + ~a.high * 1.8446744073709552E+19);
 		}
 		return (double)(a.low + a.high * 1.8446744073709552E+19);
 	}
