@@ -344,6 +344,14 @@ internal class SegmentChain : IDisposable {
     /// count as equal.
     /// </summary>
     public static bool operator ==(SegmentChain left, SegmentChain right) {
+        if (ReferenceEquals(left, right)) {
+            return true;
+        }
+
+        if (ReferenceEquals(left, null) || ReferenceEquals(right, null)) {
+            return false;
+        }
+
         if (left.Start == right.Start && left.End == right.End) {
             return true;
         }
