@@ -242,9 +242,8 @@ sealed class InstructionEmitter {
         }
 
         if (channel.dje_z67BTYN95LH7Y782_ejd == 0) {
-            // Unlike the other records in this pass, this one is written to source rather than
-            // target.
-            BlockEncoder.WriteRecordForward(source, channel.Primary, StringResources.GetString(922928119), 4, 330);
+            // Like the other records in this pass, this one is written to target.
+            BlockEncoder.WriteRecordForward(target, channel.Primary, StringResources.GetString(922928119), 4, 330);
         }
 
         if (FlagSwitches.OptionOne) {
