@@ -62,6 +62,7 @@ internal struct SampleHeader2 : ISurfaceKeyAccessor
   }
 }
 
+[StructLayout(LayoutKind.Sequential)]
 internal sealed class Checkpoint
 {
   public byte Revision;
