@@ -129,7 +129,7 @@ namespace devDept.Eyeshot.Entities
 						}
 					}
 
-					foreach (Surface surface in trimmedSurfaces)
+					foreach (Surface surface in trimmedSurfaces ?? new Surface[0])
 					{
 						surface.ControlBoundingBox(out cornerMin, out cornerMax);
 
