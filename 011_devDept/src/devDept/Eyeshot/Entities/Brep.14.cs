@@ -391,9 +391,9 @@ namespace devDept.Eyeshot.Entities
                                                     // through brep2, with the roles swapped. In that
                                                     // case BoundingFaces is reversed so it keeps the
                                                     // same orientation as a left-side link.
-                                                    if (args.RightBrep.Faces[fGr2].Innerloops != null)
+                                                    if ((rGr2 == 0 ? args.RightBrep.faceArray[fGr2] : args.RightBrep.inners[rGr2 - 1][fGr2]).Innerloops != null)
                                                         trim2IsIntersected = args.LeftBrep.LinkTrimCurves(UV_Surface, fGr1, fGr2, trimCrvU, trimCrvV);
-                                                    if (!trim2IsIntersected && args.LeftBrep.Faces[fGr1].Innerloops != null)
+                                                    if (!trim2IsIntersected && face1.Innerloops != null)
                                                     {
                                                         if (args.RightBrep.LinkTrimCurves(UV_SurfaceT, fGr2, fGr1, trimCrvV, trimCrvU))
                                                         {
@@ -412,7 +412,7 @@ namespace devDept.Eyeshot.Entities
                                         }
                                     }
                                     else
-                                        validSSIs.Add(new Tuple<FaceKey, FaceKey>(new FaceKey { GroupIndex = rGr1, FaceIndex = fGr1 }, new FaceKey { GroupIndex = rGr2, FaceIndex = fGr2 }));
+                                        validSSIs.Add(new Tuple<FaceKey, FaceKey>(new FaceKey { GroupIndex = rGr1, FaceIndex = fGr1, LoopIndex = i1 }, new FaceKey { GroupIndex = rGr2, FaceIndex = fGr2, LoopIndex = i2 }));
                                 }
                             }
                         }
