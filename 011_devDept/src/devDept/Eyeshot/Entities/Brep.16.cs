@@ -967,7 +967,7 @@ namespace devDept.Eyeshot.Entities
 			// BoundaryProcessingFailed still lets the build go on; only other failures, or an
 			// empty result, stop it.
 			if (lrt != ssiFailureType.Success && lrt != ssiFailureType.BoundaryProcessingFailed || blendSurfaces.Length == 0)
-				return lrt;
+				return lrt == ssiFailureType.Success ? ssiFailureType.UnknownFailure : lrt;
 
 			lrt = ssiFailureType.Success;
 
@@ -1001,7 +1001,11 @@ namespace devDept.Eyeshot.Entities
 			// The end side is scanned with the opposite orientation because it lies at the other
 			// end of the edge.
 			if (fixEnd)
-				lrt = ScanEdgeFailures(edgeAIndexesEnd, shellFaces, instance.indS0, instance.StartVertex, onBoundary1, blend, limiteFixStart_semiradius_limite, !isReversed, chainedEdgesMap);
+			{
+				ssiFailureType lrtEnd = ScanEdgeFailures(edgeAIndexesEnd, shellFaces, instance.indS0, instance.StartVertex, onBoundary1, blend, limiteFixStart_semiradius_limite, !isReversed, chainedEdgesMap);
+				if (lrt == ssiFailureType.Success || lrt == ssiFailureType.BoundaryProcessingFailed && lrtEnd != ssiFailureType.Success)
+					lrt = lrtEnd;
+			}
 
 			if (lrt != ssiFailureType.BoundaryProcessingFailed && lrt != ssiFailureType.Success)
 				return lrt;
