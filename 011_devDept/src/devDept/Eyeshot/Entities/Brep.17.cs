@@ -432,8 +432,8 @@ namespace devDept.Eyeshot.Entities
 			{
 				return false;
 			}
-			int firstFace = (forward ? edge.Parents[1] : edge.Parents[0]);
-			int secondFace = (forward ? edge.Parents[0] : edge.Parents[1]);
+			int firstFace = (forward ? edge.Parents[0] : edge.Parents[1]);
+			int secondFace = (forward ? edge.Parents[1] : edge.Parents[0]);
 			Brep.Face[] shellFaces = (edge.ShellIndex == 0 ? Faces : Inners[edge.ShellIndex - 1]);
 			int firstTrim = this.FindTrimSurfaceIndex(edgeIndex, shellFaces[firstFace]);
 			int secondTrim = this.FindTrimSurfaceIndex(edgeIndex, shellFaces[secondFace]);
