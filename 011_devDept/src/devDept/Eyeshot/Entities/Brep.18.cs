@@ -208,8 +208,8 @@ namespace devDept.Eyeshot.Entities
 		/// <returns></returns>
 		public bool SweepIntersect(SketchEntity sketch, ICurve rail, sweepMethodType methodType = sweepMethodType.RotationMinimizingFrames)
 		{
-			// Delegates to SweepAdd with the same arguments.
-			return SweepAdd(sketch.Sketch, rail, methodType);
+			// Delegates to SweepIntersect with the same arguments.
+			return SweepIntersect(sketch.Sketch, rail, methodType);
 		}
 
 		/// <summary>
@@ -221,8 +221,8 @@ namespace devDept.Eyeshot.Entities
 		/// <returns></returns>
 		public bool SweepRemove(SketchEntity sketch, ICurve rail, sweepMethodType methodType = sweepMethodType.RotationMinimizingFrames)
 		{
-			// Delegates to SweepAdd with the same arguments.
-			return SweepAdd(sketch.Sketch, rail, methodType);
+			// Delegates to SweepRemove with the same arguments.
+			return SweepRemove(sketch.Sketch, rail, methodType);
 		}
 
 		/// <summary>
