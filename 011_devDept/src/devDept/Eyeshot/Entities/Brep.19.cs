@@ -723,8 +723,7 @@ namespace devDept.Eyeshot.Entities
             vertices = mesh1.Vertices;
             triangles = mesh1.Triangles;
             // subdomains holds one entry per triangle, taken from each face's Subdomain in face
-            // order. It counts the untrimmed face-mesh triangles, which can differ from the
-            // trimmed mesh's triangle count.
+            // order. It counts the trimmed face-mesh triangles.
             subdomains = null;
             if (subdomainList.Count > 0)
                 subdomains = subdomainList.ToArray();
@@ -824,7 +823,7 @@ namespace devDept.Eyeshot.Entities
 
             totMesh.Add(mesh);
 
-            var numTri = faceMesh.Triangles.Length;
+            var numTri = mesh.Triangles.Length;
             var zeros = new int[numTri];
             for (int k = 0; k < numTri; k++)
                 zeros[k] = face.Subdomain;
@@ -939,9 +938,9 @@ namespace devDept.Eyeshot.Entities
             {
                 Brep clonedBrep = (Brep)Clone();
                 clonedBrep.Regen(new RegenParams(deviation, angle));
-                // The recursive call passes only the default weld settings, so weldMaxGap,
-                // materials, blockUnits and actualColor are not carried into the regenerated case.
-                return clonedBrep.ConvertToMesh(0, 0, meshNature, weldNow);
+                // The recursive call carries weldMaxGap, materials, blockUnits and actualColor
+                // into the regenerated case.
+                return clonedBrep.ConvertToMesh(0, 0, meshNature, weldNow, weldMaxGap, materials, blockUnits, actualColor);
             }
         }
     }

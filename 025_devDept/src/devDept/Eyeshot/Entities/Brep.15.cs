@@ -186,7 +186,7 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>
         /// Fits the face mesh to the curves of all its loops and adds it, with one Subdomain entry
-        /// per triangle of faceMesh. A null result makes the caller abandon the whole weld.
+        /// per triangle of the fitted mesh. A null result makes the caller abandon the whole weld.
         /// </summary>
         bool TryAddFaceMesh(Face face, Mesh faceMesh, List<Mesh> lmesh, List<int> managedRegions)
         {
@@ -206,7 +206,7 @@ namespace devDept.Eyeshot.Entities
 
             lmesh.Add(boundMesh);
 
-            int numIndxTriangles = faceMesh.Triangles.Length;
+            int numIndxTriangles = boundMesh.Triangles.Length;
             int[] newArr = new int[numIndxTriangles];
 
             for (int i = 0; i < numIndxTriangles; i++)
@@ -341,10 +341,9 @@ namespace devDept.Eyeshot.Entities
             // A clone is regenerated at the requested deviation, so this Brep keeps its current
             // tessellation.
             b.Regen(new RegenParams(deviation, angle));
-            // With deviation 0 this call takes the branch above. Only the first four arguments are
-            // passed, so on this path weldMaxGap, materials and blockUnits fall back to 0, null
-            // and Unitless.
-            return b.ConvertToMesh(0,0, meshNature,weldNow);
+            // With deviation 0 this call takes the branch above, carrying weldMaxGap, materials
+            // and blockUnits.
+            return b.ConvertToMesh(0,0, meshNature,weldNow, weldMaxGap, materials, blockUnits);
         }
         #endregion
 
