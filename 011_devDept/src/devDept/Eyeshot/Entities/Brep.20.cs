@@ -535,7 +535,7 @@ namespace devDept.Eyeshot.Entities
                     string temp2;
                     // The previous material name is kept in temp2 and put back after this face is
                     // written.
-                    dxfOutPutParams.attributes.MaterialName = temp2 = face.MaterialName;
+                    temp2 = dxfOutPutParams.attributes.MaterialName;
                     dxfOutPutParams.tolerance = 0;
                     dxfOutPutParams.scaleFactor = 0;
                     dxfOutPutParams.attributes.MaterialName = face.MaterialName;
