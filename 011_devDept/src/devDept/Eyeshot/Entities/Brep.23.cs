@@ -841,7 +841,7 @@ namespace devDept.Eyeshot.Entities
                     }
 
                     // other face with all loops but only one intersecting is illegal
-                    if (otherTrims.Count != 0 && j == x)
+                    if (otherTrims.Count != 0 && j < 0)
                     {
                         // check point only for the boundary that didn't intersect.
                         f.Parametric[0].Project(tmp1.StartPoint, out Geometry.Point2D projPoint);
