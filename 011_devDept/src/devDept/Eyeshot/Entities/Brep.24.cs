@@ -953,9 +953,8 @@ namespace devDept.Eyeshot.Entities
 			{
 				TopologyElement te = obj as TopologyElement;
 
-				// Equality compares hashes of the concatenated indices, so different face lists
-				// can compare equal, e.g. [1,23] and [12,3] both give "123".
-				return te != null && GetHashCode() == te.GetHashCode();
+				// Equality compares the inner face index lists element by element.
+				return te != null && InnerFaces.SequenceEqual(te.InnerFaces);
 			}
 
 			public override int GetHashCode()

@@ -377,9 +377,9 @@ namespace devDept.Eyeshot.Entities
 			{
 				if (!(obj is TopologyElement topology))
 					return false;
-				// Two elements are equal when their InnerFaces hashes match. Shell, Loops and
-				// BoundaryFaces take no part.
-				return this.GetHashCode() == topology.GetHashCode();
+				// Two elements are equal when their InnerFaces lists match element by element.
+				// Shell, Loops and BoundaryFaces take no part.
+				return InnerFaces.SequenceEqual(topology.InnerFaces);
 			}
 
 			public override int GetHashCode()
