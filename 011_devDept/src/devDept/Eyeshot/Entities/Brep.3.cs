@@ -391,13 +391,13 @@ namespace devDept.Eyeshot.Entities
                                     // when the curves of a and b start at different ends. For
                                     // example, equal start points keep the sense, opposite ones
                                     // flip it.
-                                    s = or.Sense == ((a.Edges[newBrepEdgesIndices[or.CurveIndex]].Curve.StartPoint == b.Edges[or.CurveIndex].Curve.StartPoint));
+                                    s = or.Sense == ((a.Edges[edgeReplacements[or.CurveIndex]].Curve.StartPoint == b.Edges[or.CurveIndex].Curve.StartPoint));
                                 }
                                 else
                                 {
                                     // A closed edge has no separate ends, so the direction is
                                     // compared through the start tangents instead.
-                                    s = or.Sense == Vector3D.AreCoincident(a.Edges[newBrepEdgesIndices[or.CurveIndex]].Curve.StartTangent, b.Edges[or.CurveIndex].Curve.StartTangent);
+                                    s = or.Sense == Vector3D.AreCoincident(a.Edges[edgeReplacements[or.CurveIndex]].Curve.StartTangent, b.Edges[or.CurveIndex].Curve.StartTangent);
                                 }
                             }
 

@@ -789,9 +789,9 @@ namespace devDept.Eyeshot.Entities
 						if (edgesDict.ContainsKey(oe.CurveIndex))
 						{
 							if (!b.Edges[oe.CurveIndex].Curve.IsClosed)
-								sense = oe.Sense == (a.Edges[edgesMapB[oe.CurveIndex]].Curve.StartPoint == b.Edges[oe.CurveIndex].Curve.StartPoint);
+								sense = oe.Sense == (a.Edges[edgesDict[oe.CurveIndex]].Curve.StartPoint == b.Edges[oe.CurveIndex].Curve.StartPoint);
 							else
-								sense = oe.Sense == Vector3D.AreCoincident(a.Edges[edgesMapB[oe.CurveIndex]].Curve.StartTangent, b.Edges[oe.CurveIndex].Curve.StartTangent);
+								sense = oe.Sense == Vector3D.AreCoincident(a.Edges[edgesDict[oe.CurveIndex]].Curve.StartTangent, b.Edges[oe.CurveIndex].Curve.StartTangent);
 						}
 						face.Loops[j].Segments[k] = new OrientedEdge(edgesMapB[oe.CurveIndex], sense);
 					}
