@@ -69,10 +69,9 @@ namespace devDept.Eyeshot.Entities
 				// would need re-sorting.
 				if (!curveDone[i] && edge.CheckSmoothJoin(clone.faceArray, out bool shellHasToBeSorted, clone.inners))
 				{
-					var secondFace = clone.faceArray[edge.Parents[0]];
+					var secondFace = edge.ShellIndex == 0 ? clone.faceArray[edge.Parents[0]] : clone.inners[edge.ShellIndex - 1][edge.Parents[0]];
 
-					// This test reads the main face array even when the edge belongs to another
-					// shell.
+					// This test reads the face array of the shell the edge belongs to.
 					bool liesOn = secondFace != null && secondFace.Surface.LiesOn((ICurve)clone.edgeItems[i].Curve, out _);
 
 					// If the curve lies on the second face we skip this iteration

@@ -225,7 +225,7 @@ namespace devDept.Eyeshot.Entities
                     Vector3D axis;
                     // The edge's own curve is checked against the first parent's surface. An edge
                     // the surface keeps is left alone, and only the other edges start a merge.
-                    Face faceToDelCandidate = _faces[edge.Parents[0]];
+                    Face faceToDelCandidate = edge.ShellIndex == 0 ? _faces[edge.Parents[0]] : _inners[edge.ShellIndex - 1][edge.Parents[0]];
                     bool mergable = false;
                     if (faceToDelCandidate != null)
                     {

@@ -334,7 +334,7 @@ namespace devDept.Eyeshot.Entities
 				// itself.
 				if (removedEdges[i] == false && vEdge.checkAndSetEdgeEnds(gClone._faces, gClone._inners))
 				{
-					f = gClone._faces[vEdge.Parents[0]];
+					f = vEdge.ShellIndex == 0 ? gClone._faces[vEdge.Parents[0]] : gClone._inners[vEdge.ShellIndex - 1][vEdge.Parents[0]];
 					int edgeCircIndex;
 					bool onCircleCylinder = false;
 					if (f != null)

@@ -309,7 +309,7 @@ namespace devDept.Eyeshot.Entities
                 Edge ed = copy._edges[i];
                 if (!remove[i] && ed.IsPlanarBoundaryEdge(copy._faces, copy._inners))
                 {
-                    Face f1 = copy._faces[ed.Parents[0]];
+                    Face f1 = ed.ShellIndex == 0 ? copy._faces[ed.Parents[0]] : copy._inners[ed.ShellIndex - 1][ed.Parents[0]];
                     bool suppress = false;
                     if (f1 != null)
                     {
