@@ -582,7 +582,7 @@ namespace devDept.Eyeshot.Entities
 					topTopEdge = edgesDefinedInLoop;
 
 					edgesDefinedInLoop += 1;
-					topEdgeLIneIndex = (i + 1 == bottomCountDef) ? (topCurve.IsPoint ? 1 : 2) : edgesDefinedInLoop + 2;
+					topEdgeLIneIndex = (i + 1 == bottomCountDef) ? (topCurve.IsPoint ? edgesCountAfterClose + 1 : edgesCountAfterClose + 2) : edgesDefinedInLoop + 2;
 
 					edges.Add(new Edge(bottomCurve, bottomStartVertexIndex, bottomEndVertexIndex));
 					int edgeIndex = edges.Count - 1;

@@ -176,9 +176,9 @@ namespace devDept.Eyeshot.Entities
                     // point, then a side edge, so the next curve's start side edge lands at
                     // edgeCounter + 2. With no links, the first curve takes 0, 1 and 2, and the
                     // second curve's side edge is 5. For the last curve the side edge wraps to
-                    // index 2, or 1 when the end curve is a point, which is where the first
-                    // curve's side edge sits at the head of the list.
-                    int nextSideEdge = k + 1 == curvesCount ? (!endCrv.IsPoint ? 2 : 1) : edgeCounter + 2;
+                    // linkedEdgesCount + 2, or + 1 when the end curve is a point, which is where
+                    // the first curve's side edge sits after the linked edges.
+                    int nextSideEdge = k + 1 == curvesCount ? (!endCrv.IsPoint ? linkedEdgesCount + 2 : linkedEdgesCount + 1) : edgeCounter + 2;
 
                     edges.Add(new Edge(startCrv, startVertex, nextStartVertex));
                     int startEdge = edges.Count - 1;

@@ -494,8 +494,8 @@ namespace devDept.Eyeshot.Entities
                     sideStart = nextEdge;
                     nextEdge++;
                     // For the last curve the closing side is the first curve's start side: edge 2
-                    // after a bottom and a top, or 1 when the top is a point.
-                    sideEnd = index + 1 == count ? !topCurve.IsPoint ? 2 : 1 : nextEdge + 2;
+                    // past the seam edges after a bottom and a top, or 1 when the top is a point.
+                    sideEnd = index + 1 == count ? !topCurve.IsPoint ? firstSideEdge + 2 : firstSideEdge + 1 : nextEdge + 2;
                     edges.Add(new Brep.Edge(bottomCurve, startBottom, endBottom));
                     int bottomEdge = edges.Count - 1;
                     bottomOuter[index] = new Brep.OrientedEdge(bottomEdge, true);
