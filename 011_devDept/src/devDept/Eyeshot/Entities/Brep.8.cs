@@ -462,9 +462,8 @@ namespace devDept.Eyeshot.Entities
 			{
 				Face loopFace = faces[i];
 
-				// Null faces are skipped only when fullTessellation is set. Otherwise a null face
-				// throws when its loops are read.
-				if (fullTessellation && loopFace == null)
+				// Null faces are skipped, so their loops are never read.
+				if (loopFace == null)
 					continue;
 
 				for (int l = 0; l < loopFace.Loops.Length; l++)

@@ -1024,7 +1024,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// Sets the shell index and the parent faces of the edges according to faces indexes.
 		/// </summary>
-		/// <param name="skipNullFaces">Whether null faces are skipped.</param>
+		/// <param name="skipNullFaces">Unused: null faces are always skipped.</param>
 		private void UpdateAllEdgeParents(bool skipNullFaces)
 		{
 			// Outer faces form shell 0 and inner shell i becomes shell i + 1. _inners must be
@@ -1050,7 +1050,7 @@ namespace devDept.Eyeshot.Entities
 			for (int i = 0; i < count2; i++)
 			{
 				Brep.Face face = faces[i];
-				if (skipNullFaces && face == null)
+				if (face == null)
 					continue;
 
 				for (int k = 0; k < face.Loops.Length; k++)
