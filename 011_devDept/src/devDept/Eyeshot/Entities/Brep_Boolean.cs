@@ -829,6 +829,7 @@ namespace devDept.Eyeshot.Entities
 					vtrns.Add(og);
 					vtg.Add(pg);
 					vtp.Add(xg);
+					vtrns.Add(trns[tarIndex]);
 					trns.RemoveAt(tarIndex);
 					vtg.Add(tg[tarIndex]);
 					tg.RemoveAt(tarIndex);
