@@ -409,7 +409,13 @@ namespace devDept.Eyeshot.Entities {
 				// Second derivative row at u = 0 in terms of P0, P1 and P2. It assumes u4 and u5
 				// are non-zero and distinct from 0.
 				A[0, 0] = -((parameters[p + 1] + parameters[p + 2]) / (parameters[p + 1] * parameters[p + 2]));
-				A[0, 1] = 1 / parameters[p + 2];
+				if (A.GetLength(0) > 1) A[0, 1] = 1 / parameters[p + 2];
+				else {
+					// Single unknown: the following control point is fixed by the end tangent.
+					R[0, 0] = -Q[0].X / parameters[1 + p] - cps[m].X / parameters[p + 2];
+					R[0, 1] = -Q[0].Y / parameters[1 + p] - cps[m].Y / parameters[p + 2];
+					R[0, 2] = -Q[0].Z / parameters[1 + p] - cps[m].Z / parameters[p + 2];
+				}
 			}
 
 			int nRows = A.GetLength(0);
@@ -424,7 +430,13 @@ namespace devDept.Eyeshot.Entities {
 			}
 
 			if (endT == 0) {
-				A[nRows - 1, nRows - 2] = 1 / (1 - parameters[knotCount - p - 3]);
+				if (nRows > 1) A[nRows - 1, nRows - 2] = 1 / (1 - parameters[knotCount - p - 3]);
+				else {
+					// Single unknown: the preceding control point is fixed by the start tangent.
+					R[0, 0] -= cps[m - 1].X / (1 - parameters[knotCount - p - 3]);
+					R[0, 1] -= cps[m - 1].Y / (1 - parameters[knotCount - p - 3]);
+					R[0, 2] -= cps[m - 1].Z / (1 - parameters[knotCount - p - 3]);
+				}
 				A[nRows - 1, nRows - 1] = -((2 - parameters[knotCount - p - 2] - parameters[knotCount - p - 3]) / ((1 - parameters[knotCount - p - 2]) * (1 - parameters[knotCount - p - 3])));
 			}
 
