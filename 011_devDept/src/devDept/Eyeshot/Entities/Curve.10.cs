@@ -1234,7 +1234,10 @@ namespace devDept.Eyeshot.Entities
 				else if (Utility.AreEqual(l, length, length))
 					ts[i] = high;
 				else if (l < 0.0 || l > length)
+				{
 					ts[i] = low;
+					allSuccessful = false;
+				}
 				else
 				{
 					// Successive lengths are often close together, so the previous result is tried

@@ -287,10 +287,11 @@ namespace devDept.Eyeshot.Entities
 					continue;
 				}
 
-				// Out-of-range lengths map to the domain start without making the result false.
+				// Out-of-range lengths map to the domain start and make the result false.
 				if (l < 0 || l > currLength)
 				{
 					ts[i] = dLow;
+					res = false;
 					continue;
 				}
 
