@@ -932,6 +932,10 @@ namespace devDept.Eyeshot.Entities
                     aIndex++; 
                     knotVectorIndex++;
                 }
+                else if (values[aIndex] > adkd[knotVectorIndex])
+                {
+                    knotVectorIndex++;
+                }
                 else
                 {
                     extractedKnots[indexOfAdded++] = values[aIndex];
