@@ -958,7 +958,9 @@ namespace devDept.Eyeshot.Entities
 				Curve individual = (Curve) individualCurves[i];
 				try
 				{
-					res.Add(individual.RevolveSurface(angle, axis, axisPoint, individual));
+					var surf = individual.RevolveSurface(angle, axis, axisPoint, individual);
+					if (surf != null)
+						res.Add(surf);
 				}
 				catch (Exception)
 				{

@@ -741,7 +741,9 @@ namespace devDept.Eyeshot.Entities {
 				// surfaces than pieces.
 				var piece = (Curve)individualCurves[i];
 				try {
-					surfaces.Add(piece.CreateRevolvedSurface(angle, axis, center, piece));
+					var surface = piece.CreateRevolvedSurface(angle, axis, center, piece);
+					if (surface != null)
+						surfaces.Add(surface);
 				} catch (Exception) { }
 			}
 			return surfaces.ToArray();
