@@ -110,16 +110,20 @@ namespace devDept.Eyeshot.Entities
                                 // A neighbour trimmed down to near zero length is dropped from the
                                 // loop. Its Parents are cleared so that it no longer counts as
                                 // belonging to any face.
+                                bool removedJ = false;
                                 if (edges[segments[j].CurveIndex].Curve.Length() < Utility.also)
                                 {
                                     edges[segments[j].CurveIndex].Parents = null;
                                     segments.RemoveAt(j);
+                                    removedJ = true;
                                 }
 
                                 // The new edge is inserted where segment j was, reversed (Sense
                                 // false). If removing j made j equal to the list count, this
                                 // appends it at the end.
                                 segments.Insert(j, new OrientedEdge(edgeIndex, false));
+                                if (j < k && !removedJ)
+                                    k++;
 
                                 // segments[k] is read after the insert. When k lies before j, its
                                 // position has not shifted.
@@ -208,18 +212,24 @@ namespace devDept.Eyeshot.Entities
                                 }
 
 
-                                // If j is removed and j is less than k, the insert position k
-                                // below refers to the shifted list.
+                                // If j is removed and j is less than k, k is moved back so that
+                                // it still refers to segment k in the shifted list.
+                                bool removedJ = false;
                                 if (edges[segments[j].CurveIndex].Curve.Length() < Utility.also)
                                 {
                                     edges[segments[j].CurveIndex].Parents = null;
                                     segments.RemoveAt(j);
+                                    removedJ = true;
                                 }
+
+                                if (removedJ && j < k)
+                                    k--;
 
                                 // The new edge goes in at position k, with Sense equal to
                                 // startMatch, so its direction follows whichever end touched the
                                 // gap.
                                 segments.Insert(k, new OrientedEdge(edgeIndex, startMatch));
+                                k++;
 
                                 if (edges[segments[k].CurveIndex].Curve.Length() < Utility.also)
                                 {
@@ -239,7 +249,7 @@ namespace devDept.Eyeshot.Entities
 
             /// <summary>
             /// Points every segment, in every loop, that uses edge original at edge newOne. When
-            /// sense is true the segment's Sense is kept, and when it is false the Sense is
+            /// sense is false the segment's Sense is kept, and when it is true the Sense is
             /// flipped. Returns whether any segment changed.
             /// </summary>
             internal bool ReplaceCurveIndex(int original, int newOne, bool sense)
@@ -456,7 +466,10 @@ namespace devDept.Eyeshot.Entities
                     if (working.IsCurveOnContour(curves[i], out bool _, out int boundaryEdge, false, false))
                     {
                         if (boundaryEdge != -1)
+                        {
                             parent.Edges[boundaryEdge].Kind = EdgeKind.OnIntersection;
+                            newEdges[boundaryEdge].Kind = EdgeKind.OnIntersection;
+                        }
                     }
                     else
                     {
@@ -656,7 +669,8 @@ namespace devDept.Eyeshot.Entities
                                             // split at the split vertices and the match is tried
                                             // once more. After a resplit the contour curves are
                                             // read again.
-                                            if (!SplitTrimCurve(newEdges, splits, s, contourCurves.ToList(), false, ref trim, ref resplit))
+                                            List<ICurve> trimList = contourCurves.ToList();
+                                            if (!SplitTrimCurve(newEdges, splits, s, trimList, false, ref trim, ref resplit))
                                                 return booleanFailureType.Failed;
 
                                             matchIndex = parent.FindMatchingEdge(trim, splits, sharedEdges, newEdges, newEdges, newVertices, edgeReplacements, tolerance, ref edgeIndex, ref matched);
@@ -664,7 +678,10 @@ namespace devDept.Eyeshot.Entities
                                                 return booleanFailureType.Failed;
 
                                             if (resplit)
+                                            {
+                                                region.ContourList[c] = new CompositeCurve(trimList);
                                                 contourCurves = region.ContourList[c].GetIndividualCurves();
+                                            }
                                         }
                                     }
                                     else

@@ -393,7 +393,8 @@ namespace devDept.Eyeshot.Entities
 												if (resultIndex == -1)
 												{
 													bool newEdgesAdded = false;
-													if (SplitTrimCurveAtEdges(brepEdges, segmentIndices, k, contourCurves.ToList(), false, ref contourCurve, ref newEdgesAdded))
+													List<ICurve> trimList = contourCurves.ToList();
+													if (SplitTrimCurveAtEdges(brepEdges, segmentIndices, k, trimList, false, ref contourCurve, ref newEdgesAdded))
 													{
 														resultIndex = parent.FindCoincidentSplitEdge(contourCurve, segmentIndices, sidePairs, brepEdges, brepEdges, brepVertices, curveIndexToFaceIndex, rebuildTolerance, ref edgeIndex, ref coincidentEdge);
 														if (resultIndex == -1)
@@ -410,6 +411,7 @@ namespace devDept.Eyeshot.Entities
 													// the contour has.
 													if (newEdgesAdded)
 													{
+														trimming.ContourList[contourIndex] = new CompositeCurve(trimList);
 														contourCurves = trimming.ContourList[contourIndex].GetIndividualCurves();
 													}
 												}

@@ -314,7 +314,8 @@ namespace devDept.Eyeshot.Entities
 														// curve is cut at the split edges' ends and matched
 														// again. If the cut changed the contour, the curve
 														// list is reread so i indexes the new pieces.
-														if (Brep.SplitTrimCurveAtEdges(newEdges, indexes, i, curves.ToList(), false, ref curve, ref notfound))
+														List<ICurve> trimList = curves.ToList();
+														if (Brep.SplitTrimCurveAtEdges(newEdges, indexes, i, trimList, false, ref curve, ref notfound))
 														{
 															curveIndex = parentBrep.FindMatchingSplitEdge(curve, indexes, edgesDict, newEdges, newEdges, newVertices, testcurveToEdge, rebuildTolerance, ref foundEdgeId, ref orig_edge);
 															if (curveIndex == -1)
@@ -329,6 +330,7 @@ namespace devDept.Eyeshot.Entities
 
 														if (notfound)
 														{
+															c.ContourList[l] = new CompositeCurve(trimList);
 															curves = c.ContourList[l].GetIndividualCurves();
 														}
 													}
