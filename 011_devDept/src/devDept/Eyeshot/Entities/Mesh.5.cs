@@ -1262,7 +1262,7 @@ namespace devDept.Eyeshot.Entities
             // The shader flags that are switched off are saved first, so they can be put back
             // after base.SetShader has used the overrides.
             bool current_texture2d = false;
-            bool current_with_normals = false;
+            bool current_with_normals = p.WithNormals;
 
             // When the shader is not selected enable the multicolor which is be used if mesh is colored.
             if (data.ForceGray == false && !data.Selected)

@@ -734,7 +734,7 @@ namespace devDept.Eyeshot.Entities
 
 			ShaderParameters shaderParams = data.ShaderParams;
 			bool hasResetTexture2dMode = false;
-			bool hasResetWithNormals = false;
+			bool hasResetWithNormals = shaderParams.withNormals;
 			natureType meshNature;
 
 			if (!data.ForceGray && !data.Selected)

@@ -219,7 +219,7 @@ namespace devDept.Eyeshot.Entities
             var sp = data.ShaderParams;
 
             bool texture2D = false;
-            bool withNormals = false;
+            bool withNormals = sp.withNormals;
 
             // Coloured natures switch the shader to per-vertex colours with normals and no 2D
             // texture; the previous values are kept so they can be put back after the base shader
