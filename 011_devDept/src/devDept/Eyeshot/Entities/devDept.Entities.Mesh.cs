@@ -940,7 +940,16 @@ namespace devDept.Eyeshot.Entities
             textureCoords = new PointF[numTexCoords];
             for (var i = 0; i < TriangleIndices.Length; i++)
             {
-                // The cast to RichSmoothTriangle is applied for both rich natures.
+                // RichPlain triangles are RichTriangle, RichSmooth triangles are RichSmoothTriangle.
+                if (nature == natureType.RichPlain)
+                {
+                    var rt = (RichTriangle)TriangleIndices[i];
+                    if (rt.T1 <= -1) continue;
+                    rt.T1 = CopyMapped(rt.T1, texCoords, textureCoords, oldToNew, ref newPoints);
+                    rt.T2 = CopyMapped(rt.T2, texCoords, textureCoords, oldToNew, ref newPoints);
+                    rt.T3 = CopyMapped(rt.T3, texCoords, textureCoords, oldToNew, ref newPoints);
+                    continue;
+                }
                 var tri = (RichSmoothTriangle)TriangleIndices[i];
                 if (tri.T1 <= -1) continue;
                 tri.T1 = CopyMapped(tri.T1, texCoords, textureCoords, oldToNew, ref newPoints);
