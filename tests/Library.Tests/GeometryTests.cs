@@ -154,5 +154,28 @@ namespace Library.Tests
 			Assert.Equal(-1, edges[2].First(e => e.V2 == 3).Dad);
 			Assert.Equal(5, Utility.GetEdgesWithoutDuplicates(triangles, 4).Length);
 		}
+
+		[Fact]
+		public void OutlineBoundsAndLengthTakeInItsFreeFormCurves()
+		{
+			// A loop: line (0,0)-(10,0), a curve bulging out to x = 12 up to (10,10), line back.
+			global::Contour loop = new global::Contour();
+			loop.AddVertex(0, 0, 0, null, false, null, null);
+			loop.AddVertex(10, 0, 0, new devDept.Eyeshot.Entities.Curve(2, new Point3D(10, 0, 0), new Point3D(14, 5, 0), new Point3D(10, 10, 0)), false, null, null);
+			loop.AddVertex(10, 10, 0, null, false, null, null);
+			loop.SetClosed(true);
+			Bounds4 box = global::Contour.GetBounds(loop);
+			Assert.Equal(0, box.MinX, 9);
+			Assert.Equal(0, box.MinY, 9);
+			Assert.Equal(12, box.MaxX, 9);
+			Assert.Equal(10, box.MaxY, 9);
+
+			// A loop of one vertex holding a closed curve is as long as the curve.
+			devDept.Eyeshot.Entities.Curve closed = new devDept.Eyeshot.Entities.Curve(2, new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 0, 0));
+			global::Contour single = new global::Contour();
+			single.AddVertex(0, 0, 0, closed, false, null, null);
+			single.SetClosed(true);
+			Assert.Equal(closed.Length(), global::Contour.Length(single), 9);
+		}
 	}
 }
