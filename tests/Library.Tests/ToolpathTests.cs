@@ -138,5 +138,15 @@ namespace Library.Tests
 				File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void ACopiedOpenPassStillReportsACrossingPath()
+		{
+			// An open pass built to report crossings, and a path across its first side.
+			ClosedPointChain pass = new ClosedPointChain(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0) }, true);
+			Point3D[] across = { new Point3D(5, -5, 0), new Point3D(5, 5, 0) };
+			Assert.True(pass.IntersectsPath(across));
+			Assert.True(((ClosedPointChain)pass.Clone()).IntersectsPath(across));
+		}
 	}
 }
