@@ -177,5 +177,18 @@ namespace Library.Tests
 			single.SetClosed(true);
 			Assert.Equal(closed.Length(), global::Contour.Length(single), 9);
 		}
+
+		[Fact]
+		public void PointMatrixColumnCursorWritesInPlace()
+		{
+			// Three 2D points (1,2) (3,4) (5,6), one per column.
+			var points = new Geometry2(2, 3);
+			for (uint i = 0; i < 6; i++)
+				points.SetAt(i, i + 1);
+
+			points.GetCursorAt(1).SetValueAt(0, 7.0);
+			Assert.Equal(6u, points.GetLength());
+			Assert.Equal(new double[] { 1, 2, 7, 4, 5, 6 }, Enumerable.Range(0, 6).Select(i => points.GetValue((uint)i % 2, (uint)i / 2)));
+		}
 	}
 }
