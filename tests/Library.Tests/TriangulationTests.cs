@@ -63,5 +63,29 @@ namespace Library.Tests
 			data.Rescan(options, false);
 			Assert.Equal(5 + 3, data.GetElements().Count);
 		}
+
+		[Fact]
+		public void EdgeLengthUsesItsOwnDimensionAfterA2DSolverIsMade()
+		{
+			uint shared = DimensionTag.DefaultSampleCount;
+			var solid = new DimensionTag(3u);
+			new DimensionTag(2u);
+			try
+			{
+				// One span from (0,0,0) to (0,0,4) with unit sizes at both ends.
+				var points = new Geometry2(3, 2);
+				points.SetAt(5, 4.0);
+				var indices = new UIntVector();
+				indices.Append(0u, 1u);
+				var weights = new BoundedWork();
+				weights.Add(1.0, 1.0);
+				double length = solid.Integrate(points, indices, new IDoubleVector(), weights, 0.0, false, 1u, 10u, new Geometry2(), new BoundedWork(), new IDoubleVector());
+				Assert.Equal(4.0, length, 9);
+			}
+			finally
+			{
+				DimensionTag.DefaultSampleCount = shared;
+			}
+		}
 	}
 }
