@@ -162,7 +162,7 @@ sealed class ModelImporter : ExporterBase
                 var osr = BinaryRecord.Read(index);
 
                 objects[osr.GetId()] = osr;
-                if (id1.Equals(lsgSegmentId.ToString()))
+                if (lsgSegmentId == null ? rootNode == null : id1.Equals(lsgSegmentId.ToString()))
                 {
                     rootNode = osr;
                 }

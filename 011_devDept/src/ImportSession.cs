@@ -168,7 +168,7 @@ internal sealed class ImportSession : LoaderBase
                 ModelNode tableRecord = ModelNode.Read(reader);
                 nodes[tableRecord.Count()] = tableRecord;
 
-                if (ss.Equals(currentTag.ToString()))
+                if (currentTag == null ? rootNode == null : ss.Equals(currentTag.ToString()))
                 {
                     rootNode = tableRecord;
                 }
