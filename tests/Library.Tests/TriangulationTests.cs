@@ -87,5 +87,13 @@ namespace Library.Tests
 				DimensionTag.DefaultSampleCount = shared;
 			}
 		}
+
+		[Fact]
+		public void RandomSourceSeededWith7974GivesTheMersenneTwisterSequence()
+		{
+			// Seeding 7974 meets, at state word 609, a wrapped product within 609 of the 32-bit
+			// maximum; the first draw is MT19937's for that seed.
+			Assert.Equal(882641946u, new BoundedRandom(7974u).Next());
+		}
 	}
 }
