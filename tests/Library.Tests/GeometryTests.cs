@@ -190,5 +190,20 @@ namespace Library.Tests
 			Assert.Equal(6u, points.GetLength());
 			Assert.Equal(new double[] { 1, 2, 7, 4, 5, 6 }, Enumerable.Range(0, 6).Select(i => points.GetValue((uint)i % 2, (uint)i / 2)));
 		}
+
+		[Fact]
+		public void FillOnASliceFillsTheSliceOnly()
+		{
+			// Slices of entries 2 and 3 of four-entry vectors; entries 0 and 1 keep their 1.
+			IDoubleVector doubles = new IDoubleVector(4u, 1.0);
+			doubles.Slice(2u, 2u).Fill(5.0);
+			Assert.Equal(new[] { 1.0, 1.0, 5.0, 5.0 }, new[] { doubles.GetAt(0u), doubles.GetAt(1u), doubles.GetAt(2u), doubles.GetAt(3u) });
+			IIntVector ints = new IIntVector(4u, 1);
+			ints.Slice(2u, 2u).Fill(5);
+			Assert.Equal(new[] { 1, 1, 5, 5 }, new[] { ints.GetAt(0u), ints.GetAt(1u), ints.GetAt(2u), ints.GetAt(3u) });
+			UIntVector uints = new UIntVector(4u, 1u);
+			uints.Slice(2u, 2u).Fill(5u);
+			Assert.Equal(new[] { 1u, 1u, 5u, 5u }, new[] { uints.GetValueAt(0u), uints.GetValueAt(1u), uints.GetValueAt(2u), uints.GetValueAt(3u) });
+		}
 	}
 }
