@@ -205,5 +205,15 @@ namespace Library.Tests
 			uints.Slice(2u, 2u).Fill(5u);
 			Assert.Equal(new[] { 1u, 1u, 5u, 5u }, new[] { uints.GetValueAt(0u), uints.GetValueAt(1u), uints.GetValueAt(2u), uints.GetValueAt(3u) });
 		}
+
+		[Fact]
+		public void AccumulatedFourByFourProductUpdatesEveryEntry()
+		{
+			// All ones times all ones, 64 multiply steps: every entry of the product is 4.
+			Matrix2 ones = new Matrix2(1.0, 4u, 4u);
+			Matrix2 result = new Matrix2(0.0, 4u, 4u);
+			MatrixKernels.AccumulateScaled(ones, ones, result, 0u, 1);
+			Assert.All(result.Data, value => Assert.Equal(4.0, value));
+		}
 	}
 }
