@@ -215,5 +215,21 @@ namespace Library.Tests
 			MatrixKernels.AccumulateScaled(ones, ones, result, 0u, 1);
 			Assert.All(result.Data, value => Assert.Equal(4.0, value));
 		}
+
+		[Fact]
+		public void CompactRowsDropsARepeatedCornerRowAndMovesTheLaterRowsUp()
+		{
+			// Three triangles as rows of corner indices; the middle one repeats a corner.
+			uint[] corners = { 0, 1, 2, 3, 3, 4, 5, 6, 7 };
+			PixelGrid rows = new PixelGrid(3, 3);
+			for (uint i = 0; i < corners.Length; i++)
+				rows.SetElement(i % 3, i / 3, corners[i]);
+			UIntVector map = new UIntVector();
+
+			Assert.Equal(1, MeshOperations.CompactRows(rows, map, true));
+			Assert.Equal(2u, rows.GetHeight());
+			Assert.Equal(new uint[] { 0, 1, 2, 5, 6, 7 }, Enumerable.Range(0, 6).Select(i => rows.ElementIndex((uint)i % 3, (uint)i / 3)).ToArray());
+			Assert.Equal(new uint[] { 0, uint.MaxValue, 1 }, new[] { map.GetValueAt(0), map.GetValueAt(1), map.GetValueAt(2) });
+		}
 	}
 }
