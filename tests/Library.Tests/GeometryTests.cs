@@ -217,6 +217,22 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void PairMergeJoinsCloseCornersOfDifferentTriangles()
+		{
+			// Two triangles of a square; the second one's copies of corners 1 and 2 lie 1e-4 away.
+			double[] xyz = { 0, 0, 0, 1, 0, 0, 0, 1, 0, 1.0001, 0, 0, 1, 1, 0, 0, 1.0001, 0 };
+			Geometry2 points = new Geometry2(3, 6);
+			for (uint i = 0; i < xyz.Length; i++)
+				points.SetAt(i, xyz[i]);
+			PixelGrid rows = new PixelGrid(3, 2);
+			for (uint i = 0; i < 6; i++)
+				rows.SetElement(i % 3, i / 3, i);
+
+			Assert.Equal(2, MeshOperations.ComputeComponents(points, rows, 1e-3, 1));
+			Assert.Equal(new uint[] { 0, 1, 2, 1, 4, 2 }, Enumerable.Range(0, 6).Select(i => rows.ElementIndex((uint)i % 3, (uint)i / 3)).ToArray());
+		}
+
+		[Fact]
 		public void CompactRowsDropsARepeatedCornerRowAndMovesTheLaterRowsUp()
 		{
 			// Three triangles as rows of corner indices; the middle one repeats a corner.
