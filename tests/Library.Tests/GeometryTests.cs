@@ -247,5 +247,31 @@ namespace Library.Tests
 			Assert.Equal(new uint[] { 0, 1, 2, 5, 6, 7 }, Enumerable.Range(0, 6).Select(i => rows.ElementIndex((uint)i % 3, (uint)i / 3)).ToArray());
 			Assert.Equal(new uint[] { 0, uint.MaxValue, 1 }, new[] { map.GetValueAt(0), map.GetValueAt(1), map.GetValueAt(2) });
 		}
+
+		private sealed class Box : IContextProvider
+		{
+			private readonly ParameterRange range;
+			public Box(double x, double y) { range = new ParameterRange(x, y, x + 1, y + 1); }
+			public ParameterRange GetContext() { return range; }
+		}
+
+		[Fact]
+		public void SpatialTreeFindsAndCountsItemsAddedPastItsBounds()
+		{
+			SpatialTree<Box> tree = new SpatialTree<Box>();
+			Box[] row = Enumerable.Range(0, 10).Select(i => new Box(i, 0)).ToArray();
+			foreach (Box box in row)
+			{
+				tree.Prepend(box);
+			}
+			// Ten items split the root leaf, so the tree now has two levels.
+			Box far = new Box(100, 100);
+			tree.Prepend(far);
+			Assert.Same(far, tree.Items(new ParameterRange(99, 99, 102, 102)).Single());
+
+			tree.Append(row[0]);
+			Assert.Equal(10, tree.GetItemCount());
+			Assert.Equal(10, tree.Items().Count());
+		}
 	}
 }
