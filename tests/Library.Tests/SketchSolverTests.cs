@@ -176,5 +176,20 @@ namespace Library.Tests
 			second.EndPoint.SetPosition(-1, -1);
 			Assert.Equal(5 * Math.PI / 4, Residual(back), 12);
 		}
+
+		[Fact]
+		public void ClonedSketchStaysOnItsPlane()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.YZ);
+			Line(sketch, 0, 0, 3, 4);
+
+			Sketch copy = (Sketch)sketch.Clone();
+			devDept.Geometry.Point3D end = copy.GetCurves().OfType<SketchLine>().Single().EndPoint.Position;
+
+			// (3, 4) on the YZ plane is the point (0, 3, 4).
+			Assert.Equal(0, end.X, 12);
+			Assert.Equal(3, end.Y, 12);
+			Assert.Equal(4, end.Z, 12);
+		}
 	}
 }
