@@ -273,5 +273,12 @@ namespace Library.Tests
 			Assert.Equal(10, tree.GetItemCount());
 			Assert.Equal(10, tree.Items().Count());
 		}
+
+		[Fact]
+		public void WideProductOfANegativeAndAPositiveConvertsToItsDouble()
+		{
+			Assert.Equal(-15.0, (double)WideInteger.Multiply(-3, 5));
+			Assert.Equal(-1.0, (double)new WideInteger(-1));
+		}
 	}
 }
