@@ -34,5 +34,24 @@ namespace Library.Tests
 			Assert.True(spline.StartPoint.DistanceTo(points[0]) < 1e-12);
 			Assert.True(spline.EndPoint.DistanceTo(points[3]) < 1e-12);
 		}
+
+		[Fact]
+		public void NaturalSplineThroughTwoPointsTakesOneEndTangent()
+		{
+			// Two points 3 apart: the given tangent fixes the control point beside its end, and
+			// the free end has no curvature, so the remaining control point is midway between.
+			Point3D[] points = { new Point3D(0, 0, 0), new Point3D(3, 0, 0) };
+
+			Curve start = Curve.NaturalCubicSplineInterpolation(points, Curve.fitPointMethod.chordLength, Vector3D.AxisY);
+			Assert.True(start.StartPoint.DistanceTo(points[0]) < 1e-12);
+			Assert.True(start.EndPoint.DistanceTo(points[1]) < 1e-12);
+			Assert.True(((Point3D)start.ControlPoints[1]).DistanceTo(new Point3D(0, 1, 0)) < 1e-9);
+			Assert.True(((Point3D)start.ControlPoints[2]).DistanceTo(new Point3D(1.5, 0.5, 0)) < 1e-9);
+
+			Curve end = Curve.NaturalCubicSplineInterpolation(points, Curve.fitPointMethod.chordLength, null, Vector3D.AxisY);
+			Assert.True(end.EndPoint.DistanceTo(points[1]) < 1e-12);
+			Assert.True(((Point3D)end.ControlPoints[2]).DistanceTo(new Point3D(3, -1, 0)) < 1e-9);
+			Assert.True(((Point3D)end.ControlPoints[1]).DistanceTo(new Point3D(1.5, -0.5, 0)) < 1e-9);
+		}
 	}
 }
