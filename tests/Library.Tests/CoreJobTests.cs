@@ -53,5 +53,18 @@ namespace Library.Tests
 			Assert.True(((Point3D)end.ControlPoints[2]).DistanceTo(new Point3D(3, -1, 0)) < 1e-9);
 			Assert.True(((Point3D)end.ControlPoints[1]).DistanceTo(new Point3D(1.5, -0.5, 0)) < 1e-9);
 		}
+
+		[Fact]
+		public void ParamsFromLengthsFailForALengthOffTheCurve()
+		{
+			Curve line = new Line(0, 0, 0, 10, 0, 0).GetNurbsForm();
+
+			Assert.True(line.GetParamsFromLength(new[] { 0.0, 10.0 }, out double[] ts));
+			Assert.Equal(new[] { line.Domain.Low, line.Domain.High }, ts);
+
+			// A length past the end, or below zero, cannot be placed, as with the single-value overload.
+			Assert.False(line.GetParamsFromLength(new[] { 2.0, 12.0 }, out _));
+			Assert.False(line.GetParamsFromLength(new[] { -1.0 }, out _));
+		}
 	}
 }
