@@ -29,7 +29,7 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
     protected uint BitsPerSample;
     protected object SampleMask;
     protected static string SampleTypeName;
-    public SampleUnpacker(bool hasRange, uint stride, BufferAttribute buffer, long minValue, long signedOffset, double scaleFactor, double scaleBias, ulong limit, string sampleTypeName = "") : base(stride, buffer, (uint)(SampleUnpacker<T0>.SampleBits / 8ul), limit)
+    public SampleUnpacker(bool hasRange, uint stride, BufferAttribute buffer, long minValue, long signedOffset, double scaleFactor, double scaleBias, ulong limit, string sampleTypeName = "") : base(stride, buffer, SampleUnpacker<T0>.GetTypeSize(sampleTypeName), limit)
     {
         HasRange = hasRange;
         MinValue = minValue;
@@ -48,7 +48,7 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
     /// <summary>
     ///     Retrieves the size in bytes of the primitive type named by <paramref name="typeName"/>.
     /// </summary>
-    /// <returns>The size in bytes, or 0 when the type is not recognized.</returns>
+    /// <returns>The size in bytes, or the size of T0 when the type is not recognized.</returns>
     private static uint GetTypeSize(string typeName)
     {
         if (typeName == StringResources.GetString(922957945))
@@ -67,7 +67,7 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
         {
             return 8u;
         }
-        return 0u;
+        return (uint)(SampleBits / 8ul);
     }
     public override ulong TransformBlock(byte[] data, ulong offsetStart, ulong offsetEnd)
     {
@@ -86,7 +86,7 @@ internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
         }
         // One slot per packed word of T0. A trailing partial word gives a size that does not
         // match the bytes read below.
-        T0[] samples = new T0[data.Length / (long)(SampleUnpacker<T0>.SampleBits / 8ul)];
+        T0[] samples = new T0[data.Length / (long)SampleUnpacker<T0>.GetTypeSize(SampleUnpacker<T0>.SampleTypeName)];
         int index = 0;
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream(data))
         using (System.IO.BinaryReader reader = new System.IO.BinaryReader(stream))
