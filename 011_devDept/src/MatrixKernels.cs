@@ -223,13 +223,7 @@ internal static class MatrixKernels
         if (alpha == 0.0 || right.IsEmpty())
             return;
 
-        // Products with at most 32 multiply steps take the full update. Larger ones take the
-        // same full update.
-        if (left.RowCount() * left.ColumnCount() * right.ColumnCount() <= 32u)
-        {
-            AccumulateFull(alpha, left, right, result);
-            return;
-        }
+        // Every product takes the full update, whatever its number of multiply steps.
         AccumulateFull(alpha, left, right, result);
     }
 
