@@ -249,7 +249,7 @@ internal sealed class GraphRefiner
 					{
 						// Nodes are projected into the selected elements only in the first round
 						// of a pass. The second round relaxes neighbours instead.
-						this.ProjectNodesCharged(selected, ref nodeBudget, created, false);
+						this.ProjectNodes(selected, ref nodeBudget, created, false);
 					}
 					if (insert && round == 1u)
 					{
@@ -263,7 +263,7 @@ internal sealed class GraphRefiner
 				{
 					this.Evaluator.SelectByThreshold(neighbourhood, this.nodeMask, selection, selected);
 					this.RemoveFixedNodes(selected);
-					this.ProjectNodesCharged(selected, ref nodeBudget, created, false);
+					this.ProjectNodes(selected, ref nodeBudget, created, false);
 				}
 				// Nodes created in this round are scored before they are marked as boundary below.
 				score = this.Scorer.MaxOverRange(created.GetBaseOffset(), created.GetEndOffset(), created, 1.0);
@@ -323,7 +323,7 @@ internal sealed class GraphRefiner
 			}
 			while (changed > 0u);
 			this.RemoveFixedNodes(selected);
-			this.ProjectNodesCharged(selected, ref nodeBudget, inserted, true);
+			this.ProjectNodes(selected, ref nodeBudget, inserted, true);
 			this.Scorer.MaxOverRange(inserted.GetBaseOffset(), inserted.GetEndOffset(), inserted, reference);
 		}
 		this.Profiler.Reset();
@@ -1102,7 +1102,7 @@ internal sealed class GraphRefiner
 	/// edge: half in the anisotropic mode, a quarter otherwise. With force, the limit is zero and
 	/// the element is queued even without an edge, so a centroid node is inserted.
 	/// </summary>
-	public void ProjectNodes(UIntVector candidates, uint budget, UIntVector created, bool force)
+	public void ProjectNodes(UIntVector candidates, ref uint budget, UIntVector created, bool force)
 	{
 		List<Tuple<uint, uint>> targets = new List<Tuple<uint, uint>>();
 		Segment2 segment;
@@ -1168,17 +1168,6 @@ internal sealed class GraphRefiner
 		}
 		this.ProjectEdgeList(targets, ref budget, created);
 		this.RemoveFrozen(candidates);
-	}
-
-	private void ProjectNodesCharged(UIntVector candidates, ref uint budget, UIntVector created, bool force)
-	{
-		uint before = created.GetLength();
-		this.ProjectNodes(candidates, budget, created, force);
-		uint added = created.GetLength() - before;
-		if (budget != uint.MaxValue)
-		{
-			budget -= Math.Min(added, budget);
-		}
 	}
 
 	/// <summary>
