@@ -56,15 +56,13 @@ internal sealed class RecordSerializer
 		file.Metrics.StyleCode = PrimitiveReader.ReadUInt16(context);
 		// StyleIndex is narrowed to 16 bits at Release2013 or earlier. Later versions keep the
 		// full 32-bit value.
+		if (CodeTables.IsAtOrBelow(FormatVersion.Release2013, context))
 		{
-			if (CodeTables.IsAtOrBelow(FormatVersion.Release2013, context))
-			{
-				file.Metrics.StyleIndex = (ushort)PrimitiveReader.ReadUInt32(context);
-			}
-			else
-			{
-				file.Metrics.StyleIndex = PrimitiveReader.ReadUInt32(context);
-			}
+			file.Metrics.StyleIndex = (ushort)PrimitiveReader.ReadUInt32(context);
+		}
+		else
+		{
+			file.Metrics.StyleIndex = PrimitiveReader.ReadUInt32(context);
 		}
 		file.Metrics.SecondaryCode = PrimitiveReader.ReadUInt16(context);
 		// At Release2013 or earlier the secondary index is narrowed to 16 bits. Later versions
