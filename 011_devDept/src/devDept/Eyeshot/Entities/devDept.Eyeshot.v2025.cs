@@ -411,11 +411,14 @@ namespace devDept.Eyeshot.Entities {
                 return -1;
             }
             devDept.Geometry.Interval domain = edge.Curve.Domain;
-            // The end parameters are compared with the tolerance argument domain.Length. Only a
-            // parameter inside the domain and distinct from both ends splits the edge.
+            bool atLow = devDept.Geometry.Point3D.Distance(edge.Curve.PointAt(t), edge.Curve.PointAt(domain.Low)) < distanceTolerance;
+            bool atHigh = devDept.Geometry.Point3D.Distance(edge.Curve.PointAt(t), edge.Curve.PointAt(domain.High)) < distanceTolerance;
+            // The end parameters are compared by the distance of their curve points within
+            // distanceTolerance. Only a parameter inside the domain and distinct from both ends
+            // splits the edge.
             if (domain.Includes(t, true) &&
-                !devDept.Geometry.Utility.AreEqual(t, domain.Low, domain.Length) &&
-                !devDept.Geometry.Utility.AreEqual(t, domain.High, domain.Length)) {
+                !atLow &&
+                !atHigh) {
                 if (newIndex == -1) {
                     newIndex = newVertices.Count;
                     newVertices.Add(vertex);
@@ -439,7 +442,7 @@ namespace devDept.Eyeshot.Entities {
                 }
                 return -1;
             }
-            if (newIndex == -1 && devDept.Geometry.Utility.AreEqual(t, domain.Low, domain.Length)) {
+            if (newIndex == -1 && atLow) {
                 ((Brep.Vertex)Vertices[edge.StartPointIndex]).Visited = true;
                 newIndex = newVertices.Count;
                 Brep.Vertex copy = (Brep.Vertex)Vertices[edge.StartPointIndex].Clone();
@@ -451,7 +454,7 @@ namespace devDept.Eyeshot.Entities {
                 }
                 return edge.StartPointIndex;
             }
-            if (newIndex == -1 && devDept.Geometry.Utility.AreEqual(t, domain.High, domain.Length)) {
+            if (newIndex == -1 && atHigh) {
                 ((Brep.Vertex)Vertices[edge.EndPointIndex]).Visited = true;
                 newIndex = newVertices.Count;
                 Brep.Vertex copy = (Brep.Vertex)Vertices[edge.EndPointIndex].Clone();
