@@ -62,7 +62,7 @@ namespace devDept.Eyeshot.Fem
 			// The full row of a restrained equation is recorded before the lower part is dropped.
 			if (Restrained)
 				foreach (int item in rowItems)
-					Coefficients.Add(new Geometry.Coefficient(item, rowValues[item]));
+					Coefficients.Add(new Geometry.Coefficient(item, rowValues[indicesMap[item]]));
 
 			// Only the upper triangle, diagonal included, is kept for the solver; the coefficients
 			// above still see the full row.
@@ -175,7 +175,7 @@ namespace devDept.Eyeshot.Fem
 					int col = rowInversIndicesMap[i];
 
 					if (!equations[col].Restrained)
-						b[col] -= rowValues[col] * FixedDispl;
+						b[col] -= rowValues[indicesMap[col]] * FixedDispl;
 				}
 			}
 			else
