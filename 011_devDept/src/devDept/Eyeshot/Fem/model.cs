@@ -149,7 +149,7 @@ namespace devDept.Eyeshot.Fem
             var aa = hw * (a);
             var s3 = s * s * s;
             var f3 = f * f * f;
-            Iv = (s3 * a - 2 * bb * f) / 12;
+            Iv = (s3 * a + bb * f) / 12;
             // Each part's own inertia plus a parallel-axis term, f*b*d², for its offset from the
             // centroid hy.
             Iw = (aa * s) / 12 + (f3 * b) / 12 + f * b * (a + tf - hy) * (a + tf - hy) + s * a * (hy - a / 2) * (hy - a / 2);

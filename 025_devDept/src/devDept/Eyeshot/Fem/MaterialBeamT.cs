@@ -122,7 +122,7 @@ namespace devDept.Eyeshot.Fem
 
 	  //---------------  TORSION CONSTANT -----
 
-			Iv = (web * web * web * hw - 2.0 * (b * b * b) * flange) / 12.0;
+			Iv = (web * web * web * hw + (b * b * b) * flange) / 12.0;
 
 
 						 //---------------  WARPING CONSTANT -----
