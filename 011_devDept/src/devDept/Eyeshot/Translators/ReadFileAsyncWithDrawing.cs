@@ -206,9 +206,10 @@ namespace devDept.Eyeshot.Translators
             // Only text styles follow the replace-defaults flag. Line types and hatch patterns are
             // always filled without replacing defaults.
             FillTextStyles(a, b);
-            // The document's line type scale is always overwritten, even when the file never set
-            // it. In that case the field's default of 0 is written.
-            a.LineTypeScale = LineTypeScale;
+            // The document's line type scale is overwritten only when the file set it; otherwise
+            // the existing scale is kept.
+            if (LineTypeScale != 0)
+                a.LineTypeScale = LineTypeScale;
             // These model collections are filled before layers and blocks, so the styles those
             // entries use are already present.
             base.FillAllCollectionsDataInternal(a, b, c, d);
