@@ -1593,9 +1593,9 @@ namespace devDept.Eyeshot.Translators
 					{
 						lineCount++;
 
-						// The block text ends one character before the separator match, which
-						// drops the character just before it (for example a carriage return).
-						blockText = section.text.Substring(indexStart, m1.Index - indexStart - 1);
+						// The block text ends at the separator match, without a trailing carriage
+						// return.
+						blockText = section.text.Substring(indexStart, m1.Index - indexStart).TrimEnd('\r');
 						FinishBlock(blocks);
 
 						if (positionCallback != null)
