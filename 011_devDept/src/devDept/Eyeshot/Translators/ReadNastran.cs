@@ -242,8 +242,8 @@ namespace devDept.Eyeshot.Translators
 						if (matId > 0)
 							elementMatMap[int.Parse(lineElements[1])] = matId;
 					}
-					// Parse Truss Elements
-					else if (currentLine.StartsWith("CROD") || currentLine.StartsWith("CROD*") || currentLine.StartsWith("CROD "))
+					// Parse Truss Properties
+					else if (currentLine.StartsWith("PROD") || currentLine.StartsWith("PROD*") || currentLine.StartsWith("PROD "))
 					{
 						var lineElements = GetLineElements(currentLine);
 
@@ -251,8 +251,8 @@ namespace devDept.Eyeshot.Translators
 						if (matId > 0)
 							elementMatMap[int.Parse(lineElements[1])] = matId;
 	
-						// The value in field 3 is stored as the CROD length, keyed by field 1. The
-						// second pass looks it up by field 2.
+						// The value in field 3 is stored as the PROD section area, keyed by field 1.
+						// The second pass looks it up by the CROD's field 2.
 						lengthMap[int.Parse(lineElements[1])] = GetValueFromLine(lineElements[3]);
 					}
 					else if (currentLine.StartsWith("FORCE") || currentLine.StartsWith("FORCE*") || currentLine.StartsWith("FORCE "))
@@ -267,7 +267,7 @@ namespace devDept.Eyeshot.Translators
 						forceSetMap[sid].Add(lineElements);
 					}
 					// Continuation lines are not currently support for SPC
-					else if ((currentLine.StartsWith("SPC") || currentLine.StartsWith("SPC*") || currentLine.StartsWith("SPC ")) && !currentLine.Contains('='))
+					else if ((currentLine.StartsWith("SPC") || currentLine.StartsWith("SPC*") || currentLine.StartsWith("SPC ")) && !currentLine.Contains('=') && !currentLine.StartsWith("SPCADD"))
 					{
 						var lineElements = GetLineElements(currentLine);
 
@@ -294,10 +294,15 @@ namespace devDept.Eyeshot.Translators
 					else if (currentLine.Contains("SUBCASE")
 						&& (currentLine.Contains('=')))
 					{
-						Match matchLoad = Regex.Match(currentLine, @"(?<=SPC = )\d+");
+						Match matchLoad = Regex.Match(currentLine, @"(?<=LOAD = )\d+");
 
 						if (matchLoad.Success)
 							loadIdList.Add(int.Parse(matchLoad.Value));
+
+						Match matchSpc = Regex.Match(currentLine, @"(?<=SPC = )\d+");
+
+						if (matchSpc.Success)
+							constraintIdList.Add(int.Parse(matchSpc.Value));
 					}
 					else if (currentLine.Contains("SUBCASE")
 						&& (currentLine.Contains('=')))
@@ -602,8 +607,8 @@ namespace devDept.Eyeshot.Translators
 
 			var myString = line.Substring(8);
 			// Fixed format: the first 8 characters are the name field. The remaining fields are 16
-			// wide when the line starts with '*' or '+', otherwise 8.
-			var largeLine = Regex.IsMatch(line, "^[*+]");
+			// wide when the name field holds '*' or the line starts with '*' or '+', otherwise 8.
+			var largeLine = Regex.IsMatch(line, "^[*+]") || line.Substring(0, 8).Contains('*');
 
 			MyList.Add(line.Substring(0, 8));
 			SplitInParts(myString, largeLine ? 16 : 8, MyList);
