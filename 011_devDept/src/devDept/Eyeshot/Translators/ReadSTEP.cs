@@ -1061,10 +1061,11 @@ namespace devDept.Eyeshot.Translators
 					for (int j = 0; j < loopCount; j++)
 					{
 						// An empty edge list yields no Brep loop. outerIndex drops by one for each
-						// one skipped, so it keeps pointing into the compacted faceLoops list.
+						// one skipped before it, so it keeps pointing into the compacted faceLoops list.
 						if (loops[j].Count == 0)
 						{
-							outerIndex--;
+							if (faceLoops.Count < outerIndex)
+								outerIndex--;
 						}
 						else
 						{
@@ -1879,7 +1880,7 @@ namespace devDept.Eyeshot.Translators
 			Vector3D xDir = new Vector3D(refDir);
 			Vector3D zDir = new Vector3D(axis);
 
-			Plane frame = xDir.IsZero ? new Plane(origin, zDir) : new Plane(origin, xDir, Vector3D.Cross(xDir, zDir));
+			Plane frame = xDir.IsZero ? new Plane(origin, zDir) : new Plane(origin, xDir, Vector3D.Cross(zDir, xDir));
 			Plane profilePlane = new Plane(origin, frame.AxisX, frame.AxisZ);
 
 			// The profile circle is centred at (majorRadius, 0) and has radius minorRadius, so it

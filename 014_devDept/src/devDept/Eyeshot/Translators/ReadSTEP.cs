@@ -803,12 +803,13 @@ namespace devDept.Eyeshot.Translators
 
                     for (int c = 0; c < boundCount; c++)
                     {
-                        // Empty bounds make no loop. The outer index is lowered so it still points
-                        // at the right loop once empty bounds are skipped; this holds when they
-                        // come before the outer bound.
+                        // Empty bounds make no loop. The outer index is lowered for each one
+                        // before the outer bound, so it still points at the right loop once empty
+                        // bounds are skipped.
                         if (bounds[c].Count == 0)
                         {
-                            outerIndex--;
+                            if (loops.Count < outerIndex)
+                                outerIndex--;
                         }
                         else
                         {
