@@ -22,11 +22,7 @@ namespace devDept.Eyeshot.Translators
 		public ReadSTL(Stream stream) : this(stream, false) { }
 		public ReadSTL(Stream stream, bool lightWeight) : this(stream, lightWeight, false, lightWeight ? Mesh.natureType.Plain : Mesh.natureType.Smooth) { }
 		public ReadSTL(Stream stream, Entities.Mesh.natureType meshNature) : this(stream, false, false, meshNature) { }
-		/// <summary>
-		/// This overload passes true for splitDisjoint, unlike the matching file-path overload,
-		/// which passes false.
-		/// </summary>
-		public ReadSTL(Stream stream, bool lightWeight, Entities.Mesh.natureType meshNature) : this(stream, lightWeight, true, meshNature) { }
+		public ReadSTL(Stream stream, bool lightWeight, Entities.Mesh.natureType meshNature) : this(stream, lightWeight, false, meshNature) { }
 		public ReadSTL(Stream stream, bool lightWeight, bool splitDisjoint, Entities.Mesh.natureType meshNature) : base(stream) { this.lightWeight = lightWeight; this.splitDisjoint = splitDisjoint; this.meshNature = meshNature; }
 
 
