@@ -366,14 +366,21 @@ namespace devDept.Eyeshot.Translators
         /// Invariant culture makes sure the decimal separator is always '.'. A suffix is appended
         /// whenever no '.' is present, so integral values are not written as bare integers; for
         /// example 3 gets the suffix, while 2.5 stays "2.5". Exponent forms such as 1E-05 also
-        /// contain no '.', so they receive the suffix as well.
+        /// contain no '.', so they receive the suffix as well, placed before the exponent.
         /// </summary>
         private string FormatNumber(double value)
         {
             string text = value.ToString(CultureInfo.InvariantCulture);
 
             if (!text.Contains('.'))
-                text += StringResources.GetString(923163917);
+            {
+                int exponentIndex = text.IndexOfAny(new[] { 'E', 'e' });
+
+                if (exponentIndex >= 0)
+                    text = text.Insert(exponentIndex, StringResources.GetString(923163917));
+                else
+                    text += StringResources.GetString(923163917);
+            }
 
             return text;
         }
