@@ -323,6 +323,8 @@ namespace devDept.Eyeshot.Translators
 					}
 				}
 
+				stepBlocks.RemoveAll(b => productsExcluded.Contains(b.GetName()));
+
 				// This runs only after every block has been composed, because productsModified is
 				// filled by references found in any block. A block never referenced as a nested
 				// product is detached.

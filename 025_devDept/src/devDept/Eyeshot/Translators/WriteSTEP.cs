@@ -240,6 +240,8 @@ namespace devDept.Eyeshot.Translators {
 					}
 				}
 
+				sdList.RemoveAll(n => failedBlocks.Contains(n.GetName()));
+
 				foreach (ModelNode sd in sdList) {
 					if (!processedBlocks.Contains(sd.GetName()))
 						sd.SetMarked(false);
