@@ -364,7 +364,7 @@ namespace devDept.Eyeshot.Translators
 			// n is the number of triangles. It is written as a 4-byte int after the header.
 			var n = points.GetLength(0);
 
-			var desc = "Binary STL file created with devDept Eyeshot (http://www.eyeshot.com).".ToCharArray();
+			var desc = "Binary STL file created with devDept Eyeshot (http://www.eyeshot.com).".PadRight(80).ToCharArray();
 
 			// Header (80 bytes).
 			binaryWriter.Write(desc);

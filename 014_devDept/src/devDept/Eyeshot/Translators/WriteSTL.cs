@@ -196,7 +196,7 @@ namespace devDept.Eyeshot.Translators {
 
             int numTri = tris.GetLength(0);
 
-            char[] c = "XYZDXDYDZD".ToCharArray();
+            char[] c = "XYZDXDYDZD".PadRight(80).ToCharArray();
             bw.Write(c);
 
             int tot = numTri;

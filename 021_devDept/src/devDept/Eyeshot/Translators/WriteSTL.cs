@@ -219,7 +219,7 @@ namespace devDept.Eyeshot.Translators
 
 			arrayLength = trianglesArray.GetLength(0);
 
-			char[] c = "Creo STL".ToCharArray();
+			char[] c = "Creo STL".PadRight(80).ToCharArray();
 			writer.Write(c);
 			int ui32 = arrayLength;
 			writer.Write(ui32);

@@ -288,7 +288,7 @@ namespace devDept.Eyeshot.Translators {
 
 			int n = res2.GetLength(0);
 			// header comment
-			char[] faceString = "STL created by Eyeshot".ToCharArray();
+			char[] faceString = "STL created by Eyeshot".PadRight(80).ToCharArray();
 			bw.Write(faceString);
 
 			bw.Write(n);
