@@ -169,7 +169,7 @@ internal sealed class PocketPlanner
 						}
 						if (Machining.IsClosed(array8))
 						{
-							list5.Add(new PocketToolPath(array6[0], Machining.AddZ(machiningAreaResult.Item2, machiningAreaResult.Item1), true));
+							list5.Add(new PocketToolPath(array8, Machining.AddZ(machiningAreaResult.Item2, machiningAreaResult.Item1), true));
 						}
 						else
 						{
