@@ -181,7 +181,7 @@ namespace devDept.Geometry.ConstraintSolver
                 case PlanarConstraintData data1:
                     switch (Data2)
                     {
-                        case PlanarConstraintData data2:
+                        case PlanarConstraintData data2 when !(data2 is RevolvedConstraintData):
                             {
                                 // For planes AxisZ is the face normal, already reversed by the
                                 // sense flag when the data was built, so parallel here means

@@ -150,7 +150,7 @@ namespace devDept.Geometry.ConstraintSolver
                 case PlanarConstraintData data1:
                     switch (Data2)
                     {
-                        case PlanarConstraintData data2:
+                        case PlanarConstraintData data2 when !(data2 is RevolvedConstraintData):
                             {
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
