@@ -655,9 +655,11 @@ using static MeshCore;
 
 			if ((Options.gwb == true) && (IsBreakRequested() == false)) FillDistances(a.gxk);
 
-			// Undoes the earlier flip, but runs once more when gwa is false; if both conditions
-			// hold, orientation is reversed only once.
-			if (flip || !Options.gwa)
+			// Undoes the earlier flip, and runs once more when gwa is false; if both conditions
+			// hold, orientation is reversed twice.
+			if (flip)
+				SyncNodeCoordinates();
+			if (!Options.gwa)
 				SyncNodeCoordinates();
 
 			// final check
@@ -1204,7 +1206,7 @@ using static MeshCore;
 
 	    /// <summary>
 	    /// Repairs triangle fans: collects the nodes of faces with no common node, then smooths the
-	    /// triangles around them until the measure drops to 2.0 or below.
+	    /// triangles around them until the measure drops to 2.0 or below or stops decreasing.
 	    /// </summary>
 	    public void OptimizeSurface(Configuration.ErrorCatalog a)
 	    {
@@ -1255,10 +1257,11 @@ using static MeshCore;
 
 		    // execute smoothing: face tri badly corrupted must be hidden first
 
-		    double measure;
+		    double measure = double.MaxValue;
+		    double previousMeasure;
 
-		    // The only exit is the measure dropping to SmoothingBarrier or below; nothing else
-		    // limits the number of passes.
+		    // Passes end when the measure drops to SmoothingBarrier or below, or when a pass no
+		    // longer lowers it.
 		    do
 		    {
                 uint numTrisSmoothed = 0;
@@ -1283,6 +1286,7 @@ using static MeshCore;
 
                 // do smoothing
 
+                previousMeasure = measure;
                 measure = fro.EvaluateCandidates(actTri,      // independent edge nodes
 				    0.0,                // defaults for p1,p2,km
 				    double.MaxValue,
@@ -1296,7 +1300,7 @@ using static MeshCore;
 				    ref numPatchesSmoothed,
 				    activeBedges2Fix);
 
-            } while (measure > SmoothingBarrier);
+            } while (measure > SmoothingBarrier && measure < previousMeasure);
 
             // clean of any hidden elements as they may blow up later in line set check
 
