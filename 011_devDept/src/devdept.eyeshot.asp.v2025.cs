@@ -48,6 +48,8 @@ internal sealed class FormulaParser
     /// </summary>
     public System.Collections.Generic.List<devDept.Geometry.ConstraintSolver.Param> Parameters = new System.Collections.Generic.List<devDept.Geometry.ConstraintSolver.Param>();
 
+    private System.Collections.Generic.List<Scalar> enclosedNodes = new System.Collections.Generic.List<Scalar>();
+
     public FormulaParser(string expression) {
         text = expression;
     }
@@ -313,6 +315,11 @@ internal sealed class FormulaParser
         }
     }
 
+    private bool CanRegroup(Scalar node, Scalar.Operator op) {
+        return node.IsOperation() && GetPrecedence(node.Op) > 0 && GetPrecedence(op) >= GetPrecedence(node.Op)
+            && !enclosedNodes.Exists(n => object.ReferenceEquals(n, node));
+    }
+
     private Scalar.Operator ReadBinaryOperator() {
         SkipWhiteSpace();
 
@@ -351,8 +358,8 @@ internal sealed class FormulaParser
     }
 
     /// <summary>
-    /// Parses right-recursively, so "a-b-c" first becomes a-(b-c); the swap below only fixes cases
-    /// where the left operator binds tighter.
+    /// Parses right-recursively, so "a-b-c" first becomes a-(b-c); the regrouping below then moves
+    /// the left operand down to restore left-to-right order.
     /// </summary>
     private Scalar ParseExpression(ref bool enclosed) {
         Scalar left, right;
@@ -365,6 +372,7 @@ internal sealed class FormulaParser
             bool innerEnclosed = false;
             left = ParseExpression(ref innerEnclosed);
             Expect(')');
+            enclosedNodes.Add(left);
             parenthesized = true;
         }
         else
@@ -399,12 +407,15 @@ internal sealed class FormulaParser
         bool rightEnclosed = false;
         right = ParseExpression(ref rightEnclosed); // another expression
 
-        // When the right side is an unbracketed operation of lower precedence, the left operand is
-        // pushed into it: "2*3+4" becomes (2*3)+4, not 2*(3+4).
-        if (!rightEnclosed && right.IsOperation() && GetPrecedence(binaryOp) > GetPrecedence(right.Op)) // needed for handling multiplication order 
+        // When the right side is an unbracketed operation of lower or equal precedence, the left operand is
+        // pushed down its left side: "2*3+4" becomes (2*3)+4, not 2*(3+4).
+        if (!rightEnclosed && CanRegroup(right, binaryOp)) // needed for handling multiplication order 
 
         {
-            right.Left = new Scalar(binaryOp, left, right.Left);
+            Scalar node = right;
+            while (CanRegroup(node.Left, binaryOp))
+                node = node.Left;
+            node.Left = new Scalar(binaryOp, left, node.Left);
             return right;
         }
 

@@ -117,6 +117,8 @@ internal sealed class ExpressionParser
 	/// </summary>
 	public List<Param> Parameters = new List<Param>();
 
+	private List<Exp> enclosedNodes = new List<Exp>();
+
 	// constructors
 	public ExpressionParser(string expression)
 	{
@@ -435,18 +437,24 @@ internal sealed class ExpressionParser
 
 	private int GetPrecedence(Op op)
 	{
-		// Add and Sub fall to 0, so the only binary ordering is * and / above + and -.
+		// Operators not listed here get 0, the lowest level.
 		switch (op)
 		{
+		case Op.Add:
+		case Op.Sub:
+			return 1;
 		case Op.Mul:
 		case Op.Div:
-			return 1;
-		case Op.Pos:
-		case Op.Neg:
 			return 2;
 		default:
 			return 0;
 		}
+	}
+
+	private bool CanRegroup(Exp node, Op op)
+	{
+		return node.amzq() && GetPrecedence(node.op) > 0 && GetPrecedence(op) >= GetPrecedence(node.op)
+			&& !enclosedNodes.Exists(n => object.ReferenceEquals(n, node));
 	}
 
 	private Op ReadBinaryOperator()
@@ -500,6 +508,7 @@ internal sealed class ExpressionParser
 			bool innerParenthesized = false;
 			left = ParseExpression(ref innerParenthesized);
 			Expect(')');
+			enclosedNodes.Add(left);
 			inParentheses = true;
 		}
 		else
@@ -528,11 +537,14 @@ internal sealed class ExpressionParser
 		rightParenthesized = false;
 		right = ParseExpression(ref rightParenthesized);
 		// Example: for 2*3+4 the right side parses as 3+4. Because * outranks +, 2 is folded into
-		// its left operand, giving (2*3)+4. Bracketed right sides are never rotated, so 2*(3+4)
-		// keeps its shape.
-		if (!rightParenthesized && right.amzq() && GetPrecedence(op) > GetPrecedence(right.op))
+		// its leftmost operand, giving (2*3)+4; an operator of equal level is folded too, so 5-3-1
+		// gives (5-3)-1. Bracketed right sides are never rotated, so 2*(3+4) keeps its shape.
+		if (!rightParenthesized && CanRegroup(right, op))
 		{
-			right.a = new Exp(op, left, right.a);
+			Exp node = right;
+			while (CanRegroup(node.a, op))
+				node = node.a;
+			node.a = new Exp(op, left, node.a);
 			return right;
 		}
 		return new Exp(op, left, right);
