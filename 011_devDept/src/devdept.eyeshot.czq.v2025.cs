@@ -177,7 +177,7 @@ internal sealed class SolverDriver2 : System.Object
             }
             if (nru > 0) {
                 int columns = nonSquare == 0 ? n : np1;
-                helper.ApplyPlaneRotations("U", "N", "B", nru, columns, work, 1 + workBase, work, np1 + workBase, ref u, uOffset, ldu);
+                helper.ApplyPlaneRotations("R", "N", "B", nru, columns, work, 1 + workBase, work, np1 + workBase, ref u, uOffset, ldu);
             }
             if (ncc > 0) {
                 int rows = nonSquare == 0 ? n : np1;
