@@ -124,12 +124,12 @@ internal sealed class JsonParser {
 
                     // In the scan path, index reaches -1 only when no open token exists, which
                     // means the closing bracket is unmatched.
-                    if (index == -1)
+                    if (ArgumentDecoder.yaf != 1 && index == -1)
                         return -2;
 
-                    // The parent becomes the nearest token before it that is still open, or -1
-                    // when none remains.
-                    for (; index >= 0; index--) {
+                    // In the scan path, the parent becomes the nearest token before it that is
+                    // still open, or -1 when none remains.
+                    for (; ArgumentDecoder.yaf != 1 && index >= 0; index--) {
                         var token = tokens[index];
                         if (token.dje_zB56UR68B_ejd !=
                             -1 &&
