@@ -92,7 +92,12 @@ public class SpreadSheetImpl
 
     private void ReadCell(Cell cell, SharedStringTable sharedStringTable, SpreadSheetImportOpenXML.SpreadsheetPage spreadsheetPage)
     {
-        string text = cell.InnerText;
+        string text = cell.CellValue?.InnerText ?? cell.InlineString?.InnerText ?? "";
+
+        if (cell.CellReference != null && cell.CellReference.HasValue)
+        {
+            currentCol = ColumnIndex(cell.CellReference.Value);
+        }
 
         if (cell.DataType != null)
         {
@@ -111,5 +116,16 @@ public class SpreadSheetImpl
         }
 
         currentCol++;
+    }
+
+    private static int ColumnIndex(string reference)
+    {
+        int col = 0;
+        foreach (char c in reference)
+        {
+            if (!char.IsLetter(c)) break;
+            col = col * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
+        }
+        return col - 1;
     }
 }
