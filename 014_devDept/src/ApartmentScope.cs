@@ -54,6 +54,7 @@ internal sealed class ApartmentScope : IDisposable
         holder.Invoker = call;
         holder.Error = null;
         System.Threading.Thread thread = new System.Threading.Thread(holder.Run);
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
         thread.Start();
         thread.Join();
         if (holder.Error != null)
