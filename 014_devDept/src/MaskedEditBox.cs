@@ -742,7 +742,9 @@ internal partial class MaskedEditBox : System.Windows.Forms.Control {
                             }
 
                             // fill the device context with the current bitmap
-                            IntPtr patternBrush = NativeMethods2.CreatePatternBrush(_EditBitmap.GetHbitmap());
+                            IntPtr patternBitmap = _EditBitmap.GetHbitmap();
+                            IntPtr patternBrush = NativeMethods2.CreatePatternBrush(patternBitmap);
+                            NativeMethods2.DeleteObject(patternBitmap);
                             if (patternBrush != new IntPtr(-1)) {
                                 // RECT of four Int32 values: left and top stay zero, right and
                                 // bottom are set to the control size.
@@ -810,7 +812,9 @@ internal partial class MaskedEditBox : System.Windows.Forms.Control {
         if (_backBrush != IntPtr.Zero)
             NativeMethods2.DeleteObject(_backBrush);
 
-        _backBrush = NativeMethods2.CreatePatternBrush(_EditBitmap.GetHbitmap());
+        IntPtr backBitmap = _EditBitmap.GetHbitmap();
+        _backBrush = NativeMethods2.CreatePatternBrush(backBitmap);
+        NativeMethods2.DeleteObject(backBitmap);
         pevent.Graphics.DrawImage(_EditBitmap, 0, 0);
 
     } // OnPaintBackground
@@ -872,7 +876,7 @@ internal partial class MaskedEditBox : System.Windows.Forms.Control {
                     return false;
                 }
 
-                if (buffer.Length > nextPossibleAssignedPosition) {
+                if (buffer.Length > prev) {
 
                     char temp = buffer[prev];
                     if (!TryAcceptChar(ref temp, nextPossibleAssignedPosition)) {
@@ -1753,7 +1757,7 @@ internal partial class MaskedEditBox : System.Windows.Forms.Control {
                     else {
 
                         selectionStart = testPosition;
-                        if (selectionStart == 0)
+                        if (selectionStart == 0 && _MaskedEdit.FindPosition(_MaskedEdit.maskedValue, 1, _MaskedEdit.maskedValue.Length, true, SearchMode.Assigned) == -1)
                             selectionLength = 2;
 
                     } // else

@@ -896,7 +896,9 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 									}
 							}
 
-							IntPtr hGlobalDDB = NativeMethods.jag(this.backBitmap.GetHbitmap());
+							IntPtr hBitmap = this.backBitmap.GetHbitmap();
+							IntPtr hGlobalDDB = NativeMethods.jag(hBitmap);
+							NativeMethods.jah(hBitmap);
 							if (hGlobalDDB != new IntPtr(-1))
 							{
 								byte[] dibSectionInfo = new byte[16];
@@ -951,8 +953,9 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 			NativeMethods.jah(this.hGlobalDDBPtr);
 		}
 
-		this.hGlobalDDBPtr = NativeMethods.jag(
-					this.backBitmap.GetHbitmap());
+		IntPtr backHBitmap = this.backBitmap.GetHbitmap();
+		this.hGlobalDDBPtr = NativeMethods.jag(backHBitmap);
+		NativeMethods.jah(backHBitmap);
 
 		pevent.Graphics.DrawImage(this.backBitmap, 0, 0);
 	}
@@ -1015,7 +1018,7 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 					return false;
 				}
 
-				if (sb.Length > maskp)
+				if (sb.Length > strp)
 				{
 					char c = sb[strp];
 					if (!ValidateCharAt(ref c, maskp))

@@ -1714,7 +1714,7 @@ public void SetCharacterCasing( CharacterCasing value )
                         else
                         {
                             start = end;
-                            if (start == 0)
+                            if (start == 0 && _parent.FindPosition(_parent._output, 1, _parent._output.Length, true, SearchMode.FilledEditable) == -1)
                                 length = 2;                                         // Extend the selection to 2 at the start of the string
                         }
                     }
