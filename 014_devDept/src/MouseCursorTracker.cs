@@ -174,8 +174,8 @@ sealed class MouseCursorTracker
         {
             for (int i = 0; i < mi.Length; i++)
             {
-                // For a combination, only the last mapped button decides the result.
-                ret = _mouseButtons[0, mi[i]];
+                // For a combination, every mapped button must be down.
+                ret = ret && _mouseButtons[0, mi[i]];
             }
             if (ret)
                 return true;
