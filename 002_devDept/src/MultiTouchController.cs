@@ -150,6 +150,8 @@ internal sealed class MultiTouchController
         secondaryTouch = new TouchPair(Point.Empty, Point.Empty);
         if (manipulationProcessor != null) manipulationProcessor.ProcessUp((uint)a, c);
         activeTouchCount -= 1;
+        if (activeTouchCount > 0)
+            return;
         if (dragStarted)
         {
             // touchViewportIndex is reset just below, so the end-of-drag notification is sent only

@@ -200,6 +200,10 @@ internal sealed class MultiTouchController
         {
             this.environment.RaiseMultiTouchClick(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 1, e.Location.X, e.Location.Y, 0));
         }
+        if (this.ContactCount > 0)
+        {
+            return;
+        }
         if (this.touchMoveRaised)
         {
             this.environment.lhe(this.touchedViewport);

@@ -274,13 +274,14 @@ internal sealed class TouchManipulator
             parent.RaiseTouchClick(new System.Windows.Input.MouseButtonEventArgs(System.Windows.Input.Mouse.PrimaryDevice, System.Environment.TickCount, System.Windows.Input.MouseButton.Right));
         }
 
+        if(activeContactCount > 0)
+            return;
+
         if(cameraMoveStarted==true)
         {
             parent.RaiseCameraMoveEnd(mcsIndex);
             cameraMoveStarted=false;
         }
-        // Cleared on every up, so remaining fingers stop counting as an active contact for the
-        // Eyeshot move path.
         mcsIndex = -1;
     }
 
