@@ -56,7 +56,7 @@ internal sealed class ProxySettingsDialog : System.Windows.Forms.Form
 		{
 			// The proxy configured in IE should be for this specific destination
 			if (intendedDestination == null)
-				intendedDestination = new Uri(null);
+				return;
 			// A proxy that returns the destination itself means no proxy for that host. A probe
 			// URI is then tried to find a globally set proxy, and if that also comes back
 			// unchanged, no proxy URL is shown.
