@@ -354,10 +354,9 @@ sealed class ItemSelectionPage : PageBase
 			}
 		}
 
-		// Only the first item is read for the owner text, so this throws IndexOutOfRangeException
-		// when the constructor kept no trial items; it falls back to a resource string when alsr()
-		// is null.
-		ownerLabel.Text = items[0].__nd45f736fabbba7db4fae70d3().alsr() == null ? ResourceFormatter.vmg(StringTable.plg(-908924939)) : items[0].__nd45f736fabbba7db4fae70d3().alsr();
+		// Only the first item is read for the owner text; it falls back to a resource string when
+		// the constructor kept no trial items or alsr() is null.
+		ownerLabel.Text = items.Length == 0 || items[0].__nd45f736fabbba7db4fae70d3().alsr() == null ? ResourceFormatter.vmg(StringTable.plg(-908924939)) : items[0].__nd45f736fabbba7db4fae70d3().alsr();
 		if (link != null)
 		{
 			linkButton.Tag = link;

@@ -40,7 +40,7 @@ internal sealed class SelectionPage : ImageSidebarPanel
                 arrayList.Add(item);
             }
         }
-        // May be empty if no item applies; PopulateView then reads items[0] and would throw.
+        // May be empty if no item applies.
         this.items = arrayList.ToArray(typeof(LicenseItem)) as LicenseItem[];
     }
 
@@ -340,7 +340,7 @@ internal sealed class SelectionPage : ImageSidebarPanel
         }
         // The shared description comes from the first item only, falling back to a fixed text when
         // it has none.
-        this.layerMessage.Text = (this.items[0].GetDefinition().GetDescription() == null) ? MessageFormatter.Format(StringTable.Get(1542138273), new object[0]) : this.items[0].GetDefinition().GetDescription();
+        this.layerMessage.Text = (this.items.Length == 0 || this.items[0].GetDefinition().GetDescription() == null) ? MessageFormatter.Format(StringTable.Get(1542138273), new object[0]) : this.items[0].GetDefinition().GetDescription();
         if (text != null)
         {
             this.detailsButton.Tag = text;

@@ -265,7 +265,7 @@ internal sealed class EntryPickerPage : ImagePanel
         }
         // The owner shown for the whole page comes from the first entry only, with translated
         // fallback text when it has no owner.
-        this.ownerLabel.Text = this.entries[0].GetKeyInfo().GetOwner() == null ? Translator.Translate(StringResolver.Lookup(966148385), new object[0]) : this.entries[0].GetKeyInfo().GetOwner();
+        this.ownerLabel.Text = this.entries.Length == 0 || this.entries[0].GetKeyInfo().GetOwner() == null ? Translator.Translate(StringResolver.Lookup(966148385), new object[0]) : this.entries[0].GetKeyInfo().GetOwner();
         if (url != null)
         {
             this.infoButton.Tag = url;
