@@ -26,9 +26,9 @@ internal sealed class SnapQuad : Quad
     protected internal override void DrawFlat(DrawParams dp)
     {
         dp.RenderContext.PushModelView();
-        // Translating by the negated offset shifts the drawn quad without changing its stored
+        // Translating by the offset shifts the drawn quad without changing its stored
         // vertices, so the geometry stays at the origin.
-        dp.RenderContext.MultMatrixModelView(new Translation(-offsetX, -offsetY, -offsetZ));
+        dp.RenderContext.MultMatrixModelView(new Translation(offsetX, offsetY, offsetZ));
         base.DrawFlat(dp);
         dp.RenderContext.PopModelView();
     }
