@@ -146,7 +146,7 @@ internal sealed class StringFormatter
         int nameFragment;
         if (value == null)
         {
-            value = 1;
+            value = 2;
             nameFragment = 1;
         }
         else

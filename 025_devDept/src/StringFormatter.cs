@@ -146,13 +146,12 @@ internal sealed class StringFormatter
 		int current;
 		if (stored == null)
 		{
-			stored = 1;
+			stored = 2;
 			current = 1;
 		}
 		else
 		{
-			// The counter is stored as a boxed int; the first call returns "1" and stores 1, later
-			// calls store current plus one.
+			// The counter is stored as a boxed int; each call stores current plus one.
 			current = (int)stored;
 			stored = current + 1;
 		}
