@@ -1840,9 +1840,7 @@ internal partial class MaskedEditBox : System.Windows.Forms.Control {
                     _MaskedEdit.maskedValue.Length = 0;
                     _MaskedEdit.maskedValue.Append(this.Text);
                     int testPosition;
-                    // The end index passed here is one past the selection, matching the range
-                    // check in TestSetMaskedText.
-                    if (!_MaskedEdit.TestSetMaskedText(_MaskedEdit.maskedValue, input, start, start + selectionLength, out testPosition))
+                    if (!_MaskedEdit.TestSetMaskedText(_MaskedEdit.maskedValue, input, start, selectionLength > 0 ? start + selectionLength - 1 : start, out testPosition))
                         return false;
 
                     SetTextSavingUndo(_MaskedEdit.maskedValue.ToString(), false);

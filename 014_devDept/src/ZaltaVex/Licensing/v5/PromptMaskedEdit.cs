@@ -711,6 +711,7 @@ public void SetCharacterCasing( CharacterCasing value )
 			if( _back != null )
 				_back.Dispose();
 			vq.gdb( _backBrush );
+			_backBrush = IntPtr.Zero;
 			_back = null;
 		}
 
@@ -849,7 +850,9 @@ public void SetCharacterCasing( CharacterCasing value )
 										break;
 								}
 
-								IntPtr clientBitmap = vq.gda( _back.GetHbitmap() );
+								IntPtr clientHbitmap = _back.GetHbitmap();
+								IntPtr clientBitmap = vq.gda( clientHbitmap );
+								vq.gdb( clientHbitmap );
 								if(clientBitmap != new IntPtr(-1))
 								{
 									// Sixteen bytes laid out as four 32-bit ints: 0, 0, Width,
@@ -913,7 +916,9 @@ public void SetCharacterCasing( CharacterCasing value )
 			if( _backBrush != IntPtr.Zero )
 				vq.gdb( _backBrush );
 			
-			_backBrush = vq.gda( _back.GetHbitmap() );
+			IntPtr backHbitmap = _back.GetHbitmap();
+			_backBrush = vq.gda( backHbitmap );
+			vq.gdb( backHbitmap );
 			e.Graphics.DrawImage( _back, 0, 0 );
 			return;
 		}
@@ -965,7 +970,7 @@ public void SetCharacterCasing( CharacterCasing value )
 						return false;
 					}
 
-					if( output.Length > indexOutput )									// Check the shifted character fits
+					if( output.Length > indexInput )									// Check the shifted character fits
 					{
 						char previousConstant = output[indexInput];
 						if( !IsMatch(ref previousConstant, indexOutput) )
@@ -1807,7 +1812,7 @@ public void SetCharacterCasing( CharacterCasing value )
                         _parent._output.Append(Text);
 
                         int end;
-                        if (!_parent.ReplaceMatch(_parent._output, value, start, start + length, out end))
+                        if (!_parent.ReplaceMatch(_parent._output, value, start, length > 0 ? (start + length) - 1 : start, out end))
                             return false;
 
                         // Do a preemptive update so that undo can work
