@@ -355,7 +355,7 @@ internal class ImageLabel : System.Windows.Forms.Label
         System.Windows.Forms.TextFormatFlags textFormatFlags = ColorConverter.ToTextFormatFlags(base.AutoSize ? System.Drawing.ContentAlignment.MiddleLeft : this.TextAlign, base.AutoSize);
         if (!base.UseMnemonic)
         {
-            textFormatFlags |= System.Windows.Forms.TextFormatFlags.HidePrefix;
+            textFormatFlags |= System.Windows.Forms.TextFormatFlags.NoPrefix;
         }
         if (base.AutoEllipsis)
         {

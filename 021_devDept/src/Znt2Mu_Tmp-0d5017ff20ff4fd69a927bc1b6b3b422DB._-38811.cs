@@ -307,7 +307,7 @@ internal class HyperlinkLabel : System.Windows.Forms.Label {
                  : (this.TextAlign)),
             this.AutoSize);
         if (!this.UseMnemonic)
-            flags |= System.Windows.Forms.TextFormatFlags.HidePrefix;
+            flags |= System.Windows.Forms.TextFormatFlags.NoPrefix;
         if (this.AutoEllipsis) {
             // Ellipsis needs clipping and a single line, so word wrapping and no-clipping are
             // removed first.

@@ -237,7 +237,7 @@ namespace ZaltaVex.Licensing.v5 {
 			// An auto-sized label always measures and draws as middle-left whatever TextAlign is.
 			TextFormatFlags textFormatFlags = FormControlPaint.TranslateAlignment(AutoSize ? ContentAlignment.MiddleLeft : TextAlign, AutoSize);
 			if (!this.UseMnemonic)
-				textFormatFlags |= TextFormatFlags.HidePrefix;
+				textFormatFlags |= TextFormatFlags.NoPrefix;
 
 			if (AutoEllipsis) {
 				// Ellipsis needs one clipped line, so wrapping and no-clipping flags are removed.
