@@ -212,10 +212,10 @@ namespace devDept.Eyeshot
                             }
 
                             Point2D minBox1, maxBox1;
-                            octree1.Root.GetBoudingBox(out minBox1, out maxBox1);
 
                             if (octree1 != null)
                             {
+                                octree1.Root.GetBoudingBox(out minBox1, out maxBox1);
                                 tempEnt1.subdivisionTree = octree1;
                                 // The box is built from the tree's bounds and then moved by
                                 // placeTr, which is tr unless the tree was rebuilt on the placed mesh.
@@ -225,6 +225,7 @@ namespace devDept.Eyeshot
                             else
                             {
                                 tempEnt1.subdivisionTree = new Octree((Mesh)GetEntityForSubdivisionTree(list1Entities[i]));
+                                ((Octree)tempEnt1.subdivisionTree).Root.GetBoudingBox(out minBox1, out maxBox1);
                                 tempEnt1.OrientedBounding = new Geometry.OrientedBoundingBox((Point3D)minBox1, (maxBox1 - minBox1).X, (maxBox1 - minBox1).Y, ((Point3D)maxBox1 - (Point3D)minBox1).Z);
                                 tempEnt1.OrientedBounding.AccumulateTransformation(tr);
                             }

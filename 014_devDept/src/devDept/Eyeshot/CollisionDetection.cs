@@ -192,10 +192,9 @@ namespace devDept.Eyeshot
                                     throw new EyeshotException(StringTable.Lookup(1542084103));
                             }
 
-                            octree_k.Root.GetBoudingBox(out bb0, out bb1);
-
                             if (octree_k != null)
                             {
+                                octree_k.Root.GetBoudingBox(out bb0, out bb1);
                                 entity.SubdivisionTree = octree_k;
                                 // The box starts at the root's minimum corner and is sized by the
                                 // extents. For example, bb0 = (0,0,0) and bb1 = (2,3,4) give sizes
@@ -208,6 +207,7 @@ namespace devDept.Eyeshot
                             else
                             {
                                 entity.SubdivisionTree = new Octree((Mesh)GetEntityForSubdivisionTree(entity_k));
+                                ((Octree)entity.SubdivisionTree).Root.GetBoudingBox(out bb0, out bb1);
 
                                 entity.OrientedBounding = new OrientedBoundingBox((Point3D)bb0, (bb1 - bb0).X, (bb1 - bb0).Y, ((Point3D)bb1 - (Point3D)bb0).Z);
                                 entity.OrientedBounding.AccumulateTransformation(trasf);
