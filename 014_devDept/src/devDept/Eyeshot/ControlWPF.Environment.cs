@@ -1275,8 +1275,10 @@ namespace devDept.Eyeshot
 
         internal void PaintEntitiesOnViewport(Viewport viewport, IList<Entity> selEnts)
         {
-            if (renderContext != null)
-                renderContext.MakeCurrent();
+            if (renderContext == null)
+                return;
+
+            renderContext.MakeCurrent();
 
             // The blend state is locked so that DrawSceneInternal cannot change colour blending
             // while it overlays the entities. It is unlocked and reset to plain blending

@@ -466,7 +466,9 @@ namespace devDept.Eyeshot
 
 		internal void RenderSelectedEntities(Viewport vpab, IList<Entity> selected)
 		{
-			renderContext?.MakeCurrent();
+			if (renderContext == null)
+				return;
+			renderContext.MakeCurrent();
 			// The blend state is set to no blending and locked so the nested RenderScene cannot
 			// change it; it is unlocked before the default state is restored.
 			renderContext.SetState(blendStateType.NoBlend);

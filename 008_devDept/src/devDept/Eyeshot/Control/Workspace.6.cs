@@ -536,8 +536,10 @@ namespace devDept.Eyeshot.Control
 
 		internal void PaintEntitiesWithBlend(Viewport viewport, IList<Entity> entities)
 		{
-			if (renderContext != null)
-				renderContext.MakeCurrent();
+			if (renderContext == null)
+				return;
+
+			renderContext.MakeCurrent();
 
 			// The blend state is forced to opaque and locked, so these entities cannot change it
 			// during the render. It is then unlocked and set back to alpha.

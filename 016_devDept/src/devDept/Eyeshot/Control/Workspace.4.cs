@@ -809,7 +809,8 @@ namespace devDept.Eyeshot.Control {
         }
 
         internal void DrawTransparentEntities(Viewport viewport, IList<Entity> entitiesList) {
-            RenderContext?.MakeCurrent();
+            if (RenderContext == null) return;
+            RenderContext.MakeCurrent();
 
             // Blending is set and locked for the transparent pass so RenderScene cannot change it,
             // then unlocked and reset to the default state used by RepaintBackBuffer.

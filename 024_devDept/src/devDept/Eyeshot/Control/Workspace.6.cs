@@ -427,8 +427,10 @@ namespace devDept.Eyeshot.Control
 		}
 		internal void DrawViewportEntities(Viewport viewport, IList<Entity> entityList)
 		{
-			if (renderContext != null)
-				renderContext.MakeCurrent();
+			if (renderContext == null)
+				return;
+
+			renderContext.MakeCurrent();
 
 			// Overlap blending is locked so that nested draw calls cannot change it while the
 			// given entities are drawn over the existing image. The lock is released before
