@@ -58,6 +58,7 @@ namespace devDept.Eyeshot
         /// drops all notifications from all controls.
         /// </summary>
         internal static bool RaiseEvents = false;
+        private readonly Dictionary<ToolBarButton, UIRoutedEventHandler> toolBarButtonHandlers = new Dictionary<ToolBarButton, UIRoutedEventHandler>();
         /// <summary>
         /// This method must be called after the update of any property of any nested class in every 'set' of any property in our custom controls.
         /// </summary>
@@ -94,7 +95,11 @@ namespace devDept.Eyeshot
                         // or the cast throws. The lambda passes the toolbar as sender so the
                         // handler receives a ToolBar.
                         if (tb != null)
-                            ((ToolBarButton)child).PropertyChanged += (s, a) => { OnToolBarPropertyChanged(tb, a); };
+                        {
+                            UIRoutedEventHandler handler = (s, a) => { OnToolBarPropertyChanged(tb, a); };
+                            toolBarButtonHandlers[(ToolBarButton)child] = handler;
+                            ((ToolBarButton)child).PropertyChanged += handler;
+                        }
                     }
                     break;
 
@@ -103,8 +108,12 @@ namespace devDept.Eyeshot
                     {
                         RemoveLogicalChild(child);
                         RemoveVisualChild(child);
-                        if (tb != null)
-                            ((ToolBarButton)child).PropertyChanged -= OnToolBarPropertyChanged;
+                        UIRoutedEventHandler handler;
+                        if (tb != null && toolBarButtonHandlers.TryGetValue((ToolBarButton)child, out handler))
+                        {
+                            ((ToolBarButton)child).PropertyChanged -= handler;
+                            toolBarButtonHandlers.Remove((ToolBarButton)child);
+                        }
                     }
                     break;
             }
