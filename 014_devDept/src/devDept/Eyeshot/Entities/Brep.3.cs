@@ -29,7 +29,7 @@ namespace devDept.Eyeshot.Entities
             // side face, so both drop out of the side count. Every hole curve adds one side.
             int sidesCount = curvesCount - 2 * CapsLink.Count + holeCurvesCount;
 
-            Vertices = new Point3D[sidesCount * 2];
+            Vertices = new Point3D[sidesCount * 2 + 2 * CapsLink.Count];
             edges = new List<Brep.Edge>(sidesCount * 3);
 
             OrientedEdge[] startLoop = new OrientedEdge[curvesCount];
