@@ -410,7 +410,7 @@ namespace devDept.Eyeshot.Entities
 
             // Remove null faces
 
-            nFaces = new Face[this._faces.Length - deletedFaceCount];
+            nFaces = new Face[this._faces.Count(fc => fc != null)];
 
             e = 0;
             for (i = 0; i < this._faces.Length; i++)
@@ -944,7 +944,7 @@ namespace devDept.Eyeshot.Entities
                         ellipse = (Ellipse)edge.Curve;
                         newCurve = new Ellipse(ellipse.Plane, ellipse.Center, ellipse.RadiusX, ellipse.RadiusY);
 
-                        if (newCurve.StartPoint.Equals(vertices[deletingVert]))
+                        if (!newCurve.StartPoint.Equals(vertices[deletingVert]))
                             return -1;
                     }
                     else

@@ -98,7 +98,7 @@ namespace devDept.Eyeshot.Entities
                 else if (kept.Curve is EllipticalArc)
                 {
                     // A closed elliptical result is rebuilt as a full ellipse. The whole merge is
-                    // abandoned with -1 when its start point equals the vertex, and edges already
+                    // abandoned with -1 when its start point misses the vertex, and edges already
                     // merged in this pass stay merged.
                     if (startIndex == endIndex)
                     {
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
                         merged = new Ellipse(ellipse.Plane, ellipse.Center, ellipse.RadiusX, ellipse.RadiusY);
 
                         // This return skips both the face-loop repair and compaction.
-                        if (merged.StartPoint.Equals(Vertices[startIndex]))
+                        if (!merged.StartPoint.Equals(Vertices[startIndex]))
                             return -1;
                     }
                     else
