@@ -337,7 +337,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				// Duplicate points are skipped before the tangency and contour checks, so a
 				// repeated point never marks the ray as ambiguous.
-				if (!UtilityEx.RemovePointDuplication(ip, pList, boxSize)) continue;
+				if (!UtilityEx.RemovePointDuplication(ip, pList, boxSize * 1e-3)) continue;
 
 				var normal = pSurface.Normal(ip.s, ip.t);
 				testLine.StartTangent.Normalize();
@@ -490,6 +490,7 @@ namespace devDept.Eyeshot.Entities
                     lrebbs.Add(b);
                     lrel2.Add(c);
 
+                    ltr.Add(el1[iRemove]);
                     el1.RemoveAt(iRemove);
                     lrebbs.Add(ebbs1[iRemove]);
                     ebbs1.RemoveAt(iRemove);
