@@ -193,6 +193,16 @@ namespace devDept.Eyeshot.Entities
                             continue;
                         }
 
+                        if (transformationX != null)
+                        {
+                            transformationX.Invert();
+                        }
+
+                        if (transformationY != null)
+                        {
+                            transformationY.Invert();
+                        }
+
                         for (int l2 = 0; l2 < array.Length; l2++)
                         {
                             TrimCurve trimCurve = (TrimCurve)array[l2];
@@ -202,14 +212,12 @@ namespace devDept.Eyeshot.Entities
                             {
                                 if (transformationX != null)
                                 {
-                                    transformationX.Invert();
                                     trimCurve.TransformBy(transformationX);
                                 }
 
                                 trimCurve.OwnerSurface = surface2;
                                 if (transformationY != null)
                                 {
-                                    transformationY.Invert();
                                     trimCurve2.TransformBy(transformationY);
                                 }
 
@@ -812,9 +820,8 @@ namespace devDept.Eyeshot.Entities
                             translated.TransformBy(new Translation(offset));
                             Vertex start = (Vertex)Vertices[edge.StartPointIndex];
                             Vertex end = (Vertex)Vertices[edge.EndPointIndex];
-                            // Vertex matching uses a much wider tolerance: a million times the
-                            // intersection tolerance.
-                            double vertexTolerance = intersectionTolerance * 1e+06;
+                            // Vertex matching uses a millionth of the intersection tolerance.
+                            double vertexTolerance = intersectionTolerance * 1e-06;
                             // A hit at an edge's vertex is on the face boundary when another edge
                             // through that vertex touches the face.
                             if (Point3D.AreEqual(translated, start, vertexTolerance))

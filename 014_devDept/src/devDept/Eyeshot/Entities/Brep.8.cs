@@ -204,6 +204,12 @@ namespace devDept.Eyeshot.Entities
                     // traversal below is skipped for it by the continue.
                     if (st.Length != 0)
                     {
+                        if (tinvpd1 != null)
+                            tinvpd1.Invert();
+
+                        if (tinvpd2 != null)
+                            tinvpd2.Invert();
+
                         for (j = 0; j < st.Length; j++)
                         {
                             TrimCurve trimcurve = (TrimCurve)st[j];
@@ -215,7 +221,6 @@ namespace devDept.Eyeshot.Entities
                             {
                                 if (tinvpd1 != null)
                                 {
-                                    tinvpd1.Invert();
                                     trimcurve.TransformBy(tinvpd1);
                                 }
 
@@ -229,7 +234,6 @@ namespace devDept.Eyeshot.Entities
 
                                 if (tinvpd2 != null)
                                 {
-                                    tinvpd2.Invert();
                                     trimcurve2.TransformBy(tinvpd2);
                                 }
 
@@ -701,7 +705,7 @@ namespace devDept.Eyeshot.Entities
                             Vertex vtStart = (Vertex)Vertices[cbEdge.StartPointIndex];
                             Vertex vtEnd = (Vertex)Vertices[cbEdge.EndPointIndex];
 
-                            double startAddTol = interdiag * 1e6;
+                            double startAddTol = interdiag * 1e-6;
 
                             // A point at an edge end is excluded when another edge meeting at that
                             // vertex belongs to a face coplanar with the current face.

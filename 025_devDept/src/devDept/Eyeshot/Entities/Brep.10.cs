@@ -298,7 +298,7 @@ namespace devDept.Eyeshot.Entities
 
                             var start = (Vertex)Vertices[edge.StartPointIndex];
                             var end = (Vertex)Vertices[edge.EndPointIndex];
-                            var tolerance = size * 1e6;
+                            var tolerance = size * 1e-6;
                             
                             // A point at an edge endpoint is on a tangent edge when another edge
                             // meeting at that vertex bounds a face tangent to faceIndex. The

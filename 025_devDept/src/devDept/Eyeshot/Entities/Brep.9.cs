@@ -188,6 +188,12 @@ namespace devDept.Eyeshot.Entities
 
 							    if (faceTrims.Length != 0)
 							    {
+								    if (faceTransform != null)
+									    faceTransform.Invert();
+
+								    if (cutterTransform != null)
+									    cutterTransform.Invert();
+
 								    for (int curveIndex = 0; curveIndex < faceTrims.Length; curveIndex++)
 								    {
 									    TrimCurve
@@ -201,10 +207,8 @@ namespace devDept.Eyeshot.Entities
 										    if (faceTransform != null)
 										    {
 											    // The transform mapped the geometry into profile
-											    // space; inverting it brings the trim back into the
-											    // face's own parameter space. Invert works in place,
-											    // so it runs on every curve of the loop.
-											    faceTransform.Invert();
+											    // space; its inverse brings the trim back into the
+											    // face's own parameter space.
 											    faceTrim.TransformBy(faceTransform);
 										    }
 
@@ -212,7 +216,6 @@ namespace devDept.Eyeshot.Entities
 
 										    if (cutterTransform != null)
 										    {
-											    cutterTransform.Invert();
 											    toolTrim.TransformBy(cutterTransform);
 										    }
 

@@ -159,6 +159,12 @@ namespace devDept.Eyeshot.Entities
 
                                 if (crvsBrep.Length > 0)
                                 {
+                                    if (transformBrepPreTab != null)
+                                        transformBrepPreTab.Invert();
+
+                                    if (trasformPlanePreTab != null)
+                                        trasformPlanePreTab.Invert();
+
                                     for (int k = 0; k < crvsBrep.Length; k++)
                                     {
                                         trimCurveBrep = (TrimCurve)crvsBrep[k];
@@ -169,7 +175,6 @@ namespace devDept.Eyeshot.Entities
                                         {
                                             if (transformBrepPreTab != null)
                                             {
-                                                transformBrepPreTab.Invert();
                                                 trimCurveBrep.TransformBy(transformBrepPreTab);
                                             }
 
@@ -177,7 +182,6 @@ namespace devDept.Eyeshot.Entities
 
                                             if (trasformPlanePreTab != null)
                                             {
-                                                trasformPlanePreTab.Invert();
                                                 trimCurveCrv.TransformBy(trasformPlanePreTab);
                                             }
 
@@ -729,7 +733,7 @@ namespace devDept.Eyeshot.Entities
                             Vertex sp = (Vertex)Vertices[edge.StartPointIndex];
                             Vertex ep = (Vertex)Vertices[edge.EndPointIndex];
 
-                            double newTol = chord * 1000000;
+                            double newTol = chord * 1e-6;
 
                             if (Point3D.AreEqual(newEndIP, sp, newTol))
                             {
