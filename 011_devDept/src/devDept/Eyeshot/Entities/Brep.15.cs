@@ -531,7 +531,7 @@ namespace devDept.Eyeshot.Entities
                 }
 
                 lastIndex = composite.CurveList.Count - 1;
-                if (composite.CurveList[lastIndex] is Line) {
+                if (lastIndex >= 0 && composite.CurveList[lastIndex] is Line) {
                     double size = UtilityEx.GetScaledLength(sweptProfile);
                     // When the first line was removed, the middle list is shifted by one, so its
                     // last item corresponds to one segment further on in the original segments.
@@ -543,7 +543,7 @@ namespace devDept.Eyeshot.Entities
                         composite.CurveList.RemoveAt(lastIndex);
                     }
                 }
-                else if (composite.CurveList[lastIndex] is Arc) {
+                else if (lastIndex >= 0 && composite.CurveList[lastIndex] is Arc) {
                     double size = UtilityEx.GetScaledLength(sweptProfile);
                     segmentIndex = firstRemoved ? index + lastIndex + 1 : index + lastIndex;
                     Line endLine;
@@ -613,7 +613,7 @@ namespace devDept.Eyeshot.Entities
                 start.Faces = faces;
             }
 
-            if (!capped && !path.IsClosed && start == null && planes[0] == null) {
+            if (!capped && !path.IsClosed && middle != null && start == null && planes[0] == null) {
                 faces = middle.Faces;
                 foreach (Edge edge in middle.Edges) // Do not use Clone.
                     edge.Parents = null;
@@ -625,7 +625,7 @@ namespace devDept.Eyeshot.Entities
                 middle.Faces = faces;
             }
 
-            if (!capped && !path.IsClosed && end == null && planes[1] == null) {
+            if (!capped && !path.IsClosed && middle != null && end == null && planes[1] == null) {
                 faces = middle.Faces;
                 foreach (Edge edge in middle.Edges) // Do not use Clone.
                     edge.Parents = null;
@@ -659,7 +659,7 @@ namespace devDept.Eyeshot.Entities
             if (result != null && end != null)
                 result = ExtractOverlap(result, end);
             else if (middle == null)
-                result = ExtractOverlap(start, end);
+                result = start == null ? end : end == null ? start : ExtractOverlap(start, end);
 
             return result;
         }

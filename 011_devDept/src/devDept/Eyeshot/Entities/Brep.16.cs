@@ -371,6 +371,9 @@ namespace devDept.Eyeshot.Entities
                     b1.Add((ICurve) (cInner0.Clone()));
                 }
 
+                if (f0Inners.Count == 0)
+                    return false;
+
                 for (int j1 = 0; j1 < f0Inners.Count; j1++)
                 {
                     List<ICurve> b2 = new List<ICurve>();

@@ -43,6 +43,7 @@ namespace devDept.Eyeshot.Entities
             {
                 composite = (CompositeCurve)rail;
                 Plane unusedPlane;
+                int startOffset = 0;
                 if (composite.CurveList[0] is Line)
                 {
                     startLineSize = UtilityEx.wbb(section);
@@ -55,6 +56,7 @@ namespace devDept.Eyeshot.Entities
                         startCurve = startLine;
                         // The start line is swept separately, so it leaves the middle rail.
                         composite.CurveList.RemoveAt(0);
+                        startOffset = 1;
                     }
                     section = lineSection;
                     innerSections = lineInnerSections != null ? lineInnerSections.ToArray() : null;
@@ -102,31 +104,31 @@ namespace devDept.Eyeshot.Entities
                 // Recomputed after the start piece may have been removed, so it points at the
                 // current last piece.
                 lastIndex = composite.CurveList.Count - 1;
-                if (composite.CurveList[lastIndex] is Line)
+                if (lastIndex >= 0 && composite.CurveList[lastIndex] is Line)
                 {
                     endLineSize = UtilityEx.wbb(section);
                     ICurve unusedSection;
                     IList<ICurve> unusedInnerSections;
-                    // The rail index is shifted by lastIndex to reach the last rail curve; with a
-                    // removed start line this index may no longer match the composite.
-                    UtilityEx.wbg(railCurves, railIndex + lastIndex, section, innerSections, endLineSize, out endFirstLine, out endLastLine, out unusedPlane, out cutPlanes[1], out unusedSection, out unusedInnerSections, rail.IsClosed);
+                    // The rail index is shifted by lastIndex, plus one for a removed start line,
+                    // to reach the last rail curve.
+                    UtilityEx.wbg(railCurves, railIndex + lastIndex + startOffset, section, innerSections, endLineSize, out endFirstLine, out endLastLine, out unusedPlane, out cutPlanes[1], out unusedSection, out unusedInnerSections, rail.IsClosed);
                     if (cutPlanes[1] != null)
                     {
                         endCurve = new Line(endFirstLine.StartPoint, endLastLine.EndPoint);
                         composite.CurveList.RemoveAt(lastIndex);
                     }
                 }
-                else if (composite.CurveList[lastIndex] is Arc)
+                else if (lastIndex >= 0 && composite.CurveList[lastIndex] is Arc)
                 {
                     endArcSize = UtilityEx.wbb(section);
                     Line unusedStartLine;
                     Plane unusedStartPlane;
                     ICurve unusedArcSection;
                     IList<ICurve> unusedArcInnerSections;
-                    UtilityEx.wbg(railCurves, railIndex + lastIndex, section, innerSections, endArcSize, out unusedStartLine, out arcEndLine, out unusedStartPlane, out cutPlanes[1], out unusedArcSection, out unusedArcInnerSections, rail.IsClosed);
+                    UtilityEx.wbg(railCurves, railIndex + lastIndex + startOffset, section, innerSections, endArcSize, out unusedStartLine, out arcEndLine, out unusedStartPlane, out cutPlanes[1], out unusedArcSection, out unusedArcInnerSections, rail.IsClosed);
                     if (cutPlanes[1] != null)
                     {
-                        lastArc = (Arc)railCurves[railIndex + lastIndex];
+                        lastArc = (Arc)railCurves[railIndex + lastIndex + startOffset];
                         Plane lastPlane = lastArc.Plane;
                         Point3D lastCenter = lastArc.Center;
                         double lastRadius = lastArc.Radius;
@@ -214,7 +216,7 @@ namespace devDept.Eyeshot.Entities
                 startPart.Faces = startFaces;
             }
             {
-                if (!keepEndFaces && !rail.IsClosed && startPart == null && cutPlanes[0] == null)
+                if (!keepEndFaces && !rail.IsClosed && middlePart != null && startPart == null && cutPlanes[0] == null)
                 {
                     middleFaces = middlePart.Faces;
                     foreach (Edge edge in middlePart.Edges)
@@ -228,7 +230,7 @@ namespace devDept.Eyeshot.Entities
                     middlePart.Faces = middleFaces;
                 }
                 {
-                    if (!keepEndFaces && !rail.IsClosed && endPart == null && cutPlanes[1] == null)
+                    if (!keepEndFaces && !rail.IsClosed && middlePart != null && endPart == null && cutPlanes[1] == null)
                     {
                         openFaces = middlePart.Faces;
                         foreach (Edge edge in middlePart.Edges)
@@ -279,7 +281,7 @@ namespace devDept.Eyeshot.Entities
                     }
                     else if (middlePart == null)
                     {
-                        result = JoinCoplanar(startPart, endPart);
+                        result = startPart == null ? endPart : endPart == null ? startPart : JoinCoplanar(startPart, endPart);
                     }
                     return result;
                 }
@@ -700,6 +702,10 @@ namespace devDept.Eyeshot.Entities
                 foreach (TrimCurve trimCurve in first.Parametric[0].Trimming.ContourList[firstLoop].GetIndividualCurves())
                 {
                     firstCurves.Add((ICurve)trimCurve.Clone());
+                }
+                if (remaining.Count == 0)
+                {
+                    return false;
                 }
                 for (int secondLoop = 0; secondLoop < remaining.Count; secondLoop++)
                 {

@@ -443,7 +443,7 @@ namespace devDept.Eyeshot.Entities
 
                 int lastIndex = composite.CurveList.Count - 1;
 
-                if (composite.CurveList[lastIndex] is Line)
+                if (lastIndex >= 0 && composite.CurveList[lastIndex] is Line)
                 {
                     double profileSize = Utility.GetProfileSize(localProfile);
                     // Maps the last composite curve back to its position in curves. When the
@@ -464,7 +464,7 @@ namespace devDept.Eyeshot.Entities
                         composite.CurveList.RemoveAt(lastIndex);
                     }
                 }
-                else if (composite.CurveList[lastIndex] is Arc)
+                else if (lastIndex >= 0 && composite.CurveList[lastIndex] is Arc)
                 {
                     double profileSize = Utility.GetProfileSize(localProfile);
                     int curveIndex = startRemoved ? index + lastIndex + 1 : index + lastIndex;
@@ -580,7 +580,7 @@ namespace devDept.Eyeshot.Entities
 
             // Removing only the start cap moves the end cap into the second-to-last slot before
             // shortening the array.
-            if (!addCaps && !path.IsClosed && startBrep == null && planes[0] == null)
+            if (!addCaps && !path.IsClosed && middleBrep != null && startBrep == null && planes[0] == null)
             {
                 Brep.Face[] trimmedFaces = middleBrep.Faces;
                 foreach (Brep.Edge edge in middleBrep.Edges)
@@ -592,7 +592,7 @@ namespace devDept.Eyeshot.Entities
                 middleBrep.Faces = trimmedFaces;
             }
 
-            if (!addCaps && !path.IsClosed && endBrep == null && planes[1] == null)
+            if (!addCaps && !path.IsClosed && middleBrep != null && endBrep == null && planes[1] == null)
             {
                 Brep.Face[] trimmedFaces = middleBrep.Faces;
                 foreach (Brep.Edge edge in middleBrep.Edges)
@@ -648,7 +648,7 @@ namespace devDept.Eyeshot.Entities
             }
             else if (middleBrep == null)
             {
-                resultBrep = MergeTangentFaces(startBrep, endBrep);
+                resultBrep = startBrep == null ? endBrep : endBrep == null ? startBrep : MergeTangentFaces(startBrep, endBrep);
             }
 
             return resultBrep;

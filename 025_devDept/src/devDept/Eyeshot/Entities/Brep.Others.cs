@@ -119,6 +119,8 @@ namespace devDept.Eyeshot.Entities
 				var edgesA = new List<ICurve>();
 				foreach (TrimCurve tr in a.Parametric[0].Trimming.ContourList[i].GetIndividualCurves())
 					edgesA.Add((ICurve)tr.Clone());
+				if (otherList.Count == 0)
+					return false;
 				for (int j = 0; j < otherList.Count; j++)
 				{
 					var edgesB = new List<ICurve>();

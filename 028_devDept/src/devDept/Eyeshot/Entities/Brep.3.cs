@@ -488,6 +488,7 @@ namespace devDept.Eyeshot.Entities
             ICurve endPiece = null;
             if (pathCopy is CompositeCurve compositeCurve)
             {
+                int startOffset = 0;
                 if (compositeCurve.CurveList[0] is Line)
                 {
                     double width = aoty(profile);
@@ -497,6 +498,7 @@ namespace devDept.Eyeshot.Entities
                     {
                         startPiece = line;
                         compositeCurve.CurveList.RemoveAt(0);
+                        startOffset = 1;
                     }
                     profile = trimmedProfile;
                     holes = (trimmedHoles != null) ? trimmedHoles.ToArray() : null;
@@ -525,23 +527,23 @@ namespace devDept.Eyeshot.Entities
                     }
                 }
                 int lastIndex = compositeCurve.CurveList.Count - 1;
-                if (compositeCurve.CurveList[lastIndex] is Line)
+                if (lastIndex >= 0 && compositeCurve.CurveList[lastIndex] is Line)
                 {
                     double width = aoty(profile);
-                    aoud(railCurves, index + lastIndex, profile, holes, width, out Line startLine, out Line endLine, out _, out plane[1], out _, out _, pathCopy.IsClosed);
+                    aoud(railCurves, index + lastIndex + startOffset, profile, holes, width, out Line startLine, out Line endLine, out _, out plane[1], out _, out _, pathCopy.IsClosed);
                     if (plane[1] != null)
                     {
                         endPiece = new Line(startLine.StartPoint, endLine.EndPoint);
                         compositeCurve.CurveList.RemoveAt(lastIndex);
                     }
                 }
-                else if (compositeCurve.CurveList[lastIndex] is Arc)
+                else if (lastIndex >= 0 && compositeCurve.CurveList[lastIndex] is Arc)
                 {
                     double width = aoty(profile);
-                    aoud(railCurves, index + lastIndex, profile, holes, width, out _, out Line endLine, out _, out plane[1], out _, out _, pathCopy.IsClosed);
+                    aoud(railCurves, index + lastIndex + startOffset, profile, holes, width, out _, out Line endLine, out _, out plane[1], out _, out _, pathCopy.IsClosed);
                     if (plane[1] != null)
                     {
-                        Arc arc2 = (Arc)railCurves[index + lastIndex];
+                        Arc arc2 = (Arc)railCurves[index + lastIndex + startOffset];
                         ICurve curve = new CompositeCurve((ICurve)new Arc(arc2.Plane, arc2.Center, arc2.Radius, arc2.Domain.Mid, arc2.Domain.t1));
                         ((CompositeCurve)curve).CurveList.Add(endLine);
                         if (((CompositeCurve)curve).CurveList.Count > 1)
@@ -623,7 +625,7 @@ namespace devDept.Eyeshot.Entities
                 Array.Resize(ref faceList, faceList.Length - 1);
                 startBrep.Faces = faceList;
             }
-            if (!capEnds && !path.IsClosed && startBrep == null && plane[0] == null)
+            if (!capEnds && !path.IsClosed && brep != null && startBrep == null && plane[0] == null)
             {
                 Brep.Face[] faceList2 = brep.Faces;
                 foreach (Brep.Edge edge2 in brep.Edges)
@@ -636,7 +638,7 @@ namespace devDept.Eyeshot.Entities
                 Array.Resize(ref faceList2, faceList2.Length - 1);
                 brep.Faces = faceList2;
             }
-            if (!capEnds && !path.IsClosed && brep2 == null && plane[1] == null)
+            if (!capEnds && !path.IsClosed && brep != null && brep2 == null && plane[1] == null)
             {
                 Brep.Face[] faceList3 = brep.Faces;
                 foreach (Brep.Edge edge3 in brep.Edges)
@@ -681,7 +683,7 @@ namespace devDept.Eyeshot.Entities
             }
             else if (brep == null)
             {
-                result = BuildTangentIntersection(startBrep, brep2);
+                result = startBrep == null ? brep2 : brep2 == null ? startBrep : BuildTangentIntersection(startBrep, brep2);
             }
             return result;
         }
