@@ -164,6 +164,9 @@ namespace devDept.Eyeshot.Entities
                     UtilityEx.AlignEntityToSweep(profileCopy, segment, next, ref profilePlane, method, true);
                 }
 
+                if (built != null && built.Length != 0 && built[0] == null)
+                    return null;
+
                 if (built != null && built.Length != 0)
                     if (results.Count == 0)
                         results.AddRange(built);

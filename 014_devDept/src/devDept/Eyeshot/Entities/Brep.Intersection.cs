@@ -535,6 +535,9 @@ namespace devDept.Eyeshot.Entities
 
 				if (brepExtrusions != null && brepExtrusions.Length != 0)
 				{
+					if (brepExtrusions[0] == null)
+						return null;
+
 					brepExtrusions[0].Color = ((Entity)baseContour).Color;
 					brepExtrusions[0].ColorMethod = colorMethodType.byEntity;
 

@@ -174,6 +174,9 @@ namespace devDept.Eyeshot.Entities
                 }
                 if (segmentBreps != null && segmentBreps.Length != 0)
                 {
+                    if (segmentBreps[0] == null)
+                        return null;
+
                     segmentBreps[0].Color = ((Entity)section).Color;
                     segmentBreps[0].ColorMethod = colorMethodType.byEntity;
                     if (segmentBreps.Length > 1)
