@@ -1124,7 +1124,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				if (j - i < t)
 				{
-					if (Point4D.Distance(tmp[l - 1], tmp[k - 1]) <= tol)
+					if (Point4D.Distance(tmp[l - 1], tmp[k + 1]) <= tol)
 						isOk = true;
 				}
 				else
