@@ -486,7 +486,7 @@ namespace devDept.Eyeshot.Entities
                 foreach (ICurve curve2 in c2s)
                 {
                     if (Line.IntersectSimpleCurves(curve1, curve2, intersPoints, 0))
-                        break;
+                        continue;
                     // convert to nurbs for intersection
                     ICurve[] nufc = new ICurve[] { };
                     ICurve[] nuec = new ICurve[] { };
