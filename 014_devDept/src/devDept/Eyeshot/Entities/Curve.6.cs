@@ -289,7 +289,10 @@ namespace devDept.Eyeshot.Entities
 				// Convergence is measured by how far the points move in space, not the parameters,
 				// so tol is a length.
 				if (F.PointAt(u).DistanceTo(F.PointAt(u1)) < tol && G.PointAt(s).DistanceTo(G.PointAt(s1)) < tol)
+				{
+					distance = T.Length;
 					return true;
+				}
 
 				u = u1;
 				s = s1;
