@@ -6,6 +6,7 @@ using System.Xml;
 using System.Drawing;
 using System.IO;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -195,12 +196,12 @@ namespace devDept.Eyeshot.Entities
 			tw.WriteLine(String.Format("var Pw{0} = new Point4D[{1}] {{", index, this.Pw.Length));
 
 			foreach (Point4D p in this.Pw)
-				tw.WriteLine(String.Format("\tnew Point4D({0}, {1}, {2}, {3}),", p.X, p.Y, p.Z, p.W));
+				tw.WriteLine(String.Format(CultureInfo.InvariantCulture, "\tnew Point4D({0}, {1}, {2}, {3}),", p.X, p.Y, p.Z, p.W));
 			tw.WriteLine("};");
 
 			tw.WriteLine(String.Format("var knots{0} = new double[{1}] {{", index, this.knots.Length));
 			foreach (double d in this.knots)
-				tw.WriteLine(String.Format("\t{0},", d));
+				tw.WriteLine(String.Format(CultureInfo.InvariantCulture, "\t{0},", d));
 			tw.WriteLine("};");
 
 			// The generated constructor order is degree, knots, control points, and every variable
