@@ -1018,6 +1018,7 @@ namespace devDept.Eyeshot.Entities
             if (this.ClippingPlane != null && !byElement && RegenMode != regenType.RegenAndCompile)
             {
                 // Portion of 3D scene visible when notTransparentNotXRay is not used
+                data.Viewport.Camera.PopClippingPlane();
                 data.Viewport.Camera.AddClippingPlane(plane);
                 data.RenderContext.ProcessClippingPlanes(data.Viewport.Camera.ClippingPlanes, true);
             }
