@@ -324,6 +324,8 @@ namespace devDept.Eyeshot.Entities
             // InOut.
             if (u <= tol || u >= 1 - tol)
             {
+                if (u < -tol || u > 1 + tol)
+                    return EdgeKind.parallelDistinct;
                 if (u <= tol)
                     return EdgeKind.intersectionOutIn; // here u<=tol is correct instead of u<-tol
                 if (u >= 1 - tol)

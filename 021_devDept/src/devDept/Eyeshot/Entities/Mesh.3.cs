@@ -735,6 +735,7 @@ namespace devDept.Eyeshot.Entities
             // crossing, so a hit shared by several edges is recognized as one vertex.
             if (s <= relTol || s >= 1 - relTol)
             {
+                if (s < -relTol || s > 1 + relTol) { return FaceRole.Outside; }
                 if (s <= relTol) { return FaceRole.StartVertex; }
                 else if (s >= 1 - relTol) { return FaceRole.EndVertex; }
                 else { return FaceRole.Outside; };
