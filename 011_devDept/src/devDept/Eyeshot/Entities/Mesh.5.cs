@@ -752,9 +752,9 @@ namespace devDept.Eyeshot.Entities
             int temp;
             int index = 0;
 
-            // Starts from the second cached normal as the reference direction; a mesh with fewer
-            // than two normals cannot reach this point without an index error.
-            Vector3D n = trsf * cachedNormals[1];
+            // Starts from the second cached normal as the reference direction, or the first when
+            // only one exists.
+            Vector3D n = trsf * cachedNormals[cachedNormals.Length > 1 ? 1 : 0];
             {
                 if (nature == natureType.RichSmooth)
                 {

@@ -401,7 +401,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (SetWireframeSelectionColor(data, SelectionMode)) return;
 
-                data.RenderContext.Draw(drawEdgesData, primitiveType.Triangles);
+                data.RenderContext.Draw(drawEdgesData, primitiveType.Lines);
             }
         }
 
@@ -782,13 +782,13 @@ namespace devDept.Eyeshot.Entities
         {
             UpdateBoundingBox(null);
 
-            // The starting direction below reads _normals[1], so at least two normals must exist.
+            // The starting direction below reads _normals[1], or _normals[0] when only one exists.
             // On RichPlain meshes it keeps that value for every triangle. On RichSmooth meshes it
             // is replaced per triangle by the sum of its three normals.
             int currentVertex = 0;
 
             // reference direction, updated per triangle for smooth meshes
-            Vector3D vNoSrc = transformation * _normals[1];
+            Vector3D vNoSrc = transformation * _normals[_normals.Length > 1 ? 1 : 0];
 
             // for each triangle
             for (int i = 0; i < _triangles.Length; i++)

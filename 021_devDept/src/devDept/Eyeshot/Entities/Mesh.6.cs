@@ -18,7 +18,7 @@ namespace devDept.Eyeshot.Entities
 			UpdateBoundingBox(null);
 			int texCoordIndex = 0;
 			// gets an arbitrary vector
-			Vector3D arbitraryN = blockTransform * _normals[1];
+			Vector3D arbitraryN = blockTransform * _normals[_normals.Length > 1 ? 1 : 0];
 
 			// cycles through all the triangles
 			for (int i = 0; i < _triangles.Length; i++)
