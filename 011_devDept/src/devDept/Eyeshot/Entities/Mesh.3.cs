@@ -73,9 +73,9 @@ namespace devDept.Eyeshot.Entities
             #region Texture coords
 
             textOffset = 0;
-			// Texture coordinates are appended only when both meshes already have some. textOffset
-			// stays 0 otherwise, so the T indices are left unshifted.
-			if (textureCoords?.Length > 0 && mesh.textureCoords != null && mesh.textureCoords.Length > 0)
+			// Texture coordinates are appended whenever the other mesh has some. textOffset stays 0
+			// otherwise, so the T indices are left unshifted.
+			if (mesh.textureCoords != null && mesh.textureCoords.Length > 0)
 			{
 				if (textureCoords == null)
                     textureCoords = new PointF[mesh.textureCoords.Length];

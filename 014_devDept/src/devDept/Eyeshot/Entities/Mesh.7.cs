@@ -444,9 +444,9 @@ namespace devDept.Eyeshot.Entities
             Array.Resize(ref _triangles, firstMeshTriangleIndex + mesh._triangles.Length);
             int firstTexCoord = 0;
 
-            // Texture coordinates are joined only when both meshes have some; the merged T1..T3
+            // Texture coordinates are joined whenever the merged mesh has some; the merged T1..T3
             // indices are shifted by the old count held in firstTexCoord.
-            if (_texCoords != null && _texCoords.Length != 0 && mesh._texCoords != null && mesh._texCoords.Length != 0)
+            if (mesh._texCoords != null && mesh._texCoords.Length != 0)
             {
                 if (_texCoords == null)
                     _texCoords = new PointF[mesh._texCoords.Length];

@@ -348,11 +348,11 @@ namespace devDept.Eyeshot.Entities
 			num3 = _triangles.Length;
 			Array.Resize(ref _triangles, num3 + mesh._triangles.Length);
 			num4 = 0;
-			// Texture coordinates are appended only when both meshes have a non-empty array.
+			// Texture coordinates are appended whenever the other mesh has a non-empty array.
 			// Otherwise num4 stays 0 and the T indices keep their source values.
-			if (_texCoords != null && _texCoords.Length > 0 && mesh._texCoords != null && mesh._texCoords.Length > 0)
+			if (mesh._texCoords != null && mesh._texCoords.Length > 0)
 			{
-				num4 = _texCoords.Length;
+				num4 = _texCoords != null ? _texCoords.Length : 0;
 				Array.Resize(ref _texCoords, num4 + mesh._texCoords.Length);
 				for (num14 = 0; num14 < mesh._texCoords.Length; num14++)
 				{
