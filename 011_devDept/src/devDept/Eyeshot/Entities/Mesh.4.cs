@@ -157,6 +157,10 @@ namespace devDept.Eyeshot.Entities
 			}
 			int arrayLength = numSegments * (int)sides;
 
+			// A zero pitch makes a closed ring, which takes no caps.
+			if (pitch == 0.0)
+				closed = false;
+
 			// The two extra slots hold the cap centres of the start and end sections.
 			if (closed)
 				arrayLength += 2;

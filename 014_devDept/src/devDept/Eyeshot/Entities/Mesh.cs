@@ -294,6 +294,10 @@ namespace devDept.Eyeshot.Entities
 			// section. The triangle indices below rely on this order.
 			int numberVertices = numberVerticesPerSection * sides;
 
+			// A zero-pitch sweep is a closed ring, so it takes no caps.
+			if (pitch == 0.0)
+				hasCaps = false;
+
 			//If using caps, we need to add an extra vertex, because these
 			//are at different positions along the cross cectional arc.
 			if (hasCaps)
