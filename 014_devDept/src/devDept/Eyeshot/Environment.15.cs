@@ -603,11 +603,11 @@ namespace devDept.Eyeshot
 		private void ClampSelectionBox(Viewport viewport, ref Rectangle selectionBox)
 		{
 			// A box that runs past the left or top edge is cut at 0. Its width is worked out from
-			// PickBoxSize, so this clamp is meant for cursor pick boxes. Example: with PickBoxSize
+			// the box's own size, so its far edge stays where it was. Example: with Width
 			// 5 and X = -2, the result is X 0 and Width 3.
 			if (selectionBox.X < 0)
 			{
-				selectionBox.Width = PickBoxSize + selectionBox.X;
+				selectionBox.Width = selectionBox.Width + selectionBox.X;
 				selectionBox.X = 0;
 			}
 			else if (selectionBox.Right > viewport.Location.X + viewport.Size.Width - 1)
@@ -617,7 +617,7 @@ namespace devDept.Eyeshot
 
 			if (selectionBox.Y < 0)
 			{
-				selectionBox.Height = PickBoxSize + selectionBox.Y;
+				selectionBox.Height = selectionBox.Height + selectionBox.Y;
 				selectionBox.Y = 0;
 			}
 			else if (selectionBox.Bottom > viewport.Location.Y + viewport.Size.Height - 1)

@@ -551,10 +551,10 @@ namespace devDept.Eyeshot
 		private void ClampSelectionBox(Viewport viewport, ref Rectangle selectionBox)
 		{
 			// A box that starts off the left edge is trimmed by its overhang. For example, X = -2
-			// with PickBoxSize 5 gives Width 3. This assumes the box is PickBoxSize wide.
+			// with Width 5 gives Width 3.
 			if (selectionBox.X < 0)
 			{
-				selectionBox.Width = PickBoxSize + selectionBox.X;
+				selectionBox.Width = selectionBox.Width + selectionBox.X;
 				selectionBox.X = 0;
 			}
 			else
@@ -567,7 +567,7 @@ namespace devDept.Eyeshot
 
 			if (selectionBox.Y < 0)
 			{
-				selectionBox.Height = PickBoxSize + selectionBox.Y;
+				selectionBox.Height = selectionBox.Height + selectionBox.Y;
 				selectionBox.Y = 0;
 			}
 			else

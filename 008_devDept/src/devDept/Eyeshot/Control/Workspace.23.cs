@@ -151,10 +151,9 @@ namespace devDept.Eyeshot.Control
         {
             if (selectionBox.X < 0)
             {
-                // A box that starts left of zero keeps only its visible part; with PickBoxSize 5
-                // and X -2 the width becomes 3 and X becomes 0. This assumes the box width equals
-                // PickBoxSize.
-                selectionBox.Width = this.PickBoxSize + selectionBox.X;
+                // A box that starts left of zero keeps only its visible part; with Width 5 and X -2
+                // the width becomes 3 and X becomes 0.
+                selectionBox.Width = selectionBox.Width + selectionBox.X;
                 selectionBox.X = 0;
             }
             else if (selectionBox.Right > viewport.Location.X + viewport.Size.Width - 1)
@@ -165,8 +164,8 @@ namespace devDept.Eyeshot.Control
 
             if (selectionBox.Y < 0)
             {
-                // Same as the horizontal case: with PickBoxSize 5 and Y -3 the height becomes 2.
-                selectionBox.Height = this.PickBoxSize + selectionBox.Y;
+                // Same as the horizontal case: with Height 5 and Y -3 the height becomes 2.
+                selectionBox.Height = selectionBox.Height + selectionBox.Y;
                 selectionBox.Y = 0;
             }
             else if (selectionBox.Bottom > viewport.Location.Y + viewport.Size.Height - 1)

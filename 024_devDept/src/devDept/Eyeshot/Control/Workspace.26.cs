@@ -794,12 +794,11 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 
 	private void ClipSelectionBox(Viewport viewport, ref Rectangle selectionBox)
 	{
-		// Negative X or Y means the pick box starts left of or above the screen, so it is cut to
-		// the part that remains. For example, X = -3 with PickBoxSize 9 leaves a width of 6 from X
-		// = 0.
+		// Negative X or Y means the box starts left of or above the screen, so it is cut to the
+		// part that remains. For example, X = -3 with Width 9 leaves a width of 6 from X = 0.
 		if (selectionBox.X < 0)
 		{
-			selectionBox.Width = PickBoxSize + selectionBox.X;
+			selectionBox.Width = selectionBox.Width + selectionBox.X;
 			selectionBox.X = 0;
 		}
 		else if (selectionBox.Right > viewport.Location.X + viewport.Size.Width - 1)
@@ -808,7 +807,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		}
 		if (selectionBox.Y < 0)
 		{
-			selectionBox.Height = PickBoxSize + selectionBox.Y;
+			selectionBox.Height = selectionBox.Height + selectionBox.Y;
 			selectionBox.Y = 0;
 		}
 		else if (selectionBox.Bottom > viewport.Location.Y + viewport.Size.Height - 1)
