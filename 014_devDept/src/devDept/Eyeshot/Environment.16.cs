@@ -124,8 +124,9 @@ namespace devDept.Eyeshot
             {
                 // Once the camera speed reaches zero, the timer stops itself. Clearing the field
                 // lets StartNavigationTimer create a fresh timer on the next navigation.
-                this.navigationTimer.Dispose();
-                this.navigationTimer = null;
+                var timer = Interlocked.Exchange(ref this.navigationTimer, null);
+                if (timer != null)
+                    timer.Dispose();
 
                 // Keyboard navigation ends together with the timer.
                 this.keyboardNavigationEnabled = false;
@@ -762,6 +763,7 @@ namespace devDept.Eyeshot
 
             protected NamedWireAttributes(NamedWireAttributes attribs) : base((ColoredWireAttributes)attribs)
             {
+                name = attribs.name;
             }
 
             public NamedWireAttributes(Color color, Color wireColor, string textureName, LayerKeyedCollection layers)

@@ -1359,7 +1359,7 @@ namespace devDept.Eyeshot
 			public DisplayNamedItem() { }
 
 			/// <summary> Constructor, performs a copy of source.</summary>
-			protected DisplayNamedItem(DisplayNamedItem source) : base(source) { }
+			protected DisplayNamedItem(DisplayNamedItem source) : base(source) { displayName = source.displayName; }
 		}
 	}
 }

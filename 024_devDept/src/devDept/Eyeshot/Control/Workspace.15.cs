@@ -828,8 +828,9 @@ namespace devDept.Eyeshot.Control
 			}
 			else
 			{
-				NavigationTimer.Dispose();
-				NavigationTimer = null;
+				var timer = Interlocked.Exchange(ref NavigationTimer, null);
+				if (timer != null)
+					timer.Dispose();
 				IsNavigationActive = false;
 			}
 		}
