@@ -599,7 +599,7 @@ namespace devDept.Eyeshot
         public override bool Equals(object other)
         {
             // Two sub-items match only if the item, the parents and the index all match.
-            return base.Equals(other) && Index == ((SelectedSubItem)other).Index;
+            return base.Equals(other) && other is SelectedSubItem && Index == ((SelectedSubItem)other).Index;
         }
     }
 

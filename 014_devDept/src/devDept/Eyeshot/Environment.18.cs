@@ -237,7 +237,7 @@ namespace devDept.Eyeshot
 			/// </summary>
 			public override bool Equals(object other)
 			{
-				return base.Equals(other) && this.Index == ((SelectedSubItem)other).Index;
+				return base.Equals(other) && other is SelectedSubItem && this.Index == ((SelectedSubItem)other).Index;
 			}
 
 			/// <summary>
