@@ -721,6 +721,8 @@ namespace devDept.Eyeshot
         /// <param name="suspend"></param>
         public static void SuspendDesigner(bool suspend)
         {
+            if (!suspend)
+                allowPanning = true;
             SetEventsEnabled(!suspend);
             allowPanning = !suspend;
         }

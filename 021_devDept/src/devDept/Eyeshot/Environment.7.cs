@@ -1078,6 +1078,8 @@ namespace devDept.Eyeshot
 
         public static void SuspendDesigner(bool suspend)
         {
+            if (!suspend)
+                ShowDefaultGrid = true;
             SetStaticRaiseEvents(!suspend);
             ShowDefaultGrid = !suspend;
         }

@@ -896,6 +896,8 @@ namespace devDept.Eyeshot.Control
         /// </remarks>
         public static void SuspendDesigner(bool suspend)
         {
+            if (!suspend)
+                IsEnabledByDefault = true;
             SetDesignMode(!suspend);
             // The flag is set after SetDesignMode, whose guard reads the old value. Suspending
             // therefore still applies false before disabling further changes.
