@@ -1150,7 +1150,7 @@ namespace devDept.Eyeshot
 
 		private static void OnBorderSettingsChanged( object sender, UIRoutedEventArgs value )
 		{
-			var env = ( Environment )value.Source;
+			var env = value.Source as Environment;
 
 			// Events whose source is not an Environment are ignored.
 			if( env != null ) 
