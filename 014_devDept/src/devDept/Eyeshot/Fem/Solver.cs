@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Fem
                             {
                                 // Thermal load terms from elements on this node are subtracted
                                 // from the reaction.
-                                if (e.Connection[k] == i / numberOfDimensions)
+                                if (e.Connection[k] == i / numberOfDegreesOfFreedom)
                                     temperatureValue += e.tLoad[k * femMesh.NumberOfDegreesOfFreedom + (i % numberOfDegreesOfFreedom)];
                             }
                         }
