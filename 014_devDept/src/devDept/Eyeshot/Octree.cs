@@ -238,7 +238,8 @@ namespace devDept.Eyeshot
             {
                 // Flags of an overfull child are cleared so that its triangles can be placed again
                 // in its own children, then set again afterwards.
-                if (parent.children[i].indexOfTriangles.Count > maxTriCount)
+                if (parent.children[i].indexOfTriangles.Count > maxTriCount &&
+                    parent.children[i].indexOfTriangles.Count < indexOfTriangles.Count)
                 {
                     foreach (int item in parent.children[i].indexOfTriangles)
                         usedTri[item] = false;

@@ -230,7 +230,8 @@ namespace devDept.Eyeshot
             // CHECK TREE DEPTH BY CHECKING HOW MANY TRIANGLES ARE ASSOCIATED WITH EACH TREE NODE. IF THE NUMBER OF TRIANGLES IS BIGGER THAN THE LIMIT KEEP CREATING NEW CHILDREN.
             for (int i = 0; i < 8; i++)
             {
-                if (parent.children[i].elementsIndexes.Count > maxTriCount)
+                if (parent.children[i].elementsIndexes.Count > maxTriCount &&
+                    parent.children[i].elementsIndexes.Count < indexOfTriangles.Count)
                 {
                     // Flags are cleared so that the recursive split can hand these triangles on to
                     // grandchildren. They are set again afterwards, and the child's own set is
