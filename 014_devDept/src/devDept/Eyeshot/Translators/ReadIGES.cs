@@ -496,7 +496,7 @@ namespace devDept.Eyeshot.Translators
 
             // Field 13 (index 12) is the model-space scale and field 14 (index 13) the unit flag;
             // shorter global sections leave both at their defaults.
-            if (fields.Count > 12)
+            if (fields.Count > 13)
             {
                 // FORTRAN-style exponents such as 1.0D2 are rewritten to 1.0E2 before parsing.
                 modelSpaceScale = devDept.Geometry.Utility.DoubleParse(fields[12].Replace('D', 'E'));
@@ -621,8 +621,7 @@ namespace devDept.Eyeshot.Translators
         {
             if (!existsDuplicateBlockName())
             {
-                // Lookup is case-insensitive, so names differing only in case keep just the first
-                // block.
+                // Lookup is case-insensitive, like the duplicate check in existsDuplicateBlockName.
                 BlockKeyedCollection newCollection = new BlockKeyedCollection(StringComparer.CurrentCultureIgnoreCase);
                 foreach (Block block in Blocks)
                 {
@@ -679,7 +678,7 @@ namespace devDept.Eyeshot.Translators
         /// </summary>
         private bool existsDuplicateBlockName()
         {
-            HashSet<string> set = new HashSet<string>();
+            HashSet<string> set = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
             foreach (Block bk in Blocks)
             {
                 if (set.Contains(bk.OriginalBlockName))
