@@ -5,6 +5,7 @@ using devDept.Graphics;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -89,7 +90,7 @@ namespace devDept.Eyeshot.Translators
                         // Node lines must split into exactly five tokens, with x, y and z at
                         // positions 2 to 4. Any other count is silently ignored.
                         if (values.Length == 5)
-                            nodes.Add(new Node(double.Parse(values[2]), double.Parse(values[3]), double.Parse(values[4])));
+                            nodes.Add(new Node(double.Parse(values[2], CultureInfo.InvariantCulture), double.Parse(values[3], CultureInfo.InvariantCulture), double.Parse(values[4], CultureInfo.InvariantCulture)));
                     }
                     else if (l.StartsWith(aa.bbz(42277623)))
                     {

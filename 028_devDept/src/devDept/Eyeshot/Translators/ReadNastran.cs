@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using devDept.Geometry;
@@ -83,7 +84,7 @@ namespace devDept.Eyeshot.Translators
 						// id, then X Y Z. Node ids are ignored, so elements assume ids run 1..n in
 						// file order.
 						if (values.Length == 5)
-							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[2]), Double.Parse(values[3]), Double.Parse(values[4])));
+							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[2], CultureInfo.InvariantCulture), Double.Parse(values[3], CultureInfo.InvariantCulture), Double.Parse(values[4], CultureInfo.InvariantCulture)));
 					}
 					else if (currLine.StartsWith("CTETRA"))
 					{
