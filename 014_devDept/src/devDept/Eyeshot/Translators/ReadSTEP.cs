@@ -207,9 +207,9 @@ namespace devDept.Eyeshot.Translators
                                             Plane p = new Plane(location, v2, Vector3D.Cross(v1, v2));
 
                                             Align3D align3D = new Align3D(Plane.XY, p);
-                                            // Only the first entity is transformed, though all of
-                                            // them are added.
-                                            if (!align3D.IsIdentity()) { currentEntityCollection[0].TransformBy(align3D); }
+                                            // Every entity is transformed before all of them are
+                                            // added.
+                                            if (!align3D.IsIdentity()) { foreach (Entity ent in currentEntityCollection) { ent.TransformBy(align3D); } }
                                         }
 
                                         bodies.AddRange(currentEntityCollection);
@@ -226,7 +226,6 @@ namespace devDept.Eyeshot.Translators
                                     }
                                 }
                             }
-                            result = true;
                         }
                         else
                         {
@@ -836,9 +835,8 @@ namespace devDept.Eyeshot.Translators
                 }
             }
 
-            // This branch is also taken when no face is colored and the list is empty; First would
-            // then throw.
-            if (coloredCount == count)
+            // This branch is skipped when the list is empty, where First would throw.
+            if (count > 0 && coloredCount == count)
             {
                 bool sameColor = true;
                 Color firstColor = faces.First().Color.Value;
@@ -2186,7 +2184,7 @@ namespace devDept.Eyeshot.Translators
                                 retVal = new Line(retVal.PointAt(s), retVal.PointAt(e));
                                 ((Entity)retVal).EntityData = data;
                             }
-                            else if (retVal.SubCurve(l, l2, out auxCurve))
+                            else if (retVal != null && retVal.SubCurve(l, l2, out auxCurve))
                             {
                                 ((Entity)auxCurve).EntityData = ((Entity)retVal).EntityData;
                                 retVal = auxCurve;
