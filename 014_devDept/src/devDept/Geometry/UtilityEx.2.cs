@@ -528,7 +528,7 @@ namespace devDept.Geometry
                 if (t > furthestDist2)
                 {
                     furthestDist2 = t;
-                    furthest = i;
+                    furthestDist2Index = i;
                 }
             }
 
