@@ -288,6 +288,7 @@ internal sealed class LicenseForm : Form
 		if (!a)
 		{
 			base.Dispose(a);
+			return;
 		}
 
 		foreach (var b in attachedPages)
@@ -1371,7 +1372,7 @@ internal sealed class LicenseForm : Form
 
 			if (InvokeRequired)
 			{
-				if (a.IsHandleCreated)
+				if (!a.IsHandleCreated)
 				{
 					return (System.Windows.Forms.DialogResult)(Invoke(new ShowDialogFormDelegate(ShowDialogForm), a));
 				}

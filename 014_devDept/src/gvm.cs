@@ -117,6 +117,7 @@ return;
 }
 if(!disposing) {
 base.Dispose(disposing);
+return;
 }
 foreach(object page in initializedPages) {
 ((IDisposable)page).Dispose();
@@ -783,7 +784,7 @@ if(form.InvokeRequired) {
 return (DialogResult)form.Invoke(new ShowDialogDelegate(form.ShowDialog));
 }
 if(InvokeRequired) {
-if(form.IsHandleCreated) {
+if(!form.IsHandleCreated) {
 return (DialogResult)Invoke(new ShowDialogFormDelegate(ShowDialogForm), form);
 }
 return form.ShowDialog(this);

@@ -207,6 +207,7 @@ internal sealed class ActivationForm2 : System.Windows.Forms.Form {
 		if (!disposing)
 		{
 			base.Dispose(disposing);
+			return;
 		}
 		foreach (object page in loadedPages)
 		{
@@ -1098,7 +1099,7 @@ internal sealed class ActivationForm2 : System.Windows.Forms.Form {
 			}
 			if (this.InvokeRequired)
 			{
-				if (form.IsHandleCreated)
+				if (!form.IsHandleCreated)
 				{
 					return (System.Windows.Forms.DialogResult) this.Invoke(new ShowModalDelegate(ShowModal), new object[]{form});
 				}
