@@ -150,9 +150,9 @@ public class CriadorObjetoIFC
             face.pontos.Add(pontos[ponto3]);
 
             // The bound check leaves face.normal null when the normal list runs out.
-            if (i*2 < objetoIFC.normal.Count)
+            if (ponto1 < objetoIFC.normal.Count)
             {
-                face.normal = objetoIFC.normal[i * 2];
+                face.normal = objetoIFC.normal[ponto1];
             }
 
             objetoIFC.geo.Add(face);
