@@ -122,7 +122,7 @@ namespace SimplificadorIFC
                 factor.ProfileDefLevelOfDetail = GetIntProperty("ModelFactors_ProfileDefLevelOfDetail", factor.ProfileDefLevelOfDetail);
 
                 // coaratamento dos parametros de curvatura de linha e curpatura de curva
-                factor.DeflectionTolerance = GetDoubleProperty("ModelFactors_DeflectionTolerance", factor.DeflectionTolerance) * factor.OneMilliMeter;
+                factor.DeflectionTolerance = GetDoubleProperty("ModelFactors_DeflectionTolerance", factor.DeflectionTolerance / factor.OneMilliMeter) * factor.OneMilliMeter;
                 factor.DeflectionAngle = GetDoubleProperty("ModelFactors_DeflectionAngle", factor.DeflectionAngle);
             }
                 
@@ -134,6 +134,10 @@ namespace SimplificadorIFC
         private double GetDoubleProperty(string propertyName, double defaultValue)
         {
             string propertyValue = ConfigurationManager.AppSettings[propertyName];
+            if (propertyValue == null)
+            {
+                return defaultValue;
+            }
             try
             {
                 // Parsing uses the current culture, so a decimal point in the config may be read
@@ -147,11 +151,15 @@ namespace SimplificadorIFC
         }
 
         /// <summary>
-        /// Same rule as GetDoubleProperty: a missing key yields 0 rather than defaultValue.
+        /// Same rule as GetDoubleProperty: a missing key yields defaultValue.
         /// </summary>
         private int GetIntProperty(string propertyName, int defaultValue)
         {
             string propertyValue = ConfigurationManager.AppSettings[propertyName];
+            if (propertyValue == null)
+            {
+                return defaultValue;
+            }
             try
             {
                 return Convert.ToInt32(propertyValue);
