@@ -267,8 +267,8 @@ internal sealed class CursorRegistry : Dictionary<cursorType, System.Windows.Inp
         /// <summary>
         /// Copies the rest of the stream into memory and restores the source position, so other
         /// readers of the same stream start at the same point. Example: with position 10 on a
-        /// 100-byte stream, 90 bytes are copied, and CursorData.Position is set to 10 within those
-        /// 90 bytes.
+        /// 100-byte stream, 90 bytes are copied, and CursorData.Position is set to 0, the first of
+        /// those 90 bytes.
         /// </summary>
         public CursorStreamBase(System.IO.Stream stream)
         {
@@ -276,7 +276,7 @@ internal sealed class CursorRegistry : Dictionary<cursorType, System.Windows.Inp
             long p = stream.Position;
             stream.CopyTo(CursorData);
             stream.Position = p;
-            CursorData.Position = p;
+            CursorData.Position = 0;
         }
 
         public virtual void Dispose()
