@@ -20,7 +20,7 @@ internal sealed class ShaderIncludeHandler : Include
     public Stream Open(IncludeType type, String fileName, Stream parentStream)
     {
         // The caller closes the stream through Close; a missing file throws from FileStream.
-        return new FileStream(fileName, FileMode.Open);
+        return new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
     }
 
     public void Close(Stream stream)
