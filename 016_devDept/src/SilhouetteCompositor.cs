@@ -140,10 +140,10 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 
         var ctx = (OglRenderContext)this.ParentRenderContext;
 
-        // GLSL 3.30 is required, so version 3.29 or 4.0 with minor below 3 is rejected by this
-        // check.
+        // GLSL 3.30 is required, so a version below 3 or a 3.x with minor below 3 is rejected by
+        // this check.
         if (ctx.RendererVersion.Major < 3) return false;
-        if (!ctx.ShadersSupported || ctx.ShadingLanguageVersion.Major < 3 || ctx.ShadingLanguageVersion.Minor < 3) return false; // min 3.30
+        if (!ctx.ShadersSupported || ctx.ShadingLanguageVersion.Major < 3 || (ctx.ShadingLanguageVersion.Major == 3 && ctx.ShadingLanguageVersion.Minor < 3)) return false; // min 3.30
 
         var ret = true;
 
