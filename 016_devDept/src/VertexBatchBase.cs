@@ -90,7 +90,7 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
 
             // Index buffers are added only for chunks that have indices, so their list positions
             // can differ from vertex buffer positions.
-            if (indexData != null && indexData[i] != null && indexData[i].Count > 0) {
+            if (indexData != null && i < indexData.Count && indexData[i] != null && indexData[i].Count > 0) {
                 Buffer indiceBuffer = Buffer.Create(device, BindFlags.IndexBuffer, indexData[i].ToArray(), 0, ResourceUsage.Default, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
                 indexBuffers.Add(indiceBuffer);
             }
@@ -179,7 +179,7 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
                 context.DrawIndexed(useSpecifiedIndexAndNElements ? (int)nElementsPerChunk.Value : currentbuffer.nElementsPerChunk[0], useSpecifiedIndexAndNElements ? (int)indexStart.Value : currentbuffer.startIndex, currentbuffer.startVertex);
             }
             else
-                context.Draw(currentbuffer.nElementsPerChunk[i], (i == 0 ? currentbuffer.startVertex : 0));
+                context.Draw(currentbuffer.nElementsPerChunk[i - currentbuffer.firstChunk], (i == currentbuffer.firstChunk ? currentbuffer.startVertex : 0));
         }
     }
 
@@ -220,9 +220,15 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
     protected void AddChunked(float[] vertexData, int[] indices, PrimitiveTopology primitiveTopology, int stride, int nIndices, bool newSection, int index) {
         // Unindexed lists are trimmed to whole primitives per chunk, for example 7 vertices of a
         // TriangleList become 6, so no triangle spans two buffers.
-        int count = stride - usedVertices;
-        int verticesToAdd = Math.Min(GetChunkVertexLimit(), stride);
+        int count = stride;
+        int verticesToAdd = Math.Min(GetChunkVertexLimit() - usedVertices, stride);
         int verticesIndex = usedVertices;
+
+        // A full current chunk sends the data straight to a new one.
+        if (verticesToAdd <= 0) {
+            index++;
+            verticesToAdd = Math.Min(GetChunkVertexLimit(), stride);
+        }
 
         int indicesIndex = 0;
 
@@ -243,13 +249,20 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
 
                         break;
                 }
-                if (verticesToAdd == 0)
-                    break;
+                if (verticesToAdd == 0) {
+                    if (index >= this.vertexData.Count)
+                        break;
+                    // Too little room left in the current chunk; continue in a new one.
+                    index++;
+                    verticesToAdd = Math.Min(count, GetChunkVertexLimit());
+                    continue;
+                }
             }
             // Crossing past the last chunk starts a new list, and offsets inside it restart at 0.
             if (index >= this.vertexData.Count) {
                 this.vertexData.Add(new List<float>());
                 verticesIndex = 0;
+                usedVertices = 0;
             }
                 
 
@@ -292,7 +305,7 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
             if (indexData == null)
                 indexData = new List<List<int>>();
 
-            if (indexData.Count < index + 1)
+            while (indexData.Count < index + 1)
                 indexData.Add(new List<int>());
 
             // The returned start is the index count before adding, that is, where this section's
@@ -314,6 +327,8 @@ class VertexBatchBase : IDisposable {	//Base vertex buffer
             temp.jbg(primitiveTopology);
             temp.startVertex = verticesIndex;
             temp.startIndex = indicesIndex;
+            temp.firstChunk = index;
+            temp.lastChunk = index;
             vertexBufferData toAdd = temp;
             toAdd.nElementsPerChunk.Add(nElementsPerChunk);
 

@@ -45,7 +45,8 @@ internal class VertexBatch : IDisposable
     internal List<List<float>> vertexData;
 
     /// <summary>
-    /// Counts vertices, not indices. AddData resets it on first use and EndRange adds to it.
+    /// Counts vertices, not indices, in the current buffer. AddData resets it on first use,
+    /// AddDataInChunks on each new buffer, and EndRange adds to it.
     /// </summary>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal int elementsWritten;
@@ -181,9 +182,8 @@ internal class VertexBatch : IDisposable
             GpuBuffer buffer = GpuBuffer.uvb<float>(device, BufferAccess.VertexBuffer, vertices[i].ToArray(), 0, BufferUsage.Default, BufferMode.None, BufferLock.None, 0);
             vertexBuffers.Add(buffer);
 
-            // A chunk gets an index buffer only if it has indices. When non-null, indices needs at
-            // least as many entries as vertices, or the indexer throws.
-            if (indices != null && indices[i] != null && indices[i].Count > 0)
+            // A chunk gets an index buffer only if it has indices.
+            if (indices != null && i < indices.Count && indices[i] != null && indices[i].Count > 0)
             {
                 GpuBuffer buffer2 = GpuBuffer.uvb<int>(device, BufferAccess.IndexBuffer, indices[i].ToArray(), 0, BufferUsage.Default, BufferMode.None, BufferLock.None, 0);
                 indexBuffers.Add(buffer2);
@@ -337,9 +337,9 @@ internal class VertexBatch : IDisposable
             }
             else
             {
-                // Only the first buffer gets the range's startVertex; later buffers get 0,
+                // Only the range's first buffer gets its startVertex; later buffers get 0,
                 // matching the reset of vertexBufferChunkStart in AddDataInChunks.
-                device.okc(dataRange.nElementsPerChunk[i], i == 0 ? dataRange.startVertex : 0);
+                device.okc(dataRange.nElementsPerChunk[i - dataRange.firstChunk], i == dataRange.firstChunk ? dataRange.startVertex : 0);
             }
         }
     }
@@ -402,10 +402,18 @@ internal class VertexBatch : IDisposable
     /// </summary>
     protected void AddDataInChunks(float[] vertices, int[] indices, NativePoint type, int elementSize, int indicesLenght, bool force, int thisChunk)
     {
-        int remaining = elementSize - elementsWritten;
-        int chunkTotal = Math.Min(GetVertexCount(), elementSize);
+        int remaining = elementSize;
+        int chunkTotal = Math.Min(GetVertexCount() - elementsWritten, elementSize);
         int vertexBufferChunkStart = elementsWritten;
         int vertexStart = 0;
+
+        // A full current buffer sends the data straight to a new one.
+        if (chunkTotal <= 0)
+        {
+            thisChunk++;
+            chunkTotal = Math.Min(GetVertexCount(), elementSize);
+        }
+
         while (chunkTotal > 0)
         {
             // Make sure that primitive lists consist of full primitives for each chunk
@@ -435,11 +443,18 @@ internal class VertexBatch : IDisposable
                         break;
                 }
 
-                // A piece too small for one primitive ends the split, and its vertices are not
-                // stored.
+                // A piece too small for one primitive continues in a new buffer; in a new buffer it
+                // ends the split, and its vertices are not stored.
                 if (chunkTotal == 0)
                 {
-                    break;
+                    if (thisChunk >= vertexData.Count)
+                    {
+                        break;
+                    }
+
+                    thisChunk++;
+                    chunkTotal = Math.Min(remaining, GetVertexCount());
+                    continue;
                 }
             }
 
@@ -451,6 +466,7 @@ internal class VertexBatch : IDisposable
                 vertexData.Add(new List<float>());
                 // reset vertex to 0 as we have a new buffer
                 vertexBufferChunkStart = 0;
+                elementsWritten = 0;
             }
 
             // Copy as much as possibly into the current chunk of ours
@@ -474,8 +490,7 @@ internal class VertexBatch : IDisposable
 
     /// <summary>
     /// Copies length floats starting at startIndex into buffer thisChunk, and appends the whole
-    /// index array unchanged. It adds at most one index list, so thisChunk may be at most one past
-    /// the last existing list. Returns where the new indices begin in that list, or -1 without
+    /// index array unchanged. Returns where the new indices begin in that list, or -1 without
     /// indices.
     /// </summary>
     private int AddToCurrChunk(float[] vertices, int[] indices, int thisChunk, int startIndex, int length)
@@ -502,7 +517,7 @@ internal class VertexBatch : IDisposable
                 indexData = new List<List<int>>();
             }
 
-            if (indexData.Count < thisChunk + 1)
+            while (indexData.Count < thisChunk + 1)
             {
                 indexData.Add(new List<int>());
             }
@@ -530,6 +545,8 @@ internal class VertexBatch : IDisposable
             vertexBufferData.ahyx(type);
             vertexBufferData.startVertex = vertexBufferChunkStart;
             vertexBufferData.startIndex = indicesChunkStart;
+            vertexBufferData.firstChunk = thisChunk;
+            vertexBufferData.lastChunk = thisChunk;
             vertexBufferData.nElementsPerChunk.Add(el);
 
             chunks.Add(vertexBufferData);
