@@ -371,70 +371,124 @@ internal sealed class WorkspaceController : IDisposable
 				design?.ObjectManipulator.Cancel();
 				break;
 			case Actions.ShowTransformationLabel:
-				design.ObjectManipulator.ShowTransformationLabel = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowTransformationLabel = true;
+				}
 				break;
 			case Actions.HideTransformationLabel:
-				design.ObjectManipulator.ShowTransformationLabel = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowTransformationLabel = false;
+				}
 				break;
 			case Actions.EnableShowDraggedItemOnly:
-				design.ObjectManipulator.ShowDraggedItemOnly = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowDraggedItemOnly = true;
+				}
 				break;
 			case Actions.DisableShowDraggedItemOnly:
-				design.ObjectManipulator.ShowDraggedItemOnly = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowDraggedItemOnly = false;
+				}
 				break;
 			case Actions.EnableShowOriginalWhileEditing:
-				design.ObjectManipulator.ShowOriginalWhileEditing = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowOriginalWhileEditing = true;
+				}
 				break;
 			case Actions.DisableShowOriginalWhileEditing:
-				design.ObjectManipulator.ShowOriginalWhileEditing = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.ShowOriginalWhileEditing = false;
+				}
 				break;
 			case Actions.SetBallActionModeTranslate:
-				design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Translate;
+				if (design != null)
+				{
+					design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Translate;
+				}
 				break;
 			case Actions.SetBallActionModeRotate:
-				design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Rotate;
+				if (design != null)
+				{
+					design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Rotate;
+				}
 				break;
 			case Actions.SetBallActionModeScale:
-				design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Scale;
+				if (design != null)
+				{
+					design.ObjectManipulator.BallActionMode = ObjectManipulator.ballActionType.Scale;
+				}
 				break;
 			case Actions.ShowTranslateHandles:
-				design.ObjectManipulator.TranslateX.Visible = true;
-				design.ObjectManipulator.TranslateY.Visible = true;
-				design.ObjectManipulator.TranslateZ.Visible = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.TranslateX.Visible = true;
+					design.ObjectManipulator.TranslateY.Visible = true;
+					design.ObjectManipulator.TranslateZ.Visible = true;
+				}
 				break;
 			case Actions.HideTranslateHandles:
-				design.ObjectManipulator.TranslateX.Visible = false;
-				design.ObjectManipulator.TranslateY.Visible = false;
-				design.ObjectManipulator.TranslateZ.Visible = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.TranslateX.Visible = false;
+					design.ObjectManipulator.TranslateY.Visible = false;
+					design.ObjectManipulator.TranslateZ.Visible = false;
+				}
 				break;
 			case Actions.ShowRotateHandles:
-				design.ObjectManipulator.RotateX.Visible = true;
-				design.ObjectManipulator.RotateY.Visible = true;
-				design.ObjectManipulator.RotateZ.Visible = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.RotateX.Visible = true;
+					design.ObjectManipulator.RotateY.Visible = true;
+					design.ObjectManipulator.RotateZ.Visible = true;
+				}
 				break;
 			case Actions.HideRotateHandles:
-				design.ObjectManipulator.RotateX.Visible = false;
-				design.ObjectManipulator.RotateY.Visible = false;
-				design.ObjectManipulator.RotateZ.Visible = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.RotateX.Visible = false;
+					design.ObjectManipulator.RotateY.Visible = false;
+					design.ObjectManipulator.RotateZ.Visible = false;
+				}
 				break;
 			case Actions.ShowScaleHandles:
-				design.ObjectManipulator.ScaleX.Visible = true;
-				design.ObjectManipulator.ScaleY.Visible = true;
-				design.ObjectManipulator.ScaleZ.Visible = true;
+				if (design != null)
+				{
+					design.ObjectManipulator.ScaleX.Visible = true;
+					design.ObjectManipulator.ScaleY.Visible = true;
+					design.ObjectManipulator.ScaleZ.Visible = true;
+				}
 				break;
 			case Actions.HideScaleHandles:
-				design.ObjectManipulator.ScaleX.Visible = false;
-				design.ObjectManipulator.ScaleY.Visible = false;
-				design.ObjectManipulator.ScaleZ.Visible = false;
+				if (design != null)
+				{
+					design.ObjectManipulator.ScaleX.Visible = false;
+					design.ObjectManipulator.ScaleY.Visible = false;
+					design.ObjectManipulator.ScaleZ.Visible = false;
+				}
 				break;
 			case Actions.SetStyleModeStandard:
-				design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Standard;
+				if (design != null)
+				{
+					design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Standard;
+				}
 				break;
 			case Actions.SetStyleModeRings:
-				design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Rings;
+				if (design != null)
+				{
+					design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Rings;
+				}
 				break;
 			case Actions.SetStyleModeLarge:
-				design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Large;
+				if (design != null)
+				{
+					design.ObjectManipulator.StyleMode = ObjectManipulator.styleType.Large;
+				}
 				break;
 
 			case Actions.EditClippingPlane1:
