@@ -185,7 +185,7 @@ internal sealed class DesignSnapshot
                 // Camera
                 vpState.Camera = new CameraSettings
                 {
-                    Target = string.Format(ResourceStrings.GetString(-564341), viewport.Camera.Target.X, viewport.Camera.Target.Y, viewport.Camera.Target.Z),
+                    Target = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(-564341), viewport.Camera.Target.X, viewport.Camera.Target.Y, viewport.Camera.Target.Z),
                     Distance = viewport.Camera.Distance.ToString(CultureInfo.InvariantCulture),
                     Rotation = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(-578457), viewport.Camera.Rotation.X, viewport.Camera.Rotation.Y, viewport.Camera.Rotation.Z, viewport.Camera.Rotation.W),
                     ProjectionMode = viewport.Camera.ProjectionMode.ToString(),
@@ -225,9 +225,9 @@ internal sealed class DesignSnapshot
                             {
                                 gr.Plane = new WorkPlane
                                 {
-                                    Origin = string.Format(ResourceStrings.GetString(-564341), grid.Plane.Origin.X, grid.Plane.Origin.Y, grid.Plane.Origin.Z),
-                                    AxisX = string.Format(ResourceStrings.GetString(-564341), grid.Plane.AxisX.X, grid.Plane.AxisX.Y, grid.Plane.AxisX.Z),
-                                    AxisY = string.Format(ResourceStrings.GetString(-564341), grid.Plane.AxisY.X, grid.Plane.AxisY.Y, grid.Plane.AxisY.Z)
+                                    Origin = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(-564341), grid.Plane.Origin.X, grid.Plane.Origin.Y, grid.Plane.Origin.Z),
+                                    AxisX = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(-564341), grid.Plane.AxisX.X, grid.Plane.AxisX.Y, grid.Plane.AxisX.Z),
+                                    AxisY = string.Format(CultureInfo.InvariantCulture, ResourceStrings.GetString(-564341), grid.Plane.AxisY.X, grid.Plane.AxisY.Y, grid.Plane.AxisY.Z)
                                 };
                             }
                         }
