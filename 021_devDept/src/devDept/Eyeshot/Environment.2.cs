@@ -685,7 +685,7 @@ namespace devDept.Eyeshot
             GetBlockLibrary().Remove(top.ParentSceneBlockReference.BlockName);
 
             tp = new TraversalParams(null, this);
-            foreach (Entity item in currentEntities)
+            foreach (Entity item in CurrentBlock.Entities)
             {
                 item.UpdateBoundingBox(tp);
             }

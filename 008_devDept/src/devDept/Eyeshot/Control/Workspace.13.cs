@@ -352,7 +352,7 @@ namespace devDept.Eyeshot.Control
                 return;
 
             // Captured before the pop, so these are the entities of the level being exited; they
-            // are deselected and their boxes recomputed afterwards.
+            // are deselected.
             var entList = CurrentBlock.Entities;
 
             // Selection reset
@@ -382,7 +382,7 @@ namespace devDept.Eyeshot.Control
             tp = new TraversalParams(this, null);
 
 
-            foreach (Entity entity in entList)
+            foreach (Entity entity in CurrentBlock.Entities)
             {
                 entity.UpdateBoundingBox(tp);
             }

@@ -443,7 +443,7 @@ namespace devDept.Eyeshot.Control
 
             //update current entities bounding box with the transform
             paramsUpdateBoundingBox = new TraversalParams(this);
-            foreach (Entity item in entities)
+            foreach (Entity item in CurrentBlock.Entities)
                 item.UpdateBoundingBox(paramsUpdateBoundingBox);
 
             UpdateVisibleSelection();

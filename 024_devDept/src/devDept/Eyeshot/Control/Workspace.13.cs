@@ -141,7 +141,7 @@ namespace devDept.Eyeshot.Control
             ((System.Collections.ObjectModel.KeyedCollection<string, Block>)GetBlockCollection()).Remove(blockRefData.ParentSceneBlockReference.BlockName);
 
             tp = new TraversalParams(this, null); // only Attributes are necessary but tp is fastest anyway
-            foreach (Entity entity in entities)
+            foreach (Entity entity in this.CurrentBlock.Entities)
                 entity.UpdateBoundingBox(tp);
 
             this.UpdateVisibleSelection();
