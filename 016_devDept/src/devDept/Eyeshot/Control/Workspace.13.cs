@@ -196,7 +196,7 @@ namespace devDept.Eyeshot.Control
                         buttonHover |= tb.MouseMove(this, e);
                 }
 
-                if (progressBar != null && progressBar.IsRunning() || backgroundWorker.IsBusy)
+                if (progressBar != null && (progressBar.IsRunning() || backgroundWorker.IsBusy))
                 {
                     buttonHover |= progressBar.MouseMove(this, e);
                 }
@@ -686,7 +686,11 @@ namespace devDept.Eyeshot.Control
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(new Action(ApplyCurrentCursor));
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    ApplyCurrentCursor();
+                    RaiseCameraChanged(ActiveViewportIndex);
+                }));
                 return;
             }
 
@@ -849,7 +853,7 @@ namespace devDept.Eyeshot.Control
                     buttonHandled |= tb.MouseUp(this, e, new ToolBarButton.ClickEventHandler(OnToolBarButtonClicked));
             }
 
-            if (progressBar != null && progressBar.IsRunning() || backgroundWorker.IsBusy)
+            if (progressBar != null && (progressBar.IsRunning() || backgroundWorker.IsBusy))
             {
                 buttonHandled |= progressBar.MouseUp(this, e);
             }
