@@ -18,10 +18,10 @@ namespace devDept.Eyeshot.Control
 
         bool RequiresTransparencyPass(displayType dm)
         {
-			// Shaded mode never takes the transparency pass. Hidden mode takes it only when hidden
+			// Wireframe mode never takes the transparency pass. Hidden mode takes it only when hidden
 			// lines are not drawn in the background color. Every other display mode always takes
 			// it.
-			return dm != displayType.Shaded && (dm != displayType.Hidden || HiddenLines.ColorMethod != hiddenLinesColorMethodType.BackgroundColor);
+			return dm != displayType.Wireframe && (dm != displayType.Hidden || HiddenLines.ColorMethod != hiddenLinesColorMethodType.BackgroundColor);
 		}
 
 		bool HasRenderedViewport()
