@@ -887,7 +887,8 @@ namespace devDept.Eyeshot.Control
 		        {
 					// Returns before the lock below is taken, because StopAnimation takes syncRoot
 					// itself.
-					StopAnimation(false);
+					StopAnimation(true);
+					Dispatcher.BeginInvoke(new System.Action(Invalidate));
 					return;
 		        }
 	        }

@@ -188,7 +188,9 @@ namespace devDept.Eyeshot.Control
             // to -1.
             if (WorkCount > 0 && GetAnimationElapsed() > WorkCount)
             {
-                StopAnimation(false);
+                StopAnimation(InvokeRequired);
+                if (InvokeRequired)
+                    BeginInvoke(new Action(Invalidate));
                 return;
             }
 
