@@ -439,7 +439,7 @@ namespace devDept.Eyeshot.Control
         public virtual void ProcessSelection(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, SelectionChangedEventArgs eventArgs, bool selectableOnly = true)
         {
             int[] _;
-            var selectedItems = GetCrossingEntities(selectionBox, firstOnly, out _, selectableOnly);
+            var selectedItems = GetCrossingEntities(selectionBox, firstOnly, out _, selectableOnly) ?? Array.Empty<SelectedItem>();
 
             ApplySelectionItems(invert, selectedItems, eventArgs, false);
         }
