@@ -55,7 +55,7 @@ namespace devDept.Eyeshot.Control
 			// cut so that it ends at the edge.
 			if (selectionBox.X < 0)
 			{
-				selectionBox.Width = PickBoxSize + selectionBox.X;
+				selectionBox.Width = selectionBox.Width + selectionBox.X;
 				selectionBox.X = 0;
 			}
 			else if (selectionBox.Right > viewport.Location.X + viewport.Size.Width - 1)
@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Control
 
 			if (selectionBox.Y < 0)
 			{
-				selectionBox.Height = PickBoxSize + selectionBox.Y;
+				selectionBox.Height = selectionBox.Height + selectionBox.Y;
 				selectionBox.Y = 0;
 			}
 			else if (selectionBox.Bottom > viewport.Location.Y + viewport.Size.Height - 1)
