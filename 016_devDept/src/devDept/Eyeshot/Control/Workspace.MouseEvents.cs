@@ -695,7 +695,10 @@ namespace devDept.Eyeshot.Control
                 if (this.ActionMode == actionType.None)
                 {
                     this.Cursor = this.CurrentCursor;
-                    this.HostedControl.Cursor = this.GetCursorManager().DefaultCursor;
+                    if (this.HostedControl != null)
+                    {
+                        this.HostedControl.Cursor = this.GetCursorManager().DefaultCursor;
+                    }
                 }
             }
             else
