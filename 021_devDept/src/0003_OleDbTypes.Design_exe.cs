@@ -55,6 +55,7 @@ internal sealed class StaThreadGuard : IDisposable
 				error = ex;
 			}
 		});
+		thread.SetApartmentState(ApartmentState.STA);
 		thread.Start();
 		thread.Join();
 		if (error != null)
