@@ -13,7 +13,7 @@ internal sealed class SmoothMesh : sb
 
     protected override void __ncd432f37787dbf35c0696d4b(DrawParams data)
     {
-        data.RenderContext.Draw(drawData, primitiveType.Points);
+        data.RenderContext.Draw(drawData, primitiveType.Triangles);
     }
 
     internal void BuildVbo(
