@@ -151,11 +151,15 @@ internal sealed class AdaptiveTessellator : GridSegments
         else if (!IsFlatSegment(new SegmentSet(vMinSlice), new SegmentSet(vMidSlice), new SegmentSet(v1Slice)))
         {
             // A curved interval is split only while it is wider than MinTolerance. Below that the
-            // interval is dropped and no slice is added for it, which ends the recursion.
+            // interval is accepted and adds its upper slice, which ends the recursion.
             if (error > MinTolerance)
             {
                 RefineAlongX(surface, v0, vMid, new SegmentSet(vMinSlice), new SegmentSet(vMidSlice));
                 RefineAlongX(surface, vMid, v1, new SegmentSet(vMidSlice), new SegmentSet(v1Slice));
+            }
+            else
+            {
+                SegmentsAlongX.Add(v1Slice);
             }
         }
         else
@@ -193,6 +197,10 @@ internal sealed class AdaptiveTessellator : GridSegments
             {
                 RefineAlongY(surface, u0, uMid, new SegmentSet(uMinSlice), new SegmentSet(uMidSlice));
                 RefineAlongY(surface, uMid, u1, new SegmentSet(uMidSlice), new SegmentSet(u1Slice));
+            }
+            else
+            {
+                SegmentsAlongY.Add(u1Slice);
             }
         }
         else
