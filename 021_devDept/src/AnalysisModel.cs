@@ -23,6 +23,7 @@ internal sealed class AnalysisModel : Element2
 
     private int m_pointBufIndex = -1;
     private int m_ref = -1, m_cRef = -1; //reference id para edicion de entidades
+    private List<bool> m_sectionActiveFlags, m_lineActiveFlags;
     #endregion ■ FIELDS
 
     #region ■ CONTRUCTORS
@@ -1005,6 +1006,8 @@ internal sealed class AnalysisModel : Element2
         groupResults = new List<List<ControlPoint>>();
         flags = new List<List<bool>>();
         activeFlags = new List<bool>();
+        m_sectionActiveFlags = new List<bool>();
+        m_lineActiveFlags = new List<bool>();
         m_bCurveFilled = entity.CanExclude();
 
         for (var i = 0; i < entity.Children.Count; i++)
@@ -1029,6 +1032,7 @@ internal sealed class AnalysisModel : Element2
                 // Point-list children go only into groupResults, and other children only into
                 // sectionResults and flags, so the two index sequences are separate.
                 groupResults.Add(lineParts);
+                m_lineActiveFlags.Add(go.IsNegated);
             }
             else
             {
@@ -1045,8 +1049,16 @@ internal sealed class AnalysisModel : Element2
                 // whenever such a child exists, and export then takes the edge-boundary path.
                 sectionResults.Add(boundaryParts);
                 flags.Add(pointVisibility);
+                m_sectionActiveFlags.Add(go.IsNegated);
             }
         }
+    }
+
+    private bool IsLineActive(int index)
+    {
+        if (m_lineActiveFlags != null)
+            return m_lineActiveFlags[index];
+        return activeFlags == null || activeFlags[index];
     }
 
     #endregion ■ HELPER METHODS
@@ -1097,10 +1109,19 @@ internal sealed class AnalysisModel : Element2
             {
                 isFirst = i == 0;
                 var boundaryId = 0;
-                // Indexes visibility and activeFlags by the boundary index, so all three lists
+                // Indexes visibility and the active flags by the boundary index, so these lists
                 // must have at least as many entries as sectionResults; CopyData fills them in
                 // step for the symbol and entity paths.
-                WriteBoundary(boundaries[i], isFirst, ref boundaryId, visibility[i], activeFlags[i]);
+                var sectionActive = m_sectionActiveFlags != null ? m_sectionActiveFlags[i] : activeFlags[i];
+                WriteBoundary(boundaries[i], isFirst, ref boundaryId, visibility[i], sectionActive);
+                boundaryIds.Add(boundaryId);
+            }
+
+            var pointBoundaryCount = GetOutputExtendInst(ref lines);
+            for (var i = 0; i < pointBoundaryCount; i++)
+            {
+                var boundaryId = 0;
+                WriteBoundary(lines[i], boundaryIds.Count == 0, ref boundaryId, IsLineActive(i));
                 boundaryIds.Add(boundaryId);
             }
 
@@ -1117,8 +1138,7 @@ internal sealed class AnalysisModel : Element2
             var writer = ModelExporter.GetOutput();
             writer.WriteLine(record);
 
-            // Stays -1 when no color is written, and the style record below is still written with
-            // that -1 as its color reference.
+            // Stays -1 when no color is written, and the style record below is then skipped.
             var colorRecordId = -1;
             // A first color component of -1 is the unset marker given in every constructor, so no
             // color record is written unless lqh or GetValues replaced it.
@@ -1128,11 +1148,14 @@ internal sealed class AnalysisModel : Element2
                 colorRecordId = WriteColorReference(colorId, id);
             }
 
-            var styleRecord = string.Empty;
-            ModelExporter.BeginRecord(StringResolver.Lookup(966213043), ref styleRecord);
-            styleRecord += string.Format(StringResolver.Lookup(966215016), colorRecordId);
-            styleRecord += ValueTextHelper.DefaultText;
-            writer.WriteLine(styleRecord);
+            if (colorRecordId != -1)
+            {
+                var styleRecord = string.Empty;
+                ModelExporter.BeginRecord(StringResolver.Lookup(966213043), ref styleRecord);
+                styleRecord += string.Format(StringResolver.Lookup(966215016), colorRecordId);
+                styleRecord += ValueTextHelper.DefaultText;
+                writer.WriteLine(styleRecord);
+            }
             return;
         }
 
@@ -1145,8 +1168,8 @@ internal sealed class AnalysisModel : Element2
             {
                 var boundaryId = 0;
                 // activeFlags is null for instances made by the default constructor, and such
-                // boundaries count as active; otherwise it is indexed in step with groupResults.
-                var active = activeFlags == null || activeFlags[i];
+                // boundaries count as active; an entity's point boundaries use their own flags.
+                var active = IsLineActive(i);
                 // isFirst is still false here, so every point boundary after the edge-boundary
                 // branch is written with the non-first record type, the first one included.
                 WriteBoundary(lines[i], isFirst, ref boundaryId, active);
