@@ -21,8 +21,8 @@ internal sealed class ArcShape : GridEntity
 	private double endY;
 
 	/// <summary>
-	/// Stores the start and end points relative to the center, e.g. radius 2 at angle 0 gives (2,
-	/// 0).
+	/// Stores the start and end points as absolute points, e.g. center (1, 1) and radius 2 at
+	/// angle 0 give (3, 1).
 	/// </summary>
 	public ArcShape(double x, double y, double z, double radius, double startAngle, double endAngle, double[,] matrix, bool visible, string layerName, Color color, bool closed)
 		: base(matrix, visible, layerName, color)
@@ -30,10 +30,10 @@ internal sealed class ArcShape : GridEntity
 		centerX = x;
 		centerY = y;
 		centerZ = z;
-		startX = radius * Math.Cos(startAngle);
-		startY = radius * Math.Sin(startAngle);
-		endX = radius * Math.Cos(endAngle);
-		endY = radius * Math.Sin(endAngle);
+		startX = x + radius * Math.Cos(startAngle);
+		startY = y + radius * Math.Sin(startAngle);
+		endX = x + radius * Math.Cos(endAngle);
+		endY = y + radius * Math.Sin(endAngle);
 		isFlagged = 100;
 		label = StringResources.Resolve(923234324);
 	}
@@ -52,10 +52,10 @@ internal sealed class ArcShape : GridEntity
 		AppendFloat(centerZ, ',');
 		AppendFloat(centerX, ',');
 		AppendFloat(centerY, ',');
-		AppendFloat(centerX + startX, ',');
-		AppendFloat(centerY + startY, ',');
-		AppendFloat(centerX + endX, ',');
-		AppendFloat(centerY + endY, ';');
+		AppendFloat(startX, ',');
+		AppendFloat(startY, ',');
+		AppendFloat(endX, ',');
+		AppendFloat(endY, ';');
 	}
 
 	/// <summary>

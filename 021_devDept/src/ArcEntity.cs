@@ -30,9 +30,9 @@ internal sealed class ArcEntity : ProfileBase
     public ArcEntity(double x, double y, double z, double radius, double startAngle, double endAngle, double[,] points, bool closed, string layerName, System.Drawing.Color color, bool swappedNormal)
         : base(points, closed, layerName, color)
     {
-        // Start and end are stored as offsets from the centre. The written record and
-        // GetArcGeometry add or subtract the centre again.
-        centerX = x; centerY = y; centerZ = z; startX = radius * Math.Cos(startAngle); startY = radius * Math.Sin(startAngle); endX = radius * Math.Cos(endAngle); endY = radius * Math.Sin(endAngle);
+        // Start and end are stored as absolute points. GetArcGeometry subtracts the centre
+        // to recover the radius and angles.
+        centerX = x; centerY = y; centerZ = z; startX = x + radius * Math.Cos(startAngle); startY = y + radius * Math.Sin(startAngle); endX = x + radius * Math.Cos(endAngle); endY = y + radius * Math.Sin(endAngle);
 
         fdd = 100;
         fde = "81";
@@ -57,8 +57,8 @@ internal sealed class ArcEntity : ProfileBase
         // Z comes first, then the centre and the absolute start and end points. This order must
         // match the item indices read in LoadParameters. The last value ends the record with ';'
         // instead of ','.
-        fet(centerZ, ','); fet(centerX, ','); fet(centerY, ','); fet(centerX + startX, ','); fet(centerY + startY, ',');
-        fet(centerX + endX, ','); fet(centerY + endY, ';');
+        fet(centerZ, ','); fet(centerX, ','); fet(centerY, ','); fet(startX, ','); fet(startY, ',');
+        fet(endX, ','); fet(endY, ';');
     }
 
     /// <summary>
