@@ -141,9 +141,16 @@ internal sealed class BackgroundTraversal
 	{
 		Logger.Instance.Info("Call to RegenThread CloseFast");
 
-		// Cancel only signals the token. The worker may still be running when the fields below are
+		// Cancel only signals the token, so the worker is awaited before the fields below are
 		// cleared.
 		Cancel();
+
+		if (workerThread != null)
+		{
+			if (ts != null)
+				ts.Cancel();
+			workerThread.Join();
+		}
 
 		if (ts != null)
 		{

@@ -109,6 +109,12 @@ internal sealed class AnalysisRunner
 	public void Reset(devDept.Eyeshot.Environment env)
 	{
 		Stop();
+		if (thread != null)
+		{
+			if (cancellation != null)
+				cancellation.Cancel();
+			thread.Join();
+		}
 		if (cancellation != null)
 		{
 			cancellation.Dispose();
