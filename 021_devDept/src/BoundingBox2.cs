@@ -45,9 +45,9 @@ internal sealed class BoundingBox2 {
     /// </summary>
     public double ReferenceX() {
         bool narrow = Math.Abs(MinX - MaxX) < 0.1;
-        // A box narrower than 0.1 uses MinX directly; otherwise the value is MinX plus half of
-        // MaxX, for example 2 and 10 give 7.
-        if (narrow) { cachedX = MinX; } else { cachedX = MinX + (MaxX * 0.5); }
+        // A box narrower than 0.1 uses MinX directly; otherwise the value is the centre of MinX and
+        // MaxX, for example 2 and 10 give 6.
+        if (narrow) { cachedX = MinX; } else { cachedX = MinX + ((MaxX - MinX) * 0.5); }
 
         double result = cachedX.Value;
         return result;
@@ -59,7 +59,7 @@ internal sealed class BoundingBox2 {
         bool narrow;
         if (missing) {
             narrow = Math.Abs(MinY - MaxY) < 0.1;
-            if (narrow) { cachedY = MinY; } else { cachedY = MinY + (MaxY * 0.5); }
+            if (narrow) { cachedY = MinY; } else { cachedY = MinY + ((MaxY - MinY) * 0.5); }
         }
 
         double result = cachedY.Value;
