@@ -1260,7 +1260,7 @@ internal sealed class BspRenderer
             this.currentEnvironment = environment;
             if (this.renderContext.CurrentShaderTechnique != null)
             {
-                ((IShader)this.renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(intensity);
+                ((IShader)this.renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(newIntensity);
             }
             this.currentEnvironmentIntensity = newIntensity;
             this.renderContext.GLBeginDrawTriangles();

@@ -856,7 +856,7 @@ internal sealed partial class BspRenderer
 			currentEnvironment = d;
 			if (renderContext.CurrentShaderTechnique != null)
 			{
-				((IShader)renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(c);
+				((IShader)renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(num);
 			}
 			currentEnvironmentLevel = num;
 			renderContext.GLBeginDrawTriangles();
