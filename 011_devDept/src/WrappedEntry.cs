@@ -31,8 +31,8 @@ internal sealed class WrappedEntry : Element2
 		// A basis of a type GeometryEntry does not write leaves id at 0.
 		int id = new GeometryEntry(Basis).WriteTarget(exporter);
 
-		int j = exporter.WriteEntity("B1", ref s);
-		string str = string.Format("  #{0}={1}('NONE',(#),.PCURVE_S1.);", id, compositedir);
+		int j = exporter.WriteEntity("SURFACE_CURVE", ref s);
+		string str = string.Format("('NONE',#{0},{1},.PCURVE_S1.);", id, compositedir);
 		s += str;
 		exporter.GetWriter().WriteLine(s);
 		return j;

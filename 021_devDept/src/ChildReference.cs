@@ -139,8 +139,8 @@ internal sealed class ChildReference : Element2
 		else if (target is ParsedDimension) { id = (target as ParsedDimension).Write(); }
 		else if (target is ParsedReference) { id = (target as ParsedReference).LogIndexResolution(); }
 
-		int j = ModelExporter.BeginRecord("B1", ref s);
-		string str = string.Format("  #{0}={1}('NONE',(#),.PCURVE_S1.);", id, compositedir);
+		int j = ModelExporter.BeginRecord("SURFACE_CURVE", ref s);
+		string str = string.Format("('NONE',#{0},{1},.PCURVE_S1.);", id, compositedir);
 		s += str;
 		ModelExporter.GetOutput().WriteLine(s);
 		return j;
@@ -148,17 +148,16 @@ internal sealed class ChildReference : Element2
 
 	/// <summary>
 	/// Each check below is a separate if, not an else-if. An element matching several types writes
-	/// several records and adds several ids. The list order follows childIndices.
+	/// several records and adds several ids. The list order follows children.
 	/// </summary>
 	private void BuildChildList(ref string a)
 	{
 		List<int> b = new List<int>();
 		int c = -1;
 		int s = children.Count;
-		for (int i = 0; i < childIndices.Count; i++)
+		for (int i = 0; i < s; i++)
 		{
-			c = childIndices[i];
-			Element2 z = lqf(c, lpx);
+			Element2 z = children[i];
 			if (z is RunSegmentParser)
 			{
 				int companion = (z as RunSegmentParser).PrintReport();
