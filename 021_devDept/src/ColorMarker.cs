@@ -23,10 +23,10 @@ internal sealed class ColorMarker : ElementBase2 {
 
  public override void ReadParameters(string data, System.Collections.Generic.List<ElementBase2> entities) {
   string[] fields = SplitFields(data);
-  // The reverse of the write step, truncated on the way back. Field 0 is skipped.
-  int red = (int)(devDept.Geometry.Utility.DoubleParse(fields[1]) * 255d / 100d);
-  int green = (int)(devDept.Geometry.Utility.DoubleParse(fields[2]) * 255d / 100d);
-  int blue = (int)(devDept.Geometry.Utility.DoubleParse(fields[3]) * 255d / 100d);
+  // The reverse of the write step, rounded on the way back. Field 0 is skipped.
+  int red = (int)System.Math.Round(devDept.Geometry.Utility.DoubleParse(fields[1]) * 255d / 100d);
+  int green = (int)System.Math.Round(devDept.Geometry.Utility.DoubleParse(fields[2]) * 255d / 100d);
+  int blue = (int)System.Math.Round(devDept.Geometry.Utility.DoubleParse(fields[3]) * 255d / 100d);
   Color = Color.FromArgb(red, green, blue);
  }
 
