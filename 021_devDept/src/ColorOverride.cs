@@ -72,10 +72,13 @@ internal class ColorOverride : Element2
       element = this.lqf(id, this.lpx);
       if (element != null)
       {
-        // The "as" cast yields null for an element that is not a CacheSlotEntry, and that null is
-        // still added. If it lands at index 0, TryReadColor throws on entries[0].ResolveState().
+        // The "as" cast yields null for an element that is not a CacheSlotEntry, and such an
+        // element is skipped, so entries[0] in TryReadColor is always a real entry.
         entry = element as CacheSlotEntry;
-        this.entries.Add(entry);
+        if (entry != null)
+        {
+          this.entries.Add(entry);
+        }
       }
     }
     if (this.target != null && this.entries.Count > 0)
