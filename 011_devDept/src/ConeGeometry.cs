@@ -62,7 +62,7 @@ internal sealed class ConeGeometry : Cutter
 		TaggedPoint cylinderPoint = new TaggedPoint((Vector32)Pnttmp - hkx * nrml);
 		// Solves the plane equation ax+by+cz+d=0 for z at the given xy.
 		cylinderPoint.Z = 1.0 / xeg * (0.0 - arg3 - xee * cylinderPoint.X - xef * cylinderPoint.Y);
-		double num = cylinderPoint.Z - hky;
+		double num = cylinderPoint.Z - hkv;
 		cylinderPoint.Tag = FeatureKind.FACET_CYL;
 		TaggedPoint tipPoint = new TaggedPoint(Pnttmp.X, Pnttmp.Y, 0.0);
 		tipPoint.Z = 1.0 / xeg * (0.0 - arg3 - xee * tipPoint.X - xef * tipPoint.Y);
@@ -70,7 +70,7 @@ internal sealed class ConeGeometry : Cutter
 		tipPoint.Tag = FeatureKind.FACET_TIP;
 		// Both candidates are tried. The result is true if either one updates the incumbent point.
 		result = result || Pnttmp.TryUpdateWithPoints(num2, tipPoint, Facettmp, Points);
-		return result || Pnttmp.TryUpdateWithPoints(num, cylinderPoint, Facettmp, Points);
+		return result | Pnttmp.TryUpdateWithPoints(num, cylinderPoint, Facettmp, Points);
 	}
 
 	public override string ToString()
@@ -92,7 +92,7 @@ internal sealed class ConeGeometry : Cutter
 		double xee;
 		if (flag)
 		{
-			xee = (double)Math.Sign(num) * Math.Sqrt(hkz * (num * num) * (xef * xef) / (hky * hky - hkx * hkx * (num * num)));
+			xee = (double)Math.Sign(num) * Math.Sqrt(hkz * (num * num) * (xef * xef) / (hkv * hkv - hkx * hkx * (num * num)));
 		}
 		else
 		{

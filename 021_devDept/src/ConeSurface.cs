@@ -64,7 +64,7 @@ internal sealed class ConeSurface : TriangleHitTester
         // by the shaft radius against the horizontal normal.
         ip.Z = 1 / C * (-D - A * ip.X - B * ip.Y);
 
-        double ip_z = ip.Z - Radius3;
+        double ip_z = ip.Z - Clearance;
         ip.Style = TopologyKind.FACET_CYL;
         ip2 = new ColoredPoint3D(p.X, p.Y, 0);
         ip2.Z = 1 / C * (-D - A * ip2.X - B * ip2.Y);
@@ -72,10 +72,9 @@ internal sealed class ConeSurface : TriangleHitTester
         double ip2_z = ip2.Z;
         ip2.Style = TopologyKind.FACET_TIP;
 
-        // The tip candidate is tried first; because of the short-circuit ||, the rim candidate is
-        // only tried when the tip gives no update.
-        result = result || p.TryUpdateFromCandidate(ip2_z, ip2, s);
-        result = result || p.TryUpdateFromCandidate(ip_z, ip, s);
+        // The tip candidate is tried first, then the rim candidate is always tried as well.
+        result |= p.TryUpdateFromCandidate(ip2_z, ip2, s);
+        result |= p.TryUpdateFromCandidate(ip_z, ip, s);
         return result;
     }
 
@@ -104,7 +103,7 @@ internal sealed class ConeSurface : TriangleHitTester
         if (Condition)
         {
             Xf = Math.Sign(k) * Math.Sqrt(NumericHelpers.Square(Tolerance2) * NumericHelpers.Square(k) * NumericHelpers.Square(Yf)
-                / (NumericHelpers.Square(Radius3) - NumericHelpers.Square(Tolerance2) * NumericHelpers.Square(k)));
+                / (NumericHelpers.Square(Clearance) - NumericHelpers.Square(Tolerance2) * NumericHelpers.Square(k)));
         }
         else
         {
