@@ -84,9 +84,9 @@ internal sealed class ConfigLoader : Element2
             case ParseState.Parsed:
                 Model = FindEntity(pointId, Entities) as ControlPoint;
                 Options = FindEntity(directionId, Entities) as AxisVector;
-                // A missing direction falls back to a zero vector, so only a missing point keeps
-                // the entity unresolved.
-                if (Options == null)
+                // A direction that was never referenced falls back to a zero vector; a referenced
+                // direction or point not yet found keeps the entity unresolved.
+                if (Options == null && directionId == -1)
                 {
                     Options = new AxisVector(new double[3]);
                 }
