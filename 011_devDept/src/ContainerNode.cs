@@ -2,15 +2,14 @@ using System.Collections.Generic;
 using devDept.Geometry;
 
 /// <summary>
-/// Node whose children are searched for unit records; children start null and are created on first
-/// Link.
+/// Node whose children are searched for unit records; children start as an empty list.
 /// </summary>
 internal class ContainerNode : Element2
 {
 	private List<ContainerNode> children;
 	internal ContainerNode(CommandNode command, System.Collections.Generic.Dictionary<int, Element2> extractedInstances, ref int extractedInstancesCount, bool isFake) : base(command.Index, command.Name, string.Empty, extractedInstances, ref extractedInstancesCount, isFake)
 	{
-		children = null;
+		children = new List<ContainerNode>();
 	}
 	
 	public ContainerNode()
@@ -31,8 +30,7 @@ internal class ContainerNode : Element2
 	}
 	
 	/// <summary>
-	/// Searches direct children and recurses only into DimensionTarget children. Throws if no child
-	/// was ever linked.
+	/// Searches direct children and recurses only into DimensionTarget children.
 	/// </summary>
 	internal virtual bool ContainsBye()
 	{

@@ -13,12 +13,12 @@ internal class ContainerEntity : Element2
     }
 
     /// <summary>
-    /// Children start as null here and are created by the first AddChild, so the query methods
-    /// below throw on an entity that never received a child.
+    /// Children start as an empty list here, so the query methods below return their defaults
+    /// on an entity that never received a child.
     /// </summary>
     internal ContainerEntity(ConfigRecord record, System.Collections.Hashtable table) : base (record.ffa, record.fez, string.Empty, table)
     {
-        children = null;
+        children = new List<ContainerEntity>();
     }
 
     internal override void AddChild(Element2 child)
