@@ -157,7 +157,7 @@ internal sealed class ContentHostControl : Control
                 IntPtr hdc = e.Graphics.GetHdc();
                 // The message is re-sent to the web view's own window, so printing happens there
                 // and not in this control.
-                NativeMethods.izu(htmlView.Handle, 0x317, IntPtr.Zero, (IntPtr)(0x0016));
+                NativeMethods.izu(htmlView.Handle, 0x317, hdc, (IntPtr)(0x0016));
                 e.Graphics.ReleaseHdc(hdc);
             }
 
