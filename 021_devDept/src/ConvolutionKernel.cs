@@ -62,7 +62,7 @@ internal struct ConvolutionKernel
 		// mid-range, which keeps negative responses visible.
 		EdgeDetect = new ConvolutionKernel(new int[,] { { -1, 0, -1 }, { 0, 4, 0 }, { -1, 0, -1 } }, 1, 127);
 		// Weights sum to zero, and the offset of 127 works as for EdgeDetect.
-		SobelHorizontal = new ConvolutionKernel(new int[,] { { 1, 1, 1 }, { 0, 0, 0 }, { -1, -1, -1 } }, 1, 127);
+		SobelHorizontal = new ConvolutionKernel(new int[,] { { 1, 2, 1 }, { 0, 0, 0 }, { -1, -2, -1 } }, 1, 127);
 	}
 
 	public ConvolutionKernel Clone()
