@@ -26,21 +26,21 @@ internal sealed class CoordinateNormalizer
 		float xSpan = xRange[1] - xRange[0];
 		float xMin = xValues.Min();
 		// Maps the smallest integer to the low end of the range and the largest to the high end;
-		// e.g. values 0..10 with range 2..4 give scale 0.2 and offset 2. Equal values divide by
-		// zero, and empty lists throw in Min.
-		float xScale = xSpan / (xValues.Max() - xMin);
+		// e.g. values 0..10 with range 2..4 give scale 0.2 and offset 2. Equal values give scale 0,
+		// and empty lists throw in Min.
+		float xScale = xValues.Max() == xMin ? 0f : xSpan / (xValues.Max() - xMin);
 		float xOffset = xRange[0] - xScale * xMin;
 
 		float[] yRange = values.GetSecondCoords();
 		float ySpan = yRange[1] - yRange[0];
 		float yMin = yValues.Min();
-		float yScale = ySpan / (yValues.Max() - yMin);
+		float yScale = yValues.Max() == yMin ? 0f : ySpan / (yValues.Max() - yMin);
 		float yOffset = yRange[0] - yScale * yMin;
 
 		float[] zRange = values.GetThirdCoords();
 		float zSpan = zRange[1] - zRange[0];
 		float zMin = zValues.Min();
-		float zScale = zSpan / (zValues.Max() - zMin);
+		float zScale = zValues.Max() == zMin ? 0f : zSpan / (zValues.Max() - zMin);
 		float zOffset = zRange[0] - zScale * zMin;
 
 		IList<float> xs = new List<float>();
