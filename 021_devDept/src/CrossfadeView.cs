@@ -172,9 +172,8 @@ internal sealed class CrossfadeView : Control
 		CallerGuard.ThrowIfNull(sourceBitmap, StringResolver.Lookup(966144383));
 		if (InvokeRequired)
 		{
-			// The marshalled call drops keepVisible and lands on the three-argument overload, so a
-			// fade started off the UI thread always hides itself when done.
-			BeginInvoke(new StartFadeCallback(Fade), new object[]{sourceBitmap, targetBitmap, fadeTimeMs});
+			// The call is marshalled to the UI thread with all four arguments, keepVisible included.
+			BeginInvoke(new MethodInvoker(() => Fade(sourceBitmap, targetBitmap, fadeTimeMs, keepVisible)));
 			return;
 		}
 
