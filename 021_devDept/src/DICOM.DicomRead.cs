@@ -451,6 +451,7 @@ internal sealed class DicomReader
 			case 0x00281202:
 			case 0x00281203:
 				element.SetTag((lenght / 2).ToString());
+				reader.BaseStream.Position += lenght;
 				return;
 			case 0x7FE00010:
 				return;

@@ -452,6 +452,7 @@ internal sealed class DicomReader
             case 2626050u:
             case 2626051u:
                 element.SetKeywords((num / 2).ToString());
+                reader.BaseStream.Position += num;
                 return;
             case 2145386512u:
                 return;
