@@ -487,6 +487,8 @@ internal sealed class GeometryEntry : Element2
 		this.SetKind(EdgeKind3.Function);
 		FunctionCell cell = new FunctionCell(start, end);
 		this.Target = cell;
+		this.SetStartData(new HomogeneousPoint(new CartesianPointData(start)));
+		this.SetEndData(new HomogeneousPoint(new CartesianPointData(end)));
 	}
 
 	public void SetPointList(List<CartesianPointData> points)

@@ -480,6 +480,8 @@ internal sealed class Entity2 : Element2
     {
         SetKind(ElementKind.Curve);
         Geometry = new PairedVectorTask(start, end);
+        SetStartNode(new HomogeneousPoint(new ControlPoint(start)));
+        SetEndNode(new HomogeneousPoint(new ControlPoint(end)));
     }
 
     public void SetPolyline(List<ControlPoint> points)
