@@ -1158,6 +1158,9 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 				{
 					break;
 				}
+
+				writePosition++;
+				readPosition++;
 			}
 
 			// The copy runs backwards for the same reason as in InsertAt, so the shifted tail does
@@ -1963,9 +1966,9 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 					else
 					{
 						startPosition = backSpace;
-						// Backspacing into slot 0 widens the removal to two positions so that the
-						// character at 0 itself is removed.
-						if (startPosition == 0)
+						// When nothing is assigned after slot 0, backspacing into it widens the
+						// removal to two positions so that the character at 0 itself is removed.
+						if ((startPosition == 0) && (this.parent.FindPosition(this.parent.stringBuilder, 1, this.parent.stringBuilder.Length, true, SearchMode.Assigned) == -1))
 						{
 							selectionLength = 2;
 						}
@@ -2070,7 +2073,7 @@ internal partial class MaskedInputBox : global::System.Windows.Forms.Control
 					this.parent.stringBuilder.Length = 0;
 					this.parent.stringBuilder.Append(this.Text);
 					int endOfEditPosition;
-					if (!this.parent.ReplaceAt(this.parent.stringBuilder, value, tmp1, tmp1 + tmp2, out endOfEditPosition))
+					if (!(tmp2 > 0 ? this.parent.ReplaceAt(this.parent.stringBuilder, value, tmp1, tmp1 + tmp2 - 1, out endOfEditPosition) : this.parent.InsertAt(this.parent.stringBuilder, value, tmp1, out endOfEditPosition)))
 					{
 						return false;
 					}
