@@ -404,6 +404,7 @@ internal sealed class VersionInfo : System.IComparable, IFormattable
         build = version.Build;
         revision = version.Revision;
         frameworkName = FrameworkNameForBuild(build);
+        originalText = version.ToString();
     }
 
     public int GetMajor()
