@@ -1136,7 +1136,7 @@ internal sealed class HiddenLineCalculator
 
         /// <summary>
         /// Two neighbours merge when they share an original pixel, or their world points lie within
-        /// ArePointsClose (1000 x tolerance). A node carrying a PreviousCurve is a curve junction
+        /// ArePointsClose (tolerance / 1000). A node carrying a PreviousCurve is a curve junction
         /// and is never removed.
         /// </summary>
         internal static void RemoveNearDuplicates(LinkedList<HiddenLineVertex> list, double tolerance)
@@ -2292,11 +2292,11 @@ internal sealed class HiddenLineCalculator
     }
 
     /// <summary>
-    /// The tolerance is widened by 1000. Example: 0.5 accepts gaps up to 500.
+    /// The tolerance is scaled down by 1000. Example: 500 accepts gaps up to 0.5.
     /// </summary>
     private static bool ArePointsClose(Point3D first, Point3D second, double tolerance)
     {
-        return Point3D.AreEqual(first, second, tolerance * 1000d);
+        return Point3D.AreEqual(first, second, tolerance / 1000d);
     }
 
     /// <summary>
