@@ -66,6 +66,7 @@ internal sealed class HiddenLineVertex : IVertex
 		double num2 = (PointForSize.Y - Point.Y) / Size.Max * (double)ImageSize;
 		this.ScreenY = (long)Math.Round(num2);
 		this.Position = PointForSize;
+		this.SourceIndex = -1;
 	}
 
 	public HiddenLineVertex(int CenterX, int CenterY, Point3D Origin, Size2D MaxPFSideSize, int ImageSize)
@@ -74,6 +75,7 @@ internal sealed class HiddenLineVertex : IVertex
 		this.ScreenY = CenterY;
 		// Inverse of the mapping above. Pixel 100 with Max 50 and ImageSize 1000 gives Origin + 5.
 		this.Position = new Point3D(Origin.X + (double)CenterX * MaxPFSideSize.Max / (double)ImageSize, Origin.Y + (double)CenterY * MaxPFSideSize.Max / (double)ImageSize);
+		this.SourceIndex = -1;
 	}
 
 	/// <summary>
