@@ -308,6 +308,10 @@ internal sealed class ImageDiffer
 		{
 			this.sampleStep = 6;
 		}
+		else
+		{
+			this.sampleStep = 0;
+		}
 		this.ForEachPixel(this.height, this.width, new ImageDiffer.PixelAction(this.ComparePixel));
 		// Percentage of the counted area. For example, 100x100 with 500 transparent pixels skipped
 		// and 95 differing gives 95 / 9500 * 100 = 1.00.
