@@ -18,8 +18,8 @@ internal sealed class IntersectionCounter {
     
     /// <summary>
     /// Edges are keyed by their smaller vertex index, and the list holds the larger ones. Vertices
-    /// are kept sorted so BinarySearch can find them. Both sets persist across calls and are never
-    /// cleared.
+    /// are kept sorted so BinarySearch can find them. Both sets are cleared at the start of each
+    /// count.
     /// </summary>
     private Dictionary<int, List<int>> usedPoints = new Dictionary<int, List<int>>();
     private List<int> verticsTouched = new List<int>();
@@ -87,6 +87,8 @@ internal sealed class IntersectionCounter {
     public int CountCrossings(Segment3D ray, Point3D point, ExtensionDirection direction) {
 
         int retval = 0;
+        usedPoints.Clear();
+        verticsTouched.Clear();
         List<Point3D> intersections = new List<Point3D>();
         // A ray that passes through a shared edge or vertex hits several triangles. LoopInTriangle
         // lets only the first triangle count, and the Contains check on points drops exact
