@@ -283,6 +283,7 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
 
         var moved = node.GetChildren().Skip(index).ToList();
         node.GetChildren().RemoveRange(index, node.GetChildren().Count - index);
+        node.UpdateBounds();
         return new TreeNode(moved, node.GetNodeLevel());
     }
 

@@ -275,6 +275,7 @@ internal sealed class ItemList<T> : IEnumerableSource<T>, IContainer2<T> where T
         int splitIndex = ChooseSplitIndex(updatedOrSplittedLeafNode.GetChildren());
         List<BaseVisitor> movedChildren = updatedOrSplittedLeafNode.GetChildren().Skip(splitIndex).ToList();
         updatedOrSplittedLeafNode.GetChildren().RemoveRange(splitIndex, updatedOrSplittedLeafNode.GetChildren().Count - splitIndex);
+        updatedOrSplittedLeafNode.RefreshBounds();
         return new Node(movedChildren, updatedOrSplittedLeafNode.GetLevel());
     }
 

@@ -367,6 +367,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         // The node keeps the entries before num; the entries from num on go to the new sibling at
         // the same level.
         node.GetEntries().RemoveRange(num, node.GetEntries().Count - num);
+        node.RecomputeEnvelope();
 
         return new Node(list, node.GetLevel());
     }
