@@ -134,7 +134,7 @@ internal sealed class TargetLoader : Element2
 
                 ValueTextHelper.SplitTopLevelComma(ref rem, ref token);
                 token = token.Trim();					// white space
-                token = token.Remove(0, 1);				// #
+                token = token.TrimStart('#');				// #
 
                 int indx;
                 if (int.TryParse(token, out indx)) targetId = indx;
@@ -901,8 +901,8 @@ internal sealed class PairLoader : Element2
 	}
 
 	/// <summary>
-	/// A match counts only when the text from that position, after leading commas and spaces are
-	/// trimmed, starts with '#'. After a counted match the index skips past it, so matches never
+	/// A match counts only when the text after it, after leading commas and spaces are trimmed,
+	/// starts with '#'. After a counted match the index skips past it, so matches never
 	/// overlap.
 	/// </summary>
 	public static int CountOccurrences(string entry, string crack)
@@ -919,7 +919,7 @@ internal sealed class PairLoader : Element2
 				{
 					if (entry.Substring(index, crack.Length).Equals(crack))
 					{
-						if (sub_entry.TrimStart(',', ' ').StartsWith("#"))
+						if (sub_entry.Substring(crack.Length).TrimStart(',', ' ').StartsWith("#"))
 						{
 							count++;
 							index = index + crack.Length - 1;
