@@ -6,7 +6,7 @@ using System.Security;
 
 /// <summary>
 /// Sends one message through the system's Simple MAPI client, to a single recipient with at most
-/// one attachment. Returns false on COM or file-not-found errors and true otherwise.
+/// one attachment. Returns false on COM, file-not-found or MAPI status errors and true otherwise.
 /// </summary>
 internal sealed class MapiMailer
 {
@@ -89,11 +89,16 @@ internal sealed class MapiMailer
 			{
 				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
 			}
-			// Freed only after a successful send; any exception skips these calls.
+			// Freed only when the send returns without throwing; any exception skips these calls.
 			Marshal.FreeHGlobal(message.Recipients);
 			if (message.Files != IntPtr.Zero)
 			{
 				Marshal.FreeHGlobal(message.Files);
+			}
+			bool flag4 = num2 != 0;
+			if (flag4)
+			{
+				return false;
 			}
 		}
 		catch (COMException)

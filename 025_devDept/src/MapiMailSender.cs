@@ -91,6 +91,10 @@ internal sealed class MapiMailSender
 			}
 
 			System.Runtime.InteropServices.Marshal.FreeHGlobal(temp_left.Recipients);
+			if (result != 0)
+			{
+				return false;
+			}
 		}
 		catch (System.Runtime.InteropServices.COMException)
 		{
