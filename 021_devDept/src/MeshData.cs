@@ -96,7 +96,7 @@ internal sealed class MeshData {
 
         // The weld tolerance scales with the model size, for example a diagonal of 1000 gives
         // 1e-6.
-        if (weld) { WeldVertices(ref Vertices, ref Parts, size.Diagonal * 1.0E-09, out _); }
+        if (weld) { RemapEdges(ref Vertices, ref Parts, Edges, size.Diagonal * 1.0E-09); }
 
         if (dropEdges) { Edges = null; }
     }
