@@ -68,7 +68,7 @@ internal sealed class DrawingFileReader:LoaderBase {
                                   if (fields[fieldIndex].Contains(StringResources.GetString(923159378))) {
                                       markerIndex=fields[fieldIndex].IndexOf('H');
                                       length=StringCodec.ParseLengthPrefix(fields[fieldIndex].Substring(0,markerIndex));
-                                      while (fields[fieldIndex].Length-markerIndex-1<length) {
+                                      while (fieldIndex+1<fields.Count && fields[fieldIndex].Length-markerIndex-1<length) {
                                           fields[fieldIndex]=fields[fieldIndex]+StringResources.GetString(923167762)+fields[fieldIndex+1];
                                           fields.RemoveAt(fieldIndex+1);
                                       }
@@ -114,7 +114,7 @@ internal sealed class DrawingFileReader:LoaderBase {
                     // Exponents written with 'D' become 'E', so "1.0D2" parses as 100.
                     UnitScale=devDept.Geometry.Utility.DoubleParse(fields[12].Replace('D','E'));
                     // Codes not listed, including 3, map to NotSupported.
-                    switch (StringCodec.ParseLengthPrefix(fields[13])) {
+                    switch (fields.Count>13 ? StringCodec.ParseLengthPrefix(fields[13]) : 0) {
                         case 1:
                             Units=devDept.Geometry.linearUnitsType.Inches;
                             break;

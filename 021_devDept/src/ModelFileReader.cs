@@ -75,24 +75,24 @@ internal sealed class ModelFileReader : LoaderBase {
       // declared length is reached.
       globalParams = new List<string>(globalSection.ToString().Split(new char[]{ ',' }));
       for(index = 0; index < globalParams.Count - 1; index++) {
-       if(globalParams[index].Contains("16H")) {
+       if(globalParams[index].IndexOf('H') > 0 && int.TryParse(globalParams[index].Substring(0, globalParams[index].IndexOf('H')), out hollerithLength)) {
         hollerithIndex = globalParams[index].IndexOf('H');
         hollerithLength = StringUtility.ParseCount(globalParams[index].Substring(0, hollerithIndex));
         // Example: with "16Habc" the count is 16 but only 3 characters follow the H. Further
         // pieces are appended until at least 16 characters follow it.
-        while(globalParams[index].Length - hollerithIndex - 1 < hollerithLength) {
-         globalParams[index] += ", " + globalParams[index + 1];
+        while(index + 1 < globalParams.Count && globalParams[index].Length - hollerithIndex - 1 < hollerithLength) {
+         globalParams[index] += "," + globalParams[index + 1];
          globalParams.RemoveAt(index + 1);
         }
        }
       }
-      // Index 12 holds the model scale and index 13 holds the units code. If there are 13 fields,
-      // index 13 is out of range. Any code not listed falls to USSurveyFeet.
+      // Index 12 holds the model scale and index 13 holds the units code. A missing units code, or
+      // any code not listed, leaves the units undefined.
       if(globalParams.Count > 12) {
        // Fortran-style exponents such as "1.0D2" are rewritten as "1.0E2" so they parse as
        // doubles.
        ScaleFactor = Utility.DoubleParse(globalParams[12].Replace('D', 'E'));
-       switch(StringUtility.ParseCount(globalParams[13])) {
+       switch(globalParams.Count > 13 ? StringUtility.ParseCount(globalParams[13]) : 0) {
        case 1:
         Units = linearUnitsType.Inches;
         break;
@@ -124,7 +124,7 @@ internal sealed class ModelFileReader : LoaderBase {
         Units = linearUnitsType.Microinches;
         break;
        default:
-        Units = linearUnitsType.USSurveyFeet;
+        Units = linearUnitsType.Undefined;
         break;
        }
       }

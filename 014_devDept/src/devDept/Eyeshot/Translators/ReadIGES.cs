@@ -486,7 +486,7 @@ namespace devDept.Eyeshot.Translators
                 {
                     int hIndex = fields[i].IndexOf('H');
                     int length = toInt(fields[i].Substring(0, hIndex));
-                    while (fields[i].Length - hIndex - 1 < length)
+                    while (i + 1 < fields.Count && fields[i].Length - hIndex - 1 < length)
                     {
                         fields[i] = fields[i] + IgesStrings.FieldSeparator + fields[i + 1];
                         fields.RemoveAt(i + 1);
