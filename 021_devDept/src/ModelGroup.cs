@@ -689,7 +689,8 @@ internal sealed class ModelGroup : Element2
 
 							foreach (ResolvedGroup block in item.Arc.BlockList)
 							{
-								AddShapes(group, block.target, block);
+								if (block.target != null)
+									AddShapes(group, block.target, block);
 								isEmpty = false;
 							}
 
