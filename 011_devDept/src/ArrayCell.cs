@@ -259,7 +259,15 @@ internal sealed class ArrayCell : Element2 {
                                 this.secondPointRef = refId;
                             }
                             else {
-                                this.secondPointRef = -1D;
+                                pos = token.IndexOf(')');
+                                part = token.Substring(0, pos);
+                                if (int.TryParse(part, out refId)) {
+                                    this.isMultiPoint = true;
+                                    this.pointIds.Add(refId);
+                                }
+                                else {
+                                    this.secondPointRef = -1D;
+                                }
                             }
 
                             token = rest;

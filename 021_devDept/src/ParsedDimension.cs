@@ -269,7 +269,17 @@ internal sealed class ParsedDimension : Element2
 						}
 						else
 						{
-							this.endPointId = -1.0;
+							num6 = text2.IndexOf(')');
+							string text4 = text2.Substring(0, num6);
+							if (int.TryParse(text4, out num7))
+							{
+								this.closed = true;
+								this.pointIds.Add(num7);
+							}
+							else
+							{
+								this.endPointId = -1.0;
+							}
 						}
 						text2 = text;
 						num6 = text2.IndexOf(',');
