@@ -548,7 +548,7 @@ internal sealed class ImageCell : IXmlPersistable
 								return false;
 							}
 							// The steps are: move into the element, read its text, then read past
-							// the content. After decoding, a further Read moves past the end tag.
+							// the content. After decoding, the reader is already past the end tag.
 							a.Read();
 							this.imageData = a.ReadString();
 							a.Read();
@@ -560,7 +560,7 @@ internal sealed class ImageCell : IXmlPersistable
 							} finally {
 								( ( IDisposable )memoryStream ).Dispose();
 							}
-							a.Read();
+							a.MoveToContent();
 							continue;
 						}
 					}
