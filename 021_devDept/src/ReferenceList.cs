@@ -25,8 +25,8 @@ internal sealed class ReferenceList : Element2
     }
 
     /// <summary>
-    /// Copies the items into a new list, but leaves Indices null, so BuildIndexList cannot run on
-    /// an object built this way.
+    /// Copies the items into a new list and leaves Indices null; BuildIndexList then takes the
+    /// elements from Items.
     /// </summary>
     internal ReferenceList(Entity2 entity, List<Element2> items)
     {
@@ -137,12 +137,12 @@ internal sealed class ReferenceList : Element2
     private void BuildIndexList(ref string text)
     {
         List<int> ids = new List<int>();
-        for (int i = 0; i < Indices.Count; i++)
+        int count = Indices != null ? Indices.Count : Items.Count;
+        for (int i = 0; i < count; i++)
         {
-            int index = Indices[i];
-            // Elements are looked up again from Indices rather than taken from Items; types not
-            // listed are left out, so ids can be shorter than Indices.
-            Element2 element = FindElement(index, Entries);
+            // Elements are looked up again from Indices when present, otherwise taken from Items;
+            // types not listed are left out, so ids can be shorter than the source list.
+            Element2 element = Indices != null ? FindElement(Indices[i], Entries) : Items[i];
 
             if (element is RunSegmentParser)
                 ids.Add(((RunSegmentParser)element).PrintReport());
