@@ -12,7 +12,7 @@ internal sealed class RegionLineSplitter
 
 	/// <summary>
 	/// Clips a line against a region by gathering crossing points with every contour curve,
-	/// ordering them along X+Y and pairing them into segments.
+	/// ordering them along the line's direction and pairing them into segments.
 	/// </summary>
 	public static Line[] ClipLineToRegion(Line line, Region region)
 	{
@@ -30,13 +30,13 @@ internal sealed class RegionLineSplitter
 		// division and unfilled slots are dropped at the end.
 		Line[] lineArray = new Line[DoubleLineList.Count / 2];
 
-		// Bubble sort on X+Y orders points along the line only when the line's direction has a
-		// nonzero X+Y component; for a line running along (1,-1) every point has the same key.
+		// Bubble sort on the projection onto the line's direction orders points along the line.
+		Vector3D dir = line.StartTangent;
 		for (int i = 0; i < DoubleLineList.Count - 1; i++)
 		{
 			for (int j = DoubleLineList.Count - 1; j > i; j--)
 			{
-				if (DoubleLineList[j].X + DoubleLineList[j].Y < DoubleLineList[j - 1].X + DoubleLineList[j - 1].Y)
+				if (DoubleLineList[j].X * dir.X + DoubleLineList[j].Y * dir.Y < DoubleLineList[j - 1].X * dir.X + DoubleLineList[j - 1].Y * dir.Y)
 				{
 					Point3D p = DoubleLineList[j];
 					DoubleLineList[j] = DoubleLineList[j - 1];
