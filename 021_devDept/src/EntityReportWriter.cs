@@ -36,7 +36,7 @@ internal sealed class EntityReportWriter : LoaderBase
         if (text.Length <= 72)
         {
             lineCount = 1;
-            writer.WriteLine("9\n{0}", text);
+            writer.WriteLine("3\n{0}\n9\n${1}", text, 2);
         }
         else
         {
