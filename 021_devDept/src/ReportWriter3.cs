@@ -108,6 +108,8 @@ internal sealed class ReportWriter3
 			of.WriteLine(text2);
 			string text3 = string.Empty;
 			int num2 = ModelExporter.BeginRecord(StringResolver.Lookup(966212968), ref text3);
+			text3 += ValueTextHelper.DefaultText;
+			of.WriteLine(text3);
 			string text4 = string.Empty;
 			int num3 = ModelExporter.BeginRecord(StringResolver.Lookup(966212959), ref text4);
 			// Description is formatted with the invariant culture, like the coordinates.

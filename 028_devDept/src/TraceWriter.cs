@@ -106,8 +106,9 @@ internal sealed class TraceWriter
         sw.WriteLine(dataString);
 
         string typeData = string.Empty;
-        // The type record is begun but not written; only its handle is used in the scale record.
         int typeId = ModelExporter.BeginRecord(StringResolver.GetString(-436559015), ref typeData);
+        typeData += StringResolver.GetString(-436523877);
+        sw.WriteLine(typeData);
 
         string scaleData = string.Empty;
         int scaleId = ModelExporter.BeginRecord(StringResolver.GetString(-436558994), ref scaleData);
