@@ -95,8 +95,9 @@ internal sealed class ResolvedGroup : Element2
                 // unresolved and in the Parsed state for a later pass.
                 target = FindElement(targetId, ElementTable) as ComponentListParser;
 
-                // Children are added on every pass through Parsed, so repeated passes before the
-                // target resolves can add the same child again.
+                // Children are rebuilt on every pass through Parsed, so repeated passes before the
+                // target resolves do not add the same child again.
+                children.Clear();
                 for (int j = 0; j < childIds.Count; j++)
                 {
                     int childId = childIds[j];
