@@ -237,7 +237,7 @@ internal sealed class RunSegmentParser : Element2
 		int count = this.items.Count;
 		for (int i = 0; i < count; i++) {
 			// Ids are taken from the points at write time, not from itemIds read earlier.
-			int item = ControlPoint.jou(this.items[i].jos());
+			int item = this.items[i] != null ? ControlPoint.jou(this.items[i].jos()) : -1;
 			list.Add(item);
 		}
 		string text = string.Empty;
