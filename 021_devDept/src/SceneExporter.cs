@@ -216,9 +216,8 @@ internal static class SceneExporter
 			data.Append(texCoords);
 			sizes.Add(texCoordCount * 2);
 
-			// material is dereferenced here without a null check, so texture coordinates together
-			// with no resolved material throw.
-			if (material.TextureImage != null)
+			// Without a resolved material the texture coordinates are written with the no-texture line.
+			if (material != null && material.TextureImage != null)
 			{
 				string texture = StringResolver.Lookup(965901090) + EncodeImageDataUri(material.TextureImage, null) + StringResolver.Lookup(965901065);
 				// When the render params are flagged the texture and alpha map lines are skipped,
@@ -510,7 +509,7 @@ internal static class SceneExporter
 	public static string EncodeImageDataUri(string fileName)
 	{
 		string extension = Path.GetExtension(fileName).Replace(StringResolver.Lookup(966134216), string.Empty);
-		using (Bitmap bm = ResizeToPowerOfTwo(new Bitmap(fileName)))
+		using (Bitmap bm = new Bitmap(fileName))
 			return EncodeImageDataUri(bm, extension);
 	}
 
