@@ -48,9 +48,11 @@ internal sealed class TriangleFileReader : IDisposable
 		}
 		while (!streamReader.EndOfStream)
 		{
-			// Only leading spaces are trimmed, and the line is split on single spaces, so tokens
-			// must be separated by exactly one space.
-			string[] array = streamReader.ReadLine().TrimStart(' ').Split(' ');
+			string[] array = streamReader.ReadLine().TrimStart(' ').Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (array.Length == 0)
+			{
+				continue;
+			}
 			switch (state)
 			{
 			case 0:

@@ -47,9 +47,11 @@ internal sealed class StlReader : IDisposable
 
         while (!reader.EndOfStream)
         {
-            // Leading spaces are trimmed so the keyword is always token 0; extra spaces between
-            // values would shift the token positions.
-            string[] tokens = reader.ReadLine().TrimStart(' ').Split(' ');
+            // Leading spaces are trimmed so the keyword is always token 0; runs of spaces or tabs
+            // between values count as one separator.
+            string[] tokens = reader.ReadLine().TrimStart(' ').Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (tokens.Length == 0)
+                continue;
 
             // State 0 waits for the header line, 1 waits for a facet with its normal, and 2
             // collects vertices until the facet ends.
