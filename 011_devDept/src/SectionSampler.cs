@@ -42,7 +42,7 @@ internal sealed class SectionSampler : IDisposable
 	{
 		Vector32 direction = startPoint.Perpendicular2D();
 		direction.Normalize2D();
-		// Projects both box corners onto the direction; the swap leaves num as the larger bound.
+		// Projects both box corners and the input points onto the direction; the swap leaves num as the larger bound.
 		double num = (limits.Max - basePoint).Dot(direction);
 		double num2 = (limits.Min - basePoint).Dot(direction);
 		if (num < num2)
@@ -50,6 +50,12 @@ internal sealed class SectionSampler : IDisposable
 			double num3 = num;
 			num = num2;
 			num2 = num3;
+		}
+		foreach (Vector32 item in inputPoints)
+		{
+			double num5 = (item - basePoint).Dot(direction);
+			num = Math.Max(num, num5);
+			num2 = Math.Min(num2, num5);
 		}
 		// A zero or negative step would never advance the loop.
 		if (sampleStep <= 0.0)

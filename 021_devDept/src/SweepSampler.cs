@@ -45,7 +45,7 @@ internal sealed class SweepSampler : IDisposable {
   double offset;
   Coord3 perpendicular = Direction.Perpendicular();
   perpendicular.Normalize2D();
-  // The bounds are projected onto the unit normal of Direction, so the samples span the full width
+  // The bounds and vertices are projected onto the unit normal of Direction, so the samples span the full width
   // of the point set across the direction.
   double max = (Bounds.Max - Origin).Dot(perpendicular);
   double min = (Bounds.Min - Origin).Dot(perpendicular);
@@ -55,6 +55,11 @@ internal sealed class SweepSampler : IDisposable {
    temp = max;
    max = min;
    min = temp;
+  }
+  foreach(Coord3 vertex in Vertices) {
+   double projected = (vertex - Origin).Dot(perpendicular);
+   max = Math.Max(max, projected);
+   min = Math.Min(min, projected);
   }
   // This requires a positive StepSize, otherwise the loop never ends. Samples are added to any
   // already present, never cleared.
