@@ -166,9 +166,7 @@ internal sealed class ShapeSymbolConverter {
 						for (ad = 0; ad < ah; ad += 3) {
 							m = j + (n.Params[ad] * c * d);
 							l = k + (n.Params[ad + 1] * c * d);
-							// Unlike the single bulge arc, this bulge is multiplied by c and not
-							// d, so the offset depends on the current length scale.
-							z = n.Params[ad + 2] * c / 127d;
+							z = n.Params[ad + 2] / 127d;
 							aa = new devDept.Geometry.Vector3D(m - j, l - k);
 							aq = devDept.Geometry.Vector3D.Cross(aa, devDept.Geometry.Vector3D.AxisZ);
 
@@ -197,8 +195,8 @@ internal sealed class ShapeSymbolConverter {
 						ak = pc < 0 ? -1 : 1;
 						// Same octant encoding as above: bits 4-6 give the start octant and bits
 						// 0-3 the span, for example 0x23 starts at 90 degrees and sweeps 135.
-						al = (System.Byte)((pc & 112) >> 4);
-						System.Byte pl = (System.Byte)(pc & 15);
+						al = (System.Byte)((System.Math.Abs(pc) & 112) >> 4);
+						System.Byte pl = (System.Byte)(System.Math.Abs(pc) & 15);
 						w = devDept.Geometry.Utility.DegToRad(45 * al);
 						am = pl;
 						an = devDept.Geometry.Utility.DegToRad(45 * am);
@@ -240,11 +238,11 @@ internal sealed class ShapeSymbolConverter {
 						az = (n.Params[3] + (256 * ay)) * c * d;
 						int pt = n.Params[4];
 						ab = pt < 0 ? -1 : 1;
-						ba = (System.Byte)((pt & 112) >> 4);
-						System.Byte px = (System.Byte)(pt & 15);
+						ba = (System.Byte)((System.Math.Abs(pt) & 112) >> 4);
+						System.Byte px = (System.Byte)(System.Math.Abs(pt) & 15);
 						// Bits 4-6 of the flag byte give the start octant and bits 0-3 the octant
 						// count; a negative byte turns the arc clockwise.
-						aw = ab * 45d * ba;
+						aw = 45d * ba;
 						av = px;
 
 						// A nonzero end offset means the last octant is only partly swept, so it

@@ -133,8 +133,8 @@ internal sealed class SymbolGeometryBuilder
                 {
                     num5 = x + ((params2.Params[0] * num7) * c);
                     num6 = y + ((params2.Params[1] * num7) * c);
-                    // In this single arc the bulge is not scaled by num7, while the multiple-arc
-                    // case below does scale it.
+                    // In this single arc, as in the multiple-arc case below, the bulge is not
+                    // scaled by num7.
                     double num9 = params2.Params[2] / 127.0;
                     Vector3D vectord = new Vector3D(num5 - x, num6 - y);
                     Vector3D point = Vector3D.Cross(vectord, Vector3D.AxisZ);
@@ -157,7 +157,7 @@ internal sealed class SymbolGeometryBuilder
                     {
                         num5 = x + ((params2.Params[num10] * num7) * c);
                         num6 = y + ((params2.Params[num10 + 1] * num7) * c);
-                        double num12 = (params2.Params[num10 + 2] * num7) / 127.0;
+                        double num12 = params2.Params[num10 + 2] / 127.0;
                         Vector3D vectord2 = new Vector3D(num5 - x, num6 - y);
                         Vector3D pointd3 = Vector3D.Cross(vectord2, Vector3D.AxisZ);
                         if (flag)
@@ -193,16 +193,15 @@ internal sealed class SymbolGeometryBuilder
                     // 135 degrees.
                     int num17 = params2.Params[1];
                     int num16 = (num17 < 0) ? -1 : 1;
-                    num14 = (byte) ((num17 & 0x70) >> 4);
-                    num15 = (byte) (num17 & 15);
+                    num14 = (byte) ((Math.Abs(num17) & 0x70) >> 4);
+                    num15 = (byte) (Math.Abs(num17) & 15);
                     num13 = Utility.DegToRad((double) (0x2d * num14));
                     double num18 = num15;
                     double num8 = Utility.DegToRad((double) (0x2d * num18));
-                    // A zero span is meant as a full circle, but 360.0 is added in degrees to an
-                    // angle already in radians.
+                    // A zero span is meant as a full circle.
                     if (num8 == 0.0)
                     {
-                        num8 = 360.0;
+                        num8 = 2.0 * Math.PI;
                     }
                     double endAngle = num13 + (num8 * num16);
                     double num20 = (params2.Params[0] * num7) * c;
@@ -242,9 +241,9 @@ internal sealed class SymbolGeometryBuilder
                     double radius = ((params2.Params[3] + (256.0 * num23)) * num7) * c;
                     int num25 = params2.Params[4];
                     int num24 = (num25 < 0) ? -1 : 1;
-                    byte num26 = (byte) ((num25 & 0x70) >> 4);
-                    byte num27 = (byte) (num25 & 15);
-                    double startAngle = (num24 * 45.0) * num26;
+                    byte num26 = (byte) ((Math.Abs(num25) & 0x70) >> 4);
+                    byte num27 = (byte) (Math.Abs(num25) & 15);
+                    double startAngle = 45.0 * num26;
                     int num28 = num27;
                     // A nonzero end offset takes one whole octant off the span, since that partial
                     // octant comes from the offset.
