@@ -30,6 +30,7 @@ internal abstract class ThreadedWorker
 	/// </summary>
 	public void StartAndWait()
 	{
+		completed.Reset();
 		Start();
 		completed.WaitOne();
 	}
