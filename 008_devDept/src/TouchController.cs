@@ -270,7 +270,7 @@ internal sealed class TouchController
 		// WPF positions are device-independent, so they are scaled to pixels here, the same space
 		// the raw handler reports in.
 		var pt = new System.Drawing.Point((int)(touchPoint.Position.X * scale.Width), (int)(touchPoint.Position.Y * scale.Height));
-		return this.ToHostSpace(pt);
+		return pt;
 	}
 
 	internal void HandleTouchUp(object sender, MultiTouch.TouchEventArgs args)

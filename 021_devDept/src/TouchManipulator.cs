@@ -230,7 +230,7 @@ internal sealed class TouchManipulator
             (int)(touchPoint.Position.X * scalingRelatedToWindow.Width),
             (int)(touchPoint.Position.Y * scalingRelatedToWindow.Height));
 
-        return ToHostCoordinates(screenLocation);
+        return screenLocation;
     }
 
     internal void OnTouchUp(object sender, devDept.Eyeshot.Control.MultiTouch.TouchEventArgs e)
