@@ -319,8 +319,8 @@ internal sealed class CursorCache : Dictionary<cursorType, Cursor>, IDisposable
 
 		/// <summary>
 		/// Copies from the current position onward, then restores the source position so the
-		/// caller's stream can be read again. The buffer is set to that same position, which is
-		/// only 0 when the source started at 0.
+		/// caller's stream can be read again. The buffer is rewound to 0 so it is read from its
+		/// start.
 		/// </summary>
 		public StreamBuffer(Stream stream)
 		{
@@ -328,7 +328,7 @@ internal sealed class CursorCache : Dictionary<cursorType, Cursor>, IDisposable
 			var position = stream.Position;
 			stream.CopyTo(this.Buffer);
 			stream.Position = position;
-			this.Buffer.Position = position;
+			this.Buffer.Position = 0;
 		}
 
 		#endregion
