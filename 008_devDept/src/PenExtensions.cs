@@ -77,16 +77,17 @@ internal static class PenExtensions
                 return new System.Drawing.Pen(System.Drawing.Color.FromArgb(0, 0, 0, 0), (float)a.Thickness);
             }
             // The pattern is rotated so that it starts with a dash, and the offset is moved back
-            // to keep the same phase. This changes the offset on the source DashStyle.
+            // to keep the same phase.
+            double offset = dashStyle.Offset;
             if (!startsWithDash)
             {
                 float item = list[0];
                 list.RemoveAt(0);
                 list.Add(item);
-                dashStyle.Offset -= item;
+                offset -= item;
             }
             pen.DashPattern = list.ToArray();
-            pen.DashOffset = (float)dashStyle.Offset;
+            pen.DashOffset = (float)offset;
             if (a.DashCap == System.Windows.Media.PenLineCap.Square)
             {
                 // Square caps are centred on the dash ends, so the offset is moved by half a unit.

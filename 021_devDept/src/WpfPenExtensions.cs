@@ -78,16 +78,17 @@ internal static class WpfPenExtensions
             }
             // GDI+ patterns always start with a dash, so a leading gap is moved to the end and the
             // offset moved back by its length.
+            double offset = dashes.Offset;
             if (!startsWithDash)
             {
                 float first = pattern[0];
                 pattern.RemoveAt(0);
                 pattern.Add(first);
-                // This writes into the pen's DashStyle object.
-                dashes.Offset -= first;
+                // This adjusts a local copy, leaving the pen's DashStyle object untouched.
+                offset -= first;
             }
             pen.DashPattern = pattern.ToArray();
-            pen.DashOffset = (float)dashes.Offset;
+            pen.DashOffset = (float)offset;
             if (wpfPen.DashCap == PenLineCap.Square)
             {
                 // Shifts by half a unit to match where WPF places square dash caps.
