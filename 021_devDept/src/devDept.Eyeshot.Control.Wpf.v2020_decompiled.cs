@@ -103,6 +103,10 @@ internal sealed class IndexedGroup : Element2
 		{
 			foreach (ComponentListParser member in this.Members)
 			{
+				if (member == null)
+				{
+					continue;
+				}
 				foreach (int id in member.GetIndexes())
 				{
 					Element2 element = this.Entries[id] as Element2;
@@ -132,6 +136,10 @@ internal sealed class IndexedGroup : Element2
 		{
 			foreach (ComponentListParser member in this.Members)
 			{
+				if (member == null)
+				{
+					continue;
+				}
 				foreach (int id in member.GetIndexes())
 				{
 					Element2 element = this.Entries[id] as Element2;
