@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Converters
 
                 // Starts at 8 because the shaded override has already written index 7.
                 int index = 8;
-                types[index] = typeof(Image);
+                types[index] = typeof(System.Windows.Media.ImageSource);
                 arguments[index++] = displatyMode.EnvironmentMappingImage;
                 types[index] = typeof(bool);
                 arguments[index++] = displatyMode.EnvironmentMapping;

@@ -40,7 +40,7 @@ namespace devDept.Eyeshot.Control.Converters
 
 				// Must be 8, immediately after the ShadowMode slot written by the Shaded override.
 				int i = 8;
-				types[i] = typeof(Image);
+				types[i] = typeof(System.Windows.Media.ImageSource);
 				properties[i++] = val.EnvironmentMappingImage;
 				types[i] = typeof(bool);
 				properties[i++] = val.EnvironmentMapping;
