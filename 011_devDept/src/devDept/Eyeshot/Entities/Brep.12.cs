@@ -820,7 +820,6 @@ namespace devDept.Eyeshot.Entities
                             translated.TransformBy(new Translation(offset));
                             Vertex start = (Vertex)Vertices[edge.StartPointIndex];
                             Vertex end = (Vertex)Vertices[edge.EndPointIndex];
-                            // Vertex matching uses a millionth of the intersection tolerance.
                             double vertexTolerance = intersectionTolerance * 1e-06;
                             // A hit at an edge's vertex is on the face boundary when another edge
                             // through that vertex touches the face.

@@ -207,6 +207,10 @@ namespace devDept.Eyeshot.Entities
 
 					if (v.Length > 0)
 					{
+						if (brepTrasn != null)
+							brepTrasn.Invert();
+						if (projTrasn != null)
+							projTrasn.Invert();
 
 						for (int j = 0; j < v.Length; j++)
 						{
@@ -222,10 +226,8 @@ namespace devDept.Eyeshot.Entities
 
 								if (brepTrasn != null)
 								{
-									// Invert changes the transformation in place. With several
-									// curves it is inverted again on every pass, so it flips back
-									// and forth between curves.
-									brepTrasn.Invert();
+									// Invert changes the transformation in place, so it is
+									// inverted once before the loop and reused for every curve.
 									curve.TransformBy(brepTrasn);
 								}
 
@@ -240,7 +242,6 @@ namespace devDept.Eyeshot.Entities
 
 								if (projTrasn != null)
 								{
-									projTrasn.Invert();
 									curveOnPs.TransformBy(projTrasn);
 								}
 
@@ -297,6 +298,7 @@ namespace devDept.Eyeshot.Entities
 							}
 
 						}
+						intersected[i] = false;
 						continue;
 					}
 
@@ -905,9 +907,8 @@ namespace devDept.Eyeshot.Entities
 
 						Vertex start = (Vertex)Vertices[edge.StartPointIndex];
 						Vertex end = (Vertex)Vertices[edge.EndPointIndex];
-						// The vertex match tolerance is the box size times 1e6, which is much
-						// larger than the box itself.
-						double vertexTolerance = size * 1e+06;
+						// The vertex match tolerance is the box size times 1e-6.
+						double vertexTolerance = size * 1e-06;
 
 						if (Point3D.AreEqual(point, start, vertexTolerance))
 						{
