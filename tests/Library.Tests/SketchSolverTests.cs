@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using devDept.Geometry.ConstraintSolver;
 using Xunit;
@@ -190,6 +191,23 @@ namespace Library.Tests
 			Assert.Equal(0, end.X, 12);
 			Assert.Equal(3, end.Y, 12);
 			Assert.Equal(4, end.Z, 12);
+		}
+
+		[Fact]
+		public void ParallelAndPerpendicularMatesPairNoPlaneWithARevolvedFaceInEitherOrder()
+		{
+			// A revolved face's data derives from a plane's; like the other axis-bearing faces it makes
+			// no equation with a plane, whichever of the two comes first.
+			PlanarConstraintData plane = new PlanarConstraintData(new devDept.Geometry.PlanarSurf(devDept.Geometry.Plane.XY), false, new Stack<devDept.Eyeshot.Entities.BlockReference>(new[] { new devDept.Eyeshot.Entities.BlockReference("A") }));
+			devDept.Geometry.RevolvedSurf surface = new devDept.Geometry.RevolvedSurf(devDept.Geometry.Plane.XY, new devDept.Eyeshot.Entities.Line(1, 0, 0, 1, 0, 2), 0);
+			RevolvedConstraintData revolved = new RevolvedConstraintData(surface, false, new Stack<devDept.Eyeshot.Entities.BlockReference>(new[] { new devDept.Eyeshot.Entities.BlockReference("B") }));
+
+			foreach (Mate mate in new Mate[] { new ParallelMate(plane, revolved), new ParallelMate(revolved, plane), new PerpendicularMate(plane, revolved), new PerpendicularMate(revolved, plane) })
+			{
+				mate.BuildEquations();
+				Assert.Empty(mate.VectorEquations);
+				Assert.Empty(mate.ScalarEquations);
+			}
 		}
 	}
 }
