@@ -119,6 +119,26 @@ namespace OfficeOpenXML.Tests
         }
 
         [Fact]
+        public void ReaderTakesTheFormulaResultAndTheStoredColumn()
+        {
+            string name = Path.Combine(folder, "formula.xlsx");
+            using (var document = SpreadsheetDocument.Create(name, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var workbook = document.AddWorkbookPart();
+                workbook.Workbook = new Sheet.Workbook();
+                var worksheet = workbook.AddNewPart<WorksheetPart>();
+                var row = new Sheet.Row { RowIndex = 1 };
+                row.Append(new Sheet.Cell(new Sheet.CellFormula("1+1"), new Sheet.CellValue("2")) { CellReference = "A1" });
+                row.Append(new Sheet.Cell(new Sheet.CellValue("7")) { CellReference = "C1" });
+                worksheet.Worksheet = new Sheet.Worksheet(new Sheet.SheetData(row));
+                workbook.Workbook.AppendChild(new Sheet.Sheets(new Sheet.Sheet { Id = workbook.GetIdOfPart(worksheet), SheetId = 1, Name = "Data" }));
+            }
+
+            var cells = new SpreadSheetImpl().Read(name).pages.Single().cells.Select(c => (c.row, c.col, c.text)).ToList();
+            Assert.Equal(new[] { (0, 0, "2"), (0, 2, "7") }, cells);
+        }
+
+        [Fact]
         public void FormatedBorderReachesEveryCellOfItsRange()
         {
             string name = Path.Combine(folder, "borders.xlsx");
