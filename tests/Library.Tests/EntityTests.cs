@@ -60,6 +60,16 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void AFaceSelectionDoesNotMatchTheWholeEntitySelection()
+		{
+			Line line = new Line(0, 0, 4, 0);
+			var selected = new System.Collections.Generic.List<devDept.Eyeshot.SelectedItem> { new devDept.Eyeshot.SelectedFace(null, line, 0) };
+
+			Assert.Equal(-1, selected.IndexOf(new devDept.Eyeshot.SelectedItem(line)));
+			Assert.Equal(0, selected.IndexOf(new devDept.Eyeshot.SelectedFace(null, line, 0)));
+		}
+
+		[Fact]
 		public void CurvesChainAndTrimThroughTheirDomains()
 		{
 			// A slot outline: two segments joined by two half circles, given out of order and
