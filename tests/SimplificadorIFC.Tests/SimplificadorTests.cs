@@ -111,6 +111,16 @@ namespace SimplificadorIFC.Tests
         }
 
         [Fact]
+        public void FactorsMissingFromTheConfigurationKeepTheModelsOwn()
+        {
+            var proprios = IfcStore.Open(tetra).ModelFactors;
+            var factor = new CarregadorModelo().CarregaModelo(tetra).ModelFactors;
+            Assert.Equal(proprios.Precision, factor.Precision);
+            Assert.Equal(proprios.DeflectionTolerance, factor.DeflectionTolerance);
+            Assert.Equal(proprios.DeflectionAngle, factor.DeflectionAngle);
+        }
+
+        [Fact]
         public void BrepConversionReplacesTheGeometryAndKeepsColourLayerAndPlacement()
         {
             var model = IfcStore.Open(tetra);
