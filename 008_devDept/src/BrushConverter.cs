@@ -44,7 +44,8 @@ internal static class BrushConverter
             BoundsMatrix.Translate(bounds.X, bounds.Y);
 
             var inverseBounds = this.BoundsMatrix;
-            inverseBounds.Invert();
+            if (inverseBounds.HasInverse)
+                inverseBounds.Invert();
 
             // Relative transform is applied in unit space, hence the bounds matrix is undone first
             // and reapplied after it; the absolute brush transform comes last.
@@ -283,7 +284,7 @@ internal static class BrushConverter
 
                 case GradientSpreadMethod.Repeat:
                     {
-                        for (int i = 0; i < repeatCount; i++)
+                        for (int i = 0; i < repeatCount - 1; i++)
                         {
                             for (int j = 0; j <= lastIndex; j++)
                             {
@@ -295,7 +296,7 @@ internal static class BrushConverter
 
                 case GradientSpreadMethod.Reflect:
                     {
-                        for (int i = 0; i < repeatCount; i++)
+                        for (int i = 0; i < repeatCount - 1; i++)
                         {
                             if (i % 2 == 0)
                             {

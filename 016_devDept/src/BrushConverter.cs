@@ -365,7 +365,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 			}
 			case System.Windows.Media.GradientSpreadMethod.Repeat:
 			{
-				for (int m = 0; m < multiplier; m++)
+				for (int m = 0; m < multiplier - 1; m++)
 				{
 					for (int i = 0; i <= lastPosition; i++)
 					{
@@ -377,7 +377,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 			}
 			case System.Windows.Media.GradientSpreadMethod.Reflect:
 			{
-				for (int m = 0; m < multiplier; m++)
+				for (int m = 0; m < multiplier - 1; m++)
 				{
 					// Even periods run the stops backwards (1 - offset) and odd periods forwards,
 					// so neighbouring periods mirror each other.
@@ -475,7 +475,10 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 			boundsMatrix.Translate(targetShapeSize.X, targetShapeSize.Y);
 
 			var finalTransform = boundsMatrix;
-			finalTransform.Invert();
+			if (finalTransform.HasInverse)
+			{
+				finalTransform.Invert();
+			}
 			// WPF matrices apply left to right. The inverse bounds map takes the shape to the unit
 			// square, RelativeTransform acts there, then bounds and Transform follow. So
 			// RelativeTransform works in relative coordinates.
