@@ -1262,8 +1262,8 @@ namespace devDept.Eyeshot
 			{
 				// Once the camera has stopped, the timer disposes of itself, and the next
 				// navigation key starts a new one.
-				navigationTimer.Dispose();
-				navigationTimer = null;
+				var timer = System.Threading.Interlocked.Exchange(ref navigationTimer, null);
+				timer?.Dispose();
 				isNavigationTimerRunning = false;
 			}
 		}

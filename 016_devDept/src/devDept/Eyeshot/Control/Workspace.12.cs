@@ -903,8 +903,8 @@ namespace devDept.Eyeshot.Control
             }
             else
             {
-                navigationTimer.Dispose();
-                navigationTimer = null;
+                var timer = Interlocked.Exchange(ref navigationTimer, null);
+                timer?.Dispose();
                 navigationActive = false;
             }
         }
