@@ -307,7 +307,9 @@ internal sealed partial class ByteBuffer {
     }
 
     public void EnsureAvailable(int count) {
-        this.owner.koy(count);
+        if (this.owner != null) {
+            this.owner.koy(count);
+        }
     }
 
     public string ReadFixedString(int charCount) {
