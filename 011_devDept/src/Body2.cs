@@ -68,6 +68,8 @@ internal sealed class Body2 : Element2
                 {
                     ShapeNode = Element2.Find(referenceId, db) as PairReference;
                     ModelNode = null;
+                    Visited = true;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
                 if (element.GetType() == typeof(EntityReferenceStep))
@@ -75,12 +77,16 @@ internal sealed class Body2 : Element2
                     ThemeNode = Element2.Find(referenceId, db) as EntityReferenceStep;
                     ShapeNode = null;
                     ModelNode = null;
+                    Visited = true;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
                 if (element.GetType() == typeof(IndexPairRecord))
                 {
                     ModelNode = Element2.Find(referenceId, db) as IndexPairRecord;
                     ShapeNode = null;
+                    Visited = true;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
                 break;

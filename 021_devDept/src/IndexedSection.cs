@@ -2,7 +2,7 @@ using System.Collections;
 
 /// <summary>
 /// Links to the record named by an index, which may be a PairedRecord, a ResolvableItem or a
-/// NamedItemPair; ResolveState moves from B_SQ to C_SQ.
+/// NamedItemPair; ResolveState moves from B_SQ through C_SQ to D_SQ.
 /// </summary>
 internal sealed class IndexedSection : Element2
 {
@@ -69,6 +69,8 @@ internal sealed class IndexedSection : Element2
                     {
                         nodeSection = lqf(index, lpx) as PairedRecord;
                         headSection = null;
+                        lpw = true;
+                        lpr = ParseState.D_SQ;
                         return;
                     }
                     if (found.GetType() == typeof(ResolvableItem))
@@ -76,12 +78,16 @@ internal sealed class IndexedSection : Element2
                         sideSection = lqf(index, lpx) as ResolvableItem;
                         nodeSection = null;
                         headSection = null;
+                        lpw = true;
+                        lpr = ParseState.D_SQ;
                         return;
                     }
                     if (found.GetType() == typeof(NamedItemPair))
                     {
                         headSection = lqf(index, lpx) as NamedItemPair;
                         nodeSection = null;
+                        lpw = true;
+                        lpr = ParseState.D_SQ;
                         return;
                     }
                     break;
