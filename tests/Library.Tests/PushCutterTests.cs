@@ -1,3 +1,5 @@
+using System;
+using devDept.Eyeshot;
 using Xunit;
 
 namespace Library.Tests
@@ -21,6 +23,19 @@ namespace Library.Tests
 			Assert.Equal(1, path.GetCount());
 			Assert.Equal(-3, path.GetStartPoint(0).X, 6);
 			Assert.Equal(4, path.GetEndPoint(0).X, 6);
+		}
+
+		// A cone cutter (diameter 6, 45 degrees: cone height 3) dropped at the origin onto the plane
+		// z = 2x, steeper than its flank, rests on its rim at x = 3 (z = 6), so its tip sits at 6 - 3.
+		[Fact]
+		public void ConeCutterDroppedOnASteepFacetRestsOnItsRim()
+		{
+			var cutter = new ConeSurface(6, Math.PI / 4);
+			var facet = new Triangle2(new Coord3(-10, -10, -20), new Coord3(10, -10, 20), new Coord3(0, 10, 0));
+			var point = new TrackedPoint(0, 0, -100);
+
+			Assert.True(cutter.ComputeFacetHit(point, facet));
+			Assert.Equal(3, point.Z, 6);
 		}
 	}
 }
