@@ -213,6 +213,16 @@ namespace Library.Tests
 			Assert.Equal(new[] { "1 2 3", "4.5 5 6" }, File.ReadAllLines(path));
 		}
 
+		// JT quantized points: each axis maps its integers linearly onto the header's range; an axis
+		// whose values are all equal (a flat part) maps them to the range start.
+		[Fact]
+		public void JtPointsOnAFlatAxisTakeTheStartOfItsRange()
+		{
+			var values = new ValueSet(null, null, null, null, new SampleHeader(0, 10, 8), new SampleHeader(2, 4, 8), new SampleHeader(5, 9, 8), null);
+			var points = new CoordinateNormalizer(values, 0, 0, new[] { 0, 5 }, new[] { 3, 3 }, new[] { 1, 1 }, null, null).GetPoints();
+			Assert.Equal(new float[] { 0, 2, 5, 10, 2, 5 }, points);
+		}
+
 		[Fact]
 		public void WriteXmlStopsAtItsHiddenStep()
 		{
