@@ -274,6 +274,30 @@ namespace Library.Tests
 			Assert.Equal(10, tree.Items().Count());
 		}
 
+		private sealed class Cell : IResultProvider
+		{
+			private readonly ParameterRange range;
+			public Cell(double x, double y) { range = new ParameterRange(x, y, x + 1, y + 1); }
+			public ParameterRange GetResult() { return range; }
+		}
+
+		[Fact]
+		public void RTreeSplitShrinksTheKeptNodeToItsOwnItems()
+		{
+			SpatialTree<Box> tree = new SpatialTree<Box>();
+			ItemList<Cell> list = new ItemList<Cell>();
+			for (int i = 0; i < 10; i++)
+			{
+				tree.Prepend(new Box(i, 0));
+				list.AddItem(new Cell(i, 0));
+			}
+			// Ten items split the root leaf; each half must bound only the items it kept.
+			foreach (SpatialTree<Box>.TreeNode node in tree.root.GetChildren())
+				Assert.Equal(node.GetChildren().Max(c => c.GetContext().MaxX), node.GetContext().MaxX);
+			foreach (ItemList<Cell>.Node node in list.root.GetEntries())
+				Assert.Equal(node.GetEntries().Max(c => c.GetResult().MaxX), node.GetResult().MaxX);
+		}
+
 		[Fact]
 		public void WideProductOfANegativeAndAPositiveConvertsToItsDouble()
 		{
