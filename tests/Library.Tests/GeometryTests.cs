@@ -299,6 +299,19 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void IntersectionCounterCountsARayThroughASharedEdgeOnEveryCall()
+		{
+			Point3D[] square = { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 0) };
+			IndexTriangle[] halves = { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) };
+			IntersectionCounter counter = new IntersectionCounter(square, halves, null);
+			Point3D point = new Point3D(0.5, 0.5, -1);
+			Segment3D ray = new Segment3D(point, new Point3D(0.5, 0.5, 5));
+			// The ray meets the diagonal both halves share: one crossing, on each call.
+			Assert.Equal(1, counter.CountCrossings(ray, point, UtilityEx.ExtensionDirection.Z));
+			Assert.Equal(1, counter.CountCrossings(ray, point, UtilityEx.ExtensionDirection.Z));
+		}
+
+		[Fact]
 		public void WideProductOfANegativeAndAPositiveConvertsToItsDouble()
 		{
 			Assert.Equal(-15.0, (double)WideInteger.Multiply(-3, 5));
