@@ -173,7 +173,7 @@ namespace devDept.Eyeshot
                         }
                         else
                         {
-                            var entity = new Ghost(null); //By assigning octree and OB to a new entity, we don't change the existing ones. which we'd need to change back after the function returns.
+                            Entity entity = new Ghost(null); //By assigning octree and OB to a new entity, we don't change the existing ones. which we'd need to change back after the function returns.
 
                             Octree octree_k = (Octree)entity_k.SubdivisionTree;
                             // A non-uniform scale changes the shape, so the member's octree cannot
@@ -181,6 +181,7 @@ namespace devDept.Eyeshot
                             // the member's octree is shared and only the box is transformed.
                             if (trasf.IsScaled && !trasf.IsScaleFactorUniform())
                             {
+                                entity = (Entity)entity_k.Clone();
                                 entity.TransformBy(trasf);
 
                                 if (entity is Mesh)

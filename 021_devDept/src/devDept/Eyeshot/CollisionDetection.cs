@@ -311,6 +311,7 @@ namespace devDept.Eyeshot
 								// A non-uniform scale cannot be carried by a box transform, so the
 								// tree is rebuilt after transforming, with a limit of 1000
 								// triangles per node. Otherwise the child's own tree is reused.
+								ghost = (Entity)current.Clone();
 								ghost.TransformBy(transform);
 
 								if (ghost is Mesh)
