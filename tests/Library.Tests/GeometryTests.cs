@@ -317,5 +317,29 @@ namespace Library.Tests
 			Assert.Equal(-15.0, (double)WideInteger.Multiply(-3, 5));
 			Assert.Equal(-1.0, (double)new WideInteger(-1));
 		}
+
+		[Fact]
+		public void SweepSamplesSpanThePointsAcrossADiagonalDirection()
+		{
+			// The points' box corners (0,0) and (1,1) both lie on the line through the origin along (1,1).
+			SweepSampler sweep = new SweepSampler();
+			sweep.SetStepSize(0.25);
+			sweep.SetDirection(new Coord3(1, 1, 0));
+			sweep.SetOrigin(new Coord3(0, 0, 0));
+			sweep.AddVertex(new Coord3(1, 0, 0));
+			sweep.AddVertex(new Coord3(0, 1, 0));
+			sweep.Sample();
+			Assert.Equal(6, sweep.GetSamples().Count);
+			AssertPoint(0.5, -0.5, 0, new Point3D(sweep.GetSamples()[0].X, sweep.GetSamples()[0].Y, sweep.GetSamples()[0].Z));
+
+			SectionSampler section = new SectionSampler();
+			section.SetStep(0.25);
+			section.AddStartPoint(new Vector32(1, 1, 0));
+			section.AddBasePoint(new Vector32(0, 0, 0));
+			section.AddInputPoint(new Vector32(1, 0, 0));
+			section.AddInputPoint(new Vector32(0, 1, 0));
+			section.GenerateSamples();
+			Assert.Equal(6, section.GetSamples().Count);
+		}
 	}
 }
