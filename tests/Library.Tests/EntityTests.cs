@@ -125,5 +125,22 @@ namespace Library.Tests
 			// Ends 5 apart, well within the line's length, still make another line.
 			Assert.False(UtilityEx.AreCurvesEquivalent(line, new Line(5, 5, 0, 15, 5, 0), false));
 		}
+
+		private static Arc ShapeArc(devDept.Eyeshot.ShapeCommand command, params int[] parameters)
+		{
+			devDept.Eyeshot.ShapeSymbol symbol = new devDept.Eyeshot.ShapeSymbol(1, 0, null);
+			symbol.Items.Add(new devDept.Eyeshot.ShapeSymbolComponentWithParams(command, parameters));
+			ShapeSymbolConverter.Build(symbol, Point3D.Origin, 1, 1, out var entities, out _, out _, out _, out _);
+			return (Arc)System.Linq.Enumerable.Single(entities);
+		}
+
+		[Fact]
+		public void ClockwiseShapeArcsStartAtTheOctantOfTheirMagnitude()
+		{
+			// Radius 1, -0x12: clockwise from octant 1 (45 degrees) over two octants, starting at the pen.
+			double d = Math.Sqrt(0.5);
+			AssertPoint(-d, -d, 0, ShapeArc(devDept.Eyeshot.ShapeCommand.OctantArc, 1, -0x12).Center);
+			AssertPoint(-d, -d, 0, ShapeArc(devDept.Eyeshot.ShapeCommand.FractionalArc, 0, 0, 0, 1, -0x12).Center);
+		}
 	}
 }
