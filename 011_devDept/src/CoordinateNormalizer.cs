@@ -25,22 +25,25 @@ internal sealed class CoordinateNormalizer
 		float[] xRange = values.GetFirstCoords();
 		float xSpan = xRange[1] - xRange[0];
 		float xMin = xValues.Min();
+		float xMax = xValues.Max();
 		// Maps the smallest integer to the low end of the range and the largest to the high end;
 		// e.g. values 0..10 with range 2..4 give scale 0.2 and offset 2. Equal values give scale 0,
 		// and empty lists throw in Min.
-		float xScale = xValues.Max() == xMin ? 0f : xSpan / (xValues.Max() - xMin);
+		float xScale = xMax == xMin ? 0f : xSpan / (xMax - xMin);
 		float xOffset = xRange[0] - xScale * xMin;
 
 		float[] yRange = values.GetSecondCoords();
 		float ySpan = yRange[1] - yRange[0];
 		float yMin = yValues.Min();
-		float yScale = yValues.Max() == yMin ? 0f : ySpan / (yValues.Max() - yMin);
+		float yMax = yValues.Max();
+		float yScale = yMax == yMin ? 0f : ySpan / (yMax - yMin);
 		float yOffset = yRange[0] - yScale * yMin;
 
 		float[] zRange = values.GetThirdCoords();
 		float zSpan = zRange[1] - zRange[0];
 		float zMin = zValues.Min();
-		float zScale = zValues.Max() == zMin ? 0f : zSpan / (zValues.Max() - zMin);
+		float zMax = zValues.Max();
+		float zScale = zMax == zMin ? 0f : zSpan / (zMax - zMin);
 		float zOffset = zRange[0] - zScale * zMin;
 
 		IList<float> xs = new List<float>();

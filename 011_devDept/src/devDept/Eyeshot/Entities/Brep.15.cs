@@ -164,11 +164,10 @@ namespace devDept.Eyeshot.Entities
                     UtilityEx.AlignEntityToSweep(profileCopy, segment, next, ref profilePlane, method, true);
                 }
 
-                if (built != null && built.Length != 0 && built[0] == null)
-                    return null;
-
                 if (built != null && built.Length != 0)
-                    if (results.Count == 0)
+                    if (built[0] == null)
+                        return null;
+                    else if (results.Count == 0)
                         results.AddRange(built);
                     else if (merge) {
                         // With merging on, each new piece is fused into the last result. If any

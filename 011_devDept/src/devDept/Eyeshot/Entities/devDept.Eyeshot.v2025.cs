@@ -407,12 +407,13 @@ namespace devDept.Eyeshot.Entities {
                 }
             }
             edge.Curve.ClosestPointTo(vertex, out t);
-            if (devDept.Geometry.Point3D.Distance(vertex, edge.Curve.PointAt(t)) > distanceTolerance) {
+            devDept.Geometry.Point3D onCurve = edge.Curve.PointAt(t);
+            if (devDept.Geometry.Point3D.Distance(vertex, onCurve) > distanceTolerance) {
                 return -1;
             }
             devDept.Geometry.Interval domain = edge.Curve.Domain;
-            bool atLow = devDept.Geometry.Point3D.Distance(edge.Curve.PointAt(t), edge.Curve.PointAt(domain.Low)) < distanceTolerance;
-            bool atHigh = devDept.Geometry.Point3D.Distance(edge.Curve.PointAt(t), edge.Curve.PointAt(domain.High)) < distanceTolerance;
+            bool atLow = devDept.Geometry.Point3D.Distance(onCurve, edge.Curve.StartPoint) < distanceTolerance;
+            bool atHigh = devDept.Geometry.Point3D.Distance(onCurve, edge.Curve.EndPoint) < distanceTolerance;
             // The end parameters are compared by the distance of their curve points within
             // distanceTolerance. Only a parameter inside the domain and distinct from both ends
             // splits the edge.
