@@ -756,6 +756,12 @@ namespace devDept.Eyeshot.Entities
 
                 FlipOutward();
             }
+
+            // The geometry has changed, so the cached normals and edges are cleared to be
+            // recomputed.
+            cachedNormals = null;
+            edgeLines = null;
+            RegenMode = regenType.RegenAndCompile;
         }
 
         internal static void ComputeRevolution(IList<Point3D> poli3d, double startAngle, double deltaAngle, Vector3D axe, Point3D center, int numFaces, bool closed, natureType meshNature, out Point3D[] vtCoords, out IndexTriangle[] tris)

@@ -336,6 +336,11 @@ namespace devDept.Eyeshot.Entities
                 if (rotateNormalsInFinalMesh && UtilityEx.IsFarthestPointNegative(_triangles, vertices, vertices.Length, axis, center, true))
                     FlipNormal();
             }
+
+            // Cached normals and edges no longer match the new topology and are rebuilt on regen.
+            _normals = null;
+            _edges = null;
+            RegenMode = regenType.RegenAndCompile;
         }
 
         internal static void RevolveProfile(IList<Point3D> profile, double startAngle, double deltaAngle, Vector3D axis, Point3D center, int sides, bool isClosedProfile, natureType meshNature, out Point3D[] vertices, out IndexTriangle[] triangles)
