@@ -736,7 +736,7 @@ namespace devDept.Eyeshot.Entities
             if (s <= relTol || s >= 1 - relTol)
             {
                 if (s < -relTol || s > 1 + relTol) { return FaceRole.Outside; }
-                if (s <= relTol) { return FaceRole.StartVertex; }
+                else if (s <= relTol) { return FaceRole.StartVertex; }
                 else if (s >= 1 - relTol) { return FaceRole.EndVertex; }
                 else { return FaceRole.Outside; };
             }
