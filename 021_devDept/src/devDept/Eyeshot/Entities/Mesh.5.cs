@@ -82,7 +82,7 @@ namespace devDept.Eyeshot.Entities
                 }
                 else
                 {
-                    data.RenderContext.Compile(drawEdgesData, DrawEdgeLines, new EdgeCallData { Tolerance = ampFactor, Edges2 = new IndexLine[0] });
+                    data.RenderContext.Compile(drawEdgesData, DrawDisplacedEdges, new EdgeCallData { Tolerance = ampFactor, Edges2 = _edges });
                 }
             }
         }
@@ -252,6 +252,7 @@ namespace devDept.Eyeshot.Entities
             if (data.Selected)
             {
                 texture2D = sp.Texture2D;
+                withNormals = sp.withNormals;
                 sp.Texture2D = false;
                 sp.Selected = true;
 
