@@ -177,14 +177,16 @@ namespace devDept.Eyeshot
 				// the handler.
 				if(tmpEnt.IsVisibleAndInFrustum(parentList,Layers,AttributeReferenceVisibilityMode) && ApplyWireAttributesAndDraw(a,tmpEnt,tmpAtr,new drawCallback<HiddenLinesDrawParams>(DrawWireEntities)) && a.TransparentHandler(a,out selected,ref tmpEnt, false))
 				{
-					// In a depth-only pass the entity gets a selected-style draw and then still
-					// goes through the render callback.
+					// In a depth-only pass the entity gets a selected-style draw and skips the
+					// render callback.
 					if(a.drawZBufferOnly)
 					{
 						tmpEnt.DrawSelected(a.GfxParams);
 					}
-					
-					a.TransparentRenderCallback((RenderParams)a.GfxParams,tmpEnt,(GfxAttributesWire)a.GfxParams.Attributes);
+					else
+					{
+						a.TransparentRenderCallback((RenderParams)a.GfxParams,tmpEnt,(GfxAttributesWire)a.GfxParams.Attributes);
+					}
 				}
 			}
 			EndWireframeBuffer();
