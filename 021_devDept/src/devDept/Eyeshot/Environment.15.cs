@@ -191,10 +191,9 @@ namespace devDept.Eyeshot
         internal static Color ResolveEntityDiffuseColorWithMaterial(Entity entity, Entity parent, LayerKeyedCollection layers, Material material)
         {
             // Builds a one-item collection so the diffuse lookup finds the given material by name;
-            // when the entity has no material name the collection stays empty, and a byLayer or
-            // byParent lookup through a layer material would then miss.
+            // when no material is given the collection stays empty.
             var pMaterials = new MaterialKeyedCollection();
-            if (!string.IsNullOrEmpty(entity.MaterialName))
+            if (material != null)
                 pMaterials.Add(material);
             return ResolveEntityDiffuseColor(entity, parent, layers, pMaterials);
         }

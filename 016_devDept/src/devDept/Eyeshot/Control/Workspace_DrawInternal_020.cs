@@ -205,13 +205,13 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <summary>
-		/// The single material is wrapped in a collection only when the entity names a material.
-		/// Layer lookups during resolution see only this one-item collection.
+		/// The single material is wrapped in a collection only when one is given. Layer lookups
+		/// during resolution see only this one-item collection.
 		/// </summary>
 		internal static Color GetEntityDisplayColor(Entity ent, Entity parent, LayerKeyedCollection layers, Material m)
 		{
 			MaterialKeyedCollection materialKeyedCollection = new MaterialKeyedCollection();
-			if (!string.IsNullOrEmpty(ent.MaterialName))
+			if (m != null)
 			{
 				materialKeyedCollection.Add(m);
 			}
