@@ -379,9 +379,6 @@ namespace devDept.Eyeshot {
 
 				RedrawScene();
 				SetActiveViewportIndex(prevActiveViewport);
-				
-				if (Viewports2.Count > 0)
-					GetActiveViewport().ZoomExtents(true, true, 0f, 1f);
 			}
 			else if (frameCount >= 0) {
 				RedrawViewport(frameCount);
