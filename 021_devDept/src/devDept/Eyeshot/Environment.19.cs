@@ -957,7 +957,7 @@ namespace devDept.Eyeshot
             // is reused.
             if ( viewport.Camera.RenderingCache().ChangedView( viewport.Camera.GetModelViewProjectionMatrix( false ), includeParentForHitFilterCallback ) || selectableOnly != viewport.Camera.RenderingCache().SelectionImage.SelectableOnly )
             {
-                RenderSelectionPass( viewport, entList, GetDisplayMode(), SelectionPass.DrawSceneForPick, ref idItemsMap, selectableOnly, leafSelection, includeParentForHitFilterCallback );
+                RenderSelectionPass( viewport, entList, GetDisplayMode(), callerBay, ref idItemsMap, selectableOnly, leafSelection, includeParentForHitFilterCallback );
 
                 double[] modelViewProjection = viewport.Camera.GetModelViewProjectionMatrix( false );
                 viewport.Camera.RenderingCache().CaptureBackbuffer( renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, idItemsMap, selectableOnly, modelViewProjection, new Rectangle( viewport.Location, viewport.Size ), includeParentForHitFilterCallback, out int width, out int height, false );
