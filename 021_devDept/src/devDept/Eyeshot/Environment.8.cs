@@ -311,10 +311,9 @@ namespace devDept.Eyeshot
                         // with no matching attribute in the block definition is left as it is.
                         if (attrRef.needsSynchronization)
                         {
-                            // The cast inside the lambda assumes every entity of the referenced
-                            // block is an Attribute; any other entity type throws
-                            // InvalidCastException.
-                            var attr = blocks[blockRef.BlockName].Entities.FirstOrDefault(o => ((devDept.Eyeshot.Entities.Attribute)o).Tag == attrRef.Tag) as devDept.Eyeshot.Entities.Attribute;
+                            // The lambda only compares tags of entities of the referenced block
+                            // that are Attributes; other entity types are skipped.
+                            var attr = blocks[blockRef.BlockName].Entities.FirstOrDefault(o => o is devDept.Eyeshot.Entities.Attribute && ((devDept.Eyeshot.Entities.Attribute)o).Tag == attrRef.Tag) as devDept.Eyeshot.Entities.Attribute;
 
                             if (attr != null)
                             {
