@@ -1106,7 +1106,8 @@ namespace devDept.Eyeshot
                 if (ActionMode == actionType.None)
                 {
                     Cursor = ActiveCursor;
-                    focusTarget.Cursor = GetFormsCursorMap().DefaultCursor;
+                    if (focusTarget != null)
+                        focusTarget.Cursor = GetFormsCursorMap().DefaultCursor;
                 }
             }
             else
@@ -1120,7 +1121,7 @@ namespace devDept.Eyeshot
 
         public Cursor GetDefaultCursor()
         {
-            return GetCurrentCursorObject() as Cursor;
+            return ActiveCursor;
         }
 
         /// <summary>

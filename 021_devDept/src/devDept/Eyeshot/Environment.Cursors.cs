@@ -95,7 +95,8 @@ namespace devDept.Eyeshot
 				if (ActionMode == actionType.None)
 				{
 					this.Cursor = selectionCursor;
-					winFormsControl.Cursor = GetCursorTypes().hcx;
+					if (winFormsControl != null)
+						winFormsControl.Cursor = GetCursorTypes().hcx;
 					// Returns early because the idle cursor has already been applied to both the
 					// WPF control and the Forms control.
 					return;
@@ -112,7 +113,7 @@ namespace devDept.Eyeshot
 
 		public System.Windows.Input.Cursor GetDefaultCursor()
 		{
-			return GetDefaultCursorObject() as System.Windows.Input.Cursor;
+			return selectionCursor;
 		}
 
 		internal bool IsFrozen()

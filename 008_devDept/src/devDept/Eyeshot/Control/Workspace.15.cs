@@ -915,7 +915,7 @@ namespace devDept.Eyeshot.Control
 
         public System.Windows.Input.Cursor GetDefaultCursor()
         {
-			return GetDefaultCursorObject() as System.Windows.Input.Cursor;
+			return this.CurrentCursor;
         }
 
 		internal bool IsLocked()

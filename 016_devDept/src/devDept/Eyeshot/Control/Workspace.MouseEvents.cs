@@ -714,7 +714,7 @@ namespace devDept.Eyeshot.Control
 
         public System.Windows.Input.Cursor GetDefaultCursor()
         {
-            return this.GetCursorObject() as System.Windows.Input.Cursor;
+            return this.CurrentCursor;
         }
 
         #endregion
