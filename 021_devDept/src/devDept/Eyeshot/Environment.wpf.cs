@@ -1187,7 +1187,7 @@ namespace devDept.Eyeshot {
                 textureFilteringFunctionType.Linear, true, isAnimated, true, true);
 
             Rectangle r;
-            RenderTexture(renderContext, texture, x, y, align, keepRatio, true, out r);
+            RenderTexture(renderContext, texture, x, y, align, false, true, out r);
 
             texture.Dispose();
         }
