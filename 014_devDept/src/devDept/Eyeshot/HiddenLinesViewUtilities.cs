@@ -158,6 +158,7 @@ namespace devDept.Eyeshot
 
 			//Canvas containing the drawings
 			var canvas = new Canvas();
+			canvas.RenderTransform = new ScaleTransform(value, value);
 
 			List<Tuple<System.Drawing.Pen, List<ScreenLine>>> screenLines = new List<Tuple<System.Drawing.Pen, List<ScreenLine>>>(6);
 
@@ -401,7 +402,7 @@ namespace devDept.Eyeshot
 				wholeWidth = (float)(maxX - drawnMinX);					
 			}
             
-            FixedPage page = new FixedPage() { Width = wholeWidth, Height = wholeHeight };
+            FixedPage page = new FixedPage() { Width = wholeWidth * value, Height = wholeHeight * value };
 
             page.Children.Add(canvas);
 

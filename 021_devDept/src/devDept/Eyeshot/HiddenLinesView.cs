@@ -268,6 +268,7 @@ namespace devDept.Eyeshot
 		
 			// Uses the canvas of the System.Windows.Controls namespace.
 			Canvas myWpfCanvas = new Canvas();
+			myWpfCanvas.RenderTransform = new ScaleTransform(scale, scale);
 
 			// Updates W and H in case the file has to be cropped according to the current view size.
 			if (HdlViewSettings.fitMode == HdlFitMode.FitViewBox)
@@ -382,8 +383,8 @@ namespace devDept.Eyeshot
 			// Declares the page that contains the canvas.
 			FixedPage wPage = new FixedPage()
 			{
-				Width = W,
-				Height = H
+				Width = W * scale,
+				Height = H * scale
 			};
 			wPage.Children.Add(myWpfCanvas);
 

@@ -233,6 +233,7 @@ namespace devDept.Eyeshot.Control
 
             // Create canvas
             System.Windows.Controls.Canvas canvas = new System.Windows.Controls.Canvas();
+            canvas.RenderTransform = new ScaleTransform(scale, scale);
 
             HiddenLinesViewSettingsEx settings1 = (HiddenLinesViewSettingsEx)HdlViewSettings;
 
@@ -364,8 +365,8 @@ namespace devDept.Eyeshot.Control
             }
 
             var p1 = new System.Windows.Documents.FixedPage();
-            p1.Width = width;
-            p1.Height = height;
+            p1.Width = width * scale;
+            p1.Height = height * scale;
             p1.Children.Add(canvas);
 
             // Create a stream

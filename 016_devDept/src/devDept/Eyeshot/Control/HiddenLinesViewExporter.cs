@@ -219,6 +219,7 @@ namespace devDept.Eyeshot.Control
 			var minYModel = -HdlViewSettings.boxMax.Y;
 
 			var element = new Canvas();
+			element.RenderTransform = new System.Windows.Media.ScaleTransform(scale, scale);
 
 			
 			float width = HdlViewSettings.ViewBounds[2];
@@ -354,7 +355,7 @@ namespace devDept.Eyeshot.Control
 			}
 
 
-			var fixedPage = new FixedPage { Width = width, Height = height };
+			var fixedPage = new FixedPage { Width = width * scale, Height = height * scale };
 			fixedPage.Children.Add(element);
 
 
