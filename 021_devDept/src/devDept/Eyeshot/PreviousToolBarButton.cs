@@ -23,8 +23,8 @@ namespace devDept.Eyeshot
         static PreviousToolBarButton()
         {
             // For Binding and Styles
-            NameProperty.OverrideMetadata(typeof(CancelToolBarButton), new FrameworkPropertyMetadata(DefaultName));
-            ToolTipTextProperty.OverrideMetadata(typeof(CancelToolBarButton), new FrameworkPropertyMetadata(DefaultToolTipText));
+            NameProperty.OverrideMetadata(typeof(PreviousToolBarButton), new FrameworkPropertyMetadata(DefaultName));
+            ToolTipTextProperty.OverrideMetadata(typeof(PreviousToolBarButton), new FrameworkPropertyMetadata(DefaultToolTipText));
         }
 
         /// <summary>
