@@ -67,11 +67,12 @@ namespace devDept.Eyeshot
 
 		protected override void RemoveItem(int index)
 		{
+			Sheet removed = Items[index];
 			base.RemoveItem(index);
 
-			// Removing the last sheet also clears the drawing's active sheet, so it never points
-			// at a sheet that is gone.
-			if (Document is DrawingDocument drawing && Items.Count == 0)
+			// Removing the active sheet or the last sheet clears the drawing's active sheet, so it
+			// never points at a sheet that is gone.
+			if (Document is DrawingDocument drawing && (Items.Count == 0 || drawing.ActiveSheet == removed))
 				drawing.ActiveSheet = null;
 		}
 

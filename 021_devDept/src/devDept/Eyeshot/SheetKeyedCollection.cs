@@ -57,12 +57,13 @@ namespace devDept.Eyeshot
 
         protected override void RemoveItem(int index)
 		{
+			Sheet removed = Items[index];
 			base.RemoveItem(index);
 
-			// The active sheet is cleared only when the last sheet goes and the environment is a
+			// The active sheet is cleared when it is removed or the last sheet goes and the environment is a
 			// Drawings, so it never points at a removed sheet.
 			var design = Environment as Drawings;
-			if (design != null && Items.Count == 0)
+			if (design != null && (Items.Count == 0 || design.ActiveSheet == removed))
 			{
 				design.ActiveSheet = null;
 			}

@@ -61,18 +61,19 @@ namespace devDept.Eyeshot
 		protected override bool AreEntitiesWith(string name, IList<Entities.Entity> entities) => false;
 
 		/// <summary>
-		/// Overriden so that when removing last sheet it makes ActiveSheet null
+		/// Overriden so that when removing the active or the last sheet it makes ActiveSheet null
 		/// </summary>
 		/// <param name="index">Item index.</param>
 		protected override void RemoveItem(int index) {
 			// The item is removed first so that the count checked below already reflects the
 			// removal.
+			Sheet removed = Items[index];
 			base.RemoveItem(index);
 
-			// Only a drawing document tracks an active sheet; once the last sheet is gone it must
-			// not keep pointing at the removed one.
+			// Only a drawing document tracks an active sheet; once the active or the last sheet is
+			// gone it must not keep pointing at the removed one.
 			if (Document is DrawingDocument drwDoc) {
-				if (Items.Count == 0)
+				if (Items.Count == 0 || drwDoc.ActiveSheet == removed)
 					drwDoc.ActiveSheet = null;
 			}
 		}
