@@ -15,8 +15,8 @@ namespace devDept.Eyeshot
 
         static StartToolBarButton()
         {
-            NameProperty.OverrideMetadata(typeof(CancelToolBarButton), new System.Windows.FrameworkPropertyMetadata(StartToolBarButton.defaultName));
-            ToolTipTextProperty.OverrideMetadata(typeof(CancelToolBarButton), new System.Windows.FrameworkPropertyMetadata(StartToolBarButton.defaultToolTipText));
+            NameProperty.OverrideMetadata(typeof(StartToolBarButton), new System.Windows.FrameworkPropertyMetadata(StartToolBarButton.defaultName));
+            ToolTipTextProperty.OverrideMetadata(typeof(StartToolBarButton), new System.Windows.FrameworkPropertyMetadata(StartToolBarButton.defaultToolTipText));
         }
 
         #region Constructors
