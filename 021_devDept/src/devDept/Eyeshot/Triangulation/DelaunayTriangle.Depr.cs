@@ -776,9 +776,9 @@ namespace devDept.Eyeshot.Triangulation
 					}
 					else
 					{
-						// The neighbour's edges carry t as their triangle, so restoring an edge in
-						// updateTriangles brings back t, not the neighbour.
-						lines.AddLast(new BoundaryEdge(third.V1, third.V2, t));
+						// The neighbour's edges carry the neighbour as their triangle, so restoring
+						// an edge in updateTriangles brings back the neighbour.
+						lines.AddLast(new BoundaryEdge(third.V1, third.V2, third));
 					}
 					lineNode = lines.Find(new IndexLine(third.V3, third.V2));
 					if (lineNode != null)
@@ -787,7 +787,7 @@ namespace devDept.Eyeshot.Triangulation
 					}
 					else
 					{
-						lines.AddLast(new BoundaryEdge(third.V2, third.V3, t));
+						lines.AddLast(new BoundaryEdge(third.V2, third.V3, third));
 					}
 					lineNode = lines.Find(new IndexLine(third.V1, third.V3));
 					if (lineNode != null)
@@ -796,7 +796,7 @@ namespace devDept.Eyeshot.Triangulation
 					}
 					else
 					{
-						lines.AddLast(new BoundaryEdge(third.V3, third.V1, t));
+						lines.AddLast(new BoundaryEdge(third.V3, third.V1, third));
 					}
 					LinkedListNode<DelaunayTriangle> nodeToRemove = triangles.Find(third);
 					triangles.Remove(nodeToRemove);
