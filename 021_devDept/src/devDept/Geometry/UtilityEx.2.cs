@@ -853,7 +853,7 @@ namespace devDept.Geometry
             }
 
             Point3D previousEnd = list[0].EndPoint;
-            for (int i = 0; i < count - 1; i++)
+            for (int i = 1; i < count; i++)
             {
                 ICurve curve = list[i];
                 double startDistance = Point3D.DistanceSquared(curve.StartPoint, previousEnd);
