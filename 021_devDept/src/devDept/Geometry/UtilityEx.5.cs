@@ -872,7 +872,7 @@ namespace devDept.Geometry
 				if (dPos > maxNeg)
 				{
 					maxNeg = dPos;
-					maxIndex = i;
+					maxNeg2 = i;
 				}
 			}
 
