@@ -125,6 +125,8 @@ namespace devDept.Geometry
             switch (meshType)
             {
                 case Mesh.natureType.Plain:
+                case Mesh.natureType.ColorPlain:
+                case Mesh.natureType.MulticolorPlain:
                     {
                         mesh.UpdateNormals();
                         break;

@@ -115,6 +115,8 @@ namespace devDept.Geometry
 			switch (nature)
 			{
 			case Mesh.natureType.Plain:
+			case Mesh.natureType.ColorPlain:
+			case Mesh.natureType.MulticolorPlain:
 				mesh.UpdateNormals();
 				break;
 			case Mesh.natureType.Smooth:

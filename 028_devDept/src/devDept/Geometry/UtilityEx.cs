@@ -722,6 +722,8 @@ namespace devDept.Geometry
             switch (natureMesh)
             {
                 case Mesh.natureType.Plain:
+                case Mesh.natureType.ColorPlain:
+                case Mesh.natureType.MulticolorPlain:
                     m.UpdateNormals();
                     break;
                 case Mesh.natureType.Smooth:
