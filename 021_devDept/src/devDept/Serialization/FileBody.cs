@@ -49,6 +49,7 @@ namespace devDept.Serialization
 			DrawingsHiddenSilhouettesLayerName = drawings.HiddenSilhouettesLayerName;
 			DrawingsHiddenEdgesLayerName = drawings.HiddenEdgesLayerName;
 			DrawingsHiddenWiresLayerName = drawings.HiddenWiresLayerName;
+			DrawingsGhostCirclesLayerName = drawings.GhostCirclesLayerName;
 			DrawingsCenterlinesLayerName = drawings.CenterlinesLayerName;
 			DrawingsHiddenSegmentsLineTypeName = drawings.HiddenSegmentsLineTypeName;
 			DrawingsCenterlinesLineTypeName = drawings.CenterlinesLineTypeName;
