@@ -291,7 +291,7 @@ internal class ShaderBase : devDept.Graphics.GLShader
       int lightsCount = GetLightCount();
       int[] yieldShadow = new int[lightsCount];
 
-      for (int i = 0; i < context.ActiveLights.Length; i++)
+      for (int i = 0; i < context.ActiveLights.Length && i < yieldShadow.Length; i++)
         yieldShadow[i] = BoolToInt(context.ActiveLights[i].YieldShadow);
 
       OpenGL.gl.Uniform1iv(this.GetUniformLocation(ResourceStrings.GetString(-534812)), lightsCount, yieldShadow);

@@ -382,7 +382,7 @@ internal class BoolConverter : GLShader
         {
             var active_lights = new int[GetLightCount()];
             var activeLights = renderContextSetterParameters.ActiveLights;
-            for (var i = 0; i < activeLights.Length; i++)
+            for (var i = 0; i < activeLights.Length && i < active_lights.Length; i++)
             {
                 active_lights[i] = BoolToInt(activeLights[i].YieldShadow);
             }
