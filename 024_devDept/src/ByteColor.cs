@@ -313,7 +313,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor Add(ByteColor left, ByteColor right)
 	{
-		return new ByteColor((float)(left.Red + right.Red), (float)(left.Green + right.Green), (float)(left.Blue + right.Blue), (float)(left.Alpha + right.Alpha));
+		return new ByteColor((byte)(left.Red + right.Red), (byte)(left.Green + right.Green), (byte)(left.Blue + right.Blue), (byte)(left.Alpha + right.Alpha));
 	}
 
 	/// <summary>
@@ -329,7 +329,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor Subtract(ByteColor left, ByteColor right)
 	{
-		return new ByteColor((float)(left.Red - right.Red), (float)(left.Green - right.Green), (float)(left.Blue - right.Blue), (float)(left.Alpha - right.Alpha));
+		return new ByteColor((byte)(left.Red - right.Red), (byte)(left.Green - right.Green), (byte)(left.Blue - right.Blue), (byte)(left.Alpha - right.Alpha));
 	}
 
 	/// <summary>
@@ -346,7 +346,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor Multiply(ByteColor left, ByteColor right)
 	{
-		return new ByteColor((float)(left.Red * right.Red >> 8), (float)(left.Green * right.Green >> 8), (float)(left.Blue * right.Blue >> 8), (float)(left.Alpha * right.Alpha >> 8));
+		return new ByteColor((byte)(left.Red * right.Red / 255f), (byte)(left.Green * right.Green / 255f), (byte)(left.Blue * right.Blue / 255f), (byte)(left.Alpha * right.Alpha / 255f));
 	}
 
 	/// <summary>
@@ -378,7 +378,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor Invert(ByteColor value)
 	{
-		return new ByteColor((float)(255 - value.Red), (float)(255 - value.Green), (float)(255 - value.Blue), (float)(255 - value.Alpha));
+		return new ByteColor((byte)(255 - value.Red), (byte)(255 - value.Green), (byte)(255 - value.Blue), (byte)(255 - value.Alpha));
 	}
 
 	public static void Clamp(ref ByteColor value, ref ByteColor min, ref ByteColor max, out ByteColor result)
@@ -533,7 +533,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor operator +(ByteColor left, ByteColor right)
 	{
-		return new ByteColor((float)(left.Red + right.Red), (float)(left.Green + right.Green), (float)(left.Blue + right.Blue), (float)(left.Alpha + right.Alpha));
+		return new ByteColor((byte)(left.Red + right.Red), (byte)(left.Green + right.Green), (byte)(left.Blue + right.Blue), (byte)(left.Alpha + right.Alpha));
 	}
 
 	public static ByteColor operator +(ByteColor value)
@@ -543,7 +543,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static ByteColor operator -(ByteColor left, ByteColor right)
 	{
-		return new ByteColor((float)(left.Red - right.Red), (float)(left.Green - right.Green), (float)(left.Blue - right.Blue), (float)(left.Alpha - right.Alpha));
+		return new ByteColor((byte)(left.Red - right.Red), (byte)(left.Green - right.Green), (byte)(left.Blue - right.Blue), (byte)(left.Alpha - right.Alpha));
 	}
 
 	public static ByteColor operator -(ByteColor value)
@@ -582,7 +582,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static explicit operator ColorRgb(ByteColor value)
 	{
-		return new ColorRgb((float)value.Red, (float)value.Green, (float)value.Blue);
+		return new ColorRgb(value.Red / 255f, value.Green / 255f, value.Blue / 255f);
 	}
 
 	public static explicit operator FloatVector3(ByteColor value)
@@ -602,7 +602,7 @@ internal unsafe struct ByteColor : IEquatable<ByteColor>, IFormattable
 
 	public static explicit operator ByteColor(FloatVector3 value)
 	{
-		return new ByteColor(value.dje_zP8MFKSSY_ejd / 255f, value.dje_z39QLZFY4_ejd / 255f, value.dje_zJM9UTCX6_ejd / 255f, 1f);
+		return new ByteColor(value.dje_zP8MFKSSY_ejd, value.dje_z39QLZFY4_ejd, value.dje_zJM9UTCX6_ejd, 1f);
 	}
 
 	public static explicit operator ByteColor(ColorRgb value)
