@@ -108,7 +108,7 @@ internal sealed class ByteReader2
 
     public int ReadInt16()
     {
-        return ReadNextByte() << 8 | ReadNextByte();
+        return (short)(ReadNextByte() << 8 | ReadNextByte());
     }
 
     public byte[] ReadBytes(int a)
