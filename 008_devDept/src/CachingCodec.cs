@@ -79,11 +79,11 @@ internal sealed class CachingCodec : ChannelMapperBase
         var d = new Dictionary<int, double[]>();
         var r = new List<byte>();
 
-        for (int i = 0; i < bytes.Count; i += 3)
+        for (int i = 0; i < bytes.Count; i++)
         {
-            // Only this byte of each step is used as the tint, scaled to 0..1. For example, 255
+            // Each byte is one pixel's tint, scaled to 0..1. For example, 255
             // gives 1.0 and 51 gives 0.2.
-            byte srcByte1 = bytes[i++];
+            byte srcByte1 = bytes[i];
 
             // Each distinct byte value is decoded once per call. The output holds one
             // inner-channel tuple per tint sampled.

@@ -75,11 +75,11 @@ internal sealed class CachedRampConverter : BindingResult
         var convertedRGBs = new Dictionary<int, double[]>();
         var converted2RGBBytes = new List<byte>();
 
-        // Steps three bytes per pixel, reading the first byte of each group as the component
-        // value.
-        for (int i = 0; i < sourceBytes.Count; i += 3)
+        // One byte per pixel: this space has a single component (an Indexed space expands its
+        // indices to one byte each for it).
+        for (int i = 0; i < sourceBytes.Count; i++)
         {
-            var value = sourceBytes[i++];
+            var value = sourceBytes[i];
 
             // Caches per byte value, so at most 256 distinct conversions happen per call.
             if (!convertedRGBs.TryGetValue(value, out var rgb))
