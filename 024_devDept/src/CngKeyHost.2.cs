@@ -103,7 +103,7 @@ internal sealed partial class CngKeyHost
 		dictionary.Add(a.dyj.eex(), new FieldAccessor(a.dyj, new ContextCallback(aihn)));
 		dictionary.Add(a.dvt.eex(), new FieldAccessor(a.dvt, new ContextCallback(aiic)));
 		dictionary.Add(a.dzm.eex(), new FieldAccessor(a.dzm, new ContextCallback(aicn)));
-		dictionary.Add(a.dwi.eex(), new FieldAccessor(a.dvr, new ContextCallback(aimj)));
+		dictionary.Add(a.dwi.eex(), new FieldAccessor(a.dwi, new ContextCallback(aimj)));
 		dictionary.Add(a.dvw.eex(), new FieldAccessor(a.dvw, new ContextCallback(aina)));
 		dictionary.Add(a.dsi.eex(), new FieldAccessor(a.dsi, new ContextCallback(aida)));
 		dictionary.Add(a.dvz.eex(), new FieldAccessor(a.dvz, new ContextCallback(ailu)));
