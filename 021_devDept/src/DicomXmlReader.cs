@@ -126,10 +126,7 @@ internal sealed class DicomXmlReader
             return false;
         }
 
-        // Unlike GetString, this searches only the siblings after the first matching descendant.
-        // It throws if no such descendant exists.
-        var enumerable = from elem in document.Descendants(StringResolver.Lookup(966237569)).First<XElement>()
-                .ElementsAfterSelf()
+        var enumerable = from elem in document.Descendants(StringResolver.Lookup(966237569))
             where elem.Attribute(StringResolver.Lookup(966181732)).Value.Equals(key)
             select elem;
         if (enumerable.Count<XElement>() > 0)

@@ -112,9 +112,8 @@ internal sealed class DicomXmlLookup
         if (xmlDocument == null) return false;
         if (tag == null) return false;
 
-        // Only siblings after the first element of that name are searched. First throws
-        // InvalidOperationException when the document has no such element.
-        var instances = from element in xmlDocument.Descendants(StringTable.GetString(873980163)).First().ElementsAfterSelf()
+        // Every element of that name in the document is searched.
+        var instances = from element in xmlDocument.Descendants(StringTable.GetString(873980163))
             where element.Attribute(StringTable.GetString(873979977)).Value.Equals(tag)
             select element;
 
