@@ -115,8 +115,8 @@ internal abstract class DictionaryParser<T0, T1>
                 }
                 if (code == 28)
                 {
-                    // Two big-endian bytes combined without sign extension, giving 0..65535.
-                    int shortValue = reader.ReadNextByte() << 8 | reader.ReadNextByte();
+                    // Two big-endian bytes combined as a signed 16-bit value, giving -32768..32767.
+                    int shortValue = (short)(reader.ReadNextByte() << 8 | reader.ReadNextByte());
                     operands.Add(new DictionaryParser<T0, T1>.DictOperand(shortValue));
                 }
                 else if (code == 29)
