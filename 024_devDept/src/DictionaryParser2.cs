@@ -89,7 +89,7 @@ internal sealed class DictionaryParser2 : IValueReader
                 // Each entry needs a key and a value, so no check is made before two items per
                 // required key have been read. With 3 required keys, the first check happens at 6
                 // items. Each check rebuilds the dictionary from the whole list.
-                if (stopWhenComplete && list.Count >= requiredKeys!.Count * 2)
+                if (stopWhenComplete && list.Count >= requiredKeys!.Count * 2 && !(tokenizer.GetCurrent() is NumericObject))
                 {
                     Dictionary<InternedString, Expression2> dictionary = BuildDictionary(list);
                     bool flag2 = true;
