@@ -675,7 +675,11 @@ internal static class GeometryHelpers {
                             }
                             double cross = Cross(previous, polygon[index], point);
                             if (cross == 0d) {
-                                return int.MaxValue;
+                                if (point.ipu >= System.Math.Min(previous.ipu, polygon[index].ipu) && point.ipu <= System.Math.Max(previous.ipu, polygon[index].ipu)) {
+                                    return int.MaxValue;
+                                }
+                                below = !below;
+                                continue;
                             }
                             // The sign of the cross product says whether the crossing edge passes
                             // left or right of the point, so only crossings on one side change the
@@ -695,7 +699,11 @@ internal static class GeometryHelpers {
                             }
                             double cross = Cross(previous, polygon[index], point);
                             if (cross == 0d) {
-                                return int.MaxValue;
+                                if (point.ipu >= System.Math.Min(previous.ipu, polygon[index].ipu) && point.ipu <= System.Math.Max(previous.ipu, polygon[index].ipu)) {
+                                    return int.MaxValue;
+                                }
+                                below = !below;
+                                continue;
                             }
                             if (cross > 0d) {
                                 winding++;
@@ -819,8 +827,11 @@ internal static class GeometryHelpers {
     private static double[] SolveCubic(double cubic, double quadratic, double linear, double constant) {
         double shift, r, q, cubicSquared, root1, root2, minusTwoR, quadraticDiscriminant, sqrtQuadratic, inverseDenominator, discriminant, root3, sqrtDiscriminant, cubeRoot1, cubeRoot2, sum, quadraticRoot1, quadraticRoot2;
         // A near-zero cubic coefficient degrades to a quadratic. If the quadratic term is also
-        // zero, the 1/(2a) step yields infinity or NaN rather than a linear root.
+        // near zero, it degrades further to the single linear root.
         if (System.Math.Abs(cubic) <= 1e-05) {
+            if (System.Math.Abs(quadratic) <= 1e-05) {
+                return new double[]{-constant / linear};
+            }
             quadraticDiscriminant = linear * linear - 4d * quadratic * constant;
             if (quadraticDiscriminant >= 0d) {
                 sqrtQuadratic = System.Math.Sqrt(quadraticDiscriminant);
