@@ -498,6 +498,7 @@ internal sealed class BitmapComparer
         // Large images are sampled only when antialiasing is ignored. With a step of 6, any pixel
         // whose row or column is a multiple of 6 is skipped: 1 - (5/6)^2, about 30.6% of pixels.
         // Skipped pixels stay zero in resultBytes and are never counted as different.
+        skipStep = 0;
         if (largeImageThreshold > 0 && ignoreAntialiasing)
             {
             if (width > largeImageThreshold || height > largeImageThreshold)
