@@ -55,7 +55,7 @@ internal struct InputElement : IEquatable<InputElement>
     }
 
     /// <summary>
-    /// This overload takes no slot and stores -1 in InputSlot instead of 0.
+    /// This overload takes no slot and stores 0 in InputSlot.
     /// </summary>
     public InputElement(string semanticName, int semanticIndex, ColorValue3 format, int alignedByteOffset)
     {
@@ -63,7 +63,7 @@ internal struct InputElement : IEquatable<InputElement>
         SemanticIndex = semanticIndex;
         Format = format;
         AlignedByteOffset = alignedByteOffset;
-        InputSlot = -1;
+        InputSlot = 0;
         Classification = VertexInputRate.PerVertexData;
         InstanceDataStepRate = 0;
     }
