@@ -21,6 +21,7 @@ internal sealed class ErrorCodeLookup : IResourceLookup2
 			dictionary[num++] = item;
 		}
 		map = dictionary;
+		loaded = true;
 	}
 
 	/// <summary>
@@ -210,7 +211,6 @@ internal sealed class ErrorCodeLookup : IResourceLookup2
 	[System.Runtime.CompilerServices.SpecialName]
 	public bool IsLoaded()
 	{
-		// Never assigned in the code shown, so it stays false.
 		return loaded;
 	}
 

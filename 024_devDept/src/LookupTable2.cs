@@ -42,6 +42,7 @@ internal abstract class LookupTable2 : IResourceLookup2
         }
 
         entries = table;
+        loaded = true;
     }
     #endregion
 

@@ -28,6 +28,7 @@ internal sealed class Names : IResourceLookup2
         }
 
         _sdk = sdk;
+        _isEnabled = true;
     }
 
     private static readonly IReadOnlyDictionary<int, string> _dic = new Dictionary<int, string>
@@ -132,9 +133,6 @@ internal sealed class Names : IResourceLookup2
         return _this;
     }
 
-    /// <summary>
-    /// _isEnabled is never assigned, so this always returns false.
-    /// </summary>
     public bool IsLoaded()
     {
         return _isEnabled;

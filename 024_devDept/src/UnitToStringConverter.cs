@@ -21,6 +21,7 @@ internal sealed class StringTable2 : IResourceLookup2
 			map[i++] = val;
 		}
 		entries = map;
+		isLoaded = true;
 	}
 
 	/// <summary>
