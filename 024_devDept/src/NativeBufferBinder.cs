@@ -62,7 +62,10 @@ internal sealed partial class NativeBufferBinder : NativeObject
     {
         ComWrapper2[] array = new ComWrapper2[count];
         GetAll(0, new NativeObjectRef[0], out NativeValueHandle handle, start, count, array);
-        handle.Dispose();
+        if (handle != null)
+        {
+            handle.Dispose();
+        }
         return array;
     }
 
