@@ -56,7 +56,7 @@ internal abstract class NativeBufferedCommands : NativeObject
 
 	public void SetBfxPointers(int index, TypedList<GpuBuffer> values)
 	{
-		this.SetBfxPointers(index, (values == null) ? 0 : values.kzi(), values);
+		this.SetBfxPointers(index, (values == null) ? 0 : values.kzi(), (values == null) ? IntPtr.Zero : values.kzh());
 	}
 
 	public unsafe void SetTnPointer(int index, BufferHandle value)
@@ -72,7 +72,7 @@ internal abstract class NativeBufferedCommands : NativeObject
 
 	public void SetTnPointers(int index, TypedList<BufferHandle> values)
 	{
-		this.SetTnPointers(index, (values == null) ? 0 : values.kzi(), values);
+		this.SetTnPointers(index, (values == null) ? 0 : values.kzi(), (values == null) ? IntPtr.Zero : values.kzh());
 	}
 
 	public unsafe void SetBjbPointer(int index, ComObjectWrapper3 value)
