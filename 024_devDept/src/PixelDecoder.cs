@@ -45,7 +45,7 @@ internal sealed class PixelDecoder
             // pixels share a byte, and x = 5 reads byte column 1 at shift 4 with mask 3.
             int pixelsPerByte = 8 / bitDepth;
             // The leading 1 is that row's filter byte.
-            int rowLength = 1 + width / pixelsPerByte;
+            int rowLength = 1 + (width + pixelsPerByte - 1) / pixelsPerByte;
             int byteColumn = x / pixelsPerByte;
             int offset = 1 + y * rowLength + byteColumn;
             byte packed = data[offset];
