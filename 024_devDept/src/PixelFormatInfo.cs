@@ -72,7 +72,6 @@ internal static class PixelFormatInfo
             ColorValue3.B8G8R8X8_UNorm_SRgb,
             ColorValue3.D24_UNorm_S8_UInt,
             ColorValue3.D32_Float,
-            ColorValue3.D32_Float_S8X24_UInt,
             ColorValue3.G8R8_G8B8_UNorm,
             ColorValue3.R10G10B10_Xr_Bias_A2_UNorm,
             ColorValue3.R10G10B10A2_Typeless,
@@ -88,7 +87,6 @@ internal static class PixelFormatInfo
             ColorValue3.R24_UNorm_X8_Typeless,
             ColorValue3.R24G8_Typeless,
             ColorValue3.R32_Float,
-            ColorValue3.R32_Float_X8X24_Typeless,
             ColorValue3.R32_SInt,
             ColorValue3.R32_Typeless,
             ColorValue3.R32_UInt,
@@ -103,8 +101,7 @@ internal static class PixelFormatInfo
             ColorValue3.B8G8R8A8_UNorm,
             ColorValue3.B8G8R8A8_UNorm_SRgb,
             ColorValue3.R9G9B9E5_Sharedexp,
-            ColorValue3.X24_Typeless_G8_UInt,
-            ColorValue3.X32_Typeless_G8X24_UInt
+            ColorValue3.X24_Typeless_G8_UInt
         }, 32);
 
         // 64-bit per pixel
@@ -120,7 +117,10 @@ internal static class PixelFormatInfo
             ColorValue3.R32G32_SInt,
             ColorValue3.R32G32_Typeless,
             ColorValue3.R32G32_UInt,
-            ColorValue3.R32G8X24_Typeless
+            ColorValue3.R32G8X24_Typeless,
+            ColorValue3.D32_Float_S8X24_UInt,
+            ColorValue3.R32_Float_X8X24_Typeless,
+            ColorValue3.X32_Typeless_G8X24_UInt
         }, 64);
 
         // 96-bit per pixel
