@@ -86,6 +86,7 @@ internal sealed partial class PropertyStoreWrapper : ComObjectBase
         {
             accessor.GetAt(index, 1, out PropVariant variant, out int fetched);
             list.Add(variant.GetString());
+            variant.Dispose();
         }
 
         return list.ToArray();
