@@ -235,7 +235,7 @@ internal sealed partial class RawInputDevice
 		if (postpone)
 			workspace.RaiseMouse3DButtonDown(this, new ButtonEventArgs(info, button)
 			{
-				VirtualKey = GetVirtualKeyToFire(args.VirtualKey)
+				VirtualKey = ContainsVirtualKey(args.VirtualKey) ? GetVirtualKeyToFire(args.VirtualKey) : args.VirtualKey
 			});
 		else if (ContainsVirtualKey(args.VirtualKey))
 		{
