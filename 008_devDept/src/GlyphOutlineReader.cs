@@ -14,8 +14,8 @@ internal sealed class GlyphOutlineReader : GlyphReaderBase
         // Bold and italic come from the header's MacStyle bits.
         bool isBold = (header.MacStyle() & FontHeaderTable.RenderFlags.Bold) == FontHeaderTable.RenderFlags.Bold;
         bool isItalic = (header.MacStyle() & FontHeaderTable.RenderFlags.Italic) == FontHeaderTable.RenderFlags.Italic;
-        // The weight is 700 when bold and 500 otherwise.
-        OutputInfo = new BlockData(lookup.GetFamilyName(), isBold, isBold ? 700 : 500, isItalic);
+        // The weight is 700 when bold and 400 otherwise.
+        OutputInfo = new BlockData(lookup.GetFamilyName(), isBold, isBold ? 700 : 400, isItalic);
     }
 
     public BlockData GetOutputInfo() => OutputInfo;

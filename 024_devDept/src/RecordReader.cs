@@ -13,10 +13,10 @@ internal sealed class RecordReader : ILookupResolver
         table = source ?? throw new ArgumentNullException(nameof(source));
 
         var header = source.aahm().jub();
-        // Bold maps to weight 700 and anything else to 500; italic is tested on the same style
+        // Bold maps to weight 700 and anything else to 400; italic is tested on the same style
         // bits separately.
         var bold = (header.GetMacStyle() & FontHeaderRecord2.ReaderFlag.Bold) == FontHeaderRecord2.ReaderFlag.Bold;
-        formatSpec = new FormatSpec(source.aahn(), bold, bold ? 700 : 500, (header.GetMacStyle() & FontHeaderRecord2.ReaderFlag.Italic) == FontHeaderRecord2.ReaderFlag.Italic);
+        formatSpec = new FormatSpec(source.aahn(), bold, bold ? 700 : 400, (header.GetMacStyle() & FontHeaderRecord2.ReaderFlag.Italic) == FontHeaderRecord2.ReaderFlag.Italic);
     }
 
     #region Private fields
