@@ -74,11 +74,17 @@ internal sealed class RecordStream : IEnumerator<StreamChunk>, IEnumerable<Strea
 			// without EnterContainer makes Peek throw.
 			StreamChunk parent = chunkStack.Peek();
 			long parentEnd = parent.Offset() + parent.Length();
-			// Reaching the parent's end closes it. An empty stack ends enumeration, and CheckState
-			// then rejects any further call.
-			if (stream.Position >= parentEnd)
+			// Reaching the parent's end closes it and any ancestor ending there too. An empty stack
+			// ends enumeration, and CheckState then rejects any further call.
+			while (stream.Position >= parentEnd)
 			{
 				chunkStack.Pop();
+				if (chunkStack.Count == 0)
+				{
+					break;
+				}
+				parent = chunkStack.Peek();
+				parentEnd = parent.Offset() + parent.Length();
 			}
 			if (chunkStack.Count == 0)
 			{
