@@ -59,13 +59,20 @@ internal sealed class StreamChunk
 	#region Methods
 	public byte[] ReadBytes()
 	{
-		// Lengths above int.MaxValue overflow the cast to int. A single Read may return fewer
-		// bytes than Length, and then the rest of the buffer stays zero.
+		// Lengths above int.MaxValue overflow the cast to int. Reads are repeated until Length
+		// bytes arrive or the stream ends.
 		byte[] buffer = new byte[(int)Length()];
 		// The chunk is read at an absolute offset, so the shared stream's position is moved and is
 		// not restored.
 		Stream().Position = Offset();
-		Stream().Read(buffer, 0, (int)Length());
+		int total = 0;
+		while (total < buffer.Length)
+		{
+			int read = Stream().Read(buffer, total, buffer.Length - total);
+			if (read == 0)
+				break;
+			total += read;
+		}
 		return buffer;
 	}
 
