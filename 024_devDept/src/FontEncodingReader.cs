@@ -51,10 +51,11 @@ internal sealed class FontEncodingReader : Canvas2
     private static bool TryGetEncoding(RenderSettings settings, InternedString name, out CodeTableBase table)
     {
         table = null;
-        // Flag 4 picks the registry instance, but TryCreate below always overwrites table.
+        // Flag 4 picks the registry instance.
         if (settings != null && (settings.GetFlags() & (NodeFlags)4) == (NodeFlags)4)
         {
             table = EncodingRegistry.GetInstance();
+            return true;
         }
         if (!CodeTableBase.TryCreate(name, out table))
         {
