@@ -53,10 +53,10 @@ internal static class PageTextFormatter
 
 			// A gap emits one space only when nothing has separated the text yet, so repeated gaps
 			// collapse to one. At a line break a gap emits nothing.
-			if (current.GetLabel() == StringTable.GetString(873906206) && !separated)
+			if (current.GetLabel() == StringTable.GetString(873906206))
 			{
 				bool blankLine;
-				if (previous == null || !IsLineBreak(previous, current, layout, out blankLine))
+				if (!separated && (previous == null || !IsLineBreak(previous, current, layout, out blankLine)))
 				{
 					builder.Append(' ');
 					previous = current;
