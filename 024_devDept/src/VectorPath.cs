@@ -43,7 +43,7 @@ internal sealed class VectorPath
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return typeof(CloseSegment).GetHashCode();
 		}
 	}
 
