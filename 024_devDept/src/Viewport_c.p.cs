@@ -18,7 +18,7 @@ internal sealed class FileStreamSource : IContentStream, IDisposableChain, IDisp
     {
         // FileMode.Open throws if the file does not exist. The caller must hand the stream back
         // through ReleaseStream.
-        return new System.IO.FileStream(originalFileName, System.IO.FileMode.Open);
+        return new System.IO.FileStream(originalFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
     }
     public void ReleaseStream(System.IO.Stream stream)
     {
