@@ -204,24 +204,25 @@ namespace devDept.Eyeshot.Converters
             var originSymbol = value as OriginSymbol; 
             if (originSymbol != null && destinationType == typeof(InstanceDescriptor)) 
             {
-                // Seventeen slots: three own values, twelve from the base helper, then the
-                // transformation and Lighting.
-                object[] properties = new object[17];
-                Type[] types = new Type[17];
+                // Fourteen slots in the order of the OriginSymbol constructor; the base helper's
+                // twelve shared entries (seven colors) do not fit it.
+                object[] properties = new object[14];
+                Type[] types = new Type[14];
 
                 types[0] = typeof(int); properties[0] = originSymbol.Size;
                 types[1] = typeof(originSymbolStyleType); properties[1] = originSymbol.StyleMode;
                 types[2] = typeof(Font); properties[2] = originSymbol.LabelFont;
+                types[3] = typeof(Color); properties[3] = originSymbol.LabelFillColor;
+                types[4] = typeof(Color); properties[4] = originSymbol.XAxisLabelTextColor;
+                types[5] = typeof(Color); properties[5] = originSymbol.YAxisLabelTextColor;
+                types[6] = typeof(Color); properties[6] = originSymbol.ZAxisLabelTextColor;
+                types[7] = typeof(string); properties[7] = originSymbol.XText;
+                types[8] = typeof(string); properties[8] = originSymbol.YText;
+                types[9] = typeof(string); properties[9] = originSymbol.ZText;
+                types[10] = typeof(string); properties[10] = originSymbol.JustifyText;
+                types[11] = typeof(bool); properties[11] = originSymbol.Visible;
 
-                // The base helper writes its types and values starting at index 3, after Size,
-                // StyleMode and LabelFont; the shared coordinate system icon fields therefore sit
-                // in the middle of the OriginSymbol constructor signature.
-                CoordinateSystemIconConverter.GetTypesAndProperties(originSymbol, 3, types, properties);
-
-                // Slots 3 to 14 are filled by CoordinateSystemIconConverter.GetTypesAndProperties,
-                // so the remaining two arguments start at 15; a base helper that writes more or
-                // fewer than 12 entries shifts every later slot and the constructor lookup fails.
-                int ix = 15;
+                int ix = 12;
                 // The transformation argument is always written as null, so generated code never
                 // carries a transformation; CreateInstance passes null in the same position to
                 // keep both paths in step.

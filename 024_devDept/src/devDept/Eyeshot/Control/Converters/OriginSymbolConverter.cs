@@ -51,9 +51,9 @@ namespace devDept.Eyeshot.Control.Converters
             {
                 OriginSymbol orSym = (OriginSymbol)value;
 
-                // 17 entries: three set here, the shared icon entries from the base converter,
-                // then the transformation and Lighting.
-                const int n = 17;
+                // 14 entries in the order of the OriginSymbol constructor, the one CreateInstance
+                // calls; the base converter's shared entries (seven colors) do not fit it.
+                const int n = 14;
                 object[] args = new object[n];
                 Type[] types = new Type[n];
 
@@ -70,12 +70,32 @@ namespace devDept.Eyeshot.Control.Converters
                 types[i] = typeof(Font);
                 args[i++] = orSym.LabelFont;
 
-                // -----
+                types[i] = typeof(Color);
+                args[i++] = orSym.LabelFillColor;
 
-                CoordinateSystemIconConverter.GetTypesAndProperties(orSym, i, types, args);
-                // Reset to 15 on its own terms rather than following the base's write count, so
-                // the last two slots stay fixed at 15 and 16.
-                i = n - 2;
+                types[i] = typeof(Color);
+                args[i++] = orSym.XAxisLabelTextColor;
+
+                types[i] = typeof(Color);
+                args[i++] = orSym.YAxisLabelTextColor;
+
+                types[i] = typeof(Color);
+                args[i++] = orSym.ZAxisLabelTextColor;
+
+                types[i] = typeof(string);
+                args[i++] = orSym.XText;
+
+                types[i] = typeof(string);
+                args[i++] = orSym.YText;
+
+                types[i] = typeof(string);
+                args[i++] = orSym.ZText;
+
+                types[i] = typeof(string);
+                args[i++] = orSym.JustifyText;
+
+                types[i] = typeof(bool);
+                args[i++] = orSym.Visible;
 
                 types[i] = typeof(devDept.Geometry.Transformation);
                 // The transformation is always serialized as null.
