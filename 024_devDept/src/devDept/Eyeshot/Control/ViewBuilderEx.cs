@@ -353,12 +353,13 @@ namespace devDept.Eyeshot.Control
                 }
 
                 Picture renderPic;
+                List<Tuple<Stack<BlockReference>, Entity, bool>> entitiesVisibility = null;
                 try
                 {
                     // Each entity to hide is listed once, its visibility is saved, and it is
                     // hidden before rendering; ResetEntitiesVisibility restores each one
                     // afterwards.
-                    List<Tuple<Stack<BlockReference>, Entity, bool>> entitiesVisibility =
+                    entitiesVisibility =
                         RemoveDuplicates(view.EntitiesToHide.Distinct().ToList());
                     Bitmap renderBitmap = viewport.RenderToBitmap(RectangleF.Empty,
                         new Size(bitmapWidth, bitmapHeight),
@@ -367,7 +368,6 @@ namespace devDept.Eyeshot.Control
                         true,
                         flipY: false);
                     renderPic = new Picture(Plane.XY, vSize.X, vSize.Y, renderBitmap.ToByteArray(), false);
-                    ResetEntitiesVisibility(entitiesVisibility);
 
                     // Hiding entities changes the extents, so the bounding box is marked for
                     // recomputation.
@@ -402,6 +402,10 @@ namespace devDept.Eyeshot.Control
                 }
                 finally
                 {
+                    if (entitiesVisibility is not null)
+                    {
+                        ResetEntitiesVisibility(entitiesVisibility);
+                    }
                     RemoveViewport(viewport);
                 }
 
