@@ -653,7 +653,13 @@ namespace devDept.Eyeshot.Control
 			// handed back through the captured local.
 			var thread = new Thread(() =>
 				{
-					resultObject = System.Windows.Forms.Clipboard.GetDataObject().GetData(dataFormat);
+					try
+					{
+						resultObject = System.Windows.Forms.Clipboard.GetDataObject()?.GetData(dataFormat);
+					}
+					catch (System.Runtime.InteropServices.ExternalException)
+					{
+					}
 				});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
