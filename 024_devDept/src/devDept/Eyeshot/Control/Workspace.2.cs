@@ -497,7 +497,13 @@ namespace devDept.Eyeshot.Control
 				cm.Items.Remove(i);
 
 			cm.Items.AddRange(mouse3DSettingsMenuItem);
-			WireMouse3DMenuEvents();
+			if (ZoomMenuItem.DropDownItems.Count == 0)
+				WireMouse3DMenuEvents();
+			else
+			{
+				cm.Opening -= RefreshMouse3DMenus;
+				cm.Opening += RefreshMouse3DMenus;
+			}
 		}
 
 		void WireMouse3DMenuEvents()
@@ -540,14 +546,13 @@ namespace devDept.Eyeshot.Control
 				ZoomMenuItem.DropDownItems.Add(item);
 
 				// This subscription runs inside the loop, so one handler is added for each entry.
-				// The handler ticks the entry whose index equals the speed truncated to an int.
-				// For example, 1.75 ticks entry 1.
+				// The handler ticks the entry whose speed matches the current factor.
 				ZoomMenuItem.DropDownOpening += (o, e) =>
 				{
 					var speed = (float)Mouse3D.SpeedFactor;
 					for (int k = 0; k < ZoomMenuItem.DropDownItems.Count; k++)
 					{
-						((ToolStripMenuItem)ZoomMenuItem.DropDownItems[k]).Checked = k == (int)speed;
+						((ToolStripMenuItem)ZoomMenuItem.DropDownItems[k]).Checked = tdx.speedFactors[k] == speed;
 					}
 				};
 			}

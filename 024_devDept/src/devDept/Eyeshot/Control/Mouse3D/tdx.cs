@@ -15,8 +15,8 @@ namespace devDept.Eyeshot.Control.Mouse3D
         }
 
         /// <summary>
-        /// Speed factor of each step, by Element index. The menu ticks entry k while the speed
-        /// truncated to an int equals k, so the factor of entry k lies in [k, k + 1).
+        /// Speed factor of each step, by Element index. The menu ticks the entry whose factor
+        /// equals the current speed.
         /// </summary>
         internal static readonly float[] speedFactors = { 0.5f, 1f, 2f, 3f, 4f };
     }
