@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Control
 						// Each inner gets its own sub-item array. It is cleared with a one-based
 						// index (j + 1), so index 0 is never passed for inners.
 						var info = SelectionInfoItemBase.FindInstanceOrCreate(r.Parents, br, null, br.InnerFacesSelectionInfo, -1, br.Inners);
-						if (info != null)
+						if (info != null && info.SubItems != null)
 						{
 							for (var j = 0; j < br.Inners.Length; j++)
 							{
