@@ -609,7 +609,7 @@ namespace devDept.Eyeshot.Control
 			var newSelectedItems = new List<SelectedItem>();
 			// Seeded with removals already present on eventArgs, such as face deselections, so
 			// SetItems keeps them.
-			var newUnselectedItems = new List<SelectedItem>(eventArgs.RemovedItems);
+			var newUnselectedItems = eventArgs != null ? new List<SelectedItem>(eventArgs.RemovedItems) : new List<SelectedItem>();
 
 			for (int i = 0; i < selItems.Count; i++)
 			{
@@ -665,7 +665,7 @@ namespace devDept.Eyeshot.Control
 				ApplyGroupSelection(IsInvertModifierKeyActive, newSelectedItems, newUnselectedItems, flag);
 			}
 
-			eventArgs.SetItems(newSelectedItems, newUnselectedItems);
+			eventArgs?.SetItems(newSelectedItems, newUnselectedItems);
 
 			// The flattened tree cache is rebuilt only when a visible selection actually changed.
 			if (!hidden && (newSelectedItems.Count > 0 || newUnselectedItems.Count > 0))
