@@ -124,7 +124,6 @@ namespace devDept.Eyeshot.Control
             // Removal uses new delegate instances; this works because delegates compare equal by
             // target and method, so each one removes the matching handler added in
             // SubscribeMultiTouch.
-            if (MultiTouchHandler != null)
             {
                 MultiTouchMove -= new MultiTouchEventHandler(OnMultiTouchMove);
                 MultiTouchDown -= new MultiTouchEventHandler(OnMultiTouchDown);
@@ -451,9 +450,11 @@ namespace devDept.Eyeshot.Control
         {
             var res = new List<string>();
             res.AddRange(this.Blocks.BaseDictionary.Keys);
-            // Unlike GetAllBlocks, this reads both secondary collections without a null check.
-            res.AddRange(this.GetBlockCollection().BaseDictionary.Keys);
-            res.AddRange(this.ExtraBlocks.BaseDictionary.Keys);
+            // Like GetAllBlocks, this skips either secondary collection when it is null.
+            if (this.GetBlockCollection() != null)
+                res.AddRange(this.GetBlockCollection().BaseDictionary.Keys);
+            if (this.ExtraBlocks != null)
+                res.AddRange(this.ExtraBlocks.BaseDictionary.Keys);
 
             return res;
         }
