@@ -458,7 +458,7 @@ namespace devDept.Eyeshot.Control
 		}
 		internal void DrawSceneInternal(Viewport viewport, float drawScale, float lineWeightFactor, System.Drawing.RectangleF zoomRect, bool drawOverlay, bool swapBuffer, bool designTime, bool captureSurface, bool zBufferOnly, IList<Entity> entityList, bool updateSceneMethodAndViewportLists)
 		{
-			if (updateSceneMethodAndViewportLists)
+			if (updateSceneMethodAndViewportLists && FpsCounter == 0)
 				ResetProgressiveCounters();
 
 			DrawSceneParams scParams = new DrawSceneParams()
