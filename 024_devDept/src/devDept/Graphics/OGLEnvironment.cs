@@ -28,8 +28,8 @@ namespace devDept.Graphics
 		}
 
 		/// <summary>
-		/// Does nothing without multitexturing. Unit 1 generates sphere-map coordinates and adds
-		/// the environment texture to the result of unit 0. Unit 0 is made active again for later
+		/// Does nothing without multitexturing. Unit 1 generates sphere-map coordinates and blends
+		/// the environment texture with the result of unit 0. Unit 0 is made active again for later
 		/// calls.
 		/// </summary>
 		private void EnableEnvMapTextureCoordinates(RenderContextBase context)
@@ -46,7 +46,7 @@ namespace devDept.Graphics
 
 			gl.BindTexture(gl.TEXTURE_2D, this.Name);
 			gl.TexEnvf(gl.TEXTURE_ENV, gl.TEXTURE_ENV_MODE, gl.COMBINE);
-			gl.TexEnvf(gl.TEXTURE_ENV, gl.COMBINE_RGB, gl.ADD_SIGNED);
+			gl.TexEnvf(gl.TEXTURE_ENV, gl.COMBINE_RGB, gl.INTERPOLATE);
 
 			gl.TexEnvf(gl.TEXTURE_ENV, gl.SOURCE0_RGB, gl.TEXTURE);
 			gl.TexEnvf(gl.TEXTURE_ENV, gl.OPERAND0_RGB, gl.SRC_COLOR);
