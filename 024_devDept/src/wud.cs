@@ -364,12 +364,12 @@ internal struct Margins2
 }
 
 /// <summary>
-/// The AllowNull attribute is placed on this method, so a null result is part of its declared
-/// contract.
+/// The return value of this method carries the MaybeNull attribute, so a null result is part of
+/// its declared contract.
 /// </summary>
 internal interface IAnnotationRenderer
 {
-	[AllowNull]
+	[return: MaybeNull]
 	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<Expression2> annotations);
 }
 
