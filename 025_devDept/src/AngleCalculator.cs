@@ -19,11 +19,9 @@ internal class AngleCalculator : MeasureBase
 		ArrayCopier.Normalize(thirdVector);
 		// The numerator is the triple product a·(b×c).
 		double numerator = ContourOps.TripleProduct(0u, firstVector, 0u, secondVector, 0u, thirdVector);
-		// After these additions secondVector holds a+b+c. The dot with c gives 1 + a·c + b·c,
-		// which is short of the full denominator by a·b + b·c.
-		ContourOps.AddTo(secondVector, thirdVector);
-		ContourOps.AddTo(firstVector, secondVector);
-		double denominator = ContourOps.Dot(secondVector, thirdVector);
+		// The denominator is 1 + a·b + b·c + c·a.
+		double denominator = 1.0 + ContourOps.Dot(firstVector, secondVector) + ContourOps.Dot(secondVector, thirdVector)
+			+ ContourOps.Dot(thirdVector, firstVector);
 		return 2.0 * Math.Atan2(numerator, denominator);
 	}
 
