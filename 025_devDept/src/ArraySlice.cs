@@ -77,7 +77,7 @@ internal sealed class ArraySlice
 	{
 		for (uint index = 0u; index < Length(); index++)
 		{
-			storage.vnk(index, value);
+			SetAt(index, value);
 		}
 		return value;
 	}
