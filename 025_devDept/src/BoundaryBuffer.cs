@@ -8,11 +8,9 @@ sealed class BoundaryBuffer {
 	readonly uint valuesPerDraw;
 	uint remainingValues;
 	uint bits;
-	static uint modulus;
+	readonly uint modulus;
 	UnsignedValue source = new UnsignedValue(1u);
 	public BoundaryBuffer(UnsignedValue seed, uint range) {
-		// modulus is static, so every instance uses the range passed to the most recent
-		// constructor.
 		modulus = range;
 		mask = MomentMath.jlu(range - 1u);
 		bitsPerValue = MomentMath.jlv(mask) + 1u;
