@@ -111,11 +111,9 @@ sealed class BufferSegment
 
   public BufferTypes.BufferItem Fill(BufferTypes.BufferItem value)
   {
-     // The index passed to vnk is i with no offset added, so a segment with a nonzero offset
-     // writes from the start of the shared list.
      for (uint i = 0; i < Length(); i++)
      {
-        items.vnk(i,value);
+        Set(i,value);
      }
 
      return value;
