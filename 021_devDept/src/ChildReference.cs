@@ -98,14 +98,12 @@ internal sealed class ChildReference : Element2
 						int index = childIndices[i];
 						Element2 c = lqf(index, lpx);
 						children.Add(c);
+					}
 
-						// The state only completes inside the loop, so an empty id list stays in
-						// Linking.
-						if (target != null && children != null)
-						{
-							lpw = true;
-							lpr = ParseState.Complete;
-						}
+					if (target != null && children != null)
+					{
+						lpw = true;
+						lpr = ParseState.Complete;
 					}
 				}
 				break;

@@ -99,13 +99,13 @@ internal sealed class ChainRecord : ParsedRecord
           int key = this.ChildIndices[index];
           ParsedRecord child = this.FindByIndex(key, records);
           this.Children.Add(child);
-          // Children was just created, so this only tests Source. A null Source leaves the record
-          // Parsed, and it retries on the next call.
-          if (this.Source != null && this.Children != null)
-          {
-            this.IsDirty = true;
-            this.Kind = ParseState.Resolved;
-          }
+        }
+        // Children was just created, so this only tests Source. A null Source leaves the record
+        // Parsed, and it retries on the next call.
+        if (this.Source != null && this.Children != null)
+        {
+          this.IsDirty = true;
+          this.Kind = ParseState.Resolved;
         }
         break;
       case ParseState.Resolved:
@@ -162,12 +162,15 @@ internal sealed class ChainRecord : ParsedRecord
   {
     List<int> codes = new List<int>();
     _ = this.Children.Count;
-    for (int index = 0; index < this.ChildIndices.Count; ++index)
+    int childCount = this.ChildIndices != null ? this.ChildIndices.Count : this.Children.Count;
+    for (int index = 0; index < childCount; ++index)
     {
-      int key = this.ChildIndices[index];
       // Looks up by stored index with no dictionary, unlike ClearDirty, so the lookup depends on
-      // state FindByIndex already holds.
-      ParsedRecord child = this.FindByIndex(key, (Dictionary<int, ParsedRecord>) null);
+      // state FindByIndex already holds. A node built from an edge has no indices and uses its
+      // copied children directly.
+      ParsedRecord child = this.ChildIndices != null
+        ? this.FindByIndex(this.ChildIndices[index], (Dictionary<int, ParsedRecord>) null)
+        : this.Children[index];
       int leafECode;
       // These are separate ifs rather than else-ifs, so a child matching several types adds
       // several codes.
