@@ -78,7 +78,7 @@ internal sealed class ConverterProgram
 			Log2.LogWriter4 = new System.IO.StreamWriter(basePath + StringResources.GetString(922878645), true);
 			Log2.LogWriter5 = new System.IO.StreamWriter(basePath + StringResources.GetString(922878616), true);
 			Log2.LogWriter6 = new System.IO.StreamWriter(basePath + StringResources.GetString(922878587), true);
-			CommandLine.Convert(8, args);
+			CommandLine.Convert(args.Length, args);
 			// Each writer is flushed before it is closed.
 			Log2.LogWriter2.Flush();
 			Log2.LogWriter3.Flush();

@@ -389,7 +389,7 @@ internal sealed class CommandLine
         int argIndex = 1;
         aay.abd options = default(aay.abd);
         new aay();
-        if (options.kgq < argCount)
+        if (argIndex < argCount)
         {
             inputPath = args[argIndex].ToString();
             if (versionName != string.Empty && versionName != null && DefaultSettings.DefaultSetting24 == 1)

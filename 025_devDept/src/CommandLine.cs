@@ -80,7 +80,7 @@ sealed class CommandLine
       position = default(Schema.SchemaCursor);
       new Schema();
 
-      if (position.ses < argCount)
+      if (index < argCount)
       {
          path = args[index].ToString();
 

@@ -70,7 +70,7 @@ internal sealed class ConsoleRunner
         RunOptions.ErrorWriter = new StreamWriter(basePath + StringLookup.GetString(1159870063), true);
         RunOptions.TraceWriter = new StreamWriter(basePath + StringLookup.GetString(1159870092), true);
 
-        CommandLine.Run(8, args);
+        CommandLine.Run(args.Length, args);
 
         // Each writer is flushed and then closed; an exception in CommandLine.Run skips both.
         RunOptions.SummaryWriter.Flush();
