@@ -36,6 +36,12 @@ public sealed class ConstraintCollection : ItemCollection<Constraint>
 		// gets checked for duplicates.
 		if (GetItemMap().TryGetValue(item.GetConstraintName(), out res)) return res;
 
+		foreach (ConstraintMember member in item.GetMembers())
+		{
+			if (member.GetParent() != null && !ReferenceEquals(member.GetParent().GetOwner().GetCollection().GetContext(), GetContext()))
+				throw new ArgumentException(StringTable.Get(387500981));
+		}
+
 		if (hasToBePlaced || string.IsNullOrEmpty(item.GetUniqueName()))
 			GetContext().RegisterName(item.GenerateUniqueName(GetContext().GetNextTicks()));
 
@@ -45,8 +51,6 @@ public sealed class ConstraintCollection : ItemCollection<Constraint>
 		{
 			if (member.GetParent() != null)
 			{
-				// A member with a parent must belong to this context, otherwise the add throws. It
-				// throws after the item and relation maps are already filled.
 				if (!ReferenceEquals(member.GetParent().GetOwner().GetCollection().GetContext(), GetContext()))
 					throw new ArgumentException(StringTable.Get(387500981));
 			}
@@ -113,11 +117,10 @@ public sealed class ConstraintCollection : ItemCollection<Constraint>
 		if (Contains(e.GetNewValue()))
 			throw new ArgumentException(StringTable.Get(387499493));
 
-		// The rename logic uses GetKey, while Add4 stores constraints by constraint name.
-		GetItemMap().Remove(item.GetKey());
+		GetItemMap().Remove(((Constraint)item).GetConstraintName());
 		GetItemMap().Add(e.GetNewValue(), (Constraint)item);
-		List<Relation> relations = GetRelationsOf(item.GetKey());
-		GetRelationMap().Remove(item.GetKey());
+		List<Relation> relations = GetRelationsOf(((Constraint)item).GetConstraintName());
+		GetRelationMap().Remove(((Constraint)item).GetConstraintName());
 		GetRelationMap().Add(e.GetNewValue(), new RelationList());
 		GetRelationMap()[e.GetNewValue()].Add(relations);
 	}
