@@ -1128,7 +1128,7 @@ internal sealed class Contour : ICloneable
 		uint num2 = a.VertexCount() - 1;
 		while (num <= num2)
 		{
-			if (Vector2.AreEqual(contour.TailVertex().GetOrigin(), a.vertices[(int)num].GetOrigin()))
+			if (Vector2.AreEqualWithTolerance(contour.TailVertex().GetOrigin(), a.vertices[(int)num].GetOrigin(), b))
 			{
 				contour.TailVertex().SetBulge(a.vertices[(int)num].GetBulge());
 			}
@@ -1138,7 +1138,7 @@ internal sealed class Contour : ICloneable
 			}
 			num++;
 		}
-		if (contour.IsLoop() && contour.VertexCount() > 1 && Vector2.AreEqual(contour.TailVertex().GetOrigin(), contour.vertices[0].GetOrigin()))
+		if (contour.IsLoop() && contour.VertexCount() > 1 && Vector2.AreEqualWithTolerance(contour.TailVertex().GetOrigin(), contour.vertices[0].GetOrigin(), b))
 		{
 			List<BulgedSegment> list = contour.VerticesCopy();
 			list.RemoveAt(contour.Vertices().Count - 1);

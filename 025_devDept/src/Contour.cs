@@ -716,7 +716,7 @@ internal sealed class Contour : ICloneable
 	public static void CountSegmentCrossing(ChainSegment start, ChainSegment end, ByteBuffer2 point, ref int crossings)
 	{
 		bool counterClockwise = start.IsCounterClockwise();
-		bool onSide = counterClockwise ? VectorMath2.IsLeft(start.GetPoint(), end.GetPoint(), point) : VectorMath2.IsRight(start.GetPoint(), end.GetPoint(), point);
+		bool onSide = VectorMath2.IsLeft(start.GetPoint(), end.GetPoint(), point);
 
 		if (start.GetY() <= point.GetY())
 		{
@@ -1053,13 +1053,13 @@ internal sealed class Contour : ICloneable
 
 		for (uint i = 1u; i < contour.GetSegmentCount(); i++)
 		{
-			if (ByteBuffer2.AreEqual(result.GetLastSegment().GetPoint(), contour.segments[(int)i].GetPoint()))
+			if (ByteBuffer2.AreEqual(result.GetLastSegment().GetPoint(), contour.segments[(int)i].GetPoint(), tolerance))
 				result.GetLastSegment().SetBulge(contour.segments[(int)i].GetBulge());
 			else
 				result.AddSegment(contour.segments[(int)i]);
 		}
 
-		if (result.IsClosed() && result.GetSegmentCount() > 1u && ByteBuffer2.AreEqual(result.GetLastSegment().GetPoint(), result.segments[0].GetPoint()))
+		if (result.IsClosed() && result.GetSegmentCount() > 1u && ByteBuffer2.AreEqual(result.GetLastSegment().GetPoint(), result.segments[0].GetPoint(), tolerance))
 		{
 			List<ChainSegment> segments = result.CopySegments();
 			segments.RemoveAt(result.GetSegments().Count - 1);
