@@ -229,6 +229,7 @@ internal sealed class ResourceItem : IChangeNotifier
 	/// <param name="text">The text to be set.</param>
 	public void SetText(string text)
 	{
+		ThrowIfFrozen();
 		// Comparing against GetText may load the data first. This uses the same property key as
 		// SetData.
 		if (text != GetText())

@@ -175,6 +175,8 @@ internal sealed class DataEntry : IEventSource
 
 	public void SetText(string value)
 	{
+		ThrowIfReadOnly();
+
 		if (value != GetText())
 		{
 			mIsText = true;
