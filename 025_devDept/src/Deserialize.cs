@@ -66,7 +66,7 @@ internal sealed class DataNode : GraphNode
 
 	public override GraphNode Clone(GraphNode parent)
 	{
-		ProfileData copy = new ProfileData(data.Clone(), mode, scale, position);
+		DataNode copy = new DataNode(data.Clone(), mode, scale, position);
 		copy.SetDependencies(GetDependencies());
 		copy.SetMappings(GetMappings());
 		copy.SetParent(parent);
