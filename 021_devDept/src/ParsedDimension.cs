@@ -174,6 +174,7 @@ internal sealed class ParsedDimension : Element2
 						if (int.TryParse(text2, out num7))
 						{
 							this.startPointId = num7;
+							this.pointIds.Add(num7);
 						}
 						else
 						{
@@ -266,6 +267,7 @@ internal sealed class ParsedDimension : Element2
 						if (int.TryParse(text2, out num7))
 						{
 							this.endPointId = num7;
+							this.pointIds.Add(num7);
 						}
 						else
 						{
@@ -310,8 +312,12 @@ internal sealed class ParsedDimension : Element2
 							text2 = text2.Trim();
 							text2 = text2.Remove(0, 1);
 						}
+						string text4 = text2;
 						num6 = text2.IndexOf(')');
-						string text4 = text2.Substring(0, num6);
+						if (num6 != -1)
+						{
+							text4 = text2.Substring(0, num6);
+						}
 						double num8;
 						if (Utility.DoubleTryParse(text4, out num8))
 						{

@@ -198,6 +198,7 @@ internal sealed class DimensionEntry : ParsedRecord
                                 if (int.TryParse(token, out parsed))
                                 {
                                     this.firstPointId = parsed;
+                                    this.pointIds.Add(parsed);
                                 }
                                 else
                                 {
@@ -290,6 +291,7 @@ internal sealed class DimensionEntry : ParsedRecord
                                 if (int.TryParse(token, out parsed))
                                 {
                                     this.secondPointId = parsed;
+                                    this.pointIds.Add(parsed);
                                 }
                                 else
                                 {
@@ -325,8 +327,12 @@ internal sealed class DimensionEntry : ParsedRecord
                                     token = token.Trim();
                                     token = token.Remove(0, 1);
                                 }
+                                part = token;
                                 index = token.IndexOf(')');
-                                part = token.Substring(0, index);
+                                if (index != -1)
+                                {
+                                    part = token.Substring(0, index);
+                                }
                                 if (devDept.Geometry.Utility.DoubleTryParse(part, out value))
                                 {
                                     this.offsetB = value;
