@@ -12,8 +12,7 @@ internal sealed class DistanceMetric : DistanceMetricBase
 	}
 	static DistanceMetric()
 	{
-		// The dimension is read once for the type, so every instance uses the same dimension in
-		// ComputeGainAndSign.
+		// The dimension is read once for the type.
 		defaultDimension = MetricOptions.DefaultDimension;
 	}
 	#endregion
@@ -75,9 +74,8 @@ internal sealed class DistanceMetric : DistanceMetricBase
 	{
 		SamplePoint firstPoint = new SamplePoint();
 		SamplePoint secondPoint = new SamplePoint();
-		// This uses the shared static dimension, while Distance uses points.Dimension.
-		double[] difference = new double[defaultDimension];
-		ArrayOps.Difference(matrix.RowOffset(second), matrix, matrix.RowOffset(first), matrix, 0u, difference, defaultDimension);
+		double[] difference = new double[points.Dimension];
+		ArrayOps.Difference(matrix.RowOffset(second), matrix, matrix.RowOffset(first), matrix, 0u, difference, points.Dimension);
 		points.GetPoint(first, firstPoint);
 		points.GetPoint(second, secondPoint);
 		double firstValue, secondValue;
