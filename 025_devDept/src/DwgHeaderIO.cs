@@ -312,7 +312,7 @@ internal sealed class DwgHeaderIO
         if (BinaryWriter.IsVersionAtLeast(DwgVersion.R_2018, a))
         {
             c = Array.ConvertAll(b.ReservedC, (uint a1) => { return (object)a1; });
-            ControlObjectWriter.WriteArray(a, c, StringLookup.GetString(1159869827), 3, 0);
+            ControlObjectWriter.WriteArray(a, c, StringLookup.GetString(1159869827), 5, 0);
         }
     }
 }
