@@ -659,7 +659,7 @@ internal sealed class Segment2 : ElementBase
 		}
 
 		/// <summary>
-		/// This reorders both nodes when they are descending, and it never returns 0. Equal
+		/// Each edge's nodes are taken in ascending order, and it never returns 0. Equal
 		/// segments compare as -1 both ways, which breaks the IComparer contract for sorts that
 		/// rely on it. The result is 1 when left is smaller, giving descending order.
 		/// </summary>
@@ -671,11 +671,11 @@ internal sealed class Segment2 : ElementBase
 			uint rightSecond = right[1];
 			if (leftFirst > leftSecond)
 			{
-				ArrayFiller.Swap(0u, 1u, left);
+				ArrayFiller.Swap<uint>(ref leftFirst, ref leftSecond);
 			}
 			if (rightFirst > rightSecond)
 			{
-				ArrayFiller.Swap(0u, 1u, right);
+				ArrayFiller.Swap<uint>(ref rightFirst, ref rightSecond);
 			}
 			if (leftFirst < rightFirst || (leftFirst == rightFirst && leftSecond < rightSecond))
 			{

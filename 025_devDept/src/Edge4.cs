@@ -666,12 +666,13 @@ internal sealed class Edge4 : PlaceholderCounter
 		}
 
 		/// <summary>
-		/// The hash uses node order, so reversed edges may hash to other buckets though Equals
-		/// calls them equal.
+		/// The hash uses the nodes in ascending order, so reversed edges hash to the same bucket,
+		/// as Equals calls them equal.
 		/// </summary>
 		public int GetHashCode(Edge4 edge)
 		{
-			return (int)MomentMath.jmc(0u, edge.wmd, (uint)edge.wmd.Length) & Mask;
+			uint[] ordered = new uint[] { Math.Min(edge.wmd[0], edge.wmd[1]), Math.Max(edge.wmd[0], edge.wmd[1]) };
+			return (int)MomentMath.jmc(0u, ordered, (uint)ordered.Length) & Mask;
 		}
 
 		public bool Grow()
@@ -779,11 +780,11 @@ internal sealed class Edge4 : PlaceholderCounter
 			uint secondHigh = second[1];
 			if (firstLow > firstHigh)
 			{
-				bdz.uvd(firstLow, firstHigh, first);
+				bdz.uvd<uint>(ref firstLow, ref firstHigh);
 			}
 			if (secondLow > secondHigh)
 			{
-				bdz.uvd(secondLow, secondHigh, second);
+				bdz.uvd<uint>(ref secondLow, ref secondHigh);
 			}
 			if (firstLow < secondLow || firstLow == secondLow && firstHigh < secondHigh)
 			{
