@@ -104,10 +104,7 @@ internal sealed partial class EntityReaderRegistry
         readers.Add(types.ewi.dpm(), new dow(types.ewi, new doz(awrm)));
         readers.Add(types.ezi.dpm(), new dow(types.ezi, new doz(awqq)));
         readers.Add(types.ete.dpm(), new dow(types.ete, new doz(awug)));
-        // The key and the first dow argument are separate expressions in every entry. Nothing here
-        // checks that they name the same field, so each line has to be read on its own when
-        // entries are edited.
-        readers.Add(types.evy.dpm(), new dow(types.ewk, new doz(awvt)));
+        readers.Add(types.evy.dpm(), new dow(types.evy, new doz(awvt)));
         readers.Add(types.fal.dpm(), new dow(types.fal, new doz(awse)));
         readers.Add(types.etl.dpm(), new dow(types.etl, new doz(awut)));
         readers.Add(types.eyo.dpm(), new dow(types.eyo, new doz(awuh)));
