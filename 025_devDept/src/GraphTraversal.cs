@@ -147,7 +147,7 @@ internal sealed class GraphTraversal
         while (true)
         {
             CountReachable(graph, window.Item1, tracker);
-            if (tracker.LastNode == window.Item1)
+            if (tracker.LastNode == window.Item2)
             {
                 break;
             }
