@@ -243,6 +243,8 @@ internal sealed class Histogram
         // it. With edges 0, 1, 2, 3, both 1.5 and 1 go to bin 1, so a value on an inner edge falls
         // into the bin above.
         uint index = RangeAlgorithms.UpperBound(this.edges.Begin(), this.edges.End(), this.edges, value) - this.edges.Begin() - 1u;
+        if (index >= this.counts.Length())
+            index = this.counts.Length() - 1u;
         uint current = this.counts.GetAt(index);
         this.counts.SetAt(index, current + weight);
     }
