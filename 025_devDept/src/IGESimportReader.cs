@@ -183,8 +183,8 @@ sealed class ReferenceSelector : ParsedRecord
 				{
 					blockRef = FindByIndex(m_BoundaryPointer, diDE) as LineEntity;
 					textRef = null;
-					// Returning here keeps Kind at BnalyseStep2 rather than marking the record as
-					// resolved.
+					IsDirty = true;
+					Kind = ParseState.BnalysedOK;
 					return;
 				}
 
@@ -193,6 +193,8 @@ sealed class ReferenceSelector : ParsedRecord
 					layerRef = FindByIndex(m_BoundaryPointer, diDE) as CircularArcEntity;
 					blockRef = null;
 					textRef = null;
+					IsDirty = true;
+					Kind = ParseState.BnalysedOK;
 					return;
 				}
 
@@ -200,6 +202,8 @@ sealed class ReferenceSelector : ParsedRecord
 				{
 					textRef = FindByIndex(m_BoundaryPointer, diDE) as CompositeCurveEntity;
 					blockRef = null;
+					IsDirty = true;
+					Kind = ParseState.BnalysedOK;
 					return;
 				}
 				break;
