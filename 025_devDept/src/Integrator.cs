@@ -9,8 +9,8 @@ internal sealed class Integrator : IntegratorBase
 	public Integrator(uint order)
 	{
 		this.order = order;
-		// Each construction overwrites the static SharedOrder used by every instance, so the order
-		// of the last instance constructed applies to all.
+		// Each construction overwrites the static SharedOrder, so it holds the order of the last
+		// instance constructed.
 		SharedOrder = this.order;
 	}
 
@@ -77,10 +77,10 @@ internal sealed class Integrator : IntegratorBase
 			uint end = Convert.ToUInt32(indices[i + 1u]);
 			double startParameter = parameters[i];
 			double endParameter = parameters[i + 1u];
-			double[] startPoint = new double[SharedOrder];
-			ContourOps.GetPoint(context.GetIndex(start), (Bounds2)context, 0u, startPoint, SharedOrder);
-			double[] endPoint = new double[SharedOrder];
-			ContourOps.GetPoint(context.GetIndex(end), (Bounds2)context, 0u, endPoint, SharedOrder);
+			double[] startPoint = new double[order];
+			ContourOps.GetPoint(context.GetIndex(start), (Bounds2)context, 0u, startPoint, order);
+			double[] endPoint = new double[order];
+			ContourOps.GetPoint(context.GetIndex(end), (Bounds2)context, 0u, endPoint, order);
 			total += IntegrateWithError(startPoint, endPoint, startParameter, endParameter, false);
 			lengths.Append(total);
 		}
@@ -141,7 +141,7 @@ internal sealed class Integrator : IntegratorBase
 	public void Subdivide(double[] start, double[] end, double startParameter, double endParameter, double length, bool even, uint minCount, uint maxCount, Context2 points, NodalVector weights)
 	{
 		uint divisor = Convert.ToUInt32(even ? 2 : 1);
-		double[] point = new double[SharedOrder];
+		double[] point = new double[order];
 		points.Clear();
 		weights.Clear();
 		uint segments = IntegratorBase.SegmentCount(length, divisor);
@@ -153,7 +153,7 @@ internal sealed class Integrator : IntegratorBase
 			segments++;
 		}
 		segments--;
-		if (points.Reserve(SharedOrder, segments, 1u) && weights.Reserve(segments, 1u))
+		if (points.Reserve(order, segments, 1u) && weights.Reserve(segments, 1u))
 		{
 			// Equal parameter steps. For example, 4 pieces give fractions 0.25, 0.5 and 0.75.
 			double step = 1.0 / (double)(segments + 1u);
@@ -170,7 +170,7 @@ internal sealed class Integrator : IntegratorBase
 
 	public bool Subdivide(double[] start, double[] end, double startParameter, double endParameter, double fraction, double[] result, ref double weight)
 	{
-		double[] direction = new double[SharedOrder];
+		double[] direction = new double[order];
 		ContourOps.Subtract(end, start, direction);
 		double parameter = IntegratorBase.MapParameter(fraction, (double)new ScalarValue(startParameter), (double)new ScalarValue(endParameter));
 		weight = IntegratorBase.Weight(parameter, startParameter, endParameter);
