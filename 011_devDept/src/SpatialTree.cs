@@ -12,6 +12,8 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
     private int maxEntries;
     private int minEntries;
 
+    private EqualityComparer<T0> comparer;
+
     internal TreeNode root;
 
     private int itemCount = 0;
@@ -30,6 +32,7 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
         // default 9 gives minEntries 4.
         this.maxEntries = Math.Max(4, maxEntries);
         this.minEntries = Math.Max(2, (int)Math.Ceiling(this.maxEntries * 0.4));
+        this.comparer = comparer ?? EqualityComparer<T0>.Default;
         this.Clear();
     }
 
@@ -151,13 +154,13 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
     public void Append(T0 item)
     {
         var target = item;
-        var paths = this.FindPaths(target.GetContext()).Where(candidate => object.Equals(target, candidate.Peek()));
+        var paths = this.FindPaths(target.GetContext()).Where(candidate => this.comparer.Equals(target, (T0)candidate.Peek()));
         foreach (var path in paths)
         {
             // After popping the item, the top of the path is its leaf.
-            path.Pop();
+            var found = path.Pop();
             var parent = path.Peek() as TreeNode;
-            parent.GetChildren().Remove(target);
+            parent.GetChildren().Remove(found);
             this.SetItemCount(this.GetItemCount() - 1);
             while (path.Count > 0)
             {

@@ -13,6 +13,8 @@ internal sealed class ItemList<T> : IEnumerableSource<T>, IContainer2<T> where T
 
     private int m_MinNodeEntries;
 
+    private EqualityComparer<T> m_Comparer;
+
     internal ItemList<T>.Node root;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -33,6 +35,7 @@ internal sealed class ItemList<T> : IEnumerableSource<T>, IContainer2<T> where T
         // For example, max 9 gives min ceil(3.6) = 4. Max is at least 4 and min is at least 2.
         m_MaxNodeEntries = Math.Max(4, maxChildrenPerNode);
         m_MinNodeEntries = Math.Max(2, (int)Math.Ceiling(m_MaxNodeEntries * 0.4));
+        m_Comparer = equalityComparer ?? EqualityComparer<T>.Default;
         Reset();
     }
 
@@ -153,13 +156,13 @@ internal sealed class ItemList<T> : IEnumerableSource<T>, IContainer2<T> where T
         List<Stack<BaseVisitor>> list = FindEntries(target.CreateBounds());
         foreach (Stack<BaseVisitor> path in list.Where(delegate (Stack<BaseVisitor> n)
         {
-            return object.Equals(target, n.Peek());
+            return m_Comparer.Equals(target, (T)n.Peek());
         }))
         {
             // The top of the path is the item. It is popped and removed from its parent, then
             // bounds are recomputed up to the root.
-            path.Pop();
-            (path.Peek() as Node).GetChildren().Remove(target);
+            BaseVisitor found = path.Pop();
+            (path.Peek() as Node).GetChildren().Remove(found);
             SetCount(GetCount() - 1);
             while (path.Count > 0)
             {
@@ -245,6 +248,8 @@ internal sealed class ItemList<T> : IEnumerableSource<T>, IContainer2<T> where T
         List<Node> list = ChooseLeafPath(bounds, insertLevelOfTreeIndex);
         Node target = list.Last();
         target.AddChild(nodeToBeInserted);
+        for (int i = list.Count - 1; i >= 0; i--)
+            list[i].RefreshBounds();
         // Walks back up the path splitting every overflowing node. An overflowing root adds a
         // level through GrowRoot.
         while (--insertLevelOfTreeIndex >= 0 && list[insertLevelOfTreeIndex].GetChildren().Count > m_MaxNodeEntries)

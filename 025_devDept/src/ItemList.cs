@@ -31,6 +31,11 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     private int count;
 
     /// <summary>
+    /// Equality used to match items on removal.
+    /// </summary>
+    private System.Collections.Generic.EqualityComparer<T> comparer;
+
+    /// <summary>
     /// Constructor to initialize default values.
     /// </summary>
     public ItemList()
@@ -57,6 +62,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         // below 2. The default 9 gives ceil(3.6) = 4, and 4 gives 2.
         this.maxChildren = System.Math.Max(4, maxChildren);
         minChildren = System.Math.Max(2, (int)System.Math.Ceiling(this.maxChildren * 0.4));
+        this.comparer = comparer ?? System.Collections.Generic.EqualityComparer<T>.Default;
 
         Clear();
     }
@@ -209,11 +215,11 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         // Candidates are found by envelope, then kept only if equal to item. Each equal occurrence
         // is removed once. Nodes are not merged or dropped when they fall below minChildren; only
         // their envelopes shrink.
-        foreach (Stack<IResultProvider> stack in FindPaths(item.GetResult()).Where(path => Equals(item, path.Peek())))
+        foreach (Stack<IResultProvider> stack in FindPaths(item.GetResult()).Where(path => comparer.Equals(item, (T)path.Peek())))
         {
             // pops the found item out of stack
-            stack.Pop();
-            ((Node)stack.Peek()).GetEntries().Remove(item);
+            IResultProvider found = stack.Pop();
+            ((Node)stack.Peek()).GetEntries().Remove(found);
             SetCount(count - 1);
 
             // Envelopes are refreshed bottom-up, from the leaf that lost the item to the root.
@@ -329,6 +335,8 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         // After the decrement, level is the index in selectedNodes of the node that just received
         // the entry.
         selectedNodes.Last().AddEntry(item);
+        for (int i = selectedNodes.Count - 1; i >= 0; i--)
+            selectedNodes[i].RecomputeEnvelope();
         level--;
 
         // Splits move upward only while a node holds more than maxChildren entries. A split at
