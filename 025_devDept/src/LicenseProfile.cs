@@ -66,6 +66,7 @@ internal sealed class LicenseProfile : ICloneable
         allowPaste = true;
         allowDelete = true;
         altLabel = null;
+        labelText = null;
         memo = null;
     }
 
