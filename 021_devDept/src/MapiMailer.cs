@@ -83,7 +83,10 @@ internal sealed class MapiMailer
 			// Read immediately after the call, before any other interop can overwrite the last
 			// error.
 			int lastWin32Error = Marshal.GetLastWin32Error();
-			Marshal.ThrowExceptionForHR(num2);
+			if (num2 != 0)
+			{
+				throw new COMException(null, num2);
+			}
 			bool flag3 = lastWin32Error != 0;
 			if (flag3)
 			{

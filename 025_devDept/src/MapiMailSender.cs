@@ -84,7 +84,10 @@ internal sealed class MapiMailSender
 			// Read right after the call, before any other interop call can overwrite the last
 			// error.
 			int temp_all = System.Runtime.InteropServices.Marshal.GetLastWin32Error();
-			System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(result);
+			if (result != 0)
+			{
+				throw new System.Runtime.InteropServices.COMException(null, result);
+			}
 			if (temp_all != 0)
 			{
 				System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(System.Runtime.InteropServices.Marshal.GetHRForLastWin32Error());
