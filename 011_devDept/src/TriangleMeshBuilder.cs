@@ -74,7 +74,7 @@ internal sealed class TriangleMeshBuilder
 			FastMesh mesh = source[n].SourceMesh;
 			pointOffsets[n] = pointCount;
 			triangleOffsets[n] = triangleCount;
-			normalOffsets[n] = normalCount;
+			normalOffsets[n] = pointCount;
 
 			pointCount += mesh.PointArray.Length;
 			triangleCount += mesh.TriangleArray.Length;
@@ -92,7 +92,7 @@ internal sealed class TriangleMeshBuilder
 		// Normals are sized by the point count; a mesh without normals leaves its slots zero.
 		float[] allNormals = new float[pointCount];
 		int[] allIndices = new int[triangleCount];
-		float[] allTextureCoords = (textureCount != -1) ? new float[textureCount] : null;
+		float[] allTextureCoords = (textureCount != -1) ? new float[pointCount / 3 * 2] : null;
 		int textureIndex = 0;
 		for (int v = 0; v < count; v++)
 		{
@@ -111,6 +111,7 @@ internal sealed class TriangleMeshBuilder
 			if (textureCount != -1 && item.SourceMesh.TextureCoordsArray != null)
 			{
 				float[] coords = item.SourceMesh.TextureCoordsArray;
+				textureIndex = pointOffset / 3 * 2;
 
 				float scaleU = item.SourceFace.TextureScaleU;
 				float scaleV = item.SourceFace.TextureScaleV;

@@ -74,7 +74,7 @@ internal sealed class MeshPartBatch
             devDept.Eyeshot.Entities.FastMesh mesh = parts[i].ovd;
             pointOffsets[i] = pointCount;
             triangleOffsets[i] = triangleCount;
-            normalOffsets[i] = normalCount;
+            normalOffsets[i] = pointCount;
             pointCount += mesh.PointArray.Length;
             triangleCount += mesh.TriangleArray.Length;
             normalCount += ((mesh.NormalArray != null) ? mesh.NormalArray.Length : 0);
@@ -92,7 +92,7 @@ internal sealed class MeshPartBatch
         // of the array.
         float[] normals = new float[pointCount];
         int[] indices = new int[triangleCount];
-        float[] textureCoords = ((textureCount != -1) ? new float[textureCount] : null);
+        float[] textureCoords = ((textureCount != -1) ? new float[pointCount / 3 * 2] : null);
         int textureIndex = 0;
         for (int j = 0; j < partCount; j++)
         {
@@ -107,11 +107,12 @@ internal sealed class MeshPartBatch
             int normalOffset = normalOffsets[j];
             Array.Copy(pointArray, 0, vertices, pointOffset, pointLength);
             Array.Copy(normalArray, 0, normals, normalOffset, normalLength);
-            // Texture coordinates are packed one part after another; parts without them add
-            // nothing, so later parts' coordinates no longer line up with their vertices.
+            // Texture coordinates are placed at each part's vertex position; parts without them
+            // leave zeros.
             if (textureScale.HasValue && textureCount != -1 && part.ovd.TextureCoordsArray != null)
             {
                 float[] textureCoordsArray = part.ovd.TextureCoordsArray;
+                textureIndex = pointOffset / 3 * 2;
                 // Each part's U and V scales are divided by the shared scale, so a part scale of 2
                 // with a shared scale of 4 gives 0.5.
                 float[,] transformationMatrix = Utility.GetTransformationMatrix(part.ovc.TextureScaleU / textureScale.Value, part.ovc.TextureScaleV / textureScale.Value, part.ovc.TextureOffsetU, part.ovc.TextureOffsetV, part.ovc.TextureRotationAngle);
