@@ -526,9 +526,9 @@ internal static class MeshConverter
             {
                 // The cast throws unless every triangle is a RichTriangle.
                 var triangle = (RichTriangle)mesh.Triangles[i];
-                // Every vertex colour is white with zero alpha. Only the texture coordinates carry
-                // per-vertex data here.
-                var vertexColor = Color.FromArgb(0, Color.White);
+                // Every vertex colour is white with the alpha taken from the color argument. Only
+                // the texture coordinates carry per-vertex data here.
+                var vertexColor = Color.FromArgb(color.A, Color.White);
                 // Texture coordinates are looked up through the triangle's own T indices, which
                 // may differ from its V indices.
                 var materialColor1 = VertexFactory.CreateColorTexture(vertexColor, mesh.TextureCoords[triangle.T1]);
@@ -582,9 +582,9 @@ internal static class MeshConverter
             {
                 // The cast throws unless every triangle is a RichSmoothTriangle.
                 var triangle = (RichSmoothTriangle)t;
-                // Every vertex colour is white with zero alpha. The texture coordinates supply the
-                // per-corner data.
-                var vertexColor = Color.FromArgb(0, Color.White);
+                // Every vertex colour is white with the alpha taken from the color argument. The
+                // texture coordinates supply the per-corner data.
+                var vertexColor = Color.FromArgb(color.A, Color.White);
                 var materialColor1 = VertexFactory.CreateColorTexture(vertexColor, mesh.TextureCoords[triangle.T1]);
                 var materialColor2 = VertexFactory.CreateColorTexture(vertexColor, mesh.TextureCoords[triangle.T2]);
                 var materialColor3 = VertexFactory.CreateColorTexture(vertexColor, mesh.TextureCoords[triangle.T3]);
