@@ -6,8 +6,8 @@ using System;
 internal sealed class MeshQualityChecker : FluxSolver
 {
 	public MeshQualityChecker(double factor)
+		: base(factor)
 	{
-		new FluxSolver(factor);
 	}
 
 	public bool ValidateMesh(Context2 context, DenseMatrix facets, DenseMatrix edges, Bounds2 bounds)
