@@ -391,6 +391,11 @@ internal sealed class ModelBuilder : Element2
     {
         ModelWriter writer;
         CompositeStepEntity[] entries;
+        // A group without an owner adds nothing, as in AddGroupEntity.
+        if (group.Owner == null)
+        {
+            return;
+        }
         group.Owner.GetEntries(out entries);
         writer = new ModelWriter();
         CopyIdentity(group, writer);
@@ -684,8 +689,7 @@ internal sealed class ModelBuilder : Element2
         Element2 element = elements[elementId];
         if (element is ReferenceGroup group)
         {
-            // Only the first non-empty kind (labels, then rules, then tables) is used for the base
-            // model; the others are not read here.
+            // Labels, rules and tables of the group all go into one base model.
             if (group.Labels.Count > 0)
             {
                 ModelBuilder labelModel = new ModelBuilder();
@@ -697,38 +701,38 @@ internal sealed class ModelBuilder : Element2
                     AddSheetFaces(labelModel, label, log);
                 }
             }
-            else
+            if (group.Rules.Count > 0)
             {
-                if (group.Rules.Count > 0)
+                if (!modelsByLevel.TryGetValue(level, out ModelBuilder ruleModel))
                 {
-                    ModelBuilder ruleModel = new ModelBuilder();
+                    ruleModel = new ModelBuilder();
                     models.Add(ruleModel);
                     Initialize(ruleModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
                     modelsByLevel.Add(level, ruleModel);
-                    foreach (GroupEntity rule in group.Rules)
-                    {
-                        AddSolidFaces(ruleModel, rule, log);
-                    }
                 }
-                else
+                foreach (GroupEntity rule in group.Rules)
                 {
-                    if (group.Tables.Count > 0)
-                    {
-                        ModelBuilder tableModel = new ModelBuilder();
-                        models.Add(tableModel);
-                        Initialize(tableModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
-                        modelsByLevel.Add(level, tableModel);
-                        foreach (CurveGroup table in ((ReferenceGroup)element).Tables)
-                        {
-                            AddFaceItems(tableModel, table, log);
-                        }
-                    }
+                    AddSolidFaces(ruleModel, rule, log);
+                }
+            }
+            if (group.Tables.Count > 0)
+            {
+                if (!modelsByLevel.TryGetValue(level, out ModelBuilder tableModel))
+                {
+                    tableModel = new ModelBuilder();
+                    models.Add(tableModel);
+                    Initialize(tableModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
+                    modelsByLevel.Add(level, tableModel);
+                }
+                foreach (CurveGroup table in ((ReferenceGroup)element).Tables)
+                {
+                    AddFaceItems(tableModel, table, log);
                 }
             }
 
-            // empty stays true when no pair referencing this element contributed anything. A
-            // placeholder model is then emitted instead.
-            bool empty = true;
+            // empty stays true when neither the group nor any pair referencing this element
+            // contributed anything. A placeholder model is then emitted instead.
+            bool empty = !modelsByLevel.ContainsKey(level);
             foreach (PairedEntity pair in pairs)
             {
                 if (pair != null && pair.Face != null && pair.Face.Id == element.Id)
@@ -962,7 +966,7 @@ internal sealed class ModelBuilder : Element2
                         AddSheetFaces(model, attributeTarget, log);
                     }
                 }
-                if (attribute.Surfaces.Count > 0)
+                if (attribute.Surfaces.Count > 0 && !modelsByLevel.ContainsKey(level))
                 {
                     models.Add(model);
                     Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, attribute.Id);
@@ -988,7 +992,7 @@ internal sealed class ModelBuilder : Element2
                     {
                         model = namedModel;
                     }
-                    else
+                    else if (!models.Contains(model))
                     {
                         models.Add(model);
                         Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, attribute.Id);
@@ -1512,7 +1516,7 @@ internal sealed class ModelBuilder : Element2
     private void EnsureUniqueName(Dictionary<string, ModelBuilder> namedModels, int id)
     {
         string baseName = GetName();
-        while (namedModels.TryGetValue(GetName(), out ModelBuilder existing) || GetName().Trim() == string.Empty)
+        while (string.IsNullOrWhiteSpace(GetName()) || namedModels.TryGetValue(GetName(), out ModelBuilder existing))
         {
             MakeNextName(baseName, id);
         }
@@ -1522,15 +1526,19 @@ internal sealed class ModelBuilder : Element2
     private void MakeNextName(string baseName, int id)
     {
         // A non-blank base gets a counter suffix. A blank base is replaced by the fixed prefix
-        // plus the element id.
-        if (baseName.Trim() != string.Empty)
+        // plus the element id, and that name gets a counter suffix when it is taken.
+        if (!string.IsNullOrWhiteSpace(baseName))
         {
             int counter = NextId();
             SetName(baseName + StringResources.GetString(923145751) + counter.ToString());
         }
-        else
+        else if (string.IsNullOrWhiteSpace(GetName()))
         {
             SetName(StringResources.GetString(923148023) + id.ToString());
+        }
+        else
+        {
+            SetName(StringResources.GetString(923148023) + id.ToString() + StringResources.GetString(923145751) + NextId().ToString());
         }
     }
 

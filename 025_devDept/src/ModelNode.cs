@@ -404,8 +404,11 @@ internal sealed class ModelNode : ParsedRecord
     {
         Boundary boundary;
         BranchNode[] branches;
-        // GetBranches is called before any null check on constraint.Element. AddConstraint guards
-        // against a null element, but the other callers do not.
+        // A constraint without an element adds nothing, as in AddConstraint.
+        if (constraint.Element == null)
+        {
+            return;
+        }
         constraint.Element.GetBranches(out branches);
         boundary = new Boundary();
         CopyRecordInfo(constraint, boundary);
@@ -708,8 +711,7 @@ internal sealed class ModelNode : ParsedRecord
         FaceGroup faceGroup = record as FaceGroup;
         if (faceGroup != null)
         {
-            // Only the first non-empty kind among references, constraints and faces is turned into
-            // the initial part. The others in the same face group are not processed here.
+            // References, constraints and faces of the face group all go into one initial part.
             if (faceGroup.BlockReferences.Count > 0)
             {
                 ModelNode referencesPart = new ModelNode();
@@ -723,30 +725,38 @@ internal sealed class ModelNode : ParsedRecord
                     AddLoopGroup(referencesPart, reference, errorLog);
                 }
             }
-            else if (faceGroup.Constraints.Count > 0)
+            if (faceGroup.Constraints.Count > 0)
             {
-                ModelNode constraintsPart = new ModelNode();
-                res.Add(constraintsPart);
-                SetCommonPartInfo(constraintsPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
-                initialParts.Add(level, constraintsPart);
+                ModelNode constraintsPart;
+                if (!initialParts.TryGetValue(level, out constraintsPart))
+                {
+                    constraintsPart = new ModelNode();
+                    res.Add(constraintsPart);
+                    SetCommonPartInfo(constraintsPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
+                    initialParts.Add(level, constraintsPart);
+                }
                 foreach (ConstraintNode constraint in faceGroup.Constraints)
                 {
                     AddShell(constraintsPart, constraint, errorLog);
                 }
             }
-            else if (faceGroup.Faces.Count > 0)
+            if (faceGroup.Faces.Count > 0)
             {
-                ModelNode facesPart = new ModelNode();
-                res.Add(facesPart);
-                SetCommonPartInfo(facesPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
-                initialParts.Add(level, facesPart);
+                ModelNode facesPart;
+                if (!initialParts.TryGetValue(level, out facesPart))
+                {
+                    facesPart = new ModelNode();
+                    res.Add(facesPart);
+                    SetCommonPartInfo(facesPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
+                    initialParts.Add(level, facesPart);
+                }
                 foreach (Face3 face in faceGroup.Faces)
                 {
                     AddFaces(facesPart, face, errorLog);
                 }
             }
 
-            isEmpty = true;
+            isEmpty = !initialParts.ContainsKey(level);
             foreach (Link link in links)
             {
                 // Only links whose owner is this record are used. Each one adds content to the
@@ -915,7 +925,7 @@ internal sealed class ModelNode : ParsedRecord
                 }
             }
 
-            // When no link added content, another part is registered with the same name and level.
+            // When neither the face group nor any link added content, another part is registered with the same name and level.
             // It carries the reset values and a placeholder value text.
             if (isEmpty)
             {
@@ -934,8 +944,7 @@ internal sealed class ModelNode : ParsedRecord
             {
                 ModelNode groupPart = new ModelNode();
                 // The single groupPart instance is reused across the reference, others and details
-                // branches below. It can be added to res and registered more than once, which
-                // makes the second SetCommonPartInfo throw on a duplicate name.
+                // branches below. It is added to res and registered only once.
                 if (group.BlockReferences.Count > 0)
                 {
                     if (initialParts.TryGetValue(level, out existing))
@@ -953,7 +962,7 @@ internal sealed class ModelNode : ParsedRecord
                         AddLoopGroup(groupPart, reference, errorLog);
                     }
                 }
-                if (group.Others.Count > 0)
+                if (group.Others.Count > 0 && !initialParts.ContainsKey(level))
                 {
                     res.Add(groupPart);
                     SetCommonPartInfo(groupPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, group.Index);
@@ -979,7 +988,7 @@ internal sealed class ModelNode : ParsedRecord
                     {
                         groupPart = namedPart;
                     }
-                    else
+                    else if (!res.Contains(groupPart))
                     {
                         res.Add(groupPart);
                         SetCommonPartInfo(groupPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, group.Index);
@@ -1260,10 +1269,9 @@ internal sealed class ModelNode : ParsedRecord
                 {
                     Cell[] buses;
                     List<Cell> loopCells = new List<Cell>();
-                    // Orientations and loops both get a new slot for each bus list, yet AddEdge
-                    // indexes them by h, the child's position. The two line up only when every
-                    // child before h also added a slot, that is, when no IndexSetNode or other
-                    // non-bus child comes first.
+                    // Orientations and loops both get a new slot for each bus list, and AddEdge
+                    // indexes them by that new slot, so non-bus children before it do not shift
+                    // the position.
                     range.Orientations.Add(new List<bool>());
                     loops.Add(new List<Edge2>());
                     busList.GetBuses(out buses);
@@ -1291,7 +1299,7 @@ internal sealed class ModelNode : ParsedRecord
                             // Both end cells come from the shared cells list rather than from
                             // buses. This lets AddEdge match an edge that an earlier range already
                             // produced at the same coordinates.
-                            AddEdge(previousCell, cells[cellIndex], range, g, boundary, loops, h, buses, ref nextId);
+                            AddEdge(previousCell, cells[cellIndex], range, g, boundary, loops, loops.Count - 1, buses, ref nextId);
                         }
                         g++;
                     }
@@ -1304,7 +1312,7 @@ internal sealed class ModelNode : ParsedRecord
                     // Closes the loop by joining the last cell back to the first. With buses A, B,
                     // C the edges are A-B and B-C from the while loop, then C-A from this call,
                     // which makes three edges for three cells.
-                    AddEdge(lastCell, firstCell, range, g, boundary, loops, h, buses, ref nextId);
+                    AddEdge(lastCell, firstCell, range, g, boundary, loops, loops.Count - 1, buses, ref nextId);
                     range.CellLoops.Add(loopCells);
                 }
             }
@@ -1467,9 +1475,9 @@ internal sealed class ModelNode : ParsedRecord
         string originalName = GetName();
         ModelNode existing;
         // Loops until the name is neither already a key in parts nor blank. A blank original name
-        // falls back to the fixed prefix plus containerId; if that name is already taken, this
-        // loop never ends.
-        while (parts.TryGetValue(GetName(), out existing) || GetName().Trim() == string.Empty)
+        // falls back to the fixed prefix plus containerId; if that name is already taken, a
+        // separator and the next counter value are appended.
+        while (string.IsNullOrWhiteSpace(GetName()) || parts.TryGetValue(GetName(), out existing))
         {
             MakeUniqueName(originalName, containerId);
         }
@@ -1482,13 +1490,19 @@ internal sealed class ModelNode : ParsedRecord
         // appended. If the original is "Bracket" and NextId returns 1, then 2, the candidates are
         // "Bracket" + separator + "1", then "Bracket" + separator + "2", until one is free in
         // parts.
-        if (originalName.Trim() != string.Empty)
+        if (!string.IsNullOrWhiteSpace(originalName))
         {
             int id = NextId();
             SetName(originalName + StringLookup.GetString(1159730601) + id.ToString());
             return;
         }
-        SetName(StringLookup.GetString(1159780328) + containerId.ToString());
+        string fallbackName = StringLookup.GetString(1159780328) + containerId.ToString();
+        if (string.IsNullOrWhiteSpace(GetName()))
+        {
+            SetName(fallbackName);
+            return;
+        }
+        SetName(fallbackName + StringLookup.GetString(1159730601) + NextId().ToString());
     }
 
     public override string ToString()
