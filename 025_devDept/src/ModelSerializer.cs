@@ -634,7 +634,7 @@ internal sealed partial class ModelSerializer
         ControlObjectWriter.oli(c, header.hju, objectDataStreamStart, 2);
         ControlObjectWriter.okc(c, header.hjv, StringLookup.GetString(1159869755), 70);
 
-        // The R_2010-and-older layout writes each value once. The layout further down writes each
+        // The layout for versions before R_2010 writes each value once. The layout further down writes each
         // value followed by a 176 flag (or 175 or 177).
         if (TextHelper.CheckBoundary(DwgVersion.R_2010, c))
         {
@@ -684,8 +684,8 @@ internal sealed partial class ModelSerializer
                 ControlObjectWriter.okb(c, header.hmi, StringLookup.GetString(1159858483), 45);
         }
 
-        // The newer layout pairs each value with its own flag field, mostly under code 176. This
-        // branch and the one above can both run when the version is exactly R_2010.
+        // The newer layout pairs each value with its own flag field, mostly under code 176. Only
+        // one of this branch and the one above runs for a given version.
         if (VersionCheck.tjh(DwgVersion.R_2010, c))
         {
             if (FeatureFlags2.gtt)
