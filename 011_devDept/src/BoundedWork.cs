@@ -106,12 +106,12 @@ internal sealed class BoundedWork : IDoubleVector
     }
 
     /// <summary>
-    /// Walks min(src length, this length) positions in step from each start index. Only source
+    /// Walks min(src length, dst length) positions in step from each start index. Only source
     /// values above 0 are written, so zero or negative entries leave dst's entry as it was.
     /// </summary>
     public void CopyFrom(IDoubleVector src, BoundedWork dst)
     {
-        uint num = Math.Min(src.GetLength(), GetLength());
+        uint num = Math.Min(src.GetLength(), dst.GetLength());
         uint dstIndex = dst.GetStartIndex();
         uint srcIndex = src.GetStartIndex();
         uint num2 = 0u;

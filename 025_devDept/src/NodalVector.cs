@@ -109,7 +109,7 @@ internal sealed class NodalVector : Bounds2
 	/// </summary>
 	public void AddInto(Bounds2 source, NodalVector target)
 	{
-		uint num = Math.Min(source.Length(), Length());
+		uint num = Math.Min(source.Length(), target.Length());
 		uint num2 = target.GetStartIndex();
 		uint num3 = source.GetStartIndex();
 		for (uint num4 = 0u; num4 < num; num4++)
