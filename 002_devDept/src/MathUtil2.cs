@@ -214,7 +214,7 @@ internal static class MathUtil2
                 {
                     qd = fa / s;
                     qe = q / s;
-                    qc = qf * (2.0 * qb * a * (qd - qe) - (b - a) * (qe - 1.0));
+                    qc = qf * (2.0 * qb * qd * (qd - qe) - (b - a) * (qe - 1.0));
                     qd = (qd - 1.0) * (qe - 1.0) * (qf - 1.0);
                 }
 
