@@ -288,8 +288,8 @@ internal sealed class ObservableStringDictionary : StringDictionary, ISerializab
 	public void WriteXml(XmlWriter xtw, string RootElementName)
 	{
 		CallerGuard.ThrowIfNull(xtw, "xtw");
-		// An empty dictionary writes nothing, not even the root element; ReadXml on such output
-		// finds no entries.
+		// An empty dictionary writes nothing, not even the root element; LoadFromXml on such
+		// output finds no entries.
 		if (Count == 0) return;
 		CallerGuard.ThrowIfNull(xtw, "xtw");
 		if (RootElementName == null)
@@ -387,15 +387,14 @@ internal sealed class ObservableStringDictionary : StringDictionary, ISerializab
 	/// <param name="xmlStr">The XML representation.</param>
 	public void LoadFromXml(string xmlStr)
 	{
-		using (StringReader strrdr = new StringReader(xmlStr))
-		{
-			XmlTextReader xtr = new XmlTextReader(strrdr);
-			// DTDs are refused and no resolver is set, so the XML text cannot pull in external
-			// entities.
-			xtr.DtdProcessing = DtdProcessing.Prohibit;
-			xtr.XmlResolver = null;
-			ReadXml(xtr); xtr.Close();
-		}
+		// Read as a fragment, so the text of an empty dictionary, which has no root element,
+		// loads as an empty dictionary.
+		XmlTextReader xtr = new XmlTextReader(xmlStr, XmlNodeType.Element, null);
+		// DTDs are refused and no resolver is set, so the XML text cannot pull in external
+		// entities.
+		xtr.DtdProcessing = DtdProcessing.Prohibit;
+		xtr.XmlResolver = null;
+		ReadXml(xtr); xtr.Close();
 	}
 
 

@@ -364,17 +364,16 @@ internal sealed class ObservableStringDictionary: StringDictionary, ISerializabl
 
 	public void LoadFromXml(string value)
 		{
-		using ( StringReader sr = new StringReader ( value ) )
-			{
-			XmlTextReader r = new XmlTextReader( sr ) ;
-			// DTDs are ignored and no resolver is set, so no external resources are fetched while
-			// parsing.
-			r.DtdProcessing = DtdProcessing.Ignore ;
-			r.XmlResolver = null ;
+		// Read as a fragment, so the text of an empty dictionary, which has no root element,
+		// loads as an empty dictionary.
+		XmlTextReader r = new XmlTextReader( value, XmlNodeType.Element, null ) ;
+		// DTDs are ignored and no resolver is set, so no external resources are fetched while
+		// parsing.
+		r.DtdProcessing = DtdProcessing.Ignore ;
+		r.XmlResolver = null ;
 
-			ReadXml( r ) ;
-			r.Close();
-			}
+		ReadXml( r ) ;
+		r.Close();
 		}
 
 	// Not exposed so the enumerations are only used internally
