@@ -7,8 +7,8 @@ internal sealed class PreviewSegment : FortuneVoronoi
 {
     public PreviewSegment(Vector3D2 p0, Vector3D2 p1, Segment2D WorkingPlane = null) : base(p0, p1, WorkingPlane)
     {
-        // Both points must share the same Y, otherwise construction throws.
-        if (p0.Y != p1.Y)
+        // Both points must share the same Z, otherwise construction throws.
+        if (p0.Z != p1.Z)
             throw new Exception("Encountered incongruent coordinate system between points.");
     }
 
