@@ -67,10 +67,13 @@ internal sealed class ElementLink : Element2
                 this.Visited = false;
                 this.Kind = ParseState2.Parsed;
                 break;
-            // The type casts yield null on a mismatch, and this state never moves on to fxy.
+            // The type casts yield null on a mismatch; the state moves on to Resolved only when
+            // both references are found.
             case ParseState2.Parsed:
                 this.ownerRef = Element2.Find(this.ownerId, a) as PairedLink;
                 this.targetRef = Element2.Find(this.targetId, a) as PlacementEntity;
+                if (this.ownerRef != null && this.targetRef != null)
+                    this.Kind = ParseState2.Resolved;
                 break;
             case ParseState2.Resolved:
                 this.Visited = true;

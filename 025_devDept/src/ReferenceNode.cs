@@ -71,6 +71,11 @@ internal sealed class ReferenceNode :
                 this.First = FindByIndex(this.firstIndex, hhandles) as FirstTarget;
                 this.Second = FindByIndex(this.secondIndex, hhandles) as Appearance;
 
+                if (this.First != null && this.Second != null)
+                {
+                    this.Kind = ParseState.Resolved;
+                }
+
                 break;
             case ParseState.Resolved:
                 this.IsDirty = true;
