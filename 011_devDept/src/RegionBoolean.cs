@@ -961,7 +961,7 @@ internal static partial class RegionBoolean
 			if (!segment.IsClosed() && ignoreSource)
 			{
 				Tuple<ICurve, bool> tuple = arc.acqq();
-				if (tuple.Item1 != null && tuple.Item1 is Circle circle)
+				if (tuple != null && tuple.Item1 != null && tuple.Item1 is Circle circle)
 				{
 					Plane plane2 = circle.Plane;
 					Arc projected = new Arc(plane2, plane2.Project(arc.StartPoint), plane2.Project(arc.MidPoint), plane2.Project(arc.EndPoint), false);

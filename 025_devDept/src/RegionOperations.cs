@@ -688,10 +688,10 @@ internal static class RegionOperations
         if (offset == 0d)
             throw new EyeshotException(StringLookup.GetString(1159850786));
 
-        // The step is always negative whatever sign is passed, so each pass moves further the same
+        // The step is always positive whatever sign is passed, so each pass moves further the same
         // way. Each pass offsets the original by step × n rather than offsetting the previous
         // result. The loop ends once a pass yields nothing of positive length.
-        if (offset > 0d)
+        if (offset < 0d)
             offset *= -1d;
 
         int step = 0;
@@ -1602,7 +1602,7 @@ internal static class RegionOperations
         if (!start.abjk() & ignoreSources)
         {
             Tuple<ICurve, bool> source = arc.agfv();
-            if (source.Item1 != null)
+            if (source != null && source.Item1 != null)
             {
                 Circle circle = source.Item1 as Circle;
                 if (circle != null)
