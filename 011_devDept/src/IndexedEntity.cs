@@ -45,8 +45,13 @@ internal sealed class IndexedEntity : Entity2
 	public override void WriteFlagEntry(Dictionary<string, int> map)
 	{
 		base.WriteFlagEntry(map);
+		// An empty index array ends the record right after its count.
+		if (ElementIndices.Length == 0)
+		{
+			AppendNumber(entities.Length, ';');
+			return;
+		}
 		AppendNumber(entities.Length, ',');
-		// An empty index array throws on the last element; at least one index is expected.
 		for (int i = 0; i < ElementIndices.Length - 1; i++)
 		{
 			AppendNumber(ElementIndices[i], ',');

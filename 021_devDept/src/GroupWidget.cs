@@ -43,6 +43,12 @@ internal sealed class GroupWidget : EntityBase
 	public override void WriteTo(Dictionary<string, int> a)
 	{
 		base.WriteTo(a);
+		// An empty index array ends the record right after its count.
+		if (Indices.Length == 0)
+		{
+			Write(items.Length, ';');
+			return;
+		}
 		Write(items.Length, ',');
 		// This writes items.Length as the count but iterates over Indices. The two match only
 		// after Prepare has sized Indices from items.

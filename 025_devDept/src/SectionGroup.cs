@@ -42,9 +42,14 @@ internal sealed class SectionGroup : Element4
 	public override void WriteChildren(Dictionary<string, int> handles)
 	{
 		base.WriteChildren(handles);
+		if (ChildIndices.Length == 0)
+		{
+			WriteValue(children.Length, ';');
+			return;
+		}
 		WriteValue(children.Length, ',');
-		// Every index but the last ends with a comma and the last ends with a semicolon, so
-		// ChildIndices must not be empty here.
+		// Every index but the last ends with a comma and the last ends with a semicolon; an
+		// empty group ends right after its count.
 		for (int i = 0; i < ChildIndices.Length - 1; i++)
 		{
 			WriteValue(ChildIndices[i], ',');
