@@ -31,7 +31,7 @@ internal sealed class SetupRunner : Base
 		Children[0].Initialize();
 		foreach (ControlPoint item in points)
 		{
-			Children[0].RemoveItem(item);
+			Children[0].AddItem(item);
 		}
 		Children[0].Update();
 	}
