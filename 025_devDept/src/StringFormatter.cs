@@ -130,7 +130,7 @@ internal sealed class StringFormatter
 			return text.Substring(0, start);
 		}
 		// The extra character skipped after the end marker is dropped with it.
-		return text.Substring(0, start) + text.Substring(end + endMarker.Length + 1);
+		return text.Substring(0, start) + text.Substring(Math.Min(end + endMarker.Length + 1, text.Length));
 	}
 
 	/// <summary>
