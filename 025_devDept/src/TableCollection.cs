@@ -134,8 +134,11 @@ public sealed class TableCollection : ItemCollection<Table>
 			if (overwrite)
 			{
 				// The old table is replaced only if Remove19 allows it; a locked or referenced
-				// table blocks the removal, and AddItem then finds the key taken.
-				Remove19(GetItemMap()[loaded.GetKey()]);
+				// table blocks the removal, and the import then fails.
+				if (!Remove19(GetItemMap()[loaded.GetKey()]))
+				{
+					throw new InvalidOperationException("The existing table could not be replaced: " + loaded.GetKey());
+				}
 				AddItem(loaded);
 			}
 		}
