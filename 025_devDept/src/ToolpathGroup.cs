@@ -165,7 +165,7 @@ internal class ToolpathGroup : SourceSceneNode
 			}
 			foreach (ShellTriangle triangle in Source.Query(Context, point))
 			{
-				using (RenderItem renderItem = new RenderItem())
+				RenderItem renderItem = new RenderItem();
 				{
 					Context.Render(items[i], renderItem, triangle, points);
 					items[i].AddRenderItem(renderItem);
