@@ -147,7 +147,7 @@ internal sealed class BlockMatrixSolver
 			// end because the blocked steps use work as scratch.
 			work[1 + num5] = constant;
 
-			if (workLength < Math.Max(1, rows) && !flag)
+			if (workLength < Math.Max(1, rows) && !flag && rows != columns)
 			{
 				info = -7;
 			}

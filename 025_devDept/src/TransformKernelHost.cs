@@ -112,7 +112,7 @@ internal sealed class TransformKernelHost
 				optimalWork = count * blockSize;
 			}
 			work[1 + workShift] = optimalWork;
-			if (workLength < Math.Max(1, count) && !query)
+			if (workLength < Math.Max(1, count) && !query && count != order)
 			{
 				info = -7;
 			}
