@@ -39,7 +39,7 @@ public bool IsValid(string filename) {
     return false;
 }
 public Document2 LoadDocument(string filename) {
-    string extension = System.IO.Path.GetExtension(filename);
+    string extension = System.IO.Path.GetExtension(filename).ToLower();
     if (extension == StringLookup.GetString(1159831218) || extension == StringLookup.GetString(1159831238) || extension == StringLookup.GetString(1159831258))
     {
 	    Polygon polygon;
@@ -61,7 +61,7 @@ public void SaveDocument(Document2 document, System.IO.Stream stream) {
 	throw new System.NotSupportedException();
 }
 public DataSource2 OpenReader(string filename) {
-    string extension = System.IO.Path.GetExtension(filename);
+    string extension = System.IO.Path.GetExtension(filename).ToLower();
     if (extension == StringLookup.GetString(1159831218))
     {
 	    return new DocumentParser().ReadPrimary(filename);
@@ -174,7 +174,7 @@ public uint GetLimitIndex() {
 public uint Fill(uint value) {
 	for (uint index = 0; index < Length(); index++)
 	{
-		store.Put(index, value);
+		store.Put(offset + index, value);
 	}
 	return value;
 }
