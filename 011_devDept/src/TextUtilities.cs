@@ -448,15 +448,14 @@ internal sealed class TextUtilities
     }
 
     /// <summary>
-    /// The resize only checks e against the whole array length, not b + e, so a nonzero destination
-    /// offset b can still overrun and throw.
+    /// The resize grows a to hold the destination offset b plus the e characters copied.
     /// </summary>
     public static void CopyCharRange(ref char[] a, int b, char[] c, int d, int e)
     {
         bool f;
-        f = a.Length < e; if (f)
+        f = a.Length < b + e; if (f)
         {
-            System.Array.Resize<char>(ref a, e);
+            System.Array.Resize<char>(ref a, b + e);
             System.Array.Copy(c, d, a, b, e);
         }
         else
@@ -467,14 +466,14 @@ internal sealed class TextUtilities
 
     /// <summary>
     /// Copies e characters of c, starting at d, into a starting at b; as above, the grow step
-    /// ignores the offset b.
+    /// covers the offset b.
     /// </summary>
     public static void CopyCharsFromString(ref char[] a, int b, string c, int d, int e)
     {
         bool f;
-        f = a.Length < e; if (f)
+        f = a.Length < b + e; if (f)
         {
-            System.Array.Resize<char>(ref a, e);
+            System.Array.Resize<char>(ref a, b + e);
 
             int g;
             for (g = b; g < b + e; g++)
@@ -522,9 +521,9 @@ internal sealed class TextUtilities
     public static void CopyBytesFromChars(ref byte[] a, int b, char[] c, int d, int e)
     {
         bool f;
-        f = a.Length < e; if (f)
+        f = a.Length < b + e; if (f)
         {
-            System.Array.Resize<byte>(ref a, e);
+            System.Array.Resize<byte>(ref a, b + e);
             int g;
             for (g = 0; g < e; g++)
             {
@@ -651,12 +650,12 @@ internal sealed class TextUtilities
     }
 
     /// <summary>
-    /// Fills indexes 0 through b + d - 1, not starting at b; a must hold b + d items.
+    /// Fills indexes b through b + d - 1; a must hold b + d items.
     /// </summary>
     public static void FillCharRange(ref char[] a, int b, char c, int d)
     {
         int e;
-        for (e = 0; e < b + d; e++)
+        for (e = b; e < b + d; e++)
         {
             a[e] = c;
         }

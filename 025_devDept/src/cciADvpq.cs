@@ -148,14 +148,14 @@ internal sealed class TextHelper
 	}
 
 	/// <summary>
-	/// When resizing, Array.Resize keeps the existing contents, but the new length is only count. A
-	/// targetIndex greater than 0 can therefore still overflow the target.
+	/// When resizing, Array.Resize keeps the existing contents, and the new length covers
+	/// targetIndex plus count.
 	/// </summary>
 	public static void CopyCharsResizing(ref char[] target, int targetIndex, char[] source, int sourceIndex, int count)
 	{
-		if (target.Length < count)
+		if (target.Length < targetIndex + count)
 		{
-			Array.Resize<char>(ref target, count);
+			Array.Resize<char>(ref target, targetIndex + count);
 			Array.Copy(source, sourceIndex, target, targetIndex, count);
 			return;
 		}
@@ -164,9 +164,9 @@ internal sealed class TextHelper
 
 	public static void CopyStringChars(ref char[] target, int targetIndex, string source, int sourceIndex, int count)
 	{
-		if (target.Length < count)
+		if (target.Length < targetIndex + count)
 		{
-			Array.Resize<char>(ref target, count);
+			Array.Resize<char>(ref target, targetIndex + count);
 			for (int i = targetIndex; i < targetIndex + count; i++)
 			{
 				target[i] = source[sourceIndex];
@@ -188,7 +188,7 @@ internal sealed class TextHelper
 
 	/// <summary>
 	/// Array.Copy between byte[] and char[] widens bytes to chars. The reverse direction, in
-	/// CopyCharsToBytes, is not a widening, so Array.Copy throws.
+	/// CopyCharsToBytes, is not a widening, so the chars are narrowed to bytes first.
 	/// </summary>
 	public static void CopyBytesToChars(ref char[] target, int targetIndex, byte[] source, int sourceIndex, int count)
 	{
@@ -203,13 +203,13 @@ internal sealed class TextHelper
 
 	public static void CopyCharsToBytes(ref byte[] target, int targetIndex, char[] source, int sourceIndex, int count)
 	{
-		if (target.Length < count)
+		if (target.Length < targetIndex + count)
 		{
-			Array.Resize<byte>(ref target, count);
-			Array.Copy(source, sourceIndex, target, targetIndex, count);
+			Array.Resize<byte>(ref target, targetIndex + count);
+			Array.Copy(Array.ConvertAll(source, c => (byte)c), sourceIndex, target, targetIndex, count);
 			return;
 		}
-		Array.Copy(source, sourceIndex, target, targetIndex, count);
+		Array.Copy(Array.ConvertAll(source, c => (byte)c), sourceIndex, target, targetIndex, count);
 	}
 
 	public static void CopyBytesResizing(ref byte[] target, int targetIndex, byte[] source, int sourceIndex, int count)
@@ -287,11 +287,11 @@ internal sealed class TextHelper
 	}
 
 	/// <summary>
-	/// Starts at 0 rather than at start, so it fills start + count chars.
+	/// Starts at start and fills count chars.
 	/// </summary>
 	public static void FillCharRange(ref char[] buffer, int start, char value, int count)
 	{
-		for (int i = 0; i < start + count; i++)
+		for (int i = start; i < start + count; i++)
 		{
 			buffer[i] = value;
 		}
@@ -484,7 +484,7 @@ internal sealed class TextHelper
 
 	public static void BlockCopyChars(char[] target, int targetIndex, char[] source, int sourceIndex, int count)
 	{
-		Buffer.BlockCopy(source, sourceIndex, target, targetIndex, count);
+		Buffer.BlockCopy(source, sourceIndex * sizeof(char), target, targetIndex * sizeof(char), count * sizeof(char));
 	}
 
 	/// <summary>
