@@ -572,7 +572,7 @@ internal class ValueNode : Element4 {
         string[] array = text.TrimEnd(new char[1] { ';' }).Split(new char[1] { ',' });
         int count = TextCodec.ParseLengthValue(array[1]);
         ValueNode node = this;
-        node.Values = new string[count];
+        node.Values = new object[count];
         for (int index = 0; index < count; index++) {
             Values[index] = Element4.ParseValue(array[2 + index]);
         }
