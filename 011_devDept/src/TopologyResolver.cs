@@ -45,7 +45,7 @@ internal sealed class TopologyResolver {
             builder.CopyNeighbors (patch, merged.GetBaseOffset (), merged);
             end = merged.GetBaseOffset () + previousLength;
             ArrayFiller.Sort(end, merged.GetEndOffset (), merged);
-            merged.Resize (ArrayFiller.Unique(end, merged.GetEndOffset (), merged) - end);
+            merged.Resize (ArrayFiller.Unique(end, merged.GetEndOffset (), merged) - merged.GetBaseOffset ());
             end = builder.FilterByValue (end, merged.GetEndOffset (), merged, true);
             merged.Resize (end - merged.GetBaseOffset ());
         }

@@ -211,8 +211,8 @@ internal sealed class ShapeAssembler {
             previousLength = collected.Length();
             model.hvn(neighbors, collected.GetStartIndex(), collected);
             end = collected.GetStartIndex() + previousLength;
-            bdz.uwb(end, collected.GetEndIndex() - end, collected);
-            collected.Resize(bdz.uvw(end, collected.GetEndIndex(), collected) - end);
+            bdz.uwb(end, collected.GetEndIndex(), collected);
+            collected.Resize(bdz.uvw(end, collected.GetEndIndex(), collected) - collected.GetStartIndex());
             end = model.hux(end, collected.GetEndIndex(), collected, true);
             collected.Resize(end - collected.GetStartIndex());
         }
