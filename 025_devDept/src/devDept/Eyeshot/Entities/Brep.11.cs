@@ -332,8 +332,8 @@ namespace devDept.Eyeshot.Entities
 										}
 										else
 										{
-											var firstKey = new FaceKey { afqc = firstLevel, afqd = firstIndex };
-											pendingPairs.Add(new Tuple<FaceKey, FaceKey>(firstKey, new FaceKey { afqc = secondLevel, afqd = secondIndex }));
+											var firstKey = new FaceKey { afqc = firstLevel, afqd = firstIndex, afqe = firstPart };
+											pendingPairs.Add(new Tuple<FaceKey, FaceKey>(firstKey, new FaceKey { afqc = secondLevel, afqd = secondIndex, afqe = secondPart }));
 										}
 									}
 								}
