@@ -453,9 +453,10 @@ namespace devDept.Eyeshot.Entities
 
         void DrawSelectedEdges(DrawParams data)
         {
-            // selectionColorSet starts true when the entity is selected, so the first unselected
-            // edge switches back to the normal color and line size before drawing.
-            bool selectionColorSet = data.Selected;
+            // selectionColorSet starts unset, so the first edge applies its color and line size
+            // whether it is selected or not; afterwards they change only where selected and
+            // unselected edges alternate.
+            bool? selectionColorSet = null;
             var sii = SelectionInfoItemBase.FindInstance<SelectionInfoSubItems>(data.Parents, this, null, EdgesSelectionInfo);
 
             if (sii != null)
@@ -466,7 +467,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     if (sii.SubItems[i].IsFlagSet(data.SelectionStatus))
                     {
-                        if (!selectionColorSet)
+                        if (selectionColorSet != true)
                         {
                             data.RenderContext.SetLineSize(data.EdgeThickness * data.SelectionLineWeightScaleFactor);
                             data.RenderContext.SetColorWireframe(data.InsideSelectionColor);
@@ -479,7 +480,7 @@ namespace devDept.Eyeshot.Entities
                         if (data.SelectionStatus == selectionStatusType.Temporary || data.IsDrawingForHalo)
                             continue;
 
-                        if (selectionColorSet)
+                        if (selectionColorSet != false)
                         {
                             data.RenderContext.SetColorWireframe(data.InsideColor);
                             data.RenderContext.SetLineSize(data.EdgeThickness);

@@ -33,9 +33,9 @@ namespace devDept.Eyeshot.Entities {
 				Point3D[] tempVertices = pts.ToArray(); flatVertices = tempVertices;
 				vertices = flatVertices;
 
-				// A non-empty existing box is kept when no regen is pending or forceRecalc is set;
+				// A non-empty existing box is kept when no regen is pending and forceRecalc is not set;
 				// vertices are still returned but added stays false.
-				if (_localOB != null && !_localOB.IsEmpty && (RegenMode == regenType.NotNeeded || forceRecalc)) {
+				if (_localOB != null && !_localOB.IsEmpty && (RegenMode == regenType.NotNeeded && !forceRecalc)) {
 					return true;
 				}
 
@@ -647,10 +647,10 @@ namespace devDept.Eyeshot.Entities {
 		}
 
 		private void DrawEdgesForSelection(DrawParams data) {
-			// Starts from data.Selected, which is always true here because DrawEdges calls this
-			// only when selected, so colour and width change only where selected and unselected
-			// edges alternate.
-			bool selected = data.Selected;
+			// Starts unset so the first edge applies its colour and width, selected or not;
+			// afterwards colour and width change only where selected and unselected edges
+			// alternate.
+			bool? selected = null;
 
 			SelectionInfoSubItems selInfo = SelectionInfoItemBase.FindInstance<SelectionInfoSubItems>( data.Parents, this, null, EdgesSelectionInfo );
 			if (selInfo != null) {
@@ -659,7 +659,7 @@ namespace devDept.Eyeshot.Entities {
 
 				for (int i = 0; i < Edges.Length; i++) {
 					if (selInfo.SubItems[i].IsFlagSet(data.SelectionStatus)) {
-						if (!selected) {
+						if (selected != true) {
 							data.RenderContext.SetLineSize(data.EdgeThickness * data.SelectionLineWeightScaleFactor, true);
 							data.RenderContext.SetColorWireframe(data.InsideSelectionColor);
 							selected = true;
@@ -671,7 +671,7 @@ namespace devDept.Eyeshot.Entities {
 						if (data.SelectionStatus == selectionStatusType.Temporary || data.IsDrawingForHalo)
 							continue;
 
-						if (selected) {
+						if (selected != false) {
 							data.RenderContext.SetColorWireframe(data.InsideColor);
 							data.RenderContext.SetLineSize(data.EdgeThickness, true);
 							selected = false;
@@ -750,8 +750,8 @@ namespace devDept.Eyeshot.Entities {
 		#region HiddenLinesPreProcess
 
 		internal override SilhoWireData GetHiddenLineSilhouettes(PreProcessSilhouettesParams data) {
-			// Only closed solids in perspective view use the front-facing restriction.
-			bool solid = data.Camera.ProjectionMode == projectionType.Perspective && IsClosed;
+			// Only closed solids outside perspective view use the front-facing restriction.
+			bool solid = data.Camera.ProjectionMode != projectionType.Perspective && IsClosed;
 
 			Vector3D rotatedViewNormalInv = data.Camera.ViewNormal;
 
