@@ -1025,16 +1025,18 @@ namespace devDept.Eyeshot.Entities
                                 {
                                     edges[segs[index1].CurveIndex].Parents = null;
                                     segs.RemoveAt(index1);
+                                    if (index1 < index0)
+                                        index0--;
                                 }
 
                                 // The new edge goes at index0, in front of the segment it now
                                 // precedes in reversed traversal.
                                 segs.Insert(index0, new OrientedEdge(edgeIndex, sameSense));
 
-                                if (edges[segs[index0].CurveIndex].Curve.Length() < Utility.CosineTolerance)
+                                if (edges[segs[index0 + 1].CurveIndex].Curve.Length() < Utility.CosineTolerance)
                                 {
-                                    edges[segs[index0].CurveIndex].Parents = null;
-                                    segs.RemoveAt(index0);
+                                    edges[segs[index0 + 1].CurveIndex].Parents = null;
+                                    segs.RemoveAt(index0 + 1);
                                 }
                                 Loops[loopIndex].Segments = segs.ToArray();
                                 return true;
