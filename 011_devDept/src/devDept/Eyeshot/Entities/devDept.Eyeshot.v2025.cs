@@ -443,24 +443,28 @@ namespace devDept.Eyeshot.Entities {
                 }
                 return -1;
             }
-            if (newIndex == -1 && atLow) {
+            if (atLow) {
                 ((Brep.Vertex)Vertices[edge.StartPointIndex]).Visited = true;
-                newIndex = newVertices.Count;
-                Brep.Vertex copy = (Brep.Vertex)Vertices[edge.StartPointIndex].Clone();
-                // The copy drops its parents so the new topology can assign its own.
-                copy.Parents = null;
-                newVertices.Add(copy);
+                if (newIndex == -1) {
+                    newIndex = newVertices.Count;
+                    Brep.Vertex copy = (Brep.Vertex)Vertices[edge.StartPointIndex].Clone();
+                    // The copy drops its parents so the new topology can assign its own.
+                    copy.Parents = null;
+                    newVertices.Add(copy);
+                }
                 if (!vertexMap.ContainsKey(edge.StartPointIndex)) {
                     vertexMap.Add(edge.StartPointIndex, newIndex);
                 }
                 return edge.StartPointIndex;
             }
-            if (newIndex == -1 && atHigh) {
+            if (atHigh) {
                 ((Brep.Vertex)Vertices[edge.EndPointIndex]).Visited = true;
-                newIndex = newVertices.Count;
-                Brep.Vertex copy = (Brep.Vertex)Vertices[edge.EndPointIndex].Clone();
-                copy.Parents = null;
-                newVertices.Add(copy);
+                if (newIndex == -1) {
+                    newIndex = newVertices.Count;
+                    Brep.Vertex copy = (Brep.Vertex)Vertices[edge.EndPointIndex].Clone();
+                    copy.Parents = null;
+                    newVertices.Add(copy);
+                }
                 if (!vertexMap.ContainsKey(edge.EndPointIndex)) {
                     vertexMap.Add(edge.EndPointIndex, newIndex);
                 }

@@ -141,7 +141,7 @@ namespace devDept.Eyeshot.Entities
                         // For Difference, an edge of A that lies on an opposite or plain contact
                         // is kept whole, unless it has already been marked as shared. An edge
                         // already marked NeedToTrim is never downgraded.
-                        if (SetMethod == BooleanOperation.Difference && (boarderFaceATangency || aTrimCurve.onTangentType == Face.tangentType.none) && a.Edges[aClosestEdgeIndex].SplitStatus != SplitEdgeStatus.OnBothEdges)
+                        if (SetMethod == BooleanOperation.Difference && (boarderFaceATangency || aTrimCurve.onTangentType == Face.tangentType.none) && a.Edges[aClosestEdgeIndex].SplitStatus != SplitEdgeStatus.OnBothEdges && a.Edges[aClosestEdgeIndex].SplitStatus != SplitEdgeStatus.NeedToTrim)
                             a.Edges[aClosestEdgeIndex].SplitStatus = SplitEdgeStatus.Included;
                         else if (a.Edges[aClosestEdgeIndex].SplitStatus != SplitEdgeStatus.NeedToTrim)
                             a.Edges[aClosestEdgeIndex].SplitStatus = SplitEdgeStatus.OnBothEdges;
@@ -831,7 +831,6 @@ namespace devDept.Eyeshot.Entities
             }
 
 
-            if (aBoarderVertexFrom == -1)
             {
                 if (Utility.AreEqual(par, edge.Curve.Domain.Low, edge.Curve.Domain.Length))
                 {
@@ -855,7 +854,6 @@ namespace devDept.Eyeshot.Entities
                 }
             }
 
-            if (aBoarderVertexFrom == -1)
             {
                 if (Utility.AreEqual(par, edge.Curve.Domain.High, edge.Curve.Domain.Length))
                 {
