@@ -550,7 +550,7 @@ namespace devDept.Eyeshot.Entities
                 numberOfEdgesDivThree = p1 + numberOfEdges * 2 / 3;
                 // The trailing side uses the lengthwise edge of the next surface, p1, which is how
                 // neighbouring faces share one edge.
-                loops[i][1] = new OrientedEdge(vEnd.Length() > 0 ? numberOfEdgesDivThree : -1, false);
+                loops[i][1] = new OrientedEdge(vEnd.Length() > edgeLengthThreshold ? numberOfEdgesDivThree : -1, false);
 
                 numberOfEdgesDivThree = i + numberOfEdges / 3;
                 loops[i][0] = new OrientedEdge(edges[numberOfEdgesDivThree] != null ? numberOfEdgesDivThree : -1, true);

@@ -442,6 +442,15 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		void AssignEdgeOwnership(bool fullTessellation)
 		{
+			if (edgeItems != null)
+			{
+				foreach (Edge edge in edgeItems)
+				{
+					if (edge != null)
+						edge.Parents = null;
+				}
+			}
+
 			AssignEdgeOwnershipForFaces(0, faceArray, fullTessellation);
 
 			// Inner shells

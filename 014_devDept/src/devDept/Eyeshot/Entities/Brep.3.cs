@@ -692,7 +692,7 @@ namespace devDept.Eyeshot.Entities
                 edged = uSecondVertexIndex + edges.Length * 2 / 3;
                 // For the last patch of an open profile this index reaches the closing edge: n = 4
                 // gives 4 + 8 = 12, the last slot.
-                loops[s][1] = new OrientedEdge(crvUonSeam.Length() > 0 ? edged : -1, false);
+                loops[s][1] = new OrientedEdge(crvUonSeam.Length() > eps ? edged : -1, false);
                 edged = s + edges.Length / 3;
                 loops[s][2] = new OrientedEdge(edges[edged] != null ? edged : -1, true);
                 edged = s + edges.Length * 2 / 3;

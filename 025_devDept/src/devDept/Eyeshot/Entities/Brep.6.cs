@@ -188,7 +188,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			if (rebuildTol == 0.0)
 			{
-				rebuildTol = 0.0;
+				rebuildTol = 0.001;
 			}
 			 
 			int squares;
@@ -498,7 +498,7 @@ namespace devDept.Eyeshot.Entities
 				int edgeIndex = i;
 				loops[i][0] = new Brep.OrientedEdge(edges[edgeIndex] != null ? edgeIndex : -1, false);
 				edgeIndex = nextStartIndex + edgeCount * 2 / 3;
-				loops[i][1] = new Brep.OrientedEdge(nextCurve.Length() > 0 ? edgeIndex : -1, false);
+				loops[i][1] = new Brep.OrientedEdge(nextCurve.Length() > minLength ? edgeIndex : -1, false);
 				edgeIndex = i + edgeCount / 3;
 				loops[i][2] = new Brep.OrientedEdge(edges[edgeIndex] != null ? edgeIndex : -1, true);
 				edgeIndex = i + edgeCount * 2 / 3;
@@ -1029,6 +1029,14 @@ namespace devDept.Eyeshot.Entities
 		{
 			// Outer faces form shell 0 and inner shell i becomes shell i + 1. _inners must be
 			// non-null, though its entries may be null.
+			if (_edges != null)
+			{
+				for (int e = 0; e < _edges.Length; e++)
+				{
+					if (_edges[e] != null)
+						_edges[e].Parents = null;
+				}
+			}
 			AssignEdgeParents(0, _faces, skipNullFaces);
 			for (int i = 0; i < _inners.Length; i++)
 			{
