@@ -355,6 +355,7 @@ namespace devDept.Eyeshot.Entities
                     back2.Add(current2);
                     back3.Add(current3);
 
+                    back1.Add(boundaries[i]);
                     boundaries.RemoveAt(i);
 
                     back2.Add(boundariesFace[i]);
