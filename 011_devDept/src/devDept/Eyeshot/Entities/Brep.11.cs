@@ -94,10 +94,10 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints1.Add(curve.StartPoint);          // My internal point
 
-							// When the stored end point already has parameters on this trim
+							// When the stored start point already has parameters on this trim
 							// curve's surface, they are reused. Otherwise the 3D point is inverted
 							// onto the surface within bool_intersection_tolerance.
-							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
+							if (curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
 							{
 								pX0 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 							}
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
 								curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX0);
 							}
 
-							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
+							if (!curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
 							{
 								pX1 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 							}
@@ -367,7 +367,7 @@ namespace devDept.Eyeshot.Entities
 								{
 									tempPoints1.Add(curve.StartPoint);
 
-									if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
+									if (curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
 									{
 										pZ00 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 									}
@@ -376,7 +376,7 @@ namespace devDept.Eyeshot.Entities
 										curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ00);
 									}
 
-									if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
+									if (!curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
 									{
 										pZ01 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 									}

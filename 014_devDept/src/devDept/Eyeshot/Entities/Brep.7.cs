@@ -66,12 +66,12 @@ namespace devDept.Eyeshot.Entities
                     // Reuses the parameters stored for E's surface instead of inverting the 3D
                     // point, which only finds it within tol2. vxq chooses which stored pair, (u,
                     // v) or (s, t), belongs to startPointCurveOwner.
-                    if (b_end_ip.vxq && b_end_ip.startPointCurveOwner == ((TrimCurve)eClone).originalSurface)
+                    if (b_start_ip.vxq && b_start_ip.startPointCurveOwner == ((TrimCurve)eClone).originalSurface)
                         v1 = new Point3D(b_start_ip.u, b_start_ip.v);
                     else
                         ((TrimCurve)eClone).originalSurface.PointInversion(aClone.StartPoint, tol2, out v1);
 
-                    if (!b_end_ip.vxq && b_end_ip.startPointCurveOwner == ((TrimCurve)fClone).originalSurface)
+                    if (!b_start_ip.vxq && b_start_ip.startPointCurveOwner == ((TrimCurve)fClone).originalSurface)
                         v2 = new Point3D(b_start_ip.s, b_start_ip.t);
                     else
                         ((TrimCurve)fClone).originalSurface.PointInversion(aClone.StartPoint, tol2, out v2);
@@ -227,12 +227,12 @@ namespace devDept.Eyeshot.Entities
                             dPointList.Add(aClone.StartPoint);
                             Point2D v3, v4;
 
-                            if (b_end_ip.vxq && b_end_ip.startPointCurveOwner == ((TrimCurve)eClone).originalSurface)
+                            if (b_start_ip.vxq && b_start_ip.startPointCurveOwner == ((TrimCurve)eClone).originalSurface)
                                 v3 = new Point3D(b_start_ip.u, b_start_ip.v);
                             else
                                 ((TrimCurve)eClone).originalSurface.PointInversion(aClone.StartPoint, tol2, out v3);
 
-                            if (!b_end_ip.vxq && b_end_ip.startPointCurveOwner == ((TrimCurve)fClone).originalSurface)
+                            if (!b_start_ip.vxq && b_start_ip.startPointCurveOwner == ((TrimCurve)fClone).originalSurface)
                                 v4 = new Point3D(b_start_ip.s, b_start_ip.t);
                             else
                                 ((TrimCurve)fClone).originalSurface.PointInversion(aClone.StartPoint, tol2, out v4);

@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
 					Point2D p;
 					// When the initial point already owns this surface, its stored u,v are used.
 					// Otherwise the point is inverted onto the surface within inversionTol.
-					if (endIp.anpt && endIp.startPointCurveOwner == otherCurve.originalSurface)
+					if (startIp.anpt && startIp.startPointCurveOwner == otherCurve.originalSurface)
 					{
 						p = new Point3D(startIp.u, startIp.v);
 					}
@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Entities
 					Point2D p2;
 					// The s,t pair is the stored parameter on the second surface and is read only
 					// when anpt is false.
-					if (!endIp.anpt && endIp.startPointCurveOwner == otherCurve2.originalSurface)
+					if (!startIp.anpt && startIp.startPointCurveOwner == otherCurve2.originalSurface)
 					{
 						p2 = new Point3D(startIp.s, startIp.t);
 					}
@@ -273,7 +273,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							list2.Add(crv4.StartPoint);
 							Point2D p15;
-							if (endIp.anpt && endIp.startPointCurveOwner == otherCurve.originalSurface)
+							if (startIp.anpt && startIp.startPointCurveOwner == otherCurve.originalSurface)
 							{
 								p15 = new Point3D(startIp.u, startIp.v);
 							}
@@ -282,7 +282,7 @@ namespace devDept.Eyeshot.Entities
 								otherCurve.originalSurface.PointInversion(crv4.StartPoint, inversionTol, out p15);
 							}
 							Point2D p16;
-							if (!endIp.anpt && endIp.startPointCurveOwner == otherCurve2.originalSurface)
+							if (!startIp.anpt && startIp.startPointCurveOwner == otherCurve2.originalSurface)
 							{
 								p16 = new Point3D(startIp.s, startIp.t);
 							}
@@ -511,7 +511,7 @@ namespace devDept.Eyeshot.Entities
 				Point3D[] array2 = array;
 				foreach (InterPoint pointExtended in array2)
 				{
-					if (face.Parametric[0].Trimming.IsPointInside(new Point2D(pointExtended.s, pointExtended.t)))
+					if (surface.Trimming.IsPointInside(new Point2D(pointExtended.s, pointExtended.t)))
 					{
 						points.Add(pointExtended);
 					}
