@@ -636,7 +636,7 @@ namespace devDept.Eyeshot.Entities
 				#region closed chain - start from the selected edge
 
 				// Rotates the closed chain so the selected edge comes first; each edge moved to
-				// the back has its flag inverted because it now runs from the other end.
+				// the back keeps its flag, since the chain still runs the same way.
 				while (chainedEdgesIndexes[0] != edgeIndex)
 				{
 					// shift start
@@ -645,7 +645,7 @@ namespace devDept.Eyeshot.Entities
 					chainedEdgesIndexes.RemoveAt(0);
 					startToStart.RemoveAt(0);
 					chainedEdgesIndexes.Add(ci);
-					startToStart.Add(!sts);
+					startToStart.Add(sts);
 				}
 
 				#endregion

@@ -45,7 +45,7 @@ namespace devDept.Eyeshot.Entities
 		private static Brep MergeTangentFaces(Brep a, Brep tool)
 		{
 			// Keyed by tool face index, so each tool face may be paired with only one face of a; a
-			// second pairing throws on Add.
+			// second pairing is skipped.
 			Dictionary<int, int> facesToRemove = new Dictionary<int, int>(a.Faces.Length);
 
 			var trimmedA = new Dictionary<int, int>(a.Edges.Length); //index edge of tool brep->index trimmcurve of face
@@ -68,7 +68,7 @@ namespace devDept.Eyeshot.Entities
 						int faceToRemoveIndex = toolFace.tangentFacesIndices[tangentFaceIndex];
 						Face faceToRemove = a.Faces[faceToRemoveIndex];
 
-						if (AreFacesTrimCompatible(a, tool, faceToRemove, toolFace, a._rebuildTol, ref trimmedA, ref addedVertA, true))
+						if (!facesToRemove.ContainsKey(i) && AreFacesTrimCompatible(a, tool, faceToRemove, toolFace, a._rebuildTol, ref trimmedA, ref addedVertA, true))
 							facesToRemove.Add(i, faceToRemoveIndex);
 					}
 			}
@@ -385,7 +385,7 @@ namespace devDept.Eyeshot.Entities
 					edgeIndices.RemoveAt(0);
 					edgeReverse.RemoveAt(0);
 					edgeIndices.Add(startIndex);
-					edgeReverse.Add(!startDir);
+					edgeReverse.Add(startDir);
 				}
 			}
 			else if (edgeIndices.Last() == i)//the edge is one at the end, turn the array, so it is the first
