@@ -523,6 +523,7 @@ namespace devDept.Eyeshot.Entities
 					int[] parents = vertex.Parents;
 					Array.Resize(ref parents, parents.Length + 1);
 					parents[parents.Length - 1] = endPoint;
+					vertex.Parents = parents;
 				}
 				Vertex vertex2 = (Vertex)brepVertices[curve.EndPointIndex];
 				if (!vertex2.ReplaceParent(startPoint, endPoint))
@@ -530,6 +531,7 @@ namespace devDept.Eyeshot.Entities
 					int[] parents2 = vertex2.Parents;
 					Array.Resize(ref parents2, parents2.Length + 1);
 					parents2[parents2.Length - 1] = endPoint;
+					vertex2.Parents = parents2;
 				}
 			}
 
