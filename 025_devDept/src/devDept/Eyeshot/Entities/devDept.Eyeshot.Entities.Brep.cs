@@ -279,7 +279,7 @@ namespace devDept.Eyeshot.Entities
 					if (pieces != null && pieces.Length != 0 && IsSphericalSplitRequired(pieces, untrimmed, untrimmedCurves))
 						pieces = Surface.GetUntrimmed(untrimmedFull, untrimmedCurves, tolerance, 0.5, null);
 
-					foreach (Surface piece in pieces)
+					foreach (Surface piece in pieces ?? new Surface[0])
 					{
 						piece.ControlBoundingBox(out aa,out bb);
 						
