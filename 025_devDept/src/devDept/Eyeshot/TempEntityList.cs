@@ -93,7 +93,7 @@ namespace devDept.Eyeshot
 		/// <remarks>WARNING: This method doesn't redraw the scene. Call <see cref="Model.Invalidate()">Model.Invalidate</see> after using it.</remarks>
 		public override void RemoveRange(int index, int count)
 		{
-			if (this.aiko() != null)
+			if (this.aiko() != null && aiko().RenderContext != null)
 			{
 				aiko().RenderContext.MakeCurrent();
 				// Disposes the elements from index to index+count-1, last first, before any is
@@ -113,7 +113,7 @@ namespace devDept.Eyeshot
 		/// <remarks>WARNING: This method doesn't redraw the scene. Call <see cref="Model.Invalidate()">Model.Invalidate</see> after using it.</remarks>
 		public override int RemoveAll(System.Predicate<Entities.Entity> match)
 		{
-			if (this.aiko() != null)
+			if (this.aiko() != null && aiko().RenderContext != null)
 			{
 				aiko().RenderContext.MakeCurrent();
 				// The predicate runs here before disposal and again in baseList.RemoveAll after
