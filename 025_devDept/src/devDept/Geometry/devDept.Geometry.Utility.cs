@@ -193,7 +193,7 @@ namespace devDept.Geometry
 						// only the first piece is tested against the V seam.
 						if (found && parametric.ahnx && !parametric.IsOnSeamU(curve, 0))
 						{
-							parametric.ahzv(curve, pieces, parametric.SeamU, faceSizes[faceNo]);
+							parametric.ahzv(curve, pieces, parametric.SeamU, faceSizes[edge.Parents[faceNo]]);
 
 							if (pieces.Count > 0)
 							{
@@ -212,7 +212,7 @@ namespace devDept.Geometry
 						if (found && parametric.ahny && !parametric.IsOnSeamV(curve, 0))
 						{
 							pieces.Clear();
-							parametric.ahzv(curve, pieces, parametric.SeamV, faceSizes[faceNo]);
+							parametric.ahzv(curve, pieces, parametric.SeamV, faceSizes[edge.Parents[faceNo]]);
 
 							if (pieces.Count > 0)
 							{
@@ -313,8 +313,9 @@ namespace devDept.Geometry
 				// In a forward loop each piece goes after the previous one. In a reversed loop
 				// each goes before it, so the loop still walks the pieces from end to start.
 				segments.Insert(orientedEdge.Sense ? segmentIndex + 1 : segmentIndex, newSegment);
-				// Advancing the index keeps the next piece placed next to the one just inserted.
-				segmentIndex++;
+				// In a forward loop, advancing the index keeps the next piece placed after the one just inserted.
+				if (orientedEdge.Sense)
+					segmentIndex++;
 				face.Loops[loopIndex].Segments = segments.ToArray();
 
 				newEdges[i] = brep.Edges.Length - 1;
