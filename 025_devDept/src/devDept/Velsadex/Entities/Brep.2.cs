@@ -496,7 +496,7 @@ namespace devDept.Velsadex.Entities
 								Point3D[] pts_new = new Point3D[3];
 								pts_new[0] = pts[0];
 								pts_new[1] = CurveMesher.PointAt(curve, curve.Domain.ParameterAt(0.5));
-								pts_new[2] = pts[1];
+								pts_new[2] = pts[pts.Length - 1];
 								pts = pts_new;
 
 								break;
