@@ -55,7 +55,8 @@ namespace DBPermissions
         {
             try
             {
-                AddDirectorySecurity(ApplicationDirectory, "Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
+                AddFileSecurity(ApplicationDirectory + "\\maschinen.mdb", "Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
+                AddFileSecurity(ApplicationDirectory + "\\erl_ber.mdb", "Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
             }
             catch (Exception ex)
             {
