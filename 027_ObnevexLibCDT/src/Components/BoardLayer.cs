@@ -30,8 +30,9 @@ public class BoardLayer : IComponent, IComponentWithPositionDimensions
 
 	public void Write(ICDTWriter builder)
 	{
-		// Writing "BOI" for layer 0 would not round-trip, since Parse reads a digit at index 3.
-		builder.WriteLine((Face == BoardLayerFace.Inner ? "BOI" : "BOO") + Layer.ToString(), Dimensions, Position, Designation);
+		// The layer digit follows the three-letter prefix, as Parse reads it at index 3; layer 0 is
+		// the plain prefix.
+		builder.WriteLine((Face == BoardLayerFace.Inner ? "BOI" : "BOO") + (Layer == 0 ? "" : Layer.ToString()), Dimensions, Position, Designation);
 	}
 
 	[MemberNotNull(nameof(Designation))]
@@ -39,9 +40,9 @@ public class BoardLayer : IComponent, IComponentWithPositionDimensions
 	{
 		var line = reader.ReadLineOrThrow();
 		var functionId = line.GetFunctionId();
-		// Expects a digit after the three-letter prefix; plain "BOI" or "BOO" has no index 3 and
-		// throws.
-		Layer = int.Parse(functionId[3].ToString());
+		// Reads the digit after the three-letter prefix; plain "BOI" or "BOO" has none and is
+		// layer 0.
+		Layer = functionId.Length > 3 ? int.Parse(functionId[3].ToString()) : 0;
 		Face = functionId[2] == 'I' ? BoardLayerFace.Inner : BoardLayerFace.Outer;
 
 		var (height, depth, width, x, y, z, designation) = line.GetValues<double, double, double, double, double, double, string>();
