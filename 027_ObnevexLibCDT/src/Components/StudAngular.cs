@@ -46,8 +46,8 @@ namespace Obnevex.LibCDT.Components
             // whatever cuts and notches were read.
             while ((line = reader.PeekLine()) != null && !staEnd)
             {
-                // A line with any other function id matches no case and is never consumed, so the
-                // same line is peeked again on every pass.
+                // A line with any other function id ends the stud and is left unconsumed for the
+                // next section.
                 switch (line.GetFunctionId())
                 {
                     case "CUT":
@@ -56,10 +56,13 @@ namespace Obnevex.LibCDT.Components
                     case "NOT":
                         Notches.Add(new Notch(reader.ReadLineOrThrow()));
                         break;
-                    case FunctionEnds.STUD_ANGULAR_END:
+                    case "STE":
                         // Only the end marker is consumed here, so the next section starts cleanly
                         // after it.
                         reader.ReadLine();
+                        staEnd = true;
+                        break;
+                    default:
                         staEnd = true;
                         break;
                 }
