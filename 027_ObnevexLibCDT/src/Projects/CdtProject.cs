@@ -34,7 +34,7 @@ public class CdtProject : IDisposable
         // Backslashes are normalised first so a Windows-style relative name also gets the CDT
         // prefix.
         path = path.Replace("\\", "/");
-        if (!path.StartsWith("CDT/"))
+        if (!path.StartsWith("CDT/") && !Path.IsPathRooted(path))
         {
             path = $"CDT/{path}";
         }
