@@ -127,9 +127,7 @@ internal sealed class BackgroundTraversal
 	{
 		if (workerThread != null)
 		{
-			// A background thread that is running reports Background rather than Running, so both
-			// states count as running.
-			return (workerThread.ThreadState.Equals(ThreadState.Running) || workerThread.ThreadState.Equals(ThreadState.Background));
+			return workerThread.IsAlive;
 		}
 		else
 		{

@@ -101,7 +101,7 @@ internal sealed class AnalysisRunner
 	{
 		if (thread != null)
 		{
-			return thread.ThreadState == ThreadState.Running || thread.ThreadState == ThreadState.Background;
+			return thread.IsAlive;
 		}
 		return false;
 	}
