@@ -95,17 +95,20 @@ internal sealed class GroupTable : ElementBase2
         WriteValue(Ids[0], ',');
         WriteValue(Convert.ToByte(Flags[0]), ',');
         // Count excludes the first group; with 3 ids it is 2, and ReadParameters rebuilds 3.
-        WriteValue(Ids.Length - 1, ',');
+        WriteValue(Ids.Length - 1, Ids.Length > 1 ? ',' : ';');
         int len = Ids.Length;
-        // The last pair is written after the loop so it can carry ';'. With a single id, that pair
-        // repeats the first one while the count stays 0.
+        // The last pair is written after the loop so it can carry ';'. With a single id, the count
+        // 0 ends the record.
         for (int i = 1; i < len - 1; i++)
         {
             WriteValue(Ids[i], ',');
             WriteValue(Convert.ToByte(Flags[i]), ',');
         }
-        WriteValue(Ids[len - 1], ',');
-        WriteValue(Convert.ToByte(Flags[len - 1]), ';');
+        if (len > 1)
+        {
+            WriteValue(Ids[len - 1], ',');
+            WriteValue(Convert.ToByte(Flags[len - 1]), ';');
+        }
     }
 
     public override void ReadParameters(String text, List<ElementBase2> d)

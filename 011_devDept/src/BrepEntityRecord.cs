@@ -106,15 +106,17 @@ internal sealed class BrepEntityRecord : Entity2 {
 		AppendNumber(this.Indices[0], ',');
 		AppendNumber(Convert.ToByte(this.vertexIndexesFlip[0]), ',');
 
-		AppendNumber(this.Indices.Length - 1, ',');
+		AppendNumber(this.Indices.Length - 1, this.Indices.Length > 1 ? ',' : ';');
 		int numberOfArrays = this.Indices.Length;
 		for (int nPolyLineArray = 1; nPolyLineArray < numberOfArrays - 1; nPolyLineArray++) {
 			AppendNumber(this.Indices[nPolyLineArray], ',');
 			AppendNumber(Convert.ToByte(this.vertexIndexesFlip[nPolyLineArray]), ',');
 		}
 
-		AppendNumber(this.Indices[numberOfArrays - 1], ',');
-		AppendNumber(Convert.ToByte(this.vertexIndexesFlip[numberOfArrays - 1]), ';');
+		if (numberOfArrays > 1) {
+			AppendNumber(this.Indices[numberOfArrays - 1], ',');
+			AppendNumber(Convert.ToByte(this.vertexIndexesFlip[numberOfArrays - 1]), ';');
+		}
 	}
 
 	/// <summary>

@@ -97,7 +97,7 @@ internal sealed class IndexedGroup2 : EntityBase
 		// "10,1,2,20,1,30,1;". At least one row is required.
 		WriteValue(Offsets[0], ',');
 		WriteValue(Convert.ToByte(Flags[0]), ',');
-		WriteValue(Offsets.Length - 1, ',');
+		WriteValue(Offsets.Length - 1, Offsets.Length > 1 ? ',' : ';');
 
 		int count = Offsets.Length;
 		for (int i = 1; i < count - 1; i++)
@@ -106,8 +106,11 @@ internal sealed class IndexedGroup2 : EntityBase
 			WriteValue(Convert.ToByte(Flags[i]), ',');
 		}
 
-		WriteValue(Offsets[count - 1], ',');
-		WriteValue(Convert.ToByte(Flags[count - 1]), ';');
+		if (count > 1)
+		{
+			WriteValue(Offsets[count - 1], ',');
+			WriteValue(Convert.ToByte(Flags[count - 1]), ';');
+		}
 	}
 
 	public override void DecodeTable(string text, List<EntityBase> entities)

@@ -427,15 +427,18 @@ public override void WriteValues(System.Collections.Generic.Dictionary<string, i
 	base.WriteValues(buffer);
 	AppendValue(Indices[0], ',');
 	AppendValue(System.Convert.ToByte(Flags[0]), ',');
-	AppendValue(Indices.Length - 1, ',');
+	AppendValue(Indices.Length - 1, Indices.Length > 1 ? ',' : ';');
 	int total = Indices.Length;
 	for (int index = 1; index < total - 1; index++)
 	{
 		AppendValue(Indices[index], ',');
 		AppendValue(System.Convert.ToByte(Flags[index]), ',');
 	}
-	AppendValue(Indices[total - 1], ',');
-	AppendValue(System.Convert.ToByte(Flags[total - 1]), ';');
+	if (total > 1)
+	{
+		AppendValue(Indices[total - 1], ',');
+		AppendValue(System.Convert.ToByte(Flags[total - 1]), ';');
+	}
 }
 public override void ReadRow(string dataRow, System.Collections.Generic.List<Element4> chunkDefinitions) {
 	int index;

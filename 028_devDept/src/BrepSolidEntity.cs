@@ -112,7 +112,7 @@ internal sealed class BrepSolidEntity : Iges.Entity
         AddIntegerParameter(PointIndices[0], ',');
         AddIntegerParameter(Convert.ToByte(PointFlags[0]), ',');
 
-        AddIntegerParameter(PointIndices.Length - 1, ',');
+        AddIntegerParameter(PointIndices.Length - 1, PointIndices.Length > 1 ? ',' : ';');
 
         int totCount = PointIndices.Length;
         // Middle groups only; the last one is written separately so it ends with ';' instead of
@@ -122,8 +122,11 @@ internal sealed class BrepSolidEntity : Iges.Entity
             AddIntegerParameter(PointIndices[i], ',');
             AddIntegerParameter(Convert.ToByte(PointFlags[i]), ',');
         }
-        AddIntegerParameter(PointIndices[totCount - 1], ',');
-        AddIntegerParameter(Convert.ToByte(PointFlags[totCount - 1]), ';');
+        if (totCount > 1)
+        {
+            AddIntegerParameter(PointIndices[totCount - 1], ',');
+            AddIntegerParameter(Convert.ToByte(PointFlags[totCount - 1]), ';');
+        }
     }
 
     public override void ReadParameterData(string parameters, List<Iges.Entity> nextEntity)
