@@ -185,9 +185,7 @@ internal sealed class ObservableStringDictionary : StringDictionary, ISerializab
 	{
 		CheckWritable();
 		base.Add(key, value);
-		// With no added handler nothing is raised, so changed and status handlers do not see an
-		// Add made through this method.
-		if (_itemAdded == null) return;
+		if (_itemAdded == null && _itemChanged == null && _statusChanged == null) return;
 		RaiseItemAdded(new CollectionChangeArgs(System.ComponentModel.CollectionChangeAction.Add,
 			new DictionaryEntry(key, value)));
 	}

@@ -193,7 +193,7 @@ internal sealed class ObservableStringDictionary: StringDictionary, ISerializabl
 		{
 		CheckReadOnly();
 		base.Add ( key, value ) ;
-		if ( itemAdded != null ) 
+		if ( itemAdded != null || itemChanged != null || changed != null ) 
 			OnItemAdded( new CollectionChangeArgs( CollectionChangeAction.Add, new DictionaryEntry( key, value ) ) ) ;
 		}
 
