@@ -126,6 +126,16 @@ namespace Library.Tests
 			Assert.False(UtilityEx.AreCurvesEquivalent(line, new Line(5, 5, 0, 15, 5, 0), false));
 		}
 
+		[Fact]
+		public void ConnectedCurvesInOrderMakeAContinuousLoop()
+		{
+			Line a = new Line(0, 0, 0, 10, 0, 0);
+			Line b = new Line(10, 0, 0, 10, 10, 0);
+			Assert.True(UtilityEx.IsContinuousLoop(new ICurve[] { a, b, new Line(10, 10, 0, 0, 0, 0) }));
+			// The last curve running the wrong way breaks the loop.
+			Assert.False(UtilityEx.IsContinuousLoop(new ICurve[] { a, b, new Line(0, 0, 0, 10, 10, 0) }));
+		}
+
 		private static Arc ShapeArc(devDept.Eyeshot.ShapeCommand command, params int[] parameters)
 		{
 			devDept.Eyeshot.ShapeSymbol symbol = new devDept.Eyeshot.ShapeSymbol(1, 0, null);
