@@ -422,9 +422,9 @@ internal sealed partial class BspRenderer
 	public void AddPolygon(PointNormalUv a, PointNormalUv b, PointNormalUv c, GfxAttributesColorAndMaterial d, Entity e, bool f)
 	{
 		Vector3D v = new Vector3D(a, b, c);
-		Vertex a2 = new Vertex((float)((Point2D)a).X, (float)((Point2D)a).Y, (float)((Point3D)a).Z);
-		Vertex vertex = new Vertex((float)((Point2D)b).X, (float)((Point2D)b).Y, (float)((Point3D)b).Z);
-		Vertex a3 = new Vertex((float)((Point2D)c).X, (float)((Point2D)c).Y, (float)((Point3D)c).Z);
+		Vertex a2 = new Vertex(a);
+		Vertex vertex = new Vertex(b);
+		Vertex a3 = new Vertex(c);
 		Plane b2 = new Plane(a, v);
 		AddPolygon(a2, vertex, a3, d, b2, e, f);
 	}
