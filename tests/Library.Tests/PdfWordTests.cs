@@ -29,4 +29,32 @@ public class PdfWordTests
         Assert.Equal(new[] { "a", "b" }, Words(Glyph("a", 0, 100, 5), Glyph("b", 10, 100, 5)));
         Assert.Equal(new[] { "a", "B" }, Words(Glyph("a", 0, 100, 5), Glyph("B", 5, 100, 5, 12)));
     }
+
+    // A mapper that passes the tint through and an inner space that spreads it over three channels.
+    sealed class IdentityMapper : Brush3
+    {
+        public override double[] multVectByMat(double[] input) => input;
+    }
+
+    sealed class GrayToRgb : BindingResult
+    {
+        public GrayToRgb() : base(ColorSpaceKind.Separation) { }
+        public override int ChannelCount() => 3;
+        internal override int Precision() => 3;
+        public override IPointSource ToPointSource(params double[] components) => null;
+        internal override double[] ApplyCurve(params double[] components) => new[] { components[0], components[0], components[0] };
+        public override IPointSource CreateState() => null;
+        internal override System.Collections.Generic.IReadOnlyList<byte> TransformBytes(System.Collections.Generic.IReadOnlyList<byte> bytes) => bytes;
+    }
+
+    [Fact]
+    public void SeparationImageBytesConvertEveryPixelInOrder()
+    {
+        var space = new CachedRampConverter(null, new GrayToRgb(), new IdentityMapper());
+
+        // One tint byte per pixel, as an Indexed space hands them over after expanding its indices.
+        byte[] converted = space.TransformBytes(new byte[] { 10, 20, 30, 40 }).ToArray();
+
+        Assert.Equal(new byte[] { 10, 10, 10, 20, 20, 20, 30, 30, 30, 40, 40, 40 }, converted);
+    }
 }
