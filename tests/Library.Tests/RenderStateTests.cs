@@ -1,5 +1,6 @@
 using System;
 using SharpDX;
+using SharpDX.DXGI;
 using Xunit;
 
 public class RenderStateTests
@@ -25,5 +26,15 @@ public class RenderStateTests
         Assert.Equal(-0.875f, rotation.M34, 5);
         Assert.Equal(0f, rotation.M41, 5);
         Assert.Equal(projection, (Matrix)type.GetMethod("GetProjection").Invoke(source, null));
+    }
+
+    [Fact]
+    public void DepthStencilFormatsWithA24BitPadHaveEightBytesPerPixel()
+    {
+        // 32 bits of depth, 8 of stencil and 24 unused: the same 64 bits as R32G8X24_Typeless.
+        Assert.Equal(64, PixelFormatInfo.GetBitsPerPixel(Format.D32_Float_S8X24_UInt));
+        Assert.Equal(64, PixelFormatInfo.GetBitsPerPixel(Format.R32_Float_X8X24_Typeless));
+        Assert.Equal(64, PixelFormatInfo.GetBitsPerPixel(Format.X32_Typeless_G8X24_UInt));
+        Assert.Equal(8, PixelFormatInfo.GetBytesPerPixel(Format.D32_Float_S8X24_UInt));
     }
 }
