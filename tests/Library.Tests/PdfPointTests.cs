@@ -50,5 +50,18 @@ namespace Library.Tests
 			Assert.Equal(1, index);
 			Assert.Equal(Math.Sqrt(2), distance, 12);
 		}
+
+		[Fact]
+		public void EqualClosedPathsHashAlike()
+		{
+			var first = new VectorPath();
+			first.AddRectangle(1, 2, 3, 4);
+			var second = new VectorPath();
+			second.AddRectangle(1, 2, 3, 4);
+
+			Assert.Equal(first, second);
+			Assert.Equal(first.GetHashCode(), second.GetHashCode());
+			Assert.Contains(second, new System.Collections.Generic.HashSet<VectorPath> { first });
+		}
 	}
 }
