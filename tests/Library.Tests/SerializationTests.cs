@@ -54,5 +54,26 @@ namespace Library.Tests
 			Assert.Equal(2, created.Speed);
 			Assert.Equal(5, created.KeysStep);
 		}
+
+		[Fact]
+		public void OriginSymbolRebuildsThroughItsConverters()
+		{
+			// The descriptor must name the OriginSymbol constructor with its arguments in order.
+			var symbol = new OriginSymbol(40, default(originSymbolStyleType), null, System.Drawing.Color.Red, System.Drawing.Color.Green,
+				System.Drawing.Color.Blue, System.Drawing.Color.Black, "X", "Y", "Z", "W", true, null, true);
+			var converters = new System.ComponentModel.TypeConverter[] { new devDept.Eyeshot.Control.Converters.OriginSymbolConverter(), new OriginSymbolConverter() };
+			foreach (var converter in converters)
+			{
+				var code = (InstanceDescriptor)converter.ConvertTo(null, null, symbol, typeof(InstanceDescriptor));
+				var built = (OriginSymbol)code.Invoke();
+				Assert.Equal(40, built.Size);
+				Assert.Equal(System.Drawing.Color.Red, built.LabelFillColor);
+				Assert.Equal(System.Drawing.Color.Black, built.ZAxisLabelTextColor);
+				Assert.Equal("Z", built.ZText);
+				Assert.Equal("W", built.JustifyText);
+				Assert.True(built.Visible);
+				Assert.True(built.Lighting);
+			}
+		}
 	}
 }
