@@ -298,6 +298,34 @@ namespace Library.Tests
 				Assert.Equal(node.GetEntries().Max(c => c.GetResult().MaxX), node.GetResult().MaxX);
 		}
 
+		private sealed class SameCorner : System.Collections.Generic.EqualityComparer<Cell>
+		{
+			public override bool Equals(Cell a, Cell b) { return a.GetResult().MinX == b.GetResult().MinX && a.GetResult().MinY == b.GetResult().MinY; }
+			public override int GetHashCode(Cell c) { return c.GetResult().MinX.GetHashCode(); }
+		}
+
+		private sealed class SameCornerBox : System.Collections.Generic.EqualityComparer<Box>
+		{
+			public override bool Equals(Box a, Box b) { return a.GetContext().MinX == b.GetContext().MinX && a.GetContext().MinY == b.GetContext().MinY; }
+			public override int GetHashCode(Box c) { return c.GetContext().MinX.GetHashCode(); }
+		}
+
+		[Fact]
+		public void RTreeRemovesAnItemEqualUnderItsOwnComparer()
+		{
+			ItemList<Cell> list = new ItemList<Cell>(9, new SameCorner());
+			list.AddItem(new Cell(1, 1));
+			list.RemoveItem(new Cell(1, 1));
+			Assert.Equal(0, list.GetCount());
+			Assert.Empty(list.GetAll());
+
+			SpatialTree<Box> tree = new SpatialTree<Box>(9, new SameCornerBox());
+			tree.Prepend(new Box(1, 1));
+			tree.Append(new Box(1, 1));
+			Assert.Equal(0, tree.GetItemCount());
+			Assert.Empty(tree.Items());
+		}
+
 		[Fact]
 		public void IntersectionCounterCountsARayThroughASharedEdgeOnEveryCall()
 		{
