@@ -327,6 +327,17 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void RTreeFindsAnItemAddedOutsideATallTreesBounds()
+		{
+			ItemList<Cell> list = new ItemList<Cell>();
+			for (int i = 0; i < 10; i++)
+				list.AddItem(new Cell(i, 0));
+			Cell far = new Cell(50, 50);
+			list.AddItem(far);
+			Assert.Same(far, list.GetFiltered(new ParameterRange(50, 50, 51, 51)).Single());
+		}
+
+		[Fact]
 		public void IntersectionCounterCountsARayThroughASharedEdgeOnEveryCall()
 		{
 			Point3D[] square = { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 0) };
