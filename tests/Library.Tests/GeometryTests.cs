@@ -338,6 +338,16 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void ContourSimplifyMergesVerticesWithinTheGivenTolerance()
+		{
+			global::Contour line = new global::Contour();
+			line.AddVertex(0, 0, 0, null, false, null, null);
+			line.AddVertex(0.001, 0, 0, null, false, null, null);
+			line.AddVertex(10, 0, 0, null, false, null, null);
+			Assert.Equal(2u, global::Contour.Simplify(line, 0.01).VertexCount());
+		}
+
+		[Fact]
 		public void IntersectionCounterCountsARayThroughASharedEdgeOnEveryCall()
 		{
 			Point3D[] square = { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 0) };
