@@ -39,5 +39,15 @@ namespace Library.Tests
 			Assert.Equal(new float[] { 0, 0, -1, 0, 0, -1, 0, 0, -1 }, m.NormalArray);
 			Assert.Equal(new float[] { 0, 0, 0, 1, 1, 0 }, m.TextureCoordsArray);
 		}
+
+		[Fact]
+		public void MergedMeshKeepsEachPartsNormalsAtItsOwnVertices()
+		{
+			// The first part has no normals, the second has; its normals belong to vertices 3 to 5.
+			FastMesh bare = new FastMesh(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, new int[] { 0, 1, 2 }, null, false);
+			FastMesh lit = new FastMesh(new float[] { 5, 5, 5, 6, 5, 5, 5, 6, 5 }, new int[] { 0, 1, 2 }, new float[] { 0, 0, 1, 0, 0, 1, 0, 0, 1 }, false);
+			TriangleMeshBuilder builder = new TriangleMeshBuilder(new System.Collections.Generic.List<ColorItem> { new ColorItem(null, bare), new ColorItem(null, lit) }, null);
+			Assert.Equal(new float[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1, 0, 0, 1, 0, 0, 1 }, builder.BuildVbo().normals);
+		}
 	}
 }
