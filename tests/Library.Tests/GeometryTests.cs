@@ -348,6 +348,16 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void SegmentComparerOrdersEdgesByTheirSortedNodesWithoutChangingThem()
+		{
+			uint[] reversed = { 5, 1 };
+			uint[] other = { 2, 3 };
+			// (1,5) comes before (2,3), which this comparer reports as 1.
+			Assert.Equal(1, Segment2.SegmentComparer.CompareEdges(reversed, other));
+			Assert.Equal(new uint[] { 5, 1 }, reversed);
+		}
+
+		[Fact]
 		public void IntersectionCounterCountsARayThroughASharedEdgeOnEveryCall()
 		{
 			Point3D[] square = { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 0) };
