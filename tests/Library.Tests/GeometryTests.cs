@@ -207,6 +207,16 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void PositiveCopyStopsAtTheEndOfAShorterTarget()
+		{
+			// The target views entries 0 and 1 of a four-entry vector; entries 2 and 3 keep their 0.
+			BoundedWork whole = new BoundedWork(4u);
+			BoundedWork target = new BoundedWork(whole.Slice(0u, 2u));
+			new BoundedWork(4u).CopyFrom(new IDoubleVector(4u, 1.0), target);
+			Assert.Equal(new[] { 1.0, 1.0, 0.0, 0.0 }, new[] { whole.GetAt(0u), whole.GetAt(1u), whole.GetAt(2u), whole.GetAt(3u) });
+		}
+
+		[Fact]
 		public void AccumulatedFourByFourProductUpdatesEveryEntry()
 		{
 			// All ones times all ones, 64 multiply steps: every entry of the product is 4.
