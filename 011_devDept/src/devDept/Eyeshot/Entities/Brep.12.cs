@@ -207,7 +207,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             TrimCurve trimCurve = (TrimCurve)array[l2];
                             TrimCurve trimCurve2 = (TrimCurve)array2[l2];
-                            ICurve curve = trimCurve.Edge;
+                            ICurve curve = trimCurve != null ? trimCurve.Edge : null;
                             if (trimCurve != null && trimCurve2 != null)
                             {
                                 if (transformationX != null)

@@ -214,7 +214,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             TrimCurve trimcurve = (TrimCurve)st[j];
                             TrimCurve trimcurve2 = (TrimCurve)pl[j];
-                            ICurve boundcurve = trimcurve.Edge;
+                            ICurve boundcurve = trimcurve != null ? trimcurve.Edge : null;
                             // st and pl are read by the same index, so both arrays are expected to
                             // have equal length.
                             if (trimcurve != null && trimcurve2 != null)

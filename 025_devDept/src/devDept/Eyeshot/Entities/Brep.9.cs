@@ -200,7 +200,7 @@ namespace devDept.Eyeshot.Entities
 									    faceTrim = (TrimCurve)faceTrims[curveIndex],
 									    toolTrim = (TrimCurve)toolTrims[curveIndex];
 
-									    ICurve edgeCurve = (ICurve)faceTrim.Edge;
+									    ICurve edgeCurve = faceTrim != null ? (ICurve)faceTrim.Edge : null;
 
 									    if (faceTrim != null && toolTrim != null)
 									    {

@@ -169,7 +169,7 @@ namespace devDept.Eyeshot.Entities
                                     {
                                         trimCurveBrep = (TrimCurve)crvsBrep[k];
                                         trimCurveCrv = (TrimCurve)crvsCrv[k];
-                                        curve = trimCurveBrep.Edge;
+                                        curve = trimCurveBrep != null ? trimCurveBrep.Edge : null;
 
                                         if (trimCurveBrep != null && trimCurveCrv != null)
                                         {
