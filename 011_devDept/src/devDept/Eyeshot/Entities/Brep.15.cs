@@ -379,9 +379,7 @@ namespace devDept.Eyeshot.Entities
             }
             else {
                 second = RevolveCurves(sweptProfile, sweptHoles, 0.0, secondArc.AngleInRadians, secondArc.Plane.AxisZ, secondArc.Center, true, tolerance);
-                // This flip is applied to first rather than second, so first's orientation depends
-                // on which branch ran.
-                first.FlipNormal();
+                second.FlipNormal();
             }
 
             // On an open, uncapped end, the last face, the cap, is dropped. Edge parents are
@@ -549,7 +547,7 @@ namespace devDept.Eyeshot.Entities
                     double size = UtilityEx.GetScaledLength(sweptProfile);
                     segmentIndex = firstRemoved ? index + lastIndex + 1 : index + lastIndex;
                     Line endLine;
-                    UtilityEx.SplitLineEnds(segments, segmentIndex, sweptProfile, sweptHoles, size, out Line _, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, middlePath.IsClosed);
+                    UtilityEx.SplitLineEnds(segments, segmentIndex, sweptProfile, sweptHoles, size, out Line _, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, pathClosed);
                     if (planes[1] != null) {
                         lastArc = (Arc)segments[segmentIndex];
                         endPath = new CompositeCurve((ICurve)new Arc(lastArc.Plane, lastArc.Center, lastArc.Radius, lastArc.Domain.Mid, lastArc.Domain.t1));

@@ -830,7 +830,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				part1Brep = revolve(baseContourTmp, innerContoursTmp, 0, leftSubcurve2.AngleInRadians, leftSubcurve2.Plane.AxisZ, leftSubcurve2.Center, true, tol);
 
-				part0Brep.FlipNormal();
+				part1Brep.FlipNormal();
 			}
 
 			#endregion

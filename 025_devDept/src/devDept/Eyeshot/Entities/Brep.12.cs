@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 secondBrep = RevolveCurve(localProfile, localGaps, 0, secondArc.AngleInRadians, secondArc.Plane.AxisZ, secondArc.Center, true, tolerance);
-                firstBrep.FlipNormal();
+                secondBrep.FlipNormal();
             }
 
             // Without caps and with no end cutting plane, the second piece's last face, its end
@@ -473,7 +473,7 @@ namespace devDept.Eyeshot.Entities
                     ICurve unusedProfile;
                     IList<ICurve> unusedGaps;
 
-                    Utility.AdjustGapsPositioning(curves, curveIndex, localProfile, localGaps, profileSize, out linesInProfile, out linesInProfileEnd, out unusedPlane, out planes[1], out unusedProfile, out unusedGaps, localPath.IsClosed);
+                    Utility.AdjustGapsPositioning(curves, curveIndex, localProfile, localGaps, profileSize, out linesInProfile, out linesInProfileEnd, out unusedPlane, out planes[1], out unusedProfile, out unusedGaps, closedPath);
 
                     if (planes[1] != null)
                     {

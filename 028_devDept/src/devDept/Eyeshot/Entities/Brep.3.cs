@@ -387,7 +387,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 second = aegi(profile, holes, 0.0, secondHalf.AngleInRadians, secondHalf.Plane.AxisZ, secondHalf.Center, true, tolerance);
-                first.FlipNormal();
+                second.FlipNormal();
             }
             // With no end plane and no caps, drop the last face, the end cap, and clear edge
             // parents so the topology is rebuilt.
