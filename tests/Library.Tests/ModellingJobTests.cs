@@ -70,6 +70,20 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void SettingTheFacesAgainKeepsOneParentOnEachBoundaryEdge()
+		{
+			Point3D[] corners = { new Brep.Vertex(0, 0, 0), new Brep.Vertex(1, 0, 0), new Brep.Vertex(1, 1, 0), new Brep.Vertex(0, 1, 0) };
+			Brep.Edge[] edges = Enumerable.Range(0, 4).Select(i => new Brep.Edge(new Line(corners[i], corners[(i + 1) % 4]), i, (i + 1) % 4)).ToArray();
+			Brep.Face face = new Brep.Face(new PlanarSurf(Plane.XY), new Brep.Loop(Enumerable.Range(0, 4).Select(i => new Brep.OrientedEdge(i)).ToArray()));
+			Brep square = new Brep(corners, edges, new[] { face });
+
+			square.Faces = square.Faces;
+			square.Vertices = square.Vertices;
+
+			Assert.All(square.Edges, e => Assert.Equal(new[] { 0 }, e.Parents));
+		}
+
+		[Fact]
 		public void SolidifierJoinsSixFacesIntoAClosedCube()
 		{
 			double[][] v = { new double[] { 0, 0, 0 }, new double[] { 1, 0, 0 }, new double[] { 1, 1, 0 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }, new double[] { 1, 0, 1 }, new double[] { 1, 1, 1 }, new double[] { 0, 1, 1 } };
