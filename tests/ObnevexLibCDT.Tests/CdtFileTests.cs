@@ -42,6 +42,24 @@ namespace ObnevexLibCDT.Tests
             Assert.IsType<FormatException>(badNumber.InnerException);
         }
 
+        [Fact]
+        public async System.Threading.Tasks.Task AngularStudEndsAtItsEndMarkerOrAtTheNextElement()
+        {
+            const string Stud = "STA:45:2310:95:600:45:0:10:20:30:C24:2310:mm:S1;\nCUT:0:10:20:0:0:0:0:5:5;\n";
+            var parse = System.Threading.Tasks.Task.Run(() => new[]
+            {
+                Cdt.Parse(Stud + "STE;\nSTK:1:2400:1:5;\n"),
+                Cdt.Parse(Stud + "STK:1:2400:1:5;\n"),
+            });
+            // Parsing hangs when the line after the stud is never consumed.
+            Assert.Same(parse, await System.Threading.Tasks.Task.WhenAny(parse, System.Threading.Tasks.Task.Delay(10000)));
+            foreach (var file in await parse)
+            {
+                Assert.Single(file.AllComponents.OfType<StudAngular>().Single().Cuts);
+                Assert.IsType<Stack>(file.Operations.Single());
+            }
+        }
+
         static double[] NailXs(NailLineToFastenersMethod method)
         {
             var line = Cdt.Parse("NL:0:0:10:100:0:10:30:3;\n").Operations.OfType<NailLine>().Single();
