@@ -60,6 +60,16 @@ namespace ObnevexLibCDT.Tests
             }
         }
 
+        [Fact]
+        public void BoardWithoutLayerDigitIsLayerZeroAndWritesBackTheSame()
+        {
+            const string Board = "BOI:1200:2400:12:0:0:95:OSB1;\n";
+            var file = Cdt.Parse(Board);
+            var board = file.AllComponents.OfType<BoardLayer>().Single();
+            Assert.Equal((BoardLayerFace.Inner, 0), (board.Face, board.Layer));
+            Assert.Equal(Board, Cdt.Write(file));
+        }
+
         static double[] NailXs(NailLineToFastenersMethod method)
         {
             var line = Cdt.Parse("NL:0:0:10:100:0:10:30:3;\n").Operations.OfType<NailLine>().Single();
