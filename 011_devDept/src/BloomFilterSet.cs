@@ -186,30 +186,10 @@ internal sealed class BloomFilterSet : SelectionIndex
 
     public uint FindNearest(double[] reference_point, ValidVertexFilter filter)
     {
-        uint[] index_coords = new uint[item_count];
-        uint[] lower_bound = new uint[item_count];
-        uint[] upper_bound = new uint[item_count];
-        uint result = 0;
-        uint height = 0;
-        uint branch = 0;
-        uint root_idx = 0;
+        // Same search as NearestNeighbor, with no distance bound to start from. uint.MaxValue is
+        // also the result when no stored point passes the filter.
         double min_sq_dst = double.MaxValue;
-
-        // uint.MaxValue is also the result when no stored point passes the filter.
-        if (IsIndexed()) return uint.MaxValue;
-
-        // Reference points outside the box are clamped to the nearest edge cell, so the search
-        // still starts from a leaf.
-        convert(0u, reference_point, index_coords);
-        find_min_traversing_octree(reference_point, ref min_sq_dst, ref result, index_coords, ref lower_bound, ref upper_bound, ref root_idx, ref height, ref branch, filter);
-        if (result == uint.MaxValue) return result;
-        if (VectorMath.Contains(lower_bound, 0u))
-            copy_stride_to_bounds(index_coords, Math.Sqrt(min_sq_dst), lower_bound, upper_bound);
-        uint start_idx = root_idx;
-        uint[] path = new uint[item_count];
-        common_prefix_node(lower_bound, upper_bound, ref root_idx, ref height, ref branch, path);
-        closest_point_search(reference_point, ref min_sq_dst, ref result, index_coords, lower_bound, upper_bound, root_idx, height, branch, path, start_idx, 0, filter);
-        return result;
+        return NearestNeighbor(reference_point, ref min_sq_dst, filter);
     }
 
     /// <summary>

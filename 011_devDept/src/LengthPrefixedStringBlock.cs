@@ -20,11 +20,8 @@ internal sealed class LengthPrefixedStringBlock : BlockTransform
     {
         ulong available_length = (finalByte - currByte) / 8;
         ulong bitsHandled = 0;
-        int chars_off = 0;
         while ((this.Total < this.Limit) && (bitsHandled < available_length))
         {
-            chars_off = 0;
-
             if (this.readingLength)
             {
                 for (;
@@ -94,7 +91,6 @@ internal sealed class LengthPrefixedStringBlock : BlockTransform
                 }
 
                 this.currentString += Encoding.UTF8.GetString(abits, (int)bitsHandled, (int)length);
-                chars_off += (int)length;
                 bitsHandled += length;
                 this.bytesRead += length;
 

@@ -254,26 +254,4 @@ internal static class MatrixKernels
             }
         }
     }
-
-    public static void AccumulateLower(double alpha, Matrix2 left, Matrix2 right, Matrix2 result)
-    {
-        uint inner = left.ColumnCount();
-        uint columns = right.ColumnCount();
-        for (uint col = 0; col < columns; col++)
-        {
-            // Only entries with row at or below col are updated, so entries below the diagonal
-            // keep their earlier values.
-            for (uint row = 0; row <= col; row++)
-            {
-                double sum = 0.0;
-                for (uint k = 0; k < inner; k++)
-                {
-                    double l = left.Get(row, k);
-                    double r = right.Get(k, col);
-                    sum += l * r;
-                }
-                result.Set(row, col, result.Get(row, col) + alpha * sum);
-            }
-        }
-    }
 }

@@ -690,43 +690,23 @@ internal sealed class ModelBuilder : Element2
         if (element is ReferenceGroup group)
         {
             // Labels, rules and tables of the group all go into one base model.
-            if (group.Labels.Count > 0)
+            if (group.Labels.Count > 0 || group.Rules.Count > 0 || group.Tables.Count > 0)
             {
-                ModelBuilder labelModel = new ModelBuilder();
-                models.Add(labelModel);
-                Initialize(labelModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
-                modelsByLevel.Add(level, labelModel);
+                ModelBuilder baseModel = new ModelBuilder();
+                models.Add(baseModel);
+                Initialize(baseModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
+                modelsByLevel.Add(level, baseModel);
                 foreach (TargetReference label in group.Labels)
                 {
-                    AddSheetFaces(labelModel, label, log);
-                }
-            }
-            if (group.Rules.Count > 0)
-            {
-                if (!modelsByLevel.TryGetValue(level, out ModelBuilder ruleModel))
-                {
-                    ruleModel = new ModelBuilder();
-                    models.Add(ruleModel);
-                    Initialize(ruleModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
-                    modelsByLevel.Add(level, ruleModel);
+                    AddSheetFaces(baseModel, label, log);
                 }
                 foreach (GroupEntity rule in group.Rules)
                 {
-                    AddSolidFaces(ruleModel, rule, log);
+                    AddSolidFaces(baseModel, rule, log);
                 }
-            }
-            if (group.Tables.Count > 0)
-            {
-                if (!modelsByLevel.TryGetValue(level, out ModelBuilder tableModel))
+                foreach (CurveGroup table in group.Tables)
                 {
-                    tableModel = new ModelBuilder();
-                    models.Add(tableModel);
-                    Initialize(tableModel, level, name, linearUnits, angularUnits, nameIds, namedModels, group.Id);
-                    modelsByLevel.Add(level, tableModel);
-                }
-                foreach (CurveGroup table in ((ReferenceGroup)element).Tables)
-                {
-                    AddFaceItems(tableModel, table, log);
+                    AddFaceItems(baseModel, table, log);
                 }
             }
 

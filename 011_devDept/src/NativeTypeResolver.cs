@@ -652,20 +652,13 @@ internal sealed partial class NativeTypeResolver
                 // and int branches need a non-negative value.
                 if (gzzFieldInfo.FieldType == typeof(short))
                 {
-                    short temp = (short)Math.Min(Convert.ToUInt64(gzzArgument), (ulong)short.MaxValue);
-
-                    if (temp < 0)
-                        gzzFieldInfo.SetValue(gzzNativeInstance, temp);
-                    else
+                    if (Convert.ToUInt64(gzzArgument) > Convert.ToUInt64(short.MaxValue))
                     {
-                        if (Convert.ToUInt64(gzzArgument) > Convert.ToUInt64(short.MaxValue))
-                        {
-                            temp = short.MaxValue;
-                            gzzFieldInfo.SetValue(gzzNativeInstance, temp);
-                        }
-                        else
-                            gzzFieldInfo.SetValue(gzzNativeInstance, Convert.ToInt16(gzzArgument));
+                        short temp = short.MaxValue;
+                        gzzFieldInfo.SetValue(gzzNativeInstance, temp);
                     }
+                    else
+                        gzzFieldInfo.SetValue(gzzNativeInstance, Convert.ToInt16(gzzArgument));
                 }
                 else if (gzzFieldInfo.FieldType == typeof(int))
                 {

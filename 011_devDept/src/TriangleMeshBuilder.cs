@@ -63,9 +63,7 @@ internal sealed class TriangleMeshBuilder
 		int pointCount = 0;
 		int[] pointOffsets = new int[count];
 		int triangleCount = 0;
-		int normalCount = 0;
 		int[] triangleOffsets = new int[count];
-		int[] normalOffsets = new int[count];
 		// -1 means no mesh has texture coordinates, so the texture array stays null and a plain
 		// buffer is built.
 		int textureCount = -1;
@@ -74,16 +72,13 @@ internal sealed class TriangleMeshBuilder
 			FastMesh mesh = source[n].SourceMesh;
 			pointOffsets[n] = pointCount;
 			triangleOffsets[n] = triangleCount;
-			normalOffsets[n] = pointCount;
 
 			pointCount += mesh.PointArray.Length;
 			triangleCount += mesh.TriangleArray.Length;
-			normalCount += (mesh.NormalArray != null) ? mesh.NormalArray.Length : 0;
 			if (mesh.TextureCoordsArray != null)
 			{
 				if (textureCount == -1)
 					textureCount = 0;
-				textureCount += mesh.TextureCoordsArray.Length;
 			}
 		}
 
@@ -104,9 +99,8 @@ internal sealed class TriangleMeshBuilder
 			int pointLength = points.Length;
 			int pointOffset = pointOffsets[v];
 			int normalLength = itemNormals.Length;
-			int normalOffset = normalOffsets[v];
 			Array.Copy(points, 0, allVertices, pointOffset, pointLength);
-			Array.Copy(itemNormals, 0, allNormals, normalOffset, normalLength);
+			Array.Copy(itemNormals, 0, allNormals, pointOffset, normalLength);
 
 			if (textureCount != -1 && item.SourceMesh.TextureCoordsArray != null)
 			{

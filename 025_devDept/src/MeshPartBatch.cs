@@ -61,30 +61,25 @@ internal sealed class MeshPartBatch
     {
         int pointCount = 0;
         int triangleCount = 0;
-        int normalCount = 0;
         // -1 marks "no part has texture coordinates", so the texture array stays null instead of
         // being empty.
         int textureCount = -1;
         int partCount = parts.Length;
         int[] pointOffsets = new int[partCount];
         int[] triangleOffsets = new int[partCount];
-        int[] normalOffsets = new int[partCount];
         for (int i = 0; i < partCount; i++)
         {
             devDept.Eyeshot.Entities.FastMesh mesh = parts[i].ovd;
             pointOffsets[i] = pointCount;
             triangleOffsets[i] = triangleCount;
-            normalOffsets[i] = pointCount;
             pointCount += mesh.PointArray.Length;
             triangleCount += mesh.TriangleArray.Length;
-            normalCount += ((mesh.NormalArray != null) ? mesh.NormalArray.Length : 0);
             if (mesh.TextureCoordsArray != null)
             {
                 if (textureCount == -1)
                 {
                     textureCount = 0;
                 }
-                textureCount += mesh.TextureCoordsArray.Length;
             }
         }
         float[] vertices = new float[pointCount];
@@ -104,9 +99,8 @@ internal sealed class MeshPartBatch
             int pointLength = pointArray.Length;
             int pointOffset = pointOffsets[j];
             int normalLength = normalArray.Length;
-            int normalOffset = normalOffsets[j];
             Array.Copy(pointArray, 0, vertices, pointOffset, pointLength);
-            Array.Copy(normalArray, 0, normals, normalOffset, normalLength);
+            Array.Copy(normalArray, 0, normals, pointOffset, normalLength);
             // Texture coordinates are placed at each part's vertex position; parts without them
             // leave zeros.
             if (textureScale.HasValue && textureCount != -1 && part.ovd.TextureCoordsArray != null)

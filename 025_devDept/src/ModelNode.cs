@@ -712,47 +712,25 @@ internal sealed class ModelNode : ParsedRecord
         if (faceGroup != null)
         {
             // References, constraints and faces of the face group all go into one initial part.
-            if (faceGroup.BlockReferences.Count > 0)
+            if (faceGroup.BlockReferences.Count > 0 || faceGroup.Constraints.Count > 0 || faceGroup.Faces.Count > 0)
             {
-                ModelNode referencesPart = new ModelNode();
-                res.Add(referencesPart);
-                SetCommonPartInfo(referencesPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
+                ModelNode initialPart = new ModelNode();
+                res.Add(initialPart);
+                SetCommonPartInfo(initialPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
                 // initialParts maps a level to the part already made for it, so the links below
                 // join that part rather than create a second one with the same name.
-                initialParts.Add(level, referencesPart);
+                initialParts.Add(level, initialPart);
                 foreach (BlockReference2 reference in faceGroup.BlockReferences)
                 {
-                    AddLoopGroup(referencesPart, reference, errorLog);
-                }
-            }
-            if (faceGroup.Constraints.Count > 0)
-            {
-                ModelNode constraintsPart;
-                if (!initialParts.TryGetValue(level, out constraintsPart))
-                {
-                    constraintsPart = new ModelNode();
-                    res.Add(constraintsPart);
-                    SetCommonPartInfo(constraintsPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
-                    initialParts.Add(level, constraintsPart);
+                    AddLoopGroup(initialPart, reference, errorLog);
                 }
                 foreach (ConstraintNode constraint in faceGroup.Constraints)
                 {
-                    AddShell(constraintsPart, constraint, errorLog);
-                }
-            }
-            if (faceGroup.Faces.Count > 0)
-            {
-                ModelNode facesPart;
-                if (!initialParts.TryGetValue(level, out facesPart))
-                {
-                    facesPart = new ModelNode();
-                    res.Add(facesPart);
-                    SetCommonPartInfo(facesPart, level, name, currentUnits, currentAngleUnits, nameRepetitions, parts, faceGroup.Index);
-                    initialParts.Add(level, facesPart);
+                    AddShell(initialPart, constraint, errorLog);
                 }
                 foreach (Face3 face in faceGroup.Faces)
                 {
-                    AddFaces(facesPart, face, errorLog);
+                    AddFaces(initialPart, face, errorLog);
                 }
             }
 
