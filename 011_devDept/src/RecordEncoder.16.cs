@@ -301,7 +301,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteSubclass(StringResources.GetString(922913415), c);
         // Releases before R13 store 3D or 2D points depending on geometry flag 4. Extrusion and
         // thickness are written here only when mask bits 1 and 2 are set.
-        if (!ServiceResolver.IsAtLeast(FormatVersion.Release13, c))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, c))
         {
             if (FeatureFlags.GetFlags(b.Entries.Key, 4) != 0)
             {

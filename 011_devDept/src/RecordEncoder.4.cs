@@ -102,11 +102,7 @@ internal sealed partial class RecordEncoder {
 	/// Frames picks the layout: 0 and 1 each write an Attack and Release pair under different
 	/// codes, 2 writes a mode-dependent tail, and any other value writes nothing after Frames.
 	/// </summary>
-	public static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion) {
-		WriteSliceGroups(buf, ceHeader, p, tableEntryVersion, new WriteContext());
-	}
-
-	private static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion, WriteContext handleContext) {
+	public static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion, WriteContext handleContext) {
 		ServiceResolver.ReadUShortField(buf, ref ceHeader.Frames, 277);
 		if (ceHeader.Frames == 0) {
 			WriteScalingPair(buf, ref ceHeader.Attack, 278, 460, 95);

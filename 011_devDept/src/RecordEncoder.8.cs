@@ -84,15 +84,8 @@ internal sealed partial class RecordEncoder
             camera.Scale.X = 1.0;
             camera.Scale.Y = 1.0;
             camera.Scale.Z = 1.0;
-            if (FeatureFlags.CheckScale)
-            {
-                // The scale starts at 1,1,1 for this object, and is read again here only when it
-                // differs from that. An all-ones scale keeps its value and takes no bytes.
-                if (camera.Scale.X != 1.0 || camera.Scale.Y != 1.0 || camera.Scale.Z != 1.0)
-                {
-                    ServiceResolver.ReadPoint3D(ref camera.Scale, 41, context);
-                }
-            }
+            // No separate scale point is read from Release2000 on; the mode byte below decides
+            // the scale.
             _ = FeatureFlags.TraceStart;
             ServiceResolver.ReadCharFlag(context, ref camera.Mode, 0);
             // Mode 3 stores no scale at all and means 1,1,1.

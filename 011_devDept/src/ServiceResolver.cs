@@ -26,8 +26,7 @@ internal sealed partial class ServiceResolver
     {
       if (currType.Length > 3 && !TextUtilities.PrefixDiffers(currType, StringResources.GetString(922927174), 3))
       {
-        char[] cstrarr = currType.ToCharArray();
-        imp.Description = copyType = new string(cstrarr, 1, cstrarr.Length - 1);
+        imp.Description = copyType = currType.Substring(1);
         imp.Title = copyType;
       }
       else if (TextUtilities.MatchesExactly(currType, StringResources.GetString(922927164)))
@@ -47,8 +46,7 @@ internal sealed partial class ServiceResolver
       {
         if (currType.Length > 3 && !TextUtilities.PrefixDiffers(currType, StringResources.GetString(922927174), 3))
         {
-          char[] cstrarr2 = currType.ToCharArray();
-          imp.Title = new string(cstrarr2, 1, cstrarr2.Length - 1);
+          imp.Title = currType.Substring(1);
         }
         else
         {

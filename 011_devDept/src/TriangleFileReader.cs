@@ -48,7 +48,7 @@ internal sealed class TriangleFileReader : IDisposable
 		}
 		while (!streamReader.EndOfStream)
 		{
-			string[] array = streamReader.ReadLine().TrimStart(' ').Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			string[] array = streamReader.ReadLine().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (array.Length == 0)
 			{
 				continue;

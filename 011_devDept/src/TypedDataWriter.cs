@@ -523,10 +523,6 @@ internal sealed class TypedDataWriter
 		{
 			throw new Exception();
 		}
-		if (strings == null)
-		{
-			strings = new List<string>(new string[count]);
-		}
 		strings[position] = value;
 		position++;
 	}

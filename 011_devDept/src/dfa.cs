@@ -120,22 +120,22 @@ internal sealed class JsonParser {
                                 break;
                             }
                         }
-                    }
 
-                    // In the scan path, index reaches -1 only when no open token exists, which
-                    // means the closing bracket is unmatched.
-                    if (ArgumentDecoder.yaf != 1 && index == -1)
-                        return -2;
+                        // In the scan path, index reaches -1 only when no open token exists, which
+                        // means the closing bracket is unmatched.
+                        if (index == -1)
+                            return -2;
 
-                    // In the scan path, the parent becomes the nearest token before it that is
-                    // still open, or -1 when none remains.
-                    for (; ArgumentDecoder.yaf != 1 && index >= 0; index--) {
-                        var token = tokens[index];
-                        if (token.dje_zB56UR68B_ejd !=
-                            -1 &&
-                            token.dje_zZYN5WRTX_ejd == -1) {
-                            parser.extra = index;
-                            break;
+                        // The parent becomes the nearest token before it that is still open, or -1
+                        // when none remains.
+                        for (; index >= 0; index--) {
+                            var token = tokens[index];
+                            if (token.dje_zB56UR68B_ejd !=
+                                -1 &&
+                                token.dje_zZYN5WRTX_ejd == -1) {
+                                parser.extra = index;
+                                break;
+                            }
                         }
                     }
 

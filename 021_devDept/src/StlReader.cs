@@ -47,9 +47,9 @@ internal sealed class StlReader : IDisposable
 
         while (!reader.EndOfStream)
         {
-            // Leading spaces are trimmed so the keyword is always token 0; runs of spaces or tabs
-            // between values count as one separator.
-            string[] tokens = reader.ReadLine().TrimStart(' ').Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            // Runs of spaces or tabs, leading ones included, count as one separator, so the
+            // keyword is always token 0.
+            string[] tokens = reader.ReadLine().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (tokens.Length == 0)
                 continue;
 

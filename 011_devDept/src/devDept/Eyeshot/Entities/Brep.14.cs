@@ -143,6 +143,10 @@ namespace devDept.Eyeshot.Entities
                         {
                             for (int fGr2 = 0; fGr2 < args.RightPatches[rGr2].GetLength(0); fGr2++)
                             {
+                                var face2 = rGr2 == 0
+                                    ? args.RightBrep.faceArray[fGr2]
+                                    : args.RightBrep.inners[rGr2 - 1][fGr2];
+
                                 for (int i2 = 0; i2 < args.RightPatches[rGr2][fGr2].Length; i2++)
                                 {
                                     Surface UV_SurfaceT = args.RightPatches[rGr2][fGr2][i2].Reparametrized;
@@ -391,7 +395,7 @@ namespace devDept.Eyeshot.Entities
                                                     // through brep2, with the roles swapped. In that
                                                     // case BoundingFaces is reversed so it keeps the
                                                     // same orientation as a left-side link.
-                                                    if ((rGr2 == 0 ? args.RightBrep.faceArray[fGr2] : args.RightBrep.inners[rGr2 - 1][fGr2]).Innerloops != null)
+                                                    if (face2.Innerloops != null)
                                                         trim2IsIntersected = args.LeftBrep.LinkTrimCurves(UV_Surface, fGr1, fGr2, trimCrvU, trimCrvV);
                                                     if (!trim2IsIntersected && face1.Innerloops != null)
                                                     {

@@ -753,7 +753,7 @@ namespace devDept.Eyeshot.Entities
 			// updated after every edge has blended.
 			ClearTopologyFlags(clone.Vertices, clone.Edges, clone.Faces, clone.Inners, true);
 			clone.RebuildVertexParents();
-			clone.AssignEdgeOwnership(true);
+			clone.AssignEdgeOwnership();
 			clone.Reindex(null, null, 0, null);
 			SetTopology(clone.Vertices, clone.Edges, clone.Faces, clone.Inners);
 
@@ -1092,7 +1092,7 @@ namespace devDept.Eyeshot.Entities
 			// the indices stored in them are out of date.
 			ClearTopologyFlags(_vertices, edgeItems, faceArray, inners, true);
 			RebuildVertexParents();
-			AssignEdgeOwnership(true);
+			AssignEdgeOwnership();
 			Reindex(null, null, 0, null);
 
 			#endregion

@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Entities
                 // rebuilt for the new array.
                 EdgesSelectionInfo.Clear();
 
-                AssignEdgeOwnership(false);
+                AssignEdgeOwnership();
                 RegenMode = regenType.RegenAndCompile;
             }
         }
@@ -59,7 +59,7 @@ namespace devDept.Eyeshot.Entities
                 VerticesSelectionInfo.Clear();
 
                 RebuildVertexParents();
-                AssignEdgeOwnership(false);
+                AssignEdgeOwnership();
                 RegenMode = regenType.RegenAndCompile;
             }
         }
@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
             {
                 faceArray = value;
 
-                AssignEdgeOwnership(false);
+                AssignEdgeOwnership();
                 RegenMode = regenType.RegenAndCompile;
             }
         }
@@ -92,7 +92,7 @@ namespace devDept.Eyeshot.Entities
                 inners = value;
 
                 RebuildVertexParents();
-                AssignEdgeOwnership(false);
+                AssignEdgeOwnership();
                 RegenMode = regenType.RegenAndCompile;
             }
         }

@@ -440,7 +440,7 @@ namespace devDept.Eyeshot.Entities
 		/// The outer faces get shell index 0 and inner shell k gets k+1. This is the same numbering
 		/// IsValid uses for tempIsValid.
 		/// </summary>
-		void AssignEdgeOwnership(bool fullTessellation)
+		void AssignEdgeOwnership()
 		{
 			if (edgeItems != null)
 			{
@@ -451,17 +451,17 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			AssignEdgeOwnershipForFaces(0, faceArray, fullTessellation);
+			AssignEdgeOwnershipForFaces(0, faceArray);
 
 			// Inner shells
 			for (int k = 0; k < inners.Length; k++)
 			{
 				Face[] innerShell = inners[k];
-				AssignEdgeOwnershipForFaces(k + 1, innerShell, fullTessellation);
+				AssignEdgeOwnershipForFaces(k + 1, innerShell);
 			}
 		}
 
-		void AssignEdgeOwnershipForFaces(int shellIndex, Face[] faces, bool fullTessellation)
+		void AssignEdgeOwnershipForFaces(int shellIndex, Face[] faces)
 		{
 			if (faces == null)
 				return;

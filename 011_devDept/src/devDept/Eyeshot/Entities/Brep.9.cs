@@ -823,7 +823,7 @@ namespace devDept.Eyeshot.Entities
 			// New vertices and edges were added, so vertex parents and edge ownership must be
 			// recomputed from the new face lists.
 			clone.RebuildVertexParents();
-			clone.AssignEdgeOwnership(false);
+			clone.AssignEdgeOwnership();
 			clone.localMin = localMin;
 			clone.localMax = localMax;
 			fixedBrep = clone;

@@ -53,7 +53,7 @@ namespace devDept.Eyeshot.Entities
             if (rebuildParents)
             {
                 RebuildVertexParents();
-                AssignEdgeOwnership(false);
+                AssignEdgeOwnership();
             }
 
             if (fixTopology) SnapEdgesToVertices();

@@ -214,16 +214,13 @@ namespace devDept.Eyeshot.Entities
 
                                 // If j is removed and j is less than k, k is moved back so that
                                 // it still refers to segment k in the shifted list.
-                                bool removedJ = false;
                                 if (edges[segments[j].CurveIndex].Curve.Length() < Utility.also)
                                 {
                                     edges[segments[j].CurveIndex].Parents = null;
                                     segments.RemoveAt(j);
-                                    removedJ = true;
+                                    if (j < k)
+                                        k--;
                                 }
-
-                                if (removedJ && j < k)
-                                    k--;
 
                                 // The new edge goes in at position k, with Sense equal to
                                 // startMatch, so its direction follows whichever end touched the

@@ -304,14 +304,6 @@ namespace devDept.Eyeshot.Translators
 						if (matchSpc.Success)
 							constraintIdList.Add(int.Parse(matchSpc.Value));
 					}
-					else if (currentLine.Contains("SUBCASE")
-						&& (currentLine.Contains('=')))
-					{
-						Match matchConstraint = Regex.Match(currentLine, @"(?<=SPC = )\d+");
-
-						if (matchConstraint.Success)
-							constraintIdList.Add(int.Parse(matchConstraint.Value));
-					}
 
 					// A cancel stops parsing, and completed = false prevents any entities from
 					// being produced.

@@ -316,13 +316,14 @@ namespace devDept.Eyeshot.Translators
 
 						ComposeSTEP(stepBlock, visibleEntsAdded ? visibleAndSelectedEntities : block.Entities, units, blocks, log, productsModified, productsExcluded, layers);
 
-						// A block that was exploded somewhere because of non-unit scaling is
-						// dropped as a product, because its geometry now lives inside the parent.
-						if (!productsExcluded.Contains(stepBlock.GetName()))
-							stepBlocks.Add(stepBlock);
+						stepBlocks.Add(stepBlock);
 					}
 				}
 
+				// A block that was exploded somewhere because of non-unit scaling is
+				// dropped as a product, because its geometry now lives inside the parent.
+				// This runs after the loop, because a block composed later can explode one
+				// composed earlier.
 				stepBlocks.RemoveAll(b => productsExcluded.Contains(b.GetName()));
 
 				// This runs only after every block has been composed, because productsModified is
