@@ -23,7 +23,7 @@ internal sealed class AnalysisModel : Element2
 
     private int m_pointBufIndex = -1;
     private int m_ref = -1, m_cRef = -1; //reference id para edicion de entidades
-    private List<bool> m_sectionActiveFlags, m_lineActiveFlags;
+    private List<bool> m_lineActiveFlags;
     #endregion ■ FIELDS
 
     #region ■ CONTRUCTORS
@@ -1006,7 +1006,6 @@ internal sealed class AnalysisModel : Element2
         groupResults = new List<List<ControlPoint>>();
         flags = new List<List<bool>>();
         activeFlags = new List<bool>();
-        m_sectionActiveFlags = new List<bool>();
         m_lineActiveFlags = new List<bool>();
         m_bCurveFilled = entity.CanExclude();
 
@@ -1019,7 +1018,6 @@ internal sealed class AnalysisModel : Element2
             // The cast throws when a child is not an OptionalLink, unlike the soft cast used for
             // symbol parameters.
             var go = (OptionalLink)entity.Children[i];
-            activeFlags.Add(go.IsNegated);
 
             if (go.link is ParsedIndexList lines)
             {
@@ -1030,7 +1028,7 @@ internal sealed class AnalysisModel : Element2
                     lineParts.Add(param);
                 }
                 // Point-list children go only into groupResults, and other children only into
-                // sectionResults and flags, so the two index sequences are separate.
+                // sectionResults, flags and activeFlags, so the two index sequences are separate.
                 groupResults.Add(lineParts);
                 m_lineActiveFlags.Add(go.IsNegated);
             }
@@ -1049,7 +1047,7 @@ internal sealed class AnalysisModel : Element2
                 // whenever such a child exists, and export then takes the edge-boundary path.
                 sectionResults.Add(boundaryParts);
                 flags.Add(pointVisibility);
-                m_sectionActiveFlags.Add(go.IsNegated);
+                activeFlags.Add(go.IsNegated);
             }
         }
     }
@@ -1109,11 +1107,10 @@ internal sealed class AnalysisModel : Element2
             {
                 isFirst = i == 0;
                 var boundaryId = 0;
-                // Indexes visibility and the active flags by the boundary index, so these lists
+                // Indexes visibility and activeFlags by the boundary index, so all three lists
                 // must have at least as many entries as sectionResults; CopyData fills them in
                 // step for the symbol and entity paths.
-                var sectionActive = m_sectionActiveFlags != null ? m_sectionActiveFlags[i] : activeFlags[i];
-                WriteBoundary(boundaries[i], isFirst, ref boundaryId, visibility[i], sectionActive);
+                WriteBoundary(boundaries[i], isFirst, ref boundaryId, visibility[i], activeFlags[i]);
                 boundaryIds.Add(boundaryId);
             }
 

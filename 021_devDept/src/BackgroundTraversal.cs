@@ -144,11 +144,7 @@ internal sealed class BackgroundTraversal
 		Cancel();
 
 		if (workerThread != null)
-		{
-			if (ts != null)
-				ts.Cancel();
 			workerThread.Join();
-		}
 
 		if (ts != null)
 		{

@@ -151,7 +151,6 @@ internal sealed class ChildReference : Element2
 	private void BuildChildList(ref string a)
 	{
 		List<int> b = new List<int>();
-		int c = -1;
 		int s = children.Count;
 		for (int i = 0; i < s; i++)
 		{

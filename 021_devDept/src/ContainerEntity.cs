@@ -23,10 +23,6 @@ internal class ContainerEntity : Element2
 
     internal override void AddChild(Element2 child)
     {
-        if (children == null)
-        {
-            children = new List<ContainerEntity>();
-        }
         // A child that is not a ContainerEntity is stored as null, and the casts in the loops
         // below then give null for it.
         children.Add(child as ContainerEntity);

@@ -27,9 +27,10 @@ internal sealed class CoordinateScaler
         float[] xRange = points.GetStartCoords();
         float xSpan = xRange[1] - xRange[0];
         float xMin = xValues.Min();
+        int xMax = xValues.Max();
         // If all values on an axis are equal, the scale is zero and every value maps to the start
         // of the range.
-        float xScale = xValues.Max() == xMin ? 0f : xSpan / (xValues.Max() - xMin);
+        float xScale = xMax == xMin ? 0f : xSpan / (xMax - xMin);
         // The offset maps the smallest value to the start of the range; for a range 0 to 10 and
         // values 2 to 4, the scale is 5 and the offset is -10.
         float xOffset = xRange[0] - xScale * xMin;
@@ -37,13 +38,15 @@ internal sealed class CoordinateScaler
         float[] yRange = points.GetMidCoords();
         float ySpan = yRange[1] - yRange[0];
         float yMin = yValues.Min();
-        float yScale = yValues.Max() == yMin ? 0f : ySpan / (yValues.Max() - yMin);
+        int yMax = yValues.Max();
+        float yScale = yMax == yMin ? 0f : ySpan / (yMax - yMin);
         float yOffset = yRange[0] - yScale * yMin;
 
         float[] zRange = points.GetEndCoords();
         float zSpan = zRange[1] - zRange[0];
         float zMin = zValues.Min();
-        float zScale = zValues.Max() == zMin ? 0f : zSpan / (zValues.Max() - zMin);
+        int zMax = zValues.Max();
+        float zScale = zMax == zMin ? 0f : zSpan / (zMax - zMin);
         float zOffset = zRange[0] - zScale * zMin;
 
         IList<float> xs = new List<float>();

@@ -338,6 +338,4 @@ internal sealed class CrossfadeView : Control
 			StopFade();
 		}
 	}
-
-	private delegate void StartFadeCallback(Bitmap sourceBitmap, Bitmap targetBitmap, int fadeTimeMs);
 }

@@ -28,26 +28,18 @@ internal sealed class EntityReportWriter : LoaderBase
         int lineCount, unitCode;
         string unitName;
 
-        // Long descriptions are split into 72-character chunks, each written as its own group with
-        // a numbered $ variable, and lineCount moves all later numbering. A 150-character text
-        // gives 3 chunks (72, 72, 6).
+        // The description is split into 72-character chunks, each written as its own group with a
+        // numbered $ variable, and lineCount moves all later numbering. A text of up to 72
+        // characters is one chunk; a 150-character text gives 3 chunks (72, 72, 6).
         string text = StringUtility.PrefixWithLength(description) + "\n";
         int index, count, total, start, length;
-        if (text.Length <= 72)
-        {
-            lineCount = 1;
-            writer.WriteLine("3\n{0}\n9\n${1}", text, 2);
-        }
-        else
-        {
-            lineCount = (int)Math.Ceiling(text.Length / 72.0);
+        lineCount = (int)Math.Ceiling(text.Length / 72.0);
 
-            for (index = 0; index < lineCount; index++)
-            {
-                start = 72 * index;
-                length = (start + 72 < text.Length) ? 72 : (text.Length - start);
-                writer.WriteLine("3\n{0}\n9\n${1}", text.Substring(start, length), 2 + index);
-            }
+        for (index = 0; index < lineCount; index++)
+        {
+            start = 72 * index;
+            length = (start + 72 < text.Length) ? 72 : (text.Length - start);
+            writer.WriteLine("3\n{0}\n9\n${1}", text.Substring(start, length), 2 + index);
         }
 
         // Title, project name and material are cut to 68 characters before the length prefix is

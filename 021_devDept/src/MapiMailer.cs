@@ -98,11 +98,6 @@ internal sealed class MapiMailer
 			{
 				Marshal.FreeHGlobal(message.Files);
 			}
-			bool flag4 = num2 != 0;
-			if (flag4)
-			{
-				return false;
-			}
 		}
 		catch (COMException)
 		{

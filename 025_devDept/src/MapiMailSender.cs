@@ -94,10 +94,6 @@ internal sealed class MapiMailSender
 			}
 
 			System.Runtime.InteropServices.Marshal.FreeHGlobal(temp_left.Recipients);
-			if (result != 0)
-			{
-				return false;
-			}
 		}
 		catch (System.Runtime.InteropServices.COMException)
 		{

@@ -110,11 +110,7 @@ internal sealed class AnalysisRunner
 	{
 		Stop();
 		if (thread != null)
-		{
-			if (cancellation != null)
-				cancellation.Cancel();
 			thread.Join();
-		}
 		if (cancellation != null)
 		{
 			cancellation.Dispose();

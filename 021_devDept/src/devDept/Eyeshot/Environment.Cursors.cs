@@ -39,11 +39,6 @@ namespace devDept.Eyeshot
 			return IsSelectByPickAction() || IsSelectByBoxAction() || IsSelectByPolygonAction();
 		}
 
-		internal object GetDefaultCursorObject()
-		{
-			return !UsesNativeRenderer() ? GetCursorTypes().hcx : selectionCursor;
-		}
-
 		internal void RestoreCursors(CursorContainer cc)
 		{
 			ApplyCursorContainer(cc);

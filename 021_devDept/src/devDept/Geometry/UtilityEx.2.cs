@@ -867,8 +867,8 @@ namespace devDept.Geometry
                 previousEnd = curve.EndPoint;
             }
 
-            // The wrap-around check tests whether the first curve starts at the last curve's end.
-            previousEnd = list[count - 1].EndPoint;
+            // The wrap-around check tests whether the first curve starts at the last curve's end,
+            // which the loop left in previousEnd.
             ICurve firstCurve = list[0];
             double firstStartDistance = Point3D.DistanceSquared(firstCurve.StartPoint, previousEnd);
             if (Point3D.DistanceSquared(firstCurve.EndPoint, previousEnd) < firstStartDistance)

@@ -252,7 +252,6 @@ namespace devDept.Eyeshot.Entities
             if (data.Selected)
             {
                 texture2D = sp.Texture2D;
-                withNormals = sp.withNormals;
                 sp.Texture2D = false;
                 sp.Selected = true;
 
