@@ -362,7 +362,8 @@ sealed class ModelImporter : ExporterBase
         int[] nodes = r.GetSizes();
         for (int i = 0; i < nodes.Length; i++)
 		{
-            ElementNode grandChild = b.ContainsKey(nodes[i]) ? (ElementNode)b[nodes[i]] : null;
+            b.TryGetValue(nodes[i], out ICounter child);
+            ElementNode grandChild = (ElementNode)child;
             if (grandChild == null)
             {
                 AddMessage(StringTable.Get(-908855613), StringTable.Get(-908856015) + r.GetId().ToString() + StringTable.Get(-908856025) + r.GetType().FullName + StringTable.Get(-908856040) + nodes[i].ToString());

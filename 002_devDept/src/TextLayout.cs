@@ -34,7 +34,7 @@ internal static class TextLayout
                 else
                 {
                     flag = false;
-                    if ((previous != null) && (symbol.GetText() != " "))
+                    if (previous != null)
                     {
                         bool flag2;
                         // Compares against the last non-blank fragment, so a space fragment

@@ -703,7 +703,6 @@ internal sealed class GlyphLoader : INamedNode
   private readonly IReadOnlyList<uint> offsets;
   private readonly BoundingBox bounds;
   private BigEndianReader reader;
-  private readonly BigEndianReader metricsReader;
   private readonly GlyphTableRecord record;
   private readonly Lazy<IReadOnlyList<oe>> glyphs;
 
@@ -712,7 +711,6 @@ internal sealed class GlyphLoader : INamedNode
     this.offsets = offsets;
     this.bounds = bounds;
     this.reader = reader;
-    metricsReader = reader;
     this.record = record;
     if (reader == null)
     {
@@ -763,13 +761,13 @@ internal sealed class GlyphLoader : INamedNode
       box = new BoundingBox((short)0, (short)0, (short)0, (short)0);
       return true;
     }
-    metricsReader.Seek(offset);
+    reader.Seek(offset);
     // This skips the contour count, which is not needed for the box.
-    metricsReader.ReadInt16();
-    short xMin = metricsReader.ReadInt16();
-    short yMin = metricsReader.ReadInt16();
-    short xMax = metricsReader.ReadInt16();
-    short yMax = metricsReader.ReadInt16();
+    reader.ReadInt16();
+    short xMin = reader.ReadInt16();
+    short yMin = reader.ReadInt16();
+    short xMax = reader.ReadInt16();
+    short yMax = reader.ReadInt16();
     box = new BoundingBox(xMin, yMin, xMax, yMax);
     return true;
   }
@@ -827,9 +825,6 @@ internal sealed class GlyphLoader : INamedNode
     {
       result[pair.Key] = ReadCompositeGlyph(source, pair.Value, composites, result, empty);
     }
-    // Once the list is built, reader is cleared (TryGetMetrics reads through metricsReader) and
-    // Lazy keeps the result. A second run of this method would throw.
-    reader = null;
     return result;
   }
 

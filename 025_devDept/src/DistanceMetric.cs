@@ -10,15 +10,9 @@ internal sealed class DistanceMetric : DistanceMetricBase
 	{
 		this.options = options;
 	}
-	static DistanceMetric()
-	{
-		// The dimension is read once for the type.
-		defaultDimension = MetricOptions.DefaultDimension;
-	}
 	#endregion
 
 	#region Declarations
-	private static uint defaultDimension;
 	private MetricOptions options;
 	#endregion
 

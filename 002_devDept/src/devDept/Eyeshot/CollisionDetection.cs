@@ -213,22 +213,19 @@ namespace devDept.Eyeshot
 
                             Point2D minBox1, maxBox1;
 
-                            if (octree1 != null)
+                            // Without a tree, one is built on the member itself and placed by tr.
+                            if (octree1 == null)
                             {
-                                octree1.Root.GetBoudingBox(out minBox1, out maxBox1);
-                                tempEnt1.subdivisionTree = octree1;
-                                // The box is built from the tree's bounds and then moved by
-                                // placeTr, which is tr unless the tree was rebuilt on the placed mesh.
-                                tempEnt1.OrientedBounding = new Geometry.OrientedBoundingBox((Point3D)minBox1, (maxBox1 - minBox1).X, (maxBox1 - minBox1).Y, ((Point3D)maxBox1 - (Point3D)minBox1).Z);
-                                tempEnt1.OrientedBounding.AccumulateTransformation(placeTr);
+                                octree1 = new Octree((Mesh)GetEntityForSubdivisionTree(list1Entities[i]));
+                                placeTr = tr;
                             }
-                            else
-                            {
-                                tempEnt1.subdivisionTree = new Octree((Mesh)GetEntityForSubdivisionTree(list1Entities[i]));
-                                ((Octree)tempEnt1.subdivisionTree).Root.GetBoudingBox(out minBox1, out maxBox1);
-                                tempEnt1.OrientedBounding = new Geometry.OrientedBoundingBox((Point3D)minBox1, (maxBox1 - minBox1).X, (maxBox1 - minBox1).Y, ((Point3D)maxBox1 - (Point3D)minBox1).Z);
-                                tempEnt1.OrientedBounding.AccumulateTransformation(tr);
-                            }
+
+                            octree1.Root.GetBoudingBox(out minBox1, out maxBox1);
+                            tempEnt1.subdivisionTree = octree1;
+                            // The box is built from the tree's bounds and then moved by
+                            // placeTr, which is tr unless the tree was rebuilt on the placed mesh.
+                            tempEnt1.OrientedBounding = new Geometry.OrientedBoundingBox((Point3D)minBox1, (maxBox1 - minBox1).X, (maxBox1 - minBox1).Y, ((Point3D)maxBox1 - (Point3D)minBox1).Z);
+                            tempEnt1.OrientedBounding.AccumulateTransformation(placeTr);
 
                             tempEnt1.EntityData = tupleItem1;
                             // The arguments are swapped. If ent2 is a block reference, the next

@@ -576,14 +576,6 @@ namespace devDept.Eyeshot
             return IsSelectByPickAction() || IsSelectByBoxAction() || IsSelectByPolygonAction();
         }
 
-        internal object GetCurrentCursorObject()
-        {
-            if (!IsWpfOnly())
-                return GetFormsCursorMap().DefaultCursor;
-
-            return ActiveCursor;
-        }
-
         internal void RestoreCursor2(CursorContainer container)
         {
             ApplyCursorContainer(container);

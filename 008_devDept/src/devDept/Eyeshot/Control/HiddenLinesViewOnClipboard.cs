@@ -636,15 +636,15 @@ namespace devDept.Eyeshot.Control
 
         private static void AdaptToZero(HdlArc hdlCurve, ref double outMinY, ref double outMinX)
         {
-            // The arc's box corner is the center minus the radius on each axis.
+            // The arc's box corner is center - radius on X and -(center + radius) on the negated Y.
             double minXWithPenRadius = hdlCurve.Center.X - hdlCurve.Radius;
-            double minYWithPenRadius = hdlCurve.Center.Y - hdlCurve.Radius;
+            double minNegYWithPenRadius = -(hdlCurve.Center.Y + hdlCurve.Radius);
 
             if (minXWithPenRadius < outMinY)
                 outMinY = minXWithPenRadius;
 
-            if (-(hdlCurve.Center.Y + hdlCurve.Radius) < outMinX)
-                outMinX = -(hdlCurve.Center.Y + hdlCurve.Radius);
+            if (minNegYWithPenRadius < outMinX)
+                outMinX = minNegYWithPenRadius;
         }
 
         private static void AdaptToZero(HdlLinearPath hdlCurve, ref double outMinY, ref double outMinX)

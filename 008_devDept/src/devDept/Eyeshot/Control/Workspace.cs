@@ -703,6 +703,11 @@ namespace devDept.Eyeshot.Control
                 autoHideCenterOfRotation = new MenuItem { Header = Mouse3DResources.ContextMenu_3DMouse_Settings_AutoHideCenterOfRotation, HorizontalContentAlignment = alignmentH, VerticalContentAlignment = alignmentV };
                 showCenterOfRotation = new MenuItem { Header = Mouse3DResources.ContextMenu_3DMouse_Settings_ShowCenterOfRotation, HorizontalContentAlignment = alignmentH, VerticalContentAlignment = alignmentV };
                 alwaysShowCenterOfRotation = new MenuItem { Header = ResourceStrings.GetString(984983329), HorizontalContentAlignment = alignmentH, VerticalContentAlignment = alignmentV };
+
+                // The toggle handlers are subscribed here, once for each item.
+                rotateMenu.Click += ToggleRotateEnabled;
+                mouse3DMenuItem.Click += ToggleMouse3DEnabled;
+                lockHorizon.Click += new RoutedEventHandler(ToggleLockHorizon);
             }
         }
         
@@ -730,11 +735,6 @@ namespace devDept.Eyeshot.Control
 
         private void WireMouse3DMenuEvents()
         {
-            rotateMenu.Click -= ToggleRotateEnabled;
-            rotateMenu.Click += ToggleRotateEnabled;
-            mouse3DMenuItem.Click -= ToggleMouse3DEnabled;
-            mouse3DMenuItem.Click += ToggleMouse3DEnabled;
-
             String header = String.Empty;
             double traslationSpeed = Mouse3D.SpeedFactor;
             speed3D.Items.Clear();
@@ -790,9 +790,6 @@ namespace devDept.Eyeshot.Control
                 Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.Visible; Invalidate();
             };
             alwaysShowCenterOfRotation.Click += SetCenterOfRotationAlways;
-
-            lockHorizon.Click -= ToggleLockHorizon;
-            lockHorizon.Click += new RoutedEventHandler(ToggleLockHorizon);
 
             // update menu items
             ContextMenuOpening += (s, __) =>

@@ -310,7 +310,7 @@ namespace devDept.Eyeshot.Entities
 
             // Compaction has to run after vertex removal, because both steps null out edges that
             // the renumbering skips.
-            CompactTopology(edgesToDelete, faceMap, merged, facesDeleted);
+            CompactTopology(edgesToDelete, faceMap, merged);
 
             regenState = regenType.RegenAndCompile;
 
@@ -324,7 +324,7 @@ namespace devDept.Eyeshot.Entities
         /// deletedEdgeCount sizes the new edge array, so it must equal the number of edges flagged
         /// or nulled.
         /// </summary>
-        private void CompactTopology(bool[] deletedEdges, int[][] faceMap, int deletedEdgeCount, int deletedFaceCount)
+        private void CompactTopology(bool[] deletedEdges, int[][] faceMap, int deletedEdgeCount)
         {
             int i;
             Edge[] newEdges;

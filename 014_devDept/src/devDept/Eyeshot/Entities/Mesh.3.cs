@@ -749,7 +749,6 @@ namespace devDept.Eyeshot.Entities
 					{
 						// Draws using pointwise coloring
 						hasResetTexture2dMode = shaderParams.Texture2D;
-                        hasResetWithNormals = shaderParams.withNormals;
                         
                         // Per-vertex colouring turns textures off, so the earlier texture and
                         // normals flags are saved first.

@@ -633,18 +633,6 @@ namespace devDept.Eyeshot.Control
             return (IsSelectByPickAction() || IsSelectByBoxAction() || IsSelectByPolygonAction());
         }
 
-        internal object GetCursorObject()
-        {
-            if (this.UsesNativeRendererFlag() == false)
-            {
-                return this.GetCursorManager().DefaultCursor;
-            }
-            else
-            {
-                return this.CurrentCursor;
-            }
-        }
-
         internal void RestoreCursors(CursorContainer a)
         {
             this.ApplyCursorContainer(a);

@@ -544,18 +544,17 @@ namespace devDept.Eyeshot.Control
 				};
 
 				ZoomMenuItem.DropDownItems.Add(item);
-
-				// This subscription runs inside the loop, so one handler is added for each entry.
-				// The handler ticks the entry whose speed matches the current factor.
-				ZoomMenuItem.DropDownOpening += (o, e) =>
-				{
-					var speed = (float)Mouse3D.SpeedFactor;
-					for (int k = 0; k < ZoomMenuItem.DropDownItems.Count; k++)
-					{
-						((ToolStripMenuItem)ZoomMenuItem.DropDownItems[k]).Checked = tdx.speedFactors[k] == speed;
-					}
-				};
 			}
+
+			// The handler ticks the entry whose speed matches the current factor.
+			ZoomMenuItem.DropDownOpening += (o, e) =>
+			{
+				var speed = (float)Mouse3D.SpeedFactor;
+				for (int k = 0; k < ZoomMenuItem.DropDownItems.Count; k++)
+				{
+					((ToolStripMenuItem)ZoomMenuItem.DropDownItems[k]).Checked = tdx.speedFactors[k] == speed;
+				}
+			};
 
 			AutoCenterMenuItem.CheckedChanged += (o, ea) =>
 			{

@@ -41,7 +41,7 @@ namespace devDept.Eyeshot.Entities
 				_vertices = value;
 				VerticesSelectionInfo.Clear();
 				LinkVerticesToEdges();
-				UpdateAllEdgeParents(false);
+				UpdateAllEdgeParents();
 				RegenMode = regenType.RegenAndCompile;
 			}
 		}
@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				_edges = value;
 				EdgesSelectionInfo.Clear();
-				UpdateAllEdgeParents(false);
+				UpdateAllEdgeParents();
 				RegenMode = regenType.RegenAndCompile;
 			}
 		}
@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Entities
 			set
 			{
 				_faces = value;
-				UpdateAllEdgeParents(false);
+				UpdateAllEdgeParents();
 				RegenMode = regenType.RegenAndCompile;
 			}
 		}
@@ -832,7 +832,7 @@ namespace devDept.Eyeshot.Entities
 			set
 			{
 				_inners = value;
-				UpdateAllEdgeParents(false);
+				UpdateAllEdgeParents();
 				RegenMode = regenType.RegenAndCompile;
 			}
 		}
@@ -1024,8 +1024,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// Sets the shell index and the parent faces of the edges according to faces indexes.
 		/// </summary>
-		/// <param name="skipNullFaces">Unused: null faces are always skipped.</param>
-		private void UpdateAllEdgeParents(bool skipNullFaces)
+		private void UpdateAllEdgeParents()
 		{
 			// Outer faces form shell 0 and inner shell i becomes shell i + 1. _inners must be
 			// non-null, though its entries may be null.
@@ -1037,15 +1036,15 @@ namespace devDept.Eyeshot.Entities
 						_edges[e].Parents = null;
 				}
 			}
-			AssignEdgeParents(0, _faces, skipNullFaces);
+			AssignEdgeParents(0, _faces);
 			for (int i = 0; i < _inners.Length; i++)
 			{
 				Brep.Face[] face = _inners[i];
-				AssignEdgeParents(i + 1, face, skipNullFaces);
+				AssignEdgeParents(i + 1, face);
 			}
 		}
 
-		private void AssignEdgeParents(int shell, Brep.Face[] faces, bool skipNullFaces)
+		private void AssignEdgeParents(int shell, Brep.Face[] faces)
 		{
 			if (faces == null)
 			{
