@@ -63,7 +63,7 @@ internal static class RectangleLayout
             Candidate candidate = queue.PopMax();
             Box region = candidate.GetRegion();
 
-            if (candidate.IsCovered(obstacles))
+            if (candidate.IsCovered(candidate.GetNeighbours()))
             {
                 if (results.Any(result => Encloses(result, region)))
                     continue;
@@ -247,7 +247,16 @@ internal static class RectangleLayout
 
         public int CompareTo(Candidate other)
         {
-            return score.CompareTo(other.score);
+            int result = score.CompareTo(other.score);
+            if (result == 0)
+                result = GetRegion().Left().CompareTo(other.GetRegion().Left());
+            if (result == 0)
+                result = GetRegion().Bottom().CompareTo(other.GetRegion().Bottom());
+            if (result == 0)
+                result = GetRegion().Right().CompareTo(other.GetRegion().Right());
+            if (result == 0)
+                result = GetRegion().Top().CompareTo(other.GetRegion().Top());
+            return result;
         }
 
         public override bool Equals(object obj)
@@ -285,8 +294,8 @@ internal static class RectangleLayout
     }
 
     /// <summary>
-    /// Sorted by score. Candidates with equal scores compare as equal, so SortedSet keeps only one
-    /// of them.
+    /// Sorted by score, then by region coordinates, so distinct regions with equal scores are
+    /// all kept.
     /// </summary>
     private sealed class CandidateQueue : SortedSet<Candidate>
     {
