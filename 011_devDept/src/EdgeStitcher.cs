@@ -55,17 +55,25 @@ internal sealed class EdgeStitcher : OptimizationPass
 							}
 						}
 						// A gap over 1 means chains between two neighbouring crossings missed this
-						// piece; bridges go to the chain after the previous one and, when the gap
-						// is above 2, also to the chain before the current one.
+						// piece; bridges go to the chain after the previous one, the chain before
+						// the current one and every chain between them.
 						int gap = currentIndex - previousIndex;
 						if (gap > 1)
 						{
 							List<Boundary>.Enumerator edge = FindEdgeAgainst(horizontal, afterPrevious);
-							TryAddEdgeSegment(horizontal, afterPrevious, piece, edge, EdgeKind.Bridge);
+							if (edge.Current != null)
+								TryAddEdgeSegment(horizontal, afterPrevious, piece, edge, EdgeKind.Bridge);
 							if (gap > 2)
 							{
 								edge = FindEdgeAgainst(horizontal, beforeCurrent);
-								TryAddEdgeSegment(horizontal, beforeCurrent, piece, edge, EdgeKind.Bridge);
+								if (edge.Current != null)
+									TryAddEdgeSegment(horizontal, beforeCurrent, piece, edge, EdgeKind.Bridge);
+							}
+							for (int step = previousIndex + 2; step < currentIndex - 1; step++)
+							{
+								edge = FindEdgeAgainst(horizontal, verticalChains[step]);
+								if (edge.Current != null)
+									TryAddEdgeSegment(horizontal, verticalChains[step], piece, edge, EdgeKind.Bridge);
 							}
 						}
 						previous = crossing;
@@ -109,11 +117,19 @@ internal sealed class EdgeStitcher : OptimizationPass
 						if (gap > 1)
 						{
 							List<Boundary>.Enumerator edge = FindEdgeAgainstReverse(afterPrevious, vertical);
-							TryAddEdgeSegment(afterPrevious, vertical, edge, piece, EdgeKind.Bridge);
+							if (edge.Current != null)
+								TryAddEdgeSegment(afterPrevious, vertical, edge, piece, EdgeKind.Bridge);
 							if (gap > 2)
 							{
 								edge = FindEdgeAgainstReverse(beforeCurrent, vertical);
-								TryAddEdgeSegment(beforeCurrent, vertical, edge, piece, EdgeKind.Bridge);
+								if (edge.Current != null)
+									TryAddEdgeSegment(beforeCurrent, vertical, edge, piece, EdgeKind.Bridge);
+							}
+							for (int step = previousIndex + 2; step < currentIndex - 1; step++)
+							{
+								edge = FindEdgeAgainstReverse(horizontalChains[step], vertical);
+								if (edge.Current != null)
+									TryAddEdgeSegment(horizontalChains[step], vertical, edge, piece, EdgeKind.Bridge);
 							}
 						}
 						previous = crossing;

@@ -53,13 +53,17 @@ internal sealed class SegmentConnector : SolverBase2 {
 							var gap = currentIndex - previousIndex;
 							if (gap > 1) {
 								var leading = FindLeadingEdge(node, after);
-								TryLinkNodes(node, after, edges, leading, LinkKind.Intermediate);
-								// Only the neighbours just after the previous crossing and just
-								// before the current one are linked, so a gap of 4 or more leaves
-								// inner segments unlinked.
+								if (leading.Current != null) TryLinkNodes(node, after, edges, leading, LinkKind.Intermediate);
+								// The neighbours just after the previous crossing and just before
+								// the current one are linked first, then any segments between them.
 								if (gap > 2) {
 									leading = FindLeadingEdge(node, before);
-									TryLinkNodes(node, before, edges, leading, LinkKind.Intermediate);
+									if (leading.Current != null) TryLinkNodes(node, before, edges, leading, LinkKind.Intermediate);
+								}
+
+								for (var step = previousIndex + 2; step < currentIndex - 1; step++) {
+									leading = FindLeadingEdge(node, vhe[step]);
+									if (leading.Current != null) TryLinkNodes(node, vhe[step], edges, leading, LinkKind.Intermediate);
 								}
 							}
 
@@ -101,10 +105,15 @@ internal sealed class SegmentConnector : SolverBase2 {
 							var gap = currentIndex - previousIndex;
 							if (gap > 1) {
 								var leading = FindLeadingEdgeOther(after, node);
-								TryLinkNodes(after, node, leading, edges, LinkKind.Intermediate);
+								if (leading.Current != null) TryLinkNodes(after, node, leading, edges, LinkKind.Intermediate);
 								if (gap > 2) {
 									leading = FindLeadingEdgeOther(before, node);
-									TryLinkNodes(before, node, leading, edges, LinkKind.Intermediate);
+									if (leading.Current != null) TryLinkNodes(before, node, leading, edges, LinkKind.Intermediate);
+								}
+
+								for (var step = previousIndex + 2; step < currentIndex - 1; step++) {
+									leading = FindLeadingEdgeOther(vhd[step], node);
+									if (leading.Current != null) TryLinkNodes(vhd[step], node, leading, edges, LinkKind.Intermediate);
 								}
 							}
 
