@@ -95,9 +95,9 @@ internal sealed class SubstitutionRule : IGraphicsState, IModelTransformer, IIns
 
     private ushort[] MergeIndices(IGraphicsState other)
     {
-        // The other outline's indices are shifted past this one's last index, so if this holds
-        // 0,1,2 the other's 0 becomes 3; this assumes the last index is the highest.
-        int num = this.GetIndices().Length == 0 ? 0 : (int)this.GetIndices()[this.GetIndices().Length - 1] + 1;
+        // The other outline's indices are shifted by this one's vertex count, so if this holds
+        // 3 vertices the other's 0 becomes 3, matching the order used by MergeVertices.
+        int num = this.GetVertices().Length;
         ushort[] array = new ushort[this.GetIndices().Length + other.GetIndices().Length];
         for (int i = 0; i < this.GetIndices().Length; i++)
         {
