@@ -293,10 +293,14 @@ internal sealed class SurfaceSegmenter : aji {
       if (devDept.Eyeshot.Milling.Machining.AreEqualZ(item.hiv.nok.ybl.Z, origin.Z, margin / 10d)) {
         return;
       }
-      // outputs is a plain List shared across parallel calls, so this check and the Add can race
-      // with each other.
-      if (outputs != null && !outputs.Contains(item)) {
-        outputs.Add(item);
+      // outputs is a plain List shared across parallel calls, so this check and the Add run
+      // under a lock on it.
+      if (outputs != null) {
+        lock (outputs) {
+          if (!outputs.Contains(item)) {
+            outputs.Add(item);
+          }
+        }
       }
       Edge2 edge = new Edge2();
       // The caches are local to each triangle, so there is no sharing between threads; they only
