@@ -247,7 +247,7 @@ namespace devDept.Eyeshot.Entities
                         break;
                     }
 
-                    if (curS != w && w == vis.Length - 1)
+                    if (w == vis.Length - 1)
                     {
                         curS = a.Faces.Length;
                         break;
