@@ -785,7 +785,7 @@ namespace devDept.Eyeshot.Entities
                 if (!start.ReplaceParent(oldParent, newParent))
                 {
                     int[] parents = start.Parents;
-                    Array.Resize(ref parents, parents.Length + 1);
+                    Array.Resize(ref parents, (parents?.Length ?? 0) + 1);
                     parents[parents.Length - 1] = newParent;
                     start.Parents = parents;
                 }
@@ -794,7 +794,7 @@ namespace devDept.Eyeshot.Entities
                 if (!end.ReplaceParent(oldParent, newParent))
                 {
                     int[] parents = end.Parents;
-                    Array.Resize(ref parents, parents.Length + 1);
+                    Array.Resize(ref parents, (parents?.Length ?? 0) + 1);
                     parents[parents.Length - 1] = newParent;
                     end.Parents = parents;
                 }
@@ -881,8 +881,7 @@ namespace devDept.Eyeshot.Entities
                         }
                     }
 
-                    // The rebuilt loop is created with the single-argument Loop constructor.
-                    Loops[i] = new Loop(segments.ToArray());
+                    Loops[i] = new Loop(segments.ToArray(), Loops[i].Sense);
                 }
             }
 

@@ -183,6 +183,7 @@ namespace devDept.Eyeshot.Entities
 							if (onEdgeIndex != -1)
 							{
 								parent.Edges[onEdgeIndex].SplitStatus = SplitEdgeStatus.OnBothEdges;
+								brepEdges[onEdgeIndex].SplitStatus = SplitEdgeStatus.OnBothEdges;
 							}
 						}
 						else
@@ -521,7 +522,7 @@ namespace devDept.Eyeshot.Entities
 				if (!vertex.ReplaceParent(startPoint, endPoint))
 				{
 					int[] parents = vertex.Parents;
-					Array.Resize(ref parents, parents.Length + 1);
+					Array.Resize(ref parents, (parents?.Length ?? 0) + 1);
 					parents[parents.Length - 1] = endPoint;
 					vertex.Parents = parents;
 				}
@@ -529,7 +530,7 @@ namespace devDept.Eyeshot.Entities
 				if (!vertex2.ReplaceParent(startPoint, endPoint))
 				{
 					int[] parents2 = vertex2.Parents;
-					Array.Resize(ref parents2, parents2.Length + 1);
+					Array.Resize(ref parents2, (parents2?.Length ?? 0) + 1);
 					parents2[parents2.Length - 1] = endPoint;
 					vertex2.Parents = parents2;
 				}
@@ -621,7 +622,7 @@ namespace devDept.Eyeshot.Entities
 							}
 						}
 					}
-					Loops[i] = new Loop(segments.ToArray());
+					Loops[i] = new Loop(segments.ToArray(), Loops[i].Sense);
 				}
 			}
 

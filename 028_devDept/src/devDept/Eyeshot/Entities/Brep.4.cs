@@ -81,6 +81,7 @@ namespace devDept.Eyeshot.Entities
 							{
 								// existing BrepEdge found use it
 								parentBrep.Edges[edgeId].SplitStatus = SplitEdgeStatus.OnBothEdges;
+								newEdges[edgeId].SplitStatus = SplitEdgeStatus.OnBothEdges;
 							}
 							continue;
 						}
@@ -457,7 +458,7 @@ namespace devDept.Eyeshot.Entities
 				if (!startPoint.ReplaceParent(originalFace, newFace))
 				{
 					int[] tmp = startPoint.Parents;
-					Array.Resize(ref tmp, tmp.Length + 1);
+					Array.Resize(ref tmp, (tmp?.Length ?? 0) + 1);
 					tmp[tmp.Length - 1] = newFace;
 					startPoint.Parents = tmp;
 				}
@@ -467,7 +468,7 @@ namespace devDept.Eyeshot.Entities
 				if (!endPoint.ReplaceParent(originalFace, newFace))
 				{
 					int[] tmp = endPoint.Parents;
-					Array.Resize(ref tmp, tmp.Length + 1);
+					Array.Resize(ref tmp, (tmp?.Length ?? 0) + 1);
 					tmp[tmp.Length - 1] = newFace;
 					endPoint.Parents = tmp;
 				}
@@ -560,7 +561,7 @@ namespace devDept.Eyeshot.Entities
 						}
 					}
 
-					Loops[l] = new Loop(orientedEdges.ToArray());
+					Loops[l] = new Loop(orientedEdges.ToArray(), Loops[l].Sense);
 				}
 			}
 		}
