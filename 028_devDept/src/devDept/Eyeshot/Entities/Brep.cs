@@ -761,9 +761,9 @@ namespace devDept.Eyeshot.Entities
             }
             else
             {
-                // When a nearby output point already exists, pointIndex is not -1 and neither end
-                // branch runs. The method then returns -1 without mapping the vertex.
-                if (pointIndex == -1 && devDept.Geometry.Utility.AreEqual(parameter, edge.Curve.Domain.Low, edge.Curve.Domain.Length))
+                // When a nearby output point already exists, that point is reused and the end
+                // vertex is mapped to it.
+                if (devDept.Geometry.Utility.AreEqual(parameter, edge.Curve.Domain.Low, edge.Curve.Domain.Length))
                 {
                     ((Brep.Vertex)Vertices[edge.StartPointIndex]).Visited = true;
                     if (pointIndex == -1)
@@ -779,7 +779,7 @@ namespace devDept.Eyeshot.Entities
                     }
                     return edge.StartPointIndex;
                 }
-                if (pointIndex == -1 && devDept.Geometry.Utility.AreEqual(parameter, edge.Curve.Domain.High, edge.Curve.Domain.Length))
+                if (devDept.Geometry.Utility.AreEqual(parameter, edge.Curve.Domain.High, edge.Curve.Domain.Length))
                 {
                     ((Brep.Vertex)Vertices[edge.EndPointIndex]).Visited = true;
                     if (pointIndex == -1)
