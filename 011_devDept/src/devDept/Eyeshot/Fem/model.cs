@@ -124,7 +124,7 @@ namespace devDept.Eyeshot.Fem
 
         /// <summary>
         /// Reads values in the order height, width, flange, web: h, w, f, s. Sets SectionArea, Iv,
-        /// Iw and anyu.
+        /// Iw, TorsionK and anyu.
         /// </summary>
         internal override void ComputeTSectionProperties(double[] values)
         {
@@ -153,6 +153,7 @@ namespace devDept.Eyeshot.Fem
             // Each part's own inertia plus a parallel-axis term, f*b*d², for its offset from the
             // centroid hy.
             Iw = (aa * s) / 12 + (f3 * b) / 12 + f * b * (a + tf - hy) * (a + tf - hy) + s * a * (hy - a / 2) * (hy - a / 2);
+            TorsionK = (b * f3 + a * s3) / 3;
             // Outer fibre distance is the larger of the two extremes along the stem, w-hy and hy.
             // It is then compared with half the flange width h/2. With the numbers above this
             // gives max(3, 9, 5) = 9.

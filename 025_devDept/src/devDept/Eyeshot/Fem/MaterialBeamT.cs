@@ -92,7 +92,7 @@ namespace devDept.Eyeshot.Fem
 
 		/// <summary>
 		/// Expects a as width, height, flange thickness, web thickness, in that order; results go
-		/// into SectionArea, Iv, Iw and MaxFiberDistance.
+		/// into SectionArea, Iv, Iw, TorsionK and MaxFiberDistance.
 		/// </summary>
 		internal override void ComputeSectionProperties(double[] a)
 		{
@@ -121,6 +121,8 @@ namespace devDept.Eyeshot.Fem
 			double cg = ((hw + flange / 2.0) * flange * b + hw2 * web / 2.0) / SectionArea;
 
 	  //---------------  TORSION CONSTANT -----
+
+			TorsionK = (b * flange * flange * flange + hw * web * web * web) / 3.0;
 
 			Iv = (web * web * web * hw + (b * b * b) * flange) / 12.0;
 

@@ -89,7 +89,7 @@ namespace devDept.Eyeshot.Fem
             // w principal axis
             Iw = hi3 * s / 12 + 2 * (f3 * wi / 12 + f * wi * (hi + f) * (hi + f) / 4);
 
-            TorsionK = (2 * wi3 * f + s3 * hi) / 3;
+            TorsionK = (2 * wi * f3 + s3 * hi) / 3;
 
             // The section is symmetric about both axes, so the centroid is at mid-height and the
             // largest half-extent is the larger of w/2 and h/2 (100 in the example).
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot.Fem
                                    -1 * wNew, new Point3D[] { c1, c0, b1, b0, b1, c0 }, withColors);
 
             AddFaceData(min, max, plotValue0, plotValue1, solved, colorTable, pts, normals, colors, texCoords,
-                                   -1 * nn, new Point3D[] { c2, c1, b1, b1, b2, c2 }, withColors);
+                                   nn, new Point3D[] { c2, c1, b1, b1, b2, c2 }, withColors);
 
             AddFaceData(min, max, plotValue0, plotValue1, solved, colorTable, pts, normals, colors, texCoords,
                                    wNew, new Point3D[] { c9, c8, b9, b8, b9, c8 }, withColors);
@@ -414,6 +414,8 @@ namespace devDept.Eyeshot.Fem
             Iv = (f3 * hi + w3 * s) / 12;
             // w principal axis
             Iw = hi3 * f / 12 + s3 * w / 12 + s * w * (hi + s / 2 - xg) * (hi + s / 2 - xg)  + f * hi * (xg - hi / 2) * (xg - hi / 2) ;
+
+            TorsionK = (w * s3 + hi * f3) / 3;
 
             // The centroid is off mid-height, so the farthest fibre is either the top, h - xg
             // above it, or the web bottom, xg below it. For the example, max(33.09, 86.91) =
