@@ -253,7 +253,7 @@ namespace devDept.Eyeshot.Milling
 
 			if (toolpathBoundary != null)
 				regions = UtilityEx.DetectRegionsFromContours(toolpathBoundary.QuickOffset(BoundaryOffset, tolerance), tolerance);
-			else if (CutDirectionMode == cutDirectionType.Mixed)
+			else
 			{
 				// This forces a region for the general case.
 				regions = new[] { Region.CreateRectangle(geometry.BoxMin.X - offset, geometry.BoxMin.Y - offset, geometry.BoxMax.X - geometry.BoxMin.X + 2* offset, geometry.BoxMax.Y - geometry.BoxMin.Y + 2* offset, 0, false) };
