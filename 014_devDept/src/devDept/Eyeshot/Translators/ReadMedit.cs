@@ -5,6 +5,7 @@ using devDept.Graphics;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -42,8 +43,7 @@ namespace devDept.Eyeshot.Translators
         {
             try
             {
-                // The stream is decoded as ASCII, and numbers are parsed with the current culture.
-                // A comma decimal separator can therefore fail or misread coordinates.
+                // The stream is decoded as ASCII, and numbers are parsed with the invariant culture.
                 TextReader tr = new StreamReader(this.Stream, Encoding.ASCII);
 
                 List<Point3D> nodes = new List<Point3D>();
@@ -60,9 +60,9 @@ namespace devDept.Eyeshot.Translators
                         // and a four-token line not led by the marker is x y z plus an ignored
                         // fourth value.
                         if (values.Length == 3)
-                            nodes.Add(new Node(double.Parse(values[0]), double.Parse(values[1]), double.Parse(values[2])));
+                            nodes.Add(new Node(double.Parse(values[0], CultureInfo.InvariantCulture), double.Parse(values[1], CultureInfo.InvariantCulture), double.Parse(values[2], CultureInfo.InvariantCulture)));
                         else if (values.Length == 4 && values[0] != StringTable.GetString(42065807))
-                            nodes.Add(new Node(double.Parse(values[0]), double.Parse(values[1]), double.Parse(values[2])));
+                            nodes.Add(new Node(double.Parse(values[0], CultureInfo.InvariantCulture), double.Parse(values[1], CultureInfo.InvariantCulture), double.Parse(values[2], CultureInfo.InvariantCulture)));
                         else if (values.Length == 5)
                         {
                             // File indices are 1-based, so each is reduced by one. The second and

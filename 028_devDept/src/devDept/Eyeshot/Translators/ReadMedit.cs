@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.ComponentModel;
+using System.Globalization;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Graphics;
@@ -41,8 +42,7 @@ namespace devDept.Eyeshot.Translators
 				List<Point3D> nodeList = new List<Point3D>();
 				List<Eyeshot.Fem.Element> elementList = new List<Eyeshot.Fem.Element>();
 
-				// Parsing uses the current culture, so a comma-decimal locale would misread
-				// coordinates; any parse error ends up in the log.
+				// Coordinates are parsed with the invariant culture; any parse error ends up in the log.
 				TextReader tr = new StreamReader(Stream, Encoding.ASCII);
 
 				while ((line = tr.ReadLine()) != null)
@@ -55,13 +55,13 @@ namespace devDept.Eyeshot.Translators
 						// field count is silently skipped.
 						if (values.Length == 3)
 						{
-							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[0]), Double.Parse(values[1]), Double.Parse(values[2])));
+							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[0], CultureInfo.InvariantCulture), Double.Parse(values[1], CultureInfo.InvariantCulture), Double.Parse(values[2], CultureInfo.InvariantCulture)));
 						}
 						else if ((values.Length == 4) && (values[0] != "E"))
 						{
 							// Four fields not starting with "E" are a coordinate line with a
 							// trailing reference value, which is ignored.
-							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[0]), Double.Parse(values[1]), Double.Parse(values[2])));
+							nodeList.Add(new Eyeshot.Fem.Node(Double.Parse(values[0], CultureInfo.InvariantCulture), Double.Parse(values[1], CultureInfo.InvariantCulture), Double.Parse(values[2], CultureInfo.InvariantCulture)));
 						}
 						else if (values.Length == 5)
 						{
