@@ -58,13 +58,13 @@ namespace devDept.Eyeshot.Translators
 				{
 					if (linesWithoutComments[i].Contains("*"))
 					{
-						// A line containing "*" or "+" is joined with the next one after stripping
+						// A line containing "*" or a "+" marker is joined with the next one after stripping
 						// those markers. A continuation on the last line throws, which ends up in
 						// the log.
 						finalLines.Add(linesWithoutComments[i].Replace("*", string.Empty) + linesWithoutComments[i + 1].Replace("*", string.Empty));
 						i++;
 					}
-					else if (linesWithoutComments[i].Contains("+"))
+					else if (HasContinuationMarker(linesWithoutComments[i]))
 					{
 						finalLines.Add(linesWithoutComments[i].Replace("+", string.Empty) + linesWithoutComments[i + 1].Replace("+", string.Empty));
 						i++;
@@ -135,6 +135,21 @@ namespace devDept.Eyeshot.Translators
 			{
 				CloseStream();
 			}
+		}
+
+		// True when the line holds a standalone "+" continuation marker rather than a sign or exponent.
+		private static bool HasContinuationMarker(string s)
+		{
+			for (int j = 0; j < s.Length; j++)
+			{
+				if (s[j] != '+')
+					continue;
+				bool startsToken = j == 0 || char.IsWhiteSpace(s[j - 1]) || s[j - 1] == ',';
+				bool numeric = j + 1 < s.Length && (char.IsDigit(s[j + 1]) || s[j + 1] == '.');
+				if (startsToken && !numeric)
+					return true;
+			}
+			return false;
 		}
 	}
 }
