@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 using System.ComponentModel;
 using devDept.Geometry;
 using devDept.Graphics;
@@ -63,12 +64,12 @@ namespace devDept.Eyeshot.Translators
 							for (int j = 0; j < mesh.Vertices.Length - 1; j++)
 							{
 								Point3D node = mesh.Vertices[j];
-								tw.WriteLine(node.X.ToString("0.000") + "," + node.Y.ToString("0.000") + "," + node.Z.ToString("0.000"));
+								tw.WriteLine(node.X.ToString("0.000", CultureInfo.InvariantCulture) + "," + node.Y.ToString("0.000", CultureInfo.InvariantCulture) + "," + node.Z.ToString("0.000", CultureInfo.InvariantCulture));
 							}
 							// Last() throws on an empty vertex array, and the catch below turns
 							// that into an EyeshotException.
 							Point3D lastNode = mesh.Vertices.Last();
-							tw.WriteLine(lastNode.X.ToString("0.000") + "," + lastNode.Y.ToString("0.000") + "," + lastNode.Z.ToString("0.000") + "#End");
+							tw.WriteLine(lastNode.X.ToString("0.000", CultureInfo.InvariantCulture) + "," + lastNode.Y.ToString("0.000", CultureInfo.InvariantCulture) + "," + lastNode.Z.ToString("0.000", CultureInfo.InvariantCulture) + "#End");
 
 							tw.WriteLine(string.Empty);
 
@@ -91,10 +92,10 @@ namespace devDept.Eyeshot.Translators
 							for (int j = 0; j < blockReference.Vertices.Length - 1; j++)
 							{
 								Point3D node = blockReference.Vertices[j];
-								tw.WriteLine(node.X.ToString("0.000") + "," + node.Y.ToString("0.000") + "," + node.Z.ToString("0.000"));
+								tw.WriteLine(node.X.ToString("0.000", CultureInfo.InvariantCulture) + "," + node.Y.ToString("0.000", CultureInfo.InvariantCulture) + "," + node.Z.ToString("0.000", CultureInfo.InvariantCulture));
 							}
 							Point3D lastNode = blockReference.Vertices.Last();
-							tw.WriteLine(lastNode.X.ToString("0.000") + "," + lastNode.Y.ToString("0.000") + "," + lastNode.Z.ToString("0.000") + "#End");
+							tw.WriteLine(lastNode.X.ToString("0.000", CultureInfo.InvariantCulture) + "," + lastNode.Y.ToString("0.000", CultureInfo.InvariantCulture) + "," + lastNode.Z.ToString("0.000", CultureInfo.InvariantCulture) + "#End");
 
 							tw.WriteLine(string.Empty);
 
