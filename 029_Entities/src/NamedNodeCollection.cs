@@ -80,10 +80,10 @@ public sealed class NamedNodeCollection : NodeStore<GraphNode>
 		References.Remove(blockReference.ID);
 		Entities.Remove(blockReference.ID);
 
+		blockReference.NameChanged -= new NamedItem2.RenameHandler(RenameBlockReferenceWithId);
+
 		blockReference.Name = null;
 		blockReference.Owner = null;
-
-		blockReference.NameChanged -= new NamedItem2.RenameHandler(RenameBlockReferenceWithId);
 
 		return true;
 	}

@@ -83,9 +83,9 @@ public sealed class ResourceRegistry : NodeStore<CacheItem>
         aqoh().xwb.Remove(item.aern());
         aqoc.Remove(item.aqea());
         aqob.Remove(item.aqea());
+        item.aqdz(new NamedItem2.RenameHandler(OnItemRenamed));
         item.aero(null);
         item.abzf(null);
-        item.aqdz(new NamedItem2.RenameHandler(OnItemRenamed));
         return true;
     }
 

@@ -62,9 +62,9 @@ return false;
 aqoh().xwb.Remove(item.aern());
 aqoc.Remove(item.aqea());
 aqob.Remove(item.aqea());
+item.aqdz(new NamedItem2.RenameHandler(OnItemRenamed));
 item.aero(null);
 item.bccw(null);
-item.aqdz(new NamedItem2.RenameHandler(OnItemRenamed));
 return true;
 }
 /// <summary>
