@@ -92,6 +92,7 @@ public sealed class TypeCollection : ElementCollection<TypeDefinition>
 
         // removes from root model
         GetModel().ItemsById.Remove(item.GetId());
+        GetModel().ItemsById.Remove(item.GetPeer().GetId());
 
         // removes refs
         dependencies.Remove(item.GetTypeName());
