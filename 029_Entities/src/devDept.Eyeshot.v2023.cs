@@ -60,16 +60,15 @@ internal sealed class PacketFrameReader : PacketTransformBase
 	{
 		// A null count means reading to the end of the buffer.
 		int num = count ?? (buffer.Length - offset);
-		do
+		while (num > 0)
 		{
 			int num2 = stream.__nda8d8107a8d4d5a1df63d578(buffer, offset, num);
 			if (num2 <= 0)
 			{
-				break;
+				throw new EndOfStreamException();
 			}
 			offset += num2;
 			num -= num2;
 		}
-		while (true);
 	}
 }
