@@ -284,16 +284,22 @@ namespace devDept.Eyeshot.Entities
                     Plane plane2 = null;
                     // The planarity test runs at most once per face. HasBooleanPlane is set even
                     // when the face is not planar, which caches a negative result as a null
-                    // BooleanPlane.
+                    // BooleanPlane. The cached plane is in model coordinates, shifted by
+                    // data.Offset like the patches.
                     if (face2.HasBooleanPlane)
                     {
-                        plane2 = face2.BooleanPlane;
+                        if (face2.BooleanPlane != null)
+                        {
+                            plane2 = (Plane)face2.BooleanPlane.Clone();
+                            plane2.Translate(-1d * data.Offset);
+                        }
                     }
                     else
                     {
                         if (s3.IsPlanar(diagonal * Utility.RelativeTolerance, out plane2))
                         {
-                            face2.BooleanPlane = plane2;
+                            face2.BooleanPlane = (Plane)plane2.Clone();
+                            face2.BooleanPlane.Translate(data.Offset);
                         }
 
                         face2.HasBooleanPlane = true;

@@ -276,14 +276,21 @@ namespace devDept.Eyeshot.Entities
                     // not planar, so a non-planar face is not tested again.
                     if (planarFacePtr.planeAlreadySet)
                     {
-                        facePlane = planarFacePtr.plane;
+                        if (planarFacePtr.plane != null)
+                        {
+                            facePlane = (Plane)planarFacePtr.plane.Clone();
+                            facePlane.Translate(-1 * globalSurfTrans);
+                        }
                     }
                     else
                     {
                         // The planarity tolerance is 1e-9 times the overlap diagonal. For example,
                         // a diagonal of 100 gives 1e-7.
                         if (planarFace.IsPlanar(sdiag * 1.0e-9, out facePlane))
-                            planarFacePtr.plane = facePlane;
+                        {
+                            planarFacePtr.plane = (Plane)facePlane.Clone();
+                            planarFacePtr.plane.Translate(globalSurfTrans);
+                        }
                         planarFacePtr.planeAlreadySet = true;
                     }
 

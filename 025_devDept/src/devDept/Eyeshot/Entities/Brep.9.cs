@@ -294,14 +294,23 @@ namespace devDept.Eyeshot.Entities
 				    Plane facePlane = null;
 
 				    if (face.planeAlreadySet)
-					    facePlane = face.plane;
+				    {
+					    if (face.plane != null)
+					    {
+						    facePlane = (Plane)face.plane.Clone();
+						    facePlane.Translate(-1.0 * offset);
+					    }
+				    }
 				    else
 				    {
 					    // The planarity result is cached on the face, and planeAlreadySet stays
 					    // true even when the face is not planar, so the test runs only once per
 					    // face.
 					    if (faceSurface.IsPlanar(diagonal * Utility.CosineTolerance, out facePlane))
-						    face.plane = facePlane;
+					    {
+						    face.plane = (Plane)facePlane.Clone();
+						    face.plane.Translate(offset);
+					    }
 
 					    face.planeAlreadySet = true;
 				    }

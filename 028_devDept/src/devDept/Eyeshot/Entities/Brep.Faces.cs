@@ -243,12 +243,19 @@ namespace devDept.Eyeshot.Entities
 
                     if (currentFace.planeAlreadySet)
                     {
-                        planarSurfacePlane = currentFace.plane;
+                        if (currentFace.plane != null)
+                        {
+                            planarSurfacePlane = (Plane)currentFace.plane.Clone();
+                            planarSurfacePlane.Translate(-1 * suspect.BoundaryDirection);
+                        }
                     }
                     else
                     {
                         if (faceSurface.IsPlanar(portion * 1e-9, out planarSurfacePlane))
-                            currentFace.plane = planarSurfacePlane;
+                        {
+                            currentFace.plane = (Plane)planarSurfacePlane.Clone();
+                            currentFace.plane.Translate(suspect.BoundaryDirection);
+                        }
 
                         currentFace.planeAlreadySet = true;
                     }
