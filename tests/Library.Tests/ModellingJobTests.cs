@@ -84,6 +84,17 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void ReplacingASplitEdgeKeepsTheSenseOfAnInnerLoop()
+		{
+			Brep.Face face = new Brep.Face(new PlanarSurf(Plane.XY), new Brep.Loop(Enumerable.Range(0, 4).Select(i => new Brep.OrientedEdge(i)).ToArray(), false));
+
+			face.ReplaceSplitEdges(new Dictionary<int, List<int>> { { 0, new List<int> { 4, 5 } } }, null, false);
+
+			Assert.Equal(new[] { 4, 5, 1, 2, 3 }, face.Loops[0].Segments.Select(s => s.CurveIndex));
+			Assert.False(face.Loops[0].Sense);
+		}
+
+		[Fact]
 		public void SolidifierJoinsSixFacesIntoAClosedCube()
 		{
 			double[][] v = { new double[] { 0, 0, 0 }, new double[] { 1, 0, 0 }, new double[] { 1, 1, 0 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }, new double[] { 1, 0, 1 }, new double[] { 1, 1, 1 }, new double[] { 0, 1, 1 } };
