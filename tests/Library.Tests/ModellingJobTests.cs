@@ -190,6 +190,17 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void BeamSectionsTakeTheTorsionConstantOfTheirThinWalls()
+		{
+			// Each wall adds length times thickness cubed over 3: I 100 x 200, flanges 10, web 6 over 180;
+			// T 100 x 120, flange 10, web 8 over 110.
+			var i = new MaterialBeamI("i", System.Drawing.Color.Gray, 200000, 0.3, 250, 7.85e-9, 1.2e-5, 100, 200, 10, 6);
+			var t = new MaterialBeamT("t", System.Drawing.Color.Gray, 200000, 0.3, 250, 7.85e-9, 1.2e-5, 100, 120, 10, 8);
+			Assert.Equal((2 * 100 * 1000 + 180 * 216) / 3.0, i.TorsionK, 6);
+			Assert.Equal((100 * 1000 + 110 * 512) / 3.0, t.TorsionK, 6);
+		}
+
+		[Fact]
 		public void MesherStopsAtAHiddenString()
 		{
 			LinearPath square = new LinearPath(new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(4, 4, 0), new Point3D(0, 4, 0), new Point3D(0, 0, 0));
