@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using devDept;
@@ -211,6 +212,27 @@ namespace Library.Tests
 			FastPointCloud cloud = new FastPointCloud(new float[] { 1, 2, 3, 4.5f, 5, 6 });
 			new WriteASC(cloud, path).DoWork();
 			Assert.Equal(new[] { "1 2 3", "4.5 5 6" }, File.ReadAllLines(path));
+		}
+
+		[Fact]
+		public void WriteComputingObjectsWritesPointDecimalsUnderACommaCulture()
+		{
+			string path = Path.Combine(folder, "plate.txt");
+			var steel = new Material("steel", Color.Gray, 200000, 0.3, 250, 7.85e-9, 1.2e-5);
+			var plate = new FemMesh(new List<Point3D> { new devDept.Eyeshot.Fem.Node(0, 0, 0), new devDept.Eyeshot.Fem.Node(1.5, 0, 0), new devDept.Eyeshot.Fem.Node(0, 2.25, 0) },
+				new List<devDept.Eyeshot.Fem.Element> { new devDept.Eyeshot.Fem.Tria3(0, 1, 2, steel) });
+			var entities = new WriteParamsWithMaterials(new List<Entity> { plate }, new LayerKeyedCollection(), new BlockKeyedCollection(), new MaterialKeyedCollection(), linearUnitsType.Millimeters);
+			System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				new WriteComputingObjects(entities, path).DoWork();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(new[] { "3#Nodes", "0.000,0.000,0.000", "1.500,0.000,0.000", "0.000,2.250,0.000#End" }, File.ReadAllLines(path).Take(4));
 		}
 
 		// JT quantized points: each axis maps its integers linearly onto the header's range; an axis
