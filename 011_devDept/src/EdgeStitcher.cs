@@ -61,19 +61,16 @@ internal sealed class EdgeStitcher : OptimizationPass
 						if (gap > 1)
 						{
 							List<Boundary>.Enumerator edge = FindEdgeAgainst(horizontal, afterPrevious);
-							if (edge.Current != null)
-								TryAddEdgeSegment(horizontal, afterPrevious, piece, edge, EdgeKind.Bridge);
+							TryAddEdgeSegment(horizontal, afterPrevious, piece, edge, EdgeKind.Bridge);
 							if (gap > 2)
 							{
 								edge = FindEdgeAgainst(horizontal, beforeCurrent);
-								if (edge.Current != null)
-									TryAddEdgeSegment(horizontal, beforeCurrent, piece, edge, EdgeKind.Bridge);
+								TryAddEdgeSegment(horizontal, beforeCurrent, piece, edge, EdgeKind.Bridge);
 							}
 							for (int step = previousIndex + 2; step < currentIndex - 1; step++)
 							{
 								edge = FindEdgeAgainst(horizontal, verticalChains[step]);
-								if (edge.Current != null)
-									TryAddEdgeSegment(horizontal, verticalChains[step], piece, edge, EdgeKind.Bridge);
+								TryAddEdgeSegment(horizontal, verticalChains[step], piece, edge, EdgeKind.Bridge);
 							}
 						}
 						previous = crossing;
@@ -117,19 +114,16 @@ internal sealed class EdgeStitcher : OptimizationPass
 						if (gap > 1)
 						{
 							List<Boundary>.Enumerator edge = FindEdgeAgainstReverse(afterPrevious, vertical);
-							if (edge.Current != null)
-								TryAddEdgeSegment(afterPrevious, vertical, edge, piece, EdgeKind.Bridge);
+							TryAddEdgeSegment(afterPrevious, vertical, edge, piece, EdgeKind.Bridge);
 							if (gap > 2)
 							{
 								edge = FindEdgeAgainstReverse(beforeCurrent, vertical);
-								if (edge.Current != null)
-									TryAddEdgeSegment(beforeCurrent, vertical, edge, piece, EdgeKind.Bridge);
+								TryAddEdgeSegment(beforeCurrent, vertical, edge, piece, EdgeKind.Bridge);
 							}
 							for (int step = previousIndex + 2; step < currentIndex - 1; step++)
 							{
 								edge = FindEdgeAgainstReverse(horizontalChains[step], vertical);
-								if (edge.Current != null)
-									TryAddEdgeSegment(horizontalChains[step], vertical, edge, piece, EdgeKind.Bridge);
+								TryAddEdgeSegment(horizontalChains[step], vertical, edge, piece, EdgeKind.Bridge);
 							}
 						}
 						previous = crossing;
@@ -371,6 +365,10 @@ internal sealed class EdgeStitcher : OptimizationPass
 
 	protected bool TryAddEdgeSegment(SegmentChain horizontal, SegmentChain vertical, List<Boundary>.Enumerator horizontalPiece, List<Boundary>.Enumerator verticalPiece, EdgeKind kind)
 	{
+		// A piece enumerator that has moved past its end found no piece, so nothing is added.
+		if (horizontalPiece.Current == null || verticalPiece.Current == null)
+			return false;
+
 		// Returns false without changing anything if this vertical piece already lists the
 		// horizontal chain as a crossing.
 		foreach (List<SegmentChain>.Enumerator crossing in verticalPiece.Current.Crossings)

@@ -53,17 +53,17 @@ internal sealed class SegmentConnector : SolverBase2 {
 							var gap = currentIndex - previousIndex;
 							if (gap > 1) {
 								var leading = FindLeadingEdge(node, after);
-								if (leading.Current != null) TryLinkNodes(node, after, edges, leading, LinkKind.Intermediate);
+								TryLinkNodes(node, after, edges, leading, LinkKind.Intermediate);
 								// The neighbours just after the previous crossing and just before
 								// the current one are linked first, then any segments between them.
 								if (gap > 2) {
 									leading = FindLeadingEdge(node, before);
-									if (leading.Current != null) TryLinkNodes(node, before, edges, leading, LinkKind.Intermediate);
+									TryLinkNodes(node, before, edges, leading, LinkKind.Intermediate);
 								}
 
 								for (var step = previousIndex + 2; step < currentIndex - 1; step++) {
 									leading = FindLeadingEdge(node, vhe[step]);
-									if (leading.Current != null) TryLinkNodes(node, vhe[step], edges, leading, LinkKind.Intermediate);
+									TryLinkNodes(node, vhe[step], edges, leading, LinkKind.Intermediate);
 								}
 							}
 
@@ -105,15 +105,15 @@ internal sealed class SegmentConnector : SolverBase2 {
 							var gap = currentIndex - previousIndex;
 							if (gap > 1) {
 								var leading = FindLeadingEdgeOther(after, node);
-								if (leading.Current != null) TryLinkNodes(after, node, leading, edges, LinkKind.Intermediate);
+								TryLinkNodes(after, node, leading, edges, LinkKind.Intermediate);
 								if (gap > 2) {
 									leading = FindLeadingEdgeOther(before, node);
-									if (leading.Current != null) TryLinkNodes(before, node, leading, edges, LinkKind.Intermediate);
+									TryLinkNodes(before, node, leading, edges, LinkKind.Intermediate);
 								}
 
 								for (var step = previousIndex + 2; step < currentIndex - 1; step++) {
 									leading = FindLeadingEdgeOther(vhd[step], node);
-									if (leading.Current != null) TryLinkNodes(vhd[step], node, leading, edges, LinkKind.Intermediate);
+									TryLinkNodes(vhd[step], node, leading, edges, LinkKind.Intermediate);
 								}
 							}
 
@@ -332,6 +332,8 @@ internal sealed class SegmentConnector : SolverBase2 {
 		return result;
 	}
 	protected bool TryLinkNodes(Node3 node, Node3 other, System.Collections.Generic.List<Edge2>.Enumerator edge, System.Collections.Generic.List<Edge2>.Enumerator otherEdge, LinkKind kind) {
+		// A leading edge enumerator that has moved past its end found no edge, so nothing is linked.
+		if (edge.Current == null || otherEdge.Current == null) return false;
 		foreach (var entry in otherEdge.Current.jwh) {
 			// An existing jwh entry for node means this crossing is already linked, so no second
 			// vertex is made.
