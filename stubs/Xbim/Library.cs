@@ -1,4 +1,4 @@
-// Stand-in for the xBIM toolkit, continued: what the CAD library's IFC and STEP readers (011, 025) name beyond part 015's needs.
+// Stand-in for the xBIM toolkit, continued: what the CAD library's IFC and STEP readers (011, 025) name beyond SimplificadorIFC's needs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,7 +69,7 @@ namespace Xbim.Ifc4.Interfaces
     }
 
     /// <summary>
-    /// Attributes the library's IFC reader reads beyond part 015's: direct ones from the entity's
+    /// Attributes the library's IFC reader reads beyond SimplificadorIFC's: direct ones from the entity's
     /// values in IFC4 schema order, inverse ones by searching the model for the entities that refer
     /// to it.
     /// </summary>
