@@ -97,7 +97,7 @@ namespace SimplificadorIFC
         /// Unlike the triangle converter, this does not replace the representations on the shape
         /// definition. The caller gets the new representation only.
         /// </summary>
-        private IIfcRepresentation MudaParaBrep(IfcStore model, IIfcProductDefinitionShape ifcProductDefinitidorviRia,
+        private IIfcRepresentation MudaParaBrep(IfcStore model, IIfcProductDefinitionShape ifcProductDefinition,
             IIfcFacetedBrep facetedBrep)
         {
             IIfcRepresentation representation = ConstruaShapeRepresentation(model);

@@ -69,7 +69,7 @@ namespace SimplificadorIFC
         }
 
         private IfcRepresentation MudaParaMalhasTriangularizadas(IfcStore model,
-            IIfcProductDefinitionShape ifcProductDefinitidorviRia,
+            IIfcProductDefinitionShape ifcProductDefinition,
             IfcTriangulatedFaceSet ifcTriangulatedFaceSet)
         {
             IfcRepresentation representation = model.Instances.New<IfcShapeRepresentation>();
@@ -82,8 +82,8 @@ namespace SimplificadorIFC
 
             // Clearing removes every earlier representation of the product, including any that are
             // not Body, leaving only the mesh.
-            ifcProductDefinitidorviRia.Representations.Clear();
-            ifcProductDefinitidorviRia.Representations.Add(representation);
+            ifcProductDefinition.Representations.Clear();
+            ifcProductDefinition.Representations.Add(representation);
 
             return representation;
         }

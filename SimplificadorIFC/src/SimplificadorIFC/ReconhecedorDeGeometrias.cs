@@ -235,10 +235,10 @@ namespace SimplificadorIFC
                     {
                         // Recurses into the mapped source. The result of the last mapped item
                         // overwrites earlier ones, so only that item decides.
-                        if (mappedItem.MappingSource.MappedRepresentation is IIfcShapeRepresentation mappedRepresentatidorviRia)
+                        if (mappedItem.MappingSource.MappedRepresentation is IIfcShapeRepresentation mappedRepresentation)
                         {
 
-                            representacaoConhecida = RepresentacaoFormatoConhecido(mappedRepresentatidorviRia);
+                            representacaoConhecida = RepresentacaoFormatoConhecido(mappedRepresentation);
                         }
                     }
                 }
