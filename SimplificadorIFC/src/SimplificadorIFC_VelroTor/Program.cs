@@ -59,10 +59,10 @@ namespace SimplificadorIFC_VelroTor
                     simplificador.SimplificarIFC(arquivoASerAbertoDirectory, caminhoIfcGeradoDirectory, accumulaLocalPlacements, simplificaTudo);
                     Console.WriteLine("Simplificação bem sucedida!");
                 }
-                catch (XbimException save)
+                catch (XbimException xbimException)
                 {
                     simplificador.CopiaEntradaNaSaida(arquivoASerAbertoDirectory, caminhoIfcGeradoDirectory);
-                    Console.WriteLine(save.Message);
+                    Console.WriteLine(xbimException.Message);
                 }
                 catch (Exception ex)
                 {
