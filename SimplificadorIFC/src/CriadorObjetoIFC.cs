@@ -36,8 +36,8 @@ public class CriadorObjetoIFC
         {        
             // The explicit conversion keeps X, Y and Z unchanged, so normals share the point-list
             // format.
-            Point3D ponto_3 = (Point3D)vector;
-            listaPontos.Add(GeraCoordenadaPonto(ponto_3));        
+            Point3D ponto = (Point3D)vector;
+            listaPontos.Add(GeraCoordenadaPonto(ponto));        
         }
 
         return listaPontos;
@@ -70,7 +70,7 @@ public class CriadorObjetoIFC
         // indices give 3 triangles.
         int numeroPontosTriangulos = System.Convert.ToInt32(System.Math.Floor((decimal)(numeroNosTriangulos.GetLength(0) / 3)));
         List<double[]> pontos = faceALimpar.pontos;
-        List<int> nousParaRemover = new List<int>();
+        List<int> nosMantidos = new List<int>();
         
         for (int i = 0; i < numeroPontosTriangulos; i++)
         {
@@ -86,20 +86,20 @@ public class CriadorObjetoIFC
             // preserved.
             if (!PlanoNulo(ponto1, ponto2, ponto3))
             {
-                nousParaRemover.Add(numeroPontoTriangulo1);
-                nousParaRemover.Add(numeroPontoTriangulo2);
-                nousParaRemover.Add(numeroPontoTriangulo3);
+                nosMantidos.Add(numeroPontoTriangulo1);
+                nosMantidos.Add(numeroPontoTriangulo2);
+                nosMantidos.Add(numeroPontoTriangulo3);
             }          
         }
 
-        int[] nousParaRemoverArray = new int[nousParaRemover.Count];
+        int[] nosMantidosArray = new int[nosMantidos.Count];
 
-        for (int i = 0; i < nousParaRemover.Count; i++)
+        for (int i = 0; i < nosMantidos.Count; i++)
         {
-            nousParaRemoverArray[i] = nousParaRemover[i];
+            nosMantidosArray[i] = nosMantidos[i];
         }
 
-        faceALimpar.numeroNosTriangulos = nousParaRemoverArray;
+        faceALimpar.numeroNosTriangulos = nosMantidosArray;
 
         return faceALimpar;
     }
