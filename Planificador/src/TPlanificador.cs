@@ -19,7 +19,7 @@ public class TPlanificador
     {
         List<Point3D> vs = new List<Point3D>();
         List<IndexTriangle> ts = new List<IndexTriangle>();
-        int c = 0;
+        int indiceVertice = 0;
         // Input is a flat list of unshared triangles, nine floats (three x,y,z points) per
         // triangle; a length not divisible by nine throws on the last partial group.
         for (int i = 0; i < vertices.Length; i += 9)
@@ -29,7 +29,7 @@ public class TPlanificador
             vs.Add(new Point3D(vertices[i + 6], vertices[i + 7], vertices[i + 8]));
             // Arguments evaluate left to right, so triangle k gets indices 3k, 3k+1, 3k+2,
             // matching the three points just added.
-            ts.Add(new IndexTriangle(c++, c++, c++));
+            ts.Add(new IndexTriangle(indiceVertice++, indiceVertice++, indiceVertice++));
         }
         Mesh mesh = new Mesh(vs, ts);
         // Merges vertices closer than 0.01 so adjacent triangles share indices; meshes left with
@@ -150,8 +150,7 @@ public class TPlanificador
     private Point3D CalculaCentroModelo()
     {
         modelo.Entities.UpdateBoundingBox();
-        var centro = (modelo.Entities.BoxMin + modelo.Entities.BoxMax)*0.5;
-        return centro;
+        return (modelo.Entities.BoxMin + modelo.Entities.BoxMax)*0.5;
     }
 
     private void AjustaCoordenadasModelo(Point3D centroModelo)
@@ -168,10 +167,10 @@ public class TPlanificador
     /// </summary>
     private void PreencheLinhas(HiddenLinesView.HdlCurve[] objetosHdl, ref Tuple<int, float[]>[] linhas, ref int indiceLinhas, Point2D centroModelo = null)
     {
-        foreach (HiddenLinesView.HdlCurve obj in objetosHdl)
+        foreach (HiddenLinesView.HdlCurve objetoHdl in objetosHdl)
         {
             // Only linear paths are handled, and only their first two vertices are read.
-            var curva = (HiddenLinesView.HdlLinearPath)obj;
+            var curva = (HiddenLinesView.HdlLinearPath)objetoHdl;
             var p1 = curva.Vertices[0];
             var p2 = curva.Vertices[1];
             if(centroModelo != null)
