@@ -109,8 +109,8 @@ namespace SpreadSheetOpenXML
             // create custom border for each style
             foreach (var x in list)
             {
-                DocumentFormat.OpenXml.Spreadsheet.Border custombBorder = GetCellBorders(x.cellLeftBorder, x.cellTopBorder, x.cellBottomBorder, x.cellRightBorder);
-                borders.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { custombBorder });
+                DocumentFormat.OpenXml.Spreadsheet.Border customBorder = GetCellBorders(x.cellLeftBorder, x.cellTopBorder, x.cellBottomBorder, x.cellRightBorder);
+                borders.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { customBorder });
                 x.customBorderId = borderId; borderId++;
             }
 
@@ -272,12 +272,11 @@ namespace SpreadSheetOpenXML
         }
 
         /// <summary>
-        /// The parameter holds the vertical code despite its name. Codes run from 0 (Top) to 3
-        /// (Justify), and any other number falls back to Center.
+        /// Codes run from 0 (Top) to 3 (Justify), and any other number falls back to Center.
         /// </summary>
-        private DocumentFormat.OpenXml.Spreadsheet.VerticalAlignmentValues GetVerticalAlignment(int horizontalAlignment)
+        private DocumentFormat.OpenXml.Spreadsheet.VerticalAlignmentValues GetVerticalAlignment(int verticalAlignment)
         {
-            switch (horizontalAlignment)
+            switch (verticalAlignment)
             {
                 case (int)QiVerticalAlignmentValues.Top:
                     return DocumentFormat.OpenXml.Spreadsheet.VerticalAlignmentValues.Top;
@@ -302,7 +301,7 @@ namespace SpreadSheetOpenXML
         /// </summary>
         public DocumentFormat.OpenXml.Spreadsheet.Border GetCellBorders(int leftBorder, int topBorder, int bottomBorder, int rightBorder)
         {
-            DocumentFormat.OpenXml.Spreadsheet.Border custombBorder = new DocumentFormat.OpenXml.Spreadsheet.Border()
+            DocumentFormat.OpenXml.Spreadsheet.Border customBorder = new DocumentFormat.OpenXml.Spreadsheet.Border()
             {
                 DiagonalUp = false,
                 DiagonalDown = false
@@ -326,11 +325,11 @@ namespace SpreadSheetOpenXML
             {
                 Style = (DocumentFormat.OpenXml.Spreadsheet.BorderStyleValues)bottomBorder
             };
-            custombBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _leftBorder });
-            custombBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _rightBorder });
-            custombBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _topBorder });
-            custombBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _bottomBorder });
-            return custombBorder;
+            customBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _leftBorder });
+            customBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _rightBorder });
+            customBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _topBorder });
+            customBorder.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { _bottomBorder });
+            return customBorder;
         }
 
         private enum QiFontStyle
