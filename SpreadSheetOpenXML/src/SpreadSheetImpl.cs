@@ -1208,9 +1208,9 @@ public class SpreadSheetImpl
 	int GetCellIndexStyle(string styleName)
 	{
 		int index = 1; //Estilo padrão 
-		foreach (SpreadSheetCustomStyles wndInfo in listCustomStyles)
+		foreach (SpreadSheetCustomStyles customStyle in listCustomStyles)
 		{
-			if (wndInfo.styleName == styleName)
+			if (customStyle.styleName == styleName)
 			{
 				break;
 			}
@@ -1222,10 +1222,10 @@ public class SpreadSheetImpl
 
 	SpreadSheetCustomStyles GetCellStyle(string styleName)
 	{
-		foreach (SpreadSheetCustomStyles wndInfo in listCustomStyles)
+		foreach (SpreadSheetCustomStyles customStyle in listCustomStyles)
 		{
-			if (wndInfo.styleName == styleName)
-				return wndInfo;
+			if (customStyle.styleName == styleName)
+				return customStyle;
 		}
 
 		return null;
