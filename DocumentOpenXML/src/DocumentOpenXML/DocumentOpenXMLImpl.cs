@@ -323,8 +323,8 @@ namespace DocumentOpenXML
             System.Drawing.Image image = System.Drawing.Image.FromStream(fileStream);
             fileStream.Close();
 
-            int value1px = image.Width;
-            int value2px = image.Height;
+            int widthPx = image.Width;
+            int heightPx = image.Height;
 
             float resolutionX = image.HorizontalResolution;
             float resolutionY = image.VerticalResolution;
@@ -332,8 +332,8 @@ namespace DocumentOpenXML
             // 914400 EMU make one inch, so pixels divided by DPI, times 914400, gives EMU. For
             // example, 960 px at 96 DPI is 10 inches, which is 9144000 EMU. A zero resolution in
             // the file metadata would make this divide by zero.
-            long newWidth = (long)((value1px / resolutionX) * 914400); // esse valor é variavel se config do monitor (96 Dpi)
-            long newHeight = (long)((value2px / resolutionY) * 914400);
+            long newWidth = (long)((widthPx / resolutionX) * 914400); // esse valor é variavel se config do monitor (96 Dpi)
+            long newHeight = (long)((heightPx / resolutionY) * 914400);
 
             // 5943600 EMU is 6.5 inches. Wider images are scaled down to this width.
             long maxWidth = 5943600; // tamanho maximo: largura folha A4 - (margem esquerda e direita 3cm)
@@ -515,7 +515,7 @@ namespace DocumentOpenXML
             // relative or malformed url.
             var relationship = document.MainDocumentPart.AddHyperlinkRelationship(uri, true);
 
-            string relationshiptId = relationship.Id;
+            string relationshipId = relationship.Id;
 
 
             // Create the hyperlink's display text.
@@ -530,7 +530,7 @@ namespace DocumentOpenXML
             var hyperlink = new Hyperlink(hyperlinkRun);
             // Id points to the relationship created above, which holds the target address.
             hyperlink.History = OnOffValue.FromBoolean(true);
-            hyperlink.Id = relationshiptId;
+            hyperlink.Id = relationshipId;
 
             Paragraph paragraph = new Paragraph(
             hyperlink);
