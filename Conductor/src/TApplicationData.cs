@@ -14,10 +14,10 @@ public class TApplicationData
     /// from the array length, and a null array throws.
     /// </summary>
     public static List<TApplicationData> Create(System.Array list) {
-        var tmp = new List<TApplicationData>(list.Length);
+        var dataList = new List<TApplicationData>(list.Length);
         foreach (string item in list) {
-            tmp.Add(new TApplicationData(item));
+            dataList.Add(new TApplicationData(item));
         }
-        return tmp;
+        return dataList;
     }
 }

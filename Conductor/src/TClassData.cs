@@ -21,10 +21,10 @@ public class TClassData
     /// the foreach throws. A null array throws.
     /// </summary>
     public static List<TClassData> Create(System.Array list) {
-        var tmp = new List<TClassData>(list.Length);
+        var dataList = new List<TClassData>(list.Length);
         foreach (Tuple<string, string> item in list) {
-            tmp.Add(new TClassData(item.Item1, item.Item2));
+            dataList.Add(new TClassData(item.Item1, item.Item2));
         }
-        return tmp;
+        return dataList;
     }
 }

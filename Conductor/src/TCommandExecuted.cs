@@ -22,10 +22,10 @@ public class TCommandExecuted
     /// InvalidCastException. A null array throws, and an empty array gives an empty list.
     /// </summary>
     public static List<TCommandExecuted> Create(System.Array commandUsageLog) {
-        var tmp = new List<TCommandExecuted>();
+        var dataList = new List<TCommandExecuted>();
         foreach (Tuple<string, string> item in commandUsageLog) {
-            tmp.Add(new TCommandExecuted(item.Item1, item.Item2));
+            dataList.Add(new TCommandExecuted(item.Item1, item.Item2));
         }
-        return tmp;
+        return dataList;
     }
 }

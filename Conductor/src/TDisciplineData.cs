@@ -14,10 +14,10 @@ public class TDisciplineData
     /// null array throws.
     /// </summary>
     public static List<TDisciplineData> Create(System.Array list) {
-        var tmp = new List<TDisciplineData>(list.Length);
+        var dataList = new List<TDisciplineData>(list.Length);
         foreach (string item in list) {
-            tmp.Add(new TDisciplineData(item));
+            dataList.Add(new TDisciplineData(item));
         }
-        return tmp;
+        return dataList;
     }
 }
