@@ -8,20 +8,17 @@ namespace DevExpress.UserSkins {
             get {
                 // A fresh two-element array is built on every get, so one caller's changes never
                 // reach another caller.
-                string[] info = new string[2] { "BS_Seven", "bs_seven." };
-				return info;
+                return new string[2] { "BS_Seven", "bs_seven." };
 			}
 		}
         public string[] SkinInfo2 {
             get {
-                string[] info = new string[2] { "BS_Blue", "bs_blue." };
-				return info;
+                return new string[2] { "BS_Blue", "bs_blue." };
 			}
 		}
         public string[] SkinInfo3 {
             get {
-                string[] info = new string[2] { "BS_Black", "bs_black." };
-				return info;
+                return new string[2] { "BS_Black", "bs_black." };
 			}
 		}
     }
