@@ -386,7 +386,7 @@ public class SpreadSheetImpl
 	DocumentFormat.OpenXml.UInt32Value ImageId(DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing worksheetDrawing)
 	{
 		var descendants = worksheetDrawing.Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualDrawingProperties>();
-		return (DocumentFormat.OpenXml.UInt32Value)(UInt32)(descendants.Count() > 0 ? descendants.Max(p => p.Id.Value) + 1 : 1);
+		return descendants.Count() > 0 ? descendants.Max(p => p.Id.Value) + 1 : 1;
 	}
 
 	ImagePart LoadImage(DrawingsPart drawingsPart, string path)
