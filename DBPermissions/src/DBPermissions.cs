@@ -32,8 +32,7 @@ namespace DBPermissions
 
         public string lese_AquaPfad()
         {
-            string pfad = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\IxvoFen\\Aqua Designer 9.2";
-            return pfad;
+            return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\IxvoFen\\Aqua Designer 9.2";
         }
 
         private void Form1_Load(object sender, EventArgs e)
