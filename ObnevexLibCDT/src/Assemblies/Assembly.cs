@@ -20,11 +20,11 @@ namespace Obnevex.LibCDT.Assemblies
         [System.Diagnostics.CodeAnalysis.MemberNotNull(nameof(Designation))]
         public virtual void Parse(CDTFileReader reader)
         {
-            (double a, double b, double d, double f, double x, double y,
+            (double height, double depth, double width, double x, double y, double z,
                 string designation) = reader.ReadLineOrThrow().GetValues<
                 double, double, double, double, double, double, string>();
-            Dimensions = new Dimension(a.ToMillimeters(), b.ToMillimeters(), d.ToMillimeters());
-            Position = new Position(f, x, y);
+            Dimensions = new Dimension(height.ToMillimeters(), depth.ToMillimeters(), width.ToMillimeters());
+            Position = new Position(x, y, z);
             Designation = designation;
         }
     }

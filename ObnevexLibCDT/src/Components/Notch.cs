@@ -30,7 +30,7 @@ namespace Obnevex.LibCDT.Components
         /// </summary>
         internal Notch(string input)
         {
-            (double a, double b, double d, double f, double x, double y,
+            (double height, double depth, double width, double x, double y, double z,
                 double VerticalAngle, double HorizontalAngle, double RotationAngle,
                 string Quality, string Measurement, string Length, string Type) = input.GetValues<
                 double, double, double, double, double, double,
@@ -38,8 +38,8 @@ namespace Obnevex.LibCDT.Components
                 string, string, string, string>()!;
             // The first three numbers are the sizes and are read as millimetres; the next three
             // are the position, passed through without unit conversion.
-            Dimensions = new Dimension(a.ToMillimeters(), b.ToMillimeters(), d.ToMillimeters());
-            Position = new Position(f, x, y);
+            Dimensions = new Dimension(height.ToMillimeters(), depth.ToMillimeters(), width.ToMillimeters());
+            Position = new Position(x, y, z);
             // The three angles are stored as raw numbers exactly as read from the file.
             this.VerticalAngle = VerticalAngle;
             this.HorizontalAngle = HorizontalAngle;

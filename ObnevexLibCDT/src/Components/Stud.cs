@@ -21,15 +21,15 @@ namespace Obnevex.LibCDT.Components
         [System.Diagnostics.CodeAnalysis.MemberNotNull(nameof(Type), nameof(Length), nameof(Measurement), nameof(Quality))]
         public override void Parse(CDTFileReader reader)
         {
-            (double a, double b, double d, double f, double x, double y,
+            (double height, double depth, double width, double x, double y, double z,
                 string Type, string Length, string Measurement, string Quality) =
                 reader.ReadLineOrThrow().GetValues<
                 double, double, double, double, double, double,
                 string, string, string, string>()!;
             // Field order on the line is sizes, then position, then the four text fields, and
             // Write emits them in that same order.
-            Dimensions = new Dimension(a.ToMillimeters(), b.ToMillimeters(), d.ToMillimeters());
-            Position = new Position(f, x, y);
+            Dimensions = new Dimension(height.ToMillimeters(), depth.ToMillimeters(), width.ToMillimeters());
+            Position = new Position(x, y, z);
             this.Type = Type;
             this.Length = Length;
             this.Measurement = Measurement;

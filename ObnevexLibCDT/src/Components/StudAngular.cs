@@ -24,7 +24,7 @@ namespace Obnevex.LibCDT.Components
         public override void Parse(CDTFileReader reader)
         {
             var line = reader.ReadLineOrThrow();
-            (double a, double b, double d, double f, double x, double y,
+            (double height, double depth, double width, double x, double y, double z,
                 double VerticalAngle, double HorizontalAngle, double RotationAngle,
                 string Type, string Length, string Measurement, string Quality) =
                 line.GetValues<
@@ -35,8 +35,8 @@ namespace Obnevex.LibCDT.Components
             this.Length = Length;
             this.Measurement = Measurement;
             this.Quality = Quality;
-            Dimensions = new Dimension(a.ToMillimeters(), b.ToMillimeters(), d.ToMillimeters());
-            Position = new Position(f, x, y);
+            Dimensions = new Dimension(height.ToMillimeters(), depth.ToMillimeters(), width.ToMillimeters());
+            Position = new Position(x, y, z);
             this.VerticalAngle = VerticalAngle;
             this.HorizontalAngle = HorizontalAngle;
             this.RotationAngle = RotationAngle;

@@ -28,12 +28,12 @@ namespace Obnevex.LibCDT.Components
         public void Parse(CDTFileReader reader)
         {
             var line = reader.ReadLineOrThrow();
-            (double a, double b, double d, double f, double x, double y,
+            (double height, double depth, double width, double x, double y, double z,
                 string designation) = line.GetValues<
                 double, double, double, double, double, double, string>();
             Designation = designation;
-            Position = new Position(f, x, y);
-            Dimensions = new Dimension(a.ToMillimeters(), b.ToMillimeters(), d.ToMillimeters());
+            Position = new Position(x, y, z);
+            Dimensions = new Dimension(height.ToMillimeters(), depth.ToMillimeters(), width.ToMillimeters());
             // The end marker is compared against the whole line, so trailing text after it makes
             // it look like an ordinary line.
             while ((line = reader.PeekLine()) != null && line != FunctionEnds.SUBASSEMBLY_END)
