@@ -15,7 +15,7 @@ namespace Obnevex.LibCDT.Assemblies
             base.Parse(reader);
             string? line = null;
             // Maps each function id to its component class.
-            FunctionIdDictionary ittr = ReflectionTools.GetComponentClasses();
+            FunctionIdDictionary componentTypes = ReflectionTools.GetComponentClasses();
             while((line = reader.PeekLine()) != null)
             {
                 if (string.IsNullOrWhiteSpace(line))
@@ -38,11 +38,11 @@ namespace Obnevex.LibCDT.Assemblies
                     var subassembly = new Subassembly();
                     subassembly.Parse(reader);
                     Subassemblies.Add(subassembly);
-                } else if(ittr.ContainsKey(functionId))
+                } else if(componentTypes.ContainsKey(functionId))
                 {
                     // The component is created with its parameterless constructor and then parses
                     // its own line.
-                    var component = (IComponent)Activator.CreateInstance(ittr[functionId])!;
+                    var component = (IComponent)Activator.CreateInstance(componentTypes[functionId])!;
                     component.ThrowIfNull();
                     component!.Parse(reader);
                     Components.Add(component);

@@ -34,9 +34,9 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		// A missing "MSE;" leads Stud parsing past the block, so the terminator is required.
 		while ((line = reader.PeekLine()) != "MSE;")
 		{
-			Stud s = new();
-			s.Parse(reader);
-			Components.Add(s);
+			Stud stud = new();
+			stud.Parse(reader);
+			Components.Add(stud);
 		}
 
 		// Consumes the terminator that ended the loop.
