@@ -21,10 +21,10 @@ internal class ReflectionTools
         {
             // GetCustomAttributes returns an empty sequence rather than null when there are none,
             // so types without the attribute add nothing.
-            var customAttribute = t.GetCustomAttributes<ComponentAttribute>() as IEnumerable<ComponentAttribute>;
-            if (customAttribute is not null)
+            var customAttributes = t.GetCustomAttributes<ComponentAttribute>();
+            if (customAttributes is not null)
             {
-                foreach (var customAttr in customAttribute)
+                foreach (var customAttr in customAttributes)
                 {
                     dictionary.Add(customAttr.FunctionID, t);
                 }
@@ -43,10 +43,10 @@ internal class ReflectionTools
         var types = Assembly.GetExecutingAssembly().GetTypes();
         foreach (Type t in types)
         {
-            var customAttribute = t.GetCustomAttributes<OperationAttribute>() as IEnumerable<OperationAttribute>;
-            if (customAttribute is not null)
+            var customAttributes = t.GetCustomAttributes<OperationAttribute>();
+            if (customAttributes is not null)
             {
-                foreach (var customAttr in customAttribute)
+                foreach (var customAttr in customAttributes)
                 {
                     dictionary.Add(customAttr.FunctionID, t);
                 }
