@@ -23,9 +23,9 @@ public class Routing : IOperation
 			if (line.GetFunctionId() != "RL")
 				throw new Exception("Invalid operation inside of routing.");
 
-			RoutingLine rl = new RoutingLine();
-			rl.Parse(input);
-			Lines.Add(rl);
+			RoutingLine routingLine = new RoutingLine();
+			routingLine.Parse(input);
+			Lines.Add(routingLine);
 		}
 
 		// Skips the closing ROE line so the next operation starts cleanly.
@@ -36,9 +36,9 @@ public class Routing : IOperation
 	public void Write(ICDTWriter writer)
 	{
 		writer.WriteLine("ROB", Start, Tool);
-		foreach (var routing in Lines)
+		foreach (var routingLine in Lines)
 		{
-			writer.WriteLine("RL", routing.Position, routing.Height);
+			writer.WriteLine("RL", routingLine.Position, routingLine.Height);
 		}
 		writer.WriteLine("ROE;");
 	}
