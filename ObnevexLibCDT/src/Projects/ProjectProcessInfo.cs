@@ -19,9 +19,7 @@ public class ProjectProcessInfo
 
     public static async Task<ProjectProcessInfo?> Parse(Stream stream)
     {
-        var info = await JsonSerializer.DeserializeAsync<ProjectProcessInfo>(stream).ConfigureAwait(false);
-
-        return info;
+        return await JsonSerializer.DeserializeAsync<ProjectProcessInfo>(stream).ConfigureAwait(false);
     }
 
     /// <summary>
