@@ -55,12 +55,12 @@ public class BoardLayer : IComponent, IComponentWithPositionDimensions
 		{
 			line = reader.PeekLine();
 			// Anything other than "BE;" throws immediately, including end of input.
-			while (line != "BE;")
+			while (line != FunctionEnds.BOARD_END)
 			{
 				throw new Exception("No commands are valid inside of board layers at this time.");
 			}
 
-			if (line == "BE;")
+			if (line == FunctionEnds.BOARD_END)
 				line = reader.ReadLine();
 		}
 	}

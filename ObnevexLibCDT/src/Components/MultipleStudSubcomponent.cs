@@ -32,7 +32,7 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		Designation = designation;
 
 		// A missing "MSE;" leads Stud parsing past the block, so the terminator is required.
-		while ((line = reader.PeekLine()) != "MSE;")
+		while ((line = reader.PeekLine()) != FunctionEnds.MULTISTUD_END)
 		{
 			Stud stud = new();
 			stud.Parse(reader);
@@ -40,7 +40,7 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		}
 
 		// Consumes the terminator that ended the loop.
-		if (line == "MSE;")
+		if (line == FunctionEnds.MULTISTUD_END)
 			line = reader.ReadLine();
 	}
 
@@ -51,6 +51,6 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		foreach (var component in Components)
 			component.Write(builder);
 
-		builder.WriteLine("MSE;");
+		builder.WriteLine(FunctionEnds.MULTISTUD_END);
 	}
 }

@@ -17,7 +17,7 @@ public class Routing : IOperation
 		Start = new(x1, y1, z1);
 
 		// Consumes RL lines up to ROE; end of input stops the loop without an ROE line.
-		while ((line = input.PeekLine()) != "ROE;" && line != null)
+		while ((line = input.PeekLine()) != FunctionEnds.ROUTING_END && line != null)
 		{
 			// Any other line inside a routing block is rejected.
 			if (line.GetFunctionId() != "RL")
@@ -29,7 +29,7 @@ public class Routing : IOperation
 		}
 
 		// Skips the closing ROE line so the next operation starts cleanly.
-		if (line == "ROE;")
+		if (line == FunctionEnds.ROUTING_END)
 			line = input.ReadLine();
 	}
 
@@ -40,7 +40,7 @@ public class Routing : IOperation
 		{
 			writer.WriteLine("RL", routingLine.Position, routingLine.Height);
 		}
-		writer.WriteLine("ROE;");
+		writer.WriteLine(FunctionEnds.ROUTING_END);
 	}
 }
 
