@@ -23,11 +23,11 @@ public class SpreadSheetImpl
             // FileShare.ReadWrite lets the file be read while another program still holds it open
             // for writing.
             using (FileStream openStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (SpreadsheetDocument sheet = SpreadsheetDocument.Open(openStream, false))
+            using (SpreadsheetDocument document = SpreadsheetDocument.Open(openStream, false))
             {
                 spreadsheet = new SpreadSheetImportOpenXML.Spreadsheet();
 
-                ReadSpreadsheet(sheet, spreadsheet);
+                ReadSpreadsheet(document, spreadsheet);
             }
         }
         catch (Exception exception)
@@ -43,17 +43,17 @@ public class SpreadSheetImpl
         return spreadsheet;
     }
 
-    private void ReadSpreadsheet(SpreadsheetDocument sheet, SpreadSheetImportOpenXML.Spreadsheet spreadsheet)
+    private void ReadSpreadsheet(SpreadsheetDocument document, SpreadSheetImportOpenXML.Spreadsheet spreadsheet)
     {
-        IEnumerable<Sheet> sheets = sheet.WorkbookPart.Workbook.Descendants<Sheet>();
+        IEnumerable<Sheet> sheets = document.WorkbookPart.Workbook.Descendants<Sheet>();
 
         // Null when the workbook has no shared string table; a shared string cell then throws and
         // the whole read fails.
-        var sharedStringTable = sheet.WorkbookPart.SharedStringTablePart?.SharedStringTable;
+        var sharedStringTable = document.WorkbookPart.SharedStringTablePart?.SharedStringTable;
 
-        foreach (var _sheet in sheets)
+        foreach (var sheet in sheets)
         {
-            WorksheetPart worksheetPart = (WorksheetPart)sheet.WorkbookPart.GetPartById(_sheet.Id);
+            WorksheetPart worksheetPart = (WorksheetPart)document.WorkbookPart.GetPartById(sheet.Id);
 
             foreach (var page in worksheetPart.Worksheet.Elements<SheetData>())
             {
@@ -71,13 +71,13 @@ public class SpreadSheetImpl
         // A sheet with no rows adds no page, so page indexes need not match worksheet indexes.
         if (page.HasChildren)
         {
-            var _spreadsheetPage = new SpreadSheetImportOpenXML.SpreadsheetPage();
+            var spreadsheetPage = new SpreadSheetImportOpenXML.SpreadsheetPage();
 
             foreach (Row row in page.Elements<Row>())
             {
                 foreach (Cell cell in row.Elements<Cell>())
                 {
-                    ReadCell(cell, sharedStringTable, _spreadsheetPage);
+                    ReadCell(cell, sharedStringTable, spreadsheetPage);
                 }
 
                 // Rows are numbered by order of appearance, not by their stored row reference, so
@@ -86,7 +86,7 @@ public class SpreadSheetImpl
                 currentCol = 0;
             }
 
-            spreadsheet.pages.Add(_spreadsheetPage);
+            spreadsheet.pages.Add(spreadsheetPage);
         }
     }
 
@@ -110,9 +110,9 @@ public class SpreadSheetImpl
 
         // Empty cells still advance the column counter, keeping later cells in position.
         if (text != "") {
-            var _spreadsheetCell = new SpreadSheetImportOpenXML.SpreadsheetCell(currentRow, currentCol, text);
+            var spreadsheetCell = new SpreadSheetImportOpenXML.SpreadsheetCell(currentRow, currentCol, text);
 
-            spreadsheetPage.cells.Add(_spreadsheetCell);
+            spreadsheetPage.cells.Add(spreadsheetCell);
         }
 
         currentCol++;
