@@ -33,22 +33,22 @@ namespace SpreadSheetOpenXML
             spCellFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { spCellFormatDefault });
 
 
-            foreach (var x in list)
+            foreach (var customStyle in list)
             {
-                DocumentFormat.OpenXml.Spreadsheet.Alignment cellAlignment = GetCellAlignment(x.horizontalAlignment, x.verticalAlignment);
+                DocumentFormat.OpenXml.Spreadsheet.Alignment cellAlignment = GetCellAlignment(customStyle.horizontalAlignment, customStyle.verticalAlignment);
                 // Only a wrapLine of exactly 1 enables wrapping. Any other value, including 2 or
                 // -1, leaves the text unwrapped.
-                cellAlignment.WrapText = (x.wrapLine == 1) ? true : false;
+                cellAlignment.WrapText = (customStyle.wrapLine == 1) ? true : false;
 
                 // The format written for list item n lands at index n + 1, after the default at
                 // index 0. Callers that pick a style index for a cell must add that one, so the
                 // third record is style 3.
                 DocumentFormat.OpenXml.Spreadsheet.CellFormat spCellFormat = new DocumentFormat.OpenXml.Spreadsheet.CellFormat()
                 {
-                    NumberFormatId = Convert.ToUInt32(x.customFormatId + 164),
-                    FontId = Convert.ToUInt32(x.customFontId),
-                    FillId = Convert.ToUInt32(x.customFillId),
-                    BorderId = Convert.ToUInt32(x.customBorderId),
+                    NumberFormatId = Convert.ToUInt32(customStyle.customFormatId + 164),
+                    FontId = Convert.ToUInt32(customStyle.customFontId),
+                    FillId = Convert.ToUInt32(customStyle.customFillId),
+                    BorderId = Convert.ToUInt32(customStyle.customBorderId),
                     ApplyFont = true,
                     ApplyBorder = true,
                     ApplyAlignment = true,
@@ -57,7 +57,7 @@ namespace SpreadSheetOpenXML
                 spCellFormat.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { cellAlignment });
                 // This overrides the ApplyFill = true set in the initializer above. Only an
                 // applyFill of exactly 1 turns the fill on, and any other value turns it off.
-                spCellFormat.ApplyFill = (x.applyFill == 1) ? true : false;
+                spCellFormat.ApplyFill = (customStyle.applyFill == 1) ? true : false;
                 spCellFormats.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { spCellFormat });
             }
 
@@ -107,11 +107,11 @@ namespace SpreadSheetOpenXML
             borders.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { defaultBorder });
 
             // create custom border for each style
-            foreach (var x in list)
+            foreach (var customStyle in list)
             {
-                DocumentFormat.OpenXml.Spreadsheet.Border customBorder = GetCellBorders(x.cellLeftBorder, x.cellTopBorder, x.cellBottomBorder, x.cellRightBorder);
+                DocumentFormat.OpenXml.Spreadsheet.Border customBorder = GetCellBorders(customStyle.cellLeftBorder, customStyle.cellTopBorder, customStyle.cellBottomBorder, customStyle.cellRightBorder);
                 borders.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { customBorder });
-                x.customBorderId = borderId; borderId++;
+                customStyle.customBorderId = borderId; borderId++;
             }
 
             return borders;
@@ -134,16 +134,16 @@ namespace SpreadSheetOpenXML
             spFill2.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { patternFill2 });
             spFills.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { spFill2 });
             // create new fill for each style
-            foreach (var x in list)
+            foreach (var customStyle in list)
             {
                 // fontColor and backgroundColor must each hold at least three comma-separated
                 // integers, for example "255,0,0". Fewer parts make ElementAt throw. Non-numeric
                 // parts make Convert.ToInt32 throw FormatException. A value outside 0-255 makes
                 // Color.FromArgb throw ArgumentException. A null string throws before Split.
-                var fontRGB = x.fontColor.Split(',').ToList();
+                var fontRGB = customStyle.fontColor.Split(',').ToList();
                 Color fontColor = Color.FromArgb(Convert.ToInt32(fontRGB.ElementAt(0)), Convert.ToInt32(fontRGB.ElementAt(1)), Convert.ToInt32(fontRGB.ElementAt(2)));
 
-                var cellRGB = x.backgroundColor.Split(',').ToList();
+                var cellRGB = customStyle.backgroundColor.Split(',').ToList();
                 Color cellColor = Color.FromArgb(Convert.ToInt32(cellRGB.ElementAt(0)), Convert.ToInt32(cellRGB.ElementAt(1)), Convert.ToInt32(cellRGB.ElementAt(2)));
 
                 DocumentFormat.OpenXml.Spreadsheet.Fill spFillx = new DocumentFormat.OpenXml.Spreadsheet.Fill();
@@ -159,7 +159,7 @@ namespace SpreadSheetOpenXML
                 spFillx.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { patternFillx });
                 spFills.Append(new DocumentFormat.OpenXml.OpenXmlElement[] { spFillx });
                 // With two default fills, the first record gets fill 2 and the fourth gets fill 5.
-                x.customFillId = fillId; fillId++;
+                customStyle.customFillId = fillId; fillId++;
             }
 
             return spFills;
@@ -177,20 +177,20 @@ namespace SpreadSheetOpenXML
             fonts.Append(new DocumentFormat.OpenXml.Spreadsheet.Font());
             int fontId = 1;
 
-            foreach (var x in list)
+            foreach (var customStyle in list)
             {
                 DocumentFormat.OpenXml.Spreadsheet.Font font = new DocumentFormat.OpenXml.Spreadsheet.Font();
 
-                var rgb = x.fontColor.Split(',').ToList();
+                var rgb = customStyle.fontColor.Split(',').ToList();
                 // The same three-part "r,g,b" parsing rules as in GenerateFills apply here.
                 // Color.FromArgb with three arguments sets alpha to 255, so the written Rgb always
                 // starts with "ff".
                 Color color = Color.FromArgb(Convert.ToInt32(rgb.ElementAt(0)), Convert.ToInt32(rgb.ElementAt(1)), Convert.ToInt32(rgb.ElementAt(2)));
                 // Bold, italic and underline are appended before size, colour and name. This keeps
                 // them ahead of those elements inside the font element.
-                ResolveFontStyle(x.fontStyle, ref font);
+                ResolveFontStyle(customStyle.fontStyle, ref font);
 
-                DocumentFormat.OpenXml.Spreadsheet.FontSize size = new DocumentFormat.OpenXml.Spreadsheet.FontSize() { Val = x.fontSize };
+                DocumentFormat.OpenXml.Spreadsheet.FontSize size = new DocumentFormat.OpenXml.Spreadsheet.FontSize() { Val = customStyle.fontSize };
                 font.Append(size);
 
                 DocumentFormat.OpenXml.Spreadsheet.FontFamilyNumbering fontFamilyNumbering = new DocumentFormat.OpenXml.Spreadsheet.FontFamilyNumbering() { Val = 2 };
@@ -199,13 +199,13 @@ namespace SpreadSheetOpenXML
                 DocumentFormat.OpenXml.Spreadsheet.Color fontColor = new DocumentFormat.OpenXml.Spreadsheet.Color() { Rgb = DocumentFormat.OpenXml.HexBinaryValue.FromString(color.Name) };
                 font.Append(fontColor);
 
-                DocumentFormat.OpenXml.Spreadsheet.FontName fontName = new DocumentFormat.OpenXml.Spreadsheet.FontName() { Val = x.fontName };
+                DocumentFormat.OpenXml.Spreadsheet.FontName fontName = new DocumentFormat.OpenXml.Spreadsheet.FontName() { Val = customStyle.fontName };
                 font.Append(fontName);
 
                 // The id follows the position in the list: the fifth record gets font 5.
                 // Reordering or filtering the list between this call and CreateCellStyleFormat
                 // makes the ids point at the wrong fonts.
-                x.customFontId = fontId++;
+                customStyle.customFontId = fontId++;
                 fonts.Append(font);
             }
             return fonts;
