@@ -68,7 +68,7 @@ public class CriadorObjetoIFC
         int[] numeroNosTriangulos = faceALimpar.numeroNosTriangulos;
         // Integer division already truncates, so trailing indices are ignored. For example, 10
         // indices give 3 triangles.
-        int numeroPontosTriangulos = System.Convert.ToInt32(System.Math.Floor((decimal)(numeroNosTriangulos.GetLength(0) / 3)));
+        int numeroPontosTriangulos = numeroNosTriangulos.GetLength(0) / 3;
         List<double[]> pontos = faceALimpar.pontos;
         List<int> nosMantidos = new List<int>();
         
@@ -133,13 +133,13 @@ public class CriadorObjetoIFC
     {
         // The index count is a multiple of 3 after LimpaFace, so this is the exact number of
         // triangles.
-        var quantidadeFacesTriagulos = (decimal)(objetoIFC.numeroNosTriangulos.Count()/3);
+        var quantidadeFacesTriagulos = objetoIFC.numeroNosTriangulos.Count()/3;
         var pontos = objetoIFC.pontos;
         var numeroNoPontos = objetoIFC.numeroNosTriangulos;
 
         // Clearing first means a repeated call rebuilds faces instead of appending duplicates.
         objetoIFC.geo.Clear();
-        for (int i = 0; (decimal)i < quantidadeFacesTriagulos; i++)
+        for (int i = 0; i < quantidadeFacesTriagulos; i++)
         {
             FaceIFC face = new FaceIFC();
             var ponto1 = numeroNoPontos[i * 3];
