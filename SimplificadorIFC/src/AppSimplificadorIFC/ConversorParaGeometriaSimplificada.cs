@@ -143,9 +143,9 @@ namespace AppSimplificadorIFC
                     // Colour and layer links must be moved before the old representations are
                     // cleared, because the transfer searches those old representations to find
                     // what to move.
-                    TransfiraAtributosParaNovaGeometria(((IIfcProductRepresentation)entidadeIFC.definicaoFormato).Representations, representacaoNova, modelo);
-                    ((IIfcProductRepresentation)entidadeIFC.definicaoFormato).Representations.Clear();
-                    ((IIfcProductRepresentation)entidadeIFC.definicaoFormato).Representations.Add(representacaoNova);
+                    TransfiraAtributosParaNovaGeometria(entidadeIFC.definicaoFormato.Representations, representacaoNova, modelo);
+                    entidadeIFC.definicaoFormato.Representations.Clear();
+                    entidadeIFC.definicaoFormato.Representations.Add(representacaoNova);
                     txn.Commit();
                     deuCerto = true;
                 }
