@@ -32,15 +32,15 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		Designation = designation;
 
 		// A missing "MSE;" leads Stud parsing past the block, so the terminator is required.
-		while ((line = reader.PeekLine()) != "MSE;")
+		while ((line = reader.PeekLine()) != FunctionEnds.MULTISTUD_END)
 		{
-			Stud s = new();
-			s.Parse(reader);
-			Components.Add(s);
+			Stud stud = new();
+			stud.Parse(reader);
+			Components.Add(stud);
 		}
 
 		// Consumes the terminator that ended the loop.
-		if (line == "MSE;")
+		if (line == FunctionEnds.MULTISTUD_END)
 			line = reader.ReadLine();
 	}
 
@@ -51,6 +51,6 @@ public class MultipleStudSubcomponent : ISubComponent, IComponent, IComponentWit
 		foreach (var component in Components)
 			component.Write(builder);
 
-		builder.WriteLine("MSE;");
+		builder.WriteLine(FunctionEnds.MULTISTUD_END);
 	}
 }

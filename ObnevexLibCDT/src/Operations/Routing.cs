@@ -17,30 +17,30 @@ public class Routing : IOperation
 		Start = new(x1, y1, z1);
 
 		// Consumes RL lines up to ROE; end of input stops the loop without an ROE line.
-		while ((line = input.PeekLine()) != "ROE;" && line != null)
+		while ((line = input.PeekLine()) != FunctionEnds.ROUTING_END && line != null)
 		{
 			// Any other line inside a routing block is rejected.
 			if (line.GetFunctionId() != "RL")
 				throw new Exception("Invalid operation inside of routing.");
 
-			RoutingLine rl = new RoutingLine();
-			rl.Parse(input);
-			Lines.Add(rl);
+			RoutingLine routingLine = new RoutingLine();
+			routingLine.Parse(input);
+			Lines.Add(routingLine);
 		}
 
 		// Skips the closing ROE line so the next operation starts cleanly.
-		if (line == "ROE;")
+		if (line == FunctionEnds.ROUTING_END)
 			line = input.ReadLine();
 	}
 
 	public void Write(ICDTWriter writer)
 	{
 		writer.WriteLine("ROB", Start, Tool);
-		foreach (var routing in Lines)
+		foreach (var routingLine in Lines)
 		{
-			writer.WriteLine("RL", routing.Position, routing.Height);
+			writer.WriteLine("RL", routingLine.Position, routingLine.Height);
 		}
-		writer.WriteLine("ROE;");
+		writer.WriteLine(FunctionEnds.ROUTING_END);
 	}
 }
 
