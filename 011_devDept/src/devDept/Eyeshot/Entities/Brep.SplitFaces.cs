@@ -5,7 +5,7 @@ using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
-    // The edge and face copying of a split or boolean result, as 014's Brep.5.cs has it
+    // The edge and face copying of a split or boolean result, as 014's Brep.Split.cs has it
     // (AddSplitSegment, FindSubEdge, CopyFace there), under the names 011's callers use.
     public partial class Brep
     {
