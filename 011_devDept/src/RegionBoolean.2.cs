@@ -139,7 +139,7 @@ internal static partial class RegionBoolean
 
 	private static Contour FromNurbs(Curve curve)
 	{
-		curve.__n10defc5cf4f05e8170adec4d();
+		curve.UpdateGeometricalAttributes();
 		Contour contour = new Contour();
 		if (curve.IsClosed)
 		{

@@ -353,7 +353,7 @@ namespace devDept.Eyeshot.Entities
 		/// first and last control points coincide within a tolerance relative to the control box. A
 		/// line is never treated as closed.
 		/// </summary>
-		internal virtual void __n10defc5cf4f05e8170adec4d()
+		internal virtual void UpdateGeometricalAttributes()
 		{
 			geometricalAttributesDirty = false;
 			if (IsLine)
@@ -831,7 +831,7 @@ namespace devDept.Eyeshot.Entities
 				pln.Project(euclid, out var u, out var v);
 				curve2.acdr[i] = new Point4D(u * point4D.W, v * point4D.W, 0.0, point4D.W);
 			}
-			curve2.__n10defc5cf4f05e8170adec4d();
+			curve2.UpdateGeometricalAttributes();
 			return curve2;
 		}
 
@@ -1000,7 +1000,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			RegenMode = regenType.RegenAndCompile;
-			__n10defc5cf4f05e8170adec4d();
+			UpdateGeometricalAttributes();
 
 			return true;
 		}
@@ -1094,7 +1094,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			RegenMode = regenType.RegenAndCompile;
-			__n10defc5cf4f05e8170adec4d();
+			UpdateGeometricalAttributes();
 
 			return true;
 		}
@@ -1122,7 +1122,7 @@ namespace devDept.Eyeshot.Entities
 					adkd = ((Curve)crv1).adkd;
 					adkc = ((Curve)crv1).adkc;
 					RegenMode = regenType.RegenAndCompile;
-					__n10defc5cf4f05e8170adec4d();
+					UpdateGeometricalAttributes();
 					return true;
 				}
 					
@@ -1130,7 +1130,7 @@ namespace devDept.Eyeshot.Entities
 				adkd = ((Curve)crv0).adkd;
 				adkc = ((Curve)crv0).adkc;
 				RegenMode = regenType.RegenAndCompile;
-				__n10defc5cf4f05e8170adec4d();
+				UpdateGeometricalAttributes();
 				RegenMode = regenType.RegenAndCompile;
 				return true;
 			}

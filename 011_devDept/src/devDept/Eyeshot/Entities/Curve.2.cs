@@ -879,7 +879,7 @@ namespace devDept.Eyeshot.Entities
                     RemoveDegenerateSegments();
             }
 
-            __n10defc5cf4f05e8170adec4d();
+            UpdateGeometricalAttributes();
         }
 
         /// <summary>
@@ -1010,7 +1010,7 @@ namespace devDept.Eyeshot.Entities
                 // so the cleanup does not depend on the model's units.
                 temp.RemoveKnots(tBox.Diagonal * devDept.Geometry.Utility.TOL6);
             }
-            temp.__n10defc5cf4f05e8170adec4d();
+            temp.UpdateGeometricalAttributes();
             return temp;
         }
 
@@ -1162,8 +1162,8 @@ namespace devDept.Eyeshot.Entities
                     // Only degree copies of u remain after truncation, so the last knot is
                     // duplicated to clamp the end of the lower curve.
                     Ctemp.adkd[k + adkc + 1] = Ctemp.adkd[k + adkc];
-                    Ctemp.__n10defc5cf4f05e8170adec4d();
-                    C2.__n10defc5cf4f05e8170adec4d();
+                    Ctemp.UpdateGeometricalAttributes();
+                    C2.UpdateGeometricalAttributes();
 
                     C2.EdgeIndex = EdgeIndex;
                     C2.FromBooleanIntersection = FromBooleanIntersection;

@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Entities
 			// These clamped knots on [0, 1] define a single cubic Bezier span.
 			this.knots = new double[] { 0, 0, 0, 0, 1, 1, 1, 1 };
 
-			__n10defc5cf4f05e8170adec4d();
+			UpdateGeometricalAttributes();
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace devDept.Eyeshot.Entities
 			if (!this.IsValid(null))
 				throw new EyeshotException("The Curve is not valid!");
 
-			__n10defc5cf4f05e8170adec4d();
+			UpdateGeometricalAttributes();
 		}
 
 		/// <summary>
@@ -178,7 +178,7 @@ namespace devDept.Eyeshot.Entities
 
 			// BuildConicArc may leave ctrlPoints null. The curve data is then not built.
 			if (ctrlPoints != null)
-				__n10defc5cf4f05e8170adec4d();
+				UpdateGeometricalAttributes();
 		}
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace devDept.Eyeshot.Entities
 			degree = (int)info.GetInt32("degree");
 			ctrlPoints = (Point4D[])info.GetValue("ctrlPoints", typeof(Point4D[]));
 
-			__n10defc5cf4f05e8170adec4d();
+			UpdateGeometricalAttributes();
 		}
 		#endregion
 
@@ -934,7 +934,7 @@ namespace devDept.Eyeshot.Entities
 			if (!c.FitApproximation(Q, d, deg, err))
 				return null;       
 
-			c.__n10defc5cf4f05e8170adec4d();   
+			c.UpdateGeometricalAttributes();   
 
 			return c;
 		}
