@@ -75,10 +75,10 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The seam test of <see cref="LiesOn"/>, under its short name.</summary>
-		internal bool __ndb5455c59c3382d4589fcd6a(ICurve curve, out int seamIndex) => LiesOn(curve, out seamIndex);
+		internal bool LiesOnSeam(ICurve curve, out int seamIndex) => LiesOn(curve, out seamIndex);
 
 		/// <summary>The isocurve test of <see cref="LiesAt"/>, under its short name.</summary>
-		internal bool __nace4e6cf368f597762f1e67a(ICurve curve, out int index) => LiesAt(curve, out index);
+		internal bool LiesAlongIsocurve(ICurve curve, out int index) => LiesAt(curve, out index);
 
 		private static Point3D[] Samples(ICurve curve)
 		{

@@ -418,7 +418,7 @@ namespace devDept.Eyeshot.Entities
 
 						foreach (ICurve edge in array3)
 						{
-							if (face.Surface.__ndb5455c59c3382d4589fcd6a(edge, out _))
+							if (face.Surface.LiesOnSeam(edge, out _))
 							{
 								flag3 = true;
 								break;
@@ -434,7 +434,7 @@ namespace devDept.Eyeshot.Entities
 									TargetCurve = edge2
 								};
 
-								if (face.Surface.__nace4e6cf368f597762f1e67a(v.TargetCurve, out _) && array3.Count(v.MatchesEdgeIndex) == 2)
+								if (face.Surface.LiesAlongIsocurve(v.TargetCurve, out _) && array3.Count(v.MatchesEdgeIndex) == 2)
 								{
 									PlanarSurf planarSurf = (PlanarSurf)face.Surface;
 									Plane plane = planarSurf.Plane;
@@ -466,7 +466,7 @@ namespace devDept.Eyeshot.Entities
 							if (face.Surface.HasSeam)
 							{
 								PlanarSurf planarSurf2 = face.Surface as PlanarSurf;
-								if (planarSurf2 != null && IsPointInPlaneHalf(planarSurf2.Plane, edge3.EndPoint) && !face.Surface.__ndb5455c59c3382d4589fcd6a(edge4, out _) && !face.Surface.__ndb5455c59c3382d4589fcd6a(edge3, out _))
+								if (planarSurf2 != null && IsPointInPlaneHalf(planarSurf2.Plane, edge3.EndPoint) && !face.Surface.LiesOnSeam(edge4, out _) && !face.Surface.LiesOnSeam(edge3, out _))
 								{
 									flag4 = !flag4;
 								}
