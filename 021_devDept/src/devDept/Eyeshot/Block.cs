@@ -269,7 +269,7 @@ namespace devDept.Eyeshot
 					continue;
 
 				int count = collected.Count;
-				entity.__n1dfac15bed0ca3ee737ef352(collected, blocks, ref counter);
+				entity.CollectIgesEntities(collected, blocks, ref counter);
 				// the entity's own record is collected after its children
 				if (collected.Count > count)
 				{

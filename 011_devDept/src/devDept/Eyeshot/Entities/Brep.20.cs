@@ -471,7 +471,7 @@ namespace devDept.Eyeshot.Entities
 
         #region Protected Methods
 
-        internal override void __n1dfac15bed0ca3ee737ef352(IList<Entity2> entList, BlockKeyedCollection blocks, ref int entityHandle)
+        internal override void CollectIgesEntities(IList<Entity2> entList, BlockKeyedCollection blocks, ref int entityHandle)
         {
             // CreateEntities returns a single record, so index 0 is the whole Brep.
             Entity2 aiBrep = CreateEntities()[0];

@@ -1191,7 +1191,7 @@ namespace devDept.Eyeshot.Entities
 
 		#region BIM	
 
-		internal override void __n1dfac15bed0ca3ee737ef352( System.Collections.Generic.IList<Entity2> items, BlockKeyedCollection blocks, ref int counter )
+		internal override void CollectIgesEntities( System.Collections.Generic.IList<Entity2> items, BlockKeyedCollection blocks, ref int counter )
 		{
 			foreach ( Entity2 ifcRepresentationItem in CreateExportItems() )
 			{

@@ -190,7 +190,7 @@ namespace devDept.Eyeshot.Entities {
             acea?.Dispose();
         }
 
-        internal override void __n1dfac15bed0ca3ee737ef352(System.Collections.Generic.IList<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, ref int number) {
+        internal override void CollectIgesEntities(System.Collections.Generic.IList<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, ref int number) {
             // Only the first record is numbered and collected.
             Entity2 record = CreateEntityRecords()[0];
             record.Prepare(ref number, LayerName);

@@ -92,7 +92,7 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>Numbers the export items of the entity on its layer and adds them to <paramref name="items"/>.</summary>
-        internal virtual void __n1dfac15bed0ca3ee737ef352(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
+        internal virtual void CollectIgesEntities(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
         {
             foreach (Entity2 item in CreateExportItems())
             {

@@ -319,7 +319,7 @@ namespace devDept.Eyeshot.Translators
 							// layer is hidden, are skipped without notice.
 							if (layers.TryGetValue(entity.LayerName, out Layer lyr) && lyr.Visible)
 							{
-								entity.__n1dfac15bed0ca3ee737ef352(igesEntities, blocks, ref dataII);
+								entity.CollectIgesEntities(igesEntities, blocks, ref dataII);
 							}
 						}
 
