@@ -683,9 +683,9 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		internal override bool __n137ffed6d4537707ce0bb32d()
+		internal override bool HasCompleteRegenData()
 		{
-			return base.__n137ffed6d4537707ce0bb32d() &&
+			return base.HasCompleteRegenData() &&
 					Edges != null && Edges.Length > 0 &&
 					Faces != null && Faces.Length > 0 &&
 					Faces[0].Tessellation != null;

@@ -136,7 +136,7 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public override EntitySurrogate ConvertToSurrogate() => new MeshSurrogate(this);
 
-        internal override bool __n137ffed6d4537707ce0bb32d() => Normals != null && Normals.Length > 0 && (EdgeStyle == edgeStyleType.None || (Edges != null && Edges.Length > 0));
+        internal override bool HasCompleteRegenData() => Normals != null && Normals.Length > 0 && (EdgeStyle == edgeStyleType.None || (Edges != null && Edges.Length > 0));
 
         #endregion
 

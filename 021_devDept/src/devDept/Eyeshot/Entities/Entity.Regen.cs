@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>Whether the regenerated data the entity is drawn and exported from is complete; the base
         /// has none of its own to check.</summary>
-        internal virtual bool __n137ffed6d4537707ce0bb32d()
+        internal virtual bool HasCompleteRegenData()
         {
             return true;
         }
