@@ -61,7 +61,7 @@ internal sealed class CubicCurveSegment : ExportBase
     public void Apply(Visitor a)
     {
         // The decimals are narrowed to double for the visitor, which can lose precision.
-        a.__n7ae2498fc15176d88700836f((double)GetX1(), (double)GetY1(), (double)GetX2(), (double)GetY2(), (double)GetX(), (double)GetY());
+        a.CurveTo((double)GetX1(), (double)GetY1(), (double)GetX2(), (double)GetY2(), (double)GetX(), (double)GetY());
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ internal sealed class EvenOddFillStrokeOperator : ExportBase
     public void Emit(Visitor visitor)
     {
         // The true flag is passed along with the even-odd path kind.
-        visitor.__n13664c03ef0a7bb862047bb6(PathKind.EvenOddFillStroke, true);
+        visitor.FillAndStrokePath(PathKind.EvenOddFillStroke, true);
     }
 
     public void WriteToStream(Stream stream)

@@ -26,7 +26,7 @@ internal sealed class NullSink : ExportBase
 
     public void WriteTo(Visitor visitor)
     {
-        visitor.__n27040ec905b4561060aecdb6(false);
+        visitor.StrokePath(false);
     }
 
     public void WriteToStream(System.IO.Stream stream)

@@ -48,7 +48,7 @@ internal sealed class SmoothCurveSegment : ExportBase
     {
         // The end point also stands in for the second control point, so the curve is sent as a
         // six-value cubic.
-        a.__n7ae2498fc15176d88700836f((double)GetX2(), (double)GetY2(), (double)GetX(), (double)GetY(), (double)GetX(), (double)GetY());
+        a.CurveTo((double)GetX2(), (double)GetY2(), (double)GetX(), (double)GetY(), (double)GetX(), (double)GetY());
     }
 
     /// <summary>

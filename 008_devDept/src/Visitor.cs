@@ -33,7 +33,7 @@ internal interface Visitor
     void MoveTo(double x, double y);
 
     /// <summary>Appends a cubic curve with its two control points and end point.</summary>
-    void __n7ae2498fc15176d88700836f(double x1, double y1, double x2, double y2, double x, double y);
+    void CurveTo(double x1, double y1, double x2, double y2, double x, double y);
 
     /// <summary>Closes the current subpath.</summary>
     void __n02af93911062cd57aefc2da7();
@@ -42,7 +42,7 @@ internal interface Visitor
     void Visit(PathKind rule, bool close);
 
     /// <summary>Fills and strokes the path by the rule; the flag tells whether it is closed first.</summary>
-    void __n13664c03ef0a7bb862047bb6(PathKind rule, bool close);
+    void FillAndStrokePath(PathKind rule, bool close);
 
     void Visit(ComponentTypes name);
 
@@ -50,7 +50,7 @@ internal interface Visitor
 
     void __n13b70bbd7fd2f8bffa0c6af1(PaintMode mode);
 
-    void __n27040ec905b4561060aecdb6(bool value);
+    void StrokePath(bool value);
 
     void __n9c8dbf15576cec1fc262a6e8(double value);
 
