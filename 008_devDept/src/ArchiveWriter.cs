@@ -30,7 +30,7 @@ internal sealed class ArchiveWriter : ExportBase
 
     public void WriteTo(Visitor a)
     {
-        a.__nb397e6b684803574ec82a168(GetFormat(), null, null);
+        a.BeginMarkedContent(GetFormat(), null, null);
     }
 
     /// <summary>

@@ -1343,7 +1343,7 @@ internal sealed class TextShowOperator : ExportBase
   {
     // Accept prefers Text, but WriteTo prefers Bytes. The two differ only when a caller sets both.
     ByteSequenceReader sequence = new ByteSequenceReader(Text != null ? ByteEncoder.GetBytes(Text) : Bytes);
-    visitor.__n4a7f275c6f7da4078c1f4b76(sequence);
+    visitor.ShowText(sequence);
   }
 
   private string Escape(string value)

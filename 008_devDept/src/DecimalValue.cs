@@ -28,7 +28,7 @@ internal sealed class DecimalValue : ExportBase
 	{
 		// The visitor takes a double, so decimal digits beyond double precision are lost in this
 		// conversion.
-		visitor.__n9c8dbf15576cec1fc262a6e8((double)GetValue());
+		visitor.SetTextRise((double)GetValue());
 	}
 
 	public void SaveToStream(Stream stream)

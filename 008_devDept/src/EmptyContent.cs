@@ -20,7 +20,7 @@ internal sealed class EmptyContent : ExportBase
 
     public void Accept(Visitor visitor)
     {
-        visitor.__n02af93911062cd57aefc2da7();
+        visitor.EndMarkedContent();
     }
 
     public void WriteTo(Stream stream)

@@ -33,7 +33,7 @@ internal sealed class RawDataBlock : ExportBase
 
 	public void WriteTo(Visitor visitor)
 	{
-		visitor.__n5d99f6b6e67f1d99da2522f3(GetData());
+		visitor.EndInlineImage(GetData());
 	}
 
 	/// <summary>

@@ -34,7 +34,7 @@ internal sealed class TextRenderModeOperator : ExportBase
 
     public void Emit(Visitor visitor)
     {
-        visitor.__n13b70bbd7fd2f8bffa0c6af1(GetValue());
+        visitor.SetTextRenderingMode(GetValue());
     }
 
     public void WriteToStream(Stream stream)

@@ -36,7 +36,7 @@ internal interface Visitor
     void CurveTo(double x1, double y1, double x2, double y2, double x, double y);
 
     /// <summary>Closes the current subpath.</summary>
-    void __n02af93911062cd57aefc2da7();
+    void EndMarkedContent();
 
     /// <summary>Fills the path by the rule; the flag tells whether it is closed first.</summary>
     void Visit(PathKind rule, bool close);
@@ -48,11 +48,11 @@ internal interface Visitor
 
     void Visit(LineJoin2 join);
 
-    void __n13b70bbd7fd2f8bffa0c6af1(PaintMode mode);
+    void SetTextRenderingMode(PaintMode mode);
 
     void StrokePath(bool value);
 
-    void __n9c8dbf15576cec1fc262a6e8(double value);
+    void SetTextRise(double value);
 
     void Write(double value);
 
@@ -65,17 +65,17 @@ internal interface Visitor
     /// <summary>Starts marked content with its tag and, where given, its property list.</summary>
     void VisitMarkedContent(ComponentTypes tag, ComponentTypes propertyName, ValueDictionary properties);
 
-    void __nb397e6b684803574ec82a168(ComponentTypes tag, ComponentTypes propertyName, ValueDictionary properties);
+    void BeginMarkedContent(ComponentTypes tag, ComponentTypes propertyName, ValueDictionary properties);
 
     void VisitPointerMarker();
 
     void VisitSimpleMarker();
 
     /// <summary>Shows the text the bytes encode.</summary>
-    void __n4a7f275c6f7da4078c1f4b76(ByteSequenceReader bytes);
+    void ShowText(ByteSequenceReader bytes);
 
     /// <summary>Takes the data of an inline image.</summary>
-    void __n5d99f6b6e67f1d99da2522f3(IReadOnlyList<byte> data);
+    void EndInlineImage(IReadOnlyList<byte> data);
 
     /// <summary>The current point, when there is one.</summary>
     Point2D2? __n37f2caf3283b20815039bda0();
