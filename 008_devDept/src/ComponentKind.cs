@@ -16,5 +16,5 @@ internal interface ComponentKind
     /// <summary>
     /// Replaces the object the reference points at with a new value.
     /// </summary>
-    void __n0075a983226e671f7565abda(NodeKey key, Expression2 value);
+    void Replace(NodeKey key, Expression2 value);
 }

@@ -22,11 +22,11 @@ internal sealed class ShapeEditSession : System.IDisposable
     {
         Resolution current = kind.__nb1c7ba3cabe58b2c3dc94e54(key);
         Expression2 updated = transform.Invoke(current.GetValue());
-        kind.__n0075a983226e671f7565abda(key, updated);
+        kind.Replace(key, updated);
     }
     public void Update(NodeKey key, Expression2 value)
     {
-        kind.__n0075a983226e671f7565abda(key, value);
+        kind.Replace(key, value);
     }
     private void ThrowIfDisposed()
     {
