@@ -6,5 +6,5 @@ internal interface ClipState
     /// <summary>
     /// The colour space the page's resources name so, when they have one.
     /// </summary>
-    bool __ne7ada9641ce0c91cf19a132a(ComponentTypes name, out ComponentRecord record);
+    bool TryGetColorSpace(ComponentTypes name, out ComponentRecord record);
 }

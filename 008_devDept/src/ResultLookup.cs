@@ -9,7 +9,7 @@ internal static class ResultLookup
         if (ResultHelper.fvn(type, out colorSpace))
             return true;
 
-        if (!state.__ne7ada9641ce0c91cf19a132a(type, out ComponentRecord record))
+        if (!state.TryGetColorSpace(type, out ComponentRecord record))
             return false;
 
         if (ResultHelper.fvn(record.yab(), out colorSpace))
