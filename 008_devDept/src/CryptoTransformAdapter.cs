@@ -18,7 +18,7 @@ internal sealed class CryptoTransformAdapter : TransformBase {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override bool __n039adbe4d57a5b2761d868c5() {
+    public override bool CanReuseTransform() {
         return transform.CanReuseTransform;
     }
 

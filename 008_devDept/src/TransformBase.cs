@@ -4,7 +4,7 @@ using System;
 /// The base for block transforms. Dispose does nothing unless a subclass overrides it.
 /// </summary>
 internal abstract class TransformBase : IDisposable {
-	public abstract bool __n039adbe4d57a5b2761d868c5();
+	public abstract bool CanReuseTransform();
 	public abstract int OutputBlockSize();
 	public abstract int TransformBlock(byte[] input, int inOff, int length, byte[] output, int outOff);
 	public abstract byte[] TransformFinalBlock(byte[] input, int inOff, int length);
