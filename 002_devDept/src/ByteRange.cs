@@ -58,7 +58,7 @@ internal struct ByteRange
     {
         handle = default(ByteRange);
 
-        string text = CharUtil.uwq(expression);
+        string text = CharUtil.ReadLine(expression);
 
         // The text must hold exactly two tokens, a start that fits a long and a length that fits
         // an int. For example, "120  16" gives start 120 and length 16, and repeated spaces are

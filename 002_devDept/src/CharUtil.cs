@@ -50,7 +50,7 @@ internal static class CharUtil
     /// line feed, and returns the bytes before it as text. A line feed right after a carriage
     /// return is taken too.
     /// </summary>
-    public static string uwq(IStreamReader reader)
+    public static string ReadLine(IStreamReader reader)
     {
         var text = new System.Text.StringBuilder();
         while (reader.CanSeek())
