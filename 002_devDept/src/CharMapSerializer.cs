@@ -41,7 +41,7 @@ internal static class CharMapSerializer
             StreamWriterExtensions.WriteTerminator(stream);
 
             ValueSerializer.WriteValue(PdfName.ruv, stream);
-            ValueSerializer.WriteValue(PdfName.smd(StringTable.plg(-909065357)), stream);
+            ValueSerializer.WriteValue(PdfName.Create(StringTable.plg(-909065357)), stream);
             StreamWriterExtensions.WriteText(stream, StringTable.plg(-908895189), false);
             StreamWriterExtensions.WriteTerminator(stream);
 

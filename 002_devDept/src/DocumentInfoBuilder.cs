@@ -60,7 +60,7 @@ internal static class DocumentInfoBuilder
   {
     PdfName value;
     if (!ByteWriter.fmt<PdfName>(values, PdfName.rzt, store, out value))
-      value = PdfName.smd(string.Empty);
+      value = PdfName.Create(string.Empty);
     return value;
   }
 

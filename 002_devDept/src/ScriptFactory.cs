@@ -456,7 +456,7 @@ internal sealed class ScriptFactory : IRasterizer {
                                     args.Add(name);
                                 }
                                 else if (operands[index] is ITextArgument text) {
-                                    args.Add(PdfName.smd(text.GetItem()));
+                                    args.Add(PdfName.Create(text.GetItem()));
                                 }
                                 else {
                                     throw new System.InvalidOperationException(string.Format(StringTable.plg(-909067779), type.FullName, operands[index]));

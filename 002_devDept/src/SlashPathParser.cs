@@ -33,7 +33,7 @@ sealed class SlashPathParser : IVisibilityTester
             d.Append((char) e);
         }
 
-        c = PdfName.smd(d.ToString());
+        c = PdfName.Create(d.ToString());
 
         return true;
     }
