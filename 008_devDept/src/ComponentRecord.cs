@@ -11,7 +11,7 @@ internal struct ComponentRecord
     }
 
     /// <summary>The name of the colour space.</summary>
-    public ComponentTypes yab()
+    public ComponentTypes GetName()
     {
         return name;
     }

@@ -2,7 +2,7 @@ internal static class ResultLookup
 {
     /// <summary>
     /// Tries the type itself first. Only if that fails is the record held by state looked up and
-    /// its yab() value tried. Returns false when the record is missing.
+    /// its GetName() value tried. Returns false when the record is missing.
     /// </summary>
     public static bool TryResolveTarget(ComponentTypes type, ClipState state, out ColorSpaceKind colorSpace)
     {
@@ -12,7 +12,7 @@ internal static class ResultLookup
         if (!state.TryGetColorSpace(type, out ComponentRecord record))
             return false;
 
-        if (ResultHelper.fvn(record.yab(), out colorSpace))
+        if (ResultHelper.fvn(record.GetName(), out colorSpace))
             return true;
 
         return false;
