@@ -22,14 +22,14 @@ internal sealed class DescribedFontMap : FontMap
         {
             // The given items are added first, and source entries are only added for codes those
             // items do not use.
-            gtf(fontEncodingItem.Position, fontEncodingItem.SequenceOrName);
+            Add(fontEncodingItem.Position, fontEncodingItem.SequenceOrName);
         }
 
-        foreach (var entry in fontSource.gtb())
+        foreach (var entry in fontSource.GetCodeToNameMap())
         {
             // All makes this O(items × source entries).
             if (fontEncodingItems.All(item => item.Position != entry.Key))
-                gtf(entry.Key, entry.Value);
+                Add(entry.Key, entry.Value);
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 
 /// <summary>
-/// Maps character codes to names through gtf. The table is filled once, by the constructor of the
+/// Maps character codes to names through Add. The table is filled once, by the constructor of the
 /// shared instance.
 /// </summary>
 internal class FontCharCodeTable : FontMap {
@@ -16,7 +16,7 @@ internal class FontCharCodeTable : FontMap {
             // base 8: 101 becomes 65, 40 becomes 32 and 377 becomes 255. A literal containing an 8
             // or 9 would make Convert.ToInt32 throw FormatException.
             int codeIndex = Convert.ToInt32($"{Code}", 8);
-            gtf(codeIndex, Name);
+            Add(codeIndex, Name);
         }
     }
 

@@ -11,7 +11,7 @@ internal abstract class FontMap
     /// <summary>
     /// The code-to-name entries added so far.
     /// </summary>
-    public IReadOnlyDictionary<int, string> gtb()
+    public IReadOnlyDictionary<int, string> GetCodeToNameMap()
     {
         return names;
     }
@@ -19,7 +19,7 @@ internal abstract class FontMap
     /// <summary>
     /// Sets the glyph name of a code; a later name for the same code replaces the earlier one.
     /// </summary>
-    protected void gtf(int code, string name)
+    protected void Add(int code, string name)
     {
         names[code] = name;
     }

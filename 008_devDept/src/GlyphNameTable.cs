@@ -42,13 +42,13 @@ internal abstract class GlyphNameTable : FontMap
     }
 
     /// <summary>
-    /// The glyph argument is not used here; the name is stored and then forwarded to gtf so both
+    /// The glyph argument is not used here; the name is stored and then forwarded to Add so both
     /// stay in step.
     /// </summary>
     public void SetName(int code, int glyph, string name)
     {
         _names[code] = name;
-        gtf(code, name);
+        Add(code, name);
     }
 
     #endregion Public Methods
@@ -61,6 +61,6 @@ internal abstract class GlyphNameTable : FontMap
     {
         string name = avw.tpb(glyph);
         _names[code] = name;
-        gtf(code, name);
+        Add(code, name);
     }
 }

@@ -14,7 +14,7 @@ internal sealed class IntStringMap : FontMap
         // unique keys.
         foreach (var d in entries)
         {
-            gtf(d.Key, d.Value);
+            Add(d.Key, d.Value);
         }
     }
 

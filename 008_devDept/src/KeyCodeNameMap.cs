@@ -221,13 +221,13 @@ internal sealed class KeyCodeNameMap : FontMap
 	/// </summary>
 	private KeyCodeNameMap()
 	{
-		// Rows are added in array order. If a code were listed twice, how gtf resolves it
+		// Rows are added in array order. If a code were listed twice, how Add resolves it
 		// would decide which name wins.
 		foreach ((int, string) entry in Entries)
 		{
 			int code = entry.Item1;
 			string name = entry.Item2;
-			this.gtf(code, name);
+			this.Add(code, name);
 		}
 	}
 
