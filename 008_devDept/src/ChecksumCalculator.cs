@@ -34,10 +34,10 @@ static class ChecksumCalculator
 
 		if (HasChecksumAdjustment(record))
 		{
-			byte[] array = new byte[(int)record.slm()];
+			byte[] array = new byte[(int)record.GetLength()];
 
 			// A short read would leave trailing zeros in the buffer, so it is treated as an error.
-			if (reader.ReadInto(array, null) != record.slm())
+			if (reader.ReadInto(array, null) != record.GetLength())
 				throw new InvalidOperationException();
 
 			// Bytes 8 to 11 hold the adjustment field. They are zeroed so that field does not
@@ -52,7 +52,7 @@ static class ChecksumCalculator
 
 		var sum = 0U;
 
-		while (TryReadWord(reader, (long)(record.sll() + record.slm()), out var word))
+		while (TryReadWord(reader, (long)(record.sll() + record.GetLength()), out var word))
 		{
 			sum += word;
 		}
@@ -79,7 +79,7 @@ static class ChecksumCalculator
 		return sum;
 	}
 
-	static bool HasChecksumAdjustment(GlyphTableRecord record) => string.Equals(ResourceStrings.GetString(984704421), record.slj(), StringComparison.OrdinalIgnoreCase);
+	static bool HasChecksumAdjustment(GlyphTableRecord record) => string.Equals(ResourceStrings.GetString(984704421), record.GetTag(), StringComparison.OrdinalIgnoreCase);
 
 	static bool TryReadWord(IEnumerator<byte> enumerator, out uint word)
 	{

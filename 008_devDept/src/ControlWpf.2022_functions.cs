@@ -721,9 +721,9 @@ internal sealed class GlyphLoader : INamedNode
       throw new ArgumentNullException(ResourceStrings.GetString(984709729));
     }
     // The reader must span exactly the table length recorded for this table.
-    if (reader.Length() != record.slm())
+    if (reader.Length() != record.GetLength())
     {
-      throw new ArgumentException(string.Format(ResourceStrings.GetString(984709658), record.slm(), reader.Length()));
+      throw new ArgumentException(string.Format(ResourceStrings.GetString(984709658), record.GetLength(), reader.Length()));
     }
     glyphs = new Lazy<IReadOnlyList<oe>>(new Func<IReadOnlyList<oe>>(LoadGlyphs));
   }
@@ -778,7 +778,7 @@ internal sealed class GlyphLoader : INamedNode
   public static GlyphLoader Load(BigEndianReader reader, GlyphTableRecord record, chm.ReadContext context)
   {
     reader.Seek(record.sll());
-    byte[] data = reader.ReadBytes((int)record.slm());
+    byte[] data = reader.ReadBytes((int)record.GetLength());
     return new GlyphLoader(record, context.addd().yjq(), context.adcx().airw(), new BigEndianReader(data));
   }
 

@@ -210,7 +210,7 @@ internal static class FontSubsetter
         GlyphTableRecord record = entry.GetSourceRecord();
         // The copy is sized from the source record, so source tables are written unchanged except
         // where patched above.
-        byte[] data = new byte[(int)record.slm()];
+        byte[] data = new byte[(int)record.GetLength()];
         Array.Copy(fontData, (long)record.sll(), data, 0L, data.Length);
         return data;
     }
@@ -236,7 +236,7 @@ internal static class FontSubsetter
             _tag = tag;
             _offset = offset;
             _sourceRecord = sourceRecord;
-            _record = GlyphTableRecord.sln(tag);
+            _record = GlyphTableRecord.CreateEmpty(tag);
         }
 
         public string GetTag()

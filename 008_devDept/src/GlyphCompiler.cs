@@ -161,7 +161,7 @@ internal static class GlyphCompiler
             else
             {
                 reader.Seek(start);
-                if (start >= record.sll() + record.slm())
+                if (start >= record.sll() + record.GetLength())
                     throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984704898), count, i));
 
                 var numberOfContours = reader.ReadInt16();

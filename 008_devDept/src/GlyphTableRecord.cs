@@ -20,19 +20,19 @@ internal sealed class GlyphTableRecord
     /// <summary>
     /// A record for a table that is not written yet: tag only, the rest zero.
     /// </summary>
-    public static GlyphTableRecord sln(string tag)
+    public static GlyphTableRecord CreateEmpty(string tag)
     {
         return new GlyphTableRecord(tag, 0u, 0u, 0u);
     }
 
     /// <summary>The table's tag.</summary>
-    public string slj()
+    public string GetTag()
     {
         return tag;
     }
 
     /// <summary>The table's checksum.</summary>
-    public uint slk()
+    public uint GetChecksum()
     {
         return checksum;
     }
@@ -44,7 +44,7 @@ internal sealed class GlyphTableRecord
     }
 
     /// <summary>The table's length in bytes.</summary>
-    public uint slm()
+    public uint GetLength()
     {
         return length;
     }
