@@ -424,7 +424,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Position of the first smallest value of [first, last), or last when the range is empty.
 	/// </summary>
-	public static uint iwg(uint first, uint last, UIntVector values)
+	public static uint MinElement(uint first, uint last, UIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -435,7 +435,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwg(uint first, uint last, IDoubleVector values)
+	public static uint MinElement(uint first, uint last, IDoubleVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -446,7 +446,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwg(uint first, uint last, IIntVector values)
+	public static uint MinElement(uint first, uint last, IIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -460,7 +460,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Position of the first largest value of [first, last), or last when the range is empty.
 	/// </summary>
-	public static uint iwh(uint first, uint last, UIntVector values)
+	public static uint MaxElement(uint first, uint last, UIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -471,7 +471,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwh(uint first, uint last, IDoubleVector values)
+	public static uint MaxElement(uint first, uint last, IDoubleVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)

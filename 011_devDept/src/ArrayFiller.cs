@@ -50,7 +50,7 @@ static partial class ArrayFiller
 			values[first + i] = tmp[(i + middle - first) % count];
 	}
 
-	public static uint iwg<T>(uint first, uint last, T[] values) where T : IComparable<T>
+	public static uint MinElement<T>(uint first, uint last, T[] values) where T : IComparable<T>
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -61,7 +61,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwh<T>(uint first, uint last, T[] values) where T : IComparable<T>
+	public static uint MaxElement<T>(uint first, uint last, T[] values) where T : IComparable<T>
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -72,8 +72,8 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwh(uint[] values)
+	public static uint MaxElement(uint[] values)
 	{
-		return iwh(0u, (uint)values.Length, values);
+		return MaxElement(0u, (uint)values.Length, values);
 	}
 }

@@ -27,7 +27,7 @@ internal sealed class ConnectivityBuilder {
         }
         TraversalVisitor visitor = new TraversalVisitor(buffer, degrees, labels);
         while (remaining != 0u) {
-            seed = new System.Tuple<uint, uint>(ArrayFiller.iwg(degrees.GetBaseOffset(), degrees.GetEndOffset(), degrees) - degrees.GetBaseOffset(), seed.Item2);
+            seed = new System.Tuple<uint, uint>(ArrayFiller.MinElement(degrees.GetBaseOffset(), degrees.GetEndOffset(), degrees) - degrees.GetBaseOffset(), seed.Item2);
             ComponentTraversal.TraceComponent(buffer, degrees, ref seed, ref traceState);
             // Each pass subtracts the vertices FloodFill reports. The loop ends once every vertex
             // with edges has been counted.

@@ -625,7 +625,7 @@ internal sealed class PathSearch
 		for (uint row = 0u; row < rows; row++)
 		{
 			VectorKernels.CopyStrided(offset, faces, 0u, face.GetIndices(), 3u);
-			uint orientation = ArrayFiller.iwh(face.GetIndices());
+			uint orientation = ArrayFiller.MaxElement(face.GetIndices());
 			uint firstNode = face.NodeAt(0u);
 			uint match = uint.MaxValue;
 			uint reversed = uint.MaxValue;

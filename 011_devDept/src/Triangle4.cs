@@ -2035,9 +2035,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         /// </returns>
         public static int CompareOrientation(uint[] a, uint[] b)
         {
-            uint i = ArrayFiller.iwh(a);
-            uint j = ArrayFiller.iwh(b);
-            // Both arrays are aligned on the node chosen by iwh. If those differ, the triangles
+            uint i = ArrayFiller.MaxElement(a);
+            uint j = ArrayFiller.MaxElement(b);
+            // Both arrays are aligned on the node chosen by MaxElement. If those differ, the triangles
             // differ.
             if (a[i] != b[j])
                 return 0;
@@ -2072,14 +2072,14 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         /// </returns>
         public static int CompareOrientation(uint a, uint[] b, uint[] c)
         {
-            uint j = ArrayFiller.iwh(c);
+            uint j = ArrayFiller.MaxElement(c);
             if (b[a] != c[j])
                 return 0;
 
             uint[] tmpA = new uint[5], tmpB = new uint[5];
 
             // Same padding as the other overload. Here a is given by the caller rather than chosen
-            // by iwh.
+            // by MaxElement.
             VectorKernels.CopyThree(0u, b, 0, tmpA);
             VectorKernels.CopyPair(0u, b, 3, tmpA);
             VectorKernels.CopyThree(0u, c, 0, tmpB);

@@ -765,23 +765,23 @@ internal static class VectorMath {
     }
 
     public static uint ArgMin(double[] Vector) {
-        // iwg searches the whole array from index 0. For an empty array there is no element to
+        // MinElement searches the whole array from index 0. For an empty array there is no element to
         // return.
-        return ArrayFiller.iwg(0, (uint)Vector.Length, Vector);
+        return ArrayFiller.MinElement(0, (uint)Vector.Length, Vector);
     }
 
     /// <summary>
-    /// iwh gives an index inside the backing storage. Subtracting the base offset makes the result
+    /// MaxElement gives an index inside the backing storage. Subtracting the base offset makes the result
     /// count from the vector's first element. Min below returns values instead, so it keeps the
     /// absolute index.
     /// </summary>
     public static uint ArgMax(UIntVector Vector) {
         // The range runs from the base offset up to the end offset.
-        return ArrayFiller.iwh(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector) - Vector.GetBaseOffset();
+        return ArrayFiller.MaxElement(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector) - Vector.GetBaseOffset();
     }
 
     public static uint ArgMax(uint[] Vector) {
-        return ArrayFiller.iwh(0, (uint)Vector.Length, Vector);
+        return ArrayFiller.MaxElement(0, (uint)Vector.Length, Vector);
     }
 
     /// <summary>
@@ -945,42 +945,42 @@ internal static class VectorMath {
     public static double Min(IDoubleVector Vector) {
         // minIndex is an absolute position between jhy() and jia(), so it is read back with jif
         // directly, without subtracting an offset.
-        uint minIndex = ArrayFiller.iwg(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        uint minIndex = ArrayFiller.MinElement(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
         return Vector.GetAt(minIndex);
     }
 
     public static int Min(IIntVector Vector) {
-        uint minIndex = ArrayFiller.iwg(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        uint minIndex = ArrayFiller.MinElement(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
         return Vector.GetAt(minIndex);
     }
 
     public static uint Min(UIntVector Vector) {
-        uint minIndex = ArrayFiller.iwg(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector);
+        uint minIndex = ArrayFiller.MinElement(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector);
         return Vector.GetValueAt(minIndex);
     }
 
     public static uint Min(PixelGrid Vector) {
-        uint minIndex = ArrayFiller.iwg(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector);
+        uint minIndex = ArrayFiller.MinElement(Vector.GetBaseOffset(), Vector.GetEndOffset(), Vector);
         return Vector.GetValueAt(minIndex);
     }
 
     public static double Min(double[] Vector) {
-        uint minIndex = ArrayFiller.iwg(0, (uint)Vector.Length, Vector);
+        uint minIndex = ArrayFiller.MinElement(0, (uint)Vector.Length, Vector);
         return Vector[minIndex];
     }
 
     public static double Max(IDoubleVector Vector) {
-        uint maxIndex = ArrayFiller.iwh(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        uint maxIndex = ArrayFiller.MaxElement(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
         return Vector.GetAt(maxIndex);
     }
 
     public static double Max(double[] Vector) {
-        uint maxIndex = ArrayFiller.iwh(0u, (uint)Vector.Length, Vector);
+        uint maxIndex = ArrayFiller.MaxElement(0u, (uint)Vector.Length, Vector);
         return Vector[maxIndex];
     }
 
     public static uint Max(uint[] Vector) {
-        uint maxIndex = ArrayFiller.iwh(0u, (uint)Vector.Length, Vector);
+        uint maxIndex = ArrayFiller.MaxElement(0u, (uint)Vector.Length, Vector);
         return Vector[maxIndex];
     }
 
