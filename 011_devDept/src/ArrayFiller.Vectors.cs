@@ -278,7 +278,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Whether the sorted range [first, last) holds value.
 	/// </summary>
-	public static bool iwd(uint first, uint last, UIntVector values, uint value)
+	public static bool BinarySearch(uint first, uint last, UIntVector values, uint value)
 	{
 		uint position = LowerBound(first, last, values, value);
 		return position != last && values[position] == value;
@@ -303,7 +303,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// First position of the sorted range [first, last) whose value is above value.
 	/// </summary>
-	public static uint ivr(uint first, uint last, IDoubleVector values, double value)
+	public static uint UpperBound(uint first, uint last, IDoubleVector values, double value)
 	{
 		while (first < last)
 		{

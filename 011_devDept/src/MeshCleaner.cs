@@ -494,7 +494,7 @@ internal sealed class MeshCleaner
                 TetraElement.ExclusiveNodes(num, num3, Topology, 0u, val.GetIndices());
                 if (faceCounts.ContainsKey(val))
                 {
-                    if (ArrayFiller.iwd(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num5)))
+                    if (ArrayFiller.BinarySearch(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num5)))
                     {
                         flag = false;
                         continue;
@@ -567,7 +567,7 @@ internal sealed class MeshCleaner
             for (num = 0u; num < num8; num++)
             {
                 neighbors.ElementIndex(num, num10);
-                if (!ArrayFiller.iwd(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num10)))
+                if (!ArrayFiller.BinarySearch(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num10)))
                 {
                     val2 = new Triangle4();
                     TetraElement.ExclusiveNodes(num, num5, Topology, 0u, val2.GetIndices());
@@ -642,8 +642,8 @@ internal sealed class MeshCleaner
             num6 = 0u;
             while (num6 < num2)
             {
-                if (!ArrayFiller.iwd(val.GetBaseOffset(), val.GetEndOffset(), val, neighbors.ElementIndex(num6, num7))
-                    && ArrayFiller.iwd(val2.GetBaseOffset(), val2.GetEndOffset(), val2, neighbors.ElementIndex(num6, num7)))
+                if (!ArrayFiller.BinarySearch(val.GetBaseOffset(), val.GetEndOffset(), val, neighbors.ElementIndex(num6, num7))
+                    && ArrayFiller.BinarySearch(val2.GetBaseOffset(), val2.GetEndOffset(), val2, neighbors.ElementIndex(num6, num7)))
                 {
                     val3 = new Triangle4();
                     TetraElement.ExclusiveNodes(num6, num5, Topology, 0u, val3.GetIndices());

@@ -295,7 +295,7 @@ internal sealed class ResultSink
 			double key = value;
 			// The index returned, less the start index and one, selects the bin whose upper edge
 			// bounds the value.
-			uint bin = ArrayFiller.ivr(edges.GetStartIndex(), edges.GetEnd(), edges, key) - edges.GetStartIndex() - 1;
+			uint bin = ArrayFiller.UpperBound(edges.GetStartIndex(), edges.GetEnd(), edges, key) - edges.GetStartIndex() - 1;
 			uint current = counts.GetValueAt(bin);
 			counts.SetAt(bin, current + count);
 		}
