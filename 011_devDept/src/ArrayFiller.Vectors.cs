@@ -188,7 +188,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Writes the second item of each pair of [first, last) to target from position.
 	/// </summary>
-	public static uint iwp(uint first, uint last, List<Tuple<uint, uint>> source, uint position, UIntVector target)
+	public static uint CopySecondItems(uint first, uint last, List<Tuple<uint, uint>> source, uint position, UIntVector target)
 	{
 		for (uint i = first; i < last; i++)
 			target[position++] = source[(int)i].Item2;
@@ -239,7 +239,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Reverses [first, last).
 	/// </summary>
-	public static void ivz(uint first, uint last, UIntVector values)
+	public static void Reverse(uint first, uint last, UIntVector values)
 	{
 		while (first + 1 < last)
 		{
@@ -320,7 +320,7 @@ static partial class ArrayFiller
 	/// Removes every value equal to value from [first, last), keeping the order of the rest;
 	/// returns the new end.
 	/// </summary>
-	public static uint ivq(uint first, uint last, UIntVector values, uint value)
+	public static uint Remove(uint first, uint last, UIntVector values, uint value)
 	{
 		uint write = first;
 		for (uint read = first; read < last; read++)
@@ -335,7 +335,7 @@ static partial class ArrayFiller
 	/// Keeps in [first, last) the sorted values that the sorted range [otherFirst, otherLast) of
 	/// other lacks; returns the new end.
 	/// </summary>
-	public static uint ivw(uint first, uint last, UIntVector values, uint otherFirst, uint otherLast, UIntVector other)
+	public static uint SetDifference(uint first, uint last, UIntVector values, uint otherFirst, uint otherLast, UIntVector other)
 	{
 		uint write = first;
 		uint read = first;
@@ -410,7 +410,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Counts the values of [first, last) below limit; message names the check for the caller.
 	/// </summary>
-	public static uint iwl(uint first, uint last, UIntVector values, string message, uint limit)
+	public static uint CountBelow(uint first, uint last, UIntVector values, string message, uint limit)
 	{
 		uint count = 0u;
 		for (uint i = first; i < last; i++)

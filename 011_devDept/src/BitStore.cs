@@ -40,7 +40,7 @@ internal sealed partial class BitStore : PixelGrid
 
 	public uint GetFreeCount()
 	{
-		return ArrayFiller.iwl(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices, StringResources.GetString(923171969), this.GetHeight());
+		return ArrayFiller.CountBelow(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices, StringResources.GetString(923171969), this.GetHeight());
 	}
 
 	public bool Reserve(uint count)
@@ -134,7 +134,7 @@ internal sealed partial class BitStore : PixelGrid
 		ArrayFiller.FillSequential(result, 0U, end);
 		ArrayFiller.CopyRange(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices, end, result.GetLength(), result);
 		ArrayFiller.Sort(end, end + this.freeIndices.GetLength(), result);
-		end = ArrayFiller.ivw(result.GetBaseOffset(), end, result, end, end + this.freeIndices.GetLength(), result);
+		end = ArrayFiller.SetDifference(result.GetBaseOffset(), end, result, end, end + this.freeIndices.GetLength(), result);
 		result.Resize(end - result.GetBaseOffset());
 		return result;
 	}

@@ -833,7 +833,7 @@ internal sealed class BloomFilterSet : SelectionIndex
     {
         uint slot = points.RowOffset(node);
         uint count = points.GetValueAt(slot);
-        bool erased = ArrayFiller.ivq(slot + 1, slot + 1 + count, points, index) == slot + count;
+        bool erased = ArrayFiller.Remove(slot + 1, slot + 1 + count, points, index) == slot + count;
 
         if (erased)
         {

@@ -33,7 +33,7 @@ internal sealed class Context2 : Geometry2
     }
     public uint GetFreeListHead()
     {
-        return ArrayFiller.iwl(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, StringResources.GetString(923171969), GetColumns());
+        return ArrayFiller.CountBelow(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, StringResources.GetString(923171969), GetColumns());
     }
     public bool Reserve(uint count)
     {
@@ -123,7 +123,7 @@ internal sealed class Context2 : Geometry2
         ArrayFiller.FillSequential(result, 0u, position);
         ArrayFiller.CopyRange(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, position, result.GetLength(), result);
         ArrayFiller.Sort(position, position + freeList.GetLength(), result);
-        position = ArrayFiller.ivw(result.GetBaseOffset(), position, result, position, position + freeList.GetLength(), result);
+        position = ArrayFiller.SetDifference(result.GetBaseOffset(), position, result, position, position + freeList.GetLength(), result);
         result.Resize(position - result.GetBaseOffset());
         return result;
     }

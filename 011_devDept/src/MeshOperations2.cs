@@ -580,7 +580,7 @@ internal static class MeshOperations2
         bool reversed = nodesPerEdge > 1U && Segment2.SegmentMatcher.MatchSegments(edge, edge) == -1;
         if (reversed)
         {
-            ArrayFiller.ivz(elements.GetBaseOffset(), elements.GetBaseOffset() + nodesPerEdge, elements);
+            ArrayFiller.Reverse(elements.GetBaseOffset(), elements.GetBaseOffset() + nodesPerEdge, elements);
         }
     }
 

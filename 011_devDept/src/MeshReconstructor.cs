@@ -335,7 +335,7 @@ internal sealed class MeshReconstructor {
             position++;
         }
         SortedPairs.Sort(new UintPairComparer());
-        ArrayFiller.iwp(0u, (uint)SortedPairs.Count, SortedPairs, boundary.GetBaseOffset(), boundary);
+        ArrayFiller.CopySecondItems(0u, (uint)SortedPairs.Count, SortedPairs, boundary.GetBaseOffset(), boundary);
         return 0;
     }
 
