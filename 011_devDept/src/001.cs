@@ -124,7 +124,7 @@ internal sealed class BandSweeper
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158681), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158681), -info);
             return;
         }
         if (order == 0)

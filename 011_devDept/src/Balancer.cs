@@ -93,7 +93,7 @@ internal sealed class Balancer
         }
         if (info != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923159071), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923159071), -info);
             return;
         }
         // This runs after validation, so zero dimensions still report bad arguments before

@@ -94,7 +94,7 @@ internal sealed class BandCalc
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923160361), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160361), -info);
             return;
         }
         if (qUICK)

@@ -52,7 +52,7 @@ internal sealed class BandMatrixMultiplier
         // Bad arguments are reported to the log with a code and nothing is written.
         if (err != 0)
         {
-            mAccessor.xrj(StringResources.GetString(923160111), err);
+            mAccessor.ReportIllegalValue(StringResources.GetString(923160111), err);
             return;
         }
 

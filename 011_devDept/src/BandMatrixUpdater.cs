@@ -68,7 +68,7 @@ internal sealed class BandMatrixUpdater
 		// untouched.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158850), info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158850), info);
 			return;
 		}
 		// With n == 0 or alpha == 0 the update adds nothing, so the function returns early.

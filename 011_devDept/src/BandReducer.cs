@@ -79,7 +79,7 @@ sealed class BandReducer
 
         if (info != 0)
         {
-            errorLog.xrj(
+            errorLog.ReportIllegalValue(
                 StringResources.GetString(923160401),
                 -info);
             return;

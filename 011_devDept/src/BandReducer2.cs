@@ -89,7 +89,7 @@ internal sealed class BandReducer2
         // positive value.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158824), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158824), -info);
             return;
         }
         // Negative order was already rejected, so this only skips order 0.

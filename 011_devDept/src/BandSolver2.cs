@@ -224,7 +224,7 @@ internal sealed class BandSolver2
         // size.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159752), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159752), -info);
             return;
         }
 

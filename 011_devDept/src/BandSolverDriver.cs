@@ -120,7 +120,7 @@ internal sealed class BandSolverDriver
 
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159985), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159985), -info);
 			return;
 		}
 

@@ -83,7 +83,7 @@ internal sealed class BandTriangularSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158811), info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158811), info);
 			return;
 		}
 		if (order == 0)

@@ -78,7 +78,7 @@ internal sealed class BandedCholesky
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923160680), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160680), -info);
             return;
         }
 

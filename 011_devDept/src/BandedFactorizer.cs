@@ -77,7 +77,7 @@ internal sealed class BandedFactorizer
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.Resolve(923159972), -info);
+			errorLog.ReportIllegalValue(StringResources.Resolve(923159972), -info);
 			return;
 		}
 		// An empty matrix needs no work and leaves info at zero.

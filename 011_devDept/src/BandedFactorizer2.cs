@@ -163,7 +163,7 @@ internal sealed class BandedFactorizer2
         if (info != 0)
         {
             // The codes are negative, so the value passed here is positive: 1, 2, 4 or 8.
-            errorLog.xrj(StringResources.GetString(923160161), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160161), -info);
             return;
         }
         if (queryOnly)

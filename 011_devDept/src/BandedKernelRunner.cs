@@ -131,7 +131,7 @@ sealed class BandedKernelRunner
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159045), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159045), -info);
             return;
         }
         if (query || rows == 0 || columns == 0)

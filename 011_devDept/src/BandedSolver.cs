@@ -91,7 +91,7 @@ internal sealed class BandedSolver
 		}
 		if (info != 0)
 		{
-			this.errorLog.xrj(StringResources.GetString(923160471), -info);
+			this.errorLog.ReportIllegalValue(StringResources.GetString(923160471), -info);
 			return;
 		}
 		if (query)

@@ -108,7 +108,7 @@ internal sealed class BandedSolver2
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159663), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159663), -info);
 			return;
 		}
 		// An empty system returns after validation without touching any array.

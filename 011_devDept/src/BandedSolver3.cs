@@ -55,7 +55,7 @@ internal sealed class BandedSolver3
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159765), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159765), -info);
 			return;
 		}
 		if (m == 0)

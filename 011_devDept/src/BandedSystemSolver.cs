@@ -76,7 +76,7 @@ internal sealed class BandedSystemSolver
             Info = -10;
         }
         if (Info != 0) {
-            errorLog.xrj(StringResources.GetString(923160604), -Info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160604), -Info);
             return;
         }
         // With no equations or no right-hand sides, B is left untouched after validation.

@@ -67,7 +67,7 @@ internal sealed class BidiagonalReduction {
 			info = -4;
 		}
 		if (info < 0) {
-			errorLog.xrj(StringResources.GetString(923160522), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160522), -info);
 			return;
 		}
 		if (rows >= cols) {

@@ -156,7 +156,7 @@ internal sealed class BlockMatrixSolver
 		if (info != 0)
 		{
 			// Reports the positive argument position. info stays negative for the caller.
-			errorLog.xrj(StringResources.GetString(923158655), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158655), -info);
 
 			return;
 		}

@@ -164,7 +164,7 @@ internal sealed class BlockProcessor
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159006), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159006), -info);
             return;
         }
         if (query)

@@ -94,7 +94,7 @@ internal sealed class BlockReflector {
             }
         }
         if (info != 0) {
-            errorLog.xrj (StringResources.Resolve (923159110), -info);
+            errorLog.ReportIllegalValue (StringResources.Resolve (923159110), -info);
             return;
         }
         if (query) {

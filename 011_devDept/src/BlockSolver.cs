@@ -116,7 +116,7 @@ internal sealed class BlockSolver {
             work[1 + workBase] = lwkOpt;
         }
         if (info != 0) {
-            errorLog.xrj(StringResources.GetString(923160317), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160317), -info);
             return;
         }
 

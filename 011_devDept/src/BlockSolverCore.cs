@@ -26,7 +26,7 @@ internal sealed class BlockSolverCore
         else if (lda < System.Math.Max(1, rows)) info = -4;
         if (info != 0)
         {
-            log.xrj("DGERQ2", -info);
+            log.ReportIllegalValue("DGERQ2", -info);
             return;
         }
         int k = System.Math.Min(rows, cols);

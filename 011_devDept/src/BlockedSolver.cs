@@ -106,7 +106,7 @@ internal sealed class BlockedSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923160226), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160226), -info);
 		}
 		else
 		{

@@ -98,7 +98,7 @@ internal sealed class BlockedSolver2
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158902), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158902), -info);
 			return;
 		}
 		if (nr == -1)

@@ -85,7 +85,7 @@ internal sealed class BlockedSolver3
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159959), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159959), -info);
             return;
         }
 

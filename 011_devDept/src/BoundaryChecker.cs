@@ -65,7 +65,7 @@ internal sealed class BoundaryChecker
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158668), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158668), -info);
 			return;
 		}
 		if (n == 0)

@@ -196,7 +196,7 @@ internal sealed class CholeskySolver
         }
         // The log receives the argument number as a positive value.
         if (Info != 0) {
-            errorLog.xrj(StringResources.GetString(923158876), -Info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158876), -Info);
             return;
         }
         if (query) {

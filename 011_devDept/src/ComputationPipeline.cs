@@ -102,7 +102,7 @@ internal sealed class ComputationPipeline {
 		}
 
 		if (info != 0) {
-			this.errorLog.xrj(StringResources.GetString(923159297), -info);
+			this.errorLog.ReportIllegalValue(StringResources.GetString(923159297), -info);
 		} else {
 			// set up the pointers for scratch storage
 			diagonalStart = 1;

@@ -161,7 +161,7 @@ internal sealed class ConstrainedLeastSquaresSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159873), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159873), -info);
 			return;
 		}
 		if (query)

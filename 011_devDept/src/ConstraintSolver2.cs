@@ -113,7 +113,7 @@ internal sealed class ConstraintSolver2
         }
         if (info != 0)
         {
-            this.errorLog.xrj("GESMCn", -info);
+            this.errorLog.ReportIllegalValue("GESMCn", -info);
         }
         else if (size == 0)
         {

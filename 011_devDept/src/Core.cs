@@ -489,7 +489,7 @@ internal sealed class FilterBankProcessor
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158980), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158980), -info);
             return;
         }
         // Check for no work to do

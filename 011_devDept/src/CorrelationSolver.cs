@@ -186,7 +186,7 @@ internal sealed class CorrelationSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923160200), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160200), -info);
 			return;
 		}
 		if (lquery)

@@ -123,7 +123,7 @@ internal sealed class CyclicReductionSolver
         // fails.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159486), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159486), -info);
             return;
         }
 

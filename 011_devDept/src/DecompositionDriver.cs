@@ -81,7 +81,7 @@ internal sealed class DecompositionDriver
         {
             // The error is reported with the positive position of the bad argument: 1 for rows, 2
             // for columns, 4 for the leading dimension.
-            this.errorLog.xrj("Xerbla1", -info);
+            this.errorLog.ReportIllegalValue("Xerbla1", -info);
         }
         else
         {

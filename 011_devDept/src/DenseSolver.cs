@@ -98,7 +98,7 @@ internal sealed class DenseSolver
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159084), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159084), -info);
             return;
         }
         // Degenerate sizes return only after the arguments have been validated, so bad strides are

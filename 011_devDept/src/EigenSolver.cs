@@ -113,7 +113,7 @@ internal sealed class EigenSolver
 		if (count < 0)
 		{
 			info = -2;
-			errorLog.xrj(StringResources.GetString(923159232), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159232), -info);
 			return;
 		}
 

@@ -101,7 +101,7 @@ internal sealed class EmitterService
 		// A bad argument is reported as a positive position, and C is not touched.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159019), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159019), -info);
 			return;
 		}
 		// If C is empty or there are no reflectors, there is nothing to apply.

@@ -10,7 +10,7 @@ internal sealed class ErrorLog
 	/// Reports that argument number <paramref name="info"/> of routine <paramref name="routineName"/>
 	/// had an illegal value. The routine cannot go on, so this always throws.
 	/// </summary>
-	public void xrj(string routineName, int info)
+	public void ReportIllegalValue(string routineName, int info)
 	{
 		throw new ArgumentException(string.Format("On entry to {0} parameter number {1} had an illegal value.", routineName, info));
 	}

@@ -75,7 +75,7 @@ internal sealed class MatrixMultiplier {
             info = 11;
         }
         if (info != 0) {
-            errorLog.xrj(StringResources.GetString(923160174), info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160174), info);
             return;
         }
         // Nothing to do when the product is empty or when it leaves result unchanged (alpha 0,

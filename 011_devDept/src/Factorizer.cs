@@ -99,7 +99,7 @@ internal sealed class Factorizer
         }
         if (info != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923159097), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923159097), -info);
             return;
         }
         if (query)

@@ -35,7 +35,7 @@ internal sealed class Filter
         if (n < 0)
         {
             info = -1;
-            log.xrj("DSTERF", -info);
+            log.ReportIllegalValue("DSTERF", -info);
             return;
         }
         if (n <= 1)

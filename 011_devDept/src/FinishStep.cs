@@ -127,7 +127,7 @@ internal sealed class FinishStep
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923160213), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160213), -info);
 			return;
 		}
 		if (workspaceQuery)

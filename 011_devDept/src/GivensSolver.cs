@@ -112,7 +112,7 @@ internal sealed class GivensSolver {
             info = -14;
         }
         if (info != 0) {
-            errorLog.xrj (StringResources.Resolve (923159650), -info);
+            errorLog.ReportIllegalValue (StringResources.Resolve (923159650), -info);
             return;
         }
         if (size == 0) {

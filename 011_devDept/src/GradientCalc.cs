@@ -66,7 +66,7 @@ internal sealed class GradientCalc {
 		} else if (ldb < System.Math.Max(1, m)) {
 			info = 11;
 		}
-		if (info != 0) { errorLog.xrj(StringResources.GetString(923158746), info); return; }
+		if (info != 0) { errorLog.ReportIllegalValue(StringResources.GetString(923158746), info); return; }
 		// QUICK RETURN IF POSSIBLE
 		if (n == 0) return;
 		// AND WHEN ALPHA EQUALS ZERO

@@ -141,7 +141,7 @@ internal sealed class BSplineEvaluator
 
         if (info != 0)
         {
-            errorLog.xrj("n", -info);
+            errorLog.ReportIllegalValue("n", -info);
             return;
         }
 
@@ -302,7 +302,7 @@ internal sealed class Normalizer
         else if (base_ < 0)
             size = -2;
         if (size != 0) {
-            this.errorLog.xrj("compare", -size);
+            this.errorLog.ReportIllegalValue("compare", -size);
             return;
         }
         // With a count of 0 or 1 nothing is moved and the status stays 0.

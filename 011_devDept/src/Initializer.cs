@@ -45,7 +45,7 @@ internal sealed class Initializer
         }
         if (info != 0)
         {
-            log.xrj("DLASCL", -info);
+            log.ReportIllegalValue("DLASCL", -info);
             return;
         }
         if (cols == 0 || rows == 0)

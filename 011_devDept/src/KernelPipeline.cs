@@ -291,7 +291,7 @@ sealed class KernelPipeline
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923160458), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160458), -info);
         }
         else if (!query)
         {

@@ -43,7 +43,7 @@ internal sealed class LeastSquaresSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(nameof(LeastSquaresSolver), -info);
+			errorLog.ReportIllegalValue(nameof(LeastSquaresSolver), -info);
 			return;
 		}
 		if (columns <= 0)

@@ -153,7 +153,7 @@ internal sealed class MatrixSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158993), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158993), -info);
 			return;
 		}
 		if (query)

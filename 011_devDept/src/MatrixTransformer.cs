@@ -80,7 +80,7 @@ internal sealed class MatrixTransformer
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923160548), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160548), -info);
 			return;
 		}
 		// An empty matrix or zero columns is valid and returns with info left at 0.

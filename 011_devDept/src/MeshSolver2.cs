@@ -171,7 +171,7 @@ internal sealed class MeshSolver2
         if (info != 0)
         {
             // The error is reported with the argument position as a positive number.
-            this.errorLog.xrj(
+            this.errorLog.ReportIllegalValue(
                 StringResources.GetString(923159860),
                 -info);
             return;

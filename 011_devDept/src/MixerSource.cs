@@ -29,7 +29,7 @@ internal sealed class MixerSource
         else if (increment == 0) info = 8;
         if (info != 0)
         {
-            log.xrj("DTRSV", info);
+            log.ReportIllegalValue("DTRSV", info);
             return;
         }
         if (n == 0)

@@ -63,7 +63,7 @@
             }
             if (info != 0)
             {
-                errorLog.xrj(StringResources.GetString(923159933), -info);
+                errorLog.ReportIllegalValue(StringResources.GetString(923159933), -info);
                 return;
             }
             // Nothing to solve; info stays 0 and rhs is untouched.

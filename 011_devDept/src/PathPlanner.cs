@@ -82,7 +82,7 @@ internal sealed class PathPlanner
         if (info != 0)
         {
             // The negated info gives the position of the bad argument.
-            this.errorLog.xrj(StringResources.GetString(923160148), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160148), -info);
         }
         else
         {

@@ -157,7 +157,7 @@ internal sealed class SolverStagePipeline
 		// changed.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159834), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159834), -info);
 			return;
 		}
 		normA = normCalculator.ComputeNorm(StringResources.GetString(923159821), m, n, a, offsetA, lda, ref work, offsetWork);

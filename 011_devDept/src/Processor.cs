@@ -65,7 +65,7 @@ internal sealed class Processor
 		if (n < 0)
 		{
 			info = -1;
-			errorLog.xrj(StringResources.GetString(923159219), 1);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159219), 1);
 			return;
 		}
 		if (n == 0)
@@ -77,7 +77,7 @@ internal sealed class Processor
 			if (z[1 + origin] < 0.0)
 			{
 				info = -201;
-				errorLog.xrj(StringResources.GetString(923159219), 2);
+				errorLog.ReportIllegalValue(StringResources.GetString(923159219), 2);
 			}
 			return;
 		}
@@ -86,7 +86,7 @@ internal sealed class Processor
 			if (z[2 + origin] < 0.0 || z[3 + origin] < 0.0)
 			{
 				info = -2;
-				errorLog.xrj(StringResources.GetString(923159219), 2);
+				errorLog.ReportIllegalValue(StringResources.GetString(923159219), 2);
 				return;
 			}
 			// For two values the larger goes first; the middle term is folded in only when it
@@ -133,13 +133,13 @@ internal sealed class Processor
 			if (z[k + origin] < 0.0)
 			{
 				info = -(200 + k);
-				errorLog.xrj(StringResources.GetString(923159219), 2);
+				errorLog.ReportIllegalValue(StringResources.GetString(923159219), 2);
 				return;
 			}
 			if (z[k + 1 + origin] < 0.0)
 			{
 				info = -(200 + k + 1);
-				errorLog.xrj(StringResources.GetString(923159219), 2);
+				errorLog.ReportIllegalValue(StringResources.GetString(923159219), 2);
 				return;
 			}
 			d += z[k + origin];
@@ -151,7 +151,7 @@ internal sealed class Processor
 		if (z[2 * n - 1 + origin] < 0.0)
 		{
 			info = -(200 + 2 * n - 1);
-			errorLog.xrj(StringResources.GetString(923159219), 2);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159219), 2);
 			return;
 		}
 		d += z[2 * n - 1 + origin];

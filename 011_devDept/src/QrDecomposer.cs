@@ -61,7 +61,7 @@ internal sealed class QrDecomposer
 
 		if (Info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159136), -Info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159136), -Info);
 			return;
 		}
 

@@ -133,7 +133,7 @@ internal sealed class Reducer
         // number, and nothing is computed.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158928), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158928), -info);
             return;
         }
         if (order == 0)

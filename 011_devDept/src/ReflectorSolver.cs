@@ -68,7 +68,7 @@ internal sealed class ReflectorSolver
             k = -5;
         if (k != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923160445), -k);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160445), -k);
         }
         else
         {

@@ -92,7 +92,7 @@ internal sealed class ResultProcessor
 		}
 		if (errorCode != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159271), -errorCode);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159271), -errorCode);
 			return;
 		}
 		// With one order, lambda is just the absolute value of Y's first entry.

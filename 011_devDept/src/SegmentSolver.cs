@@ -121,7 +121,7 @@ internal sealed class SegmentSolver
 		// A negative info names the bad argument; it is logged and the arrays are left untouched.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.Resolve(923159739), -info);
+			errorLog.ReportIllegalValue(StringResources.Resolve(923159739), -info);
 			return;
 		}
 		if (size == 0)

@@ -267,7 +267,7 @@ internal sealed class SignalAnalyzer
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158941), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158941), -info);
             return;
         }
 

@@ -117,7 +117,7 @@ internal sealed class SymmetricRankUpdater
 
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.Resolve(923158837), info);
+			errorLog.ReportIllegalValue(StringResources.Resolve(923158837), info);
 			return;
 		}
 

@@ -173,7 +173,7 @@ internal sealed class Solver
 	
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159778), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159778), -info);
 			return; //Abnormal exit
 		}
 	
@@ -490,7 +490,7 @@ internal sealed class OrderingOptions
 	
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923160070), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923160070), -info);
 			return; //Abnormal exit
 		}
 	

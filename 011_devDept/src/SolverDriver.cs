@@ -110,7 +110,7 @@ internal sealed class SolverDriver
         // positive number.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159847), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159847), -info);
             return;
         }
 

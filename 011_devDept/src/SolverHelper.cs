@@ -56,7 +56,7 @@ internal sealed class SolverHelper
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(nameof(SolverHelper), info);
+			errorLog.ReportIllegalValue(nameof(SolverHelper), info);
 			return;
 		}
 		if (rows == 0 || columns == 0)

@@ -114,7 +114,7 @@ internal sealed class SolverHost
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159336), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159336), -info);
             return;
         }
         // Problem size is rows plus columns plus one; mode adds one more slot, e.g. 3 rows, 2

@@ -171,7 +171,7 @@ internal sealed class SolverHost2
     // The error log is given the code as a positive number.
     if (info != 0)
     {
-      this.errorLog.xrj(StringResources.GetString(923159920), -info);
+      this.errorLog.ReportIllegalValue(StringResources.GetString(923159920), -info);
     }
     else
     {

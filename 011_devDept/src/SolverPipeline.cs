@@ -78,7 +78,7 @@ internal sealed class SolverPipeline
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923160037), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160037), -info);
             return;
         }
         if (query)

@@ -186,7 +186,7 @@ internal sealed class SolverPipeline2
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923158967), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158967), -info);
             return;
         }
         if (query || order == 0)

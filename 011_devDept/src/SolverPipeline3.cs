@@ -173,7 +173,7 @@ internal sealed class SolverPipeline3
 		// On error, the position is reported and no output is written.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158889), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158889), -info);
 			return;
 		}
 		if (lquery)

@@ -141,7 +141,7 @@ internal sealed class SolverSetup
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159258), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159258), -info);
 			return;
 		}
 		// Column count of the right factor: one more than n when sqre is 1.

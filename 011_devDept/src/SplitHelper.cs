@@ -33,7 +33,7 @@ internal sealed class SplitHelper
         else if (ldb < System.Math.Max(1, m)) info = 11;
         if (info != 0)
         {
-            log.xrj("DTRSM", info);
+            log.ReportIllegalValue("DTRSM", info);
             return;
         }
         if (m == 0 || n == 0)

@@ -103,7 +103,7 @@ internal sealed class StepBoundsCalculator {
             }
         }
         if (info != 0) {
-            errorLog.xrj (StringResources.Resolve (923160741), -info);
+            errorLog.ReportIllegalValue (StringResources.Resolve (923160741), -info);
             return;
         }
         if (count == 0) {

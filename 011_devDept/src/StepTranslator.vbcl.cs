@@ -93,7 +93,7 @@ internal sealed class BandedFactorizer3
         }
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159946), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159946), -info);
             return;
         }
         if (qUICK)

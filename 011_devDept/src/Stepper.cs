@@ -99,7 +99,7 @@ internal sealed class Stepper {
         // A negative info names the bad argument by position. The handler gets its absolute value,
         // and no array is modified.
         if (info != 0) {
-            errors.xrj(StringResources.GetString(923159323), -info);
+            errors.ReportIllegalValue(StringResources.GetString(923159323), -info);
             return;
         }
         

@@ -107,7 +107,7 @@
             // the log negated, and nothing is written.
             if (info != 0)
             {
-                errorLog.xrj(StringResources.GetString(923159726), -info);
+                errorLog.ReportIllegalValue(StringResources.GetString(923159726), -info);
                 return;
             }
             if (n == 0)

@@ -109,7 +109,7 @@ internal sealed class BandedFactorizer4
         // are left untouched.
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923160667), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160667), -info);
             return;
         }
 

@@ -56,7 +56,7 @@ internal sealed class TriangularInverter
             Info = -5;
         }
         if (Info != 0) {
-            errorLog.xrj(StringResources.GetString(923158694), -Info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923158694), -Info);
             return;
         }
         // This branch works on entries above the diagonal and runs left to right, because column j

@@ -62,7 +62,7 @@ internal sealed class TriangularInverter2
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159123), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159123), -info);
 			return;
 		}
 		if (rows <= 0)

@@ -64,7 +64,7 @@ internal sealed class TriangularMultiplier
 		// arguments.
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923158863), info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923158863), info);
 			return;
 		}
 		// y is left untouched when there is no work.

@@ -71,7 +71,7 @@ internal sealed class TriangularSolver2
 		}
 		if (errors != 0)
 		{
-			errorLog.xrj("polynom:  doubleSquareParameterCheck", errors);
+			errorLog.ReportIllegalValue("polynom:  doubleSquareParameterCheck", errors);
 		}
 		else
 		{

@@ -87,7 +87,7 @@ internal sealed class TriangularSolverDriver
         }
         if (info != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923159032), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923159032), -info);
             return;
         }
         // Empty input is valid and leaves c unchanged.

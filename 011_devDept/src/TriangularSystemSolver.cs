@@ -72,7 +72,7 @@ internal sealed class TriangularSystemSolver {
             info = -7;
         }
         if (info != 0) {
-            errorLog.xrj(StringResources.GetString(923160388), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160388), -info);
             return;
         }
         if (workspaceQuery) {

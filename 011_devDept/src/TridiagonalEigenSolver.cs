@@ -121,7 +121,7 @@ internal sealed class TridiagonalEigenSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159713), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159713), -info);
 			return;
 		}
 		if (n == 0)

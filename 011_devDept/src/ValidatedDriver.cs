@@ -60,7 +60,7 @@ internal sealed class ValidatedDriver
         }
         if (info != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923160011), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160011), -info);
             return;
         }
         this.factorizer.yyy(n, n, ref a, aOffset, lda, ref pivots, pivotOffset, ref info);

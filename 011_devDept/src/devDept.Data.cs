@@ -175,7 +175,7 @@ internal sealed class Finalizer
         }
         if (info != 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923160348), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160348), -info);
             return;
         }
         if (query)

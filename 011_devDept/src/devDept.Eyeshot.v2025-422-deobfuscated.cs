@@ -140,7 +140,7 @@ internal sealed class LinearSystemSolver
         }
         if (info != 0)
         {
-            _errorLog.xrj(StringResources.GetString(923159162), -info);
+            _errorLog.ReportIllegalValue(StringResources.GetString(923159162), -info);
             return;
         }
         if (n == 0)

@@ -53,7 +53,7 @@ internal sealed class Builder {
         }
         // An invalid argument is reported with its code, and c is left untouched.
         if (info != 0) {
-            errorLog.xrj(StringResources.GetString(923160187), info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160187), info);
             return;
         }
         // With nothing to add and beta 1, C would stay the same, so the loops are skipped.
@@ -299,7 +299,7 @@ internal sealed class MatrixBalancer {
         if (info != 0) {
             // Info is set negative and reported as its positive value. Nothing in a or scale is
             // changed then.
-            errorLog.xrj(StringResources.GetString(923160535), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923160535), -info);
             return;
         }
         // With order 0, low is returned as 1 and high as 0, an empty range.

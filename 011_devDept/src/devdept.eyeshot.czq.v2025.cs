@@ -111,7 +111,7 @@ internal sealed class SolverDriver2 : System.Object
             info = -14;
         }
         if (info != 0) {
-            errorLog.xrj("ArmpackMlib.DBTRANS", -info);
+            errorLog.ReportIllegalValue("ArmpackMlib.DBTRANS", -info);
             return;
         }
         // An empty problem is valid and leaves every array untouched.

@@ -114,7 +114,7 @@ internal sealed class BandSolver3
 
         if (info != 0)
         {
-            errorLog.xrj(StringResources.GetString(923159349), -info);
+            errorLog.ReportIllegalValue(StringResources.GetString(923159349), -info);
             return;
         }
 

@@ -98,7 +98,7 @@ internal sealed class SylvesterSolver
         // positive number.
         if (info < 0)
         {
-            this.errorLog.xrj(StringResources.GetString(923160497), -info);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160497), -info);
             return;
         }
         if (isQuery)

@@ -386,7 +386,7 @@ internal sealed class BandSolver
 
       if (oInfo != 0)
       {
-         this.errorLog.xrj(StringResources.GetString(923160484), -oInfo);
+         this.errorLog.ReportIllegalValue(StringResources.GetString(923160484), -oInfo);
          return;
       }
 

@@ -134,7 +134,7 @@ internal sealed class LeastSquaresBackSolver
 		}
 		if (info != 0)
 		{
-			errorLog.xrj(StringResources.GetString(923159499), -info);
+			errorLog.ReportIllegalValue(StringResources.GetString(923159499), -info);
 			return;
 		}
 		// m adds one extra row when sqre is 1.
