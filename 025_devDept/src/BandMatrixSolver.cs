@@ -148,7 +148,7 @@ internal sealed class BandMatrixSolver
 		}
 		if (info != 0)
 		{
-			this.errorSink.vnc(StringLookup.GetString(1159773268), -info);
+			this.errorSink.ReportIllegalValue(StringLookup.GetString(1159773268), -info);
 			return;
 		}
 		if (n == 0)

@@ -54,7 +54,7 @@ internal sealed class BandUpdater
 		}
 		if (info != 0)
 		{
-			errors.vnc(StringLookup.GetString(1159773949), info);
+			errors.ReportIllegalValue(StringLookup.GetString(1159773949), info);
 			return;
 		}
 		// Empty shapes or a zero alpha leave the matrix unchanged.

@@ -63,7 +63,7 @@ internal sealed class BandSolveKernel
 
         if (info != 0)
         {
-            this.errorSink.vnc(StringLookup.GetString(1159773255), -info);
+            this.errorSink.ReportIllegalValue(StringLookup.GetString(1159773255), -info);
             return;
         }
 

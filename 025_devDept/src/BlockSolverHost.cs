@@ -120,7 +120,7 @@ sealed class BlockSolverHost {
 			}
 		}
 		if (info != 0) {
-			errorSink.vnc(StringLookup.GetString(1159773875), -info);
+			errorSink.ReportIllegalValue(StringLookup.GetString(1159773875), -info);
 			return;
 		}
 		if (query) {

@@ -67,7 +67,7 @@ internal sealed class EigenProblem
 
 		if (info != 0)
 		{
-			errorSink.vnc(StringLookup.GetString(1159772312), -info);
+			errorSink.ReportIllegalValue(StringLookup.GetString(1159772312), -info);
 			return;
 		}
 

@@ -12,7 +12,7 @@ internal sealed class ErrorSink
 		throw new ArgumentException(string.Format("On entry to {0} parameter number {1} had an illegal value.", routineName, info));
 	}
 
-	public void vnc(string routineName, int info)
+	public void ReportIllegalValue(string routineName, int info)
 	{
 		Report(routineName, info);
 	}

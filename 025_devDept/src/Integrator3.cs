@@ -135,7 +135,7 @@ internal sealed class Integrator3
 		}
 		if (info != 0)
 		{
-			errorSink.vnc(StringLookup.GetString(1159772704), -info);
+			errorSink.ReportIllegalValue(StringLookup.GetString(1159772704), -info);
 		}
 		else
 		{

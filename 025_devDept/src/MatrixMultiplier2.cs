@@ -119,7 +119,7 @@ using System;
 
             if (info != 0)
             {
-                this.errorSink.vnc(StringLookup.GetString(1159772647), info);
+                this.errorSink.ReportIllegalValue(StringLookup.GetString(1159772647), info);
                 return;
             }
 

@@ -864,7 +864,7 @@ internal sealed class ComputeServices
         // returning, and info keeps its negative code.
         if (info != 0)
         {
-            this.errorSink.vnc(StringLookup.GetString(1159772559), -info);
+            this.errorSink.ReportIllegalValue(StringLookup.GetString(1159772559), -info);
             return;
         }
         if (isQuery)

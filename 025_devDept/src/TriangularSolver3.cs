@@ -60,7 +60,7 @@ internal sealed class TriangularSolver3
 		}
 		if (info != 0)
 		{
-			errors.vnc(StringLookup.GetString(1159772278), -info);
+			errors.ReportIllegalValue(StringLookup.GetString(1159772278), -info);
 			return;
 		}
 		if (upper)

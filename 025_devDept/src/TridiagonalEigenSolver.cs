@@ -110,7 +110,7 @@ internal sealed class TridiagonalEigenSolver
         }
         if (info != 0)
         {
-            errorSink.vnc(StringLookup.GetString(1159773299), -info);
+            errorSink.ReportIllegalValue(StringLookup.GetString(1159773299), -info);
             return;
         }
         // With n == 0 nothing is touched and k keeps the value it was given.

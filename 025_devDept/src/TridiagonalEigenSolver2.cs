@@ -64,7 +64,7 @@ sealed class TridiagonalEigenSolver2 {
 		// The error sink receives the argument position as a positive number (2 here).
 		if (n < 0) {
 			info = -2;
-			errorSink.vnc(StringLookup.GetString(1159772780), -info);
+			errorSink.ReportIllegalValue(StringLookup.GetString(1159772780), -info);
 			return;
 		}
 		if (n == 0) {

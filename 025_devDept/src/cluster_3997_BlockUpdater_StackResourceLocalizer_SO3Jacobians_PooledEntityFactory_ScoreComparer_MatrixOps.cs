@@ -83,7 +83,7 @@ internal sealed class BlockUpdater
 		// argument number (3 or 4), and nothing is changed.
 		if (info != 0)
 		{
-			this.errors.vnc(StringLookup.GetString(1159773112), -info);
+			this.errors.ReportIllegalValue(StringLookup.GetString(1159773112), -info);
 			return;
 		}
 		if (this.comparer.CompareFirstLetter(trans, StringLookup.GetString(1159766508)))
