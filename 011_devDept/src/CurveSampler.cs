@@ -58,8 +58,8 @@ internal sealed class CurveSampler : GridAccessor
     private static void SampleSpan(List<PointTangentU> points, Curve curve, double firstTolerance, double secondTolerance, int depth)
     {
         // depth > 0 forces at least one split even when the whole piece already passes the test,
-        // and there is no depth cap: recursion ends only when oxe returns true.
-        if (GridAccessor.oxe(curve.acdr, firstTolerance, secondTolerance) && depth > 0)
+        // and there is no depth cap: recursion ends only when IsControlPolygonFlat returns true.
+        if (GridAccessor.IsControlPolygonFlat(curve.acdr, firstTolerance, secondTolerance) && depth > 0)
         {
             // Each leaf adds only its start point, so adjacent leaves never duplicate a shared
             // point; the caller appends the final end point.
@@ -80,11 +80,11 @@ internal sealed class CurveSampler : GridAccessor
         // The last control point has no successor, so a different helper derives its tangent.
         if (index < curve.acdr.Length - 1)
         {
-            GridAccessor.oxh(curve.acdr, ref index, in point, ref tangent, ref other);
+            GridAccessor.GetForwardTangent(curve.acdr, ref index, in point, ref tangent, ref other);
         }
         else
         {
-            GridAccessor.oxi(curve.acdr, ref index, in point, ref tangent, ref other);
+            GridAccessor.GetBackwardTangent(curve.acdr, ref index, in point, ref tangent, ref other);
         }
 
         return new PointTangentU(point.X, point.Y, point.Z, tangent.X, tangent.Y, tangent.Z, parameter);

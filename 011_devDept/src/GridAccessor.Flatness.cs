@@ -9,7 +9,7 @@ internal partial class GridAccessor
     /// following legs turn by more than angularTol. A tolerance of zero or less is not tested.
     /// Legs of no length are skipped.
     /// </summary>
-    internal static bool oxe(Point4D[] points, double tol, double angularTol)
+    internal static bool IsControlPolygonFlat(Point4D[] points, double tol, double angularTol)
     {
         int last = points.Length - 1;
         Vector3 first = PointConverter.vfr(points[0]);
@@ -74,9 +74,9 @@ internal partial class GridAccessor
     /// The unit tangent at the control point at index (point) of a clamped curve, taken toward the
     /// next control point that differs from it; index and other become that control point's index
     /// and position. When all following points coincide with it, the tangent is taken from the
-    /// points before (<see cref="oxi"/>).
+    /// points before (<see cref="GetBackwardTangent"/>).
     /// </summary>
-    internal static void oxh(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
+    internal static void GetForwardTangent(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
     {
         for (int i = index + 1; i < points.Length; i++)
         {
@@ -92,7 +92,7 @@ internal partial class GridAccessor
             }
         }
 
-        oxi(points, ref index, in point, ref tangent, ref other);
+        GetBackwardTangent(points, ref index, in point, ref tangent, ref other);
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ internal partial class GridAccessor
     /// nearest control point before it that differs from it; index and other become that control
     /// point's index and position. The tangent stays as it was when all points coincide.
     /// </summary>
-    internal static void oxi(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
+    internal static void GetBackwardTangent(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
     {
         for (int i = index - 1; i >= 0; i--)
         {
