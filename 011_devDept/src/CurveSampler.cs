@@ -74,7 +74,7 @@ internal sealed class CurveSampler : GridAccessor
 
     private static PointTangentU GetPointTangent(Curve curve, int index, double parameter)
     {
-        Vector3 point = PointConverter.vfr(curve.acdr[index]);
+        Vector3 point = PointConverter.ToEuclidean(curve.acdr[index]);
         Vector3 tangent = default(Vector3);
         Vector3 other = default(Vector3);
         // The last control point has no successor, so a different helper derives its tangent.

@@ -12,14 +12,14 @@ internal partial class GridAccessor
     internal static bool IsControlPolygonFlat(Point4D[] points, double tol, double angularTol)
     {
         int last = points.Length - 1;
-        Vector3 first = PointConverter.vfr(points[0]);
+        Vector3 first = PointConverter.ToEuclidean(points[0]);
         if (tol > 0.0)
         {
-            Vector3 chord = PointConverter.vfr(points[last]) - first;
+            Vector3 chord = PointConverter.ToEuclidean(points[last]) - first;
             double chordLength = chord.Length();
             for (int i = 1; i < last; i++)
             {
-                Vector3 point = PointConverter.vfr(points[i]);
+                Vector3 point = PointConverter.ToEuclidean(points[i]);
                 Vector3 offset = point - first;
                 double distance;
                 if (chordLength > Utility.ZeroTolerance)
@@ -48,7 +48,7 @@ internal partial class GridAccessor
             Vector3 start = first;
             for (int i = 1; i <= last; i++)
             {
-                Vector3 end = PointConverter.vfr(points[i]);
+                Vector3 end = PointConverter.ToEuclidean(points[i]);
                 Vector3 leg = end - start;
                 if (leg.Length() <= Utility.ZeroTolerance)
                 {
@@ -80,7 +80,7 @@ internal partial class GridAccessor
     {
         for (int i = index + 1; i < points.Length; i++)
         {
-            Vector3 next = PointConverter.vfr(points[i]);
+            Vector3 next = PointConverter.ToEuclidean(points[i]);
             Vector3 leg = next - point;
             if (leg.Length() > Utility.ZeroTolerance)
             {
@@ -104,7 +104,7 @@ internal partial class GridAccessor
     {
         for (int i = index - 1; i >= 0; i--)
         {
-            Vector3 previous = PointConverter.vfr(points[i]);
+            Vector3 previous = PointConverter.ToEuclidean(points[i]);
             Vector3 leg = point - previous;
             if (leg.Length() > Utility.ZeroTolerance)
             {

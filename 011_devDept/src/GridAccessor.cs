@@ -10,7 +10,7 @@ internal partial class GridAccessor
     }
     private static Vector3 GetPoint(int index, bool byRows, int otherIndex, Point4D[,] grid)
     {
-        return PointConverter.vfr(byRows ? grid[index, otherIndex] : grid[otherIndex, index]);
+        return PointConverter.ToEuclidean(byRows ? grid[index, otherIndex] : grid[otherIndex, index]);
     }
     private static int GetCount(bool byRows, Point4D[,] grid)
     {

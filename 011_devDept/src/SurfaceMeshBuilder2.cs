@@ -326,10 +326,10 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
             return false;
         if (tol == 0.0)
             return true;
-        Vector3 corner1 = PointConverter.vfr(patch.aejc[0, 0]);
-        Vector3 corner2 = PointConverter.vfr(patch.aejc[0, patch.aexb()]);
-        Vector3 corner3 = PointConverter.vfr(patch.aejc[patch.aexa(), 0]);
-        Vector3 corner4 = PointConverter.vfr(patch.aejc[patch.aexa(), patch.aexb()]);
+        Vector3 corner1 = PointConverter.ToEuclidean(patch.aejc[0, 0]);
+        Vector3 corner2 = PointConverter.ToEuclidean(patch.aejc[0, patch.aexb()]);
+        Vector3 corner3 = PointConverter.ToEuclidean(patch.aejc[patch.aexa(), 0]);
+        Vector3 corner4 = PointConverter.ToEuclidean(patch.aejc[patch.aexa(), patch.aexb()]);
         // The twist check requires each control-net corner to lie within tol, as measured by zrb,
         // of the other three.
         return zrb(in corner1, in corner2, in corner3, in corner4) <= tol && zrb(in corner2, in corner3, in corner4, in corner1) <= tol && zrb(in corner3, in corner4, in corner1, in corner2) <= tol && zrb(in corner4, in corner1, in corner2, in corner3) <= tol;
