@@ -316,7 +316,7 @@ internal sealed class BoundaryPath
         }
     }
     /// <summary>
-    /// Same traversal as QueryRange, but each hit goes to OffsetOps.pxg, which can end the search
+    /// Same traversal as QueryRange, but each hit goes to OffsetOps.HitTestSegment, which can end the search
     /// by returning false.
     /// </summary>
     internal void QueryRange(double x1, double y1, double x2, double y2, List<uint> stack, Contour contour, Vector2 point, ref bool result, double limit)
@@ -340,7 +340,7 @@ internal sealed class BoundaryPath
                 if (y1 > boxes[pos + 3]) continue;
                 if (nodePos < itemCount * 4u)
                 {
-                    done = !OffsetOps.pxg(contour, point, ref result, limit, index);
+                    done = !OffsetOps.HitTestSegment(contour, point, ref result, limit, index);
                     if (!done) continue;
                     break;
                 }
@@ -361,7 +361,7 @@ internal sealed class BoundaryPath
         }
     }
     /// <summary>
-    /// Same traversal, with each hit passed to OffsetOps.pxg together with both segments.
+    /// Same traversal, with each hit passed to OffsetOps.HitTestSegment together with both segments.
     /// </summary>
     internal void QueryRange(double x1, double y1, double x2, double y2, List<uint> stack, BulgedSegment first, BulgedSegment second, Contour contour, ref bool result)
     {
@@ -384,7 +384,7 @@ internal sealed class BoundaryPath
                 if (y1 > boxes[pos + 3]) continue;
                 if (nodePos < itemCount * 4u)
                 {
-                    done = !OffsetOps.pxg(first, second, ref result, contour, index);
+                    done = !OffsetOps.HitTestSegment(first, second, ref result, contour, index);
                     if (!done) continue;
                     break;
                 }

@@ -8,7 +8,7 @@ internal static class OffsetOps
     /// Sets result when point lies closer than limit to the segment of contour that starts at
     /// vertex index. An open outline's last vertex starts no segment.
     /// </summary>
-    internal static bool pxg(Contour contour, Vector2 point, ref bool result, double limit, uint index)
+    internal static bool HitTestSegment(Contour contour, Vector2 point, ref bool result, double limit, uint index)
     {
         uint next = AngleMath.NextIndex(index, contour);
         if (next == uint.MaxValue)
@@ -29,7 +29,7 @@ internal static class OffsetOps
     /// Sets result when the segment first-second meets the segment of contour that starts at
     /// vertex index.
     /// </summary>
-    internal static bool pxg(BulgedSegment first, BulgedSegment second, ref bool result, Contour contour, uint index)
+    internal static bool HitTestSegment(BulgedSegment first, BulgedSegment second, ref bool result, Contour contour, uint index)
     {
         uint next = AngleMath.NextIndex(index, contour);
         if (next == uint.MaxValue)
