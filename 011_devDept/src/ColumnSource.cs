@@ -28,7 +28,7 @@ internal abstract class ColumnSource
     /// </summary>
     public static ColumnSource CreateProcessor(uint width, SourceContext context, List<BufferAttribute> attributes, string name)
     {
-        ArchiveNode root = context.tiw();
+        ArchiveNode root = context.GetPrototype();
         ScaledRange scaledRange;
         ulong baseOffset;
         IntervalValue interval;
@@ -36,7 +36,7 @@ internal abstract class ColumnSource
         uint intervalBits, scaledBits;
         string description = attributes[0].GetDescription();
         node = root.ResolveChild(description);
-        baseOffset = (ulong)context.tiv();
+        baseOffset = (ulong)context.GetDataOffset();
         ValueKind kind = node.GetKind();
         // The bit count zpg gives for the node's range picks the smallest unsigned sample type. 0
         // gives StubEntity, up to 8 gives byte, up to 16 ushort, up to 32 uint, else ulong. For

@@ -48,13 +48,13 @@ internal sealed class SourceContext : ArchiveNode
 	}
 
 	/// <summary>The prototype describing one record (set by AddItem).</summary>
-	public ArchiveNode tiw()
+	public ArchiveNode GetPrototype()
 	{
 		return prototype;
 	}
 
 	/// <summary>The logical offset where the records start (set by SetInstanceRef).</summary>
-	public ulong tiv()
+	public ulong GetDataOffset()
 	{
 		return dataOffset;
 	}
