@@ -131,7 +131,7 @@ internal sealed class TransformationRecord : Entity2
     /// Takes the uniform scale out of the matrix: the rotation part is divided by the length of its
     /// first column, which is given back as factor; the translation is kept.
     /// </summary>
-    internal TransformationRecord rfz(out double factor) {
+    internal TransformationRecord ExtractScale(out double factor) {
         factor = System.Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[1, 0] * matrix[1, 0] + matrix[2, 0] * matrix[2, 0]);
         if (factor > 0 && factor != 1)
             for (int r = 0; r < 3; r++)

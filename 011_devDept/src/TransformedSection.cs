@@ -45,7 +45,7 @@ internal sealed class TransformedSection : GridEntity
 		AddCopy(ref number);
 		double factor;
 		// The child section takes the transform and reports the scale factor that is written out.
-		TransformationRecord section = new TransformationRecord(transform, name).rfz(out factor);
+		TransformationRecord section = new TransformationRecord(transform, name).ExtractScale(out factor);
 		scale = factor;
 		section.Prepare(ref number, name);
 		// extent records the numbering reached after the child's own expansion.
