@@ -12,7 +12,7 @@ namespace devDept.Eyeshot.Entities
 		/// result[1] and result[2] get the crossing point and result[0] is 1; parallel lines leave
 		/// the point alone and set result[0] to 0.
 		/// </summary>
-		internal static void mzc(double ax, double ay, double bx, double by, double cx, double cy, double dx, double dy, ref double[] result)
+		internal static void IntersectLines(double ax, double ay, double bx, double by, double cx, double cy, double dx, double dy, ref double[] result)
 		{
 			if (Segment2D.IntersectionLine(new Segment2D(ax, ay, bx, by), new Segment2D(cx, cy, dx, dy), out Point2D p))
 			{

@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Entities
 			pl.Project(pb, out double pb_pl_u, out double pb_pl_d);
 			pl.Project(pc, out double pc_pl_u, out double pc_pl_d);
 			pl.Project(pd, out double pd_pl_u, out double pd_pl_d);
-			ChamferSolver.mzc(pa_pl_u, pa_pl_d, pb_pl_u, pb_pl_d, pc_pl_u, pc_pl_d, pd_pl_u, pd_pl_d, ref pm);
+			ChamferSolver.IntersectLines(pa_pl_u, pa_pl_d, pb_pl_u, pb_pl_d, pc_pl_u, pc_pl_d, pd_pl_u, pd_pl_d, ref pm);
 			c = pl.PointAt(pm[1], pm[2]);
 
 			//Project C on the lines and have t1, t2
