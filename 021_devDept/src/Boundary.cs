@@ -29,7 +29,7 @@ internal sealed class Boundary : IDisposable
     /// <summary>
     /// Raises the upper end to t when t lies above it; the first value recorded sets both ends.
     /// </summary>
-    public void iex(double t, ColoredPoint3D contact)
+    public void ExtendUpper(double t, ColoredPoint3D contact)
     {
         if (empty)
         {
@@ -46,7 +46,7 @@ internal sealed class Boundary : IDisposable
     /// <summary>
     /// Lowers the lower end to t when t lies below it; the first value recorded sets both ends.
     /// </summary>
-    public void iey(double t, ColoredPoint3D contact)
+    public void ExtendLower(double t, ColoredPoint3D contact)
     {
         if (empty)
         {
@@ -63,7 +63,7 @@ internal sealed class Boundary : IDisposable
     /// <summary>
     /// Widens the stretch so it covers t, moving whichever end t lies beyond.
     /// </summary>
-    public void iez(double t, ColoredPoint3D contact)
+    public void Extend(double t, ColoredPoint3D contact)
     {
         if (empty)
         {
@@ -83,15 +83,15 @@ internal sealed class Boundary : IDisposable
     }
 
     /// <summary>
-    /// Records t (as iez does) only when the condition holds and the contact projects onto the
+    /// Records t (as Extend does) only when the condition holds and the contact projects onto the
     /// edge that starts at origin and runs along direction; returns whether it was recorded.
     /// </summary>
-    public bool ifa(double t, ColoredPoint3D contact, Coord3 origin, Coord3 direction, bool condition)
+    public bool TryExtendOnEdge(double t, ColoredPoint3D contact, Coord3 origin, Coord3 direction, bool condition)
     {
         if (!condition || !contact.IsProjectedOnSegment(origin, direction))
             return false;
 
-        iez(t, contact);
+        Extend(t, contact);
         return true;
     }
 
@@ -106,8 +106,8 @@ internal sealed class Boundary : IDisposable
     {
         if (other.empty)
             return;
-        iez(other.ies, other.ieq);
-        iez(other.iet, other.ier);
+        Extend(other.ies, other.ieq);
+        Extend(other.iet, other.ier);
     }
 
     public void Dispose()

@@ -128,7 +128,7 @@ internal class CompositeProfile : TriangleHitTester {
 		// Hits are added only after every child has run. This means a child's result never sees
 		// boundary data written by an earlier child.
 		for (int jj = 0; jj < hits.Count; jj++) {
-			boundary.iez(hits[jj].Item1, hits[jj].Item2);
+			boundary.Extend(hits[jj].Item1, hits[jj].Item2);
 			check = true;
 		}
 
@@ -166,7 +166,7 @@ internal class CompositeProfile : TriangleHitTester {
 		}
 
 		for (int jj = 0; jj < hits.Count; jj++) {
-			boundary.iez(hits[jj].Item1, hits[jj].Item2);
+			boundary.Extend(hits[jj].Item1, hits[jj].Item2);
 			check = true;
 		}
 
@@ -193,7 +193,7 @@ internal class CompositeProfile : TriangleHitTester {
 		}
 
 		for (int jj = 0; jj < hits.Count; jj++) {
-			boundary.iez(hits[jj].Item1, hits[jj].Item2);
+			boundary.Extend(hits[jj].Item1, hits[jj].Item2);
 			check = true;
 		}
 

@@ -291,7 +291,7 @@ internal sealed class ConeSurface : TriangleHitTester
         double d1 = (segment.Start.Z + Clearance - ZcoordPoint.Z) / (helppkp.Z - ZcoordPoint.Z);
         ColoredPoint3D lambda = new ColoredPoint3D(ZcoordPoint + d1 * gamma);
         lambda.Style = TopologyKind.EDGE_CONE_BASE;
-        bool iTest = boundary.ifa(parameter, lambda, ZcoordPoint, gamma, true);
+        bool iTest = boundary.TryExtendOnEdge(parameter, lambda, ZcoordPoint, gamma, true);
         return iTest;
     }
 
@@ -325,7 +325,7 @@ internal sealed class ConeSurface : TriangleHitTester
 
             lambda.AdjustZAlong(ZcoordPoint, gamma);
             lambda.Style = TopologyKind.EDGE_CONE;
-            return boundary.ifa(GAMMA, lambda, ZcoordPoint, gamma, true);
+            return boundary.TryExtendOnEdge(GAMMA, lambda, ZcoordPoint, gamma, true);
         }
         return false;
     }

@@ -133,7 +133,7 @@ internal sealed class SphericalProfile : TriangleHitTester
         ColoredPoint3D g = new ColoredPoint3D(f.ProjectOntoLine(b, c));
         g.Style = TopologyKind.EDGE_BALL;
 
-        bool h = e.ifa(a, g, b, c, f.Z - g.Z >= (double)0);
+        bool h = e.TryExtendOnEdge(a, g, b, c, f.Z - g.Z >= (double)0);
         return h;
     }
 

@@ -80,11 +80,11 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 			double minimumDistanceTS_2 = tangentPoint.ComputeParameter( p4 );
 			// Both sides are tested even if the first already hits, so screenLine receives both
 			// contacts.
-			if( screenLine.ifa( minimumDistanceTS_, _LeftLineData, p1, vector, true ) )
+			if( screenLine.TryExtendOnEdge( minimumDistanceTS_, _LeftLineData, p1, vector, true ) )
 			{
 				result = true;
 			}
-			if( screenLine.ifa( minimumDistanceTS_2, _rightLineData, p1, vector, true ) )
+			if( screenLine.TryExtendOnEdge( minimumDistanceTS_2, _rightLineData, p1, vector, true ) )
 			{
 				result = true;
 			}

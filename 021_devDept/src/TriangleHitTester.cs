@@ -278,10 +278,10 @@ internal class TriangleHitTester : IDisposable {
                 var before = foot - offset;
                 var after = foot + offset;
                 var item = new ColoredPoint3D(vertex, kind);
-                // The after point goes to iex and the before point to iey. Swapping these would
+                // The after point goes to ExtendUpper and the before point to ExtendLower. Swapping these would
                 // swap the path parameters recorded for the vertex.
-                boundary.iex(segments.ComputeParameter(after), item);
-                boundary.iey(segments.ComputeParameter(before), item);
+                boundary.ExtendUpper(segments.ComputeParameter(after), item);
+                boundary.ExtendLower(segments.ComputeParameter(before), item);
                 drawn = true;
             }
         }
@@ -326,7 +326,7 @@ internal class TriangleHitTester : IDisposable {
                 return drawn;
             }
             var parameter = 1.0 / (segments.End.X - segments.Start.X) * (triangle.Vertices[0].X + intercept * normal.X + slope * direction.X - segments.Start.X + u * (triangle.Vertices[1].X - triangle.Vertices[0].X) + v * (triangle.Vertices[2].X - triangle.Vertices[0].X));
-            boundary.iez(parameter, contact);
+            boundary.Extend(parameter, contact);
             drawn = true;
         } else if (segments.Start.X == segments.End.X) {
             var dx1 = edge1.X;
@@ -341,7 +341,7 @@ internal class TriangleHitTester : IDisposable {
                 return drawn;
             }
             var parameter = 1.0 / (segments.End.Y - segments.Start.Y) * (triangle.Vertices[0].Y + intercept * normal.Y + slope * direction.Y - segments.Start.Y + u * (triangle.Vertices[1].Y - triangle.Vertices[0].Y) + v * (triangle.Vertices[2].Y - triangle.Vertices[0].Y));
-            boundary.iez(parameter, contact);
+            boundary.Extend(parameter, contact);
             drawn = true;
         }
         return drawn;
@@ -457,13 +457,13 @@ internal class TriangleHitTester : IDisposable {
         return false;
     }
     /// <summary>
-    /// The point lies along the edge from the crossing. The final flag tells ifa whether that point
+    /// The point lies along the edge from the crossing. The final flag tells TryExtendOnEdge whether that point
     /// is at or above the given floor.
     /// </summary>
     protected bool EmitPoint(double parameter, double offset, Coord3 crossing, Coord3 origin, Coord3 edge, SegmentSet segments, Boundary boundary, double floor, TopologyKind kind) {
         var item = new ColoredPoint3D(crossing + offset * edge);
         item.Style = kind;
-        return boundary.ifa(parameter, item, origin, edge, item.Z >= floor);
+        return boundary.TryExtendOnEdge(parameter, item, origin, edge, item.Z >= floor);
     }
     /// <summary>
     /// Works in a local frame: x runs along the edge from the foot, y is the perpendicular
