@@ -229,7 +229,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets a projection matrix kept as the camera keeps its own (16 values column after column) as a transformation.
 		/// </summary>
-		internal Transformation ntb(double[] projection)
+		internal Transformation GetProjectionTransformation(double[] projection)
 		{
 			double[,] m = new double[4, 4];
 			for (int col = 0; col < 4; col++)

@@ -941,7 +941,7 @@ namespace devDept.Geometry
 
             rc.SetState(depthStencilStateType.Default);
             rc.PushProjection();
-            rc.SetProjectionMatrix(viewport.Camera.ntb(projectionMatrix).MatrixAsVectorByColumn);
+            rc.SetProjectionMatrix(viewport.Camera.GetProjectionTransformation(projectionMatrix).MatrixAsVectorByColumn);
             callback(rc, viewport);
             rc.PopProjection();
             rc.SetState(depthStencilStateType.Default);
