@@ -52,7 +52,7 @@ namespace devDept.Eyeshot.MultiTouch.Win32Helper
 			{
 				if (e.GetHandle() == WindowHandle && e.GetMessage() == WM_NCDESTROY)
 				{
-					Owner.kgt();
+					Owner.Detach();
 				}
 			}
 		}

@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.MultiTouch.Win32Helper
 		/// <summary>
 		/// Lets go of the window, releasing the handler first when it still holds it.
 		/// </summary>
-		internal void kgt()
+		internal void Detach()
 		{
 			if (handler != null && handler.Host == this)
 				Handler.Destroy(handler);
