@@ -9,7 +9,7 @@ internal abstract class Brush3
     /// <summary>
     /// Clips a value to [min, max]: below min gives min, above max gives max.
     /// </summary>
-    public static double izs(double value, double min, double max)
+    public static double Clamp(double value, double min, double max)
     {
         if (value < min)
         {

@@ -940,7 +940,7 @@ sealed class IccBasedColorSpace : BindingResult {
     }
     public override IPointSource CreateState() {
         // Every channel gets the same start value, computed from the first channel's range only.
-        double[] values = System.Linq.Enumerable.ToArray<double>(System.Linq.Enumerable.Repeat<double>(Brush3.izs(0, Ranges[0], Ranges[1]), ChannelCount()));
+        double[] values = System.Linq.Enumerable.ToArray<double>(System.Linq.Enumerable.Repeat<double>(Brush3.Clamp(0, Ranges[0], Ranges[1]), ChannelCount()));
         return ToPointSource(values);
     }
     internal override System.Collections.Generic.IReadOnlyList<byte> TransformBytes(System.Collections.Generic.IReadOnlyList<byte> bytes) {

@@ -125,8 +125,8 @@ internal sealed class LabColorSpace : BindingResult
     /// </summary>
     internal override double[] ApplyCurve(params double[] d)
     {
-        var a_ = Brush3.izs(d[1], Ranges()[0], Ranges()[1]);
-        var c_ = Brush3.izs(d[2], Ranges()[2], Ranges()[3]);
+        var a_ = Brush3.Clamp(d[1], Ranges()[0], Ranges()[1]);
+        var c_ = Brush3.Clamp(d[2], Ranges()[2], Ranges()[3]);
 
         // Standard Lab to XYZ: for L = 100, a = b = 0, fy = fx = fz = 1, so XYZ equals the white
         // point.
@@ -157,8 +157,8 @@ internal sealed class LabColorSpace : BindingResult
     {
         // Black is L = 0 with a and b taken from zero and the range bounds, so it stays valid when
         // zero lies outside the a or b range.
-        var a = Brush3.izs(0, Ranges()[0], Ranges()[1]);
-        var b = Brush3.izs(0, Ranges()[2], Ranges()[3]);
+        var a = Brush3.Clamp(0, Ranges()[0], Ranges()[1]);
+        var b = Brush3.Clamp(0, Ranges()[2], Ranges()[3]);
         return ToColor(new ValueTuple<double, double, double>(0, a, b));
     }
 }
