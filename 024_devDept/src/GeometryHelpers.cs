@@ -156,10 +156,10 @@ internal static class GeometryHelpers {
         cos = System.Math.Cos(angle);
         sin = System.Math.Sin(angle);
         TransformMatrix rotation = new TransformMatrix(cos, -sin, 0d, sin, cos, 0d, 0d, 0d, 1d);
-        rotated = System.Linq.Enumerable.ToArray<DoublePoint>(System.Linq.Enumerable.Select<DoublePoint, DoublePoint>(points, (DoublePoint p) => rotation.iwd(p)));
+        rotated = System.Linq.Enumerable.ToArray<DoublePoint>(System.Linq.Enumerable.Select<DoublePoint, DoublePoint>(points, (DoublePoint p) => rotation.Transform(p)));
         RotatedRectangle box = new RotatedRectangle(System.Linq.Enumerable.Min<DoublePoint>(rotated, (DoublePoint p) => p.GetX()), System.Linq.Enumerable.Min<DoublePoint>(rotated, (DoublePoint p) => p.GetY()), System.Linq.Enumerable.Max<DoublePoint>(rotated, (DoublePoint p) => p.GetX()), System.Linq.Enumerable.Max<DoublePoint>(rotated, (DoublePoint p) => p.GetY()));
         TransformMatrix inverse = new TransformMatrix(cos, sin, 0d, -sin, cos, 0d, 0d, 0d, 1d);
-        return inverse.iwd(box);
+        return inverse.Transform(box);
     }
     /// <summary>
     /// Graham scan: points are sorted by angle around the lowest x (then y) point. Among points

@@ -129,7 +129,7 @@ internal sealed class GlyphSource : IDataCursor {
             return cached;
 
         RotatedRectangle bounds = ResolveBounds(code);
-        bounds = matrix.iwd(bounds);
+        bounds = matrix.Transform(bounds);
         double width = ResolveWidth(code, bounds);
         // Widths are in thousandths of text space; 500 becomes 0.5.
         entry = new GlyphEntry(bounds, width / 1000d);
@@ -245,7 +245,7 @@ internal sealed class GlyphSource : IDataCursor {
     /// </summary>
     public bool TryGetChildren(int code, out System.Collections.Generic.IReadOnlyList<VectorPath> items) {
         if (TryGetItems(code, out items)) {
-            items = System.Linq.Enumerable.ToList<VectorPath>(matrix.iwd((System.Collections.Generic.IEnumerable<VectorPath>)items));
+            items = System.Linq.Enumerable.ToList<VectorPath>(matrix.Transform((System.Collections.Generic.IEnumerable<VectorPath>)items));
             return true;
         }
 

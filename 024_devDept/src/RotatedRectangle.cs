@@ -189,10 +189,10 @@ internal struct RotatedRectangle
         double sin = Math.Sin(angle);
         DoublePoint rotated, origin;
         TransformMatrix rotation = new TransformMatrix(cos, -sin, 0.0, sin, cos, 0.0, 0.0, 0.0, 1.0);
-        origin = rotation.iwd(ThirdCorner());
-        rotated = rotation.iwd(FourthCorner());
+        origin = rotation.Transform(ThirdCorner());
+        rotated = rotation.Transform(FourthCorner());
         width = Math.Abs(rotated.GetX() - origin.GetX());
-        rotated = rotation.iwd(FirstCorner());
+        rotated = rotation.Transform(FirstCorner());
         height = Math.Abs(rotated.GetY() - origin.GetY());
     }
 

@@ -142,7 +142,7 @@ internal sealed class ScaledGlyphSource : IMetadataReader {
         if (!TryGetPaths(code, out paths))
             return false;
 
-        paths = System.Linq.Enumerable.ToList<VectorPath>(GetHeader().iwd((System.Collections.Generic.IEnumerable<VectorPath>)paths));
+        paths = System.Linq.Enumerable.ToList<VectorPath>(GetHeader().Transform((System.Collections.Generic.IEnumerable<VectorPath>)paths));
         return true;
     }
 }

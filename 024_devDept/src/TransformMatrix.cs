@@ -79,19 +79,19 @@ internal readonly struct TransformMatrix : IEquatable<TransformMatrix>
             E * other.B + F * other.D + other.F);
     }
 
-    public DoublePoint iwd(DoublePoint point)
+    public DoublePoint Transform(DoublePoint point)
     {
         double x = point.GetX();
         double y = point.GetY();
         return new DoublePoint(A * x + C * y + E, B * x + D * y + F);
     }
 
-    public RotatedRectangle iwd(RotatedRectangle rectangle)
+    public RotatedRectangle Transform(RotatedRectangle rectangle)
     {
-        return new RotatedRectangle(iwd(rectangle.FirstCorner()), iwd(rectangle.SecondCorner()), iwd(rectangle.ThirdCorner()), iwd(rectangle.FourthCorner()));
+        return new RotatedRectangle(Transform(rectangle.FirstCorner()), Transform(rectangle.SecondCorner()), Transform(rectangle.ThirdCorner()), Transform(rectangle.FourthCorner()));
     }
 
-    public IEnumerable<VectorPath> iwd(IEnumerable<VectorPath> paths)
+    public IEnumerable<VectorPath> Transform(IEnumerable<VectorPath> paths)
     {
         foreach (VectorPath path in paths)
         {
@@ -100,19 +100,19 @@ internal readonly struct TransformMatrix : IEquatable<TransformMatrix>
             {
                 if (segment is VectorPath.MoveSegment move)
                 {
-                    DoublePoint p = iwd(move.Point());
+                    DoublePoint p = Transform(move.Point());
                     result.MoveTo(p.GetX(), p.GetY());
                 }
                 else if (segment is VectorPath.LineSegment line)
                 {
-                    DoublePoint p = iwd(line.End());
+                    DoublePoint p = Transform(line.End());
                     result.LineTo(p.GetX(), p.GetY());
                 }
                 else if (segment is VectorPath.CubicSegment cubic)
                 {
-                    DoublePoint c1 = iwd(cubic.Control1());
-                    DoublePoint c2 = iwd(cubic.Control2());
-                    DoublePoint end = iwd(cubic.EndPoint());
+                    DoublePoint c1 = Transform(cubic.Control1());
+                    DoublePoint c2 = Transform(cubic.Control2());
+                    DoublePoint end = Transform(cubic.EndPoint());
                     result.CurveTo(c1.GetX(), c1.GetY(), c2.GetX(), c2.GetY(), end.GetX(), end.GetY());
                 }
                 else if (segment is VectorPath.CloseSegment)
