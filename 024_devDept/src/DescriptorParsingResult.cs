@@ -44,7 +44,7 @@ internal sealed class ChartDataSource
 			return keyValuePair.Value.GetDefaultUnit();
 		}
 		// Falls back to a fixed value when there are no series.
-		return TransformMatrix.ivp;
+		return TransformMatrix.Identity;
 	}
 
 

@@ -27,8 +27,8 @@ internal sealed class LabelValue : IBlobSerializer
     /// </summary>
     public void SaveTo(IDrawingContext context)
     {
-        context.GetCurrentState().SetTextMatrix(TransformMatrix.ivp);
-        context.GetCurrentState().SetLineMatrix(TransformMatrix.ivp);
+        context.GetCurrentState().SetTextMatrix(TransformMatrix.Identity);
+        context.GetCurrentState().SetLineMatrix(TransformMatrix.Identity);
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ internal sealed class ModelState: IProducer<ModelState> {
 
   private bool isLocked;
 
-  private TransformMatrix quality = TransformMatrix.ivp;
+  private TransformMatrix quality = TransformMatrix.Identity;
 
   private ciw layer;
 

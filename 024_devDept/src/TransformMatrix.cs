@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 internal readonly struct TransformMatrix : IEquatable<TransformMatrix>
 {
-    public static readonly TransformMatrix ivp = new TransformMatrix(1d, 0d, 0d, 0d, 1d, 0d, 0d, 0d, 1d);
+    public static readonly TransformMatrix Identity = new TransformMatrix(1d, 0d, 0d, 0d, 1d, 0d, 0d, 0d, 1d);
 
     public double A { get; }
     public double B { get; }
