@@ -12,17 +12,17 @@ sealed class CurveSampleSession : System.IDisposable {
 		step = value;
 	}
 	public void AddStartEdge(Vector3D2 edge) {
-		startEdge.uph(edge);
+		startEdge.CopyFrom(edge);
 	}
 	public void AddEndEdge(Vector3D2 edge) {
-		endEdge.uph(edge);
+		endEdge.CopyFrom(edge);
 	}
 	public void ComputeSamples() {
 		double distance;
-		Vector3D2 direction = startEdge.uos();
+		Vector3D2 direction = startEdge.Clone();
 		direction.uor();
-		double maxDistance = (extents.fyh - endEdge).uol(direction);
-		double minDistance = (extents.fyi - endEdge).uol(direction);
+		double maxDistance = (extents.fyh - endEdge).Dot(direction);
+		double minDistance = (extents.fyi - endEdge).Dot(direction);
 		// The swap makes the loop run in ascending order whichever way the direction points.
 		if (maxDistance < minDistance) {
 			double swap = maxDistance;

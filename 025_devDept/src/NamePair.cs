@@ -131,13 +131,13 @@ internal sealed class EllipseArc : cex
 
     public EllipseArc(Vector3D2 center, double radiusU, double radiusV, double offset, Vector3D2 directionU, Vector3D2 directionV) : base()
     {
-        acwl.uph(center);
+        acwl.CopyFrom(center);
         acwm = radiusU;
         acwn = radiusV;
         acwh = acwm / acwn;
         acwo = offset;
-        this.axisU.uph(directionU);
-        this.axisV.uph(directionV);
+        this.axisU.CopyFrom(directionU);
+        this.axisV.CopyFrom(directionV);
     }
 
     public override Vector3D2 EvaluateTangent(asf parameter)
@@ -145,7 +145,7 @@ internal sealed class EllipseArc : cex
         // The result is normalized, so only the direction carries meaning and the magnitudes of
         // the two radii are not kept.
         Vector3D2 tangent = acwn * parameter.qtp * this.axisU + acwm * parameter.qtq * this.axisV;
-        tangent.uoo();
+        tangent.Normalize();
         return tangent;
     }
 
@@ -225,8 +225,8 @@ internal sealed class EllipseArc : cex
 
     public bool TryFindIntersections(Item2 line)
     {
-        this.lineDirection.uph(line.nxu.uos());
-        acwp.uph(line.nxs);
+        this.lineDirection.CopyFrom(line.nxu.Clone());
+        acwp.CopyFrom(line.nxs);
         double sine = 0.0;
         // For a line with equal y (or equal x) at both ends, sine is taken from the axis
         // components along that coordinate. Otherwise sine stays 0 and the samples fall on the

@@ -25,8 +25,8 @@ internal sealed class NumberedPathNode
 
 	public NumberedPathNode(Vector3D2 position, rb parent)
 	{
-		// Position is copied into the node's own vector by uph, not by assigning the reference.
-		Position.uph(position);
+		// Position is copied into the node's own vector by CopyFrom, not by assigning the reference.
+		Position.CopyFrom(position);
 		Parent = parent;
 		AssignId();
 	}
@@ -35,7 +35,7 @@ internal sealed class NumberedPathNode
 	{
 		LeftCursor = leftCursor;
 		RightCursor = rightCursor;
-		Position.uph(position);
+		Position.CopyFrom(position);
 		Parent = parent;
 		AssignId();
 	}

@@ -101,8 +101,8 @@ internal class ShellTriangle : IndexTriangle
 	{
 		// The cross product of two edges, then the in-place call, sets the normal; the sign
 		// follows the vertex order p1, p2, p3.
-		var cross = (p1 - p2).uom(p1 - p3);
-		cross.uoo();
+		var cross = (p1 - p2).Cross(p1 - p3);
+		cross.Normalize();
 		Normal = new Vector3D2(cross.uoi, cross.uoj, cross.uok);
 	}
 

@@ -49,7 +49,7 @@ internal sealed class Vector3D2
 	}
 
 	/// <summary>Copies the components of <paramref name="other"/> into this vector.</summary>
-	public void uph(Vector3D2 other)
+	public void CopyFrom(Vector3D2 other)
 	{
 		uoi = other.uoi;
 		uoj = other.uoj;
@@ -57,7 +57,7 @@ internal sealed class Vector3D2
 	}
 
 	/// <summary>Returns a copy.</summary>
-	public Vector3D2 uos()
+	public Vector3D2 Clone()
 	{
 		return new Vector3D2(this);
 	}
@@ -69,7 +69,7 @@ internal sealed class Vector3D2
 	}
 
 	/// <summary>Scales the vector to unit length in place; a zero vector stays as it is.</summary>
-	public void uoo()
+	public void Normalize()
 	{
 		double length = Length();
 		if (length > 0.0)
@@ -80,20 +80,20 @@ internal sealed class Vector3D2
 		}
 	}
 
-	/// <summary>Scales the vector to unit length in place, as <see cref="uoo"/>.</summary>
+	/// <summary>Scales the vector to unit length in place, as <see cref="Normalize"/>.</summary>
 	public void uor()
 	{
-		uoo();
+		Normalize();
 	}
 
 	/// <summary>Dot product.</summary>
-	public double uol(Vector3D2 other)
+	public double Dot(Vector3D2 other)
 	{
 		return uoi * other.uoi + uoj * other.uoj + uok * other.uok;
 	}
 
 	/// <summary>Cross product this x other.</summary>
-	public Vector3D2 uom(Vector3D2 other)
+	public Vector3D2 Cross(Vector3D2 other)
 	{
 		return new Vector3D2(uoj * other.uok - uok * other.uoj, uok * other.uoi - uoi * other.uok, uoi * other.uoj - uoj * other.uoi);
 	}
