@@ -21,8 +21,8 @@ sealed class CurveSampleSession : System.IDisposable {
 		double distance;
 		Vector3D2 direction = startEdge.Clone();
 		direction.uor();
-		double maxDistance = (extents.fyh - endEdge).Dot(direction);
-		double minDistance = (extents.fyi - endEdge).Dot(direction);
+		double maxDistance = (extents.Max - endEdge).Dot(direction);
+		double minDistance = (extents.Min - endEdge).Dot(direction);
 		// The swap makes the loop run in ascending order whichever way the direction points.
 		if (maxDistance < minDistance) {
 			double swap = maxDistance;
@@ -56,7 +56,7 @@ sealed class CurveSampleSession : System.IDisposable {
 	public void AddAcceptedPoint(Vector3D2 point) {
 		// Each accepted point widens the extents that ComputeSamples projects.
 		acceptedPoints.Add(point);
-		extents.fyo(point);
+		extents.Add(point);
 	}
 	public override string ToString() {
 		return StringLookup.GetString(1159973014) + acceptedPoints.Count.ToString() + StringLookup.GetString(1159770178);

@@ -43,7 +43,7 @@ internal class ShellTriangle : IndexTriangle
 	/// </summary>
 	public bool ClipByPlane(ref Vector3D2 start, ref Vector3D2 end, double z, Point3D[] vertices)
 	{
-		if (z <= Range.fyi.uok || z >= Range.fyh.uok)
+		if (z <= Range.Min.uok || z >= Range.Max.uok)
 		{
 			return false;
 		}
@@ -110,7 +110,7 @@ internal class ShellTriangle : IndexTriangle
 	{
 		// Clears the range before adding the three points, so an earlier range never widens the
 		// new one.
-		Range.fyn();
-		Range.fyp(p1, p2, p3);
+		Range.Reset();
+		Range.AddRange(p1, p2, p3);
 	}
 }
