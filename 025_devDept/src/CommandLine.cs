@@ -67,7 +67,7 @@ sealed class CommandLine
 
    /// <summary>
    /// When a path is given, the file is opened and Offset is set to the stream length. args[0] is
-   /// always passed to nib, so args must not be empty.
+   /// always passed to WriteFile, so args must not be empty.
    /// </summary>
    public static int Run(int argCount,string[] args)
    {
@@ -134,7 +134,7 @@ sealed class CommandLine
 
          var fileName = args[0].ToString();
          var converter = new Converter2();
-         converter.nib(fileName,state);
+         converter.WriteFile(fileName,state);
 
       }
 

@@ -40,7 +40,7 @@ internal sealed class Converter2
     /// Writes state to the file at path (CommandLine.Run's output, args[0]), as ConsoleRunner's first
     /// choice writes its output through FieldWriter.
     /// </summary>
-    public void nib(string path, DecodeState state)
+    public void WriteFile(string path, DecodeState state)
     {
         StreamCursor cursor = new StreamCursor();
         cursor.LeftNode = cursor.RightNode = state.Tree.Head;
@@ -68,7 +68,7 @@ internal sealed class Converter2
     /// Converts a stored line weight index to its group code 370 value: a weight, or -1, -2, -3 for
     /// by layer, by block and default. Unknown indices give 0.
     /// </summary>
-    public static int nho(int index)
+    public static int LineWeightGroupCode(int index)
     {
         if (index >= 0 && index < LineWeights.Length)
             return LineWeights[index];

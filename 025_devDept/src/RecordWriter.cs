@@ -124,7 +124,7 @@ sealed class RecordWriter
          // logged and alt variants also write it with code 370.
          if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
-            Converter2.nho(annotation.itp);
+            Converter2.LineWeightGroupCode(annotation.itp);
          }
       }
 
@@ -265,7 +265,7 @@ sealed class RecordWriter
 
          if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
-            int code = Converter2.nho(annotation.itp);
+            int code = Converter2.LineWeightGroupCode(annotation.itp);
             // A label is written first and then the converted itp as a char with group code 370.
             // The order matters to anything reading this output.
             FieldWriter.qik(source, StringLookup.GetString(1159858451));
@@ -404,7 +404,7 @@ sealed class RecordWriter
 
          if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
-            int code = Converter2.nho(annotation.itp);
+            int code = Converter2.LineWeightGroupCode(annotation.itp);
             FieldWriter.qik(source, StringLookup.GetString(1159858451));
             ControlObjectWriter.onc(source, (char)code, StringLookup.GetString(1159869772), 370);
          }
