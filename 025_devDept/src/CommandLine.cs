@@ -117,7 +117,7 @@ sealed class CommandLine
          // version order.
          if (version != string.Empty && version != null && version.CompareTo(StringLookup.GetString(1159859949)) > 0 || path != string.Empty && path != null && path.CompareTo(StringLookup.GetString(1159968695)) > 0)
          {
-            Loader.xhl(cursor,state);
+            Loader.Load(cursor,state);
          }
          else if (version != string.Empty && version != null && version.CompareTo(StringLookup.GetString(1159968743)) > 0 || path != string.Empty && path != null && version.CompareTo(StringLookup.GetString(1159968743)) > 0)
          {

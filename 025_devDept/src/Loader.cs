@@ -7,7 +7,7 @@ internal sealed class Loader
     /// Reads the whole stream the cursor holds (its length is in Offset) into Buffer, sets Size,
     /// rewinds Offset and reads the version into state. Returns Converter2's result.
     /// </summary>
-    public static int xhl(StreamCursor cursor, DecodeState state)
+    public static int Load(StreamCursor cursor, DecodeState state)
     {
         cursor.Buffer = new byte[cursor.Offset];
         cursor.Stream.Position = 0;
