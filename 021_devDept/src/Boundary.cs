@@ -2,22 +2,22 @@ using System;
 
 /// <summary>
 /// The stretch of a path segment (SegmentSet) that a cutter touching one triangle must not enter:
-/// ies..iet are the upper and lower path parameters, ieq and ier the contact points found there.
+/// Upper..Lower are the upper and lower path parameters, UpperContact and LowerContact the contact points found there.
 /// Empty until the first parameter is recorded.
 /// </summary>
 internal sealed class Boundary : IDisposable
 {
     /// <summary>Contact point at the upper parameter.</summary>
-    public ColoredPoint3D ieq = new ColoredPoint3D();
+    public ColoredPoint3D UpperContact = new ColoredPoint3D();
 
     /// <summary>Contact point at the lower parameter.</summary>
-    public ColoredPoint3D ier = new ColoredPoint3D();
+    public ColoredPoint3D LowerContact = new ColoredPoint3D();
 
     /// <summary>Upper path parameter.</summary>
-    public double ies;
+    public double Upper;
 
     /// <summary>Lower path parameter.</summary>
-    public double iet;
+    public double Lower;
 
     private bool empty = true;
 
@@ -36,10 +36,10 @@ internal sealed class Boundary : IDisposable
             SetBoth(t, contact);
             return;
         }
-        if (t > ies)
+        if (t > Upper)
         {
-            ies = t;
-            ieq = new ColoredPoint3D(contact);
+            Upper = t;
+            UpperContact = new ColoredPoint3D(contact);
         }
     }
 
@@ -53,10 +53,10 @@ internal sealed class Boundary : IDisposable
             SetBoth(t, contact);
             return;
         }
-        if (t < iet)
+        if (t < Lower)
         {
-            iet = t;
-            ier = new ColoredPoint3D(contact);
+            Lower = t;
+            LowerContact = new ColoredPoint3D(contact);
         }
     }
 
@@ -70,15 +70,15 @@ internal sealed class Boundary : IDisposable
             SetBoth(t, contact);
             return;
         }
-        if (t > ies)
+        if (t > Upper)
         {
-            ies = t;
-            ieq = new ColoredPoint3D(contact);
+            Upper = t;
+            UpperContact = new ColoredPoint3D(contact);
         }
-        else if (t < iet)
+        else if (t < Lower)
         {
-            iet = t;
-            ier = new ColoredPoint3D(contact);
+            Lower = t;
+            LowerContact = new ColoredPoint3D(contact);
         }
     }
 
@@ -98,7 +98,7 @@ internal sealed class Boundary : IDisposable
     /// <summary>True when the two stretches share at least one parameter.</summary>
     public bool Overlaps(Boundary other)
     {
-        return !empty && !other.empty && other.iet <= ies && other.ies >= iet;
+        return !empty && !other.empty && other.Lower <= Upper && other.Upper >= Lower;
     }
 
     /// <summary>Widens this stretch to cover the other one as well.</summary>
@@ -106,8 +106,8 @@ internal sealed class Boundary : IDisposable
     {
         if (other.empty)
             return;
-        Extend(other.ies, other.ieq);
-        Extend(other.iet, other.ier);
+        Extend(other.Upper, other.UpperContact);
+        Extend(other.Lower, other.LowerContact);
     }
 
     public void Dispose()
@@ -116,10 +116,10 @@ internal sealed class Boundary : IDisposable
 
     private void SetBoth(double t, ColoredPoint3D contact)
     {
-        ies = t;
-        iet = t;
-        ieq = new ColoredPoint3D(contact);
-        ier = new ColoredPoint3D(contact);
+        Upper = t;
+        Lower = t;
+        UpperContact = new ColoredPoint3D(contact);
+        LowerContact = new ColoredPoint3D(contact);
         empty = false;
     }
 }

@@ -116,11 +116,11 @@ internal class CompositeProfile : TriangleHitTester {
 			if (Children[ii].DrawVertices(shiftedSegment, temporaryBoundary, triangle)) {
 				// The boundary's first and second endpoints are checked separately, so one child
 				// can add zero, one or two hits.
-				if (IsEndpointOf(ii, temporaryBoundary.ieq, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.ies, temporaryBoundary.ieq));
+				if (IsEndpointOf(ii, temporaryBoundary.UpperContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Upper, temporaryBoundary.UpperContact));
 				}
-				if (IsEndpointOf(ii, temporaryBoundary.ier, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.iet, temporaryBoundary.ier));
+				if (IsEndpointOf(ii, temporaryBoundary.LowerContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Lower, temporaryBoundary.LowerContact));
 				}
 			}
 		}
@@ -156,11 +156,11 @@ internal class CompositeProfile : TriangleHitTester {
 			shiftedSegment.Start.Z = segment.Start.Z + Offsets[ii];
 			shiftedSegment.End.Z = segment.End.Z + Offsets[ii];
 			if (Children[ii].DrawFace(shiftedSegment, temporaryBoundary, triangle)) {
-				if (IsEndpointOf(ii, temporaryBoundary.ieq, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.ies, temporaryBoundary.ieq));
+				if (IsEndpointOf(ii, temporaryBoundary.UpperContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Upper, temporaryBoundary.UpperContact));
 				}
-				if (IsEndpointOf(ii, temporaryBoundary.ier, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.iet, temporaryBoundary.ier));
+				if (IsEndpointOf(ii, temporaryBoundary.LowerContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Lower, temporaryBoundary.LowerContact));
 				}
 			}
 		}
@@ -183,11 +183,11 @@ internal class CompositeProfile : TriangleHitTester {
 			shiftedSegment.Start.Z = segment.Start.Z + Offsets[ii];
 			shiftedSegment.End.Z = segment.End.Z + Offsets[ii];
 			if (Children[ii].DrawEdges(shiftedSegment, temporaryBoundary, triangle)) {
-				if (IsEndpointOf(ii, temporaryBoundary.ieq, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.ies, temporaryBoundary.ieq));
+				if (IsEndpointOf(ii, temporaryBoundary.UpperContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Upper, temporaryBoundary.UpperContact));
 				}
-				if (IsEndpointOf(ii, temporaryBoundary.ier, segment)) {
-					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.iet, temporaryBoundary.ier));
+				if (IsEndpointOf(ii, temporaryBoundary.LowerContact, segment)) {
+					hits.Add(new Tuple<double, ColoredPoint3D>(temporaryBoundary.Lower, temporaryBoundary.LowerContact));
 				}
 			}
 		}

@@ -65,7 +65,7 @@ internal sealed class SegmentSet
         }
 
         int index = 0;
-        while (index < boundaries.Count && boundaries[index].iet < merged.iet)
+        while (index < boundaries.Count && boundaries[index].Lower < merged.Lower)
             index++;
         boundaries.Insert(index, merged);
     }
@@ -83,12 +83,12 @@ internal sealed class SegmentSet
     /// <summary>Point at the lower parameter of stretch i.</summary>
     public Coord3 GetStartPoint(int i)
     {
-        return PointAt(boundaries[i].iet);
+        return PointAt(boundaries[i].Lower);
     }
 
     /// <summary>Point at the upper parameter of stretch i.</summary>
     public Coord3 GetEndPoint(int i)
     {
-        return PointAt(boundaries[i].ies);
+        return PointAt(boundaries[i].Upper);
     }
 }
