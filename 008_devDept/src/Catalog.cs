@@ -1,17 +1,17 @@
 /// <summary>
-/// A 3 by 3 affine transformation matrix of a page: rows (rnk rnl 0), (rnm rnn 0), (rno rnp 1).
-/// Points are row vectors, so x' = rnk x + rnm y + rno and y' = rnl x + rnn y + rnp.
+/// A 3 by 3 affine transformation matrix of a page: rows (row0col0 row0col1 0), (row1col0 row1col1 0), (row2col0 row2col1 1).
+/// Points are row vectors, so x' = row0col0 x + row1col0 y + row2col0 and y' = row0col1 x + row1col1 y + row2col1.
 /// </summary>
 internal struct Catalog
 {
-    public readonly double rnk;
-    public readonly double rnl;
+    public readonly double row0col0;
+    public readonly double row0col1;
     public readonly double row0col2;
-    public readonly double rnm;
-    public readonly double rnn;
+    public readonly double row1col0;
+    public readonly double row1col1;
     public readonly double row1col2;
-    public readonly double rno;
-    public readonly double rnp;
+    public readonly double row2col0;
+    public readonly double row2col1;
     public readonly double row2col2;
 
     public static readonly Catalog Identity = new Catalog(1, 0, 0, 0, 1, 0, 0, 0, 1);
@@ -27,14 +27,14 @@ internal struct Catalog
     /// </summary>
     public Catalog(double a, double b, double c, double d, double e, double f, double g, double h, double i)
     {
-        rnk = a;
-        rnl = b;
+        row0col0 = a;
+        row0col1 = b;
         row0col2 = c;
-        rnm = d;
-        rnn = e;
+        row1col0 = d;
+        row1col1 = e;
         row1col2 = f;
-        rno = g;
-        rnp = h;
+        row2col0 = g;
+        row2col1 = h;
         row2col2 = i;
     }
 
@@ -62,15 +62,15 @@ internal struct Catalog
     public Catalog Multiply(Catalog m)
     {
         return new Catalog(
-            rnk * m.rnk + rnl * m.rnm + row0col2 * m.rno,
-            rnk * m.rnl + rnl * m.rnn + row0col2 * m.rnp,
-            rnk * m.row0col2 + rnl * m.row1col2 + row0col2 * m.row2col2,
-            rnm * m.rnk + rnn * m.rnm + row1col2 * m.rno,
-            rnm * m.rnl + rnn * m.rnn + row1col2 * m.rnp,
-            rnm * m.row0col2 + rnn * m.row1col2 + row1col2 * m.row2col2,
-            rno * m.rnk + rnp * m.rnm + row2col2 * m.rno,
-            rno * m.rnl + rnp * m.rnn + row2col2 * m.rnp,
-            rno * m.row0col2 + rnp * m.row1col2 + row2col2 * m.row2col2);
+            row0col0 * m.row0col0 + row0col1 * m.row1col0 + row0col2 * m.row2col0,
+            row0col0 * m.row0col1 + row0col1 * m.row1col1 + row0col2 * m.row2col1,
+            row0col0 * m.row0col2 + row0col1 * m.row1col2 + row0col2 * m.row2col2,
+            row1col0 * m.row0col0 + row1col1 * m.row1col0 + row1col2 * m.row2col0,
+            row1col0 * m.row0col1 + row1col1 * m.row1col1 + row1col2 * m.row2col1,
+            row1col0 * m.row0col2 + row1col1 * m.row1col2 + row1col2 * m.row2col2,
+            row2col0 * m.row0col0 + row2col1 * m.row1col0 + row2col2 * m.row2col0,
+            row2col0 * m.row0col1 + row2col1 * m.row1col1 + row2col2 * m.row2col1,
+            row2col0 * m.row0col2 + row2col1 * m.row1col2 + row2col2 * m.row2col2);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ internal struct Catalog
     /// </summary>
     public double TransformWidth(double width)
     {
-        return width * rnk;
+        return width * row0col0;
     }
 
     public double Scale(double width)
@@ -88,6 +88,6 @@ internal struct Catalog
 
     public override string ToString()
     {
-        return rnk + " " + rnl + " " + rnm + " " + rnn + " " + rno + " " + rnp;
+        return row0col0 + " " + row0col1 + " " + row1col0 + " " + row1col1 + " " + row2col0 + " " + row2col1;
     }
 }

@@ -31,10 +31,10 @@ internal static class QuadTransformer
 
 	private static void ApplyTransform(Catalog transform, ref double x, ref double y)
 	{
-		// Affine map: rnk, rnm, rnl and rnn are the linear part and rno, rnp the shift; with
-		// identity and rno 5, (1,2) becomes (6,2).
-		double newX = transform.rnk * x + transform.rnm * y + transform.rno;
-		double newY = transform.rnl * x + transform.rnn * y + transform.rnp;
+		// Affine map: row0col0, row1col0, row0col1 and row1col1 are the linear part and row2col0, row2col1 the shift; with
+		// identity and row2col0 5, (1,2) becomes (6,2).
+		double newX = transform.row0col0 * x + transform.row1col0 * y + transform.row2col0;
+		double newY = transform.row0col1 * x + transform.row1col1 * y + transform.row2col1;
 		// newX is held apart so that newY is still computed from the old x.
 		x = newX;
 		y = newY;
