@@ -188,7 +188,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Writes the second item of each pair of [first, last) to target from position.
 	/// </summary>
-	public static uint iwp(uint first, uint last, List<Tuple<uint, uint>> source, uint position, UIntVector target)
+	public static uint CopySecondItems(uint first, uint last, List<Tuple<uint, uint>> source, uint position, UIntVector target)
 	{
 		for (uint i = first; i < last; i++)
 			target[position++] = source[(int)i].Item2;
@@ -239,7 +239,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Reverses [first, last).
 	/// </summary>
-	public static void ivz(uint first, uint last, UIntVector values)
+	public static void Reverse(uint first, uint last, UIntVector values)
 	{
 		while (first + 1 < last)
 		{
@@ -278,7 +278,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Whether the sorted range [first, last) holds value.
 	/// </summary>
-	public static bool iwd(uint first, uint last, UIntVector values, uint value)
+	public static bool BinarySearch(uint first, uint last, UIntVector values, uint value)
 	{
 		uint position = LowerBound(first, last, values, value);
 		return position != last && values[position] == value;
@@ -303,7 +303,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// First position of the sorted range [first, last) whose value is above value.
 	/// </summary>
-	public static uint ivr(uint first, uint last, IDoubleVector values, double value)
+	public static uint UpperBound(uint first, uint last, IDoubleVector values, double value)
 	{
 		while (first < last)
 		{
@@ -320,7 +320,7 @@ static partial class ArrayFiller
 	/// Removes every value equal to value from [first, last), keeping the order of the rest;
 	/// returns the new end.
 	/// </summary>
-	public static uint ivq(uint first, uint last, UIntVector values, uint value)
+	public static uint Remove(uint first, uint last, UIntVector values, uint value)
 	{
 		uint write = first;
 		for (uint read = first; read < last; read++)
@@ -335,7 +335,7 @@ static partial class ArrayFiller
 	/// Keeps in [first, last) the sorted values that the sorted range [otherFirst, otherLast) of
 	/// other lacks; returns the new end.
 	/// </summary>
-	public static uint ivw(uint first, uint last, UIntVector values, uint otherFirst, uint otherLast, UIntVector other)
+	public static uint SetDifference(uint first, uint last, UIntVector values, uint otherFirst, uint otherLast, UIntVector other)
 	{
 		uint write = first;
 		uint read = first;
@@ -410,7 +410,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Counts the values of [first, last) below limit; message names the check for the caller.
 	/// </summary>
-	public static uint iwl(uint first, uint last, UIntVector values, string message, uint limit)
+	public static uint CountBelow(uint first, uint last, UIntVector values, string message, uint limit)
 	{
 		uint count = 0u;
 		for (uint i = first; i < last; i++)
@@ -424,7 +424,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Position of the first smallest value of [first, last), or last when the range is empty.
 	/// </summary>
-	public static uint iwg(uint first, uint last, UIntVector values)
+	public static uint MinElement(uint first, uint last, UIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -435,7 +435,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwg(uint first, uint last, IDoubleVector values)
+	public static uint MinElement(uint first, uint last, IDoubleVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -446,7 +446,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwg(uint first, uint last, IIntVector values)
+	public static uint MinElement(uint first, uint last, IIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -460,7 +460,7 @@ static partial class ArrayFiller
 	/// <summary>
 	/// Position of the first largest value of [first, last), or last when the range is empty.
 	/// </summary>
-	public static uint iwh(uint first, uint last, UIntVector values)
+	public static uint MaxElement(uint first, uint last, UIntVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)
@@ -471,7 +471,7 @@ static partial class ArrayFiller
 		return best;
 	}
 
-	public static uint iwh(uint first, uint last, IDoubleVector values)
+	public static uint MaxElement(uint first, uint last, IDoubleVector values)
 	{
 		uint best = first;
 		for (uint i = first + 1; i < last; i++)

@@ -9,17 +9,17 @@ internal partial class GridAccessor
     /// following legs turn by more than angularTol. A tolerance of zero or less is not tested.
     /// Legs of no length are skipped.
     /// </summary>
-    internal static bool oxe(Point4D[] points, double tol, double angularTol)
+    internal static bool IsControlPolygonFlat(Point4D[] points, double tol, double angularTol)
     {
         int last = points.Length - 1;
-        Vector3 first = PointConverter.vfr(points[0]);
+        Vector3 first = PointConverter.ToEuclidean(points[0]);
         if (tol > 0.0)
         {
-            Vector3 chord = PointConverter.vfr(points[last]) - first;
+            Vector3 chord = PointConverter.ToEuclidean(points[last]) - first;
             double chordLength = chord.Length();
             for (int i = 1; i < last; i++)
             {
-                Vector3 point = PointConverter.vfr(points[i]);
+                Vector3 point = PointConverter.ToEuclidean(points[i]);
                 Vector3 offset = point - first;
                 double distance;
                 if (chordLength > Utility.ZeroTolerance)
@@ -48,7 +48,7 @@ internal partial class GridAccessor
             Vector3 start = first;
             for (int i = 1; i <= last; i++)
             {
-                Vector3 end = PointConverter.vfr(points[i]);
+                Vector3 end = PointConverter.ToEuclidean(points[i]);
                 Vector3 leg = end - start;
                 if (leg.Length() <= Utility.ZeroTolerance)
                 {
@@ -74,13 +74,13 @@ internal partial class GridAccessor
     /// The unit tangent at the control point at index (point) of a clamped curve, taken toward the
     /// next control point that differs from it; index and other become that control point's index
     /// and position. When all following points coincide with it, the tangent is taken from the
-    /// points before (<see cref="oxi"/>).
+    /// points before (<see cref="GetBackwardTangent"/>).
     /// </summary>
-    internal static void oxh(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
+    internal static void GetForwardTangent(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
     {
         for (int i = index + 1; i < points.Length; i++)
         {
-            Vector3 next = PointConverter.vfr(points[i]);
+            Vector3 next = PointConverter.ToEuclidean(points[i]);
             Vector3 leg = next - point;
             if (leg.Length() > Utility.ZeroTolerance)
             {
@@ -92,7 +92,7 @@ internal partial class GridAccessor
             }
         }
 
-        oxi(points, ref index, in point, ref tangent, ref other);
+        GetBackwardTangent(points, ref index, in point, ref tangent, ref other);
     }
 
     /// <summary>
@@ -100,11 +100,11 @@ internal partial class GridAccessor
     /// nearest control point before it that differs from it; index and other become that control
     /// point's index and position. The tangent stays as it was when all points coincide.
     /// </summary>
-    internal static void oxi(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
+    internal static void GetBackwardTangent(Point4D[] points, ref int index, in Vector3 point, ref Vector3 tangent, ref Vector3 other)
     {
         for (int i = index - 1; i >= 0; i--)
         {
-            Vector3 previous = PointConverter.vfr(points[i]);
+            Vector3 previous = PointConverter.ToEuclidean(points[i]);
             Vector3 leg = point - previous;
             if (leg.Length() > Utility.ZeroTolerance)
             {

@@ -86,13 +86,13 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>Whether the regenerated data the entity is drawn and exported from is complete; the base
         /// has none of its own to check.</summary>
-        internal virtual bool __n137ffed6d4537707ce0bb32d()
+        internal virtual bool HasCompleteRegenData()
         {
             return true;
         }
 
         /// <summary>Numbers the export items of the entity on its layer and adds them to <paramref name="items"/>.</summary>
-        internal virtual void __n1dfac15bed0ca3ee737ef352(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
+        internal virtual void CollectIgesEntities(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
         {
             foreach (Entity2 item in CreateExportItems())
             {
