@@ -39,7 +39,7 @@ internal sealed class MeshCleaner
 
     public ElementSetTracker Output = new ElementSetTracker(new TetraElement(), true);
 
-    public enum TetrahedrdorviRia
+    public enum Tetrahedron
     {
         NBR_NODES = 4,
         NBR_EDGES = 6,
