@@ -35,7 +35,7 @@ internal interface Visitor
     /// <summary>Appends a cubic curve with its two control points and end point.</summary>
     void CurveTo(double x1, double y1, double x2, double y2, double x, double y);
 
-    /// <summary>Closes the current subpath.</summary>
+    /// <summary>Ends the current marked-content sequence (the EMC operator).</summary>
     void EndMarkedContent();
 
     /// <summary>Fills the path by the rule; the flag tells whether it is closed first.</summary>
