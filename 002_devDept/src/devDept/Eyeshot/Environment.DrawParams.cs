@@ -21,69 +21,69 @@ namespace devDept.Eyeshot
 
             protected internal override void DrawIsocurves(DrawParams a)
             {
-                this.afor(afop.DrawIsocurves, a);
+                this.DrawWithParents(entity.DrawIsocurves, a);
             }
 
             protected internal override void DrawHiddenLines(DrawParams a)
             {
-                this.afor(afop.DrawHiddenLines, a);
+                this.DrawWithParents(entity.DrawHiddenLines, a);
             }
 
             protected internal override void DrawFlatSelected(DrawParams a)
             {
-                this.afor(afop.DrawFlatSelected, a);
+                this.DrawWithParents(entity.DrawFlatSelected, a);
             }
 
             protected internal override void DrawForSelectionFaces(GfxDrawForSelectionParams a)
             {
-                this.afor(afop.DrawForSelectionFaces, a);
+                this.DrawWithParents(entity.DrawForSelectionFaces, a);
             }
 
             protected internal override void DrawForSelectionEdges(GfxDrawForSelectionParams a)
             {
-                this.afor(afop.DrawForSelectionEdges, a);
+                this.DrawWithParents(entity.DrawForSelectionEdges, a);
             }
 
             protected internal override void DrawForSelectionVertices(GfxDrawForSelectionParams a)
             {
-                this.afor(afop.DrawForSelectionVertices, a);
+                this.DrawWithParents(entity.DrawForSelectionVertices, a);
             }
             protected internal override void DrawSelectedVertices(DrawParams a)
             {
-                this.afor(afop.DrawSelectedVertices, a);
+                this.DrawWithParents(entity.DrawSelectedVertices, a);
             }
 
             /// <summary>
-            /// Line weight settings are forwarded to afop without this marker's own transformation.
+            /// Line weight settings are forwarded to entity without this marker's own transformation.
             /// </summary>
             public override void SetLineWeight(RenderContextBase a, float b)
             {
-                afop.SetLineWeight(a, b);
+                entity.SetLineWeight(a, b);
             }
 
             protected internal override void SetLineWeightForSilhouettes(DrawSilhouettesParams a)
             {
-                afop.SetLineWeightForSilhouettes(a);
+                entity.SetLineWeightForSilhouettes(a);
             }
 
             protected internal override void SetLineWeightForEdges(DrawEdgesParams a)
             {
-                afop.SetLineWeightForEdges(a);
+                entity.SetLineWeightForEdges(a);
             }
 
             protected internal override bool IsVisibleAndInFrustum(Stack<BlockReference> a, LayerKeyedCollection b, attributeReferenceVisibilityType c)
             {
-                return afop.IsVisibleAndInFrustum(blockReferenceStack, b, c);
+                return entity.IsVisibleAndInFrustum(blockReferenceStack, b, c);
             }
 
             protected internal override bool IsVisible(Stack<BlockReference> a, LayerKeyedCollection b, attributeReferenceVisibilityType c)
             {
-                return afop.IsVisible(a, b, c);
+                return entity.IsVisible(a, b, c);
             }
 
             protected internal override bool GetAllVertices(TraversalParams a, out IList<Point3D> b)
             {
-                return afop.GetAllVertices(a, out b);
+                return entity.GetAllVertices(a, out b);
             }
 
             /// <summary>
@@ -95,9 +95,9 @@ namespace devDept.Eyeshot
             {
                 // Push and pop must pair. The result is held in d so the pop runs before
                 // returning.
-                a.PushTransformation(afoo);
+                a.PushTransformation(parentTransformation);
 
-                bool d = afop.ComputeBoundingBox(a, out b, out c);
+                bool d = entity.ComputeBoundingBox(a, out b, out c);
 
                 a.PopTransformation();
 
@@ -105,13 +105,13 @@ namespace devDept.Eyeshot
             }
 
             /// <summary>
-            /// The offset is measured with afoo applied. The push and pop keep the traversal's
+            /// The offset is measured with parentTransformation applied. The push and pop keep the traversal's
             /// transformation stack balanced.
             /// </summary>
             protected internal override void ComputeOffsetOnCameraAxes(OffsetOnCameraAxesParams a)
             {
-                a.PushTransformation(afoo);
-                afop.ComputeOffsetOnCameraAxes(a);
+                a.PushTransformation(parentTransformation);
+                entity.ComputeOffsetOnCameraAxes(a);
                 a.PopTransformation();
             }
 

@@ -8,17 +8,17 @@ namespace devDept.Eyeshot
     public abstract partial class Environment : EnvironmentBase
     {
         /// <summary>
-        /// Stands for an entity selected inside block references: it draws the entity (afop) with
-        /// the parents' accumulated transformation (afoo) and the parent chain
+        /// Stands for an entity selected inside block references: it draws the entity (entity) with
+        /// the parents' accumulated transformation (parentTransformation) and the parent chain
         /// (blockReferenceStack), and with the attributes resolved through the parents.
         /// </summary>
         internal sealed partial class GroupMarker
         {
             #region Fields
 
-            private Transformation afoo;
+            private Transformation parentTransformation;
 
-            private Entity afop;
+            private Entity entity;
 
             private Stack<BlockReference> blockReferenceStack = new Stack<BlockReference>();
 
@@ -28,17 +28,17 @@ namespace devDept.Eyeshot
 
             public GroupMarker(SelectedItem selectedItem, LayerKeyedCollection layers, BlockKeyedCollection blocks, MaterialKeyedCollection materials)
             {
-                afoo = new Identity();
-                afop = (Entity)selectedItem.Item;
+                parentTransformation = new Identity();
+                entity = (Entity)selectedItem.Item;
 
-                Color = afop.Color;
-                ColorMethod = afop.ColorMethod;
-                MaterialName = afop.MaterialName;
-                LineWeight = afop.LineWeight;
-                LineWeightMethod = afop.LineWeightMethod;
-                LineTypeName = afop.LineTypeName;
-                LineTypeMethod = afop.LineTypeMethod;
-                LayerName = afop.LayerName;
+                Color = entity.Color;
+                ColorMethod = entity.ColorMethod;
+                MaterialName = entity.MaterialName;
+                LineWeight = entity.LineWeight;
+                LineWeightMethod = entity.LineWeightMethod;
+                LineTypeName = entity.LineTypeName;
+                LineTypeMethod = entity.LineTypeMethod;
+                LayerName = entity.LayerName;
 
                 // Colour and material go through the parents first (outermost first), then the
                 // entity itself, as a block reference passes them down.
@@ -48,11 +48,11 @@ namespace devDept.Eyeshot
                     blockReferenceStack = new Stack<BlockReference>(selectedItem.Parents.Reverse());
                     foreach (var p in blockReferenceStack)
                     {
-                        afoo = p.GetFullTransformation(blocks) * afoo;
+                        parentTransformation = p.GetFullTransformation(blocks) * parentTransformation;
                         attributes.ApplyEntityColor(p, layers[p.LayerName], materials);
                     }
                 }
-                attributes.ApplyEntityColor(afop, layers[LayerName], materials);
+                attributes.ApplyEntityColor(entity, layers[LayerName], materials);
 
                 Color = attributes.Color;
                 MaterialName = attributes.MaterialName;
@@ -68,7 +68,7 @@ namespace devDept.Eyeshot
             /// </summary>
             internal Entity Target
             {
-                get { return afop; }
+                get { return entity; }
             }
 
             #endregion
@@ -79,10 +79,10 @@ namespace devDept.Eyeshot
             /// Runs a draw call of the target with the parents' transformation and parent chain,
             /// then restores both.
             /// </summary>
-            private void afor<T>(DrawCallback<T> draw, T data) where T : DrawParams
+            private void DrawWithParents<T>(DrawCallback<T> draw, T data) where T : DrawParams
             {
                 data.RenderContext.PushModelView();
-                data.RenderContext.MultMatrixModelView(afoo);
+                data.RenderContext.MultMatrixModelView(parentTransformation);
 
                 var parents = data.Parents;
                 data.Parents = blockReferenceStack;
@@ -96,7 +96,7 @@ namespace devDept.Eyeshot
 
             protected internal override bool SelectedInternal()
             {
-                return afop.SelectedInternal();
+                return entity.SelectedInternal();
             }
 
             public override object Clone()
