@@ -233,8 +233,8 @@ namespace devDept.Eyeshot
 
             internal override void ApplyEntityColor(Entity entity, Layer layer, MaterialKeyedCollection materials)
             {
-                // The base call runs first. Then afmr is set from the entity for byEntity, or from
-                // the layer for byLayer. Any other color method leaves afmr as the base call left
+                // The base call runs first. Then EntityColor is set from the entity for byEntity, or from
+                // the layer for byLayer. Any other color method leaves EntityColor as the base call left
                 // it.
                 base.ApplyEntityColor(entity, layer, materials);
 
@@ -243,12 +243,12 @@ namespace devDept.Eyeshot
                 {
                     if (colorMethodType == colorMethodType.byLayer)
                     {
-                        afmr = layer.Color;
+                        EntityColor = layer.Color;
                     }
                 }
                 else
                 {
-                    afmr = entity.Color;
+                    EntityColor = entity.Color;
                 }
             }
 

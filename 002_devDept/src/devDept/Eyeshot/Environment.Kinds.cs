@@ -87,13 +87,13 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Wire attributes that also carry the color the wires are drawn with (afmr).
+        /// Wire attributes that also carry the color the wires are drawn with (EntityColor).
         /// </summary>
         internal class GfxAttributesColorBase : GfxAttributesWire
         {
             #region Data
 
-            internal Color afmr;
+            internal Color EntityColor;
 
             #endregion
 
@@ -106,13 +106,13 @@ namespace devDept.Eyeshot
             protected GfxAttributesColorBase(GfxAttributesColorBase other)
                 : base(other)
             {
-                afmr = other.afmr;
+                EntityColor = other.EntityColor;
             }
 
             public GfxAttributesColorBase(Color color, Color defaultColor, LayerKeyedCollection layers)
                 : base(defaultColor, layers)
             {
-                afmr = color;
+                EntityColor = color;
             }
 
             #endregion
