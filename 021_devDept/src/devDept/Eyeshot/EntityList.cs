@@ -215,7 +215,7 @@ namespace devDept.Eyeshot
 
 		private void MakeWorkspaceContextCurrent()
 		{
-			IWorkspaceInternal workspace = aiko();
+			IWorkspaceInternal workspace = GetWorkspace();
 			if (workspace != null && workspace.RenderContext != null)
 				workspace.RenderContext.MakeCurrent();
 		}

@@ -69,7 +69,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets the workspace of the document the list belongs to; null when there is none.
 		/// </summary>
-		internal IWorkspaceInternal aiko()
+		internal IWorkspaceInternal GetWorkspace()
 		{
 			return document?.workspace;
 		}

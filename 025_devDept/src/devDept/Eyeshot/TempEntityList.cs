@@ -32,17 +32,17 @@ namespace devDept.Eyeshot
 		internal Point3D globalMax;
 		internal override void InsertGeneric(Entities.Entity ent, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
-			if (this.aiko() == null) return;
+			if (this.GetWorkspace() == null) return;
 
-			if (aiko().IsRenderingContextValid()) aiko().RenderContext.MakeCurrent();
+			if (GetWorkspace().IsRenderingContextValid()) GetWorkspace().RenderContext.MakeCurrent();
 			CombineBoundingBox(ent);
 		}
 
 		internal override void PrepareForAddRange(IList<Entities.Entity> entities, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
-			if (this.aiko() == null) return;
+			if (this.GetWorkspace() == null) return;
 
-			if (aiko().IsRenderingContextValid()) aiko().RenderContext.MakeCurrent();
+			if (GetWorkspace().IsRenderingContextValid()) GetWorkspace().RenderContext.MakeCurrent();
 			CombineBoundingBox(entities);
 		}
 
@@ -71,14 +71,14 @@ namespace devDept.Eyeshot
 		/// <remarks>WARNING: This method doesn't redraw the scene. Call <see cref="Model.Invalidate()">Model.Invalidate</see> after using it.</remarks>
 		public override void RemoveAt(int index)
 		{
-			if (this.aiko() != null)
+			if (this.GetWorkspace() != null)
 			{
 				Entities.Entity ent = baseList[index];
 				// Dispose only when a render context exists. Otherwise the entity leaves the list
 				// without being disposed.
-				if (aiko().RenderContext != null)
+				if (GetWorkspace().RenderContext != null)
 				{
-					aiko().RenderContext.MakeCurrent();
+					GetWorkspace().RenderContext.MakeCurrent();
 					ent.Dispose();
 				}
 			}
@@ -93,9 +93,9 @@ namespace devDept.Eyeshot
 		/// <remarks>WARNING: This method doesn't redraw the scene. Call <see cref="Model.Invalidate()">Model.Invalidate</see> after using it.</remarks>
 		public override void RemoveRange(int index, int count)
 		{
-			if (this.aiko() != null && aiko().RenderContext != null)
+			if (this.GetWorkspace() != null && GetWorkspace().RenderContext != null)
 			{
-				aiko().RenderContext.MakeCurrent();
+				GetWorkspace().RenderContext.MakeCurrent();
 				// Disposes the elements from index to index+count-1, last first, before any is
 				// taken out of the list.
 				for (int i = index + count - 1; i >= index; i--)
@@ -113,9 +113,9 @@ namespace devDept.Eyeshot
 		/// <remarks>WARNING: This method doesn't redraw the scene. Call <see cref="Model.Invalidate()">Model.Invalidate</see> after using it.</remarks>
 		public override int RemoveAll(System.Predicate<Entities.Entity> match)
 		{
-			if (this.aiko() != null && aiko().RenderContext != null)
+			if (this.GetWorkspace() != null && GetWorkspace().RenderContext != null)
 			{
-				aiko().RenderContext.MakeCurrent();
+				GetWorkspace().RenderContext.MakeCurrent();
 				// The predicate runs here before disposal and again in baseList.RemoveAll after
 				// disposal, so it must give the same answer for a disposed entity.
 				var matches = FindAll(match);
@@ -240,8 +240,8 @@ namespace devDept.Eyeshot
 			// min=max=(2,3,4) becomes (2,3,4) to (3,4,5).
 			if (Point3D.DistanceSquared(globalMin, globalMax) == 0) globalMax = globalMin + new Point3D(1, 1, 1);
 
-			for (i = 0; i < aiko().Viewports.Count; i++)
-				aiko().Viewports[i].AdjustNearAndFarPlanes();
+			for (i = 0; i < GetWorkspace().Viewports.Count; i++)
+				GetWorkspace().Viewports[i].AdjustNearAndFarPlanes();
 		}
 
 		/// <summary>
