@@ -1080,8 +1080,8 @@ namespace devDept.Eyeshot.Control
         [Description("Gets or sets the AttributeReferences visibility mode.")]
         public attributeReferenceVisibilityType AttributeReferenceVisibilityMode
         {
-            get { return afum.AttributeReferenceVisibilityMode; }
-            set { afum.AttributeReferenceVisibilityMode = value; }
+            get { return attachedDocument.AttributeReferenceVisibilityMode; }
+            set { attachedDocument.AttributeReferenceVisibilityMode = value; }
         }
         private bool ShouldSerializeAttributeReferenceVisibilityMode()
         {

@@ -189,7 +189,7 @@ namespace devDept.Eyeshot.Control
 		/// Null until a document is set through SetDocument2; Entities and RootBlock read through
 		/// it.
 		/// </summary>
-		public Document Document { get => afum; }
+		public Document Document { get => attachedDocument; }
 
         private protected void SetDocument2(Document document)
         {
@@ -207,9 +207,9 @@ namespace devDept.Eyeshot.Control
             // The old document is detached before the new one is attached, so a document is never
             // linked to two workspaces at once. This matches the check that rejects a document
             // whose workspace is already set.
-            afum?.SetWorkspace(null);
-            afum = document;
-            afum.SetWorkspace(this);
+            attachedDocument?.SetWorkspace(null);
+            attachedDocument = document;
+            attachedDocument.SetWorkspace(this);
         }
 
         internal bool IsOpenGL()
@@ -394,7 +394,7 @@ namespace devDept.Eyeshot.Control
                 {
                     // The new list is bound to the current document before PrepareForAddRange runs
                     // over its own contents.
-                    TempEntities2.SetDocument(afum);
+                    TempEntities2.SetDocument(attachedDocument);
                     TempEntities2.PrepareForAddRange(TempEntities2, null, default(RegenMode), 0);
                 }
             }
@@ -409,8 +409,8 @@ namespace devDept.Eyeshot.Control
         {
             // Blocks reads and writes the attached document's collection directly; there is no
             // copy kept in the workspace.
-            get => afum.Blocks;
-            set => afum.Blocks = value;
+            get => attachedDocument.Blocks;
+            set => attachedDocument.Blocks = value;
         }
 
         /// <summary>

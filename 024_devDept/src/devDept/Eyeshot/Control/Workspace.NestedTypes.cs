@@ -761,7 +761,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	private ToolStripMenuItem LockHorizonMenuItem;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private Document afum;
+	private Document attachedDocument;
 
 	private SelectedItem[] GetSelectedItems(int[] indices, Dictionary<int, SelectedItem> items)
 	{
@@ -826,7 +826,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// Labels are copied before the document. They come from this workspace's active viewport
 		// only.
 		CopyLabelsTo(destination);
-		afum.CopyTo(destination.afum, replaceRootBlock, keepTessellation);
+		attachedDocument.CopyTo(destination.attachedDocument, replaceRootBlock, keepTessellation);
 	}
 
 	private protected void CopyLabelsTo(Workspace destination)
@@ -849,7 +849,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// Open blocks are closed, keeping the root, before purging, so nothing being edited refers
 		// to blocks the purge removes.
 		ResetOpenBlocks(true);
-		afum.Purge();
+		attachedDocument.Purge();
 	}
 
 	[Category("Workspace - Printing")]

@@ -160,7 +160,7 @@ namespace devDept.Eyeshot.Control
 				if (solid.Faces == null)
 				{
 					solid.Faces = new Mesh.FaceCollection();
-					solid.Faces.SetDocument(afum);
+					solid.Faces.SetDocument(attachedDocument);
 				}
 
 				faces = solid.Faces;
@@ -170,7 +170,7 @@ namespace devDept.Eyeshot.Control
 				if (mesh.Faces == null)
 				{
 					mesh.Faces = new Mesh.FaceCollection();
-					mesh.Faces.SetDocument(afum);
+					mesh.Faces.SetDocument(attachedDocument);
 				}
 
 				faces = mesh.Faces;
