@@ -20,7 +20,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// The point where the rotation started (the mouse down point); each rotation step goes on from it.
         /// </summary>
-        internal Point afkk;
+        internal Point lastRotationPoint;
 
         /// <summary>
         /// Gets the display mode the viewport draws with.
@@ -179,8 +179,8 @@ namespace devDept.Eyeshot
         /// </summary>
         public void RotateCamera(Point mouseLocation)
         {
-            RotateCamera(mouseLocation.X - afkk.X, mouseLocation.Y - afkk.Y, false);
-            afkk = mouseLocation;
+            RotateCamera(mouseLocation.X - lastRotationPoint.X, mouseLocation.Y - lastRotationPoint.Y, false);
+            lastRotationPoint = mouseLocation;
         }
 
         /// <summary>
@@ -490,7 +490,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Tells whether the control point is in the viewport and gives it in viewport pixels.
         /// </summary>
-        internal bool afos(Point screenPoint, out Point viewportPoint)
+        internal bool ContainsScreenPoint(Point screenPoint, out Point viewportPoint)
         {
             viewportPoint = ScreenToViewport(screenPoint);
             return Contains(screenPoint);

@@ -645,7 +645,7 @@ namespace devDept.Eyeshot.Control
 			if (viewport.Rotate.RotationCenter != rotationCenterType.CursorLocation)
 				viewport.Rotate.RotationCenter = rotationCenterType.ViewportCenter;
 
-			viewport.afkk = e.Location;	// Sets the point where rotation will occur: mouse down point.
+			viewport.lastRotationPoint = e.Location;	// Sets the point where rotation will occur: mouse down point.
 
 			viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
 
@@ -660,7 +660,7 @@ namespace devDept.Eyeshot.Control
 				return;
 
 			// Clearing the stored point ends the rotation about the mouse-down location.
-			viewport.afkk = Point.Empty;
+			viewport.lastRotationPoint = Point.Empty;
 
 			CopyState.RestoreState(this);
 		}
@@ -723,7 +723,7 @@ namespace devDept.Eyeshot.Control
 			{
 				Point vpRelPos;
 
-				if (Viewports[i].afos(mousePos, out vpRelPos))
+				if (Viewports[i].ContainsScreenPoint(mousePos, out vpRelPos))
 				{
 					viewportUnderMouse = i;
 					break;
@@ -742,7 +742,7 @@ namespace devDept.Eyeshot.Control
 		{
 			// The arguments are rewritten to viewport-relative coordinates even when the point is
 			// outside, so callers receive relative coordinates either way.
-			bool inside = viewport.afos(e.Location, out Point relPos);
+			bool inside = viewport.ContainsScreenPoint(e.Location, out Point relPos);
 			e = new MouseEventArgs(e.Button, e.Clicks, relPos.X, relPos.Y, e.Delta);
 			return inside;
 		}
