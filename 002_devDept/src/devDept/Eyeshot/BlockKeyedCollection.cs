@@ -92,7 +92,7 @@ namespace devDept.Eyeshot {
             base.Clear();
             // The root name is reset before any root block is re-added, so a cleared collection
             // never keeps the old name.
-            acfj(string.Empty);
+            SetRootBlockName(string.Empty);
             if (a)
             {
                 AddRootBlock();
@@ -119,7 +119,7 @@ namespace devDept.Eyeshot {
                 // must already hold a defined root block, otherwise an exception is thrown.
                 if (this.Count == 0)
                     AddRootBlock();
-                else if (!acfk() || !Contains(RootBlockName)) // RootBlockName is not defined or is not added to the collection
+                else if (!HasRootBlockName() || !Contains(RootBlockName)) // RootBlockName is not defined or is not added to the collection
                     throw new EyeshotException(StringTable.plg(-909061157));
 
                 base.AssignEnvironment(a);
@@ -144,7 +144,7 @@ namespace devDept.Eyeshot {
             this.Add(root);
             // The root name is set only after the block is in the collection, so the name always
             // refers to a contained block.
-            acfj(Block.acem);
+            SetRootBlockName(Block.acem);
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace devDept.Eyeshot
             if (name == null || !Contains(name))
                 throw new ArgumentException("The root block must be in the collection.", nameof(name));
 
-            acfj(name);
+            SetRootBlockName(name);
         }
 
         /// <summary>
@@ -147,13 +147,13 @@ namespace devDept.Eyeshot
         /// </summary>
         public bool HasRootBlock()
         {
-            return acfk() && Contains(rootBlockName);
+            return HasRootBlockName() && Contains(rootBlockName);
         }
 
         /// <summary>
         /// Sets the root block name with no check.
         /// </summary>
-        internal void acfj(string name)
+        internal void SetRootBlockName(string name)
         {
             rootBlockName = name ?? string.Empty;
         }
@@ -161,7 +161,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Tells whether a root block name is set.
         /// </summary>
-        internal bool acfk()
+        internal bool HasRootBlockName()
         {
             return !string.IsNullOrEmpty(rootBlockName);
         }

@@ -44,11 +44,11 @@ namespace devDept.Geometry
 			newHatchPatterns = new HatchPatternKeyedCollection();
 
 			// setting root block name if defined
-			if (sourceBlocks.acfk())
+			if (sourceBlocks.HasRootBlockName())
 			{
 				// The root block is always kept, even when no entity refers to it.
 				referencedBlockNames.Add(sourceBlocks.RootBlockName);
-				newBlocks.acfj(sourceBlocks.RootBlockName);
+				newBlocks.SetRootBlockName(sourceBlocks.RootBlockName);
 			}
 
 			// Layer components are added only at the top call; nested calls pass false so the
