@@ -140,11 +140,11 @@ namespace devDept.Eyeshot {
 
         internal void AddRootBlock()
         {
-            Block root = new Block(Block.acem);
+            Block root = new Block(Block.DefaultRootBlockName);
             this.Add(root);
             // The root name is set only after the block is in the collection, so the name always
             // refers to a contained block.
-            SetRootBlockName(Block.acem);
+            SetRootBlockName(Block.DefaultRootBlockName);
         }
 
         /// <summary>

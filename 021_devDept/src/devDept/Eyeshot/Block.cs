@@ -21,7 +21,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Name of the root block, the one that holds the entities of the model itself.
 		/// </summary>
-		internal const string acem = "RootBlock";
+		internal const string DefaultRootBlockName = "RootBlock";
 
 		/// <summary>
 		/// Convex hull of the block entities, kept to test blocks for overlap; null until computed
