@@ -34,7 +34,7 @@ internal sealed class Distance
     }
 
     /// <summary>Copies the coordinates of another point.</summary>
-    public void aabh(Distance other)
+    public void CopyFrom(Distance other)
     {
         SetValues(other);
     }
@@ -47,15 +47,15 @@ internal sealed class Distance
     }
 
     /// <summary>Length of the offset.</summary>
-    public double aaaq()
+    public double GetLength()
     {
         return Math.Sqrt(X * X + Y * Y + Z * Z);
     }
 
     /// <summary>Scales to unit length; a zero offset stays as it is.</summary>
-    public void aaao()
+    public void ScaleToUnitLength()
     {
-        double length = aaaq();
+        double length = GetLength();
         if (length != 0)
         {
             X /= length;
@@ -66,11 +66,11 @@ internal sealed class Distance
 
     public void Normalize()
     {
-        aaao();
+        ScaleToUnitLength();
     }
 
     /// <summary>Dot product with another offset.</summary>
-    public double aaal(Distance other)
+    public double Dot(Distance other)
     {
         return X * other.X + Y * other.Y + Z * other.Z;
     }

@@ -13,19 +13,19 @@ internal sealed class DistanceSegment
 
     public DistanceSegment(Distance start, Distance end)
     {
-        Start.aabh(start);
-        End.aabh(end);
+        Start.CopyFrom(start);
+        End.CopyFrom(end);
     }
 
     public DistanceSegment(DistanceSegment other)
     {
-        Start.aabh(other.Start);
-        End.aabh(other.End);
+        Start.CopyFrom(other.Start);
+        End.CopyFrom(other.End);
     }
 
     public double GetLength()
     {
-        return (End - Start).aaaq();
+        return (End - Start).GetLength();
     }
 
     public Distance PointAt(double t)
@@ -40,8 +40,8 @@ internal sealed class DistanceSegment
     public Distance Project(Distance point)
     {
         Distance direction = End - Start;
-        direction.aaao();
-        double t = (point - Start).aaal(direction);
+        direction.ScaleToUnitLength();
+        double t = (point - Start).Dot(direction);
         return Start + direction * t;
     }
 }
