@@ -53,11 +53,11 @@ namespace devDept.Eyeshot
 			/// <summary>
 			/// Index of the solid edge the mesh edge lies on, -1 when it lies on none.
 			/// </summary>
-			internal int agex;
+			internal int EdgeIndex;
 
 			public ClassifiedEdge(int v1, int v2, int edgeIndex) : base(v1, v2)
 			{
-				agex = edgeIndex;
+				EdgeIndex = edgeIndex;
 			}
 		}
 

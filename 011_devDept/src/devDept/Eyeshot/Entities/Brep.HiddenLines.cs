@@ -177,11 +177,11 @@ namespace devDept.Eyeshot.Entities
                 MarkEdgeNearVertex(a, edge, trimCurves, tolSquared);
                 // The tests run in order and stop at the first match: first vertex near a curve
                 // interior, then second vertex, then both endpoints on a curve's ends.
-                if (edge.agex == -1)
+                if (edge.EdgeIndex == -1)
                 {
                     Point3D b = msh.Vertices[edge.V2];
                     MarkEdgeNearVertex(b, edge, trimCurves, tolSquared);
-                    if (edge.agex == -1)
+                    if (edge.EdgeIndex == -1)
                     {
                         MarkEdgeBetweenVertices(a, b, edge, trimCurves, tolSquared);
                     }
@@ -221,7 +221,7 @@ namespace devDept.Eyeshot.Entities
                         // The tolerance is squared, so 1e-6 matches points closer than 1e-3.
                         if (Point3D.DistanceSquared(p, e.Vertices[i]) < tolSquared)
                         {
-                            edge.agex = tmpCrv.EdgeIndex;
+                            edge.EdgeIndex = tmpCrv.EdgeIndex;
                             return;
                         }
                     }
@@ -239,7 +239,7 @@ namespace devDept.Eyeshot.Entities
                     if ((Point3D.DistanceSquared(a, tmpCrv.StartPoint) < tolSquared && Point3D.DistanceSquared(b, tmpCrv.EndPoint) < tolSquared) ||
                         (Point3D.DistanceSquared(b, tmpCrv.StartPoint) < tolSquared && Point3D.DistanceSquared(a, tmpCrv.EndPoint) < tolSquared))
                     {
-                        edge.agex = tmpCrv.EdgeIndex;
+                        edge.EdgeIndex = tmpCrv.EdgeIndex;
                         return;
                     }
                 }
