@@ -17,7 +17,7 @@ internal sealed class BufferSet
 		return w * Math.Sqrt(1.0 + (z / w) * (z / w));
 	}
 
-	public double acln(double x, double y)
+	public double Hypot(double x, double y)
 	{
 		return Hypotenuse(x, y);
 	}

@@ -248,7 +248,7 @@ internal sealed class Integrator3
 						// weight.
 						sine = weights[previous + weightsBase];
 						cosine = weights[j + weightsBase];
-						temp = bufferSet.acln(cosine, sine);
+						temp = bufferSet.Hypot(cosine, sine);
 						weights[j + weightsBase] = temp;
 						weights[previous + weightsBase] = 0.0;
 						cosine /= temp;
@@ -331,7 +331,7 @@ internal sealed class Integrator3
 			}
 			if (sizeWithExtra > size)
 			{
-				weights[1 + weightsBase] = bufferSet.acln(firstWeight, weights[sizeWithExtra + weightsBase]);
+				weights[1 + weightsBase] = bufferSet.Hypot(firstWeight, weights[sizeWithExtra + weightsBase]);
 				// A combined weight at or below tolerance gets the identity rotation and is raised
 				// to tolerance.
 				if (weights[1 + weightsBase] <= tolerance)

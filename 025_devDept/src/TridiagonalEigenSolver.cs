@@ -225,7 +225,7 @@ internal sealed class TridiagonalEigenSolver
                 {
                     double s = z[pj + zBase];
                     double c = z[nj + zBase];
-                    double tau = bufferSet.acln(c, s);
+                    double tau = bufferSet.Hypot(c, s);
                     t = d[nj + dBase] - d[pj + dBase];
                     c /= tau;
                     s = -s / tau;
