@@ -2,8 +2,8 @@ using System;
 
 /// <summary>
 /// Mutable point or offset with three coordinates, used by the planar section solver and the
-/// measured segments; a missing Z is 0. The short-named members copy, measure, normalise and
-/// take the dot product as their callers use them.
+/// measured segments; a missing Z is 0. CopyFrom, GetLength, ScaleToUnitLength and Dot copy,
+/// measure, normalise and take the dot product as their callers use them.
 /// </summary>
 internal sealed class Distance
 {

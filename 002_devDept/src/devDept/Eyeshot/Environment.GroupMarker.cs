@@ -8,8 +8,8 @@ namespace devDept.Eyeshot
     public abstract partial class Environment : EnvironmentBase
     {
         /// <summary>
-        /// Stands for an entity selected inside block references: it draws the entity (entity) with
-        /// the parents' accumulated transformation (parentTransformation) and the parent chain
+        /// Stands for an entity selected inside block references: it draws the entity with the
+        /// parents' accumulated transformation (parentTransformation) and the parent chain
         /// (blockReferenceStack), and with the attributes resolved through the parents.
         /// </summary>
         internal sealed partial class GroupMarker
