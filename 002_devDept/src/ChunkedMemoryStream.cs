@@ -397,7 +397,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 		{
 			// The total is kept under int.MaxValue; adding a whole block makes the check trip up
 			// to one block early.
-			if (_position + _blockSize >= 2147483647L)
+			if (_position + _blockSize >= int.MaxValue)
 			{
 				throw new OutOfMemoryException(StringTable.plg(-909068035));
 			}
@@ -418,7 +418,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 		// _blockSize after a write.
 		if (_heapPointer >= _blockSize)
 		{
-			if (_position + _blockSize >= 2147483647L)
+			if (_position + _blockSize >= int.MaxValue)
 			{
 				throw new OutOfMemoryException(StringTable.plg(-909068035));
 			}
@@ -464,7 +464,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 		// 2·1024 + 928 bytes, leaving the pointer at 928.
 		if (length >= freeBlocks)
 		{
-			if (endLength > 2147483647L)
+			if (endLength > int.MaxValue)
 			{
 				throw new OutOfMemoryException(StringTable.plg(-909068035));
 			}
@@ -618,7 +618,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 	/// </returns>
 	public int Available()
 	{
-		return (int)System.Math.Min(GetLength() - GetPosition(), 2147483647L);
+		return (int)System.Math.Min(GetLength() - GetPosition(), int.MaxValue);
 	}
 
 	/// <summary>
