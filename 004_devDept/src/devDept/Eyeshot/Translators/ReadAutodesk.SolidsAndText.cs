@@ -603,18 +603,18 @@ namespace devDept.Eyeshot.Translators
             double angle = Vector3D.Subtract(end, start).AngleInXY;
             if (angle < 0)
             {
-                angle = angle + Math.Ceiling(-angle / 6.283185307179586) * 6.283185307179586;
+                angle = angle + Math.Ceiling(-angle / Utility.TwoPI) * Utility.TwoPI;
             }
-            if (angle > 6.283185307179586)
+            if (angle > Utility.TwoPI)
             {
-                angle = angle - Math.Floor(angle / 6.283185307179586) * 6.283185307179586;
+                angle = angle - Math.Floor(angle / Utility.TwoPI) * Utility.TwoPI;
             }
             // Between 135° and 315° the plane is turned a further 180°. For example, a direction
             // of 180° rotates by 360°, so the X axis always ends up pointing between -45° and
             // 135°.
             if (angle > 2.356194490192345 && angle < 5.497787143782138)
             {
-                plane.Rotate(angle + 3.141592653589793, plane.AxisZ, plane.Origin);
+                plane.Rotate(angle + Math.PI, plane.AxisZ, plane.Origin);
                 return;
             }
             // A zero angle leaves the plane untouched.
