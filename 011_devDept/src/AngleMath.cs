@@ -12,7 +12,7 @@ internal sealed class AngleMath
 	public static double LinearTolerance = 1e-05;
 	public static double GetPi()
 	{
-		return 3.141592653589793;
+		return Math.PI;
 	}
 	public static double GetTwoPi()
 	{

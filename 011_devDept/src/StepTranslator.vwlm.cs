@@ -16,7 +16,7 @@ internal static class VectorMath3
         Scalar val2 = v.x * u.y - v.y * u.x;
         if (u205Clockwise)
         {
-            return 3.141592653589793 - Scalar.Atan2(val2, -val);
+            return Math.PI - Scalar.Atan2(val2, -val);
         }
         return Scalar.Atan2(val2, val);
     }
@@ -37,7 +37,7 @@ internal static class VectorMath3
         double num2 = v.X * u.Y - v.Y * u.X;
         if (u205Clockwise)
         {
-            return 3.141592653589793 - Math.Atan2(num2, -num);
+            return Math.PI - Math.Atan2(num2, -num);
         }
         return Math.Atan2(num2, num);
     }

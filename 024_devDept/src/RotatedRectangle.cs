@@ -105,7 +105,7 @@ internal struct RotatedRectangle
 
     public double Angle()
     {
-        return AngleInRadians() * 180.0 / 3.141592653589793;
+        return AngleInRadians() * 180.0 / Math.PI;
     }
 
     public double Area()
