@@ -1222,7 +1222,7 @@ namespace devDept.Geometry
             cos = new double[slices];
             // The step is 2π divided by slices, so slices must be positive. The angles run from 0
             // up to 2π but never reach it, so the last point does not repeat the first.
-            double step = 6.2831853071795862 / (double)slices;
+            double step = Utility.TwoPI / (double)slices;
             double angle = 0.0;
             for (int i = 0; i < slices; i++)
             {

@@ -632,7 +632,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             // A draft of zero (compared against a full turn) takes the plain extrusion path.
-            if (Utility.AreEqual(0d, draftAngleInRadians, 6.283185307179586))
+            if (Utility.AreEqual(0d, draftAngleInRadians, Utility.TwoPI))
             {
                 Surface[] surfaces = ExtrudeAsSurfaces(amount);
                 return surfaces;
@@ -673,7 +673,7 @@ namespace devDept.Eyeshot.Entities
                 throw new EyeshotException(StringResources.GetString(923199076));
             }
 
-            if (Utility.AreEqual(0d, draftAngleInRadians, 6.283185307179586))
+            if (Utility.AreEqual(0d, draftAngleInRadians, Utility.TwoPI))
             {
                 return Brep.ExtrudeCurves(this, null, amount, false, false, tolerance);
             }

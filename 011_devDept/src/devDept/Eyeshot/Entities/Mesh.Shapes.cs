@@ -197,7 +197,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			double angle2 = 0.0;
-			double angle3 = 6.2831853071795862 / (double)sides;
+			double angle3 = Utility.TwoPI / (double)sides;
 
 			for (seg = 0; seg < sides; ++seg)
 			{
@@ -418,7 +418,7 @@ namespace devDept.Eyeshot.Entities
 			// Tilts the first cross-section by the helix slope atan(pitch / 2πr), so it lies
 			// across the wire. For example, pitch 10 and radius 5 give about 0.31 rad. The sign
 			// follows the twist direction.
-			double angleToAlignFirstSectionToXAxis = Math.Atan(pitch / (6.2831853071795862 * radius)) * Math.Sign(angleStep);
+			double angleToAlignFirstSectionToXAxis = Math.Atan(pitch / (Utility.TwoPI * radius)) * Math.Sign(angleStep);
 			double angle2 = 0.0;
 			double angle = 0.0;
 			Transformation transformation3 = new Transformation();

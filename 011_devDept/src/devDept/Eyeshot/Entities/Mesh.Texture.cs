@@ -969,7 +969,7 @@ namespace devDept.Eyeshot.Entities
             float y = (float)(cd.Y - m.Y) / a;
             float z = (float)(cd.Z - m.Z) / a;
 
-            if (angleToPiHalf < 0) angleToPiHalf += 6.283185307179586;
+            if (angleToPiHalf < 0) angleToPiHalf += Utility.TwoPI;
 
             // The first four branches handle side-facing normals, split into four quadrants of 90
             // degrees each centred on +X, +Y, -X and -Y, and project onto YZ or XZ.
@@ -1010,11 +1010,11 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 double angleToPiHalf = norm.AngleInXY;
-                if (angleToPiHalf < 0) angleToPiHalf += 6.283185307179586;
+                if (angleToPiHalf < 0) angleToPiHalf += Utility.TwoPI;
 
                 // The side wall maps the angle around Z to U: an angle of pi gives 0 and, after
                 // the offset, 0.5. Height Z gives V.
-                p = new PointF((float)(angleToPiHalf / 6.283185307179586 - 0.5), 0);
+                p = new PointF((float)(angleToPiHalf / Utility.TwoPI - 0.5), 0);
 
                 // A normal pointing along +X has angle 0, the seam; if the overall direction
                 // points towards -Y, U is set to 0.5 so the corner lines up with neighbours on
@@ -1034,16 +1034,16 @@ namespace devDept.Eyeshot.Entities
         private static void ComputeSphericalUV(int index, Vector3D norm, Vector3D tn, float b, float c, out PointF p)
         {
             double angleToPiHalf = norm.AngleInXY;
-            if (angleToPiHalf < 0) angleToPiHalf += 6.283185307179586;
+            if (angleToPiHalf < 0) angleToPiHalf += Utility.TwoPI;
 
-            p = new PointF((float)(angleToPiHalf / 6.283185307179586 - 0.5), 0);
+            p = new PointF((float)(angleToPiHalf / Utility.TwoPI - 0.5), 0);
 
             if (Math.Abs(angleToPiHalf) < 0.001 && Math.Abs(norm.Y) < 0.001 && tn.Y < 0)
                 p.X = 0.5f;
 
             // The elevation from pi/2 gives V from -0.5 to 0.5, so straight down maps to 0 and
             // straight up to 1 after the offset.
-            p.Y = (float)((1.5707963267948966 + norm.AngleFromXY) / 3.141592653589793 - 0.5);
+            p.Y = (float)((1.5707963267948966 + norm.AngleFromXY) / Math.PI - 0.5);
 
             p.X *= b;
             p.Y *= c;
