@@ -12,7 +12,7 @@ namespace devDept.Geometry
 		{
 			angle = Vector3D.AngleBetween(from, to);
 			axis = Vector3D.Cross(from, to);
-			if (axis.Length < 1e-12)
+			if (axis.Length < ZeroTolerance)
 			{
 				axis = null;
 				return;

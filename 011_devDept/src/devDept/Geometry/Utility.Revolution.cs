@@ -41,7 +41,7 @@ namespace devDept.Geometry
 			}
 
 			// Within 1e-12 of the axis the profile gives no direction.
-			if (farthest > 1e-12)
+			if (farthest > ZeroTolerance)
 				xAxis.Normalize();
 			else
 				xAxis = new Vector3D();
