@@ -155,7 +155,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				numSegments++;
 			}
-			int arrayLength = numSegments * (int)sides;
+			int arrayLength = numSegments * sides;
 
 			// A zero pitch makes a closed ring, which takes no caps.
 			if (pitch == 0.0)
@@ -231,17 +231,17 @@ namespace devDept.Eyeshot.Entities
 
 			if (pitch != 0.0)
 			{
-				ApplySpringTwist(totalRings, rings, numSegments, (int)sides, angle1, pitch, majorRadius, closed, hasPlainNature, reverseTwist);
+				ApplySpringTwist(totalRings, rings, numSegments, sides, angle1, pitch, majorRadius, closed, hasPlainNature, reverseTwist);
 			}
 
 			#region Triangles storing
 			// Each side of every full segment makes a quad split into two triangles. For example,
 			// 8 rings and 6 sides give 96 triangles, and two cap fans of 6 each are added when the
 			// tube is closed.
-			int numIndices = fullSegments * (int)sides * 2;
+			int numIndices = fullSegments * sides * 2;
 			if (closed)
 			{
-				numIndices = numIndices + ((int)sides * 2);
+				numIndices = numIndices + (sides * 2);
 			}
 			TriangleIndices = new IndexTriangle[numIndices];
 
@@ -256,22 +256,22 @@ namespace devDept.Eyeshot.Entities
 				{
 					ni = index;
 					li = index + 1;
-					mi = index + (int)sides + 1;
+					mi = index + sides + 1;
 					if (i == sides - 1)
 					{
-						li -= (int)sides;
-						mi -= (int)sides;
+						li -= sides;
+						mi -= sides;
 					}
 
 					TriangleIndices[segment++] = Utility.CreateTriangle(nature, ni, li, mi, ni, li, mi);
 
-					li = index + (int)sides + 1;
-					mi = index + (int)sides;
+					li = index + sides + 1;
+					mi = index + sides;
 
 
 					if (i == sides - 1)
 					{
-						li -= (int)sides;
+						li -= sides;
 					}
 					TriangleIndices[segment++] = Utility.CreateTriangle(nature, ni, li, mi, ni, li, mi);
 
@@ -289,20 +289,20 @@ namespace devDept.Eyeshot.Entities
 
 					ni = index;
 					li = index + 1;
-					mi = (index + (int)sides) % _vertices.Length + 1;
+					mi = (index + sides) % _vertices.Length + 1;
 					if (seg == sides - 1)
 					{
-						li -= (int)sides;
-						mi -= (int)sides;
+						li -= sides;
+						mi -= sides;
 					}
 					TriangleIndices[segment++] = Utility.CreateTriangle(nature, ni, li, mi, ni, li, mi);
 
-					mi = (index + (int)sides) % _vertices.Length;
+					mi = (index + sides) % _vertices.Length;
 					li = mi + 1;
 
 					if (seg == sides - 1)
 					{
-						li -= (int)sides;
+						li -= sides;
 					}
 					TriangleIndices[segment++] = Utility.CreateTriangle(nature, ni, li, mi, ni, li, mi);
 
@@ -318,21 +318,21 @@ namespace devDept.Eyeshot.Entities
 			{
 				// The start cap centre follows all section vertices; the end cap centre is the
 				// next slot.
-				int capCenter = numSegments * (int)sides;
+				int capCenter = numSegments * sides;
 				for (li = 0; li < sides; ++li)
 				{
 					// Each start-cap triangle uses the cap centre for all three normal indices, so
 					// the cap is shaded flat.
-					TriangleIndices[segment++] = Utility.CreateTriangle(nature, (li + 1) % (int)sides, li, capCenter, capCenter, capCenter, capCenter);
+					TriangleIndices[segment++] = Utility.CreateTriangle(nature, (li + 1) % sides, li, capCenter, capCenter, capCenter, capCenter);
 				}
 
 				mi = capCenter + 1;
-				int lastSectionStart = (numSegments - 1) * (int)sides;
-				for (int k = lastSectionStart; k < lastSectionStart + (int)sides - 1; ++k)
+				int lastSectionStart = (numSegments - 1) * sides;
+				for (int k = lastSectionStart; k < lastSectionStart + sides - 1; ++k)
 				{
 					TriangleIndices[segment++] = Utility.CreateTriangle(nature, k, k + 1, mi, mi, mi, mi);
 				}
-				TriangleIndices[segment++] = Utility.CreateTriangle(nature, lastSectionStart + (int)sides - 1, lastSectionStart, mi, mi, mi, mi);
+				TriangleIndices[segment++] = Utility.CreateTriangle(nature, lastSectionStart + sides - 1, lastSectionStart, mi, mi, mi, mi);
 
 
 				// With sharp edges, the outlines of the start and end sections are stored as edge
@@ -341,15 +341,15 @@ namespace devDept.Eyeshot.Entities
 				{
 					edgeLines = new IndexLine[sides * 2];
 					for (i = 0; i < sides; i++)
-						edgeLines[i] = new IndexLine((i + 1) % (int)sides, i);
+						edgeLines[i] = new IndexLine((i + 1) % sides, i);
 
-					int elementsToSkip = (int)sides;
+					int elementsToSkip = sides;
 					// Adds the edges
-					for (int v = lastSectionStart; v < lastSectionStart + (int)sides - 1; ++v)
+					for (int v = lastSectionStart; v < lastSectionStart + sides - 1; ++v)
 					{
 						edgeLines[elementsToSkip++] = new IndexLine(v, v + 1);
 					}
-					edgeLines[elementsToSkip++] = new IndexLine(lastSectionStart + (int)sides - 1, lastSectionStart);
+					edgeLines[elementsToSkip++] = new IndexLine(lastSectionStart + sides - 1, lastSectionStart);
 				}
 			}
 
