@@ -197,7 +197,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			else
 			{
-				Surface[] surfaceArray = curve.GetNurbsForm().RevolveAsSurface(0.0, (double)angle, (Vector3D)axis, (Point3D)center);
+				Surface[] surfaceArray = curve.GetNurbsForm().RevolveAsSurface(0.0, angle, axis, center);
 
 				if (surfaceArray.Length > 0)
 				{
