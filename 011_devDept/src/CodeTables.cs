@@ -164,7 +164,7 @@ static partial class CodeTables
     /// </summary>
     public static float HugeSingle = (float)(LargeValue * LargeValue);
     public static double HugeDouble = HugeSingle;
-    public static float HugeSingleCopy = (float)HugeSingle;
+    public static float HugeSingleCopy = HugeSingle;
     public static double HugeDoubleCopy = HugeSingle;
     /// <summary>
     /// Infinity times zero is NaN.
