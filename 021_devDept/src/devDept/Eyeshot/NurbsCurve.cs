@@ -31,7 +31,7 @@ namespace devDept.Eyeshot
 		{
 			// Knots are copied but control points are stored by reference, so later changes to the
 			// caller's array show through.
-			this.knots = new double[(int)knots.Length];
+			this.knots = new double[knots.Length];
 			knots.CopyTo(this.knots, 0);
 			this.degree = degree;
 			this.controlPoints = controlPoints;
@@ -43,7 +43,7 @@ namespace devDept.Eyeshot
 			// The parameter range is taken from the first and last knot. An empty knot array
 			// throws here.
 			this.startParameter = knots[0];
-			this.endParameter = knots[(int)knots.Length - 1];
+			this.endParameter = knots[knots.Length - 1];
 			this.EntityType = 126;
 			this.EntityLabel = StringResolver.Lookup(966184515);
 		}
@@ -65,17 +65,17 @@ namespace devDept.Eyeshot
 		{
 			base.WriteParameters(table);
 			// Written as the upper index, so 5 control points give 4. ReadFrom adds the 1 back.
-			this.WriteValue((int)this.controlPoints.GetLength(0) - 1, ',');
+			this.WriteValue(this.controlPoints.GetLength(0) - 1, ',');
 			this.WriteValue(this.degree, ',');
 			this.WriteValue(this.isPlanar, ',');
 			this.WriteValue(this.isClosed, ',');
 			this.WriteValue(0, ',');
 			this.WriteValue(0, ',');
-			for (int i = 0; i < (int)this.knots.Length; i++)
+			for (int i = 0; i < this.knots.Length; i++)
 			{
 				this.WriteValue(this.knots[i], ',');
 			}
-			for (int j = 0; j < (int)this.controlPoints.Length; j++)
+			for (int j = 0; j < this.controlPoints.Length; j++)
 			{
 				this.WriteValue(this.controlPoints[j].W, ',');
 			}
@@ -144,7 +144,7 @@ namespace devDept.Eyeshot
 		public void TrimRepeatedKnots(int degree, ref double[] knots, ref Point4D[] points)
 		{
 			int repeated = 1;
-			int limit = (int)knots.Length - 2;
+			int limit = knots.Length - 2;
 			int index = 0;
 			while (index < limit)
 			{
@@ -158,10 +158,10 @@ namespace devDept.Eyeshot
 			if (repeated > degree + 1)
 			{
 				int excess = repeated - degree - 1;
-				double[] trimmedKnots = new double[(int)knots.Length - excess];
-				int pointCount = (int)points.Length - excess;
+				double[] trimmedKnots = new double[knots.Length - excess];
+				int pointCount = points.Length - excess;
 				Point4D[] trimmedPoints = new Point4D[pointCount];
-				for (int i = 0; i < (int)trimmedKnots.Length; i++)
+				for (int i = 0; i < trimmedKnots.Length; i++)
 				{
 					trimmedKnots[i] = knots[i + excess];
 					if (i < pointCount)
@@ -173,7 +173,7 @@ namespace devDept.Eyeshot
 				points = trimmedPoints;
 			}
 			repeated = 1;
-			for (int j = (int)knots.Length - 1; j > 0; j--)
+			for (int j = knots.Length - 1; j > 0; j--)
 			{
 				if (knots[j] != knots[j - 1])
 				{
@@ -184,10 +184,10 @@ namespace devDept.Eyeshot
 			if (repeated > degree + 1)
 			{
 				int endExcess = repeated - degree - 1;
-				double[] endKnots = new double[(int)knots.Length - endExcess];
-				int endPointCount = (int)points.Length - endExcess;
+				double[] endKnots = new double[knots.Length - endExcess];
+				int endPointCount = points.Length - endExcess;
 				Point4D[] endPoints = new Point4D[endPointCount];
-				for (int k = 0; k < (int)endKnots.Length; k++)
+				for (int k = 0; k < endKnots.Length; k++)
 				{
 					endKnots[k] = knots[k];
 					if (k < endPointCount)
