@@ -20,9 +20,8 @@ internal static class MapPopulator {
     }
 
     private static PdfDictionary CreateDefaultEntry() {
-        PdfDictionary entry = new PdfDictionary(new Dictionary<PdfName, Expression2> {
+        return new PdfDictionary(new Dictionary<PdfName, Expression2> {
             { PdfName.Type, PdfName.Default }
         });
-        return entry;
     }
 }

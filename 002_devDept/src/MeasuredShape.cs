@@ -22,14 +22,12 @@ internal sealed class MeasuredShape : ResourceBase
     /// </summary>
     public override double GetLength()
     {
-        double l = metrics.GetLength();
-        return l;
+        return metrics.GetLength();
     }
 
     public override Distance GetPointAt(double l)
     {
-        Distance n = new Distance(metrics.PointAt(l));
-        return n;
+        return new Distance(metrics.PointAt(l));
     }
     #endregion
 }

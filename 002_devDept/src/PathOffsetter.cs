@@ -145,8 +145,7 @@ internal sealed class PathOffsetter
 	/// </summary>
 	internal static long RoundToLong(double a)
 	{
-		long b = a < 0.0 ? (long)(a - 0.5) : (long)(a + 0.5);
-		return b;
+		return a < 0.0 ? (long)(a - 0.5) : (long)(a + 0.5);
 	}
 
 	/// <summary>

@@ -28,20 +28,17 @@ internal sealed class ValueTriple : IGridInfo
     /// </summary>
     public int GetColumnCount()
     {
-        int a = this.Values[0];
-        return a;
+        return this.Values[0];
     }
 
     public int GetStartRow()
     {
-        int a = this.Values[1];
-        return a;
+        return this.Values[1];
     }
 
     public int GetStartColumn()
     {
-        int a = this.Values[2];
-        return a;
+        return this.Values[2];
     }
 
     public ShapeElement GetElement(int a)
@@ -84,8 +81,7 @@ internal sealed class ValueTriple : IGridInfo
 
     public double GetScale()
     {
-        double a = this.Scale;
-        return a;
+        return this.Scale;
     }
 
     public void SetScale(double a)
@@ -95,8 +91,7 @@ internal sealed class ValueTriple : IGridInfo
 
     public int GetLevel()
     {
-        int a = this.Index;
-        return a;
+        return this.Index;
     }
 
     public void SetIndex(int a)
