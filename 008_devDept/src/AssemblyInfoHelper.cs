@@ -49,8 +49,7 @@ internal static class AssemblyInfoHelper
 
 	internal static string[] GetResourceNames(System.Reflection.Assembly assembly)
 	{
-		var result = MergeResourceNames(assembly);
-		return result;
+		return MergeResourceNames(assembly);
 	}
 
 	/// <summary>

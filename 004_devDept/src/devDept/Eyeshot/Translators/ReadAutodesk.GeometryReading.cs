@@ -503,8 +503,7 @@ namespace devDept.Eyeshot.Translators
 
 		private Entity ReadExplodedGeometry(Teigha.TD.OdDbEntity/*dotLiquid*/ e, ReadEntityData data)
 		{
-			var eq = ExplodeToBlockReference(data, e, "Explodable", e.explodeGeometry, true);
-			return eq;
+			return ExplodeToBlockReference(data, e, "Explodable", e.explodeGeometry, true);
 		}
 
 		/// <summary>
