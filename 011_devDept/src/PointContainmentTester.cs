@@ -125,8 +125,7 @@ internal class PointContainmentTester
 								devDept.Geometry.Point3D closest = edge.PointAt(parameter);
 								if (hit.DistanceTo(closest) < devDept.Geometry.Utility.alsn)
 								{
-									int result = -1;
-									return result;
+									return -1;
 								}
 							}
 						}

@@ -74,7 +74,6 @@ internal sealed class ShapeProxy : GraphNode
         {
             iuserData = version.ReadAlignedLongLow();
         }
-        ShapeProxy proxy = new ShapeProxy(iisBuffStructBaseExt1, iallDimensionsEqual, ilinearTol, iuserData);
-        return proxy;
+        return new ShapeProxy(iisBuffStructBaseExt1, iallDimensionsEqual, ilinearTol, iuserData);
     }
 }

@@ -160,10 +160,9 @@ namespace devDept.Eyeshot.Entities
 		/// <returns></returns>
 		static bool NeedsSphereSplit(Surface[] c, Surface s, ICurve[] loops)
 		{
-			var q = s is SphericalSurface &&
+			return s is SphericalSurface &&
 					c.Length == 1 &&
 					loops.Length == 1 && c.Length > 0 && c[0].Trimming.ContourList.Count > 1;
-			return q;
 		}
 
 
@@ -515,8 +514,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			var mesh = ConvertToMesh(deviation, angle, Mesh.natureType.RichSmooth, true);
 
-			var solid = mesh.ConvertToSolid();
-			return solid;
+			return mesh.ConvertToSolid();
 		}
 
 

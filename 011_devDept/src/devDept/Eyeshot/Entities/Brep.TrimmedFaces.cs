@@ -834,8 +834,7 @@ namespace devDept.Eyeshot.Entities
 			surface.PointInversion(startPoint, inversionTolerance, out Point2D startUV);
 			surface.PointInversion(endPoint, inversionTolerance, out Point2D endUV);
 			TrimCurve trimCurve = (new Line(startUV.X, startUV.Y, endUV.X, endUV.Y)).GetNurbsForm().GetTrimCurve();
-            int index = Brep.FindOrAddEdge(new Brep.Edge(surface.LiftCurve(trimCurve, tolerance / 10), startVertex, endVertex), edges, null, freeEdges);
-			return index;
+            return Brep.FindOrAddEdge(new Brep.Edge(surface.LiftCurve(trimCurve, tolerance / 10), startVertex, endVertex), edges, null, freeEdges);
 		}
 
 	}

@@ -619,8 +619,7 @@ namespace devDept.Eyeshot.Entities
 
         public Surface[] ExtrudeAsSurface(Vector3D amount)
         {
-            Surface[] surfaces = ExtrudeAsSurfaces(amount);
-            return surfaces;
+            return ExtrudeAsSurfaces(amount);
         }
 
         public Surface[] ExtrudeAsSurface(Vector3D amount, double draftAngleInRadians, double tolerance)
@@ -634,8 +633,7 @@ namespace devDept.Eyeshot.Entities
             // A draft of zero (compared against a full turn) takes the plain extrusion path.
             if (Utility.AreEqual(0d, draftAngleInRadians, Utility.TwoPI))
             {
-                Surface[] surfaces = ExtrudeAsSurfaces(amount);
-                return surfaces;
+                return ExtrudeAsSurfaces(amount);
             }
 
             Vector3D direction = (Vector3D)amount.Clone();

@@ -543,8 +543,7 @@ namespace devDept.Eyeshot.Fem
 				TempCon.Add(tem);
 			}
 
-			Tria6 tempTria = new Tria6(TempCon, Material);
-			return tempTria;
+			return new Tria6(TempCon, Material);
 		} 
         #endregion
 

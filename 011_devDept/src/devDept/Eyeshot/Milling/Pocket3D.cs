@@ -130,8 +130,7 @@ namespace devDept.Eyeshot.Milling
             if (boundaryPolyLine == null && stock != null)
                 boundaryPolyLine = new PolyRegion2D((Region)stock, tolerance, Math.PI / 6);
 
-            var rawPasses = GetRawPasses(waterlines, boundaryPolyLine, worker, doWorkEventArgs);
-            return rawPasses;
+            return GetRawPasses(waterlines, boundaryPolyLine, worker, doWorkEventArgs);
         }
 
 #endregion

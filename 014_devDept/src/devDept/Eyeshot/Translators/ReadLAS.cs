@@ -521,8 +521,7 @@ namespace devDept.Eyeshot.Translators
 			if (string.IsNullOrEmpty(blockName))
 				blockName = $"PointCloud{blockIndex++}";
 
-			Block block = new Block(blockName) { Entities = { fastPointCloud } };
-			return block;
+			return new Block(blockName) { Entities = { fastPointCloud } };
 		}
 
 
