@@ -133,8 +133,7 @@ internal sealed class ImageDiffer
 
 	public DitherMode GetMode()
 	{
-		DitherMode result = this.mode;
-		return result;
+		return this.mode;
 	}
 
 	public void SetMode(DitherMode value)
@@ -220,8 +219,7 @@ internal sealed class ImageDiffer
 
 	public double GetStrength()
 	{
-		double result = this.strength;
-		return result;
+		return this.strength;
 	}
 
 	/// <summary>
@@ -465,8 +463,7 @@ internal sealed class ImageDiffer
 				}
 			}
 		}
-		bool result = equalNeighbours < 2;
-		return result;
+		return equalNeighbours < 2;
 	}
 
 	private void WriteDifference(byte[] Image, int PixelPosition, ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -554,16 +551,14 @@ internal sealed class ImageDiffer
 	private double ComputeLuminance(int R, int G, int B)
 	{
 		// Weighted sum of 0.3, 0.59 and 0.11, range 0..255. Pure red (255,0,0) gives 76.5.
-		double result = 0.3 * (double)R + 0.59 * (double)G + 0.11 * (double)B;
-		return result;
+		return 0.3 * (double)R + 0.59 * (double)G + 0.11 * (double)B;
 	}
 
 	private bool IsSimilarLuminance(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
 	{
 		bool flag = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
 		bool flag2 = this.IsWithinTolerance(FirstPixel.GetLuminance(), SecondPixel.GetLuminance(), StringResolver.Lookup(965899017));
-		bool result = flag2 && flag;
-		return result;
+		return flag2 && flag;
 	}
 
 	private bool IsSameColor(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -571,8 +566,7 @@ internal sealed class ImageDiffer
 		bool flag = FirstPixel.GetRed() == SecondPixel.GetRed();
 		bool flag2 = FirstPixel.GetGreen() == SecondPixel.GetGreen();
 		bool flag3 = FirstPixel.GetBlue() == SecondPixel.GetBlue();
-		bool result = flag && flag2 && flag3;
-		return result;
+		return flag && flag2 && flag3;
 	}
 
 	private bool IsSimilarColor(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -581,8 +575,7 @@ internal sealed class ImageDiffer
 		bool flag2 = this.IsWithinTolerance(FirstPixel.GetGreen(), SecondPixel.GetGreen(), StringResolver.Lookup(966213735));
 		bool flag3 = this.IsWithinTolerance(FirstPixel.GetBlue(), SecondPixel.GetBlue(), StringResolver.Lookup(966213747));
 		bool flag4 = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
-		bool result = flag && flag2 && flag3 && flag4;
-		return result;
+		return flag && flag2 && flag3 && flag4;
 	}
 
 	private bool IsLuminanceFar(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -633,8 +626,7 @@ internal sealed class ImageDiffer
 			}
 			h /= 6.0;
 		}
-		double result = h;
-		return result;
+		return h;
 	}
 
 	private bool IsWithinTolerance(double FirstValue, double SecondValue, string Difference)
@@ -668,8 +660,7 @@ internal sealed class ImageDiffer
 	{
 		// Mean absolute RGB difference, range 0..255. (10,20,30) against (40,20,0) gives
 		// (30+0+30)/3 = 20, using integer division.
-		int num = (Math.Abs(Pixel.GetRed() - OtherPixel.GetRed()) + Math.Abs(Pixel.GetGreen() - OtherPixel.GetGreen()) + Math.Abs(Pixel.GetBlue() - OtherPixel.GetBlue())) / 3;
-		return num;
+		return (Math.Abs(Pixel.GetRed() - OtherPixel.GetRed()) + Math.Abs(Pixel.GetGreen() - OtherPixel.GetGreen()) + Math.Abs(Pixel.GetBlue() - OtherPixel.GetBlue())) / 3;
 	}
 
 	private static byte[] ToBytes(Bitmap Image)
@@ -782,8 +773,7 @@ internal sealed class ImageDiffer
 
 		public Color ToColor()
 		{
-			Color result = Color.FromArgb(this.GetAlpha(), this.GetRed(), this.GetGreen(), this.GetBlue());
-			return result;
+			return Color.FromArgb(this.GetAlpha(), this.GetRed(), this.GetGreen(), this.GetBlue());
 		}
 
 		public double GetLuminance()
@@ -811,8 +801,7 @@ internal sealed class ImageDiffer
 	{
 		public static ImageDiffer.PixelColor CopyPixel(ImageDiffer.PixelColor ColorARGB)
 		{
-			ImageDiffer.PixelColor result = new ImageDiffer.PixelColor(ColorARGB.GetRed(), ColorARGB.GetGreen(), ColorARGB.GetBlue(), ColorARGB.GetAlpha());
-			return result;
+			return new ImageDiffer.PixelColor(ColorARGB.GetRed(), ColorARGB.GetGreen(), ColorARGB.GetBlue(), ColorARGB.GetAlpha());
 		}
 
 		public static ImageDiffer.PixelColor BlendLight(ImageDiffer.PixelColor ColorARGB, ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -822,8 +811,7 @@ internal sealed class ImageDiffer
 			int green = (SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255) + ColorARGB.GetGreen()) / 2;
 			int blue = (SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255) + ColorARGB.GetBlue()) / 2;
 			int alpha = SecondPixel.GetAlpha();
-			ImageDiffer.PixelColor result = new ImageDiffer.PixelColor(red, green, blue, alpha);
-			return result;
+			return new ImageDiffer.PixelColor(red, green, blue, alpha);
 		}
 
 		public static ImageDiffer.PixelColor ApplyDifferenceAlpha(ImageDiffer.PixelColor ColorARGB, ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -831,8 +819,7 @@ internal sealed class ImageDiffer
 			// The mark's alpha is the colour distance, so small differences draw faint and large
 			// ones strong.
 			int num = ImageDiffer.ColorDistance(FirstPixel, SecondPixel);
-			ImageDiffer.PixelColor result = new ImageDiffer.PixelColor(ColorARGB.GetRed(), ColorARGB.GetGreen(), ColorARGB.GetBlue(), num);
-			return result;
+			return new ImageDiffer.PixelColor(ColorARGB.GetRed(), ColorARGB.GetGreen(), ColorARGB.GetBlue(), num);
 		}
 
 		public static ImageDiffer.PixelColor BlendByDifference(ImageDiffer.PixelColor ColorARGB, ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -843,8 +830,7 @@ internal sealed class ImageDiffer
 			int green = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255)) + num * (double)ColorARGB.GetGreen());
 			int blue = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255)) + num * (double)ColorARGB.GetBlue());
 			int alpha = SecondPixel.GetAlpha();
-			ImageDiffer.PixelColor result = new ImageDiffer.PixelColor(red, green, blue, alpha);
-			return result;
+			return new ImageDiffer.PixelColor(red, green, blue, alpha);
 		}
 	}
 

@@ -259,8 +259,7 @@ namespace devDept
 			ImageDiffer differ = new ImageDiffer(expectedImage, actualImage, pixelTransparency, ignoreType, errorPixelColor, transformerType, ignoreTransparentPixels);
 			differ.Compare();
 			diffImage = differ.GetResultImage();
-			double percent = differ.GetDifferencePercent();
-			return percent;
+			return differ.GetDifferencePercent();
 		}
 	}
 }
