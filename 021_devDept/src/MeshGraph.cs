@@ -21,8 +21,7 @@ internal sealed class MeshGraph
     {
         get 
         {
-            IndexedPayload item = vertices[index];
-            return item;
+            return vertices[index];
         }
     }
 
@@ -30,8 +29,7 @@ internal sealed class MeshGraph
     {
         get
         {
-            EdgeInfo hEdge = halfEdges.EdgeData[iHalfEdge];
-            return hEdge;
+            return halfEdges.EdgeData[iHalfEdge];
         }
     }
 
@@ -39,8 +37,7 @@ internal sealed class MeshGraph
     {
         get
         {
-            ItemCursor hEVertex = halfEdges.NodeData[iVertex];
-            return hEVertex;
+            return halfEdges.NodeData[iVertex];
         }
     }
 
@@ -51,14 +48,12 @@ internal sealed class MeshGraph
 
     public LinkLists NewHandle()
     {
-        LinkLists h = halfEdges.AddNode();
-        return h;
+        return halfEdges.AddNode();
     }
 
     public EndpointPair2 NewEdge( LinkLists v1, LinkLists v2)
     {
-        EndpointPair2 h = halfEdges.AddEdge( v1, v2);
-        return h;
+        return halfEdges.AddEdge( v1, v2);
     }
 
     public void LinkOpposite(EndpointPair2 hEdge1, EndpointPair2 hEdge2)
@@ -78,8 +73,7 @@ internal sealed class MeshGraph
         vertices.Add(item);
         int i = vertices.Count - 1;
         vertices[i].Index = i;
-        int faceIndex = i;
-        return faceIndex;
+        return i;
     }
 
     /// <summary>
@@ -87,20 +81,17 @@ internal sealed class MeshGraph
     /// </summary>
     public LinkLists GetEdgeTail(EndpointPair2 h)
     {
-        LinkLists v = h.Second;
-        return v;
+        return h.Second;
     }
 
     public LinkLists GetEdgeHead(EndpointPair2 h)
     {
-        LinkLists v = h.First;
-        return v;
+        return h.First;
     }
 
     public List<LinkLists> GetAllHandles()
     {
-        List<LinkLists> handles = halfEdges.GetNodes();
-        return handles;
+        return halfEdges.GetNodes();
     }
 
     /// <summary>
@@ -171,20 +162,17 @@ internal sealed class MeshGraph
     public int EdgeCount()
     {
         // This counts nodes, not edges; HalfEdgeCount gives the half-edge total.
-        int nEdges = halfEdges.NodeData.Count;
-        return nEdges;
+        return halfEdges.NodeData.Count;
     }
 
     public List<EndpointPair2> GetOutgoingEdges(LinkLists iVertex)
     {
-        List<EndpointPair2> hedges = halfEdges.GetEdgesOf(iVertex);
-        return hedges;
+        return halfEdges.GetEdgesOf(iVertex);
     }
 
     public List<EndpointPair2> GetAllEdges()
     {
-        List<EndpointPair2> hedges = halfEdges.GetEdges();
-        return hedges;
+        return halfEdges.GetEdges();
     }
 
     public EndpointPair2 FindEdge(LinkLists v1, LinkLists v2)
@@ -216,8 +204,7 @@ internal sealed class MeshGraph
     public bool HasEdge(LinkLists v1, LinkLists v2)
     {
         EndpointPair2 edge = this.FindEdge(v1, v2);
-        bool ret = (edge != null);
-        return ret;
+        return (edge != null);
     }
 
     public List<int> GetRegionIds(LinkLists iVertex)
@@ -240,14 +227,12 @@ internal sealed class MeshGraph
 
     public int VertexCount()
     {
-        int nFaces = vertices.Count;
-        return nFaces;
+        return vertices.Count;
     }
 
     public int HalfEdgeCount()
     {
-        int num = halfEdges.EdgeData.Count;
-        return num;
+        return halfEdges.EdgeData.Count;
     }
 
     /// <summary>
