@@ -49,8 +49,7 @@ internal sealed class BoundingBox2 {
         // MaxX, for example 2 and 10 give 6.
         if (narrow) { cachedX = MinX; } else { cachedX = MinX + ((MaxX - MinX) * 0.5); }
 
-        double result = cachedX.Value;
-        return result;
+        return cachedX.Value;
     }
 
     public double ReferenceY() {
@@ -62,21 +61,18 @@ internal sealed class BoundingBox2 {
             if (narrow) { cachedY = MinY; } else { cachedY = MinY + ((MaxY - MinY) * 0.5); }
         }
 
-        double result = cachedY.Value;
-        return result;
+        return cachedY.Value;
     }
 
     public void SetCachedY(double value) { cachedY = value; }
 
     public double Area() {
-        double result = Math.Max(MaxX - MinX, 0) * Math.Max(MaxY - MinY, 0);
-        return result;
+        return Math.Max(MaxX - MinX, 0) * Math.Max(MaxY - MinY, 0);
     }
 
     public double Perimeter() {
         // This returns width plus height, half of the full perimeter.
-        double result = Math.Max(MaxX - MinX, 0) + Math.Max(MaxY - MinY, 0);
-        return result;
+        return Math.Max(MaxX - MinX, 0) + Math.Max(MaxY - MinY, 0);
     }
 
     public void Extend(BoundingBox2 other) {
@@ -87,15 +83,13 @@ internal sealed class BoundingBox2 {
     }
 
     public BoundingBox2 Clone() {
-        BoundingBox2 copy = new BoundingBox2() { MinX = MinX, MinY = MinY, MaxX = MaxX, MaxY = MaxY };
-        return copy;
+        return new BoundingBox2() { MinX = MinX, MinY = MinY, MaxX = MaxX, MaxY = MaxY };
     }
 
     public BoundingBox2 Intersect(BoundingBox2 other) {
         // The result can have Min greater than Max when the boxes are disjoint; Area then returns
         // 0.
-        BoundingBox2 result = new BoundingBox2() { MinX = Math.Max(MinX, other.MinX), MinY = Math.Max(MinY, other.MinY), MaxX = Math.Min(MaxX, other.MaxX), MaxY = Math.Min(MaxY, other.MaxY) };
-        return result;
+        return new BoundingBox2() { MinX = Math.Max(MinX, other.MinX), MinY = Math.Max(MinY, other.MinY), MaxX = Math.Min(MaxX, other.MaxX), MaxY = Math.Min(MaxY, other.MaxY) };
     }
 
     public BoundingBox2 Union(BoundingBox2 other) {
@@ -106,13 +100,11 @@ internal sealed class BoundingBox2 {
     }
 
     public bool Contains(BoundingBox2 other) {
-        bool result = MinX <= other.MinX && MinY <= other.MinY && MaxX >= other.MaxX && MaxY >= other.MaxY;
-        return result;
+        return MinX <= other.MinX && MinY <= other.MinY && MaxX >= other.MaxX && MaxY >= other.MaxY;
     }
 
     public bool Overlaps(BoundingBox2 other) {
-        bool result = MinX <= other.MaxX && MinY <= other.MaxY && MaxX >= other.MinX && MaxY >= other.MinY;
-        return result;
+        return MinX <= other.MaxX && MinY <= other.MaxY && MaxX >= other.MinX && MaxY >= other.MinY;
     }
 
     #endregion

@@ -28,8 +28,7 @@ internal sealed class CircularArcProfile : TriangleHitTester
     /// </summary>
     public override TriangleHitTester CreateVariant(double offset)
     {
-        TriangleHitTester variant = new TrapezoidProfile(MinBound + 2d * offset, offset, Radius3 + offset);
-        return variant;
+        return new TrapezoidProfile(MinBound + 2d * offset, offset, Radius3 + offset);
     }
 
     public override string ToString()

@@ -44,8 +44,7 @@ internal class CompositeProfile : TriangleHitTester {
 
 
 	public override TriangleHitTester CreateVariant(double z) {
-		TriangleHitTester newprofile = new CircularArcProfile();
-		return newprofile;
+		return new CircularArcProfile();
 	}
 
 	/// <summary>
@@ -266,8 +265,7 @@ internal class CompositeProfile : TriangleHitTester {
 		int index = IndexOfStart(angle);
 		// The child works in its own frame, so its offset is added back to give a value in this
 		// chain's frame.
-		double radius = Children[index].GetHeightOffset(angle) + Offsets[index];
-		return radius;
+		return Children[index].GetHeightOffset(angle) + Offsets[index];
 	}
 
 	public override double GetEdgeHalfWidth(double r) {
@@ -275,8 +273,7 @@ internal class CompositeProfile : TriangleHitTester {
 		int index = IndexOfEnd(r);
 		// The offset is removed from r before the child is called, which is the inverse of the
 		// shift used for heights.
-		double width = Children[index].GetEdgeHalfWidth(r - Offsets[index]);
-		return width;
+		return Children[index].GetEdgeHalfWidth(r - Offsets[index]);
 	}
 
 	/// <summary>

@@ -31,8 +31,7 @@ internal sealed class ConeSurface : TriangleHitTester
     public override TriangleHitTester CreateVariant(double a)
     {
         // The variant grows the caliber by 2a on the diameter and keeps the same cone angle.
-        TriangleHitTester temp = new PlateGeometry(2 * a, MinBound + 2 * a, Angle);
-        return temp;
+        return new PlateGeometry(2 * a, MinBound + 2 * a, Angle);
     }
 
     public override bool ComputeFacetHit(TrackedPoint p, Triangle2 s)
@@ -124,8 +123,7 @@ internal sealed class ConeSurface : TriangleHitTester
         {
             Zf = V.Z - Clearance;
         }
-        Tuple<double, double> t = new Tuple<double, double>(Xf, Zf);
-        return t;
+        return new Tuple<double, double>(Xf, Zf);
     }
 
     #region Collision stuff
@@ -291,8 +289,7 @@ internal sealed class ConeSurface : TriangleHitTester
         double d1 = (segment.Start.Z + Clearance - ZcoordPoint.Z) / (helppkp.Z - ZcoordPoint.Z);
         ColoredPoint3D lambda = new ColoredPoint3D(ZcoordPoint + d1 * gamma);
         lambda.Style = TopologyKind.EDGE_CONE_BASE;
-        bool iTest = boundary.TryExtendOnEdge(parameter, lambda, ZcoordPoint, gamma, true);
-        return iTest;
+        return boundary.TryExtendOnEdge(parameter, lambda, ZcoordPoint, gamma, true);
     }
 
     protected bool TestConeEdge(
@@ -334,15 +331,13 @@ internal sealed class ConeSurface : TriangleHitTester
 
     public override double GetHeightOffset(double radius)
     {
-        double height = radius / Math.Tan(Angle);
-        return height;
+        return radius / Math.Tan(Angle);
     }
 
     public override double GetEdgeHalfWidth(double height)
     {
         // Below the cone height the half-width grows with the cone angle; above it, the half-width
         // stays at the shaft radius.
-        double halfWidth = height < Clearance ? height * Math.Tan(Angle) : Tolerance2;
-        return halfWidth;
+        return height < Clearance ? height * Math.Tan(Angle) : Tolerance2;
     }
 }

@@ -267,8 +267,7 @@ internal class Coord3
         v1.Normalize2D();
 
         Coord3 v2 = new Coord3(a.X - this.X, a.Y - this.Y);
-        double d = Math.Abs(v1.Dot(v2));
-        return d;
+        return Math.Abs(v1.Dot(v2));
     }
 
     /// <summary>
@@ -281,8 +280,7 @@ internal class Coord3
     {
         // b is a direction, not a second point. t is the parameter along it, and t=0 returns a.
         double t = (this - a).Dot(b) / b.Dot(b);
-        Coord3 v = a + t * b;
-        return v;
+        return a + t * b;
     }
 
     public Coord3 ClosestPointOn2DLine(Coord3 a, Coord3 b)

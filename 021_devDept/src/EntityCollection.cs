@@ -33,8 +33,7 @@ internal sealed class EntityCollection : IDisposable
     public uint Count()
     {
         // The list count is cast to uint; it can never be negative.
-        uint count = (uint)Entities.Count;
-        return count;
+        return (uint)Entities.Count;
     }
 
     /// <summary>

@@ -26,10 +26,9 @@ internal static class TextUtil
     {
         // Rebuilds the string with one character replaced. Index 0 drops the prefix and the last
         // index drops the suffix. Out-of-range indices are not guarded.
-        string result = ((index > 0) ? text.Substring(0, index) : "") +
+        return ((index > 0) ? text.Substring(0, index) : "") +
                         replacement.ToString() +
                         ((index < text.Length - 1) ? text.Substring(index + 1) : "");
-        return result;
     }
 
     public static bool IsDigitOrListed(char value)

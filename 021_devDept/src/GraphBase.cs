@@ -118,8 +118,7 @@ internal abstract class GraphBase : IDisposable
             verticesListY5.Add(internalVerticesListY5);
         }
 
-        List<List<Coord3>> result = new List<List<Coord3>>(verticesListY5);
-        return result;
+        return new List<List<Coord3>>(verticesListY5);
     }
 
     public List<List<Coord3>> GetEdgeValuePairs()

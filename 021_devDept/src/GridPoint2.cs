@@ -32,8 +32,7 @@ internal sealed class GridPoint2
     /// </summary>
     public bool IsOnDiagonal()
     {
-        bool a = NumericHelpers.IsNearZero(NumericHelpers.Square(X) + NumericHelpers.Square(Y) - (double)1) ? true : false;
-        return a;
+        return NumericHelpers.IsNearZero(NumericHelpers.Square(X) + NumericHelpers.Square(Y) - (double)1) ? true : false;
     }
 
     public override string ToString()

@@ -21,8 +21,7 @@ internal static class NumericHelpers
 	public static Double Square(Double x)
 	{
 		// Squaring overflows to infinity once |x| is above about 1.34e154.
-		var y = x * x;
-		return y;
+		return x * x;
 	}
 
 	#endregion
@@ -34,8 +33,7 @@ internal static class NumericHelpers
 	/// </summary>
 	public static Boolean IsNegative(Double x)
 	{
-		Boolean ret = x < 0.0 ? true : false;
-		return ret;
+		return x < 0.0 ? true : false;
 	}
 
 	#endregion
@@ -47,8 +45,7 @@ internal static class NumericHelpers
 	/// </summary>
 	public static Boolean IsPositive(Double x)
 	{
-		Boolean ret = x > 0.0 ? true : false;
-		return ret;
+		return x > 0.0 ? true : false;
 	}
 
 	#endregion
@@ -62,8 +59,7 @@ internal static class NumericHelpers
 	{
 		// The fixed 1e-7 threshold does not scale with the magnitude of x. Values such as 5e-8
 		// count as zero whatever the units are.
-		Boolean ret = Math.Abs(x) < 1e-7 ? true : false;
-		return ret;
+		return Math.Abs(x) < 1e-7 ? true : false;
 	}
 
 	#endregion
@@ -167,8 +163,7 @@ internal static class NumericHelpers
 
 		// Only X and Y are used, so this is a 2D intersection. u and v are parameters along each
 		// segment, and a value in [0, 1] means the point lies within that segment.
-		Boolean success = NumericHelpers.SolveLineIntersection(dx1, -dx2, dy1, -dy2, dx3, dy3, ref u, ref v);
-		return success;
+		return NumericHelpers.SolveLineIntersection(dx1, -dx2, dy1, -dy2, dx3, dy3, ref u, ref v);
 	}
 
 	#endregion

@@ -76,8 +76,7 @@ internal sealed class RangeNode<T1> : System.IDisposable
     public override string ToString()
     {
         // Key and weight only.
-        string str = "Node [" + this.key + ", " + this.weight;
-        return str;
+        return "Node [" + this.key + ", " + this.weight;
     }
 
     #endregion Methods

@@ -13,15 +13,13 @@ internal sealed class Segment {
 	}
 	public double Length() {
 		// Length is measured with Length2D, while Project uses the full vector difference.
-		double num = ( this.End - this.Start ).Length2D();
-		return num;
+		return ( this.End - this.Start ).Length2D();
 	}
 	/// <summary>
 	/// t=0 gives Start and t=1 gives End. Values outside [0,1] extrapolate along the line.
 	/// </summary>
 	public Coord3 PointAt( double t ) {
-		Coord3 result = ( this.End - this.Start ) * t + this.Start;
-		return result;
+		return ( this.End - this.Start ) * t + this.Start;
 	}
 	/// <summary>
 	/// The returned point is on the infinite line through the segment and is not clamped to the
@@ -31,7 +29,6 @@ internal sealed class Segment {
 		Coord3 vector = this.End - this.Start;
 		vector.Normalize();
 		double t = ( p - this.Start ).Dot( vector );
-		Coord3 result = this.Start + vector * t;
-		return result;
+		return this.Start + vector * t;
 	}
 }

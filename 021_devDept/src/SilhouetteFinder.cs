@@ -33,8 +33,7 @@ internal sealed class SilhouetteFinder : EllipsePhaseSolver
         // x=a·cosθ and y=b·sinθ the normal is along (b·cosθ, a·sinθ).
         Coord3 temp = a.X * RadiusB * uAxis + a.Y * RadiusA * vAxis;
         temp.Normalize();
-        Coord3 nrm = temp;
-        return nrm;
+        return temp;
     }
 
     public override Coord3 PositionAt(GridPoint2 a)
@@ -46,8 +45,7 @@ internal sealed class SilhouetteFinder : EllipsePhaseSolver
 
     public Coord3 EvaluatePoint(GridPoint2 a)
     {
-        Coord3 pt = PositionAt(a) + Offset * NormalAt(a);
-        return pt;
+        return PositionAt(a) + Offset * NormalAt(a);
     }
 
     public override double EvaluateResidual(double a)
@@ -58,8 +56,7 @@ internal sealed class SilhouetteFinder : EllipsePhaseSolver
         Coord3 ex = anchor - b;
         // This is the signed distance of the offset point from the line, along the line's
         // perpendicular. It is zero on the line.
-        double ret = ex.Dot(lineNormal);
-        return ret;
+        return ex.Dot(lineNormal);
     }
 
     public bool ClipSegment(SegmentSet a)

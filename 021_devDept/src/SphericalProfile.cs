@@ -36,8 +36,7 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// </summary>
     public override TriangleHitTester CreateVariant(double a)
     {
-        TriangleHitTester b = new SphericalProfile(MinBound + 2 * a, Radius3 + a);
-        return b;
+        return new SphericalProfile(MinBound + 2 * a, Radius3 + a);
     }
 
     #endregion
@@ -76,8 +75,7 @@ internal sealed class SphericalProfile : TriangleHitTester
 
         double q = e.Z + g * c.Y - Tolerance2;
 
-        var res = new Tuple<double, double>(e.X, q);
-        return res;
+        return new Tuple<double, double>(e.X, q);
     }
 
     /// <summary>
@@ -133,8 +131,7 @@ internal sealed class SphericalProfile : TriangleHitTester
         ColoredPoint3D g = new ColoredPoint3D(f.ProjectOntoLine(b, c));
         g.Style = TopologyKind.EDGE_BALL;
 
-        bool h = e.TryExtendOnEdge(a, g, b, c, f.Z - g.Z >= (double)0);
-        return h;
+        return e.TryExtendOnEdge(a, g, b, c, f.Z - g.Z >= (double)0);
     }
 
     /// <summary>
@@ -143,8 +140,7 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// </summary>
     public override double GetHeightOffset(double a)
     {
-        double d = Tolerance2 - Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(a));
-        return d;
+        return Tolerance2 - Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(a));
     }
 
     /// <summary>
@@ -153,7 +149,6 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// </summary>
     public override double GetEdgeHalfWidth(double a)
     {
-        double d = a >= Tolerance2 ? Tolerance2 : Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(Tolerance2 - a));
-        return d;
+        return a >= Tolerance2 ? Tolerance2 : Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(Tolerance2 - a));
     }
 }

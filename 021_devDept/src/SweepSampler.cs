@@ -85,7 +85,6 @@ internal sealed class SweepSampler : IDisposable {
  }
 
  public override string ToString() {
-  string result = "OrdinatePlanes Count " + Vertices.Count + " WordPoint Count ";
-  return result;
+  return "OrdinatePlanes Count " + Vertices.Count + " WordPoint Count ";
  }
 }

@@ -24,8 +24,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		// The chain grows by 2*add, so the half-width grows by add, and the height also grows by
 		// add. Offset = chain/2 - height therefore stays unchanged. For example, chain 10 and
 		// height 2 give Offset 3; with add=1, chain 12 and height 3 still give Offset 3.
-		TriangleHitTester result = new TrapezoidProfile( this.MinBound + 2.0 * add, this.Radius2 + add, this.Radius3 + add );
-		return result;
+		return new TrapezoidProfile( this.MinBound + 2.0 * add, this.Radius2 + add, this.Radius3 + add );
 	}
 	public override string ToString() {
 		string result = 
@@ -138,7 +137,6 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 	/// gives 3 + sqrt(3) ≈ 4.732.
 	/// </summary>
 	public override double GetEdgeHalfWidth( double x ) {
-		double num = ( x >= this.Radius2 ) ? this.Tolerance2 : ( this.Offset + System.Math.Sqrt( NumericHelpers.Square( this.Radius2 ) - NumericHelpers.Square( this.Radius2 - x ) ) );
-		return num;
+		return ( x >= this.Radius2 ) ? this.Tolerance2 : ( this.Offset + System.Math.Sqrt( NumericHelpers.Square( this.Radius2 ) - NumericHelpers.Square( this.Radius2 - x ) ) );
 	}
 }

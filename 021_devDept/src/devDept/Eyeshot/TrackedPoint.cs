@@ -102,8 +102,7 @@ namespace devDept.Eyeshot
 		public static TrackedPoint operator +(TrackedPoint point, Coord3 vector)
 		{
 			// The sum has a default normal; the operand's normal is not carried over.
-			TrackedPoint sum = new TrackedPoint(point.X + vector.X, point.Y + vector.Y, point.Z + vector.Z);
-			return sum;
+			return new TrackedPoint(point.X + vector.X, point.Y + vector.Y, point.Z + vector.Z);
 		}
 
 		public override string ToString()

@@ -505,8 +505,7 @@ namespace devDept.Geometry
 			double scaleLength;
 			// Unlike the overload above, lines are not filtered against arc extents, and unused
 			// slots of the four-element array stay null.
-			int count = ComputeTangentLines(c1, c2, out tangentArray, out scaleLength);
-			return count;
+			return ComputeTangentLines(c1, c2, out tangentArray, out scaleLength);
 		}
 
 		private static int ComputeTangentLines(Circle c1, Circle c2, out Line[] tangentArray, out double scaleLength)
