@@ -140,8 +140,7 @@ internal sealed class LabColorSpace : BindingResult
 
         var (fromCIEXYZ2sRGB0, fromCIEXYZ2sRGB1, fromCIEXYZ2sRGB2) = mCIEXYZColorSpace.Convert(new ValueTuple<double, double, double>(a, b, c));
 
-        var ret = new [] { fromCIEXYZ2sRGB0, fromCIEXYZ2sRGB1, fromCIEXYZ2sRGB2 };
-        return ret;
+        return new [] { fromCIEXYZ2sRGB0, fromCIEXYZ2sRGB1, fromCIEXYZ2sRGB2 };
     }
 
     public override IPointSource ToPointSource(params double[] ds)

@@ -32,8 +32,7 @@ internal sealed class NamedValueProvider
 		{
 			// With a single value there are no keys, so an empty collection is returned instead of
 			// null.
-			ICollection<string> result = new string[ 0 ];
-			return result;
+			return new string[ 0 ];
 		}
 		return values.Keys;
 	}

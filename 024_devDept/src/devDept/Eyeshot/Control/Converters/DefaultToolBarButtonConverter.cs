@@ -49,8 +49,7 @@ namespace devDept.Eyeshot.Control.Converters
                 // Looked up on T rather than on value's runtime type, so a subclass of T is
                 // emitted as a T constructor call.
                 System.Reflection.ConstructorInfo info = typeof(T).GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

@@ -47,8 +47,7 @@ namespace devDept.Eyeshot.Control.Converters
                 // Uses the value's runtime type, so a derived settings object reaching this branch
                 // looks up its own constructor with only these seven types.
                 ConstructorInfo info = value.GetType().GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

@@ -42,8 +42,7 @@ namespace devDept.Eyeshot.Control.Converters
                 myProps[i++] = gocs.ColorMethod;
 
                 ConstructorInfo info = value.GetType().GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

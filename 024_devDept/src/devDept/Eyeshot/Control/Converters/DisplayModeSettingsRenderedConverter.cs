@@ -63,8 +63,7 @@ namespace devDept.Eyeshot.Control.Converters
                 myProps[i++] = gocs.RealisticShadowQuality;
 
                 ConstructorInfo info = value.GetType().GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

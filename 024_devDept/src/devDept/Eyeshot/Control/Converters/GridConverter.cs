@@ -80,8 +80,7 @@ namespace devDept.Eyeshot.Control.Converters
                 myProps[i++] = grid.BorderColor;
 
                 ConstructorInfo info = typeof(Grid).GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

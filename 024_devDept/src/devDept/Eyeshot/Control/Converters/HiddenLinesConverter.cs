@@ -88,8 +88,7 @@ namespace devDept.Eyeshot.Control.Converters
                 // Looked up on the runtime type, so a subclass must declare a constructor with
                 // this same signature.
                 ConstructorInfo info = value.GetType().GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

@@ -69,8 +69,7 @@ namespace devDept.Eyeshot.Control.Converters
                 myProps[i++] = hist.FormatString;
 
                 ConstructorInfo info = typeof(Histogram).GetConstructor(types);
-                InstanceDescriptor id = new InstanceDescriptor(info, myProps, false);
-                return id;
+                return new InstanceDescriptor(info, myProps, false);
             }
             else
                 return base.ConvertTo(context, culture, value, destinationType);

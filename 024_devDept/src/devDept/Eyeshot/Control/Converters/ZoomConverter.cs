@@ -89,7 +89,7 @@ namespace devDept.Eyeshot.Control.Converters
 		/// </summary>
 		public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
 		{
-			ZoomSettings obj = new ZoomSettings((MouseButton)propertyValues["MouseButton"], 
+			return new ZoomSettings((MouseButton)propertyValues["MouseButton"], 
 											   (int)propertyValues["MouseWheelSteps"],
 											   (bool)propertyValues["Enabled"],
 											   (zoomStyleType)propertyValues["ZoomStyle"],
@@ -100,7 +100,6 @@ namespace devDept.Eyeshot.Control.Converters
 											   (bool)propertyValues["FitLabels"],
 											   (int)propertyValues["FitMargin"],
 											   (bool)propertyValues["BorderXOR"]);
-			return obj;
 		}
 	}
 }
