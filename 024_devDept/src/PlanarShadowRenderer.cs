@@ -33,7 +33,7 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 		        return; //OpenGL 1.1 is the gdi
         }
 
-        var renderContext = workspace.renderContext as RenderContextBase;
+        var renderContext = workspace.renderContext;
         renderContext.MakeCurrent();
 
         // Both flags are forced true here, so the shadow branch below always runs once the early
@@ -80,7 +80,7 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 
     private void DrawShadowTriangles(IList<Entity> entities, Point3D boxMin, Point3D boxMax, Workspace workspace, Plane plane, Vector2D boxSizeOnPlane)
     {
-        var rc = workspace.renderContext as RenderContextBase;
+        var rc = workspace.renderContext;
 
         Color clearColor;
 
