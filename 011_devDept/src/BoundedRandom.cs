@@ -2,7 +2,7 @@ internal sealed class BoundedRandom : MersenneTwister
 {
 	public static uint GetMaxValue()
 	{
-		return 4294967295u;
+		return uint.MaxValue;
 	}
 
 	public BoundedRandom(uint seed = 1u)

@@ -19,7 +19,7 @@ namespace devDept.Eyeshot.Translators
 
 		private ushort intensityMax;
 		private float[] pointArrayFast = new float[0];
-		private ushort intensityMin = 65535;
+		private ushort intensityMin = ushort.MaxValue;
 		private byte[] colorClassificationArrayR = new byte[] { 0, 255, 0, 0, 255, 255, 0, 255, 255, 255, 255 };
 		private byte[] colorClassificationArrayG = new byte[] { 0, 0, 255, 0, 255, 0, 255, 255, 255, 255, 255 };
 		private byte[] colorClassificationArrayB = new byte[] { 0, 0, 0, 255, 0, 255, 255, 255, 255, 255, 255 };
