@@ -86,7 +86,7 @@ sealed class GreedySelector
                     if (value > threshold)
                     {
                         // Clamped to float.MaxValue so the float key never becomes infinity.
-                        value = Math.Min(value, 3.4028234663852886E+38);
+                        value = Math.Min(value, float.MaxValue);
                         heap.Add(
                             Tuple.Create(
                                 (float)(value),
@@ -170,7 +170,7 @@ sealed class GreedySelector
                             value = kernel.Evaluate(geometry, boundedWork, node, neighborNode);
                             if (value > threshold)
                             {
-                                value = Math.Min(value, 3.4028234663852886E+38);
+                                value = Math.Min(value, float.MaxValue);
                                 entryStep = step;
                                 entryRow = row;
                                 entryNeighbor = neighbor;

@@ -25,13 +25,13 @@ internal sealed class RangedOperand : ArchiveNode
 		// of a value inside the bounds cannot overflow.
 		if (this.clampMode == ClampMode.SinglePrecision)
 		{
-			if (this.minimum < -3.4028234663852886E+38)
+			if (this.minimum < -float.MaxValue)
 			{
-				this.minimum = -3.4028234663852886E+38;
+				this.minimum = -float.MaxValue;
 			}
-			if (this.maximum > 3.4028234663852886E+38)
+			if (this.maximum > float.MaxValue)
 			{
-				this.maximum = 3.4028234663852886E+38;
+				this.maximum = float.MaxValue;
 			}
 		}
 	}

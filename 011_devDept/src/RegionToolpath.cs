@@ -319,7 +319,7 @@ internal sealed class RegionToolpath
 		Point3D last = path.Last<Point3D>();
 		Point3D[] vertices = target._vertices;
 		int closestSegment = -1;
-		double bestDistance = 1.7976931348623157E+308;
+		double bestDistance = double.MaxValue;
 		double bestParameter = 0.0;
 		for (int i = 0; i < vertices.Length; i++)
 		{
