@@ -117,7 +117,7 @@ namespace devDept.Eyeshot
                 var obb2 = new Geometry.OrientedBoundingBox((Point3D)minBox2, (maxBox2 - minBox2).X, (maxBox2 - minBox2).Y, ((Point3D)maxBox2 - (Point3D)minBox2).Z);
                 obb2.AccumulateTransformation(ent2.OrientedBounding == null ? new Geometry.Identity() : ent2.OrientedBounding.AccumulatedTransformation ?? new Geometry.Identity());
 
-                if (CollisionChecker.HasOctreeCollision(new QuadTreeWorkItem((Geometry.OrientedBoundingBox)obb1, (QuadEntityDataNode)octree1.Root, obb2, (QuadEntityDataNode)octree2.Root, currentProgress, CoincidenceAsCollision, this, worker, doWorkEventArgs)))
+                if (CollisionChecker.HasOctreeCollision(new QuadTreeWorkItem(obb1, (QuadEntityDataNode)octree1.Root, obb2, (QuadEntityDataNode)octree2.Root, currentProgress, CoincidenceAsCollision, this, worker, doWorkEventArgs)))
                 {
                     // A CollisionTupleItem in EntityData marks a block member. Its pair is
                     // recorded by the caller through FillCollidedTuple, so only a pair of two

@@ -338,7 +338,7 @@ namespace devDept.Eyeshot.Translators
                         if (layers.TryGetValue(ent.LayerName, out Layer layer) && layer.Visible)
                         {
                             compiler.attributes.Assign(gfxAttr);
-                            compiler.attributes.ApplyEntityColor((Entity)ent, layer, materials);
+                            compiler.attributes.ApplyEntityColor(ent, layer, materials);
 
                             try
                             {
