@@ -101,7 +101,7 @@ namespace devDept.Eyeshot.Translators
             // Material               
             if (!properties.GetMaterial().Equals(StringResolver.GetString(-328815625)) && !properties.GetMaterial().Equals(StringResolver.GetString(-328815623)) && !properties.GetMaterial().Equals(StringResolver.GetString(-328815637)))
             {
-                ((Entity)entity).MaterialName = properties.GetMaterial();
+                entity.MaterialName = properties.GetMaterial();
             }
         }
 

@@ -583,7 +583,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			octree = new Octree( this, maxNumTriangles );
-			( (Octree)octree ).DoWork();
+			octree.DoWork();
 		}
 
 		/// <summary>
