@@ -847,9 +847,7 @@ internal sealed class FixedWidthString
 	/// </summary>
 	public override string ToString() 
 	{
-		string tmp;
-		tmp = new string(this.fArrChaine);
-		return tmp;
+		return new string(this.fArrChaine);
 	}
 	#endregion
 }

@@ -534,9 +534,7 @@ internal class Coord3
 
     public static bool operator !=(Coord3 a, Coord3 b)
     {
-        bool equalsMa;
-        equalsMa = !(a == b);
-        return equalsMa;
+        return !(a == b);
     }
 
     #endregion
