@@ -46,8 +46,7 @@ internal sealed class MathUtil
             stringBuilder.Append(text);
         }
 
-        result = stringBuilder.ToString();
-        return result;
+        return stringBuilder.ToString();
     }
 
     /// <summary>

@@ -769,8 +769,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             val = VectorKernels.SquaredCross3(i, a, j, a);
         else
             val = VectorKernels.SquaredCross3(i, a, 0, vectA);
-        val = Math.Sqrt(val);
-        return val;
+        return Math.Sqrt(val);
     }
 
     /// <summary>Gets a matrix and

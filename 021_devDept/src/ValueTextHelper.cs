@@ -343,8 +343,7 @@ internal sealed class ValueTextHelper
 
         int lastpos = listString.LastIndexOf(')');
 
-        listString = listString.Remove(lastpos);
-        return listString;
+        return listString.Remove(lastpos);
     }
 
 
