@@ -619,8 +619,7 @@ namespace devDept.Eyeshot.Entities
 
         public Surface[] ExtrudeAsSurface(Vector3D amount)
         {
-            Surface[] surfaces = ExtrudeAsSurfaces(amount);
-            return surfaces;
+            return ExtrudeAsSurfaces(amount);
         }
 
         public Surface[] ExtrudeAsSurface(Vector3D amount, double draftAngleInRadians, double tolerance)
@@ -632,10 +631,9 @@ namespace devDept.Eyeshot.Entities
             }
 
             // A draft of zero (compared against a full turn) takes the plain extrusion path.
-            if (Utility.AreEqual(0d, draftAngleInRadians, 6.283185307179586))
+            if (Utility.AreEqual(0d, draftAngleInRadians, Utility.TwoPI))
             {
-                Surface[] surfaces = ExtrudeAsSurfaces(amount);
-                return surfaces;
+                return ExtrudeAsSurfaces(amount);
             }
 
             Vector3D direction = (Vector3D)amount.Clone();
@@ -673,7 +671,7 @@ namespace devDept.Eyeshot.Entities
                 throw new EyeshotException(StringResources.GetString(923199076));
             }
 
-            if (Utility.AreEqual(0d, draftAngleInRadians, 6.283185307179586))
+            if (Utility.AreEqual(0d, draftAngleInRadians, Utility.TwoPI))
             {
                 return Brep.ExtrudeCurves(this, null, amount, false, false, tolerance);
             }
