@@ -53,9 +53,9 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         double knotValue;
         int insertions;
         if (inU)
-            insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, surface.aexa(), surface.DegreeU, out knotIndex, out knotValue);
+            insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, surface.LastIndexU(), surface.DegreeU, out knotIndex, out knotValue);
         else
-            insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, surface.aexb(), surface.DegreeV, out knotIndex, out knotValue);
+            insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, surface.LastIndexV(), surface.DegreeV, out knotIndex, out knotValue);
         first = new SplittableSurface();
         second = new SplittableSurface();
         CopyNurbsPieces(surface, first, second, inU);
@@ -87,9 +87,9 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
             int knotIndex;
             int insertions;
             if (inU)
-                insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, parameter, span, surface.aexa(), surface.DegreeU, out knotIndex);
+                insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, parameter, span, surface.LastIndexU(), surface.DegreeU, out knotIndex);
             else
-                insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, parameter, span, surface.aexb(), surface.DegreeV, out knotIndex);
+                insertions = devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, parameter, span, surface.LastIndexV(), surface.DegreeV, out knotIndex);
             first = new SplittableSurface();
             second = new SplittableSurface();
             CopyNurbsPieces(surface, first, second, inU);
@@ -111,7 +111,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
       bool inU)
     {
         int knotIndex;
-        int insertions = !inU ? devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, parameter, span, surface.aexb(), surface.DegreeV, out knotIndex) : devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, parameter, span, surface.aexa(), surface.DegreeU, out knotIndex);
+        int insertions = !inU ? devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.aejb, parameter, span, surface.LastIndexV(), surface.DegreeV, out knotIndex) : devDept.Eyeshot.Entities.KnotVectorExtender.Split(surface.adkd, parameter, span, surface.LastIndexU(), surface.DegreeU, out knotIndex);
         first = new devDept.Eyeshot.Entities.Surface();
         second = new devDept.Eyeshot.Entities.Surface();
         CopySurfacePieces(surface, first, second, inU);
@@ -201,30 +201,30 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         // Knot insertion leaves a full-multiplicity knot at knotIndex. The first piece takes
         // control points 0..knotIndex along the split direction and the second piece takes the
         // rest.
-        first.Resize(uDir ? knotIndex + 1 : surface.aexc(), uDir ? surface.aexd() : knotIndex + 1, surface.adkc, surface.aejd);
-        for (int index1 = 0; index1 < first.aexd(); ++index1)
+        first.Resize(uDir ? knotIndex + 1 : surface.CountU(), uDir ? surface.CountV() : knotIndex + 1, surface.adkc, surface.aejd);
+        for (int index1 = 0; index1 < first.CountV(); ++index1)
         {
-            for (int index2 = 0; index2 < first.aexc(); ++index2)
+            for (int index2 = 0; index2 < first.CountU(); ++index2)
                 first.aejc[index2, index1] = (devDept.Geometry.Point4D)surface.aejc[index2, index1].Clone();
         }
-        for (int index = 0; index < first.aexc() + first.adkc; ++index)
+        for (int index = 0; index < first.CountU() + first.adkc; ++index)
             first.adkd[index] = surface.adkd[index];
         // The last knot is duplicated to close the clamped end of the first piece.
-        first.adkd[first.aexc() + first.adkc] = surface.adkd[first.aexc() + first.adkc - 1];
-        for (int index = 0; index < first.aexd() + first.aejd; ++index)
+        first.adkd[first.CountU() + first.adkc] = surface.adkd[first.CountU() + first.adkc - 1];
+        for (int index = 0; index < first.CountV() + first.aejd; ++index)
             first.aejb[index] = surface.aejb[index];
-        first.aejb[first.aexd() + first.aejd] = surface.aejb[first.aexd() + first.aejd - 1];
-        second.Resize(uDir ? surface.aexc() - knotIndex : surface.aexc(), uDir ? surface.aexd() : surface.aexd() - knotIndex, surface.adkc, surface.aejd);
-        for (int index3 = 0; index3 < second.aexd(); ++index3)
+        first.aejb[first.CountV() + first.aejd] = surface.aejb[first.CountV() + first.aejd - 1];
+        second.Resize(uDir ? surface.CountU() - knotIndex : surface.CountU(), uDir ? surface.CountV() : surface.CountV() - knotIndex, surface.adkc, surface.aejd);
+        for (int index3 = 0; index3 < second.CountV(); ++index3)
         {
-            for (int index4 = 0; index4 < second.aexc(); ++index4)
+            for (int index4 = 0; index4 < second.CountU(); ++index4)
                 second.aejc[index4, index3] = (devDept.Geometry.Point4D)surface.aejc[uDir ? index4 + knotIndex : index4, uDir ? index3 : index3 + knotIndex].Clone();
         }
-        for (int index = 1; index < second.aexc() + second.adkc + 1; ++index)
+        for (int index = 1; index < second.CountU() + second.adkc + 1; ++index)
             second.adkd[index] = surface.adkd[uDir ? index + knotIndex : index];
         // The first knot of the second piece is set to the split knot, which clamps its new start.
         second.adkd[0] = surface.adkd[uDir ? knotIndex + 1 : 0];
-        for (int index = 1; index < second.aexd() + second.aejd + 1; ++index)
+        for (int index = 1; index < second.CountV() + second.aejd + 1; ++index)
             second.aejb[index] = surface.aejb[uDir ? index : index + knotIndex];
         second.aejb[0] = surface.aejb[uDir ? 0 : knotIndex + 1];
     }
@@ -299,15 +299,15 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         if (!patch.IsHidden)
             patch.IsHidden = GridAccessor.oxe(patch.aejc, 0, false, tol, angularTol);
         if (!patch.IsLocked)
-            patch.IsLocked = GridAccessor.oxe(patch.aejc, patch.aexa(), false, tol, angularTol);
+            patch.IsLocked = GridAccessor.oxe(patch.aejc, patch.LastIndexU(), false, tol, angularTol);
         if (!patch.IsClosed)
             patch.IsClosed = GridAccessor.oxe(patch.aejc, 0, true, tol, angularTol);
         if (!patch.IsSelected)
-            patch.IsSelected = GridAccessor.oxe(patch.aejc, patch.aexb(), true, tol, angularTol);
+            patch.IsSelected = GridAccessor.oxe(patch.aejc, patch.LastIndexV(), true, tol, angularTol);
         bool flag = true;
         if (!patch.IsReversed && patch.IsClosed && patch.IsSelected)
         {
-            for (int index = 1; index < patch.aexb() && (flag = GridAccessor.oxe(patch.aejc, index, true, tol, angularTol)); ++index)
+            for (int index = 1; index < patch.LastIndexV() && (flag = GridAccessor.oxe(patch.aejc, index, true, tol, angularTol)); ++index)
                 ;
         }
         if (flag && patch.IsClosed && patch.IsSelected)
@@ -315,7 +315,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         flag = true;
         if (!patch.IsFlipped && patch.IsHidden && patch.IsLocked)
         {
-            for (int index = 1; index < patch.aexa() && (flag = GridAccessor.oxe(patch.aejc, index, false, tol, angularTol)); ++index)
+            for (int index = 1; index < patch.LastIndexU() && (flag = GridAccessor.oxe(patch.aejc, index, false, tol, angularTol)); ++index)
                 ;
         }
         if (flag && patch.IsHidden && patch.IsLocked)
@@ -327,9 +327,9 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         if (tol == 0.0)
             return true;
         Vector3 corner1 = PointConverter.ToEuclidean(patch.aejc[0, 0]);
-        Vector3 corner2 = PointConverter.ToEuclidean(patch.aejc[0, patch.aexb()]);
-        Vector3 corner3 = PointConverter.ToEuclidean(patch.aejc[patch.aexa(), 0]);
-        Vector3 corner4 = PointConverter.ToEuclidean(patch.aejc[patch.aexa(), patch.aexb()]);
+        Vector3 corner2 = PointConverter.ToEuclidean(patch.aejc[0, patch.LastIndexV()]);
+        Vector3 corner3 = PointConverter.ToEuclidean(patch.aejc[patch.LastIndexU(), 0]);
+        Vector3 corner4 = PointConverter.ToEuclidean(patch.aejc[patch.LastIndexU(), patch.LastIndexV()]);
         // The twist check requires each control-net corner to lie within tol, as measured by zrb,
         // of the other three.
         return zrb(in corner1, in corner2, in corner3, in corner4) <= tol && zrb(in corner2, in corner3, in corner4, in corner1) <= tol && zrb(in corner3, in corner4, in corner1, in corner2) <= tol && zrb(in corner4, in corner1, in corner2, in corner3) <= tol;
@@ -574,11 +574,11 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         }
         else
         {
-            devDept.Geometry.Vector3D[] vector3DArray = new devDept.Geometry.Vector3D[s.aexa() * s.aexb()];
+            devDept.Geometry.Vector3D[] vector3DArray = new devDept.Geometry.Vector3D[s.LastIndexU() * s.LastIndexV()];
             int index = 0;
-            for (int row = 0; row < s.aexd() - 1; ++row)
+            for (int row = 0; row < s.CountV() - 1; ++row)
             {
-                for (int column = 0; column < s.aexc() - 1; ++column)
+                for (int column = 0; column < s.CountU() - 1; ++column)
                 {
                     devDept.Geometry.Point3D euclid1 = s.aejc[column, row].Euclid;
                     devDept.Geometry.Point3D euclid2 = s.aejc[column + 1, row].Euclid;
@@ -1857,7 +1857,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
 
     private bool AreRowsAligned(devDept.Eyeshot.Entities.Surface a, double tol)
     {
-        for (int v = 0; v < a.aexd(); ++v)
+        for (int v = 0; v < a.CountV(); ++v)
         {
             if (!GridAccessor.oxe(a.aejc, v, true, tol, Math.PI / 6.0))
                 return false;
@@ -1867,7 +1867,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
 
     private bool AreColumnsAligned(devDept.Eyeshot.Entities.Surface a, double tol)
     {
-        for (int u = 0; u < a.aexc(); ++u)
+        for (int u = 0; u < a.CountU(); ++u)
         {
             if (!GridAccessor.oxe(a.aejc, u, false, tol, Math.PI / 6.0))
                 return false;

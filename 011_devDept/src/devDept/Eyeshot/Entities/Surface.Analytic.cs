@@ -100,7 +100,7 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Surface Promote()
 		{
-			if (aejd != 1 || aexd() != 2)
+			if (aejd != 1 || CountV() != 2)
 				return null;
 			if (!IsocurveU(DomainV.t0).TryGetArc(out Circle bottom) || !IsocurveU(DomainV.t1).TryGetArc(out Circle top))
 				return null;

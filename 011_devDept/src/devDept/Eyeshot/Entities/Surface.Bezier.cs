@@ -124,13 +124,13 @@ namespace devDept.Eyeshot.Entities
 					return;
 
 			List<Vector3D> differencesU = new List<Vector3D>(), differencesV = new List<Vector3D>();
-			for (int i = 0; i <= aexa(); i++)
+			for (int i = 0; i <= LastIndexU(); i++)
 			{
-				for (int j = 0; j <= aexb(); j++)
+				for (int j = 0; j <= LastIndexV(); j++)
 				{
-					if (i < aexa())
+					if (i < LastIndexU())
 						differencesU.Add(new Vector3D(aejc[i, j].Euclid, aejc[i + 1, j].Euclid));
-					if (j < aexb())
+					if (j < LastIndexV())
 						differencesV.Add(new Vector3D(aejc[i, j].Euclid, aejc[i, j + 1].Euclid));
 				}
 			}

@@ -14,8 +14,8 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Vector3D[,] Evaluate(double u, double v, int d)
 		{
-			int spanU = KnotVectorExtender.FindSpan(adkd, aexa(), degree, u);
-			int spanV = KnotVectorExtender.FindSpan(aejb, aexb(), aejd, v);
+			int spanU = KnotVectorExtender.FindSpan(adkd, LastIndexU(), degree, u);
+			int spanV = KnotVectorExtender.FindSpan(aejb, LastIndexV(), aejd, v);
 			int du = Math.Min(d, degree), dv = Math.Min(d, aejd);
 			double[,] nu = KnotVectorExtender.DersBasisFuns(adkd, spanU, u, degree, du);
 			double[,] nv = KnotVectorExtender.DersBasisFuns(aejb, spanV, v, aejd, dv);
@@ -103,7 +103,7 @@ namespace devDept.Eyeshot.Entities
 		public bool PointInversion(Point3D p, double tol, out double u, out double v)
 		{
 			Interval domU = DomainU, domV = DomainV;
-			int nu = Math.Min(32, Math.Max(16, 2 * aexc())), nv = Math.Min(32, Math.Max(16, 2 * aexd()));
+			int nu = Math.Min(32, Math.Max(16, 2 * CountU())), nv = Math.Min(32, Math.Max(16, 2 * CountV()));
 			u = domU.t0;
 			v = domV.t0;
 			double best = double.MaxValue;
@@ -229,8 +229,8 @@ namespace devDept.Eyeshot.Entities
 		{
 			get
 			{
-				int last = aexa();
-				for (int j = 0; j <= aexb(); j++)
+				int last = LastIndexU();
+				for (int j = 0; j <= LastIndexV(); j++)
 					if (!SamePoint(aejc[0, j], aejc[last, j]))
 						return false;
 				return true;
@@ -245,8 +245,8 @@ namespace devDept.Eyeshot.Entities
 		{
 			get
 			{
-				int last = aexb();
-				for (int i = 0; i <= aexa(); i++)
+				int last = LastIndexV();
+				for (int i = 0; i <= LastIndexU(); i++)
 					if (!SamePoint(aejc[i, 0], aejc[i, last]))
 						return false;
 				return true;
@@ -265,10 +265,10 @@ namespace devDept.Eyeshot.Entities
 		public void ReverseU()
 		{
 			KnotVectorExtender.Reverse(adkd);
-			int last = aexa();
+			int last = LastIndexU();
 			for (int i = 0; i < (last + 1) / 2; i++)
 			{
-				for (int j = 0; j <= aexb(); j++)
+				for (int j = 0; j <= LastIndexV(); j++)
 				{
 					Point4D t = aejc[i, j];
 					aejc[i, j] = aejc[last - i, j];
@@ -286,9 +286,9 @@ namespace devDept.Eyeshot.Entities
 			double[] knots = adkd;
 			adkd = aejb;
 			aejb = knots;
-			Point4D[,] swapped = new Point4D[aexd(), aexc()];
-			for (int i = 0; i < aexc(); i++)
-				for (int j = 0; j < aexd(); j++)
+			Point4D[,] swapped = new Point4D[CountV(), CountU()];
+			for (int i = 0; i < CountU(); i++)
+				for (int j = 0; j < CountV(); j++)
 					swapped[j, i] = aejc[i, j];
 			aejc = swapped;
 		}

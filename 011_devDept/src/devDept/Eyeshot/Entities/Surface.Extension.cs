@@ -35,7 +35,7 @@ namespace devDept.Eyeshot.Entities
 			if (!atEnd)
 				ReverseU();
 
-			int p = degree, last = aexa();
+			int p = degree, last = LastIndexU();
 			double a = adkd[last], b = adkd[last + 1];
 			bool extend = a < b && p > 0;
 			if (extend)
@@ -47,9 +47,9 @@ namespace devDept.Eyeshot.Entities
 				for (int r = multiplicity; r < p; r++)
 					InsertKnotU(a);
 
-				last = aexa();
+				last = LastIndexU();
 				double s = (b + extra - a) / (b - a);
-				for (int j = 0; j <= aexb(); j++)
+				for (int j = 0; j <= LastIndexV(); j++)
 				{
 					Point4D[] q = new Point4D[p + 1];
 					for (int k = 0; k <= p; k++)
@@ -83,7 +83,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Inserts the knot t once in the U direction (The NURBS Book, A5.3).</summary>
 		private void InsertKnotU(double t)
 		{
-			int p = degree, n = aexa();
+			int p = degree, n = LastIndexU();
 			int k = KnotVectorExtender.FindSpan(adkd, n, p, t);
 			int s = 0;
 			for (int i = k; i >= 0 && adkd[i] == t; i--)
@@ -96,8 +96,8 @@ namespace devDept.Eyeshot.Entities
 			for (int i = k + 1; i < adkd.Length; i++)
 				knots[i + 1] = adkd[i];
 
-			Point4D[,] points = new Point4D[n + 2, aexd()];
-			for (int j = 0; j < aexd(); j++)
+			Point4D[,] points = new Point4D[n + 2, CountV()];
+			for (int j = 0; j < CountV(); j++)
 			{
 				for (int i = 0; i <= k - p; i++)
 					points[i, j] = aejc[i, j];

@@ -10,9 +10,9 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Surface GetGeneric()
 		{
-			Point4D[,] cps = new Point4D[aexc(), aexd()];
-			for (int i = 0; i < aexc(); i++)
-				for (int j = 0; j < aexd(); j++)
+			Point4D[,] cps = new Point4D[CountU(), CountV()];
+			for (int i = 0; i < CountU(); i++)
+				for (int j = 0; j < CountV(); j++)
 					cps[i, j] = (Point4D)aejc[i, j].Clone();
 			return new Surface(degree, (double[])adkd.Clone(), aejd, (double[])aejb.Clone(), cps);
 		}

@@ -46,9 +46,9 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Curve IsocurveU(double v)
 		{
-			int spanV = KnotVectorExtender.FindSpan(aejb, aexb(), aejd, v);
+			int spanV = KnotVectorExtender.FindSpan(aejb, LastIndexV(), aejd, v);
 			double[] nv = KnotVectorExtender.BasisFuns(aejb, spanV, v, aejd);
-			Point4D[] controlPoints = new Point4D[aexc()];
+			Point4D[] controlPoints = new Point4D[CountU()];
 			for (int i = 0; i < controlPoints.Length; i++)
 			{
 				double x = 0, y = 0, z = 0, w = 0;
@@ -71,9 +71,9 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Curve IsocurveV(double u)
 		{
-			int spanU = KnotVectorExtender.FindSpan(adkd, aexa(), degree, u);
+			int spanU = KnotVectorExtender.FindSpan(adkd, LastIndexU(), degree, u);
 			double[] nu = KnotVectorExtender.BasisFuns(adkd, spanU, u, degree);
-			Point4D[] controlPoints = new Point4D[aexd()];
+			Point4D[] controlPoints = new Point4D[CountV()];
 			for (int j = 0; j < controlPoints.Length; j++)
 			{
 				double x = 0, y = 0, z = 0, w = 0;

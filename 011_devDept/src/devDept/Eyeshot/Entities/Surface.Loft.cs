@@ -88,9 +88,9 @@ namespace devDept.Eyeshot.Entities
 				}
 				Surface skinned = Skin(sections, 3, false);
 				// Transpose, so U runs along the extrusion.
-				Point4D[,] cps = new Point4D[skinned.aexd(), skinned.aexc()];
-				for (int i = 0; i < skinned.aexc(); i++)
-					for (int j = 0; j < skinned.aexd(); j++)
+				Point4D[,] cps = new Point4D[skinned.CountV(), skinned.CountU()];
+				for (int i = 0; i < skinned.CountU(); i++)
+					for (int j = 0; j < skinned.CountV(); j++)
 						cps[j, i] = skinned.aejc[i, j];
 				surfaces[k] = new Surface(skinned.aejd, skinned.aejb, skinned.degree, skinned.adkd, cps);
 			}

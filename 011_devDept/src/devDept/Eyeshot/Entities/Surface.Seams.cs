@@ -25,11 +25,11 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		private Point3D PoleSide(bool alongV, bool high)
 		{
-			int count = alongV ? aexd() : aexc();
-			Point4D first = alongV ? aejc[high ? aexa() : 0, 0] : aejc[0, high ? aexb() : 0];
+			int count = alongV ? CountV() : CountU();
+			Point4D first = alongV ? aejc[high ? LastIndexU() : 0, 0] : aejc[0, high ? LastIndexV() : 0];
 			for (int k = 1; k < count; k++)
 			{
-				if (!SamePoint(first, alongV ? aejc[high ? aexa() : 0, k] : aejc[k, high ? aexb() : 0]))
+				if (!SamePoint(first, alongV ? aejc[high ? LastIndexU() : 0, k] : aejc[k, high ? LastIndexV() : 0]))
 					return null;
 			}
 			return first.Euclid;

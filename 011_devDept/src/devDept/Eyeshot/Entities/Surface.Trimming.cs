@@ -128,11 +128,11 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		private Curve BoundaryCurve(bool alongV, bool high)
 		{
-			int count = alongV ? aexd() : aexc();
+			int count = alongV ? CountV() : CountU();
 			Point4D[] cps = new Point4D[count];
 			for (int k = 0; k < count; k++)
 			{
-				Point4D p = alongV ? aejc[high ? aexa() : 0, k] : aejc[k, high ? aexb() : 0];
+				Point4D p = alongV ? aejc[high ? LastIndexU() : 0, k] : aejc[k, high ? LastIndexV() : 0];
 				cps[k] = (Point4D)p.Clone();
 			}
 			return alongV ? new Curve(aejd, (double[])aejb.Clone(), cps) : new Curve(degree, (double[])adkd.Clone(), cps);

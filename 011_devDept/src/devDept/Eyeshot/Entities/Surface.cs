@@ -92,16 +92,16 @@ namespace devDept.Eyeshot.Entities
 		public Interval DomainV => new Interval(aejb[aejd], aejb[aejb.Length - aejd - 1]);
 
 		/// <summary>Index of the last control point in the U direction.</summary>
-		internal int aexa() => aejc.GetLength(0) - 1;
+		internal int LastIndexU() => aejc.GetLength(0) - 1;
 
 		/// <summary>Index of the last control point in the V direction.</summary>
-		internal int aexb() => aejc.GetLength(1) - 1;
+		internal int LastIndexV() => aejc.GetLength(1) - 1;
 
 		/// <summary>Count of control points in the U direction.</summary>
-		internal int aexc() => aejc.GetLength(0);
+		internal int CountU() => aejc.GetLength(0);
 
 		/// <summary>Count of control points in the V direction.</summary>
-		internal int aexd() => aejc.GetLength(1);
+		internal int CountV() => aejc.GetLength(1);
 
 		/// <summary>
 		/// Sets the degrees and makes new, empty arrays for countU x countV control points and the
@@ -131,8 +131,8 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Point3D PointAt(double u, double v)
 		{
-			int spanU = KnotVectorExtender.FindSpan(adkd, aexa(), degree, u);
-			int spanV = KnotVectorExtender.FindSpan(aejb, aexb(), aejd, v);
+			int spanU = KnotVectorExtender.FindSpan(adkd, LastIndexU(), degree, u);
+			int spanV = KnotVectorExtender.FindSpan(aejb, LastIndexV(), aejd, v);
 			double[] nu = KnotVectorExtender.BasisFuns(adkd, spanU, u, degree);
 			double[] nv = KnotVectorExtender.BasisFuns(aejb, spanV, v, aejd);
 
