@@ -2275,7 +2275,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
                         double tol = devDept.Eyeshot.Entities.Surface.aewt(devDept.Eyeshot.Entities.Surface.aews(new devDept.Eyeshot.Entities.ICurve[] { edge }));
                         double deltaV = Math.Abs(segment2D.P1.Y - segment2D.P0.Y);
                         double deltaU = Math.Abs(segment2D.P1.X - segment2D.P0.X);
-                        bool alongU = edge is devDept.Eyeshot.Entities.Circle && s is devDept.Eyeshot.Entities.RevolvedSurface && devDept.Geometry.Vector3D.AreParallel(((devDept.Eyeshot.Entities.Circle)edge).Plane.AxisZ, ((devDept.Eyeshot.Entities.RevolvedSurface)s).Axis) && deltaU > deltaV || devDept.Geometry.Utility.aluk(segment2D.P0.Y, segment2D.P1.Y, s.DomainV.Length * sv);
+                        bool alongU = edge is devDept.Eyeshot.Entities.Circle && s is devDept.Eyeshot.Entities.RevolvedSurface && devDept.Geometry.Vector3D.AreParallel(((devDept.Eyeshot.Entities.Circle)edge).Plane.AxisZ, ((devDept.Eyeshot.Entities.RevolvedSurface)s).Axis) && deltaU > deltaV || devDept.Geometry.Utility.AreRelativelyEqual(segment2D.P0.Y, segment2D.P1.Y, s.DomainV.Length * sv);
                         bool atVLow = devDept.Geometry.Utility.AreEqual(segment2D.P0.Y, s.DomainV.Low * sv, s.DomainV.Length * sv);
                         bool atVHigh = devDept.Geometry.Utility.AreEqual(segment2D.P0.Y, s.DomainV.High * sv, s.DomainV.Length * sv);
                         bool handled = false;
@@ -2295,7 +2295,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
                                 handled = true;
                             }
                         }
-                        bool alongV = edge is devDept.Eyeshot.Entities.Circle && deltaV > deltaU && !(s is devDept.Eyeshot.Entities.SphericalSurface) || devDept.Geometry.Utility.aluk(segment2D.P0.X, segment2D.P1.X, s.DomainU.Length * su);
+                        bool alongV = edge is devDept.Eyeshot.Entities.Circle && deltaV > deltaU && !(s is devDept.Eyeshot.Entities.SphericalSurface) || devDept.Geometry.Utility.AreRelativelyEqual(segment2D.P0.X, segment2D.P1.X, s.DomainU.Length * su);
                         bool atULow = devDept.Geometry.Utility.AreEqual(segment2D.P0.X, s.DomainU.Low * su, s.DomainU.Length * su);
                         bool atUHigh = devDept.Geometry.Utility.AreEqual(segment2D.P0.X, s.DomainU.High * su, s.DomainU.Length * su);
                         bool onUBoundary = atULow || atUHigh;

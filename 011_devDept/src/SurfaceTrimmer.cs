@@ -58,12 +58,12 @@ internal sealed class SurfaceTrimmer
 			//skip trimmings lying on the poles of a sphere
 			bool onPoleLine = surface is SphericalSurface && (tempCurve.IsLine || tempCurve.IsLinear(Utility.alsm, out _)) && IsHorizontal(tempCurve, Utility.alsn);
 
-			if (onPoleLine && surface.topEdge != null && Utility.aluk(tempCurve.acdr[0].Y, surface.DomainV.High, surface.DomainV.Length))
+			if (onPoleLine && surface.topEdge != null && Utility.AreRelativelyEqual(tempCurve.acdr[0].Y, surface.DomainV.High, surface.DomainV.Length))
 			{
 				continue;
 			}
 
-			if (onPoleLine && surface.bottomEdge != null && Utility.aluk(tempCurve.acdr[0].Y, surface.DomainV.Low, surface.DomainV.Length))
+			if (onPoleLine && surface.bottomEdge != null && Utility.AreRelativelyEqual(tempCurve.acdr[0].Y, surface.DomainV.Low, surface.DomainV.Length))
 			{
 				continue;
 			}
@@ -743,7 +743,7 @@ internal sealed class SurfaceTrimmer
 			//Explode if must
 			ICurve[] bbIndVect = bb.GetIndividualCurves();
 
-			bbIndVect = Utility.alxp(bbIndVect, trimCurves);
+			bbIndVect = Utility.CurvesExcept(bbIndVect, trimCurves);
 
 			//Check the small gap tolerance
 			if (HasBranchPoints(bbIndVect, 1e-4, out Dictionary<Point3D, int> tightGaps))
@@ -1476,14 +1476,14 @@ internal sealed class SurfaceTrimmer
 			{
 				if (i == 0 && srf.aewu(vertices[i], minRadius, out Point2D _))
 				{
-					if (Utility.aluk(uvPts[0].X, srf.DomainU.Low, srf.DomainU.Length))
+					if (Utility.AreRelativelyEqual(uvPts[0].X, srf.DomainU.Low, srf.DomainU.Length))
 						uvPts[0].X = srf.DomainU.High;
 					else
 						uvPts[0].X = srf.DomainU.Low;
 				}
 				else if (i == count - 3 && srf.aewu(vertices[count - 1], minRadius, out Point2D _))
 				{
-					if (Utility.aluk(uvPts[count - 1].X, srf.DomainU.Low, srf.DomainU.Length))
+					if (Utility.AreRelativelyEqual(uvPts[count - 1].X, srf.DomainU.Low, srf.DomainU.Length))
 						uvPts[count - 1].X = srf.DomainU.High;
 					else
 						uvPts[count - 1].X = srf.DomainU.Low;
@@ -1717,7 +1717,7 @@ internal sealed class SurfaceTrimmer
 
 		if (!isCircular && surface is SphericalSurface sphere)
 		{
-			if (crv is Arc arc && !Utility.alue(arc.Domain) || crv is EllipticalArc ellipticalArc && ellipticalArc.IsCircle && !Utility.alue(ellipticalArc.Domain))
+			if (crv is Arc arc && !Utility.SpansFullTurn(arc.Domain) || crv is EllipticalArc ellipticalArc && ellipticalArc.IsCircle && !Utility.SpansFullTurn(ellipticalArc.Domain))
 			{
 				if (crv is Circle circle && sphere.Center.DistanceTo(circle.Center) < minRadius * Utility.alsm)
 				{
@@ -1732,7 +1732,7 @@ internal sealed class SurfaceTrimmer
 		double u1, v1, u2, v2;
 
 		//partial arcs
-		if (isCircular && (crv is Arc partArc && !Utility.alue(partArc.Domain) || crv is EllipticalArc partEllipse && !Utility.alue(partEllipse.Domain)))
+		if (isCircular && (crv is Arc partArc && !Utility.SpansFullTurn(partArc.Domain) || crv is EllipticalArc partEllipse && !Utility.SpansFullTurn(partEllipse.Domain)))
 		{
 			// A partial arc along V keeps the U of its one-third sample. The direction comes from
 			// the interior samples, because the end points may sit on the seam.
@@ -1777,7 +1777,7 @@ internal sealed class SurfaceTrimmer
 		}
 
 		//full circles span the whole domain
-		if (isCircular && (crv is Circle || crv is Ellipse fullEllipse && Utility.alue(fullEllipse.Domain)))
+		if (isCircular && (crv is Circle || crv is Ellipse fullEllipse && Utility.SpansFullTurn(fullEllipse.Domain)))
 		{
 			Interval domainU = surface.DomainU;
 			Interval domainV = surface.DomainV;
@@ -1856,24 +1856,24 @@ internal sealed class SurfaceTrimmer
 		{
 			if (Math.Abs(end.X - domainU.Low) < Math.Abs(start.X - domainU.High))
 			{
-				if (Utility.aluk(end.X, domainU.Low, domainU.Length) && start.X > end.X)
+				if (Utility.AreRelativelyEqual(end.X, domainU.Low, domainU.Length) && start.X > end.X)
 				{
 					end.X = domainU.High;
 				}
 			}
-			else if (Utility.aluk(start.X, domainU.High, domainU.Length) && start.X > end.X)
+			else if (Utility.AreRelativelyEqual(start.X, domainU.High, domainU.Length) && start.X > end.X)
 			{
 				start.X = domainU.Low;
 			}
 		}
 		else if (Math.Abs(start.X - domainU.Low) < Math.Abs(end.X - domainU.High))
 		{
-			if (Utility.aluk(start.X, domainU.Low, domainU.Length) && end.X > start.X)
+			if (Utility.AreRelativelyEqual(start.X, domainU.Low, domainU.Length) && end.X > start.X)
 			{
 				start.X = domainU.High;
 			}
 		}
-		else if (Utility.aluk(end.X, domainU.High, domainU.Length) && end.X > start.X)
+		else if (Utility.AreRelativelyEqual(end.X, domainU.High, domainU.Length) && end.X > start.X)
 		{
 			end.X = domainU.Low;
 		}
@@ -1887,24 +1887,24 @@ internal sealed class SurfaceTrimmer
 		{
 			if (Math.Abs(end.Y - domainV.Low) < Math.Abs(start.Y - domainV.High))
 			{
-				if (Utility.aluk(end.Y, domainV.Low, domainV.Length) && start.Y > end.Y)
+				if (Utility.AreRelativelyEqual(end.Y, domainV.Low, domainV.Length) && start.Y > end.Y)
 				{
 					end.Y = domainV.High;
 				}
 			}
-			else if (Utility.aluk(start.Y, domainV.High, domainV.Length) && start.Y > end.Y)
+			else if (Utility.AreRelativelyEqual(start.Y, domainV.High, domainV.Length) && start.Y > end.Y)
 			{
 				start.Y = domainV.Low;
 			}
 		}
 		else if (Math.Abs(start.Y - domainV.Low) < Math.Abs(end.Y - domainV.High))
 		{
-			if (Utility.aluk(start.Y, domainV.Low, domainV.Length) && end.Y > start.Y)
+			if (Utility.AreRelativelyEqual(start.Y, domainV.Low, domainV.Length) && end.Y > start.Y)
 			{
 				start.Y = domainV.High;
 			}
 		}
-		else if (Utility.aluk(end.Y, domainV.High, domainV.Length) && end.Y > start.Y)
+		else if (Utility.AreRelativelyEqual(end.Y, domainV.High, domainV.Length) && end.Y > start.Y)
 		{
 			end.Y = domainV.Low;
 		}
@@ -2008,24 +2008,24 @@ internal sealed class SurfaceTrimmer
 		Interval domainU = surface.DomainU;
 		double halfLength = domainU.Length / 2;
 
-		if (Utility.aluk(uvPts[0].X, domainU.Low, domainU.Length) && Vector2D.Subtract(uvPts[1], new Point2D(domainU.High, uvPts[0].Y)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[0].X, domainU.Low, domainU.Length) && Vector2D.Subtract(uvPts[1], new Point2D(domainU.High, uvPts[0].Y)).Length < halfLength)
 		{
 			uvPts[0].X = domainU.High;
 		}
 
-		if (Utility.aluk(uvPts[0].X, domainU.High, domainU.Length) && Vector2D.Subtract(uvPts[1], new Point2D(domainU.Low, uvPts[0].Y)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[0].X, domainU.High, domainU.Length) && Vector2D.Subtract(uvPts[1], new Point2D(domainU.Low, uvPts[0].Y)).Length < halfLength)
 		{
 			uvPts[0].X = domainU.Low;
 		}
 
 		int last = count - 1;
 
-		if (Utility.aluk(uvPts[last].X, domainU.Low, domainU.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(domainU.High, uvPts[last].Y)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[last].X, domainU.Low, domainU.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(domainU.High, uvPts[last].Y)).Length < halfLength)
 		{
 			uvPts[last].X = domainU.High;
 		}
 
-		if (Utility.aluk(uvPts[last].X, domainU.High, domainU.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(domainU.Low, uvPts[last].Y)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[last].X, domainU.High, domainU.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(domainU.Low, uvPts[last].Y)).Length < halfLength)
 		{
 			uvPts[last].X = domainU.Low;
 		}
@@ -2036,24 +2036,24 @@ internal sealed class SurfaceTrimmer
 		Interval domainV = surface.DomainV;
 		double halfLength = domainV.Length / 2;
 
-		if (Utility.aluk(uvPts[0].Y, domainV.Low, domainV.Length) && Vector2D.Subtract(uvPts[1], new Point2D(uvPts[0].X, domainV.High)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[0].Y, domainV.Low, domainV.Length) && Vector2D.Subtract(uvPts[1], new Point2D(uvPts[0].X, domainV.High)).Length < halfLength)
 		{
 			uvPts[0].Y = domainV.High;
 		}
 
-		if (Utility.aluk(uvPts[0].Y, domainV.High, domainV.Length) && Vector2D.Subtract(uvPts[1], new Point2D(uvPts[0].X, domainV.Low)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[0].Y, domainV.High, domainV.Length) && Vector2D.Subtract(uvPts[1], new Point2D(uvPts[0].X, domainV.Low)).Length < halfLength)
 		{
 			uvPts[0].Y = domainV.Low;
 		}
 
 		int last = count - 1;
 
-		if (Utility.aluk(uvPts[last].Y, domainV.Low, domainV.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(uvPts[last].X, domainV.High)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[last].Y, domainV.Low, domainV.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(uvPts[last].X, domainV.High)).Length < halfLength)
 		{
 			uvPts[last].Y = domainV.High;
 		}
 
-		if (Utility.aluk(uvPts[last].Y, domainV.High, domainV.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(uvPts[last].X, domainV.Low)).Length < halfLength)
+		if (Utility.AreRelativelyEqual(uvPts[last].Y, domainV.High, domainV.Length) && Vector2D.Subtract(uvPts[last - 1], new Point2D(uvPts[last].X, domainV.Low)).Length < halfLength)
 		{
 			uvPts[last].Y = domainV.Low;
 		}

@@ -10,7 +10,7 @@ namespace devDept.Geometry
 		internal const double RelativeTolerance = alsn;
 
 		/// <summary>True when value equals target within <see cref="alsn"/> of length (a domain length, say).</summary>
-		internal static bool aluk(double value, double target, double length)
+		internal static bool AreRelativelyEqual(double value, double target, double length)
 		{
 			return Math.Abs(value - target) <= length * alsn;
 		}
@@ -32,7 +32,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The curves that are not (the same objects as) any of excluded, in their order.</summary>
-		internal static ICurve[] alxp(ICurve[] curves, IList<ICurve> excluded)
+		internal static ICurve[] CurvesExcept(ICurve[] curves, IList<ICurve> excluded)
 		{
 			List<ICurve> kept = new List<ICurve>(curves.Length);
 			foreach (ICurve curve in curves)
@@ -44,7 +44,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>True when the angular domain spans a full turn, within <see cref="alsn"/> of it.</summary>
-		internal static bool alue(Interval domain)
+		internal static bool SpansFullTurn(Interval domain)
 		{
 			return Math.Abs(domain.Length - 2 * Math.PI) <= 2 * Math.PI * alsn;
 		}

@@ -38,13 +38,13 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>True when u is the U limit given, within a relative tolerance of the U domain.</summary>
 		internal bool aewg(double u, double limit)
 		{
-			return Utility.aluk(u, limit, DomainU.Length);
+			return Utility.AreRelativelyEqual(u, limit, DomainU.Length);
 		}
 
 		/// <summary>True when v is the V limit given, within a relative tolerance of the V domain.</summary>
 		internal bool aewh(double v, double limit)
 		{
-			return Utility.aluk(v, limit, DomainV.Length);
+			return Utility.AreRelativelyEqual(v, limit, DomainV.Length);
 		}
 
 		/// <summary>The size of the parameter domain: U length by V length.</summary>

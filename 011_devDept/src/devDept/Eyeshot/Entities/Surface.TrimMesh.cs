@@ -22,8 +22,8 @@ namespace devDept.Eyeshot.Entities
 					continue;
 				if (!checkParameters || candidate == null || !(other is InitialPoint known))
 					return false;
-				if (Utility.aluk(known.u, candidate.u, first.DomainU.Length) && Utility.aluk(known.v, candidate.v, first.DomainV.Length) &&
-					Utility.aluk(known.s, candidate.s, second.DomainU.Length) && Utility.aluk(known.t, candidate.t, second.DomainV.Length))
+				if (Utility.AreRelativelyEqual(known.u, candidate.u, first.DomainU.Length) && Utility.AreRelativelyEqual(known.v, candidate.v, first.DomainV.Length) &&
+					Utility.AreRelativelyEqual(known.s, candidate.s, second.DomainU.Length) && Utility.AreRelativelyEqual(known.t, candidate.t, second.DomainV.Length))
 					return false;
 			}
 			points.Add(point);
