@@ -119,7 +119,7 @@ internal sealed class MeshBuffer
 	{
 		IndexGroups[] compactedPolygons;
 		Point3D[] compactedVertices;
-		Utility.alzr(ref vertices, ref polygons, edges, tolerance, out compactedPolygons, out compactedVertices);
+		Utility.CompactCoincidentVertices(ref vertices, ref polygons, edges, tolerance, out compactedPolygons, out compactedVertices);
 		polygons = compactedPolygons;
 		vertices = compactedVertices;
 	}

@@ -30,7 +30,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The box of the first count control points, in Cartesian coordinates (weights divided out).</summary>
-		internal static void alvt(Point4D[] controlPoints, int count, out Point3D min, out Point3D max)
+		internal static void ControlPointsBox(Point4D[] controlPoints, int count, out Point3D min, out Point3D max)
 		{
 			min = new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
 			max = new Point3D(double.MinValue, double.MinValue, double.MinValue);
@@ -39,7 +39,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The distance from a point to a box; zero inside it.</summary>
-		internal static double alzf(Point3D point, Point3D min, Point3D max)
+		internal static double DistanceToBox(Point3D point, Point3D min, Point3D max)
 		{
 			double dx = Math.Max(0, Math.Max(min.X - point.X, point.X - max.X));
 			double dy = Math.Max(0, Math.Max(min.Y - point.Y, point.Y - max.Y));
@@ -51,7 +51,7 @@ namespace devDept.Geometry
 		/// True when the point lies in the box, telling for each axis whether its coordinate lies
 		/// between the box sides.
 		/// </summary>
-		internal static bool alvo(Point3D point, Point3D min, Point3D max, out bool insideX, out bool insideY, out bool insideZ)
+		internal static bool IsPointInBox(Point3D point, Point3D min, Point3D max, out bool insideX, out bool insideY, out bool insideZ)
 		{
 			insideX = point.X >= min.X && point.X <= max.X;
 			insideY = point.Y >= min.Y && point.Y <= max.Y;
@@ -79,7 +79,7 @@ namespace devDept.Geometry
 		/// vertex near its own, polygons that would repeat a vertex are dropped, and only the
 		/// vertices standing for themselves are kept, in their order.
 		/// </summary>
-		internal static void alzr(ref Point3D[] vertices, ref IndexGroups[] polygons, IndexLine[] edges, double tolerance, out IndexGroups[] compactedPolygons, out Point3D[] compactedVertices)
+		internal static void CompactCoincidentVertices(ref Point3D[] vertices, ref IndexGroups[] polygons, IndexLine[] edges, double tolerance, out IndexGroups[] compactedPolygons, out Point3D[] compactedVertices)
 		{
 			int[] map = MapCoincidentVertices(vertices, tolerance);
 			int[] newIndex = new int[vertices.Length];

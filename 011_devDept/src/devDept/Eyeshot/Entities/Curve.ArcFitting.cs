@@ -968,7 +968,7 @@ namespace devDept.Eyeshot.Entities
 					bool extendZ = false;
 					for (int m = 1; m < curve.acdr.Length - 1; m++)
 					{
-						if (!Utility.alvo(curve.acdr[m].Euclid, boxMin, boxMax, out bool insideX, out bool insideY, out bool insideZ))
+						if (!Utility.IsPointInBox(curve.acdr[m].Euclid, boxMin, boxMax, out bool insideX, out bool insideY, out bool insideZ))
 						{
 							extendX |= !insideX;
 							extendY |= !insideY;

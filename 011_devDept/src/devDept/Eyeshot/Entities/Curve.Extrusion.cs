@@ -462,13 +462,13 @@ namespace devDept.Eyeshot.Entities
 
         public override Size3D ControlBoundingBox()
         {
-            Utility.alvt(acdr, ControlPointCount(), out Point3D min, out Point3D max);
+            Utility.ControlPointsBox(acdr, ControlPointCount(), out Point3D min, out Point3D max);
             return new Size3D(min, max);
         }
 
         public override void ControlBoundingBox(out Point3D min, out Point3D max)
         {
-            Utility.alvt(acdr, ControlPointCount(), out min, out max);
+            Utility.ControlPointsBox(acdr, ControlPointCount(), out min, out max);
         }
 
         public double ControlLength()

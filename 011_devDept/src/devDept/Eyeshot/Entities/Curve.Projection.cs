@@ -454,7 +454,7 @@ namespace devDept.Eyeshot.Entities
 							// contains its segment, so once the best distance found is below a
 							// box's distance, no later segment can do better, and the loop can
 							// stop.
-							boxDistances[l] = Utility.alzf(point, boxMin, boxMax);
+							boxDistances[l] = Utility.DistanceToBox(point, boxMin, boxMax);
 						}
 						// The distances are sorted as keys and carry the segments along with them.
 						Array.Sort(boxDistances, segments);
