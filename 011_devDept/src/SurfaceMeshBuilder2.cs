@@ -116,8 +116,8 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         second = new devDept.Eyeshot.Entities.Surface();
         CopySurfacePieces(surface, first, second, inU);
         CopySplitControlPoints(surface, parameter, first, second, inU, insertions, knotIndex);
-        first.Trimming = first.aerj(devDept.Eyeshot.Entities.Surface.chx.NoChanges);
-        second.Trimming = second.aerj(devDept.Eyeshot.Entities.Surface.chx.NoChanges);
+        first.Trimming = first.RectangleRegion(devDept.Eyeshot.Entities.Surface.chx.NoChanges);
+        second.Trimming = second.RectangleRegion(devDept.Eyeshot.Entities.Surface.chx.NoChanges);
     }
 
     public static void CopyNurbsPieces(SplittableSurface source, SplittableSurface first, SplittableSurface second, bool inU)
@@ -557,8 +557,8 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         // The contours are scaled from parameter space into a space proportional to surface extent
         // so that the triangulator works on a better aspect ratio. Every later evaluation divides
         // by scaleU and scaleV again.
-        double scaleU = domainSpan.X / s.aexe().X;
-        double scaleV = domainSpan.Y / s.aexe().Y;
+        double scaleU = domainSpan.X / s.DomainSize().X;
+        double scaleV = domainSpan.Y / s.DomainSize().Y;
         devDept.Geometry.Size2D spanByPixelsTimesDomainRatio = new devDept.Geometry.Size2D(size.X * scaleU, size.Y * scaleV);
         bool gridAligned = false;
         if (s is devDept.Eyeshot.Entities.CylindricalSurface || s is devDept.Eyeshot.Entities.TabulatedSurface && !devDept.Geometry.Utility.IsLine(((devDept.Eyeshot.Entities.TabulatedSurface)s).Directrix))
@@ -2380,7 +2380,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
                 devDept.Geometry.Vector3D distance;
                 devDept.Geometry.Vector3D derivativeU;
                 devDept.Geometry.Vector3D derivativeV;
-                found = a.aeux(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir);
+                found = a.RefinePointInversion(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir);
                 if (!found || distance.Length > tol)
                     found = a.PointInversion(edgeSrc[index], tol, out u, out v);
             }
@@ -2473,7 +2473,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
                 devDept.Geometry.Vector3D derivativeU;
                 devDept.Geometry.Vector3D derivativeV;
                 devDept.Geometry.Vector2D dir;
-                if (!a.aeux(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir) || distance.Length > tol)
+                if (!a.RefinePointInversion(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir) || distance.Length > tol)
                     a.PointInversion(edgeSrc[index], tol, out u, out v);
             }
             else
@@ -2515,7 +2515,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
                 devDept.Geometry.Vector3D derivativeU;
                 devDept.Geometry.Vector3D derivativeV;
                 devDept.Geometry.Vector2D dir;
-                if (!a.aeux(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir) || distance.Length > tol)
+                if (!a.RefinePointInversion(edgeSrc[index], ref u, ref v, false, out distance, out derivativeU, out derivativeV, out dir) || distance.Length > tol)
                     a.PointInversion(edgeSrc[index], tol, out u, out v);
             }
             else

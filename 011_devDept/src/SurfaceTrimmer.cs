@@ -1521,7 +1521,7 @@ internal sealed class SurfaceTrimmer
 			double u = previous.X;
 			double v = previous.Y;
 
-			bool found = surface.aeux(vertices[i], ref u, ref v, false, out Vector3D offset, out Vector3D _, out Vector3D _, out Vector2D tangent);
+			bool found = surface.RefinePointInversion(vertices[i], ref u, ref v, false, out Vector3D offset, out Vector3D _, out Vector3D _, out Vector2D tangent);
 			uv = new Point2D(u, v);
 			bool reversed = false;
 			Vector2D dir = null;
@@ -1625,12 +1625,12 @@ internal sealed class SurfaceTrimmer
 
 			// A value at the low limit is moved to the high limit when the reference lies in the
 			// upper half of the domain.
-			if (surface.IsClosedV && surface.aewh(v, surface.DomainV.Low) && reference.Y > surface.DomainV.Mid)
+			if (surface.IsClosedV && surface.IsAtLimitV(v, surface.DomainV.Low) && reference.Y > surface.DomainV.Mid)
 			{
 				uvPts[i].Y = surface.DomainV.High;
 			}
 
-			if (surface.IsClosedU && surface.aewg(u, surface.DomainU.Low) && reference.X > surface.DomainU.Mid)
+			if (surface.IsClosedU && surface.IsAtLimitU(u, surface.DomainU.Low) && reference.X > surface.DomainU.Mid)
 			{
 				uvPts[i].X = surface.DomainU.High;
 			}
@@ -1642,14 +1642,14 @@ internal sealed class SurfaceTrimmer
 		{
 			if (uvPts[0].Tx < 0 && uvPts[1].Tx < 0 && uvPts[0].X < uvPts[1].X)
 			{
-				if (surface.aewg(uvPts[0].X, surface.DomainU.Low))
+				if (surface.IsAtLimitU(uvPts[0].X, surface.DomainU.Low))
 				{
 					uvPts[0].X = surface.DomainU.High;
 				}
 			}
 			else if (uvPts[0].Tx > 0 && uvPts[1].Tx > 0 && uvPts[0].X > uvPts[1].X)
 			{
-				if (surface.aewg(uvPts[1].X, surface.DomainU.High))
+				if (surface.IsAtLimitU(uvPts[1].X, surface.DomainU.High))
 				{
 					uvPts[1].X = surface.DomainU.Low;
 				}
@@ -1814,8 +1814,8 @@ internal sealed class SurfaceTrimmer
 		if (lineOnClosedSurface && (crv is Line || crv is Curve lineCurve && lineCurve.IsLine))
 		{
 			IsMostlyAlongV(crv, minRadius, out u1, out v1, out u2, out v2);
-			// The iso test tolerance is Utility.also times the diagonal from aexe.
-			double tolerance = surface.aexe().Diagonal * Utility.also;
+			// The iso test tolerance is Utility.also times the diagonal from DomainSize.
+			double tolerance = surface.DomainSize().Diagonal * Utility.also;
 
 			if (Math.Abs(u1 - u2) < tolerance)
 			{
@@ -2107,7 +2107,7 @@ internal sealed class SurfaceTrimmer
 				{
 					if (holes.Count == 0 || IsLeftmostOriented(holes))
 					{
-						contours = surface.aerj(chordalError, angularTolerance).ContourList.ToArray();
+						contours = surface.RectangleRegion(chordalError, angularTolerance).ContourList.ToArray();
 						rejectedTrims = ((CompositeCurve)contours.First()).CurveList.ToArray();
 
 						if (meshSizes != null)
@@ -2279,7 +2279,7 @@ internal sealed class SurfaceTrimmer
 		}
 
 		Utility.ComputeBoundingRect(pts, out Point2D min, out Point2D max);
-		contours = surface.aerj(min, max, chordalError, angularTolerance).ContourList.ToArray();
+		contours = surface.RectangleRegion(min, max, chordalError, angularTolerance).ContourList.ToArray();
 		rejectedTrims = new ICurve[0];
 		return contours;
 	}
@@ -2977,7 +2977,7 @@ internal sealed class SurfaceTrimmer
 		}
 
 		//get the whole surface size
-		Size2D surfaceSize = Surface.aewk(boundaries, out double _);
+		Size2D surfaceSize = Surface.BoundariesBoxSize(boundaries, out double _);
 
 		//compare the spread of the gaps with the surface size
 		return SampleStatistics.Variance(distances) < surfaceSize.Diagonal * 0.0001;

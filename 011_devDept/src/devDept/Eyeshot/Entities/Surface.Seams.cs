@@ -36,19 +36,19 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>True when u is the U limit given, within a relative tolerance of the U domain.</summary>
-		internal bool aewg(double u, double limit)
+		internal bool IsAtLimitU(double u, double limit)
 		{
 			return Utility.AreRelativelyEqual(u, limit, DomainU.Length);
 		}
 
 		/// <summary>True when v is the V limit given, within a relative tolerance of the V domain.</summary>
-		internal bool aewh(double v, double limit)
+		internal bool IsAtLimitV(double v, double limit)
 		{
 			return Utility.AreRelativelyEqual(v, limit, DomainV.Length);
 		}
 
 		/// <summary>The size of the parameter domain: U length by V length.</summary>
-		internal Size2D aexe()
+		internal Size2D DomainSize()
 		{
 			return new Size2D(DomainU.Length, DomainV.Length);
 		}
@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Entities
 		/// The size of the box of the end points of the boundaries (in the parameter plane), and
 		/// that box's area.
 		/// </summary>
-		internal static Size2D aewk(IList<ICurve> boundaries, out double area)
+		internal static Size2D BoundariesBoxSize(IList<ICurve> boundaries, out double area)
 		{
 			List<Point2D> points = new List<Point2D>(2 * boundaries.Count);
 			foreach (ICurve boundary in boundaries)
@@ -100,7 +100,7 @@ namespace devDept.Eyeshot.Entities
 		/// <see cref="PointInversion(Point3D, double, out double, out double, out Vector2D)"/>.
 		/// False when the steps stopped on a singular point.
 		/// </summary>
-		internal bool aeux(Point3D point, ref double u, ref double v, bool extend, out Vector3D offset, out Vector3D derivativeU, out Vector3D derivativeV, out Vector2D tangent)
+		internal bool RefinePointInversion(Point3D point, ref double u, ref double v, bool extend, out Vector3D offset, out Vector3D derivativeU, out Vector3D derivativeV, out Vector2D tangent)
 		{
 			bool converged = RefineInversion(point, ref u, ref v, !extend);
 			PointAt(u, v, out Point3D found, out derivativeU, out derivativeV, out Vector3D _);
@@ -128,9 +128,9 @@ namespace devDept.Eyeshot.Entities
 		private Vector2D PoleTangent(double u, double v)
 		{
 			Interval dv = DomainV, du = DomainU;
-			if (aewh(v, dv.Low) && bottomEdge != null || aewh(v, dv.High) && topEdge != null)
+			if (IsAtLimitV(v, dv.Low) && bottomEdge != null || IsAtLimitV(v, dv.High) && topEdge != null)
 				return new Vector2D(1, 0);
-			if (aewg(u, du.Low) && leftEdge != null || aewg(u, du.High) && rightEdge != null)
+			if (IsAtLimitU(u, du.Low) && leftEdge != null || IsAtLimitU(u, du.High) && rightEdge != null)
 				return new Vector2D(0, 1);
 			return null;
 		}
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Entities
 		/// The whole domain as trimming region (see <see cref="Untrim"/>); the tolerances are
 		/// those the sides would be tessellated with, unused by the exact sides.
 		/// </summary>
-		internal Region aerj(double chordalError, double angularTolerance)
+		internal Region RectangleRegion(double chordalError, double angularTolerance)
 		{
 			return DomainRegion();
 		}
@@ -154,7 +154,7 @@ namespace devDept.Eyeshot.Entities
 		/// The rectangle (min, max) of the parameter plane as trimming region, run
 		/// counter-clockwise, each side lifted onto the surface within chordalError.
 		/// </summary>
-		internal Region aerj(Point2D min, Point2D max, double chordalError, double angularTolerance)
+		internal Region RectangleRegion(Point2D min, Point2D max, double chordalError, double angularTolerance)
 		{
 			Point3D[] corners = { new Point3D(min.X, min.Y, 0), new Point3D(max.X, min.Y, 0), new Point3D(max.X, max.Y, 0), new Point3D(min.X, max.Y, 0) };
 			List<ICurve> sides = new List<ICurve>(4);
