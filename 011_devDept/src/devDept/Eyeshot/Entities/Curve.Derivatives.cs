@@ -241,8 +241,8 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Vector3D[] Evaluate(double u, int d)
 		{
-			if (HasRationalWeights) return achp(u, d);
-			return achq(u, d);
+			if (HasRationalWeights) return RationalDerivatives(u, d);
+			return NonRationalDerivatives(u, d);
 		}
 
 		//Reference: "The NURBS Book" 2nd edition Algorithm A4.1 page.124

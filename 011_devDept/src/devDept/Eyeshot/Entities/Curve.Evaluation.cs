@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
 		/// the derivatives of the weighted points are worked out first, then divided through by
 		/// the weight function.
 		/// </summary>
-		private Vector3D[] achp(double u, int d)
+		private Vector3D[] RationalDerivatives(double u, int d)
 		{
 			double[,] aders = HomogeneousDerivatives(u, d, true);
 			Vector3D[] ck = new Vector3D[d + 1];
@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Entities
 		/// Position and derivatives up to order d of a non-rational curve at u (The NURBS Book,
 		/// A3.2); those above the degree are zero.
 		/// </summary>
-		private Vector3D[] achq(double u, int d)
+		private Vector3D[] NonRationalDerivatives(double u, int d)
 		{
 			double[,] ders = HomogeneousDerivatives(u, d, false);
 			Vector3D[] ck = new Vector3D[d + 1];
