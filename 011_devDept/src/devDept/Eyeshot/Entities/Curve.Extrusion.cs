@@ -599,7 +599,7 @@ namespace devDept.Eyeshot.Entities
         {
             if (deviation == 0d)
             {
-                return acqw();
+                return TessellationAsLinearPath();
             }
 
             Curve copy = (Curve)Clone();
@@ -813,7 +813,7 @@ namespace devDept.Eyeshot.Entities
 
         public Surface[] SweepAsSurface(ICurve rail, double tol, sweepMethodType methodType = sweepMethodType.RotationMinimizingFrames)
         {
-            return acrc(rail, tol, methodType);
+            return SweepToSurfaces(rail, tol, methodType);
         }
 
         public Brep SweepAsBrep(ICurve rail, double tolerance, sweepMethodType methodType = sweepMethodType.RotationMinimizingFrames)
@@ -828,42 +828,42 @@ namespace devDept.Eyeshot.Entities
 
         public Solid ExtrudeAsSolid(Vector3D amount, double tolerance)
         {
-            return acra(amount, tolerance);
+            return ExtrudeToSolid(amount, tolerance);
         }
 
         public Solid ExtrudeAsSolid(double dx, double dy, double dz, double tolerance)
         {
-            return acra(new Vector3D(dx, dy, dz), tolerance);
+            return ExtrudeToSolid(new Vector3D(dx, dy, dz), tolerance);
         }
 
         public Solid RevolveAsSolid(double startAngle, double deltaAngle, Vector3D axis, Point3D center, int slices, double tolerance)
         {
-            return acrb(startAngle, deltaAngle, axis, center, slices, tolerance);
+            return RevolveToSolid(startAngle, deltaAngle, axis, center, slices, tolerance);
         }
 
         public Solid RevolveAsSolid(Interval interval, Vector3D axis, Point3D center, int slices, double tolerance)
         {
-            return acrb(interval.Low, interval.Length, axis, center, slices, tolerance);
+            return RevolveToSolid(interval.Low, interval.Length, axis, center, slices, tolerance);
         }
 
         public Solid RevolveAsSolid(double startAngle, double deltaAngle, Point3D axisStart, Point3D axisEnd, int slices, double tolerance)
         {
-            return acrb(startAngle, deltaAngle, Vector3D.Subtract(axisEnd, axisStart), axisStart, slices, tolerance);
+            return RevolveToSolid(startAngle, deltaAngle, Vector3D.Subtract(axisEnd, axisStart), axisStart, slices, tolerance);
         }
 
         public Solid RevolveAsSolid(Interval interval, Point3D axisStart, Point3D axisEnd, int slices, double tolerance)
         {
-            return acrb(interval.Low, interval.Length, Vector3D.Subtract(axisEnd, axisStart), axisStart, slices, tolerance);
+            return RevolveToSolid(interval.Low, interval.Length, Vector3D.Subtract(axisEnd, axisStart), axisStart, slices, tolerance);
         }
 
         public Solid SweepAsSolid(ICurve rail, double tol, sweepMethodType sweepMethod = sweepMethodType.RotationMinimizingFrames)
         {
-            return acre(rail, tol, true, sweepMethod)?[0];
+            return SweepToSolids(rail, tol, true, sweepMethod)?[0];
         }
 
         public Solid[] SweepAsSolid(ICurve rail, double tol, bool merge, sweepMethodType sweepMethod = sweepMethodType.RotationMinimizingFrames)
         {
-            return acre(rail, tol, merge, sweepMethod);
+            return SweepToSolids(rail, tol, merge, sweepMethod);
         }
 
         /// <summary>

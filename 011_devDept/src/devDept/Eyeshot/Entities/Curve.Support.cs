@@ -99,7 +99,7 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>The current tessellation of the curve as a polyline, with the curve's attributes.</summary>
-		private LinearPath acqw()
+		private LinearPath TessellationAsLinearPath()
 		{
 			LinearPath path = new LinearPath(Vertices);
 			path.CopyAttributes(this);
