@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
 		/// I - s the weight of stored sample s: the centre, then the node pairs in the order they
 		/// were added (pi/4; pi/8, 3pi/8; pi/16, ...).
 		/// </summary>
-		private static void adkp(double[] table)
+		private static void BuildQuadratureTable(double[] table)
 		{
 			int index = 53;
 			for (int n = 4, count = 1; n <= 32; n *= 2, count *= 2)

@@ -17,7 +17,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Node table of the arc-length quadrature, built on first use.</summary>
 		[NonSerialized]
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private double[] adke;
+		private double[] quadratureTable;
 
 		/// <summary>The knot vector, under the long name.</summary>
 		internal double[] knots

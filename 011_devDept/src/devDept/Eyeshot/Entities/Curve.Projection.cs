@@ -44,10 +44,10 @@ namespace devDept.Eyeshot.Entities
 			double tolerance = 1E-06;
 			// The 55-entry node table is built once and then reused for every span and every later
 			// call.
-			if (adke == null)
+			if (quadratureTable == null)
 			{
-				adke = new double[nodeCount];
-				adkp(adke);
+				quadratureTable = new double[nodeCount];
+				BuildQuadratureTable(quadratureTable);
 			}
 			ProjectionContext context = new ProjectionContext(this);
 			double length = 0.0;
@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Entities
 				{
 					// Tells the integrand which span is being integrated.
 					context.ackz = i;
-					length += AdaptiveIntegrate(IntegrandCache.ackd ?? (IntegrandCache.ackd = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, adke, out _);
+					length += AdaptiveIntegrate(IntegrandCache.ackd ?? (IntegrandCache.ackd = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, quadratureTable, out _);
 				}
 			}
 			return length;
