@@ -646,7 +646,7 @@ internal sealed class Contour : ICloneable
 		double curveDiagonal = new Size3D(min, max).Diagonal;
 		double lineDiagonal = new Size3D(lineMin, lineMax).Diagonal;
 		double diagonal = Math.Min(curveDiagonal, lineDiagonal);
-		Point3D[] intersections = Utility.altz(curve, line.GetNurbsForm(), 1E-08, diagonal, true, 0.0, null);
+		Point3D[] intersections = Utility.SearchIntersections(curve, line.GetNurbsForm(), 1E-08, diagonal, true, 0.0, null);
 		double tolerance = 1E-06;
 		bool atEnd = false;
 		bool atStart = false;

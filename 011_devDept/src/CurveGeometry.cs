@@ -690,7 +690,7 @@ internal sealed class CurveGeometry
         // The step is 1% of the smaller control-box diagonal. Example: diagonals 200 and 50 give
         // 0.5.
         double step = Math.Min(diagonal1, diagonal2) * 0.01;
-        Point3D[] point3DArray = Utility.altz(nurbsForm1, nurbsForm2, 1E-08, step, true, 0.0, null);
+        Point3D[] point3DArray = Utility.SearchIntersections(nurbsForm1, nurbsForm2, 1E-08, step, true, 0.0, null);
         List<Point3D> point3DList = new List<Point3D>();
         foreach (Point3D pt in point3DArray)
         {

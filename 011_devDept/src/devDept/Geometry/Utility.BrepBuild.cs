@@ -88,7 +88,7 @@ namespace devDept.Geometry
 		/// <summary>
 		/// Limits the degree of a loft to what the number of sections allows: at least one, at most one less than the sections.
 		/// </summary>
-		internal static void alvj(int sectionCount, ref int degree)
+		internal static void ClampLoftDegree(int sectionCount, ref int degree)
 		{
 			degree = Math.Max(1, Math.Min(degree, sectionCount - 1));
 		}
@@ -98,7 +98,7 @@ namespace devDept.Geometry
 		/// </summary>
 		/// <param name="arc">The arc.</param>
 		/// <param name="startAngle">The angle the arc starts at.</param>
-		internal static Circle alwz(Arc arc, out double startAngle)
+		internal static Circle FullArcAsCircle(Arc arc, out double startAngle)
 		{
 			startAngle = arc.Domain.t0;
 			if (!arc.IsCircle)

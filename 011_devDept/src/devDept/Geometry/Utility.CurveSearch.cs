@@ -48,7 +48,7 @@ namespace devDept.Geometry
 		/// Splits the curve at the points of it closest to the given points. False, with no
 		/// segments, when no point splits it.
 		/// </summary>
-		internal static bool alwo(Curve curve, IList<Point3D> points, out ICurve[] segments)
+		internal static bool SplitAtClosestPoints(Curve curve, IList<Point3D> points, out ICurve[] segments)
 		{
 			List<double> parameters = new List<double>(points.Count);
 			foreach (Point3D p in points)
@@ -74,7 +74,7 @@ namespace devDept.Geometry
 		/// curves. The points are InterPoints (u on the first curve, s on the second), in the order
 		/// found.
 		/// </summary>
-		internal static Point3D[] altz(Curve first, Curve second, double maxGap, double size, bool projectOnCurves, double offset, Vector3D planeNormal)
+		internal static Point3D[] SearchIntersections(Curve first, Curve second, double maxGap, double size, bool projectOnCurves, double offset, Vector3D planeNormal)
 		{
 			double tol = Math.Max(size * TOL6, ZeroTolerance);
 			double[] u1 = SampleParameters(first);

@@ -190,7 +190,7 @@ namespace devDept.Eyeshot.Entities
             if (tolerance == 0d)
                 tolerance = 1e-3;
 
-            Utility.alvj(curveList.Count, ref degree);
+            Utility.ClampLoftDegree(curveList.Count, ref degree);
 
             bool isPointFirst = curveList[0] is Point;
             bool isClosed = isPointFirst ? curveList[1].IsClosed : curveList[0].IsClosed;
@@ -735,7 +735,7 @@ namespace devDept.Eyeshot.Entities
                 if (explodedCurves[j] is Arc)
                 {
                     double param;
-                    var c = Utility.alwz((Arc)explodedCurves[j], out param);
+                    var c = Utility.FullArcAsCircle((Arc)explodedCurves[j], out param);
                     if (c != null)
                         srfs[j] = new TabulatedSurf((ICurve)c, (Vector3D)translationVector.Clone(), index + j);
 

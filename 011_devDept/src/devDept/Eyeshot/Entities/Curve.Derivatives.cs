@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot.Entities
 			if (flipCurve1) curve.Reverse(); //flip the direction of this curve
 			if (flipCurve2) curve2.Reverse(); //flip the direction of this curve
 
-			Point3D[] intersections = Utility.altz(curve, curve2, 0.0, size, false, radius, planeNormal);
+			Point3D[] intersections = Utility.SearchIntersections(curve, curve2, 0.0, size, false, radius, planeNormal);
 
 			if (intersections.Length == 0) return false;
 

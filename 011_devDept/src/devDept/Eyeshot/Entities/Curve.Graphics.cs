@@ -54,7 +54,7 @@ namespace devDept.Eyeshot.Entities {
         }
 
         public bool SplitBy(System.Collections.Generic.IList<devDept.Geometry.Point3D> points, out devDept.Eyeshot.Entities.ICurve[] segments) {
-            bool result = devDept.Geometry.Utility.alwo(this, points, out segments);
+            bool result = devDept.Geometry.Utility.SplitAtClosestPoints(this, points, out segments);
             // Attributes are copied onto every segment even when the split reports failure.
             foreach (devDept.Eyeshot.Entities.ICurve segment in segments) {
                 ((Entity)segment).CopyAttributes(this);

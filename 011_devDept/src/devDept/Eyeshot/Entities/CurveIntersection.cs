@@ -30,7 +30,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             double size = Math.Min(new Size3D(min1, max1).Diagonal, new Size3D(min2, max2).Diagonal);
-            Point3D[] points = Utility.altz(n1, n2, maxGap, size, false, 0, null);
+            Point3D[] points = Utility.SearchIntersections(n1, n2, maxGap, size, false, 0, null);
 
             if (computeParameters)
             {
