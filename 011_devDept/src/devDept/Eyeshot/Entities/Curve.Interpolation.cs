@@ -704,7 +704,7 @@ namespace devDept.Eyeshot.Entities
 			knot = new double[n + deg + 1];
 
 			NurbsBase.ChordLengthParametrization<Point3D>(Q, out uk, false);
-			NurbsBase.adko(uk, deg, ref knot);
+			NurbsBase.AveragedKnots(uk, deg, ref knot);
 
 			return InterpolatePoints(Q, uk, knot, deg);
 		}
@@ -723,7 +723,7 @@ namespace devDept.Eyeshot.Entities
 
 			var knot = new double[n + deg + 1];
 
-			NurbsBase.adko(uk, deg, ref knot);
+			NurbsBase.AveragedKnots(uk, deg, ref knot);
 
 			return InterpolatePoints(Q, uk, knot, deg);
 		}
@@ -786,7 +786,7 @@ namespace devDept.Eyeshot.Entities
 				P[i, 2] = Q[i].Z;
 			}
 
-			NurbsBase.adlc(A, ref P, p, nn);
+			NurbsBase.SolveBandSystem(A, ref P, p, nn);
 
 			CP = new Point4D[n];
 			for (j = 0; j < n; ++j)
@@ -844,7 +844,7 @@ namespace devDept.Eyeshot.Entities
 				P[i, 3] = Q[i].W;
 			}
 
-			NurbsBase.adlc(A, ref P, p, nn);
+			NurbsBase.SolveBandSystem(A, ref P, p, nn);
 
 			CP = new Point4D[n];
 			for (j = 0; j < n; ++j)
@@ -925,7 +925,7 @@ namespace devDept.Eyeshot.Entities
 					uk2[uk2.Length - 1] = uk[uk.Length - 1];
 					uk2[uk2.Length - 2] = (uk2[uk2.Length - 1] + uk2[uk2.Length - 3]) / 2.0;
 
-					NurbsBase.adko(uk2, adkc, ref adkd);
+					NurbsBase.AveragedKnots(uk2, adkc, ref adkd);
 					break;
 			}
 

@@ -267,7 +267,7 @@ namespace devDept.Eyeshot.Entities
                     eqIt.RemoveAt(n - 1);
                     eqIt.RemoveAt(0);
                 }
-                if (!adlc(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(n - 2, count - 2, eqsTemp), eqsTemp, p + p + 1), ref cp, p, p))
+                if (!SolveBandSystem(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(n - 2, count - 2, eqsTemp), eqsTemp, p + p + 1), ref cp, p, p))
                     return false;
             }
             else
@@ -366,7 +366,7 @@ namespace devDept.Eyeshot.Entities
                     eqIt.RemoveAt(n - 1);
                     eqIt.RemoveAt(0);
                 }
-                if (!adlc(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(n - 2, count - 2, eqsTemp), eqsTemp, p + p + 1), ref cp, p, p))
+                if (!SolveBandSystem(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(n - 2, count - 2, eqsTemp), eqsTemp, p + p + 1), ref cp, p, p))
                     return false;
             }
             else

@@ -136,7 +136,7 @@ namespace devDept.Eyeshot.Entities
 		/// column c, with lower entries left and upper entries right of the diagonal. B is replaced by
 		/// X; false when the matrix is singular.
 		/// </summary>
-		internal static bool adlc(double[,] band, ref double[,] B, int lower, int upper)
+		internal static bool SolveBandSystem(double[,] band, ref double[,] B, int lower, int upper)
 		{
 			int n = band.GetLength(0);
 			double[,] full = new double[n, n];
@@ -246,7 +246,7 @@ namespace devDept.Eyeshot.Entities
 		/// parameters, p + 1 ones. knots is made anew unless it already has uk.Length + p + 1
 		/// entries.
 		/// </summary>
-		internal static void adko(double[] uk, int p, ref double[] knots)
+		internal static void AveragedKnots(double[] uk, int p, ref double[] knots)
 		{
 			int n = uk.Length - 1;
 			if (knots == null || knots.Length != n + p + 2)

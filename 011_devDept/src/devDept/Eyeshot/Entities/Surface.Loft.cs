@@ -164,7 +164,7 @@ namespace devDept.Eyeshot.Entities
 
 			// Knots by averaging (The NURBS Book, 9.8).
 			double[] knotsV = null;
-			NurbsBase.adko(v, q, ref knotsV);
+			NurbsBase.AveragedKnots(v, q, ref knotsV);
 
 			// The interpolation matrix, the same for every column.
 			double[,] a = new double[k, k];

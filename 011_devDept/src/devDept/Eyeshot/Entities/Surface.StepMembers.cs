@@ -76,9 +76,9 @@ namespace devDept.Eyeshot.Entities
 				vl[j] = (double)j / (nv - 1);
 
 			double[] knotU = new double[nu + degU + 1];
-			NurbsBase.adko(uk, degU, ref knotU);
+			NurbsBase.AveragedKnots(uk, degU, ref knotU);
 			double[] knotV = new double[nv + degV + 1];
-			NurbsBase.adko(vl, degV, ref knotV);
+			NurbsBase.AveragedKnots(vl, degV, ref knotV);
 
 			// Control points of the rows interpolated along u, one row per v sample.
 			Point3D[,] rows = new Point3D[nu, nv];
