@@ -1474,14 +1474,14 @@ internal sealed class SurfaceTrimmer
 			//the polyline goes back: move the end on the other side of the seam
 			if (firstValid && secondValid && Vector2D.AngleBetween(firstDir, secondDir) > 3.0915926535897933)
 			{
-				if (i == 0 && srf.aewu(vertices[i], minRadius, out Point2D _))
+				if (i == 0 && srf.LiesOnSide(vertices[i], minRadius, out Point2D _))
 				{
 					if (Utility.AreRelativelyEqual(uvPts[0].X, srf.DomainU.Low, srf.DomainU.Length))
 						uvPts[0].X = srf.DomainU.High;
 					else
 						uvPts[0].X = srf.DomainU.Low;
 				}
-				else if (i == count - 3 && srf.aewu(vertices[count - 1], minRadius, out Point2D _))
+				else if (i == count - 3 && srf.LiesOnSide(vertices[count - 1], minRadius, out Point2D _))
 				{
 					if (Utility.AreRelativelyEqual(uvPts[count - 1].X, srf.DomainU.Low, srf.DomainU.Length))
 						uvPts[count - 1].X = srf.DomainU.High;
@@ -1494,11 +1494,11 @@ internal sealed class SurfaceTrimmer
 
 	/// <summary>
 	/// Seeds each inversion from the previous UV so the walk stays on one side of the seam. The
-	/// last vertex is taken directly from aewu when that succeeds.
+	/// last vertex is taken directly from LiesOnSide when that succeeds.
 	/// </summary>
 	bool TryInvertIncremental(Point3D[] vertices, PointTangent[] uvPts, double minRadius)
 	{
-		if (surface.aewu(vertices[0], minRadius, out Point2D uv))
+		if (surface.LiesOnSide(vertices[0], minRadius, out Point2D uv))
 		{
 			uvPts[0] = new PointTangent(uv.X, uv.Y, 0);
 		}
@@ -1511,7 +1511,7 @@ internal sealed class SurfaceTrimmer
 		int count = vertices.Length;
 		for (int i = 1; i < count; i++)
 		{
-			if (i == count - 1 && surface.aewu(vertices[i], minRadius, out uv))
+			if (i == count - 1 && surface.LiesOnSide(vertices[i], minRadius, out uv))
 			{
 				uvPts[i] = new PointTangent(uv.X, uv.Y, 0);
 				continue;

@@ -287,7 +287,7 @@ internal sealed class ScaledSurface
 
     public bool TryProject(Point3D point, double tolerance, out Point2D result)
     {
-        return Surface.aewu(point, tolerance, out result);
+        return Surface.LiesOnSide(point, tolerance, out result);
     }
 
     public bool IsValid()

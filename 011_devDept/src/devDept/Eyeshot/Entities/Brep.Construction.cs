@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Entities
         public static Brep ExtrudeWithTwist(ICurve curve, Vector3D direction, Point3D center, double angle, double tol, bool endCaps = true)
         {
             // Computes the number of sections using input tolerance.
-            int numberOfSections = Surface.aelt(curve.GetNurbsForm(), center, angle, tol);
+            int numberOfSections = Surface.RevolveSectionCount(curve.GetNurbsForm(), center, angle, tol);
 
             return ExtrudeWithTwist(curve, direction, center, angle, numberOfSections, endCaps, tol);
         }

@@ -437,11 +437,11 @@ namespace devDept.Eyeshot.Entities
 			{
 				if (applyReparametrize)
 				{
-					Surface.aerf(result.afbk, -1.0 * direction);
+					Surface.MoveSurface(result.afbk, -1.0 * direction);
 					return result;
 				}
 				Surface surface = (Surface)result.afbj.Clone();
-				Surface.aerf(surface, -1.0 * direction);
+				Surface.MoveSurface(surface, -1.0 * direction);
 				result.afbj = surface;
 			}
 			return result;
@@ -573,7 +573,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				// Only the first parametric patch of each face is classified. A null result leaves
 				// the face out of the pairwise tests.
-				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
+				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidF.Faces[i].HasBooleanPlane = true;
 					solidF.Faces[i].BooleanPlane = array[i].plane;
@@ -581,7 +581,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			for (int j = 0; j < num3; j++)
 			{
-				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
+				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidG.Faces[j].HasBooleanPlane = true;
 					solidG.Faces[j].BooleanPlane = array2[j].plane;
@@ -601,7 +601,7 @@ namespace devDept.Eyeshot.Entities
 					{
 						continue;
 					}
-					ssiFailureType relation = Surface.aesf(array[k], array2[l], solidF.RebuildTolerance);
+					ssiFailureType relation = Surface.TestSeparation(array[k], array2[l], solidF.RebuildTolerance);
 					// The default relation marks a pair as separate. Success ends the search at
 					// once with an empty point array.
 					if (relation == default(ssiFailureType))

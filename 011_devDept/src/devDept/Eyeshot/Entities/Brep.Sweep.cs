@@ -354,7 +354,7 @@ namespace devDept.Eyeshot.Entities
                     ((CompositeCurve)firstPath).CurveList.Add((ICurve)startLine);
 
                 if (((CompositeCurve)firstPath).CurveList.Count > 1) {
-                    firstPath = Surface.aekv(new List<ICurve>() { firstPath })[0];
+                    firstPath = Surface.MergeComposites(new List<ICurve>() { firstPath })[0];
 
                     first = BuildSweepBrep(firstPath, sweptProfile, sweptHoles, tolerance, true, sweepMethodType.RotationMinimizingFrames, true);
                     first.FlipNormal();
@@ -374,7 +374,7 @@ namespace devDept.Eyeshot.Entities
 
             if (planes[1] != null) {
                 ((CompositeCurve)secondPath).CurveList.Add((ICurve)endLine);
-                secondPath = Surface.aekv(new List<ICurve>() { secondPath })[0];
+                secondPath = Surface.MergeComposites(new List<ICurve>() { secondPath })[0];
                 second = BuildSweepBrep(secondPath, sweptProfile, sweptHoles, tolerance, true, sweepMethodType.RotationMinimizingFrames, true);
             }
             else {
@@ -520,7 +520,7 @@ namespace devDept.Eyeshot.Entities
                         startPath = new CompositeCurve((ICurve)new Arc(firstArc.Plane, firstArc.Center, firstArc.Radius, firstArc.Domain.t0, firstArc.Domain.Mid));
                         ((CompositeCurve)startPath).CurveList.Insert(0, (ICurve)startLine);
                         if (((CompositeCurve)startPath).CurveList.Count > 1)
-                            startPath = Surface.aekv(new List<ICurve>() { startPath })[0];
+                            startPath = Surface.MergeComposites(new List<ICurve>() { startPath })[0];
                         else
                             startPath = ((CompositeCurve)startPath).CurveList[0];
                         startPiece = startPath;
@@ -553,7 +553,7 @@ namespace devDept.Eyeshot.Entities
                         endPath = new CompositeCurve((ICurve)new Arc(lastArc.Plane, lastArc.Center, lastArc.Radius, lastArc.Domain.Mid, lastArc.Domain.t1));
                         ((CompositeCurve)endPath).CurveList.Add((ICurve)endLine);
                         if (((CompositeCurve)endPath).CurveList.Count > 1)
-                            endPath = Surface.aekv(new List<ICurve>() { endPath })[0];
+                            endPath = Surface.MergeComposites(new List<ICurve>() { endPath })[0];
                         else
                             endPath = ((CompositeCurve)endPath).CurveList[0];
                         endPiece = endPath;

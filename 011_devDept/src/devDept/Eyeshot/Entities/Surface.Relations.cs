@@ -51,7 +51,7 @@ namespace devDept.Eyeshot.Entities
 		/// the control points lie in one, its directrix and direction when it is an extrusion;
 		/// otherwise the surface alone, or null when complex surfaces are ignored.
 		/// </summary>
-		internal FaceSurfaceData aesm(bool ignoreComplexSurfaces)
+		internal FaceSurfaceData GetFaceSurfaceData(bool ignoreComplexSurfaces)
 		{
 			if (ControlPointsPlane(out Plane plane))
 				return new FaceSurfaceData(this, plane);
@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Entities
 		/// control boxes do not meet, or all the control points of one lie beyond the plane of
 		/// the other on one side. UnknownFailure (left to the full intersection) otherwise.
 		/// </summary>
-		internal static ssiFailureType aesf(FaceSurfaceData first, FaceSurfaceData second, double tolerance)
+		internal static ssiFailureType TestSeparation(FaceSurfaceData first, FaceSurfaceData second, double tolerance)
 		{
 			first.surface.ControlBoundingBox(out Point3D min1, out Point3D max1);
 			second.surface.ControlBoundingBox(out Point3D min2, out Point3D max2);
@@ -93,13 +93,13 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>Moves the surface by offset.</summary>
-		internal static void aerf(Surface surface, Vector3D offset)
+		internal static void MoveSurface(Surface surface, Vector3D offset)
 		{
 			surface.TransformBy(new Translation(offset));
 		}
 
 		/// <summary>The curves, each composite curve merged into one NURBS curve.</summary>
-		internal static List<ICurve> aekv(List<ICurve> curves)
+		internal static List<ICurve> MergeComposites(List<ICurve> curves)
 		{
 			List<ICurve> result = new List<ICurve>(curves.Count);
 			foreach (ICurve curve in curves)
@@ -112,7 +112,7 @@ namespace devDept.Eyeshot.Entities
 		/// for every control point of curve: the sagitta r (1 - cos(angle / 2n)) of the farthest
 		/// one is not above tol. At least one.
 		/// </summary>
-		internal static int aelt(Curve curve, Point3D center, double angle, double tol)
+		internal static int RevolveSectionCount(Curve curve, Point3D center, double angle, double tol)
 		{
 			double radius = 0;
 			foreach (Point4D cp in curve.acdr)

@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
 		/// True when point lies within tol of a side of the surface (the sides at v low, u high,
 		/// v high, u low, in this order); uv is then its parameters on that side.
 		/// </summary>
-		internal bool aewu(Point3D point, double tol, out Point2D uv)
+		internal bool LiesOnSide(Point3D point, double tol, out Point2D uv)
 		{
 			Interval du = DomainU, dv = DomainV;
 			bool[] alongV = { false, true, false, true }, high = { false, true, true, false };
