@@ -883,10 +883,10 @@ namespace devDept.Eyeshot.Entities
 
                     foreach (Surface srf in face.Parametric)
                     {
-                        if (srf.aeiz == null)
-                            srf.aenj();
+                        if (srf.controlHull == null)
+                            srf.BuildControlHull();
 
-                        Point3D[] points = srf.aeiz.aeso(out var center, out _, out _);
+                        Point3D[] points = srf.controlHull.PointsAndBox(out var center, out _, out _);
                         baricenter += center;
                         ++nSrf;
                         candidatePoints.AddRange(points);

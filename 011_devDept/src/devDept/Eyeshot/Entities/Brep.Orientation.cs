@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Entities
 								// Still outside: the surface is broken into a grid of patches and
 								// each patch is tested on its own, so only the patches that still
 								// leave the box are refined.
-								Surface[,] generatedSrfs = surface.aeoz();
+								Surface[,] generatedSrfs = surface.SplitIntoBezierPatches();
 
 								int num2 = generatedSrfs.GetUpperBound(0);
 								int num3 = generatedSrfs.GetUpperBound(1);
@@ -168,14 +168,14 @@ namespace devDept.Eyeshot.Entities
 										if (cornerMin.X < boxMin.X || cornerMax.X > boxMax.X || cornerMin.Y < boxMin.Y || cornerMax.Y > boxMax.Y || cornerMin.Z < boxMin.Z || cornerMax.Z > boxMax.Z)
 										{
 											surface2.aesp();
-											BoundingCone clone = surface2.aejm;
+											BoundingCone clone = surface2.normalCone;
 											var cutSimple = new bool[3] { true, true, true };
 
 											// With no bounding cone every axis is refined;
 											// otherwise only axes whose direction, or its
 											// opposite, falls within 0.01 of the cone, where an
 											// extreme along that axis can lie inside the patch.
-											if (surface2.aejm != null)
+											if (surface2.normalCone != null)
 											{
 												cutSimple[0] = clone.Contains(Vector3D.AxisX, 0.01) || clone.Contains(Vector3D.AxisMinusX, 0.01);
 												cutSimple[1] = clone.Contains(Vector3D.AxisY, 0.01) || clone.Contains(Vector3D.AxisMinusY, 0.01);

@@ -7,10 +7,10 @@ namespace devDept.Eyeshot.Entities
 	public partial class Surface
 	{
 		/// <summary>The cone holding every normal of the surface, set by <see cref="aesp"/>; null when none is known.</summary>
-		internal BoundingCone aejm;
+		internal BoundingCone normalCone;
 
-		/// <summary>The control points and their box, set by <see cref="aenj"/>; null until then.</summary>
-		internal ControlHull aeiz;
+		/// <summary>The control points and their box, set by <see cref="BuildControlHull"/>; null until then.</summary>
+		internal ControlHull controlHull;
 
 		/// <summary>The control points of a surface, whose convex hull holds it, and their box.</summary>
 		internal sealed class ControlHull
@@ -25,7 +25,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			/// <summary>The points; center is the middle of their box, min and max its corners.</summary>
-			internal Point3D[] aeso(out Point3D center, out Point3D boxMin, out Point3D boxMax)
+			internal Point3D[] PointsAndBox(out Point3D center, out Point3D boxMin, out Point3D boxMax)
 			{
 				center = new Point3D((min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2);
 				boxMin = min;
@@ -34,20 +34,20 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		/// <summary>Sets <see cref="aeiz"/> from the control points.</summary>
-		internal void aenj()
+		/// <summary>Sets <see cref="controlHull"/> from the control points.</summary>
+		internal void BuildControlHull()
 		{
 			List<Point3D> points = new List<Point3D>(aejc.Length);
 			foreach (Point4D cp in aejc)
 				points.Add(cp.Euclid);
-			aeiz = new ControlHull(points.ToArray());
+			controlHull = new ControlHull(points.ToArray());
 		}
 
 		/// <summary>
 		/// The surface cut at all its inner knots into Bezier patches (The NURBS Book, A5.7 by
 		/// repeated knot insertion), [U piece, V piece], each on its own part of the domain.
 		/// </summary>
-		internal Surface[,] aeoz()
+		internal Surface[,] SplitIntoBezierPatches()
 		{
 			Surface full = (Surface)Clone();
 			full.InsertInnerKnotsU();
@@ -110,7 +110,7 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Sets <see cref="aejm"/> to a cone holding every normal of the surface. The normal
+		/// Sets <see cref="normalCone"/> to a cone holding every normal of the surface. The normal
 		/// Su x Sv of a polynomial surface is a combination with weights not below zero of the
 		/// cross products of the differences of control points along U with those along V, so
 		/// the cone round those cross products holds it. Left null on a rational surface, or when
@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		internal void aesp()
 		{
-			aejm = null;
+			normalCone = null;
 			foreach (Point4D cp in aejc)
 				if (cp.W != aejc[0, 0].W)
 					return;
@@ -157,7 +157,7 @@ namespace devDept.Eyeshot.Entities
 			if (halfAngle >= Math.PI / 2)
 				return;
 
-			aejm = new BoundingCone { Axis = sum, HalfAngle = halfAngle };
+			normalCone = new BoundingCone { Axis = sum, HalfAngle = halfAngle };
 		}
 	}
 }
