@@ -167,7 +167,7 @@ namespace devDept.Eyeshot.Entities
 
 										if (cornerMin.X < boxMin.X || cornerMax.X > boxMax.X || cornerMin.Y < boxMin.Y || cornerMax.Y > boxMax.Y || cornerMin.Z < boxMin.Z || cornerMax.Z > boxMax.Z)
 										{
-											surface2.aesp();
+											surface2.ComputeNormalCone();
 											BoundingCone clone = surface2.normalCone;
 											var cutSimple = new bool[3] { true, true, true };
 

@@ -6,7 +6,7 @@ namespace devDept.Eyeshot.Entities
 {
 	public partial class Surface
 	{
-		/// <summary>The cone holding every normal of the surface, set by <see cref="aesp"/>; null when none is known.</summary>
+		/// <summary>The cone holding every normal of the surface, set by <see cref="ComputeNormalCone"/>; null when none is known.</summary>
 		internal BoundingCone normalCone;
 
 		/// <summary>The control points and their box, set by <see cref="BuildControlHull"/>; null until then.</summary>
@@ -116,7 +116,7 @@ namespace devDept.Eyeshot.Entities
 		/// the cone round those cross products holds it. Left null on a rational surface, or when
 		/// the cross products do not fit in a cone narrower than a half-space.
 		/// </summary>
-		internal void aesp()
+		internal void ComputeNormalCone()
 		{
 			normalCone = null;
 			foreach (Point4D cp in aejc)
