@@ -367,13 +367,13 @@ namespace devDept.Eyeshot.Entities
 			}
 			surface = surfaces[0];
 			int mode = (flag ? 1 : 0);
-			if (!Surface.aete(curveIndex, surface, mode, out trimCurve))
+			if (!Surface.FindTrimmingPiece(curveIndex, surface, mode, out trimCurve))
 			{
 				for (int i = 1; i < surfaces.Length; i++)
 				{
 					surface = surfaces[i];
 					surfaceIndex = i;
-					if (Surface.aete(curveIndex, surface, mode, out trimCurve))
+					if (Surface.FindTrimmingPiece(curveIndex, surface, mode, out trimCurve))
 					{
 						break;
 					}

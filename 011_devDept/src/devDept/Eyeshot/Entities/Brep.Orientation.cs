@@ -184,7 +184,7 @@ namespace devDept.Eyeshot.Entities
 
 											if (cutSimple[0] || cutSimple[1] || cutSimple[2])
 											{
-												surface2.aeno(surface.Trimming, cutSimple, ref boxMin, ref boxMax);
+												surface2.GrowBoxInsideTrimming(surface.Trimming, cutSimple, ref boxMin, ref boxMax);
 											}
 										}
 									}

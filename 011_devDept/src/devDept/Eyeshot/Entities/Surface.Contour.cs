@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Entities
 		/// Finds the piece of the trimming loops with the index given (mode 0) or the edge index
 		/// given (mode 1); false and null when there is none.
 		/// </summary>
-		internal static bool aete(int index, Surface surface, int mode, out TrimCurve trimCurve)
+		internal static bool FindTrimmingPiece(int index, Surface surface, int mode, out TrimCurve trimCurve)
 		{
 			foreach (ICurve contour in surface.Trimming.ContourList)
 			{
@@ -94,7 +94,7 @@ namespace devDept.Eyeshot.Entities
 		/// points whose parameters fall inside trimming, on a 32 x 32 grid of the domain: where
 		/// the surface may reach farther inside the patch than along its edges.
 		/// </summary>
-		internal void aeno(Region trimming, bool[] axes, ref Point3D boxMin, ref Point3D boxMax)
+		internal void GrowBoxInsideTrimming(Region trimming, bool[] axes, ref Point3D boxMin, ref Point3D boxMax)
 		{
 			const int n = 32;
 			Interval du = DomainU, dv = DomainV;
