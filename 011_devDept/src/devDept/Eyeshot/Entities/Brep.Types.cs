@@ -36,13 +36,13 @@ namespace devDept.Eyeshot.Entities
     public partial class Curve
     {
         /// <summary>Graphics data of the curvature graph.</summary>
-        internal devDept.Graphics.EntityGraphicsData acea;
+        internal devDept.Graphics.EntityGraphicsData curvatureGraphData;
 
         /// <summary>Whether the curvature graph is shown (ShowCurvature).</summary>
-        private bool aceb;
+        private bool showCurvature;
 
         /// <summary>Scale of the curvature graph; zero draws none.</summary>
-        internal float acec;
+        internal float curvatureScale;
     }
 
     public partial class Brep

@@ -65,8 +65,8 @@ namespace devDept.Eyeshot.Entities {
         protected override void InitGraphicsData(devDept.Graphics.RenderContextBase renderContext) {
             base.InitGraphicsData(renderContext);
             // The graphics data is created once and then reused across recompiles.
-            if (acea == null) {
-                acea = renderContext.CreateEntityGraphicsData(this);
+            if (curvatureGraphData == null) {
+                curvatureGraphData = renderContext.CreateEntityGraphicsData(this);
             }
         }
 
@@ -80,8 +80,8 @@ namespace devDept.Eyeshot.Entities {
         private void DrawWireAndCurvature(devDept.Eyeshot.DrawParams data) {
             DrawWire(data);
             // The curvature graph is drawn only when it is shown and has a non-zero scale.
-            if (aceb && acec != 0f) {
-                data.RenderContext.Draw(acea);
+            if (showCurvature && curvatureScale != 0f) {
+                data.RenderContext.Draw(curvatureGraphData);
             }
         }
 
@@ -94,11 +94,11 @@ namespace devDept.Eyeshot.Entities {
             Compiling = true;
             CompileWire(data);
             // This frees the previous curvature graph before it is rebuilt. InitGraphicsData has
-            // just ensured acea exists.
-            acea.Dispose();
+            // just ensured curvatureGraphData exists.
+            curvatureGraphData.Dispose();
             // With a zero scale, nothing is compiled and the curvature graph stays empty.
-            if (acec != 0f) {
-                data.RenderContext.Compile(acea, new devDept.Graphics.DrawEntityCallBack(DrawCurvature), data);
+            if (curvatureScale != 0f) {
+                data.RenderContext.Compile(curvatureGraphData, new devDept.Graphics.DrawEntityCallBack(DrawCurvature), data);
             }
             Compiling = false;
             RegenMode = devDept.Eyeshot.Entities.regenType.NotNeeded;
@@ -115,7 +115,7 @@ namespace devDept.Eyeshot.Entities {
                 // filled by ComputeCurvatureGraph.
                 devDept.Geometry.PointTangentU vertex = (devDept.Geometry.PointTangentU)_vertices[i];
                 lines[count++] = vertex;
-                lines[count++] = vertex + NormalAt(vertex.U) * (double)vertex.plotValue * (double)acec;
+                lines[count++] = vertex + NormalAt(vertex.U) * (double)vertex.plotValue * (double)curvatureScale;
             }
             renderContext.DrawLines(lines);
         }
@@ -159,10 +159,10 @@ namespace devDept.Eyeshot.Entities {
 
         public bool ShowCurvature {
             get {
-                return aceb;
+                return showCurvature;
             }
             set {
-                aceb = value;
+                showCurvature = value;
             }
         }
 
@@ -174,7 +174,7 @@ namespace devDept.Eyeshot.Entities {
             }
             // The scale is stored before the vertex check, so it stays changed even if that check
             // throws.
-            acec = scaleFactor;
+            curvatureScale = scaleFactor;
             if (Vertices == null) {
                 throw new EyeshotException(StringResources.GetString(923173291));
             }
@@ -187,7 +187,7 @@ namespace devDept.Eyeshot.Entities {
 
         public override void Dispose() {
             base.Dispose();
-            acea?.Dispose();
+            curvatureGraphData?.Dispose();
         }
 
         internal override void CollectIgesEntities(System.Collections.Generic.IList<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, ref int number) {

@@ -954,7 +954,7 @@ namespace devDept.Eyeshot.Entities
 				if (value == regenType.RegenAndCompile)
 				{
 					ClearCachedCurves();
-					acec = 0f;
+					curvatureScale = 0f;
 				}
 				base.RegenMode = value;
 			}
