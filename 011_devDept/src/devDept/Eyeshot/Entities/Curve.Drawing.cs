@@ -6,10 +6,10 @@ namespace devDept.Eyeshot.Entities
 	{
 		/// <summary>Whether the control polygon and its points are drawn over the curve.</summary>
 		[System.NonSerialized]
-		private bool adkj;
+		private bool drawControlPolygon;
 
 		/// <summary>Draws the control polygon and its points.</summary>
-		private void adlh(DrawParams data)
+		private void DrawControlPolygonAndPoints(DrawParams data)
 		{
 			DrawControlPolygon(data.RenderContext);
 			DrawControlPoints(data.RenderContext);

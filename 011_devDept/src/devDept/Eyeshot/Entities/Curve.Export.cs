@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
 		/// the elements of the curve's layer; a layer not in the dictionary gets nothing (the rule
 		/// Mesh.AssignColors follows).
 		/// </summary>
-		private void acsc(Element2 element, Color color, Dictionary<string, List<Element2>> elementsByLayer)
+		private void AddToLayerElements(Element2 element, Color color, Dictionary<string, List<Element2>> elementsByLayer)
 		{
 			element.Coordinates = new double[3] { color.R / 255.0, color.G / 255.0, color.B / 255.0 };
 			if (elementsByLayer.TryGetValue(LayerName, out List<Element2> elements))

@@ -72,8 +72,8 @@ namespace devDept.Eyeshot.Entities {
 
         protected internal override void Draw(devDept.Eyeshot.DrawParams data) {
             DrawWireAndCurvature(data);
-            if (adkj) {
-                adlh(data);
+            if (drawControlPolygon) {
+                DrawControlPolygonAndPoints(data);
             }
         }
 

@@ -34,7 +34,7 @@ namespace devDept.Eyeshot.Entities {
                 }
                 element = new SpectralSeries(Degree, new System.Collections.Generic.List<double>(KnotVector), points);
             }
-            acsc(element, color, elementsByName);
+            AddToLayerElements(element, color, elementsByName);
             return new Element2[] { element };
         }
     }
