@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
         /// whole periods, on an open one by clamping; ends in the wrong order are swapped. False
         /// when no interval of positive length remains.
         /// </summary>
-        internal static bool acby(bool closed, double low, double high, double length, ref double start, ref double end)
+        internal static bool ClampSubInterval(bool closed, double low, double high, double length, ref double start, ref double end)
         {
             if (closed && length > 0)
             {

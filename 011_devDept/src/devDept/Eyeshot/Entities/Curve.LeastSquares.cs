@@ -1257,7 +1257,7 @@ namespace devDept.Eyeshot.Entities
 
             // The shared helper normalises the interval and may swap or wrap the parameters for
             // closed curves. It returns false when no valid interval remains.
-            if (!Circle.acby(IsClosed, Domain.Low, Domain.High, Domain.Length, ref uStart, ref uEnd))
+            if (!Circle.ClampSubInterval(IsClosed, Domain.Low, Domain.High, Domain.Length, ref uStart, ref uEnd))
                 return false;
 
             ICurve cTemp;
