@@ -383,10 +383,10 @@ namespace devDept.Eyeshot.Entities
                                                     // records: the 3D point plus the UV positions on
                                                     // each surface. This lets them be matched to each
                                                     // other later.
-                                                    trimCrvU.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvU.StartInitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvU.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
-                                                    trimCrvV.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvV.StartInitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvV.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
                                                     bool trim2IsIntersected = false;

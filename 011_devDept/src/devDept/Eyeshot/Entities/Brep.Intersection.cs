@@ -136,7 +136,7 @@ namespace devDept.Eyeshot.Entities
 							};
 							// The match ends all three loops, so only the first matching trim of
 							// the first matching patch is used.
-							edgeTrim.afgk = true;
+							edgeTrim.matchedToEdge = true;
 							found = true;
 							break;
 						}
@@ -217,16 +217,16 @@ namespace devDept.Eyeshot.Entities
 						// Each InitialPoint holds the 3D end point followed by two uv pairs. For
 						// the edge trim, their order follows the solid order. For the surface
 						// trim, the edge trim's uv always comes first.
-						edgeTrim.acds = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y);
+						edgeTrim.StartInitialPoint = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y);
 						edgeTrim.EndInitialPoint = new InitialPoint(edgeTrim.Edge.EndPoint.X, edgeTrim.Edge.EndPoint.Y, edgeTrim.Edge.EndPoint.Z, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y);
-						surfaceTrim.acds = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						surfaceTrim.StartInitialPoint = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						surfaceTrim.EndInitialPoint = new InitialPoint(surfaceTrim.Edge.EndPoint.X, surfaceTrim.Edge.EndPoint.Y, surfaceTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
 					}
 					else
 					{
-						edgeTrim.acds = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						edgeTrim.StartInitialPoint = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						edgeTrim.EndInitialPoint = new InitialPoint(edgeTrim.Edge.EndPoint.X, edgeTrim.Edge.EndPoint.Y, edgeTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
-						surfaceTrim.acds = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						surfaceTrim.StartInitialPoint = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						surfaceTrim.EndInitialPoint = new InitialPoint(surfaceTrim.Edge.EndPoint.X, surfaceTrim.Edge.EndPoint.Y, surfaceTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
 					}
 					if (noVertices)
@@ -345,7 +345,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				InitialPoint initialPoint = (InitialPoint)point.Clone();
 				initialPoint.trimCurveIndex = curveIndex;
-				initialPoint.alor = flag;
+				initialPoint.ownerIsFirstSurface = flag;
 				initialPoint.trimCurve = trimCurve;
 				initialPoint.startPointCurveOwner = owner;
 				list.Add(initialPoint);

@@ -70,10 +70,10 @@ namespace devDept.Eyeshot.Entities
 			// These end-point records are read before any splitting. The new trim pieces get them
 			// back at their outer ends, so the pieces keep the original end data.
 			var curve2AddEndPoint = curve2.EndInitialPoint;
-			var curve2AddStartPoint = curve2.acds;
+			var curve2AddStartPoint = curve2.StartInitialPoint;
 
 			var curve21AddEndPoint = curve21.EndInitialPoint;
-			var curve21AddStartPoint = curve21.acds;
+			var curve21AddStartPoint = curve21.StartInitialPoint;
 
 			// In intersectWithFirst, the ends of curve are tested against curve1, so only x1 and
 			// its trim curves can be split.
@@ -97,7 +97,7 @@ namespace devDept.Eyeshot.Entities
 							// When the stored start point already has parameters on this trim
 							// curve's surface, they are reused. Otherwise the 3D point is inverted
 							// onto the surface within bool_intersection_tolerance.
-							if (curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
+							if (curve2AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
 							{
 								pX0 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 							}
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
 								curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX0);
 							}
 
-							if (!curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
+							if (!curve2AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
 							{
 								pX1 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 							}
@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints1.Add(curve.EndPoint);
 
-							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
+							if (curve2AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 							{
 								pX0 = new Point3D(curve2AddEndPoint.u, curve2AddEndPoint.v);
 							}
@@ -147,7 +147,7 @@ namespace devDept.Eyeshot.Entities
 								curve21.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pX0);
 							}
 
-							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
+							if (!curve2AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 							{
 								pX1 = new Point3D(curve2AddEndPoint.s, curve2AddEndPoint.t);
 							}
@@ -178,7 +178,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints.Add(curve1.StartPoint);
 
-							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
+							if (curve21AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pY0 = new Point3D(curve21AddStartPoint.u, curve21AddStartPoint.v);
 							}
@@ -187,7 +187,7 @@ namespace devDept.Eyeshot.Entities
 								curve2.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pY0);
 							}
 
-							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
+							if (!curve21AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pY1 = new Point3D(curve21AddStartPoint.s, curve21AddStartPoint.t);
 							}
@@ -214,7 +214,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints.Add(curve1.EndPoint);
 
-							if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
+							if (curve21AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pY0 = new Point3D(curve21AddEndPoint.u, curve21AddEndPoint.v);
 							}
@@ -223,7 +223,7 @@ namespace devDept.Eyeshot.Entities
 								curve2.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pY0);
 							}
 
-							if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
+							if (!curve21AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pY1 = new Point3D(curve21AddEndPoint.s, curve21AddEndPoint.t);
 							}
@@ -262,7 +262,7 @@ namespace devDept.Eyeshot.Entities
 
 							tempPoints.Add(curve1.StartPoint);
 
-							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
+							if (curve21AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pZ0 = new Point3D(curve21AddStartPoint.u, curve21AddStartPoint.v);
 							}
@@ -271,7 +271,7 @@ namespace devDept.Eyeshot.Entities
 								curve2.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pZ0);
 							}
 
-							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
+							if (!curve21AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pZ1 = new Point3D(curve21AddStartPoint.s, curve21AddStartPoint.t);
 							}
@@ -294,7 +294,7 @@ namespace devDept.Eyeshot.Entities
 							{
 								tempPoints1.Add(curve.EndPoint);
 
-								if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
+								if (curve2AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 								{
 									pZ0 = new Point3D(curve2AddEndPoint.u, curve2AddEndPoint.v);
 								}
@@ -303,7 +303,7 @@ namespace devDept.Eyeshot.Entities
 									curve21.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pZ0);
 								}
 
-								if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
+								if (!curve2AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 								{
 									pZ1 = new Point3D(curve2AddEndPoint.s, curve2AddEndPoint.t);
 								}
@@ -336,7 +336,7 @@ namespace devDept.Eyeshot.Entities
 							{
 								tempPoints.Add(curve1.EndPoint);
 
-								if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
+								if (curve21AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
 								{
 									pZ00 = new Point3D(curve21AddEndPoint.u, curve21AddEndPoint.v);
 								}
@@ -345,7 +345,7 @@ namespace devDept.Eyeshot.Entities
 									curve2.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pZ00);
 								}
 
-								if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
+								if (!curve21AddEndPoint.ownerIsFirstSurface && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
 								{
 									pZ01 = new Point3D(curve21AddEndPoint.s, curve21AddEndPoint.t);
 								}
@@ -367,7 +367,7 @@ namespace devDept.Eyeshot.Entities
 								{
 									tempPoints1.Add(curve.StartPoint);
 
-									if (curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
+									if (curve2AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve21.OwnerSurface))
 									{
 										pZ00 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 									}
@@ -376,7 +376,7 @@ namespace devDept.Eyeshot.Entities
 										curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ00);
 									}
 
-									if (!curve2AddStartPoint.alor && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
+									if (!curve2AddStartPoint.ownerIsFirstSurface && ReferenceEquals(curve2AddStartPoint.startPointCurveOwner, curve31.OwnerSurface))
 									{
 										pZ01 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 									}
@@ -434,7 +434,7 @@ namespace devDept.Eyeshot.Entities
 					first2.afgj = curve2.afgj;
 					// The first piece keeps the original start record. Its new end takes curve21's
 					// start record, where the overlap begins.
-					first2.acds = curve2AddStartPoint;
+					first2.StartInitialPoint = curve2AddStartPoint;
 					first2.EndInitialPoint = curve21AddStartPoint;
 					CopyEdgeAttributes(curve2, first2);
 
@@ -443,7 +443,7 @@ namespace devDept.Eyeshot.Entities
 
 					first3.OwnerSurface = curve3.OwnerSurface;
 					first3.afgj = curve3.afgj;
-					first3.acds = curve2AddStartPoint;
+					first3.StartInitialPoint = curve2AddStartPoint;
 					first3.EndInitialPoint = curve21AddStartPoint;
 					CopyEdgeAttributes(curve3, first3);
 
@@ -470,7 +470,7 @@ namespace devDept.Eyeshot.Entities
 					last2.OwnerSurface = curve2.OwnerSurface;
 					last2.afgj = curve2.afgj;
 					last2.EndInitialPoint = curve2AddEndPoint;
-					last2.acds = curve21AddEndPoint;
+					last2.StartInitialPoint = curve21AddEndPoint;
 					CopyEdgeAttributes(curve2, last2);
 
 					curvePieces3[last] = ((Curve)curvePieces3[last]).CreateTrimCurve(curvePieces[last]);
@@ -479,7 +479,7 @@ namespace devDept.Eyeshot.Entities
 					last3.OwnerSurface = curve3.OwnerSurface;
 					last3.afgj = curve3.afgj;
 					last3.EndInitialPoint = curve2AddEndPoint;
-					last3.acds = curve21AddEndPoint;
+					last3.StartInitialPoint = curve21AddEndPoint;
 					CopyEdgeAttributes(curve3, last3);
 
 					ayes.Add(curvePieces2[last]);
@@ -523,7 +523,7 @@ namespace devDept.Eyeshot.Entities
 					first21.OwnerSurface = curve21.OwnerSurface;
 					first21.afgj = curve21.afgj;
 					first21.EndInitialPoint = curve2AddStartPoint;
-					first21.acds = curve21AddStartPoint;
+					first21.StartInitialPoint = curve21AddStartPoint;
 					CopyEdgeAttributes(curve21, first21);
 
 					curvePieces31[0] = ((Curve)curvePieces31[0]).CreateTrimCurve(curvePieces1[0]);
@@ -531,7 +531,7 @@ namespace devDept.Eyeshot.Entities
 					first31.OwnerSurface = curve31.OwnerSurface;
 					first31.afgj = curve31.afgj;
 					first31.EndInitialPoint = curve2AddStartPoint;
-					first31.acds = curve21AddStartPoint;
+					first31.StartInitialPoint = curve21AddStartPoint;
 					CopyEdgeAttributes(curve31, first31);
 
 
@@ -556,7 +556,7 @@ namespace devDept.Eyeshot.Entities
 					last21.OwnerSurface = curve21.OwnerSurface;
 					last21.afgj = curve21.afgj;
 					last21.EndInitialPoint = curve21AddEndPoint;
-					last21.acds = curve2AddEndPoint;
+					last21.StartInitialPoint = curve2AddEndPoint;
 					CopyEdgeAttributes(curve21, last21);
 
 					curvePieces31[last] = ((Curve)curvePieces31[last]).CreateTrimCurve(curvePieces1[last]);
@@ -565,7 +565,7 @@ namespace devDept.Eyeshot.Entities
 					last31.OwnerSurface = curve31.OwnerSurface;
 					last31.afgj = curve31.afgj;
 					last31.EndInitialPoint = curve21AddEndPoint;
-					last31.acds = curve2AddEndPoint;
+					last31.StartInitialPoint = curve2AddEndPoint;
 					CopyEdgeAttributes(curve31, last31);
 
 

@@ -233,9 +233,9 @@ namespace devDept.Eyeshot.Entities
                                 // Both trims carry the same pair of initial points. Each point
                                 // holds the 3D location plus the (u,v) on the face and the (s,t)
                                 // on the target, so either side can be matched to the other later.
-                                trimCurve.acds = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
                                 trimCurve.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
-                                trimCurve2.acds = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve2.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
                                 trimCurve2.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
                                 LinkTrimCurves(surface2, j, -1, trimCurve, trimCurve2);
                                 list.Add(curve);

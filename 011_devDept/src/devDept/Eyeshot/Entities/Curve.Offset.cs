@@ -360,8 +360,8 @@ namespace devDept.Eyeshot.Entities
 			KnotVectorExtender.Reverse(adkd);
 
 			// Reversing swaps which end each initial point belongs to.
-			InitialPoint temp = acds;
-			acds = EndInitialPoint;
+			InitialPoint temp = StartInitialPoint;
+			StartInitialPoint = EndInitialPoint;
 			EndInitialPoint = temp;
 
 			// Cached curves describe the old direction, so they are cleared and a regeneration is

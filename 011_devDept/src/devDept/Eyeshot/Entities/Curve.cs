@@ -26,7 +26,7 @@ namespace devDept.Eyeshot.Entities
 
 		//speciali fields used when curve is part of a brep
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal InitialPoint acds;
+		internal InitialPoint StartInitialPoint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal InitialPoint EndInitialPoint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -204,7 +204,7 @@ namespace devDept.Eyeshot.Entities
 			EdgeIndex = another.EdgeIndex;
 
 			//speciali fields used when curve is part of a brep
-			this.acds = another.acds;
+			this.StartInitialPoint = another.StartInitialPoint;
 			this.EndInitialPoint = another.EndInitialPoint;
 			this.faceTopology = another.faceTopology;
 			this.spanIndices = another.spanIndices;

@@ -39,7 +39,7 @@ namespace devDept.Eyeshot.Entities
 		/// Surface whose trim curve the point starts, and whether that is the first surface of the pair.
 		/// </summary>
 		internal Surface startPointCurveOwner;
-		internal bool alor;
+		internal bool ownerIsFirstSurface;
 
 		/// <summary>
 		/// Index of the trim curve the point was found on, and that trim curve.

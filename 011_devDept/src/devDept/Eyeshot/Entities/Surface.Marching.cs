@@ -105,7 +105,7 @@ namespace devDept.Eyeshot.Entities
 				trim2.OwnerSurface = (Surface)second.Clone();
 				foreach (TrimCurve trim in new[] { trim1, trim2 })
 				{
-					trim.acds = new InitialPoint(start.Point.X, start.Point.Y, start.Point.Z, start.U, start.V, start.S, start.T);
+					trim.StartInitialPoint = new InitialPoint(start.Point.X, start.Point.Y, start.Point.Z, start.U, start.V, start.S, start.T);
 					trim.EndInitialPoint = new InitialPoint(end.Point.X, end.Point.Y, end.Point.Z, end.U, end.V, end.S, end.T);
 				}
 				firstTrims.Add(trim1);

@@ -20,7 +20,7 @@ namespace devDept.Eyeshot.Entities
 		internal Brep.FaceKey afgj;
 
 		/// <summary>Set once the trim was matched to a face edge.</summary>
-		internal bool afgk;
+		internal bool matchedToEdge;
 
 		/// <summary>Surface whose parameter space the trim lies in.</summary>
 		internal Surface OwnerSurface;
@@ -40,7 +40,7 @@ namespace devDept.Eyeshot.Entities
 			Edge = another.Edge == null ? null : (ICurve)((Entity)another.Edge).Clone();
 			Index = another.Index;
 			afgj = another.afgj;
-			afgk = another.afgk;
+			matchedToEdge = another.matchedToEdge;
 			OwnerSurface = another.OwnerSurface;
 			BoundingFaces = another.BoundingFaces;
 			isAuxiliary = another.isAuxiliary;
