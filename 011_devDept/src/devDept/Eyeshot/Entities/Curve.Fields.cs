@@ -112,19 +112,19 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>What the arc-length integrand reads: the curve and the span being integrated.</summary>
 		private sealed class ProjectionContext
 		{
-			internal readonly Curve acla;
-			internal int ackz;
+			internal readonly Curve integratedCurve;
+			internal int currentSpan;
 
 			internal ProjectionContext(Curve curve)
 			{
-				acla = curve;
+				integratedCurve = curve;
 			}
 		}
 
 		/// <summary>Holds the integrand delegate once it is made.</summary>
 		private static class IntegrandCache
 		{
-			internal static IntegrandFunction ackd;
+			internal static IntegrandFunction arcLengthIntegrand;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace devDept.Eyeshot.Entities
 
 		private static double ArcLengthIntegrand(double t, ProjectionContext context)
 		{
-			return context.acla.SpeedAt(t);
+			return context.integratedCurve.SpeedAt(t);
 		}
 
 		private double SpeedAt(double t)
@@ -56,8 +56,8 @@ namespace devDept.Eyeshot.Entities
 				if (adkd[i] < adkd[i + 1])
 				{
 					// Tells the integrand which span is being integrated.
-					context.ackz = i;
-					length += AdaptiveIntegrate(IntegrandCache.ackd ?? (IntegrandCache.ackd = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, quadratureTable, out _);
+					context.currentSpan = i;
+					length += AdaptiveIntegrate(IntegrandCache.arcLengthIntegrand ?? (IntegrandCache.arcLengthIntegrand = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, quadratureTable, out _);
 				}
 			}
 			return length;
