@@ -25,7 +25,7 @@ namespace devDept.Eyeshot.Fem
 		/// <summary>
 		/// Counter of the default names "Material_n" given by the constructors without a name.
 		/// </summary>
-		internal static int airv;
+		internal static int defaultNameCounter;
 
 		public MaterialBeam(string name, Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp)
 			: base(name, diffuse)

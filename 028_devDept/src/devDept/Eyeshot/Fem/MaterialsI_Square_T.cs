@@ -29,12 +29,12 @@ namespace devDept.Eyeshot.Fem
         }
 
         /// <summary>
-        /// Each call takes the next value of MaterialBeam.airv, so every generated name gets a new
+        /// Each call takes the next value of MaterialBeam.defaultNameCounter, so every generated name gets a new
         /// number.
         /// </summary>
         [Obsolete("Use the constructor that accepts the name as first parameter instead.")]
         public MaterialBeamI(Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp, double width, double height, double flange, double web) :
-            this(String.Format(@"Material_{0}", MaterialBeam.airv++), diffuse, young, poisson, yield, density, coeffOfThermExp, width, height, flange, web) { }
+            this(String.Format(@"Material_{0}", MaterialBeam.defaultNameCounter++), diffuse, young, poisson, yield, density, coeffOfThermExp, width, height, flange, web) { }
 
         public MaterialBeamI(Material mat, double width, double height, double flange, double web) : 
             base(mat, new double[] { width, height, flange, web })
@@ -313,7 +313,7 @@ namespace devDept.Eyeshot.Fem
 
         [Obsolete("Use the constructor that accepts the name as first parameter instead.")]
         public MaterialBeamSquare(Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp, double sideLen) : 
-        this(String.Format(@"Material_{0}", MaterialBeam.airv++), diffuse, young, poisson, yield, density, coeffOfThermExp, sideLen) { }
+        this(String.Format(@"Material_{0}", MaterialBeam.defaultNameCounter++), diffuse, young, poisson, yield, density, coeffOfThermExp, sideLen) { }
 
         /// <summary>
         /// This is called only from the constructors, so changing Side later leaves the section
@@ -362,7 +362,7 @@ namespace devDept.Eyeshot.Fem
 
         [Obsolete("Use the constructor that accepts the name as first parameter instead.")]
         public MaterialBeamT(Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp, double width, double height, double flange, double web) :
-            this(String.Format(@"Material_{0}", MaterialBeam.airv++), diffuse, young, poisson, yield, density, coeffOfThermExp, width, height, flange, web) { }
+            this(String.Format(@"Material_{0}", MaterialBeam.defaultNameCounter++), diffuse, young, poisson, yield, density, coeffOfThermExp, width, height, flange, web) { }
 
 
 
