@@ -190,7 +190,7 @@ namespace devDept.Eyeshot.Entities
             if (tolerance == 0d)
                 tolerance = 1e-3;
 
-            Utility.alvj(curveList.Count, ref degree);
+            Utility.ClampLoftDegree(curveList.Count, ref degree);
 
             bool isPointFirst = curveList[0] is Point;
             bool isClosed = isPointFirst ? curveList[1].IsClosed : curveList[0].IsClosed;
@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Entities
         public static Brep ExtrudeWithTwist(ICurve curve, Vector3D direction, Point3D center, double angle, double tol, bool endCaps = true)
         {
             // Computes the number of sections using input tolerance.
-            int numberOfSections = Surface.aelt(curve.GetNurbsForm(), center, angle, tol);
+            int numberOfSections = Surface.RevolveSectionCount(curve.GetNurbsForm(), center, angle, tol);
 
             return ExtrudeWithTwist(curve, direction, center, angle, numberOfSections, endCaps, tol);
         }
@@ -735,7 +735,7 @@ namespace devDept.Eyeshot.Entities
                 if (explodedCurves[j] is Arc)
                 {
                     double param;
-                    var c = Utility.alwz((Arc)explodedCurves[j], out param);
+                    var c = Utility.FullArcAsCircle((Arc)explodedCurves[j], out param);
                     if (c != null)
                         srfs[j] = new TabulatedSurf((ICurve)c, (Vector3D)translationVector.Clone(), index + j);
 
@@ -883,10 +883,10 @@ namespace devDept.Eyeshot.Entities
 
                     foreach (Surface srf in face.Parametric)
                     {
-                        if (srf.aeiz == null)
-                            srf.aenj();
+                        if (srf.controlHull == null)
+                            srf.BuildControlHull();
 
-                        Point3D[] points = srf.aeiz.aeso(out var center, out _, out _);
+                        Point3D[] points = srf.controlHull.PointsAndBox(out var center, out _, out _);
                         baricenter += center;
                         ++nSrf;
                         candidatePoints.AddRange(points);

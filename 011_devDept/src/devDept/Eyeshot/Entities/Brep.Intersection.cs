@@ -136,7 +136,7 @@ namespace devDept.Eyeshot.Entities
 							};
 							// The match ends all three loops, so only the first matching trim of
 							// the first matching patch is used.
-							edgeTrim.afgk = true;
+							edgeTrim.matchedToEdge = true;
 							found = true;
 							break;
 						}
@@ -217,16 +217,16 @@ namespace devDept.Eyeshot.Entities
 						// Each InitialPoint holds the 3D end point followed by two uv pairs. For
 						// the edge trim, their order follows the solid order. For the surface
 						// trim, the edge trim's uv always comes first.
-						edgeTrim.acds = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y);
+						edgeTrim.StartInitialPoint = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y);
 						edgeTrim.EndInitialPoint = new InitialPoint(edgeTrim.Edge.EndPoint.X, edgeTrim.Edge.EndPoint.Y, edgeTrim.Edge.EndPoint.Z, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y);
-						surfaceTrim.acds = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						surfaceTrim.StartInitialPoint = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						surfaceTrim.EndInitialPoint = new InitialPoint(surfaceTrim.Edge.EndPoint.X, surfaceTrim.Edge.EndPoint.Y, surfaceTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
 					}
 					else
 					{
-						edgeTrim.acds = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						edgeTrim.StartInitialPoint = new InitialPoint(edgeTrim.Edge.StartPoint.X, edgeTrim.Edge.StartPoint.Y, edgeTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						edgeTrim.EndInitialPoint = new InitialPoint(edgeTrim.Edge.EndPoint.X, edgeTrim.Edge.EndPoint.Y, edgeTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
-						surfaceTrim.acds = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
+						surfaceTrim.StartInitialPoint = new InitialPoint(surfaceTrim.Edge.StartPoint.X, surfaceTrim.Edge.StartPoint.Y, surfaceTrim.Edge.StartPoint.Z, edgeTrim.StartPoint.X, edgeTrim.StartPoint.Y, surfaceTrim.StartPoint.X, surfaceTrim.StartPoint.Y);
 						surfaceTrim.EndInitialPoint = new InitialPoint(surfaceTrim.Edge.EndPoint.X, surfaceTrim.Edge.EndPoint.Y, surfaceTrim.Edge.EndPoint.Z, edgeTrim.EndPoint.X, edgeTrim.EndPoint.Y, surfaceTrim.EndPoint.X, surfaceTrim.EndPoint.Y);
 					}
 					if (noVertices)
@@ -345,7 +345,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				InitialPoint initialPoint = (InitialPoint)point.Clone();
 				initialPoint.trimCurveIndex = curveIndex;
-				initialPoint.alor = flag;
+				initialPoint.ownerIsFirstSurface = flag;
 				initialPoint.trimCurve = trimCurve;
 				initialPoint.startPointCurveOwner = owner;
 				list.Add(initialPoint);
@@ -367,13 +367,13 @@ namespace devDept.Eyeshot.Entities
 			}
 			surface = surfaces[0];
 			int mode = (flag ? 1 : 0);
-			if (!Surface.aete(curveIndex, surface, mode, out trimCurve))
+			if (!Surface.FindTrimmingPiece(curveIndex, surface, mode, out trimCurve))
 			{
 				for (int i = 1; i < surfaces.Length; i++)
 				{
 					surface = surfaces[i];
 					surfaceIndex = i;
-					if (Surface.aete(curveIndex, surface, mode, out trimCurve))
+					if (Surface.FindTrimmingPiece(curveIndex, surface, mode, out trimCurve))
 					{
 						break;
 					}
@@ -437,11 +437,11 @@ namespace devDept.Eyeshot.Entities
 			{
 				if (applyReparametrize)
 				{
-					Surface.aerf(result.afbk, -1.0 * direction);
+					Surface.MoveSurface(result.afbk, -1.0 * direction);
 					return result;
 				}
 				Surface surface = (Surface)result.afbj.Clone();
-				Surface.aerf(surface, -1.0 * direction);
+				Surface.MoveSurface(surface, -1.0 * direction);
 				result.afbj = surface;
 			}
 			return result;
@@ -573,7 +573,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				// Only the first parametric patch of each face is classified. A null result leaves
 				// the face out of the pairwise tests.
-				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
+				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidF.Faces[i].HasBooleanPlane = true;
 					solidF.Faces[i].BooleanPlane = array[i].plane;
@@ -581,7 +581,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			for (int j = 0; j < num3; j++)
 			{
-				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
+				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidG.Faces[j].HasBooleanPlane = true;
 					solidG.Faces[j].BooleanPlane = array2[j].plane;
@@ -601,7 +601,7 @@ namespace devDept.Eyeshot.Entities
 					{
 						continue;
 					}
-					ssiFailureType relation = Surface.aesf(array[k], array2[l], solidF.RebuildTolerance);
+					ssiFailureType relation = Surface.TestSeparation(array[k], array2[l], solidF.RebuildTolerance);
 					// The default relation marks a pair as separate. Success ends the search at
 					// once with an empty point array.
 					if (relation == default(ssiFailureType))

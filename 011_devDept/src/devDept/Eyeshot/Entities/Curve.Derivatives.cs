@@ -241,8 +241,8 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public Vector3D[] Evaluate(double u, int d)
 		{
-			if (HasRationalWeights) return achp(u, d);
-			return achq(u, d);
+			if (HasRationalWeights) return RationalDerivatives(u, d);
+			return NonRationalDerivatives(u, d);
 		}
 
 		//Reference: "The NURBS Book" 2nd edition Algorithm A4.1 page.124
@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot.Entities
 			if (flipCurve1) curve.Reverse(); //flip the direction of this curve
 			if (flipCurve2) curve2.Reverse(); //flip the direction of this curve
 
-			Point3D[] intersections = Utility.altz(curve, curve2, 0.0, size, false, radius, planeNormal);
+			Point3D[] intersections = Utility.SearchIntersections(curve, curve2, 0.0, size, false, radius, planeNormal);
 
 			if (intersections.Length == 0) return false;
 

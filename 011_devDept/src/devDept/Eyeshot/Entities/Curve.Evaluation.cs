@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
 		/// the derivatives of the weighted points are worked out first, then divided through by
 		/// the weight function.
 		/// </summary>
-		private Vector3D[] achp(double u, int d)
+		private Vector3D[] RationalDerivatives(double u, int d)
 		{
 			double[,] aders = HomogeneousDerivatives(u, d, true);
 			Vector3D[] ck = new Vector3D[d + 1];
@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Entities
 		/// Position and derivatives up to order d of a non-rational curve at u (The NURBS Book,
 		/// A3.2); those above the degree are zero.
 		/// </summary>
-		private Vector3D[] achq(double u, int d)
+		private Vector3D[] NonRationalDerivatives(double u, int d)
 		{
 			double[,] ders = HomogeneousDerivatives(u, d, false);
 			Vector3D[] ck = new Vector3D[d + 1];
@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
 		/// I - s the weight of stored sample s: the centre, then the node pairs in the order they
 		/// were added (pi/4; pi/8, 3pi/8; pi/16, ...).
 		/// </summary>
-		private static void adkp(double[] table)
+		private static void BuildQuadratureTable(double[] table)
 		{
 			int index = 53;
 			for (int n = 4, count = 1; n <= 32; n *= 2, count *= 2)

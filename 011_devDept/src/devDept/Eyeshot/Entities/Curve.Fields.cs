@@ -17,7 +17,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Node table of the arc-length quadrature, built on first use.</summary>
 		[NonSerialized]
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private double[] adke;
+		private double[] quadratureTable;
 
 		/// <summary>The knot vector, under the long name.</summary>
 		internal double[] knots
@@ -112,19 +112,19 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>What the arc-length integrand reads: the curve and the span being integrated.</summary>
 		private sealed class ProjectionContext
 		{
-			internal readonly Curve acla;
-			internal int ackz;
+			internal readonly Curve integratedCurve;
+			internal int currentSpan;
 
 			internal ProjectionContext(Curve curve)
 			{
-				acla = curve;
+				integratedCurve = curve;
 			}
 		}
 
 		/// <summary>Holds the integrand delegate once it is made.</summary>
 		private static class IntegrandCache
 		{
-			internal static IntegrandFunction ackd;
+			internal static IntegrandFunction arcLengthIntegrand;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace devDept.Eyeshot.Entities
 
 		private static double ArcLengthIntegrand(double t, ProjectionContext context)
 		{
-			return context.acla.SpeedAt(t);
+			return context.integratedCurve.SpeedAt(t);
 		}
 
 		private double SpeedAt(double t)
@@ -44,10 +44,10 @@ namespace devDept.Eyeshot.Entities
 			double tolerance = 1E-06;
 			// The 55-entry node table is built once and then reused for every span and every later
 			// call.
-			if (adke == null)
+			if (quadratureTable == null)
 			{
-				adke = new double[nodeCount];
-				adkp(adke);
+				quadratureTable = new double[nodeCount];
+				BuildQuadratureTable(quadratureTable);
 			}
 			ProjectionContext context = new ProjectionContext(this);
 			double length = 0.0;
@@ -56,8 +56,8 @@ namespace devDept.Eyeshot.Entities
 				if (adkd[i] < adkd[i + 1])
 				{
 					// Tells the integrand which span is being integrated.
-					context.ackz = i;
-					length += AdaptiveIntegrate(IntegrandCache.ackd ?? (IntegrandCache.ackd = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, adke, out _);
+					context.currentSpan = i;
+					length += AdaptiveIntegrate(IntegrandCache.arcLengthIntegrand ?? (IntegrandCache.arcLengthIntegrand = new IntegrandFunction(ArcLengthIntegrand)), context, adkd[i], adkd[i + 1], tolerance, quadratureTable, out _);
 				}
 			}
 			return length;
@@ -454,7 +454,7 @@ namespace devDept.Eyeshot.Entities
 							// contains its segment, so once the best distance found is below a
 							// box's distance, no later segment can do better, and the loop can
 							// stop.
-							boxDistances[l] = Utility.alzf(point, boxMin, boxMax);
+							boxDistances[l] = Utility.DistanceToBox(point, boxMin, boxMax);
 						}
 						// The distances are sorted as keys and carry the segments along with them.
 						Array.Sort(boxDistances, segments);
@@ -954,7 +954,7 @@ namespace devDept.Eyeshot.Entities
 				if (value == regenType.RegenAndCompile)
 				{
 					ClearCachedCurves();
-					acec = 0f;
+					curvatureScale = 0f;
 				}
 				base.RegenMode = value;
 			}
