@@ -1,64 +1,64 @@
 internal sealed class PlayerState : MarkerBase
 {
-    public double PosX;
+    public double ViewHeight;
 
-    public double PosY;
+    public double ViewWidth;
 
-    public double PosZ;
+    public double AspectRatio;
 
-    public Point2D3 Hitbox;
+    public Point2D3 ViewCenter;
 
-    public Vector33 Forward;
+    public Vector33 ViewTarget;
 
-    public Vector33 Up;
+    public Vector33 ViewDirection;
 
-    public double Speed;
+    public double TwistAngle;
 
-    public double Stamina;
+    public double LensLength;
 
-    public double Health;
+    public double FrontClip;
 
-    public double Mana;
+    public double BackClip;
 
-    public char KeyUp;
+    public char ViewMode;
 
-    public char KeyDown;
+    public char RenderMode;
 
-    public char KeyLeft;
+    public char DefaultLighting;
 
-    public char KeyRight;
+    public char DefaultLightingType;
 
-    public double Scale;
+    public double LightBrightness;
 
-    public double Rotation;
+    public double Contrast;
 
-    public Point2D3 Sensor;
+    public Point2D3 LowerLeft;
 
-    public Point2D3 Spawn;
+    public Point2D3 UpperRight;
 
     public char Mode;
 
-    public ushort Level;
+    public ushort CircleZoom;
 
-    public char Stage;
+    public char FastZoom;
 
     public char Phase;
 
-    public char Tier;
+    public char GridOn;
 
-    public Point2D3 Target;
+    public Point2D3 GridSpacing;
 
-    public char Symbol;
+    public char SnapOn;
 
-    public char Glyph;
+    public char SnapStyle;
 
-    public ushort Score;
+    public ushort SnapIsoPair;
 
-    public double Momentum;
+    public double SnapRotation;
 
-    public Point2D3 Spawn2;
+    public Point2D3 SnapBase;
 
-    public Point2D3 Exit;
+    public Point2D3 SnapSpacing;
 
     public char Shading;
 
@@ -70,27 +70,27 @@ internal sealed class PlayerState : MarkerBase
 
     public Vector33 Offset3;
 
-    public double Elapsed;
+    public double Elevation;
 
-    public ushort Lives;
+    public ushort OrthographicType;
 
     public ushort Bonus;
 
-    public ushort Credits;
+    public ushort GridMajor;
 
-    public Frame2 Bounds;
+    public Frame2 Background;
 
-    public Frame2 Area;
+    public Frame2 VisualStyle;
 
-    public Frame2 Region;
+    public Frame2 Sun;
 
-    public Frame2 Zone;
+    public Frame2 NamedUcs;
 
-    public Frame2 Extent;
+    public Frame2 BaseUcs;
 
     /// <summary>
     /// Each instance gets its own TextStyle2, so Settings is never null after construction and is
-    /// never shared between players.
+    /// never shared between viewport records.
     /// </summary>
     public TextStyle2 Settings = new TextStyle2();
 

@@ -16,85 +16,85 @@ internal sealed partial class RecordEncoder
         // so fields must not be reordered within a branch.
         if (FeatureFlags.IsStreamMode())
         {
-            BlockEncoder.WritePair(context, state.Sensor, 10);
-            BlockEncoder.WritePair(context, state.Spawn, 11);
-            BlockEncoder.WritePair(context, state.Hitbox, 12);
-            BlockEncoder.WritePair(context, state.Spawn2, 13);
-            BlockEncoder.WritePair(context, state.Exit, 14);
-            BlockEncoder.WritePair(context, state.Target, 15);
-            BlockEncoder.DumpTripleWithCount(context, state.Up, 16);
-            BlockEncoder.DumpTripleWithCount(context, state.Forward, 17);
+            BlockEncoder.WritePair(context, state.LowerLeft, 10);
+            BlockEncoder.WritePair(context, state.UpperRight, 11);
+            BlockEncoder.WritePair(context, state.ViewCenter, 12);
+            BlockEncoder.WritePair(context, state.SnapBase, 13);
+            BlockEncoder.WritePair(context, state.SnapSpacing, 14);
+            BlockEncoder.WritePair(context, state.GridSpacing, 15);
+            BlockEncoder.DumpTripleWithCount(context, state.ViewDirection, 16);
+            BlockEncoder.DumpTripleWithCount(context, state.ViewTarget, 17);
 
-            BlockEncoder.WriteDouble(context, state.PosX, (StringResources.GetString(922927708)), 40);
-            BlockEncoder.WriteDouble(context, state.PosZ, (StringResources.GetString(922927708)), 41);
-            BlockEncoder.WriteDouble(context, state.Stamina, (StringResources.GetString(922927708)), 42);
-            BlockEncoder.WriteDouble(context, state.Health, (StringResources.GetString(922927708)), 43);
-            BlockEncoder.WriteDouble(context, state.Mana, (StringResources.GetString(922927708)), 44);
-            BlockEncoder.WriteDouble(context, state.Momentum, (StringResources.GetString(922927708)), 50);
-            BlockEncoder.WriteDouble(context, state.Speed, (StringResources.GetString(922927708)), 51);
+            BlockEncoder.WriteDouble(context, state.ViewHeight, (StringResources.GetString(922927708)), 40);
+            BlockEncoder.WriteDouble(context, state.AspectRatio, (StringResources.GetString(922927708)), 41);
+            BlockEncoder.WriteDouble(context, state.LensLength, (StringResources.GetString(922927708)), 42);
+            BlockEncoder.WriteDouble(context, state.FrontClip, (StringResources.GetString(922927708)), 43);
+            BlockEncoder.WriteDouble(context, state.BackClip, (StringResources.GetString(922927708)), 44);
+            BlockEncoder.WriteDouble(context, state.SnapRotation, (StringResources.GetString(922927708)), 50);
+            BlockEncoder.WriteDouble(context, state.TwistAngle, (StringResources.GetString(922927708)), 51);
             // Releases up to 13 write Mode as a char under group 71. Later releases pack Mode and
-            // Tint into the KeyUp flag bits under the same group.
+            // Tint into the ViewMode flag bits under the same group.
             if (TextUtilities.CheckLimit(FormatVersion.Release13, context))
             {
                 BlockEncoder.WriteChar(context, state.Mode, (StringResources.GetString(922894083)), 71);
             }
             else
             {
-                // Mode is shifted left two bits and ORed with Tint into KeyUp, so Mode=1 and
-                // Tint=2 add 1<<2|2 = 6. Any bits already set in KeyUp are kept, because this is
+                // Mode is shifted left two bits and ORed with Tint into ViewMode, so Mode=1 and
+                // Tint=2 add 1<<2|2 = 6. Any bits already set in ViewMode are kept, because this is
                 // an OR and not an assignment.
-                state.KeyUp |= System.Convert.ToChar(state.Mode << 2 | state.Tint);
-                BlockEncoder.DumpFlagBits(context, state.KeyUp, 71);
+                state.ViewMode |= System.Convert.ToChar(state.Mode << 2 | state.Tint);
+                BlockEncoder.DumpFlagBits(context, state.ViewMode, 71);
             }
-            BlockEncoder.WriteUInt16(context, state.Level, (StringResources.GetString(922893993)), 72);
-            BlockEncoder.WriteChar(context, state.Stage, (StringResources.GetString(922894083)), 73);
+            BlockEncoder.WriteUInt16(context, state.CircleZoom, (StringResources.GetString(922893993)), 72);
+            BlockEncoder.WriteChar(context, state.FastZoom, (StringResources.GetString(922894083)), 73);
             BlockEncoder.WriteChar(context, state.Style, (StringResources.GetString(922894083)), 74);
-            BlockEncoder.WriteChar(context, state.Tier, (StringResources.GetString(922894083)), 76);
-            BlockEncoder.WriteObjectCore(context, state.Symbol, (StringResources.GetString(922893993)), 75);
-            BlockEncoder.WriteChar(context, state.Glyph, (StringResources.GetString(922894083)), 77);
-            BlockEncoder.WriteUInt16(context, state.Score, (StringResources.GetString(922893993)), 78);
-            // KeyDown exists only from Release2000 on, so older outputs leave out group 281
+            BlockEncoder.WriteChar(context, state.GridOn, (StringResources.GetString(922894083)), 76);
+            BlockEncoder.WriteObjectCore(context, state.SnapOn, (StringResources.GetString(922893993)), 75);
+            BlockEncoder.WriteChar(context, state.SnapStyle, (StringResources.GetString(922894083)), 77);
+            BlockEncoder.WriteUInt16(context, state.SnapIsoPair, (StringResources.GetString(922893993)), 78);
+            // RenderMode exists only from Release2000 on, so older outputs leave out group 281
             // entirely.
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
             {
-                BlockEncoder.WriteChar(context, state.KeyDown, (StringResources.GetString(922894083)), 281);
+                BlockEncoder.WriteChar(context, state.RenderMode, (StringResources.GetString(922894083)), 281);
             }
             if (FeatureFlags.SupportsVersion(FormatVersion.Release2000, context))
             {
                 BlockEncoder.WriteTriple(context, state.Offset, 110);
                 BlockEncoder.WriteTriple(context, state.AxisX, 111);
                 BlockEncoder.WriteTriple(context, state.AxisY, 112);
-                BlockEncoder.WriteRecordForward(context, state.Zone, (StringResources.GetString(922936254)), 5, 345);
-                // The Extent record is written only when Lives is nonzero. Lives is written right
-                // after it either way.
-                if (state.Lives != 0)
+                BlockEncoder.WriteRecordForward(context, state.NamedUcs, (StringResources.GetString(922936254)), 5, 345);
+                // The BaseUcs record is written only when OrthographicType is nonzero.
+                // OrthographicType is written right after it either way.
+                if (state.OrthographicType != 0)
                 {
-                    BlockEncoder.WriteRecordForward(context, state.Extent, (StringResources.GetString(922936269)), 5, 346);
+                    BlockEncoder.WriteRecordForward(context, state.BaseUcs, (StringResources.GetString(922936269)), 5, 346);
                 }
-                BlockEncoder.WriteUInt16Alt(context, state.Lives, (StringResources.GetString(922894110)), 79);
-                BlockEncoder.WriteDoubleAlt(context, state.Elapsed, (StringResources.GetString(922894092)), 146);
+                BlockEncoder.WriteUInt16Alt(context, state.OrthographicType, (StringResources.GetString(922894110)), 79);
+                BlockEncoder.WriteDoubleAlt(context, state.Elevation, (StringResources.GetString(922894092)), 146);
             }
             if (CodeTables.IsAtOrAboveCopy(FormatVersion.Release2007, context))
             {
-                BlockEncoder.WriteRecordForward(context, state.Area, (StringResources.GetString(922938332)), 5, 348);
+                BlockEncoder.WriteRecordForward(context, state.VisualStyle, (StringResources.GetString(922938332)), 5, 348);
                 BlockEncoder.WriteUInt16Alt(context, state.Intensity, (StringResources.GetString(922894110)), 60);
-                BlockEncoder.WriteUInt16Alt(context, state.Credits, (StringResources.GetString(922894110)), 61);
-                BlockEncoder.WriteRecordForward(context, state.Bounds, (StringResources.GetString(922918823)), 4, 332);
-                BlockEncoder.WriteRecordForward(context, state.Region, (StringResources.GetString(922918833)), 5, 361);
+                BlockEncoder.WriteUInt16Alt(context, state.GridMajor, (StringResources.GetString(922894110)), 61);
+                BlockEncoder.WriteRecordForward(context, state.Background, (StringResources.GetString(922918823)), 4, 332);
+                BlockEncoder.WriteRecordForward(context, state.Sun, (StringResources.GetString(922918833)), 5, 361);
 
-                // When defaults are on, KeyLeft, KeyRight and the settings checksum are
+                // When defaults are on, DefaultLighting, DefaultLightingType and the settings checksum are
                 // overwritten before writing. The values in state are changed, not just the
                 // output.
                 if (FeatureFlags.UseDefaults())
                 {
-                    state.KeyLeft = System.Convert.ToChar(1);
-                    state.KeyRight = System.Convert.ToChar(1);
+                    state.DefaultLighting = System.Convert.ToChar(1);
+                    state.DefaultLightingType = System.Convert.ToChar(1);
                     state.Settings.Checksum = 250;
                 }
-                BlockEncoder.WriteCharAlt(context, state.KeyLeft, (StringResources.GetString(923160805)), 292);
-                BlockEncoder.WriteChar(context, state.KeyRight, (StringResources.GetString(922894083)), 282);
-                BlockEncoder.WriteDoubleAlt(context, state.Scale, (StringResources.GetString(922894092)), 141);
-                BlockEncoder.WriteDoubleAlt(context, state.Rotation, (StringResources.GetString(922894092)), 142);
+                BlockEncoder.WriteCharAlt(context, state.DefaultLighting, (StringResources.GetString(923160805)), 292);
+                BlockEncoder.WriteChar(context, state.DefaultLightingType, (StringResources.GetString(922894083)), 282);
+                BlockEncoder.WriteDoubleAlt(context, state.LightBrightness, (StringResources.GetString(922894092)), 141);
+                BlockEncoder.WriteDoubleAlt(context, state.Contrast, (StringResources.GetString(922894092)), 142);
                 BlockEncoder.WriteHeader(context, output, state.Settings, 63);
             }
             // Name entries are emitted before the version tag, and both come last in the text-mode
@@ -104,65 +104,65 @@ internal sealed partial class RecordEncoder
         }
         else if (TextUtilities.CheckLimit(FormatVersion.Release13, context))
         {
-            BlockEncoder.WriteDouble(context, state.PosX, (StringResources.GetString(922927708)), 40);
-            BlockEncoder.WriteDouble(context, state.PosZ, (StringResources.GetString(922927708)), 41);
+            BlockEncoder.WriteDouble(context, state.ViewHeight, (StringResources.GetString(922927708)), 40);
+            BlockEncoder.WriteDouble(context, state.AspectRatio, (StringResources.GetString(922927708)), 41);
             if (FeatureFlags.RecomputeValues)
             {
-                // This recomputes PosY as the product of the two values just written, so PosZ=2
-                // and PosX=5 give PosY=10. PosY itself is not written in this branch.
-                state.PosY = state.PosZ * state.PosX;
+                // This recomputes ViewWidth as the product of the two values just written, so AspectRatio=2
+                // and ViewHeight=5 give ViewWidth=10. ViewWidth itself is not written in this branch.
+                state.ViewWidth = state.AspectRatio * state.ViewHeight;
             }
-            BlockEncoder.WritePair(context, state.Hitbox, 12);
-            BlockEncoder.DumpTripleWithCount(context, state.Forward, 17);
-            BlockEncoder.DumpTripleWithCount(context, state.Up, 16);
-            BlockEncoder.WriteDouble(context, state.Speed, (StringResources.GetString(922927708)), 51);
-            BlockEncoder.WriteDouble(context, state.Stamina, (StringResources.GetString(922927708)), 42);
-            BlockEncoder.WriteDouble(context, state.Health, (StringResources.GetString(922927708)), 43);
-            BlockEncoder.WriteDouble(context, state.Mana, (StringResources.GetString(922927708)), 44);
-            BlockEncoder.WriteObjectCore(context, state.KeyUp, (StringResources.GetString(922893993)), 71);
-            BlockEncoder.WritePair(context, state.Sensor, 10);
-            BlockEncoder.WritePair(context, state.Spawn, 11);
+            BlockEncoder.WritePair(context, state.ViewCenter, 12);
+            BlockEncoder.DumpTripleWithCount(context, state.ViewTarget, 17);
+            BlockEncoder.DumpTripleWithCount(context, state.ViewDirection, 16);
+            BlockEncoder.WriteDouble(context, state.TwistAngle, (StringResources.GetString(922927708)), 51);
+            BlockEncoder.WriteDouble(context, state.LensLength, (StringResources.GetString(922927708)), 42);
+            BlockEncoder.WriteDouble(context, state.FrontClip, (StringResources.GetString(922927708)), 43);
+            BlockEncoder.WriteDouble(context, state.BackClip, (StringResources.GetString(922927708)), 44);
+            BlockEncoder.WriteObjectCore(context, state.ViewMode, (StringResources.GetString(922893993)), 71);
+            BlockEncoder.WritePair(context, state.LowerLeft, 10);
+            BlockEncoder.WritePair(context, state.UpperRight, 11);
             BlockEncoder.WriteChar(context, state.Mode, (StringResources.GetString(922894083)), 71);
-            BlockEncoder.WriteUInt16(context, state.Level, (StringResources.GetString(922893993)), 72);
-            BlockEncoder.WriteChar(context, state.Stage, (StringResources.GetString(922894083)), 73);
+            BlockEncoder.WriteUInt16(context, state.CircleZoom, (StringResources.GetString(922893993)), 72);
+            BlockEncoder.WriteChar(context, state.FastZoom, (StringResources.GetString(922894083)), 73);
             BlockEncoder.WriteChar(context, state.Style, (StringResources.GetString(922894083)), 74);
-            BlockEncoder.WriteChar(context, state.Tier, (StringResources.GetString(922894083)), 76);
-            BlockEncoder.WritePair(context, state.Target, 15);
-            BlockEncoder.WriteObjectCore(context, state.Symbol, (StringResources.GetString(922893993)), 75);
-            BlockEncoder.WriteChar(context, state.Glyph, (StringResources.GetString(922894083)), 77);
-            BlockEncoder.WriteUInt16(context, state.Score, (StringResources.GetString(922893993)), 78);
-            BlockEncoder.WriteDouble(context, state.Momentum, (StringResources.GetString(922927708)), 50);
-            BlockEncoder.WritePair(context, state.Spawn2, 13);
-            BlockEncoder.WritePair(context, state.Exit, 14);
+            BlockEncoder.WriteChar(context, state.GridOn, (StringResources.GetString(922894083)), 76);
+            BlockEncoder.WritePair(context, state.GridSpacing, 15);
+            BlockEncoder.WriteObjectCore(context, state.SnapOn, (StringResources.GetString(922893993)), 75);
+            BlockEncoder.WriteChar(context, state.SnapStyle, (StringResources.GetString(922894083)), 77);
+            BlockEncoder.WriteUInt16(context, state.SnapIsoPair, (StringResources.GetString(922893993)), 78);
+            BlockEncoder.WriteDouble(context, state.SnapRotation, (StringResources.GetString(922927708)), 50);
+            BlockEncoder.WritePair(context, state.SnapBase, 13);
+            BlockEncoder.WritePair(context, state.SnapSpacing, 14);
         }
         else
         {
-            BlockEncoder.WriteDoubleAlt(context, state.PosX, (StringResources.GetString(922894092)), 40);
-            // PosY is written with group 0 in the binary layout, so its place in the sequence is
+            BlockEncoder.WriteDoubleAlt(context, state.ViewHeight, (StringResources.GetString(922894092)), 40);
+            // ViewWidth is written with group 0 in the binary layout, so its place in the sequence is
             // what identifies it.
-            BlockEncoder.WriteDoubleAlt(context, state.PosY, (StringResources.GetString(922894092)), 0);
+            BlockEncoder.WriteDoubleAlt(context, state.ViewWidth, (StringResources.GetString(922894092)), 0);
 
             if (FeatureFlags.RecomputeValues)
             {
-                // This recomputes the ratio from PosY over PosX, so 10 / 5 gives 2. A zero PosX
+                // This recomputes the ratio from ViewWidth over ViewHeight, so 10 / 5 gives 2. A zero ViewHeight
                 // gives 0 here, where dividing by zero would give infinity or NaN.
-                state.PosZ = state.PosX == 0 ? 0 : (state.PosY / state.PosX);
+                state.AspectRatio = state.ViewHeight == 0 ? 0 : (state.ViewWidth / state.ViewHeight);
             }
             if (FeatureFlags.WriteExtraRatio)
             {
-                BlockEncoder.WriteDoubleAlt(context, state.PosZ, (StringResources.GetString(922894092)), 0);
+                BlockEncoder.WriteDoubleAlt(context, state.AspectRatio, (StringResources.GetString(922894092)), 0);
             }
-            BlockEncoder.WritePair(context, state.Hitbox, 12);
-            BlockEncoder.WriteTriple(context, state.Forward, 17);
-            BlockEncoder.WriteTriple(context, state.Up, 16);
-            BlockEncoder.WriteDoubleAlt(context, state.Speed, (StringResources.GetString(922894092)), 51);
-            BlockEncoder.WriteDoubleAlt(context, state.Stamina, (StringResources.GetString(922894092)), 42);
-            BlockEncoder.WriteDoubleAlt(context, state.Health, (StringResources.GetString(922894092)), 43);
-            BlockEncoder.WriteDoubleAlt(context, state.Mana, (StringResources.GetString(922894092)), 44);
-            BlockEncoder.DumpFlagBits(context, state.KeyUp, 71);
+            BlockEncoder.WritePair(context, state.ViewCenter, 12);
+            BlockEncoder.WriteTriple(context, state.ViewTarget, 17);
+            BlockEncoder.WriteTriple(context, state.ViewDirection, 16);
+            BlockEncoder.WriteDoubleAlt(context, state.TwistAngle, (StringResources.GetString(922894092)), 51);
+            BlockEncoder.WriteDoubleAlt(context, state.LensLength, (StringResources.GetString(922894092)), 42);
+            BlockEncoder.WriteDoubleAlt(context, state.FrontClip, (StringResources.GetString(922894092)), 43);
+            BlockEncoder.WriteDoubleAlt(context, state.BackClip, (StringResources.GetString(922894092)), 44);
+            BlockEncoder.DumpFlagBits(context, state.ViewMode, 71);
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
             {
-                BlockEncoder.WriteChar(context, state.KeyDown, (StringResources.GetString(922894083)), 281);
+                BlockEncoder.WriteChar(context, state.RenderMode, (StringResources.GetString(922894083)), 281);
             }
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, context))
             {
@@ -170,48 +170,48 @@ internal sealed partial class RecordEncoder
                 // are emitted.
                 if (FeatureFlags.UseDefaults())
                 {
-                    state.KeyLeft = System.Convert.ToChar(1);
-                    state.KeyRight = System.Convert.ToChar(1);
+                    state.DefaultLighting = System.Convert.ToChar(1);
+                    state.DefaultLightingType = System.Convert.ToChar(1);
                     state.Settings.Checksum = 250;
                 }
-                // Region is written here only within the Release13 to Release2004 range. The later
+                // Sun is written here only within the Release13 to Release2004 range. The later
                 // block writes it again only for 2007 and up.
                 if (CodeTables.IsWithinRange(FormatVersion.Release13, FormatVersion.Release2004, context))
                 {
-                    BlockEncoder.WriteRecordForward(context, state.Region, (StringResources.GetString(922918833)), 3, 361);
+                    BlockEncoder.WriteRecordForward(context, state.Sun, (StringResources.GetString(922918833)), 3, 361);
                 }
                 if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, context))
                 {
-                    BlockEncoder.WriteRecordForward(context, state.Bounds, (StringResources.GetString(922918823)), 4, 332);
-                    BlockEncoder.WriteRecordForward(context, state.Area, (StringResources.GetString(922938332)), 5, 348);
-                    BlockEncoder.WriteRecordForward(context, state.Region, (StringResources.GetString(922918833)), 3, 361);
+                    BlockEncoder.WriteRecordForward(context, state.Background, (StringResources.GetString(922918823)), 4, 332);
+                    BlockEncoder.WriteRecordForward(context, state.VisualStyle, (StringResources.GetString(922938332)), 5, 348);
+                    BlockEncoder.WriteRecordForward(context, state.Sun, (StringResources.GetString(922918833)), 3, 361);
                 }
-                BlockEncoder.WriteCharAlt(context, state.KeyLeft, (StringResources.GetString(923160805)), 292);
-                BlockEncoder.WriteChar(context, state.KeyRight, (StringResources.GetString(922894083)), 282);
-                BlockEncoder.WriteDoubleAlt(context, state.Scale, (StringResources.GetString(922894092)), 141);
-                BlockEncoder.WriteDoubleAlt(context, state.Rotation, (StringResources.GetString(922894092)), 142);
+                BlockEncoder.WriteCharAlt(context, state.DefaultLighting, (StringResources.GetString(923160805)), 292);
+                BlockEncoder.WriteChar(context, state.DefaultLightingType, (StringResources.GetString(922894083)), 282);
+                BlockEncoder.WriteDoubleAlt(context, state.LightBrightness, (StringResources.GetString(922894092)), 141);
+                BlockEncoder.WriteDoubleAlt(context, state.Contrast, (StringResources.GetString(922894092)), 142);
                 BlockEncoder.WriteHeader(context, output, state.Settings, 63);
             }
-            BlockEncoder.WritePair(context, state.Sensor, 10);
-            BlockEncoder.WritePair(context, state.Spawn, 11);
+            BlockEncoder.WritePair(context, state.LowerLeft, 10);
+            BlockEncoder.WritePair(context, state.UpperRight, 11);
             BlockEncoder.WriteCharAlt(context, state.Mode, (StringResources.GetString(923160805)), 0);
 
-            BlockEncoder.WriteUInt16Alt(context, state.Level, (StringResources.GetString(922894110)), 72);
-            BlockEncoder.WriteCharAlt(context, state.Stage, (StringResources.GetString(923160805)), 73);
+            BlockEncoder.WriteUInt16Alt(context, state.CircleZoom, (StringResources.GetString(922894110)), 72);
+            BlockEncoder.WriteCharAlt(context, state.FastZoom, (StringResources.GetString(923160805)), 73);
             BlockEncoder.LogCharacter(context, state.Style, (StringResources.GetString(922928128)), 74);
-            BlockEncoder.WriteCharAlt(context, state.Tier, (StringResources.GetString(923160805)), 76);
-            BlockEncoder.WritePair(context, state.Target, 15);
-            BlockEncoder.WriteCharAlt(context, state.Symbol, (StringResources.GetString(923160805)), 75);
-            BlockEncoder.WriteCharAlt(context, state.Glyph, (StringResources.GetString(923160805)), 77);
-            BlockEncoder.WriteUInt16Alt(context, state.Score, (StringResources.GetString(922894110)), 78);
-            // Momentum and Spawn2 are left out of the stream when the font's char map code is 26.
-            // Exit is written in both cases.
+            BlockEncoder.WriteCharAlt(context, state.GridOn, (StringResources.GetString(923160805)), 76);
+            BlockEncoder.WritePair(context, state.GridSpacing, 15);
+            BlockEncoder.WriteCharAlt(context, state.SnapOn, (StringResources.GetString(923160805)), 75);
+            BlockEncoder.WriteCharAlt(context, state.SnapStyle, (StringResources.GetString(923160805)), 77);
+            BlockEncoder.WriteUInt16Alt(context, state.SnapIsoPair, (StringResources.GetString(922894110)), 78);
+            // SnapRotation and SnapBase are left out of the stream when the font's char map code is 26.
+            // SnapSpacing is written in both cases.
             if (fontFile.CharMap.Code != 26)
             {
-                BlockEncoder.WriteDoubleAlt(context, state.Momentum, (StringResources.GetString(922894092)), 50);
-                BlockEncoder.WritePair(context, state.Spawn2, 13);
+                BlockEncoder.WriteDoubleAlt(context, state.SnapRotation, (StringResources.GetString(922894092)), 50);
+                BlockEncoder.WritePair(context, state.SnapBase, 13);
             }
-            BlockEncoder.WritePair(context, state.Exit, 14);
+            BlockEncoder.WritePair(context, state.SnapSpacing, 14);
 
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
             {
@@ -220,21 +220,21 @@ internal sealed partial class RecordEncoder
                 BlockEncoder.WriteTriple(context, state.Offset, 110);
                 BlockEncoder.WriteTriple(context, state.AxisX, 111);
                 BlockEncoder.WriteTriple(context, state.AxisY, 112);
-                BlockEncoder.WriteDoubleAlt(context, state.Elapsed, (StringResources.GetString(922894092)), 146);
-                BlockEncoder.WriteUInt16Alt(context, state.Lives, (StringResources.GetString(922894110)), 79);
+                BlockEncoder.WriteDoubleAlt(context, state.Elevation, (StringResources.GetString(922894092)), 146);
+                BlockEncoder.WriteUInt16Alt(context, state.OrthographicType, (StringResources.GetString(922894110)), 79);
             }
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, context))
             {
                 BlockEncoder.WriteUInt16Alt(context, state.Intensity, (StringResources.GetString(922894110)), 60);
-                BlockEncoder.WriteUInt16Alt(context, state.Credits, (StringResources.GetString(922894110)), 61);
+                BlockEncoder.WriteUInt16Alt(context, state.GridMajor, (StringResources.GetString(922894110)), 61);
             }
-            // Diagnostics are written before the Zone and Extent references, so those references
+            // Diagnostics are written before the NamedUcs and BaseUcs references, so those references
             // follow them in the stream.
             BlockEncoder.EnsureDiagnostics(context, body, output, document, fontFile);
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
             {
-                BlockEncoder.WriteEntityRef(context, state.Zone, (StringResources.GetString(922936254)), 5, 345);
-                BlockEncoder.WriteEntityRef(context, state.Extent, (StringResources.GetString(922936269)), 5, 346);
+                BlockEncoder.WriteEntityRef(context, state.NamedUcs, (StringResources.GetString(922936254)), 5, 345);
+                BlockEncoder.WriteEntityRef(context, state.BaseUcs, (StringResources.GetString(922936269)), 5, 346);
             }
         }
 

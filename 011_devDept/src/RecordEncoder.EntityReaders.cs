@@ -21,10 +21,10 @@ internal sealed partial class RecordEncoder
 
 
         #region Common to Classes and DLines
-        PlayerState dimension = document.Entries.Value.Table.Section16;
+        PlayerState viewport = document.Entries.Value.Table.Section16;
         // When the common header sets the skipping state, the entity is completed right away and
         // none of the style fields below are read.
-        FeatureFlags.ReadCommonHeader(document, inputStream, outputStream, initialOutputStream, handle, ref dimension.Header);
+        FeatureFlags.ReadCommonHeader(document, inputStream, outputStream, initialOutputStream, handle, ref viewport.Header);
         if (FeatureFlags.IsSkipping())
             return ServiceResolver.CompleteEntity(inputStream, outputStream, inputStream, document, 0);
         #endregion
@@ -35,120 +35,121 @@ internal sealed partial class RecordEncoder
         // the file.
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
         {
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.PosX, 40);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.PosZ, 41);
-            // In the older layout PosZ is read and PosY is derived from it, so PosY = PosZ * PosX.
-            // For example, PosX 2.0 and PosZ 0.5 give PosY 1.0.
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.ViewHeight, 40);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.AspectRatio, 41);
+            // In the older layout AspectRatio is read and ViewWidth is derived from it, so
+            // ViewWidth = AspectRatio * ViewHeight. For example, ViewHeight 2.0 and AspectRatio 0.5
+            // give ViewWidth 1.0.
             if (FeatureFlags.DeriveScale)
-                dimension.PosY = dimension.PosZ * dimension.PosX;
-            ServiceResolver.ReadShortCode(ref dimension.Hitbox, inputStream, (int)12);
-            ServiceResolver.ReadFlagCode(ref dimension.Forward, inputStream, 17);
-            ServiceResolver.ReadFlagCode(ref dimension.Up, inputStream, 16);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Speed, 51);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Stamina, 42);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Health, 43);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Mana, 44);
-            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref dimension.KeyUp, 71);
-            ServiceResolver.ReadShortCode(ref dimension.Sensor, inputStream, 10);
-            ServiceResolver.ReadShortCode(ref dimension.Spawn, inputStream, 11);
+                viewport.ViewWidth = viewport.AspectRatio * viewport.ViewHeight;
+            ServiceResolver.ReadShortCode(ref viewport.ViewCenter, inputStream, (int)12);
+            ServiceResolver.ReadFlagCode(ref viewport.ViewTarget, inputStream, 17);
+            ServiceResolver.ReadFlagCode(ref viewport.ViewDirection, inputStream, 16);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.TwistAngle, 51);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.LensLength, 42);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.FrontClip, 43);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.BackClip, 44);
+            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref viewport.ViewMode, 71);
+            ServiceResolver.ReadShortCode(ref viewport.LowerLeft, inputStream, 10);
+            ServiceResolver.ReadShortCode(ref viewport.UpperRight, inputStream, 11);
 
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Mode, (int)71);
-            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Level, (int)72);
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Stage, (int)73);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.Mode, (int)71);
+            ServiceResolver.ReadUShortTyped(inputStream, ref viewport.CircleZoom, (int)72);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.FastZoom, (int)73);
 
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Associativity, 74);
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Tier, 76);
-            ServiceResolver.ReadShortCode(ref dimension.Target, inputStream, (int)15);
-            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref dimension.Symbol, 71);
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Glyph, 77);
-            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Score, 78);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Momentum, 50);
-            ServiceResolver.ReadShortCode(ref dimension.Spawn2, inputStream, (int)13);
-            ServiceResolver.ReadShortCode(ref dimension.Exit, inputStream, (int)14);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.Associativity, 74);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.GridOn, 76);
+            ServiceResolver.ReadShortCode(ref viewport.GridSpacing, inputStream, (int)15);
+            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref viewport.SnapOn, 71);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.SnapStyle, 77);
+            ServiceResolver.ReadUShortTyped(inputStream, ref viewport.SnapIsoPair, 78);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.SnapRotation, 50);
+            ServiceResolver.ReadShortCode(ref viewport.SnapBase, inputStream, (int)13);
+            ServiceResolver.ReadShortCode(ref viewport.SnapSpacing, inputStream, (int)14);
 
         }
         else
         {
-            ServiceResolver.ReadRangedDouble(ref dimension.PosX, 40, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.PosY, 0, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.ViewHeight, 40, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.ViewWidth, 0, inputStream);
             if (FeatureFlags.DeriveScale)
-                dimension.PosZ = dimension.PosX == 0.0 ? 0.0 : dimension.PosY / dimension.PosX;
-            ServiceResolver.ReadShortCode(ref dimension.Hitbox, inputStream, (int)12);
-            ServiceResolver.ReadPoint3DChecked(ref dimension.Forward, 17, inputStream);
-            ServiceResolver.ReadPoint3DChecked(ref dimension.Up, 16, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Speed, 51, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Stamina, 42, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Health, 43, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Mana, 44, inputStream);
-            ServiceResolver.ReadCharUnit(inputStream, ref dimension.KeyUp, 71);
+                viewport.AspectRatio = viewport.ViewHeight == 0.0 ? 0.0 : viewport.ViewWidth / viewport.ViewHeight;
+            ServiceResolver.ReadShortCode(ref viewport.ViewCenter, inputStream, (int)12);
+            ServiceResolver.ReadPoint3DChecked(ref viewport.ViewTarget, 17, inputStream);
+            ServiceResolver.ReadPoint3DChecked(ref viewport.ViewDirection, 16, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.TwistAngle, 51, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.LensLength, 42, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.FrontClip, 43, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.BackClip, 44, inputStream);
+            ServiceResolver.ReadCharUnit(inputStream, ref viewport.ViewMode, 71);
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
-                ServiceResolver.ReadCharValue(inputStream, ref dimension.KeyDown, 281);
+                ServiceResolver.ReadCharValue(inputStream, ref viewport.RenderMode, 281);
 
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
             {
                 // These defaults are set before the 292 and 282 reads below, so a file that
-                // provides those fields overwrites KeyLeft and KeyRight.
+                // provides those fields overwrites DefaultLighting and DefaultLightingType.
                 if (FeatureFlags.HasSeparatorDefault())
                 {
-                    dimension.KeyLeft = (char)1;
-                    dimension.KeyRight = (char)1;
-                    dimension.Settings.Checksum = 250;
+                    viewport.DefaultLighting = (char)1;
+                    viewport.DefaultLightingType = (char)1;
+                    viewport.Settings.Checksum = 250;
                 }
                 // This range check sits inside a Release2007-or-later block. It therefore reads
-                // Region only when IsBetween also accepts Release2007 or later, in which case
-                // Region is read twice in one pass.
+                // Sun only when IsBetween also accepts Release2007 or later, in which case
+                // Sun is read twice in one pass.
                 if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, inputStream))
                 {
-                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref dimension.Region, 361);
+                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref viewport.Sun, 361);
                 }
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
                 {
-                    ServiceResolver.ReadHandleReference(outputStream, 4, handle, document, ref dimension.Bounds, 332);
-                    ServiceResolver.ReadHandleReference(outputStream, 5, handle, document, ref dimension.Area, 348);
-                    // Region is read last of the three handles. The order Bounds, Area, Region
+                    ServiceResolver.ReadHandleReference(outputStream, 4, handle, document, ref viewport.Background, 332);
+                    ServiceResolver.ReadHandleReference(outputStream, 5, handle, document, ref viewport.VisualStyle, 348);
+                    // Sun is read last of the three handles. The order Background, VisualStyle, Sun
                     // must match the order in the file.
-                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref dimension.Region, 361);
+                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref viewport.Sun, 361);
                 }
-                ServiceResolver.ReadCharCode(inputStream, ref dimension.KeyLeft, 292);
-                ServiceResolver.ReadCharValue(inputStream, ref dimension.KeyRight, 282);
-                ServiceResolver.ReadRangedDouble(ref dimension.Scale, 141, inputStream);
-                ServiceResolver.ReadRangedDouble(ref dimension.Rotation, 142, inputStream);
-                ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, dimension.Settings, 63);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.DefaultLighting, 292);
+                ServiceResolver.ReadCharValue(inputStream, ref viewport.DefaultLightingType, 282);
+                ServiceResolver.ReadRangedDouble(ref viewport.LightBrightness, 141, inputStream);
+                ServiceResolver.ReadRangedDouble(ref viewport.Contrast, 142, inputStream);
+                ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.Settings, 63);
             }
-            ServiceResolver.ReadShortCode(ref dimension.Sensor, inputStream, (int)10);
-            ServiceResolver.ReadShortCode(ref dimension.Spawn, inputStream, (int)11);
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Mode, 0);
-            ServiceResolver.ReadUShortField(inputStream, ref dimension.Level, (int)72);
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Stage, (int)73);
-            ServiceResolver.ReadCharFlag(inputStream, ref dimension.Associativity, (int)74);
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Tier, (int)76);
-            ServiceResolver.ReadShortCode(ref dimension.Target, inputStream, (int)15);
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Symbol, (int)75);
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Glyph, (int)77);
-            ServiceResolver.ReadUShortField(inputStream, ref dimension.Score, (int)78);
-            // When FormatCode is 26, Momentum and Spawn2 are not read and keep whatever values
-            // they held before. Exit is still read in every case.
+            ServiceResolver.ReadShortCode(ref viewport.LowerLeft, inputStream, (int)10);
+            ServiceResolver.ReadShortCode(ref viewport.UpperRight, inputStream, (int)11);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.Mode, 0);
+            ServiceResolver.ReadUShortField(inputStream, ref viewport.CircleZoom, (int)72);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.FastZoom, (int)73);
+            ServiceResolver.ReadCharFlag(inputStream, ref viewport.Associativity, (int)74);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.GridOn, (int)76);
+            ServiceResolver.ReadShortCode(ref viewport.GridSpacing, inputStream, (int)15);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.SnapOn, (int)75);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.SnapStyle, (int)77);
+            ServiceResolver.ReadUShortField(inputStream, ref viewport.SnapIsoPair, (int)78);
+            // When FormatCode is 26, SnapRotation and SnapBase are not read and keep whatever values
+            // they held before. SnapSpacing is still read in every case.
             if (handle.CharMap.FormatCode != 26)
             {
-                ServiceResolver.ReadRangedDouble(ref dimension.Momentum, 50, inputStream);
-                ServiceResolver.ReadShortCode(ref dimension.Spawn2, inputStream, (int)13);
+                ServiceResolver.ReadRangedDouble(ref viewport.SnapRotation, 50, inputStream);
+                ServiceResolver.ReadShortCode(ref viewport.SnapBase, inputStream, (int)13);
             }
-            ServiceResolver.ReadShortCode(ref dimension.Exit, inputStream, (int)14);
+            ServiceResolver.ReadShortCode(ref viewport.SnapSpacing, inputStream, (int)14);
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
             {
-                ServiceResolver.ReadCharCode(inputStream, ref dimension.ZeroFeet, 0);
-                ServiceResolver.ReadCharCode(inputStream, ref dimension.Tint, 71);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.Offset, 110, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.AngleEnd, 111, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.CenterLine, 112, inputStream);
-                ServiceResolver.ReadRangedDouble(ref dimension.Elapsed, 146, inputStream);
-                ServiceResolver.ReadUShortField(inputStream, ref dimension.Lives, (int)79);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.ZeroFeet, 0);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.Tint, 71);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.Offset, 110, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.AngleEnd, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.CenterLine, 112, inputStream);
+                ServiceResolver.ReadRangedDouble(ref viewport.Elevation, 146, inputStream);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.OrthographicType, (int)79);
 
             }
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
             {
-                ServiceResolver.ReadUShortField(inputStream, ref dimension.ExtensionStart, (int)60);
-                ServiceResolver.ReadUShortField(inputStream, ref dimension.Credits, (int)61);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.ExtensionStart, (int)60);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.GridMajor, (int)61);
             }
 
         }
@@ -158,10 +159,10 @@ internal sealed partial class RecordEncoder
 
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
         {
-            // Zone and Extent are read through FeatureFlags.ReadHandleEntry rather than
+            // NamedUcs and BaseUcs are read through FeatureFlags.ReadHandleEntry rather than
             // ServiceResolver.ReadHandleReference, and only for Release2000 or later.
-            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref dimension.Zone, 345);
-            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref dimension.Extent, 346);
+            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref viewport.NamedUcs, 345);
+            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref viewport.BaseUcs, 346);
         }
         return ServiceResolver.CompleteEntity(inputStream, outputStream, inputStream, document, 0);
     }

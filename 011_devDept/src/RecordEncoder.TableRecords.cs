@@ -66,110 +66,111 @@ internal sealed partial class RecordEncoder
             // the other branch.
             if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
             {
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935640), state.PosX, 40);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935625), state.PosZ, 41);
-                Emitter.WritePoint2D(context, state.Hitbox, StringResources.GetString(922935606), 12);
-                Emitter.WriteLegacyPoint3D(context, state.Forward, StringResources.GetString(922935592), 17);
-                Emitter.WriteLegacyPoint3D(context, state.Up, StringResources.GetString(922935574), 16);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935560), state.Speed, 51);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935543), state.Stamina, 42);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935525), state.Health, 43);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935506), state.Mana, 44);
-                Emitter.WriteFormatted(StringResources.GetString(922935488), state.KeyUp, context, StringResources.GetString(922893993), 71);
-                Emitter.WritePoint2D(context, state.Sensor, StringResources.GetString(922935473), 10);
-                Emitter.WritePoint2D(context, state.Spawn, StringResources.GetString(922935456), 11);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935640), state.ViewHeight, 40);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935625), state.AspectRatio, 41);
+                Emitter.WritePoint2D(context, state.ViewCenter, StringResources.GetString(922935606), 12);
+                Emitter.WriteLegacyPoint3D(context, state.ViewTarget, StringResources.GetString(922935592), 17);
+                Emitter.WriteLegacyPoint3D(context, state.ViewDirection, StringResources.GetString(922935574), 16);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935560), state.TwistAngle, 51);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935543), state.LensLength, 42);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935525), state.FrontClip, 43);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935506), state.BackClip, 44);
+                Emitter.WriteFormatted(StringResources.GetString(922935488), state.ViewMode, context, StringResources.GetString(922893993), 71);
+                Emitter.WritePoint2D(context, state.LowerLeft, StringResources.GetString(922935473), 10);
+                Emitter.WritePoint2D(context, state.UpperRight, StringResources.GetString(922935456), 11);
                 Emitter.WriteInt16(StringResources.GetString(922935438), state.Mode, context, 71);
-                Emitter.WriteLegacyBitShort(StringResources.GetString(922935422), state.Level, context, 72);
-                Emitter.WriteInt16(StringResources.GetString(922935404), state.Stage, context, 73);
+                Emitter.WriteLegacyBitShort(StringResources.GetString(922935422), state.CircleZoom, context, 72);
+                Emitter.WriteInt16(StringResources.GetString(922935404), state.FastZoom, context, 73);
                 Emitter.WriteInt16(StringResources.GetString(922935389), state.Indicator, context, 74);
-                Emitter.WriteInt16(StringResources.GetString(922935375), state.Tier, context, 76);
-                Emitter.WritePoint2D(context, state.Target, StringResources.GetString(922935360), 15);
-                Emitter.WriteFormatted(StringResources.GetString(922935345), state.Symbol, context, StringResources.GetString(922893993), 75);
-                Emitter.WriteInt16(StringResources.GetString(922935330), state.Glyph, context, 77);
-                Emitter.WriteLegacyBitShort(StringResources.GetString(922935314), state.Score, context, 78);
-                Emitter.WriteLegacyReal(context, StringResources.GetString(922935296), state.Momentum, 50);
-                Emitter.WritePoint2D(context, state.Spawn2, StringResources.GetString(922918898), 13);
-                Emitter.WritePoint2D(context, state.Exit, StringResources.GetString(922918883), 14);
+                Emitter.WriteInt16(StringResources.GetString(922935375), state.GridOn, context, 76);
+                Emitter.WritePoint2D(context, state.GridSpacing, StringResources.GetString(922935360), 15);
+                Emitter.WriteFormatted(StringResources.GetString(922935345), state.SnapOn, context, StringResources.GetString(922893993), 75);
+                Emitter.WriteInt16(StringResources.GetString(922935330), state.SnapStyle, context, 77);
+                Emitter.WriteLegacyBitShort(StringResources.GetString(922935314), state.SnapIsoPair, context, 78);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935296), state.SnapRotation, 50);
+                Emitter.WritePoint2D(context, state.SnapBase, StringResources.GetString(922918898), 13);
+                Emitter.WritePoint2D(context, state.SnapSpacing, StringResources.GetString(922918883), 14);
             }
             else
             {
-                Emitter.WriteReal(context, StringResources.GetString(922935640), state.PosX, 40);
-                // PosY carries group code 0, the same code used for fields that are only written
+                Emitter.WriteReal(context, StringResources.GetString(922935640), state.ViewHeight, 40);
+                // ViewWidth carries group code 0, the same code used for fields that are only written
                 // under WriteOptionalFields. It still goes out unconditionally in this branch.
-                Emitter.WriteReal(context, StringResources.GetString(922918868), state.PosY, 0);
-                // PosZ is written only when optional fields are switched on, so a reader must not
+                Emitter.WriteReal(context, StringResources.GetString(922918868), state.ViewWidth, 0);
+                // AspectRatio is written only when optional fields are switched on, so a reader must not
                 // depend on it.
                 if (FeatureFlags.WriteOptionalFields)
                 {
-                    Emitter.WriteReal(context, StringResources.GetString(922935625), state.PosZ, 0);
+                    Emitter.WriteReal(context, StringResources.GetString(922935625), state.AspectRatio, 0);
                 }
-                Emitter.WritePoint2D(context, state.Hitbox, StringResources.GetString(922935606), 12);
-                Emitter.WritePoint3D(context, state.Forward, StringResources.GetString(922935592), 17);
-                Emitter.WritePoint3D(context, state.Up, StringResources.GetString(922935574), 16);
-                Emitter.WriteReal(context, StringResources.GetString(922935560), state.Speed, 51);
-                Emitter.WriteReal(context, StringResources.GetString(922935543), state.Stamina, 42);
-                Emitter.WriteReal(context, StringResources.GetString(922935525), state.Health, 43);
-                Emitter.WriteReal(context, StringResources.GetString(922935506), state.Mana, 44);
-                Emitter.WriteShortValue(StringResources.GetString(922935488), state.KeyUp, context, 71);
-                // KeyDown with group code 281 exists only from Release 2000 on.
+                Emitter.WritePoint2D(context, state.ViewCenter, StringResources.GetString(922935606), 12);
+                Emitter.WritePoint3D(context, state.ViewTarget, StringResources.GetString(922935592), 17);
+                Emitter.WritePoint3D(context, state.ViewDirection, StringResources.GetString(922935574), 16);
+                Emitter.WriteReal(context, StringResources.GetString(922935560), state.TwistAngle, 51);
+                Emitter.WriteReal(context, StringResources.GetString(922935543), state.LensLength, 42);
+                Emitter.WriteReal(context, StringResources.GetString(922935525), state.FrontClip, 43);
+                Emitter.WriteReal(context, StringResources.GetString(922935506), state.BackClip, 44);
+                Emitter.WriteShortValue(StringResources.GetString(922935488), state.ViewMode, context, 71);
+                // RenderMode with group code 281 exists only from Release 2000 on.
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
                 {
-                    Emitter.WriteInt16(StringResources.GetString(922918851), state.KeyDown, context, 281);
+                    Emitter.WriteInt16(StringResources.GetString(922918851), state.RenderMode, context, 281);
                 }
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 {
-                    // The defaults are assigned to the record before the writes below, so KeyLeft
-                    // (292), KeyRight (282) and the colour checksum go out with these values
+                    // The defaults are assigned to the record before the writes below, so DefaultLighting
+                    // (292), DefaultLightingType (282) and the colour checksum go out with these values
                     // rather than the stored ones.
                     if (FeatureFlags.NeedsDefaults())
                     {
-                        state.KeyLeft = Convert.ToChar(1);
-                        state.KeyRight = Convert.ToChar(1);
+                        state.DefaultLighting = Convert.ToChar(1);
+                        state.DefaultLightingType = Convert.ToChar(1);
                         state.Settings.Checksum = 250;
                     }
                     if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, context))
                     {
-                        Emitter.WriteHandle(context, state.Region, StringResources.GetString(922918833), 3, 361);
+                        Emitter.WriteHandle(context, state.Sun, StringResources.GetString(922918833), 3, 361);
                     }
-                    // From 2007 on, the handles are written in the order Bounds (332), Area (348),
-                    // then Region (361). Keep this order if fields are added.
+                    // From 2007 on, the handles are written in the order Background (332), VisualStyle (348),
+                    // then Sun (361). Keep this order if fields are added.
                     if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                     {
-                        Emitter.WriteHandle(context, state.Bounds, StringResources.GetString(922918823), 4, 332);
-                        Emitter.WriteHandle(context, state.Area, StringResources.GetString(922938332), 5, 348);
-                        Emitter.WriteHandle(context, state.Region, StringResources.GetString(922918833), 3, 361);
+                        Emitter.WriteHandle(context, state.Background, StringResources.GetString(922918823), 4, 332);
+                        Emitter.WriteHandle(context, state.VisualStyle, StringResources.GetString(922938332), 5, 348);
+                        Emitter.WriteHandle(context, state.Sun, StringResources.GetString(922918833), 3, 361);
                     }
-                    Emitter.WriteByte(StringResources.GetString(922918806), state.KeyLeft, context, 292);
-                    Emitter.WriteInt16(StringResources.GetString(922918781), state.KeyRight, context, 282);
-                    Emitter.WriteReal(context, StringResources.GetString(922918752), state.Scale, 141);
-                    Emitter.WriteReal(context, StringResources.GetString(922918735), state.Rotation, 142);
+                    Emitter.WriteByte(StringResources.GetString(922918806), state.DefaultLighting, context, 292);
+                    Emitter.WriteInt16(StringResources.GetString(922918781), state.DefaultLightingType, context, 282);
+                    Emitter.WriteReal(context, StringResources.GetString(922918752), state.LightBrightness, 141);
+                    Emitter.WriteReal(context, StringResources.GetString(922918735), state.Contrast, 142);
                     // The colour is written from state.Settings after its checksum may have been
                     // set to 250 above.
                     Emitter.WriteColor(context, StringResources.GetString(922942753), state.Settings, 63);
                 }
-                Emitter.WritePoint2D(context, state.Sensor, StringResources.GetString(922935473), 10);
-                Emitter.WritePoint2D(context, state.Spawn, StringResources.GetString(922935456), 11);
+                Emitter.WritePoint2D(context, state.LowerLeft, StringResources.GetString(922935473), 10);
+                Emitter.WritePoint2D(context, state.UpperRight, StringResources.GetString(922935456), 11);
                 // Mode goes out as a byte with group code 0 here, whereas the legacy branch writes
                 // it as Int16 with code 71.
                 Emitter.WriteByte(StringResources.GetString(922935438), state.Mode, context, 0);
-                Emitter.WriteBitShort(StringResources.GetString(922935422), state.Level, context, 72);
-                Emitter.WriteByte(StringResources.GetString(922935404), state.Stage, context, 73);
+                Emitter.WriteBitShort(StringResources.GetString(922935422), state.CircleZoom, context, 72);
+                Emitter.WriteByte(StringResources.GetString(922935404), state.FastZoom, context, 73);
                 Emitter.WriteRawShort(StringResources.GetString(922935389), state.Indicator, context, 74);
-                Emitter.WriteByte(StringResources.GetString(922935375), state.Tier, context, 76);
-                Emitter.WritePoint2D(context, state.Target, StringResources.GetString(922935360), 15);
-                Emitter.WriteByte(StringResources.GetString(922935345), state.Symbol, context, 75);
-                Emitter.WriteByte(StringResources.GetString(922935330), state.Glyph, context, 77);
-                Emitter.WriteBitShort(StringResources.GetString(922935314), state.Score, context, 78);
-                // When the font's char map format is 26, Momentum (50) and Spawn2 (13) are left
-                // out. Exit (14) is still written after them.
+                Emitter.WriteByte(StringResources.GetString(922935375), state.GridOn, context, 76);
+                Emitter.WritePoint2D(context, state.GridSpacing, StringResources.GetString(922935360), 15);
+                Emitter.WriteByte(StringResources.GetString(922935345), state.SnapOn, context, 75);
+                Emitter.WriteByte(StringResources.GetString(922935330), state.SnapStyle, context, 77);
+                Emitter.WriteBitShort(StringResources.GetString(922935314), state.SnapIsoPair, context, 78);
+                // When the font's char map format is 26, SnapRotation (50) and SnapBase (13) are left
+                // out. SnapSpacing (14) is still written after them.
                 if (fontFile.CharMap.Format != 26)
                 {
-                    Emitter.WriteReal(context, StringResources.GetString(922935296), state.Momentum, 50);
-                    Emitter.WritePoint2D(context, state.Spawn2, StringResources.GetString(922918898), 13);
+                    Emitter.WriteReal(context, StringResources.GetString(922935296), state.SnapRotation, 50);
+                    Emitter.WritePoint2D(context, state.SnapBase, StringResources.GetString(922918898), 13);
                 }
-                Emitter.WritePoint2D(context, state.Exit, StringResources.GetString(922918883), 14);
+                Emitter.WritePoint2D(context, state.SnapSpacing, StringResources.GetString(922918883), 14);
                 // From Release 2000 on, the visibility flag, the tint, the UCS origin and axis
-                // points (110 to 112), the elapsed value and Lives are appended after Exit.
+                // points (110 to 112), the elevation and OrthographicType are appended after
+                // SnapSpacing.
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
                 {
                     Emitter.WriteByte(StringResources.GetString(922918720), state.Hidden, context, 0);
@@ -177,23 +178,23 @@ internal sealed partial class RecordEncoder
                     Emitter.WritePoint3D(context, state.Offset, StringResources.GetString(922918688), 110);
                     Emitter.WritePoint3D(context, state.AxisX, StringResources.GetString(922918675), 111);
                     Emitter.WritePoint3D(context, state.AxisY, StringResources.GetString(922918661), 112);
-                    Emitter.WriteReal(context, StringResources.GetString(922936395), state.Elapsed, 146);
-                    Emitter.WriteBitShort(StringResources.GetString(922936375), state.Lives, context, 79);
+                    Emitter.WriteReal(context, StringResources.GetString(922936395), state.Elevation, 146);
+                    Emitter.WriteBitShort(StringResources.GetString(922936375), state.OrthographicType, context, 79);
                 }
-                // Brightness (60) and Credits (61) go last, and only from 2007 on.
+                // Brightness (60) and GridMajor (61) go last, and only from 2007 on.
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 {
                     Emitter.WriteBitShort(StringResources.GetString(922918647), state.Brightness, context, 60);
-                    Emitter.WriteBitShort(StringResources.GetString(922918630), state.Credits, context, 61);
+                    Emitter.WriteBitShort(StringResources.GetString(922918630), state.GridMajor, context, 61);
                 }
             }
-            // This check sits outside both branches, so the Zone (345) and Extent (346) handles
+            // This check sits outside both branches, so the NamedUcs (345) and BaseUcs (346) handles
             // follow whichever branch ran. The check uses FeatureFlags.IsAtLeast rather than
             // ServiceResolver.IsAtLeast.
             if (FeatureFlags.IsAtLeast(FormatVersion.Release2000, context))
             {
-                Emitter.WriteHandle(context, state.Zone, StringResources.GetString(922936254), 5, 345);
-                Emitter.WriteHandle(context, state.Extent, StringResources.GetString(922936269), 5, 346);
+                Emitter.WriteHandle(context, state.NamedUcs, StringResources.GetString(922936254), 5, 345);
+                Emitter.WriteHandle(context, state.BaseUcs, StringResources.GetString(922936269), 5, 346);
             }
         }
         return Emitter.EndObject();
