@@ -5,7 +5,7 @@ internal sealed partial class RecordEncoder {
     /// Writes one light object. The common data goes first, then the subclass marker, then the
     /// fields in file order with their group codes.
     /// </summary>
-    public static int BuildBaseStats(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int BuildLightRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         // Handles go through a separate context copied from the data context. Data fields use the
         // data context itself, which is the same object as the one passed in.
@@ -28,7 +28,7 @@ internal sealed partial class RecordEncoder {
     /// <summary>
     /// Same layout as the offset writer, but with no scale pair.
     /// </summary>
-    public static int BuildEquipmentStats(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int BuildTrajectoryRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
@@ -141,7 +141,7 @@ internal sealed partial class RecordEncoder {
     /// <summary>
     /// Writes a block reference with its scale, marker and handles to its related objects.
     /// </summary>
-    public static int BuildWeaponDetails(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int BuildBlockReference(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
@@ -242,7 +242,7 @@ internal sealed partial class RecordEncoder {
     /// Writes an offset object with the same base layout as the trajectory writer, plus two scale
     /// fields.
     /// </summary>
-    public static int BuildSpecialStats(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int BuildOffsetRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
