@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
 	/// vertices, then pattern lines, then seed points. Returns 64 as soon as a count or edge type
 	/// is out of range, with the offending field reset to zero in the record.
 	/// </summary>
-	public static int WriteWorldData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteHatchData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		HatchRecord hatch;
 		int pathIndex, edgeIndex, lineIndex;
@@ -286,7 +286,7 @@ internal sealed partial class RecordEncoder
 	/// Release2000 and later write a flag byte, compress the first corner, write the other corners
 	/// relative to it, and write the flags only when that byte is zero.
 	/// </summary>
-	public static int WriteConfigData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteFaceData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
@@ -474,7 +474,7 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteSoundData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteLinkData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
@@ -489,7 +489,7 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteScriptData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteTraceData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
