@@ -79,7 +79,7 @@ internal sealed partial class RecordEncoder
 	}
 
 	/// <summary>
-	/// Reads a sound record field by field in the same order as EmitHeaderDiagnostics and
+	/// Reads a plot-settings record field by field in the same order as EmitHeaderDiagnostics and
 	/// PatchHeader write it. Any change to the order or to a version test has to be made in all
 	/// three, or the fields after it are read from the wrong offset.
 	/// </summary>
@@ -91,83 +91,83 @@ internal sealed partial class RecordEncoder
 		WriteContext context3 = context;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
 		SoundProfile Header = info.Entries.Value.Table.Section71;
-		ServiceResolver.ReadText(context, ref Header.Title, info, context3, 0);
-		ServiceResolver.ReadText(context, ref Header.Artist, info, context3, 0);
-		Header.Track = PrimitiveReader.ReadUInt16(context);
-		ServiceResolver.ReadRangedDouble(ref Header.Volume, 40, context);
-		ServiceResolver.ReadRangedDouble(ref Header.Pitch, 41, context);
-		ServiceResolver.ReadRangedDouble(ref Header.Pan, 42, context);
-		ServiceResolver.ReadRangedDouble(ref Header.Reverb, 43, context);
-		ServiceResolver.ReadRangedDouble(ref Header.Echo, 44, context);
-		ServiceResolver.ReadRangedDouble(ref Header.Cutoff, 45, context);
-		ServiceResolver.ReadText(context, ref Header.Album, info, context3, 0);
-		ServiceResolver.ReadPoint2D(ref Header.AttackCurve, context);
-		Header.Priority = PrimitiveReader.ReadUInt16(context);
-		Header.Loop = PrimitiveReader.ReadUInt16(context);
-		Header.Channels = PrimitiveReader.ReadUInt16(context);
-		ServiceResolver.ReadPoint2D(ref Header.DecayCurve, context);
-		ServiceResolver.ReadPoint2D(ref Header.ReleaseCurve, context);
-		// Up to release 2000, Genre is stored as text and Origin is found from that name. Later
-		// releases store Origin as a handle, and Genre is filled back in from it when link names
-		// are enabled and no text was read.
+		ServiceResolver.ReadText(context, ref Header.PageSetupName, info, context3, 0);
+		ServiceResolver.ReadText(context, ref Header.PlotConfigName, info, context3, 0);
+		Header.PlotLayoutFlags = PrimitiveReader.ReadUInt16(context);
+		ServiceResolver.ReadRangedDouble(ref Header.LeftMargin, 40, context);
+		ServiceResolver.ReadRangedDouble(ref Header.BottomMargin, 41, context);
+		ServiceResolver.ReadRangedDouble(ref Header.RightMargin, 42, context);
+		ServiceResolver.ReadRangedDouble(ref Header.TopMargin, 43, context);
+		ServiceResolver.ReadRangedDouble(ref Header.PaperWidth, 44, context);
+		ServiceResolver.ReadRangedDouble(ref Header.PaperHeight, 45, context);
+		ServiceResolver.ReadText(context, ref Header.PaperSize, info, context3, 0);
+		ServiceResolver.ReadPoint2D(ref Header.PlotOrigin, context);
+		Header.PaperUnits = PrimitiveReader.ReadUInt16(context);
+		Header.PlotRotation = PrimitiveReader.ReadUInt16(context);
+		Header.PlotType = PrimitiveReader.ReadUInt16(context);
+		ServiceResolver.ReadPoint2D(ref Header.WindowLowerLeft, context);
+		ServiceResolver.ReadPoint2D(ref Header.WindowUpperRight, context);
+		// Up to release 2000, PlotViewName is stored as text and PlotView is found from that name.
+		// Later releases store PlotView as a handle, and PlotViewName is filled back in from it when
+		// link names are enabled and no text was read.
 		if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 		{
-			ServiceResolver.ReadText(context, ref Header.Genre, info, context3, 0);
+			ServiceResolver.ReadText(context, ref Header.PlotViewName, info, context3, 0);
 			if (FeatureFlags.LinkNames)
 			{
-				Header.Origin = ObjectFactory.ResolveByName(file, Header.Genre, StringResources.GetString(922890791));
+				Header.PlotView = ObjectFactory.ResolveByName(file, Header.PlotViewName, StringResources.GetString(922890791));
 			}
 		}
 		else
 		{
-			// This runs before the handle read, so an Origin that already exists is kept and only
+			// This runs before the handle read, so a PlotView that already exists is kept and only
 			// a missing one is looked up by name.
-			if (FeatureFlags.LinkNames && Header.Origin == null && Header.Genre != null)
+			if (FeatureFlags.LinkNames && Header.PlotView == null && Header.PlotViewName != null)
 			{
-				Header.Origin = ObjectFactory.ResolveByName(file, Header.Genre, StringResources.GetString(922890791));
+				Header.PlotView = ObjectFactory.ResolveByName(file, Header.PlotViewName, StringResources.GetString(922890791));
 			}
 			if (FeatureFlags.IsExtendedMode())
 			{
-				ServiceResolver.ReadText(context, ref Header.Genre, info, context3, 0);
+				ServiceResolver.ReadText(context, ref Header.PlotViewName, info, context3, 0);
 			}
 			else
 			{
-				ServiceResolver.ReadHandle(context2, 4, file, info, ref Header.Origin, 6);
+				ServiceResolver.ReadHandle(context2, 4, file, info, ref Header.PlotView, 6);
 			}
-			if (FeatureFlags.LinkNames && Header.Genre == null)
+			if (FeatureFlags.LinkNames && Header.PlotViewName == null)
 			{
-				Header.Genre = ObjectFactory.ResolveName(file, StringResources.GetString(922890791), Header.Origin);
+				Header.PlotViewName = ObjectFactory.ResolveName(file, StringResources.GetString(922890791), Header.PlotView);
 			}
 		}
 		if (FeatureFlags.IsMixedMode())
 		{
-			ServiceResolver.ReadTextValue(ref Header.Genre, 6, context);
-			ServiceResolver.ReadHandle(context2, 5, file, info, ref Header.Origin, 6);
+			ServiceResolver.ReadTextValue(ref Header.PlotViewName, 6, context);
+			ServiceResolver.ReadHandle(context2, 5, file, info, ref Header.PlotView, 6);
 		}
-		ServiceResolver.ReadRangedDouble(ref Header.StartTime, 142, context);
-		ServiceResolver.ReadRangedDouble(ref Header.EndTime, 143, context);
+		ServiceResolver.ReadRangedDouble(ref Header.ScaleNumerator, 142, context);
+		ServiceResolver.ReadRangedDouble(ref Header.ScaleDenominator, 143, context);
 		// In extended mode these four counts are read a second time. The values read earlier are
 		// overwritten, so only these later values last.
 		if (FeatureFlags.IsExtendedMode())
 		{
-			Header.Track = PrimitiveReader.ReadUInt16(context);
-			Header.Priority = PrimitiveReader.ReadUInt16(context);
-			Header.Loop = PrimitiveReader.ReadUInt16(context);
-			Header.Channels = PrimitiveReader.ReadUInt16(context);
+			Header.PlotLayoutFlags = PrimitiveReader.ReadUInt16(context);
+			Header.PaperUnits = PrimitiveReader.ReadUInt16(context);
+			Header.PlotRotation = PrimitiveReader.ReadUInt16(context);
+			Header.PlotType = PrimitiveReader.ReadUInt16(context);
 		}
-		ServiceResolver.ReadText(context, ref Header.Extension, info, context3, 0);
-		Header.Codec = PrimitiveReader.ReadUInt16(context);
-		ServiceResolver.ReadRangedDouble(ref Header.Duration, 147, context);
-		ServiceResolver.ReadPoint2D(ref Header.Envelope, context);
+		ServiceResolver.ReadText(context, ref Header.StyleSheet, info, context3, 0);
+		Header.StandardScaleType = PrimitiveReader.ReadUInt16(context);
+		ServiceResolver.ReadRangedDouble(ref Header.ScaleFactor, 147, context);
+		ServiceResolver.ReadPoint2D(ref Header.PaperImageOrigin, context);
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
-			Header.Bank = PrimitiveReader.ReadUInt16(context);
-			Header.Group = PrimitiveReader.ReadUInt16(context);
-			Header.Mixer = PrimitiveReader.ReadUInt16(context);
+			Header.ShadePlotMode = PrimitiveReader.ReadUInt16(context);
+			Header.ShadePlotResolution = PrimitiveReader.ReadUInt16(context);
+			Header.ShadePlotDpi = PrimitiveReader.ReadUInt16(context);
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
-			ServiceResolver.ReadHandle(context2, 4, file, info, ref Header.Emitter, 333);
+			ServiceResolver.ReadHandle(context2, 4, file, info, ref Header.ShadePlot, 333);
 		}
 		// Alignment comes before EndRecord so the record ends on the boundary that the reader
 		// expects.
@@ -186,62 +186,62 @@ internal sealed partial class RecordEncoder
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
 		SoundProfile h = info.Entries.Value.Table.Section71;
 		Emitter.WriteLabel(StringResources.GetString(922937481), context);
-		Emitter.WriteText(StringResources.GetString(922964926), h.Title, context, 1);
-		Emitter.WriteText(StringResources.GetString(922964903), h.Artist, context, 2);
-		Emitter.WriteUInt16(StringResources.GetString(922964886), h.Track, context, 0x46);
-		Emitter.WriteDouble(context, StringResources.GetString(922964869), h.Volume, 40);
-		Emitter.WriteDouble(context, StringResources.GetString(922919006), h.Pitch, 41);
-		Emitter.WriteDouble(context, StringResources.GetString(922918986), h.Pan, 42);
-		Emitter.WriteDouble(context, StringResources.GetString(922964851), h.Reverb, 43);
-		Emitter.WriteDouble(context, StringResources.GetString(922964834), h.Echo, 44);
-		Emitter.WriteDouble(context, StringResources.GetString(922964816), h.Cutoff, 45);
-		Emitter.WriteText(StringResources.GetString(922964797), h.Album, context, 4);
-		Emitter.WritePoint2D(context, h.AttackCurve, StringResources.GetString(922964770), 46);
-		Emitter.WriteUInt16(StringResources.GetString(922964752), h.Priority, context, 0x48);
-		Emitter.WriteUInt16(StringResources.GetString(922964730), h.Loop, context, 0x49);
-		Emitter.WriteUInt16(StringResources.GetString(922964705), h.Channels, context, 0x4A);
-		Emitter.WritePoint2D(context, h.DecayCurve, StringResources.GetString(922964689), 0x30);
-		Emitter.WritePoint2D(context, h.ReleaseCurve, StringResources.GetString(922964668), 140);
-		// This mirrors the version split in EmitHeader, but nothing is written for Origin in
-		// extended mode, where the reader takes Genre as text.
+		Emitter.WriteText(StringResources.GetString(922964926), h.PageSetupName, context, 1);
+		Emitter.WriteText(StringResources.GetString(922964903), h.PlotConfigName, context, 2);
+		Emitter.WriteUInt16(StringResources.GetString(922964886), h.PlotLayoutFlags, context, 0x46);
+		Emitter.WriteDouble(context, StringResources.GetString(922964869), h.LeftMargin, 40);
+		Emitter.WriteDouble(context, StringResources.GetString(922919006), h.BottomMargin, 41);
+		Emitter.WriteDouble(context, StringResources.GetString(922918986), h.RightMargin, 42);
+		Emitter.WriteDouble(context, StringResources.GetString(922964851), h.TopMargin, 43);
+		Emitter.WriteDouble(context, StringResources.GetString(922964834), h.PaperWidth, 44);
+		Emitter.WriteDouble(context, StringResources.GetString(922964816), h.PaperHeight, 45);
+		Emitter.WriteText(StringResources.GetString(922964797), h.PaperSize, context, 4);
+		Emitter.WritePoint2D(context, h.PlotOrigin, StringResources.GetString(922964770), 46);
+		Emitter.WriteUInt16(StringResources.GetString(922964752), h.PaperUnits, context, 0x48);
+		Emitter.WriteUInt16(StringResources.GetString(922964730), h.PlotRotation, context, 0x49);
+		Emitter.WriteUInt16(StringResources.GetString(922964705), h.PlotType, context, 0x4A);
+		Emitter.WritePoint2D(context, h.WindowLowerLeft, StringResources.GetString(922964689), 0x30);
+		Emitter.WritePoint2D(context, h.WindowUpperRight, StringResources.GetString(922964668), 140);
+		// This mirrors the version split in EmitHeader, but nothing is written for PlotView in
+		// extended mode, where the reader takes PlotViewName as text.
 		if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 		{
-			Emitter.WriteText(StringResources.GetString(922964647), h.Genre, context, 6);
+			Emitter.WriteText(StringResources.GetString(922964647), h.PlotViewName, context, 6);
 		}
 		else
 		{
 			if (!FeatureFlags.IsExtendedMode())
 			{
-				Emitter.WriteHandle(context2, h.Origin, StringResources.GetString(922919205), 4, 6);
+				Emitter.WriteHandle(context2, h.PlotView, StringResources.GetString(922919205), 4, 6);
 			}
 		}
 		if (FeatureFlags.IsMixedMode())
 		{
-			Emitter.WriteTextValue(StringResources.GetString(922964647), h.Genre, context, 0);
-			Emitter.WriteHandle(context, h.Origin, StringResources.GetString(922919205), 5, 6);
+			Emitter.WriteTextValue(StringResources.GetString(922964647), h.PlotViewName, context, 0);
+			Emitter.WriteHandle(context, h.PlotView, StringResources.GetString(922919205), 5, 6);
 		}
-		Emitter.WriteDouble(context, StringResources.GetString(922918579), h.StartTime, 142);
-		Emitter.WriteDouble(context, StringResources.GetString(922918561), h.EndTime, 143);
-		Emitter.WriteText(StringResources.GetString(922964627), h.Extension, context, 7);
-		Emitter.WriteUInt16(StringResources.GetString(922964610), h.Codec, context, 0x4B);
-		Emitter.WriteDouble(context, StringResources.GetString(922964589), h.Duration, 147);
-		Emitter.WritePoint2D(context, h.Envelope, StringResources.GetString(922964566), 0x94);
+		Emitter.WriteDouble(context, StringResources.GetString(922918579), h.ScaleNumerator, 142);
+		Emitter.WriteDouble(context, StringResources.GetString(922918561), h.ScaleDenominator, 143);
+		Emitter.WriteText(StringResources.GetString(922964627), h.StyleSheet, context, 7);
+		Emitter.WriteUInt16(StringResources.GetString(922964610), h.StandardScaleType, context, 0x4B);
+		Emitter.WriteDouble(context, StringResources.GetString(922964589), h.ScaleFactor, 147);
+		Emitter.WritePoint2D(context, h.PaperImageOrigin, StringResources.GetString(922964566), 0x94);
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
-			Emitter.WriteUInt16(StringResources.GetString(922964541), h.Bank, context, 0x4C);
-			Emitter.WriteUInt16(StringResources.GetString(922964520), h.Group, context, 0x4D);
-			Emitter.WriteUInt16(StringResources.GetString(922964495), h.Mixer, context, 0x4E);
+			Emitter.WriteUInt16(StringResources.GetString(922964541), h.ShadePlotMode, context, 0x4C);
+			Emitter.WriteUInt16(StringResources.GetString(922964520), h.ShadePlotResolution, context, 0x4D);
+			Emitter.WriteUInt16(StringResources.GetString(922964495), h.ShadePlotDpi, context, 0x4E);
 		}
 		if (FeatureFlags.IsSupported(FormatVersion.Release2007, context))
 		{
-			Emitter.WriteHandle(context, h.Emitter, StringResources.GetString(922923052), 4, 333);
+			Emitter.WriteHandle(context, h.ShadePlot, StringResources.GetString(922923052), 4, 333);
 		}
 		return Emitter.EndRecord();
 	}
 
 	/// <summary>
-	/// Writes the sound record back using the same field order as EmitHeader. It always returns 0,
-	/// so range problems reported by CheckCount are not passed back to the caller.
+	/// Writes the plot-settings record back using the same field order as EmitHeader. It always
+	/// returns 0, so range problems reported by CheckCount are not passed back to the caller.
 	/// </summary>
 	public static int PatchHeader(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
@@ -249,63 +249,63 @@ internal sealed partial class RecordEncoder
 		WriteContext context3 = context;
 		BlockEncoder.OpenSession(context, context2, context3, info, name);
 		SoundProfile Header = info.Entries.Value.Table.Section71;
-		BlockEncoder.WriteStringTo(context, Header.Title, context3, 1);
-		BlockEncoder.WriteStringTo(context, Header.Artist, context3, 2);
-		// In extended mode Album and Genre are also written earlier under codes 4 and 6, in
+		BlockEncoder.WriteStringTo(context, Header.PageSetupName, context3, 1);
+		BlockEncoder.WriteStringTo(context, Header.PlotConfigName, context3, 2);
+		// In extended mode PaperSize and PlotViewName are also written earlier under codes 4 and 6, in
 		// addition to their regular positions further down.
 		if (FeatureFlags.IsExtendedMode())
 		{
-			BlockEncoder.WriteStringTo(context, Header.Album, context3, 4);
-			BlockEncoder.WriteStringTo(context, Header.Genre, context3, 6);
+			BlockEncoder.WriteStringTo(context, Header.PaperSize, context3, 4);
+			BlockEncoder.WriteStringTo(context, Header.PlotViewName, context3, 6);
 		}
-		// Track is checked and written at this point, where the reader takes it; in extended mode
-		// it is written again later, like Priority, Loop and Channels.
-		FeatureFlags.CheckCount(context, Header.Track, StringResources.GetString(922894110), 0);
-		BlockEncoder.WriteUInt16Alt(context, Header.Track, StringResources.GetString(922894110), 0);
-		BlockEncoder.WriteDoubleAlt(context, Header.Volume, StringResources.GetString(922894092), 40);
-		BlockEncoder.WriteDoubleAlt(context, Header.Pitch, StringResources.GetString(922894092), 41);
-		BlockEncoder.WriteDoubleAlt(context, Header.Pan, StringResources.GetString(922894092), 42);
-		BlockEncoder.WriteDoubleAlt(context, Header.Reverb, StringResources.GetString(922894092), 43);
-		BlockEncoder.WriteDoubleAlt(context, Header.Echo, StringResources.GetString(922894092), 44);
-		BlockEncoder.WriteDoubleAlt(context, Header.Cutoff, StringResources.GetString(922894092), 45);
-		BlockEncoder.WriteStringTo(context, Header.Album, context3, 0);
-		BlockEncoder.ForwardDumpPair(context, Header.AttackCurve, 46);
-		BlockEncoder.WriteUInt16Alt(context, Header.Priority, StringResources.GetString(922894110), 0);
-		BlockEncoder.WriteUInt16Alt(context, Header.Loop, StringResources.GetString(922894110), 0);
-		BlockEncoder.WriteUInt16Alt(context, Header.Channels, StringResources.GetString(922894110), 0);
-		BlockEncoder.ForwardDumpPair(context, Header.DecayCurve, 48);
-		BlockEncoder.ForwardDumpPair(context, Header.ReleaseCurve, 140);
-		BlockEncoder.WriteStringTo(context, Header.Genre, context3, 0);
+		// PlotLayoutFlags is checked and written at this point, where the reader takes it; in
+		// extended mode it is written again later, like PaperUnits, PlotRotation and PlotType.
+		FeatureFlags.CheckCount(context, Header.PlotLayoutFlags, StringResources.GetString(922894110), 0);
+		BlockEncoder.WriteUInt16Alt(context, Header.PlotLayoutFlags, StringResources.GetString(922894110), 0);
+		BlockEncoder.WriteDoubleAlt(context, Header.LeftMargin, StringResources.GetString(922894092), 40);
+		BlockEncoder.WriteDoubleAlt(context, Header.BottomMargin, StringResources.GetString(922894092), 41);
+		BlockEncoder.WriteDoubleAlt(context, Header.RightMargin, StringResources.GetString(922894092), 42);
+		BlockEncoder.WriteDoubleAlt(context, Header.TopMargin, StringResources.GetString(922894092), 43);
+		BlockEncoder.WriteDoubleAlt(context, Header.PaperWidth, StringResources.GetString(922894092), 44);
+		BlockEncoder.WriteDoubleAlt(context, Header.PaperHeight, StringResources.GetString(922894092), 45);
+		BlockEncoder.WriteStringTo(context, Header.PaperSize, context3, 0);
+		BlockEncoder.ForwardDumpPair(context, Header.PlotOrigin, 46);
+		BlockEncoder.WriteUInt16Alt(context, Header.PaperUnits, StringResources.GetString(922894110), 0);
+		BlockEncoder.WriteUInt16Alt(context, Header.PlotRotation, StringResources.GetString(922894110), 0);
+		BlockEncoder.WriteUInt16Alt(context, Header.PlotType, StringResources.GetString(922894110), 0);
+		BlockEncoder.ForwardDumpPair(context, Header.WindowLowerLeft, 48);
+		BlockEncoder.ForwardDumpPair(context, Header.WindowUpperRight, 140);
+		BlockEncoder.WriteStringTo(context, Header.PlotViewName, context3, 0);
 		if (FeatureFlags.IsMixedMode())
 		{
-			BlockEncoder.WriteStringValue(context, Header.Genre, 6);
-			BlockEncoder.WriteRecordForward(context, Header.Origin, StringResources.GetString(922919205), 5, 6);
+			BlockEncoder.WriteStringValue(context, Header.PlotViewName, 6);
+			BlockEncoder.WriteRecordForward(context, Header.PlotView, StringResources.GetString(922919205), 5, 6);
 		}
-		BlockEncoder.WriteDoubleAlt(context, Header.StartTime, StringResources.GetString(922894092), 142);
-		BlockEncoder.WriteDoubleAlt(context, Header.EndTime, StringResources.GetString(922894092), 143);
+		BlockEncoder.WriteDoubleAlt(context, Header.ScaleNumerator, StringResources.GetString(922894092), 142);
+		BlockEncoder.WriteDoubleAlt(context, Header.ScaleDenominator, StringResources.GetString(922894092), 143);
 		if (FeatureFlags.IsExtendedMode())
 		{
-			BlockEncoder.WriteUInt16Alt(context, Header.Track, StringResources.GetString(922894110), 70);
-			BlockEncoder.WriteUInt16Alt(context, Header.Priority, StringResources.GetString(922894110), 72);
-			BlockEncoder.WriteUInt16Alt(context, Header.Loop, StringResources.GetString(922894110), 73);
-			BlockEncoder.WriteUInt16Alt(context, Header.Channels, StringResources.GetString(922894110), 74);
+			BlockEncoder.WriteUInt16Alt(context, Header.PlotLayoutFlags, StringResources.GetString(922894110), 70);
+			BlockEncoder.WriteUInt16Alt(context, Header.PaperUnits, StringResources.GetString(922894110), 72);
+			BlockEncoder.WriteUInt16Alt(context, Header.PlotRotation, StringResources.GetString(922894110), 73);
+			BlockEncoder.WriteUInt16Alt(context, Header.PlotType, StringResources.GetString(922894110), 74);
 		}
-		BlockEncoder.WriteStringTo(context, Header.Extension, context3, 7);
-		BlockEncoder.WriteUInt16Alt(context, Header.Codec, StringResources.GetString(922894110), 75);
-		BlockEncoder.WriteDoubleAlt(context, Header.Duration, StringResources.GetString(922894092), 147);
-		BlockEncoder.ForwardDumpPair(context, Header.Envelope, 148);
+		BlockEncoder.WriteStringTo(context, Header.StyleSheet, context3, 7);
+		BlockEncoder.WriteUInt16Alt(context, Header.StandardScaleType, StringResources.GetString(922894110), 75);
+		BlockEncoder.WriteDoubleAlt(context, Header.ScaleFactor, StringResources.GetString(922894092), 147);
+		BlockEncoder.ForwardDumpPair(context, Header.PaperImageOrigin, 148);
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, context))
 		{
-			BlockEncoder.WriteUInt16Alt(context, Header.Bank, StringResources.GetString(922894110), 76);
-			BlockEncoder.WriteUInt16Alt(context, Header.Group, StringResources.GetString(922894110), 77);
-			BlockEncoder.WriteUInt16Alt(context, Header.Mixer, StringResources.GetString(922894110), 78);
+			BlockEncoder.WriteUInt16Alt(context, Header.ShadePlotMode, StringResources.GetString(922894110), 76);
+			BlockEncoder.WriteUInt16Alt(context, Header.ShadePlotResolution, StringResources.GetString(922894110), 77);
+			BlockEncoder.WriteUInt16Alt(context, Header.ShadePlotDpi, StringResources.GetString(922894110), 78);
 		}
-		// Diagnostics are ensured before the Emitter handle so that the 2007-only handle is
+		// Diagnostics are ensured before the ShadePlot handle so that the 2007-only handle is
 		// written last.
 		BlockEncoder.EnsureDiagnostics(context, context2, context3, info, file);
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, context))
 		{
-			BlockEncoder.WriteRecordForward(context, Header.Emitter, StringResources.GetString(922923052), 4, 333);
+			BlockEncoder.WriteRecordForward(context, Header.ShadePlot, StringResources.GetString(922923052), 4, 333);
 		}
 		return 0;
 	}
