@@ -180,126 +180,126 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadEntityHeaderCompact(inputStream, document, specialString, ent, outputStream, ref initialOutputStream);
 
         #region Common to Classes and DLines
-        ShipmentRecord dimension = document.Entries.Key.Slots.Spans;
+        ShipmentRecord viewport = document.Entries.Key.Slots.Spans;
 
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
         {
-            ServiceResolver.ReadFlagCode(ref dimension.Created, inputStream, 10);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Length, 40);
-            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Height, 41);
+            ServiceResolver.ReadFlagCode(ref viewport.Center, inputStream, 10);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.Width, 40);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref viewport.Height, 41);
             // Spacing is read only in the older layout. Newer files leave the existing value
             // unchanged.
-            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Spacing, 68);
+            ServiceResolver.ReadUShortTyped(inputStream, ref viewport.Spacing, 68);
         }
         else
 		{
-            ServiceResolver.ReadPoint3DChecked(ref dimension.Created, 10, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Length, 40, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Height, 41, inputStream);
+            ServiceResolver.ReadPoint3DChecked(ref viewport.Center, 10, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.Width, 40, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.Height, 41, inputStream);
         }
 
-        // When skipping, the vector and dimension fields are passed over, but RawColor, Checksum,
-        // Label and Symbol below are still read for Release2000 or later.
+        // When skipping, the vector and viewport fields are passed over, but RawColor, StatusFlags,
+        // PlotStyleSheet and RenderMode below are still read for Release2000 or later.
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream) && !FeatureFlags.IsSkipping())
         {
 
-            ServiceResolver.ReadPoint3DChecked(ref dimension.Sent, 17, inputStream);
-            ServiceResolver.ReadPoint3DChecked(ref dimension.Received, 16, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Offset, 51, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Span, 45, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Rate, 42, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Ratio, 43, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Ceiling, 44, inputStream);
-            // FormatCode 26 omits Floor and Secondary, but Primary is read in both branches, so it
-            // stays ahead of Tertiary.
+            ServiceResolver.ReadPoint3DChecked(ref viewport.ViewTarget, 17, inputStream);
+            ServiceResolver.ReadPoint3DChecked(ref viewport.ViewDirection, 16, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.TwistAngle, 51, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.ViewHeight, 45, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.LensLength, 42, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.FrontClip, 43, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.BackClip, 44, inputStream);
+            // FormatCode 26 omits SnapAngle and SnapBase, but ViewCenter is read in both branches, so it
+            // stays ahead of SnapSpacing.
             if (handle.CharMap.FormatCode != 26)
             {
-                ServiceResolver.ReadRangedDouble(ref dimension.Floor, 50, inputStream);
-                ServiceResolver.ReadShortCode(ref dimension.Primary, inputStream, (int)12);
-                ServiceResolver.ReadShortCode(ref dimension.Secondary, inputStream, (int)13);
+                ServiceResolver.ReadRangedDouble(ref viewport.SnapAngle, 50, inputStream);
+                ServiceResolver.ReadShortCode(ref viewport.ViewCenter, inputStream, (int)12);
+                ServiceResolver.ReadShortCode(ref viewport.SnapBase, inputStream, (int)13);
             }
             else
             {
-                ServiceResolver.ReadShortCode(ref dimension.Primary, inputStream, (int)12);
+                ServiceResolver.ReadShortCode(ref viewport.ViewCenter, inputStream, (int)12);
             }
 
-            ServiceResolver.ReadShortCode(ref dimension.Tertiary, inputStream, (int)14);
-            ServiceResolver.ReadShortCode(ref dimension.Quaternary, inputStream, (int)15);
-            ServiceResolver.ReadUShortField(inputStream, ref dimension.Sequence, (int)72);
+            ServiceResolver.ReadShortCode(ref viewport.SnapSpacing, inputStream, (int)14);
+            ServiceResolver.ReadShortCode(ref viewport.GridSpacing, inputStream, (int)15);
+            ServiceResolver.ReadUShortField(inputStream, ref viewport.CircleZoom, (int)72);
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
-                ServiceResolver.ReadUShortField(inputStream, ref dimension.Step, (int)61);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.GridMajor, (int)61);
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
         {
             // RawColor has to be read here, before the color references further down, because they
             // take it as their value.
-            ServiceResolver.ReadUIntValue(inputStream, ref dimension.RawColor, 0);
-            ServiceResolver.ReadUIntValue(inputStream, ref dimension.Checksum, 90);
+            ServiceResolver.ReadUIntValue(inputStream, ref viewport.RawColor, 0);
+            ServiceResolver.ReadUIntValue(inputStream, ref viewport.StatusFlags, 90);
 
-            ServiceResolver.ReadLabelPoint(inputStream, ref dimension.Label, document, initialOutputStream, 1);
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Symbol, 281);
+            ServiceResolver.ReadLabelPoint(inputStream, ref viewport.PlotStyleSheet, document, initialOutputStream, 1);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.RenderMode, 281);
             if (!FeatureFlags.IsSkipping())
             {
-                ServiceResolver.ReadCharCode(inputStream, ref dimension.ZeroFeet, 74);
-                ServiceResolver.ReadCharCode(inputStream, ref dimension.Suffix, 71);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.Origin, 110, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.AngleEnd, 111, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref dimension.CenterLine, 112, inputStream);
-                ServiceResolver.ReadRangedDouble(ref dimension.Cost, 146, inputStream);
-                ServiceResolver.ReadUShortField(inputStream, ref dimension.Hops, (int)79);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.ZeroFeet, 74);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.UcsPerViewport, 71);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsOrigin, 110, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.AngleEnd, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.CenterLine, 112, inputStream);
+                ServiceResolver.ReadRangedDouble(ref viewport.Elevation, 146, inputStream);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.OrthographicType, (int)79);
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
-                    ServiceResolver.ReadUShortField(inputStream, ref dimension.Legs, (int)170);
+                    ServiceResolver.ReadUShortField(inputStream, ref viewport.ShadePlotMode, (int)170);
             }
 
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
         {
-            ServiceResolver.ReadCharCode(inputStream, ref dimension.Tag, 292);
-            ServiceResolver.ReadCharValue(inputStream, ref dimension.Kind, 282);
-            ServiceResolver.ReadRangedDouble(ref dimension.Minimum, 141, inputStream);
-            ServiceResolver.ReadRangedDouble(ref dimension.Maximum, 142, inputStream);
-            ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, dimension.History, 63);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.DefaultLighting, 292);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.DefaultLightingType, 282);
+            ServiceResolver.ReadRangedDouble(ref viewport.Brightness, 141, inputStream);
+            ServiceResolver.ReadRangedDouble(ref viewport.Contrast, 142, inputStream);
+            ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.History, 63);
         }
         ServiceResolver.ReadVersion13Data(inputStream, document);
         // Parent comes from this read for Release13 through Release14. For Release2000 it comes
-        // from the read further down, after Owner, because in that release it follows Owner in the
-        // handle stream.
+        // from the read further down, after ClipBoundary, because in that release it follows
+        // ClipBoundary in the handle stream.
         if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, inputStream))
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Parent, 0);
-        // Release2000 reads Children with mode 5, while Release2004 and later use mode 4. In both
-        // cases Owner follows Children.
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Parent, 0);
+        // Release2000 reads FrozenLayers with mode 5, while Release2004 and later use mode 4. In both
+        // cases ClipBoundary follows FrozenLayers.
         if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
         {
-            ServiceResolver.ReadColorReference(outputStream, ref dimension.Children, (int)dimension.RawColor, 5, handle, document);
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Owner, 340);
+            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.RawColor, 5, handle, document);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ClipBoundary, 340);
 
         }
 
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
         {
-            ServiceResolver.ReadColorReference(outputStream, ref dimension.Children, (int)dimension.RawColor, 4, handle, document);
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Owner, 340);
+            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.RawColor, 4, handle, document);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ClipBoundary, 340);
         }
 
         if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
         {
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Parent, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Parent, 0);
 
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
         {
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Reviewer, 345);
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Approver, 346);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.NamedUcs, 345);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.BaseUcs, 346);
         }
 
-        // The order Auditor, Carrier2, Agent, Broker is the order in the handle stream for
+        // The order Background, Carrier2, ShadePlot, Sun is the order in the handle stream for
         // Release2007 or later.
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
         {
-            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref dimension.Auditor, 332);
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Carrier2, 0);
-            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref dimension.Agent, 333);
-            ServiceResolver.ReadHandleReference(outputStream, (int)3, handle, document, ref dimension.Broker, 361);
+            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref viewport.Background, 332);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Carrier2, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref viewport.ShadePlot, 333);
+            ServiceResolver.ReadHandleReference(outputStream, (int)3, handle, document, ref viewport.Sun, 361);
         }
         #endregion 
 

@@ -183,96 +183,96 @@ internal sealed partial class RecordEncoder
 		// group-68 value is written; later releases use the other emitters and omit it.
 		if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
 		{
-			Emitter.mne(context, entry.Created, StringResources.GetString(923214571), 10);
-			Emitter.mpp(context, StringResources.GetString(923149032), entry.Length, 40);
+			Emitter.mne(context, entry.Center, StringResources.GetString(923214571), 10);
+			Emitter.mpp(context, StringResources.GetString(923149032), entry.Width, 40);
 			Emitter.mpp(context, StringResources.GetString(923149020), entry.Height, 41);
 			Emitter.moc(StringResources.GetString(922923258), entry.dje_zBM2Z9RVMJ6BYSL2_ejd, context, 68);
 		}
 		else
 		{
-			Emitter.mnf(context, entry.Created, StringResources.GetString(923214571), 10);
-			Emitter.mpr(context, StringResources.GetString(923149032), entry.Length, 40);
+			Emitter.mnf(context, entry.Center, StringResources.GetString(923214571), 10);
+			Emitter.mpr(context, StringResources.GetString(923149032), entry.Width, 40);
 			Emitter.mpr(context, StringResources.GetString(923149020), entry.Height, 41);
 		}
 		FeatureFlags.ugf();
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context) && !FeatureFlags.ugf())
 		{
-			Emitter.mnf(context, entry.Sent, StringResources.GetString(922935592), 17);
-			Emitter.mnf(context, entry.Received, StringResources.GetString(922935574), 16);
-			Emitter.mpr(context, StringResources.GetString(922923245), entry.Offset, 51);
-			Emitter.mpr(context, StringResources.GetString(922935640), entry.Span, 45);
-			Emitter.mpr(context, StringResources.GetString(922935543), entry.Rate, 42);
-			Emitter.mpr(context, StringResources.GetString(922935525), entry.Ratio, 43);
-			Emitter.mpr(context, StringResources.GetString(922935506), entry.Ceiling, 44);
-			// When this char-map value is 26, Floor and Secondary are left out and only Primary is
-			// written between the scale fields and Tertiary.
+			Emitter.mnf(context, entry.ViewTarget, StringResources.GetString(922935592), 17);
+			Emitter.mnf(context, entry.ViewDirection, StringResources.GetString(922935574), 16);
+			Emitter.mpr(context, StringResources.GetString(922923245), entry.TwistAngle, 51);
+			Emitter.mpr(context, StringResources.GetString(922935640), entry.ViewHeight, 45);
+			Emitter.mpr(context, StringResources.GetString(922935543), entry.LensLength, 42);
+			Emitter.mpr(context, StringResources.GetString(922935525), entry.FrontClip, 43);
+			Emitter.mpr(context, StringResources.GetString(922935506), entry.BackClip, 44);
+			// When this char-map value is 26, SnapAngle and SnapBase are left out and only ViewCenter is
+			// written between the scale fields and SnapSpacing.
 			if (fontFile.CharMap.dje_zH6CXBR87J6ZKBPA_ejd != 26)
 			{
-				Emitter.mpr(context, StringResources.GetString(922935296), entry.Floor, 50);
-				Emitter.mnl(context, entry.Primary, StringResources.GetString(922935606), 12);
-				Emitter.mnl(context, entry.Secondary, StringResources.GetString(922918898), 13);
+				Emitter.mpr(context, StringResources.GetString(922935296), entry.SnapAngle, 50);
+				Emitter.mnl(context, entry.ViewCenter, StringResources.GetString(922935606), 12);
+				Emitter.mnl(context, entry.SnapBase, StringResources.GetString(922918898), 13);
 			}
 			else
 			{
-				Emitter.mnl(context, entry.Primary, StringResources.GetString(922935606), 12);
+				Emitter.mnl(context, entry.ViewCenter, StringResources.GetString(922935606), 12);
 			}
-			Emitter.mnl(context, entry.Tertiary, StringResources.GetString(922918883), 14);
-			Emitter.mnl(context, entry.Quaternary, StringResources.GetString(922935360), 15);
-			Emitter.mog(StringResources.GetString(922935422), entry.Sequence, context, 72);
+			Emitter.mnl(context, entry.SnapSpacing, StringResources.GetString(922918883), 14);
+			Emitter.mnl(context, entry.GridSpacing, StringResources.GetString(922935360), 15);
+			Emitter.mog(StringResources.GetString(922935422), entry.CircleZoom, context, 72);
 			if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 			{
-				Emitter.mog(StringResources.GetString(922918630), entry.Step, context, 61);
+				Emitter.mog(StringResources.GetString(922918630), entry.GridMajor, context, 61);
 			}
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
-			// This count is written before the child handles and is reused as the number of
-			// Children to emit, so it must match the Children list.
+			// This count is written before the frozen-layer handles and is reused as the number of
+			// FrozenLayers to emit, so it must match the FrozenLayers list.
 			Emitter.moh(StringResources.GetString(922923227), entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, context, 0);
-			Emitter.moh(StringResources.GetString(922923203), entry.Checksum, context, 90);
-			Emitter.mnr(StringResources.GetString(922923185), entry.Label, context, 1);
-			Emitter.moe(StringResources.GetString(922918851), entry.Symbol, context, 281);
+			Emitter.moh(StringResources.GetString(922923203), entry.StatusFlags, context, 90);
+			Emitter.mnr(StringResources.GetString(922923185), entry.PlotStyleSheet, context, 1);
+			Emitter.moe(StringResources.GetString(922918851), entry.RenderMode, context, 281);
 			if (!FeatureFlags.ugf())
 			{
 				Emitter.mok(StringResources.GetString(922918720), entry.dje_zRPLK46A8ZNWCA7H7MPAXX_ejd, context, 74);
-				Emitter.mok(StringResources.GetString(922918700), entry.Suffix, context, 71);
-				Emitter.mnf(context, entry.Origin, StringResources.GetString(922918688), 110);
+				Emitter.mok(StringResources.GetString(922918700), entry.UcsPerViewport, context, 71);
+				Emitter.mnf(context, entry.UcsOrigin, StringResources.GetString(922918688), 110);
 				Emitter.mnf(context, entry.dje_zU7HU8PLH26HMAP2_ejd, StringResources.GetString(922918675), 111);
 				Emitter.mnf(context, entry.dje_z4XHAR4W233S4G6Z_ejd, StringResources.GetString(922918661), 112);
-				Emitter.mpr(context, StringResources.GetString(922936395), entry.Cost, 146);
-				Emitter.mog(StringResources.GetString(922936375), entry.Hops, context, 79);
+				Emitter.mpr(context, StringResources.GetString(922936395), entry.Elevation, 146);
+				Emitter.mog(StringResources.GetString(922936375), entry.OrthographicType, context, 79);
 				if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 				{
-					Emitter.mog(StringResources.GetString(922923167), entry.Legs, context, 170);
+					Emitter.mog(StringResources.GetString(922923167), entry.ShadePlotMode, context, 170);
 				}
 			}
 		}
 		FeatureFlags.ugf();
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
-			Emitter.mok(StringResources.GetString(922918806), entry.Tag, context, 292);
-			Emitter.moe(StringResources.GetString(922923146), entry.Kind, context, 282);
-			Emitter.mpr(context, StringResources.GetString(922918752), entry.Minimum, 141);
-			Emitter.mpr(context, StringResources.GetString(922918735), entry.Maximum, 142);
+			Emitter.mok(StringResources.GetString(922918806), entry.DefaultLighting, context, 292);
+			Emitter.moe(StringResources.GetString(922923146), entry.DefaultLightingType, context, 282);
+			Emitter.mpr(context, StringResources.GetString(922918752), entry.Brightness, 141);
+			Emitter.mpr(context, StringResources.GetString(922918735), entry.Contrast, 142);
 			Emitter.mrm(context, StringResources.GetString(922942753), entry.History, 63);
 		}
-		// Parent goes before the children for Release13 through Release14 and after them from
+		// Parent goes before the frozen layers for Release13 through Release14 and after them from
 		// Release2000 on, so each release sees it exactly once in its own place.
 		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
 		{
 			Emitter.mna(context, entry.Parent, StringResources.GetString(922923118), 5, 0);
 		}
 		// Both Release2000 checks take different branches: the first writes children with handle
-		// code 5 and the second, for Release2004 on, with code 4; each is followed by Owner.
+		// code 5 and the second, for Release2004 on, with code 4; each is followed by ClipBoundary.
 		if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
 		{
-			Emitter.mmd(entry.Children, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 0);
-			Emitter.mna(context, entry.Owner, StringResources.GetString(922923072), 5, 340);
+			Emitter.mmd(entry.FrozenLayers, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 0);
+			Emitter.mna(context, entry.ClipBoundary, StringResources.GetString(922923072), 5, 340);
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
-			Emitter.mmd(entry.Children, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 0);
-			Emitter.mna(context, entry.Owner, StringResources.GetString(922923072), 5, 340);
+			Emitter.mmd(entry.FrozenLayers, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 0);
+			Emitter.mna(context, entry.ClipBoundary, StringResources.GetString(922923072), 5, 340);
 		}
 		if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
 		{
@@ -280,17 +280,17 @@ internal sealed partial class RecordEncoder
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
-			Emitter.mna(context, entry.Reviewer, StringResources.GetString(922936254), 5, 345);
-			Emitter.mna(context, entry.Approver, StringResources.GetString(922936269), 5, 346);
+			Emitter.mna(context, entry.NamedUcs, StringResources.GetString(922936254), 5, 345);
+			Emitter.mna(context, entry.BaseUcs, StringResources.GetString(922936269), 5, 346);
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			// Release2007 adds four handles, two with code 4 and distinct group numbers, after the
 			// reviewer and approver handles.
-			Emitter.mna(context, entry.Auditor, StringResources.GetString(922918823), 4, 332);
+			Emitter.mna(context, entry.Background, StringResources.GetString(922918823), 4, 332);
 			Emitter.mna(context, entry.Carrier2, StringResources.GetString(922938332), 5, 0);
-			Emitter.mna(context, entry.Agent, StringResources.GetString(922923052), 4, 333);
-			Emitter.mna(context, entry.Broker, StringResources.GetString(922918833), 3, 361);
+			Emitter.mna(context, entry.ShadePlot, StringResources.GetString(922923052), 4, 333);
+			Emitter.mna(context, entry.Sun, StringResources.GetString(922918833), 3, 361);
 		}
 		return Emitter.mly(result);
 	}

@@ -228,96 +228,96 @@ internal sealed partial class RecordEncoder
 		local = propertyData.Entries.Key.Slots.Spans;
 		if (ServiceResolver.IsBefore(FormatVersion.Release13, bufferIn))
 		{
-			BlockEncoder.DumpTripleWithCount(bufferIn, local.Created, 10);
-			BlockEncoder.WriteDouble(bufferIn, local.Length, StringResources.GetString(922927708), 40);
+			BlockEncoder.DumpTripleWithCount(bufferIn, local.Center, 10);
+			BlockEncoder.WriteDouble(bufferIn, local.Width, StringResources.GetString(922927708), 40);
 			BlockEncoder.WriteDouble(bufferIn, local.Height, StringResources.GetString(922927708), 41);
 			BlockEncoder.WriteInt16(bufferIn, local.dje_zBM2Z9RVMJ6BYSL2_ejd, StringResources.GetString(922893993), 68);
 		}
 		else
 		{
-			BlockEncoder.WriteTriple(bufferIn, local.Created, 10);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Length, StringResources.GetString(922894092), 40);
+			BlockEncoder.WriteTriple(bufferIn, local.Center, 10);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.Width, StringResources.GetString(922894092), 40);
 			BlockEncoder.WriteDoubleAlt(bufferIn, local.Height, StringResources.GetString(922894092), 41);
 		}
 		bep.ugf();
 		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) && !bep.ugf() )
 		{
-			BlockEncoder.WriteTriple(bufferIn, local.Sent, 17);
-			BlockEncoder.WriteTriple(bufferIn, local.Received, 16);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Offset, StringResources.GetString(922894092), 51);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Span, StringResources.GetString(922894092), 45);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Rate, StringResources.GetString(922894092), 42);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Ratio, StringResources.GetString(922894092), 43);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Ceiling, StringResources.GetString(922894092), 44);
+			BlockEncoder.WriteTriple(bufferIn, local.ViewTarget, 17);
+			BlockEncoder.WriteTriple(bufferIn, local.ViewDirection, 16);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.TwistAngle, StringResources.GetString(922894092), 51);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.ViewHeight, StringResources.GetString(922894092), 45);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.LensLength, StringResources.GetString(922894092), 42);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.FrontClip, StringResources.GetString(922894092), 43);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.BackClip, StringResources.GetString(922894092), 44);
 			// When the char map value is 26 the floor and secondary pair are left out, and only
 			// the primary pair is written before the tertiary pair.
 			if (internalData.CharMap.dje_zH6CXBR87J6ZKBPA_ejd != 26)
 			{
-				BlockEncoder.WriteDoubleAlt(bufferIn, local.Floor, StringResources.GetString(922894092), 50);
-				BlockEncoder.WritePair(bufferIn, local.Primary, 12);
-				BlockEncoder.WritePair(bufferIn, local.Secondary, 13);
+				BlockEncoder.WriteDoubleAlt(bufferIn, local.SnapAngle, StringResources.GetString(922894092), 50);
+				BlockEncoder.WritePair(bufferIn, local.ViewCenter, 12);
+				BlockEncoder.WritePair(bufferIn, local.SnapBase, 13);
 			}
 			else
 			{
-				BlockEncoder.WritePair(bufferIn, local.Primary, 12);
+				BlockEncoder.WritePair(bufferIn, local.ViewCenter, 12);
 			}
-			BlockEncoder.WritePair(bufferIn, local.Tertiary, 14);
-			BlockEncoder.WritePair(bufferIn, local.Quaternary, 15);
-			BlockEncoder.WriteUInt16Alt(bufferIn, local.Sequence, StringResources.GetString(922894110), 72);
+			BlockEncoder.WritePair(bufferIn, local.SnapSpacing, 14);
+			BlockEncoder.WritePair(bufferIn, local.GridSpacing, 15);
+			BlockEncoder.WriteUInt16Alt(bufferIn, local.CircleZoom, StringResources.GetString(922894110), 72);
 			if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, bufferIn))
 			{
-				BlockEncoder.WriteUInt16Alt(bufferIn, local.Step, StringResources.GetString(922894110), 61);
+				BlockEncoder.WriteUInt16Alt(bufferIn, local.GridMajor, StringResources.GetString(922894110), 61);
 			}
 		}
 		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) )
 		{
-			// This count (code 0) is also used below as the length of the Children array, so it
-			// must match the number of children.
+			// This count (code 0) is also used below as the length of the FrozenLayers array, so it
+			// must match the number of frozen layers.
 			BlockEncoder.WriteUInt32Alt(bufferIn, local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, StringResources.GetString(922894101), 0);
-			BlockEncoder.WriteUInt32Alt(bufferIn, local.Checksum, StringResources.GetString(922894101), 90);
-			BlockEncoder.WriteStringTo(bufferIn, local.Label, bufferOut, 1);
-			BlockEncoder.WriteChar(bufferIn, local.Symbol, StringResources.GetString(922894083), 281);
+			BlockEncoder.WriteUInt32Alt(bufferIn, local.StatusFlags, StringResources.GetString(922894101), 90);
+			BlockEncoder.WriteStringTo(bufferIn, local.PlotStyleSheet, bufferOut, 1);
+			BlockEncoder.WriteChar(bufferIn, local.RenderMode, StringResources.GetString(922894083), 281);
 			if (!bep.ugf())
 			{
 				BlockEncoder.WriteCharAlt(bufferIn, local.dje_zRPLK46A8ZNWCA7H7MPAXX_ejd, StringResources.GetString(923160805), 74);
-				BlockEncoder.WriteCharAlt(bufferIn, local.Suffix, StringResources.GetString(923160805), 71);
-				BlockEncoder.WriteTriple(bufferIn, local.Origin, 110);
+				BlockEncoder.WriteCharAlt(bufferIn, local.UcsPerViewport, StringResources.GetString(923160805), 71);
+				BlockEncoder.WriteTriple(bufferIn, local.UcsOrigin, 110);
 				BlockEncoder.WriteTriple(bufferIn, local.dje_zU7HU8PLH26HMAP2_ejd, 111);
 				BlockEncoder.WriteTriple(bufferIn, local.dje_z4XHAR4W233S4G6Z_ejd, 112);
-				BlockEncoder.WriteDoubleAlt(bufferIn, local.Cost, StringResources.GetString(922894092), 146);
-				BlockEncoder.WriteUInt16Alt(bufferIn, local.Hops, StringResources.GetString(922894110), 79);
+				BlockEncoder.WriteDoubleAlt(bufferIn, local.Elevation, StringResources.GetString(922894092), 146);
+				BlockEncoder.WriteUInt16Alt(bufferIn, local.OrthographicType, StringResources.GetString(922894110), 79);
 				if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, bufferIn))
 				{
-					BlockEncoder.WriteUInt16Alt(bufferIn, local.Legs, StringResources.GetString(922894110), 170);
+					BlockEncoder.WriteUInt16Alt(bufferIn, local.ShadePlotMode, StringResources.GetString(922894110), 170);
 				}
 			}
 		}
 		bep.ugf();
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, bufferIn))
 		{
-			BlockEncoder.WriteCharAlt(bufferIn, local.Tag, StringResources.GetString(923160805), 292);
-			BlockEncoder.WriteChar(bufferIn, local.Kind, StringResources.GetString(922894083), 282);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Minimum, StringResources.GetString(922894092), 141);
-			BlockEncoder.WriteDoubleAlt(bufferIn, local.Maximum, StringResources.GetString(922894092), 142);
+			BlockEncoder.WriteCharAlt(bufferIn, local.DefaultLighting, StringResources.GetString(923160805), 292);
+			BlockEncoder.WriteChar(bufferIn, local.DefaultLightingType, StringResources.GetString(922894083), 282);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.Brightness, StringResources.GetString(922894092), 141);
+			BlockEncoder.WriteDoubleAlt(bufferIn, local.Contrast, StringResources.GetString(922894092), 142);
 			BlockEncoder.WriteHeader(bufferIn, bufferOut, local.History, 63);
 		}
 		BlockEncoder.ReportIfDiagnostic(bufferIn, dataPackage, bufferOut, propertyData, internalData, returnedValue);
 		// For Release13 to Release14 the parent handle precedes the others; for the releases
-		// checked by IsAbove it is written after Owner instead.
+		// checked by IsAbove it is written after ClipBoundary instead.
 		if ( ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, bufferIn) )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Parent, StringResources.GetString(922923118), 5, 0);
 		}
 		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
-			BlockEncoder.WriteRecordArrayForward(bufferIn, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 341);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Owner, StringResources.GetString(922923072), 5, 340);
+			BlockEncoder.WriteRecordArrayForward(bufferIn, local.FrozenLayers, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 341);
+			BlockEncoder.WriteRecordForward(bufferIn, local.ClipBoundary, StringResources.GetString(922923072), 5, 340);
 		}
 		if ( CodeTables.IsAtOrAbove(FormatVersion.Release2004, bufferIn) )
 		{
 			// From Release2004 the child handles and the owner handle both go into bufferIn.
-			BlockEncoder.WriteRecordArrayForward(bufferIn, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 341);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Owner, StringResources.GetString(922923072), 5, 340);
+			BlockEncoder.WriteRecordArrayForward(bufferIn, local.FrozenLayers, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 341);
+			BlockEncoder.WriteRecordForward(bufferIn, local.ClipBoundary, StringResources.GetString(922923072), 5, 340);
 		}
 		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
@@ -325,17 +325,17 @@ internal sealed partial class RecordEncoder
 		}
 		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) )
 		{
-			BlockEncoder.WriteRecordForward(bufferIn, local.Reviewer, StringResources.GetString(922936254), 5, 345);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Approver, StringResources.GetString(922936269), 5, 346);
+			BlockEncoder.WriteRecordForward(bufferIn, local.NamedUcs, StringResources.GetString(922936254), 5, 345);
+			BlockEncoder.WriteRecordForward(bufferIn, local.BaseUcs, StringResources.GetString(922936269), 5, 346);
 		}
 		if ( CodeTables.IsAtOrAbove(FormatVersion.Release2007, bufferIn) )
 		{
 			// Each handle is written with its own reference type (the second integer), so changing
 			// one alters how a reader resolves it.
-			BlockEncoder.WriteRecordForward(bufferIn, local.Auditor, StringResources.GetString(922918823), 4, 332);
+			BlockEncoder.WriteRecordForward(bufferIn, local.Background, StringResources.GetString(922918823), 4, 332);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Carrier2, StringResources.GetString(922938332), 5, 0);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Agent, StringResources.GetString(922923052), 4, 333);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Broker, StringResources.GetString(922918833), 3, 361);
+			BlockEncoder.WriteRecordForward(bufferIn, local.ShadePlot, StringResources.GetString(922923052), 4, 333);
+			BlockEncoder.WriteRecordForward(bufferIn, local.Sun, StringResources.GetString(922918833), 3, 361);
 		}
 		returnedValue = BlockEncoder.MergeCursorAndReturn(bufferIn, bufferIn, bufferIn, propertyData, internalData, 0);
 		return returnedValue;

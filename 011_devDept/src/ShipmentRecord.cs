@@ -6,9 +6,9 @@ internal sealed class ShipmentRecord
 {
 	private ChannelData link;
 
-	public Vector33 Created;
+	public Vector33 Center;
 
-	public double Length;
+	public double Width;
 
 	public double Height;
 
@@ -16,89 +16,89 @@ internal sealed class ShipmentRecord
 
 	public ushort Group;
 
-	public Vector33 Sent;
+	public Vector33 ViewTarget;
 
-	public Vector33 Received;
+	public Vector33 ViewDirection;
 
-	public double Offset;
+	public double TwistAngle;
 
-	public double Span;
+	public double ViewHeight;
 
-	public double Rate;
+	public double LensLength;
 
-	public double Ratio;
+	public double FrontClip;
 
-	public double Ceiling;
+	public double BackClip;
 
-	public double Floor;
+	public double SnapAngle;
 
-	public Point2D3 Primary;
+	public Point2D3 ViewCenter;
 
-	public Point2D3 Secondary;
+	public Point2D3 SnapBase;
 
-	public Point2D3 Tertiary;
+	public Point2D3 SnapSpacing;
 
-	public Point2D3 Quaternary;
+	public Point2D3 GridSpacing;
 
-	public ushort Sequence;
+	public ushort CircleZoom;
 
-	public ushort Step;
+	public ushort GridMajor;
 
 	public uint Count;
 
-	public uint Checksum;
+	public uint StatusFlags;
 
-	public string Label;
+	public string PlotStyleSheet;
 
-	public char Symbol;
+	public char RenderMode;
 
 	public char Separator;
 
-	public char Suffix;
+	public char UcsPerViewport;
 
-	public Vector33 Origin;
+	public Vector33 UcsOrigin;
 
 	public Vector33 Target;
 
 	public Vector33 Direction;
 
-	public double Cost;
+	public double Elevation;
 
-	public ushort Hops;
+	public ushort OrthographicType;
 
-	public ushort Legs;
+	public ushort ShadePlotMode;
 
-	public char Tag;
+	public char DefaultLighting;
 
-	public char Kind;
+	public char DefaultLightingType;
 
-	public double Minimum;
+	public double Brightness;
 
-	public double Maximum;
+	public double Contrast;
 
 	public Frame2 Parent;
 
 	/// <summary>
 	/// Starts null, unlike History; check before indexing.
 	/// </summary>
-	public Frame2[] Children;
+	public Frame2[] FrozenLayers;
 
-	public Frame2 Owner;
+	public Frame2 ClipBoundary;
 
-	public Frame2 Reviewer;
+	public Frame2 NamedUcs;
 
-	public Frame2 Approver;
+	public Frame2 BaseUcs;
 
-	public Frame2 Auditor;
+	public Frame2 Background;
 
 	public Frame2 Carrier2;
 
-	public Frame2 Agent;
+	public Frame2 ShadePlot;
 
-	public Frame2 Broker;
+	public Frame2 Sun;
 
 	/// <summary>
-	/// Each instance creates its own TextStyle2, so history is not shared between shipments.
+	/// Each instance creates its own TextStyle2, so history is not shared between viewport records.
 	/// </summary>
 	public TextStyle2 History = new TextStyle2();
 
