@@ -158,24 +158,24 @@ internal sealed class Contour : ICloneable
 		{
 			return;
 		}
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsLoop())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
 		// Example: with 3 vertices, a loop visits the pairs (2,0), (0,1), (1,2) and an open
 		// outline visits (0,1), (1,2).
-		while ((long)num < vertices.Count && AccumulateLength(num2, num, ref a, b))
+		while ((long)currentIndex < vertices.Count && AccumulateLength(previousIndex, currentIndex, ref a, b))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 	}
 
@@ -185,22 +185,22 @@ internal sealed class Contour : ICloneable
 	/// </summary>
 	public void ApplySegments(Contour a, Vector2 b, ref int c)
 	{
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsLoop())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
-		while ((long)num < vertices.Count && AccumulateWinding(a, num2, num, b, ref c))
+		while ((long)currentIndex < vertices.Count && AccumulateWinding(a, previousIndex, currentIndex, b, ref c))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 	}
 
@@ -212,22 +212,22 @@ internal sealed class Contour : ICloneable
 		{
 			return;
 		}
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsLoop())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
-		while ((long)num < vertices.Count && AccumulateArea(num2, num, a, ref b))
+		while ((long)currentIndex < vertices.Count && AccumulateArea(previousIndex, currentIndex, a, ref b))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 	}
 
@@ -260,44 +260,44 @@ internal sealed class Contour : ICloneable
 		{
 			return;
 		}
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsLoop())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
-		while ((long)num < vertices.Count && CrossingMath.TryCandidate(num2, num, a, b))
+		while ((long)currentIndex < vertices.Count && CrossingMath.TryCandidate(previousIndex, currentIndex, a, b))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 
 	}
 
 	internal void ApplySegments(Contour a, Contour b, BoundaryPath c, List<uint> d, List<uint> e, List<Link2> f, List<Arc2> g, HashSet<uint> h, HashSet<uint> i)
 	{
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsClosed())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
-		while ((long)num < vertices.Count && Link2.CollectIntersections(a, b, c, d, e, f, g, num2, num, h, i))
+		while ((long)currentIndex < vertices.Count && Link2.CollectIntersections(a, b, c, d, e, f, g, previousIndex, currentIndex, h, i))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 
 	}
@@ -308,22 +308,22 @@ internal sealed class Contour : ICloneable
 		{
 			return;
 		}
-		uint num;
-		uint num2;
+		uint currentIndex;
+		uint previousIndex;
 		if (IsLoop())
 		{
-			num = 0u;
-			num2 = (uint)(vertices.Count - 1);
+			currentIndex = 0u;
+			previousIndex = (uint)(vertices.Count - 1);
 		}
 		else
 		{
-			num = 1u;
-			num2 = 0u;
+			currentIndex = 1u;
+			previousIndex = 0u;
 		}
-		while ((long)num < vertices.Count && SampleOffset(a, b, c, num2, num))
+		while ((long)currentIndex < vertices.Count && SampleOffset(a, b, c, previousIndex, currentIndex))
 		{
-			num2 = num;
-			num++;
+			previousIndex = currentIndex;
+			currentIndex++;
 		}
 	}
 
@@ -428,15 +428,15 @@ internal sealed class Contour : ICloneable
 			{
 				// Quadrants counted from the centre: 1 and 2 lie above the centre-to-right line,
 				// and 2 and 3 lie left of the centre-to-top line.
-				int num = ClassifyPoint(current.GetOrigin(), arc, right, top);
-				int num2 = ClassifyPoint(next.GetOrigin(), arc, right, top);
-				if (num == 1)
+				int startQuadrant = ClassifyPoint(current.GetOrigin(), arc, right, top);
+				int endQuadrant = ClassifyPoint(next.GetOrigin(), arc, right, top);
+				if (startQuadrant == 1)
 				{
-					if (num2 == 2)
+					if (endQuadrant == 2)
 					{
 						box.MaxY = top.GetY();
 					}
-					else if (num2 == 3)
+					else if (endQuadrant == 3)
 					{
 						if (current.IsClockwise())
 						{
@@ -449,22 +449,22 @@ internal sealed class Contour : ICloneable
 							box.MinX = arc.Center.GetX() - arc.Radius;
 						}
 					}
-					else if (num2 == 4)
+					else if (endQuadrant == 4)
 					{
 						box.MaxX = right.GetX();
 					}
 				}
-				else if (num == 2)
+				else if (startQuadrant == 2)
 				{
-					if (num2 == 1)
+					if (endQuadrant == 1)
 					{
 						box.MaxY = top.GetY();
 					}
-					else if (num2 == 3)
+					else if (endQuadrant == 3)
 					{
 						box.MinX = arc.Center.GetX() - arc.Radius;
 					}
-					else if (num2 == 4)
+					else if (endQuadrant == 4)
 					{
 						if (current.IsClockwise())
 						{
@@ -478,9 +478,9 @@ internal sealed class Contour : ICloneable
 						}
 					}
 				}
-				else if (num == 3)
+				else if (startQuadrant == 3)
 				{
-					if (num2 == 1)
+					if (endQuadrant == 1)
 					{
 						if (current.IsClockwise())
 						{
@@ -493,20 +493,20 @@ internal sealed class Contour : ICloneable
 							box.MaxX = right.GetX();
 						}
 					}
-					else if (num2 == 2)
+					else if (endQuadrant == 2)
 					{
 						box.MinX = arc.Center.GetX() - arc.Radius;
 					}
-					else if (num2 == 4)
+					else if (endQuadrant == 4)
 					{
 						box.MinY = arc.Center.GetY() - arc.Radius;
 					}
 				}
-				else if (num2 == 1)
+				else if (endQuadrant == 1)
 				{
 					box.MaxX = right.GetX();
 				}
-				else if (num2 == 2)
+				else if (endQuadrant == 2)
 				{
 					if (current.IsClockwise())
 					{
@@ -519,7 +519,7 @@ internal sealed class Contour : ICloneable
 						box.MaxY = top.GetY();
 					}
 				}
-				else if (num2 == 3)
+				else if (endQuadrant == 3)
 				{
 					box.MinY = arc.Center.GetY() - arc.Radius;
 				}
@@ -780,14 +780,14 @@ internal sealed class Contour : ICloneable
 	)
 	{
 		bool counterClockwise = a.IsCounterClockwise();
-		bool flag = (!counterClockwise) ? PlanarOps.IsLeftOrOn(a.GetOrigin(), b.GetOrigin(), c) : PlanarOps.IsLeftOf(a.GetOrigin(), b.GetOrigin(), c);
+		bool pointIsLeft = (!counterClockwise) ? PlanarOps.IsLeftOrOn(a.GetOrigin(), b.GetOrigin(), c) : PlanarOps.IsLeftOf(a.GetOrigin(), b.GetOrigin(), c);
 		if (a.GetOriginY() <= c.GetY())
 		{
 			if (b.GetOriginY() > c.GetY())
 			{
 				if (counterClockwise)
 				{
-					if (flag)
+					if (pointIsLeft)
 					{
 						d++;
 					}
@@ -796,19 +796,19 @@ internal sealed class Contour : ICloneable
 						d++;
 					}
 				}
-				else if (flag && !IsPointWithinArc(a, b, c))
+				else if (pointIsLeft && !IsPointWithinArc(a, b, c))
 				{
 					d++;
 				}
 			}
-			else if (counterClockwise && !flag)
+			else if (counterClockwise && !pointIsLeft)
 			{
 				if (b.GetOriginX() < c.GetX() && c.GetX() < a.GetOriginX() && IsPointWithinArc(a, b, c))
 				{
 					d++;
 				}
 			}
-			else if (!counterClockwise && flag && a.GetOriginX() < c.GetX() && c.GetX() < b.GetOriginX() && IsPointWithinArc(a, b, c))
+			else if (!counterClockwise && pointIsLeft && a.GetOriginX() < c.GetX() && c.GetX() < b.GetOriginX() && IsPointWithinArc(a, b, c))
 			{
 				d--;
 			}
@@ -817,12 +817,12 @@ internal sealed class Contour : ICloneable
 		{
 			if (counterClockwise)
 			{
-				if (!flag && !IsPointWithinArc(a, b, c))
+				if (!pointIsLeft && !IsPointWithinArc(a, b, c))
 				{
 					d--;
 				}
 			}
-			else if (flag)
+			else if (pointIsLeft)
 			{
 				if (IsPointWithinArc(a, b, c))
 				{
@@ -834,14 +834,14 @@ internal sealed class Contour : ICloneable
 				d--;
 			}
 		}
-		else if (counterClockwise && !flag)
+		else if (counterClockwise && !pointIsLeft)
 		{
 			if (a.GetOriginX() < c.GetX() && c.GetX() < b.GetOriginX() && IsPointWithinArc(a, b, c))
 			{
 				d++;
 			}
 		}
-		else if (!counterClockwise && flag && b.GetOriginX() < c.GetX() && c.GetX() < a.GetOriginX() && IsPointWithinArc(a, b, c))
+		else if (!counterClockwise && pointIsLeft && b.GetOriginX() < c.GetX() && c.GetX() < a.GetOriginX() && IsPointWithinArc(a, b, c))
 		{
 			d--;
 		}
@@ -854,10 +854,10 @@ internal sealed class Contour : ICloneable
 
 	internal static BoundaryPath[] ToCurveBoundaries(IList<Contour> a, bool b)
 	{
-		BoundaryPath[] array = new BoundaryPath[a.Count];
-		int num = 0;
-		int num2 = a.Count - 1;
-		for (int i = num; i <= num2; i++)
+		BoundaryPath[] boundaries = new BoundaryPath[a.Count];
+		int firstIndex = 0;
+		int lastIndex = a.Count - 1;
+		for (int i = firstIndex; i <= lastIndex; i++)
 		{
 			Contour contour = a[i];
 			if (b)
@@ -866,20 +866,20 @@ internal sealed class Contour : ICloneable
 			}
 			// An open outline has one box fewer than it has vertices; an empty one has none.
 			uint capacity = (contour.IsLoop() || contour.VertexCount() == 0) ? contour.VertexCount() : contour.VertexCount() - 1u;
-			array[i] = new BoundaryPath(capacity);
+			boundaries[i] = new BoundaryPath(capacity);
 			for (uint j = 0u; j + 1u < contour.VertexCount(); j++)
 			{
 				Bounds4 box = CurveGeometry.ComputeBoundingBox(contour.vertices[(int)j], contour.vertices[(int)j + 1]);
-				array[i].AddBox(box.MinX, box.MinY, box.MaxX, box.MaxY);
+				boundaries[i].AddBox(box.MinX, box.MinY, box.MaxX, box.MaxY);
 			}
 			if (contour.IsLoop() && contour.VertexCount() > 0)
 			{
 				Bounds4 box2 = CurveGeometry.ComputeBoundingBox(contour.TailVertex(), contour.vertices[0]);
-				array[i].AddBox(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
+				boundaries[i].AddBox(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
 			}
-			array[i].Build();
+			boundaries[i].Build();
 		}
-		return array;
+		return boundaries;
 	}
 
 	/// <summary>
@@ -909,36 +909,36 @@ internal sealed class Contour : ICloneable
 			// A curve is regenerated and its polyline is added with the shoelace formula. Its
 			// endpoint chord is not added.
 			c.vertices[(int)a].GetFlatCurve().Regen(Utility.RegenTolerance);
-			Vector2[] array = c.vertices[(int)a].GetFlatCurve().Vertices.Select(o => new Vector2(o.X, o.Y)).ToArray();
-			for (int j = 1; j < array.Length; j++)
+			Vector2[] curvePoints = c.vertices[(int)a].GetFlatCurve().Vertices.Select(o => new Vector2(o.X, o.Y)).ToArray();
+			for (int j = 1; j < curvePoints.Length; j++)
 			{
-				d += Cross(array[j - 1].GetX(), array[j - 1].GetY(), array[j].GetX(), array[j].GetY());
+				d += Cross(curvePoints[j - 1].GetX(), curvePoints[j - 1].GetY(), curvePoints[j].GetX(), curvePoints[j].GetY());
 			}
 			return true;
 		}
 		// The chord term x_a*y_b - x_b*y_a. An arc then adds twice its circular-segment area
 		// (sector minus triangle). Example: bulge 1 on a chord of 2 gives radius 1 and angle pi,
 		// so the term is pi - 0 = pi, which is doubled area pi/2 after the halving.
-		double num3 = c.vertices[(int)a].GetOriginX() * c.vertices[(int)b].GetOriginY() - c.vertices[(int)a].GetOriginY() * c.vertices[(int)b].GetOriginX();
+		double chordTerm = c.vertices[(int)a].GetOriginX() * c.vertices[(int)b].GetOriginY() - c.vertices[(int)a].GetOriginY() * c.vertices[(int)b].GetOriginX();
 		if (!c.vertices[(int)a].IsStraight())
 		{
-			double num4 = Math.Abs(c.vertices[(int)a].GetBulge());
-			double num5 = 4.0 * Math.Atan(num4);
-			double num6 = Vector2.Magnitude(Vector2.Subtract(c.vertices[(int)b].GetOrigin(), c.vertices[(int)a].GetOrigin()));
+			double bulge = Math.Abs(c.vertices[(int)a].GetBulge());
+			double sweepAngle = 4.0 * Math.Atan(bulge);
+			double chordLength = Vector2.Magnitude(Vector2.Subtract(c.vertices[(int)b].GetOrigin(), c.vertices[(int)a].GetOrigin()));
 			// Radius r = c(b²+1)/(4b), where b is the bulge and c is the chord length.
-			double num7 = num6 * (num4 * num4 + 1.0) / (4.0 * num4);
-			double num8 = num4 * num6 / 2.0;
-			double num9 = num7 - num8;
-			double num10 = num5 * num7 * num7;
-			double num11 = num6 * num9;
-			double num12 = num10 - num11;
+			double radius = chordLength * (bulge * bulge + 1.0) / (4.0 * bulge);
+			double sagitta = bulge * chordLength / 2.0;
+			double apothem = radius - sagitta;
+			double sectorTerm = sweepAngle * radius * radius;
+			double triangleTerm = chordLength * apothem;
+			double segmentTerm = sectorTerm - triangleTerm;
 			if (c.vertices[(int)a].IsClockwise())
 			{
-				num12 = 0.0 - num12;
+				segmentTerm = 0.0 - segmentTerm;
 			}
-			num3 += num12;
+			chordTerm += segmentTerm;
 		}
-		d += num3;
+		d += chordTerm;
 		return true;
 	}
 
@@ -991,9 +991,9 @@ internal sealed class Contour : ICloneable
 		{
 			if (a.VerticesCopy()[i].IsClosed())
 			{
-				int num = (i + a.VerticesCopy().Count - 1) % a.VerticesCopy().Count;
+				int previousIndex = (i + a.VerticesCopy().Count - 1) % a.VerticesCopy().Count;
 				a.VerticesCopy()[i].SetClosed(false);
-				a.VerticesCopy()[i].SetEndAnchor(a.VerticesCopy()[num].GetStartAnchor());
+				a.VerticesCopy()[i].SetEndAnchor(a.VerticesCopy()[previousIndex].GetStartAnchor());
 				do
 				{
 					i = (i + 1) % a.VerticesCopy().Count;
@@ -1011,9 +1011,9 @@ internal sealed class Contour : ICloneable
 				break;
 			}
 		}
-		List<BulgedSegment> list = a.Vertices();
-		ListHelpers.RotateSwap(0, a.VerticesCopy().Count, list);
-		a.SetVertices(list);
+		List<BulgedSegment> segments = a.Vertices();
+		ListHelpers.RotateSwap(0, a.VerticesCopy().Count, segments);
+		a.SetVertices(segments);
 		// After the order is reversed, each segment's data must move to the vertex now at its
 		// start, and its bulge sign flips. The first vertex's data is kept so it can move to the
 		// tail.
@@ -1084,24 +1084,24 @@ internal sealed class Contour : ICloneable
 			b.AddVertex(p);
 			return true;
 		}
-		double num = PlanarOps.DirectionAngle(arc.Center, p.GetOrigin());
-		double b2 = PlanarOps.DirectionAngle(arc.Center, p2.GetOrigin());
-		double num2 = Math.Abs(AngleMath.AngleDelta(num, b2));
+		double startAngle = PlanarOps.DirectionAngle(arc.Center, p.GetOrigin());
+		double endAngle = PlanarOps.DirectionAngle(arc.Center, p2.GetOrigin());
+		double sweepAngle = Math.Abs(AngleMath.AngleDelta(startAngle, endAngle));
 		c = Math.Abs(c);
 		// Step angle where the sagitta equals c: 2·acos(1 - c/r). Example: r = 10 and c = 0.1 give
 		// about 0.283 rad, so a half circle takes 12 steps.
-		double num3 = Math.Abs(2.0 * Math.Acos(1.0 - c / arc.Radius));
-		uint num4 = (uint)Math.Ceiling(num2 / num3);
-		num3 = num2 / (double)num4;
+		double stepAngle = Math.Abs(2.0 * Math.Acos(1.0 - c / arc.Radius));
+		uint stepCount = (uint)Math.Ceiling(sweepAngle / stepAngle);
+		stepAngle = sweepAngle / (double)stepCount;
 		if (p.IsClockwise())
 		{
-			num3 = 0.0 - num3;
+			stepAngle = 0.0 - stepAngle;
 		}
 		b.AddVertex(p.GetOriginX(), p.GetOriginY(), 0.0, null, false, null, null);
-		for (uint i = 1u; i < num4; i++)
+		for (uint i = 1u; i < stepCount; i++)
 		{
-			double num7 = (double)i * num3 + num;
-			b.AddVertex(arc.Radius * Math.Cos(num7) + arc.Center.GetX(), arc.Radius * Math.Sin(num7) + arc.Center.GetY(), 0.0, null, false, null, null);
+			double angle = (double)i * stepAngle + startAngle;
+			b.AddVertex(arc.Radius * Math.Cos(angle) + arc.Center.GetX(), arc.Radius * Math.Sin(angle) + arc.Center.GetY(), 0.0, null, false, null, null);
 		}
 		return true;
 	}
@@ -1124,25 +1124,25 @@ internal sealed class Contour : ICloneable
 		}
 		contour.Vertices().Capacity = (int)a.VertexCount();
 		contour.AddVertex(a.vertices[0]);
-		uint num = 1u;
-		uint num2 = a.VertexCount() - 1;
-		while (num <= num2)
+		uint index = 1u;
+		uint lastIndex = a.VertexCount() - 1;
+		while (index <= lastIndex)
 		{
-			if (Vector2.AreEqualWithTolerance(contour.TailVertex().GetOrigin(), a.vertices[(int)num].GetOrigin(), b))
+			if (Vector2.AreEqualWithTolerance(contour.TailVertex().GetOrigin(), a.vertices[(int)index].GetOrigin(), b))
 			{
-				contour.TailVertex().SetBulge(a.vertices[(int)num].GetBulge());
+				contour.TailVertex().SetBulge(a.vertices[(int)index].GetBulge());
 			}
 			else
 			{
-				contour.AddVertex(a.vertices[(int)num]);
+				contour.AddVertex(a.vertices[(int)index]);
 			}
-			num++;
+			index++;
 		}
 		if (contour.IsLoop() && contour.VertexCount() > 1 && Vector2.AreEqualWithTolerance(contour.TailVertex().GetOrigin(), contour.vertices[0].GetOrigin(), b))
 		{
-			List<BulgedSegment> list = contour.VerticesCopy();
-			list.RemoveAt(contour.Vertices().Count - 1);
-			contour.SetVertices(list);
+			List<BulgedSegment> trimmedVertices = contour.VerticesCopy();
+			trimmedVertices.RemoveAt(contour.Vertices().Count - 1);
+			contour.SetVertices(trimmedVertices);
 		}
 		return contour;
 	}
@@ -1153,9 +1153,9 @@ internal sealed class Contour : ICloneable
 		{
 			return 0.0;
 		}
-		double num = 0.0;
-		a.ApplySegments(ref num, a);
-		return num;
+		double totalLength = 0.0;
+		a.ApplySegments(ref totalLength, a);
+		return totalLength;
 	}
 
 	public static bool AccumulateLength
@@ -1197,9 +1197,9 @@ internal sealed class Contour : ICloneable
 	{
 		Contour contour = new Contour();
 		contour.SetClosed(IsClosed());
-		int num = 0;
-		int num2 = vertices.Count - 1;
-		for (int i = num; i <= num2; i++)
+		int firstIndex = 0;
+		int lastIndex = vertices.Count - 1;
+		for (int i = firstIndex; i <= lastIndex; i++)
 		{
 			contour.AddVertex(vertices[i]);
 		}
