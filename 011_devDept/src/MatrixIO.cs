@@ -12,34 +12,34 @@ using System.Text.RegularExpressions;
 internal static class MatrixIO
 {
 	/// <summary>
-	/// Returns 0 only when the number of parsed values equals num * num2, and -1 otherwise. x is
+	/// Returns 0 only when the number of parsed values equals num * declaredCount, and -1 otherwise. x is
 	/// cleared first.
 	/// </summary>
 	public static int ReadDoubleList(StreamReader inputstream, IDoubleVector x)
 	{
 		x.Clear();
 		int num = 0;
-		int num2 = 0;
-		List<double> list = new List<double>();
+		int declaredCount = 0;
+		List<double> values = new List<double>();
 		if (inputstream != null)
 		{
-			string text;
-			while ((text = inputstream.ReadLine()) != null)
+			string line;
+			while ((line = inputstream.ReadLine()) != null)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
 					// A line containing the header marker gives the count from the first piece of
 					// the regex split. It contributes no values itself.
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						string[] array = Regex.Split(text, StringResources.GetString(922884844));
-						num2 = Convert.ToInt32(array[0]);
-						if (array[1] == string.Empty)
+						string[] headerParts = Regex.Split(line, StringResources.GetString(922884844));
+						declaredCount = Convert.ToInt32(headerParts[0]);
+						if (headerParts[1] == string.Empty)
 						{
 							num = 1;
 						}
 						// A header that also holds the closing marker ends reading at once.
-						if (text.Contains(StringResources.GetString(923228430)))
+						if (line.Contains(StringResources.GetString(923228430)))
 						{
 							break;
 						}
@@ -49,37 +49,37 @@ internal static class MatrixIO
 						// Runs of spaces leave empty pieces, and these are dropped before
 						// conversion.
 						char[] separator = new char[2] { '\r', ' ' };
-						string[] array2 = text.Split(separator);
-						foreach (string text2 in (from r in array2
+						string[] tokens = line.Split(separator);
+						foreach (string token in (from r in tokens
 												  where !string.IsNullOrEmpty(r)
 												  select r).ToArray())
 						{
-							double num3 = 0.0;
+							double value = 0.0;
 							TypeConverter converter = TypeDescriptor.GetConverter(typeof(double));
 							// The double converter reads text in the current culture, so the
 							// decimal separator depends on it. Malformed text makes ConvertFrom
 							// throw.
-							if (converter.CanConvertFrom(text2.GetType()))
+							if (converter.CanConvertFrom(token.GetType()))
 							{
-								num3 = (double)converter.ConvertFrom(text2);
+								value = (double)converter.ConvertFrom(token);
 							}
-							list.Add(num3);
+							values.Add(value);
 						}
 					}
 					// Reading stops as soon as the expected count is reached, and later lines stay
 					// in the stream.
-					if (list.Count == num * num2)
+					if (values.Count == num * declaredCount)
 					{
 						break;
 					}
 				}
 			}
 		}
-		foreach (double item in list)
+		foreach (double item in values)
 		{
 			x.Add(item);
 		}
-		if (list.Count != num * num2)
+		if (values.Count != num * declaredCount)
 		{
 			return -1;
 		}
@@ -94,24 +94,24 @@ internal static class MatrixIO
 	{
 		v.Clear();
 		int num = 0;
-		int num2 = 0;
-		List<uint> list = new List<uint>();
+		int declaredCount = 0;
+		List<uint> values = new List<uint>();
 		if (inputstream != null)
 		{
-			string text;
-			while ((text = inputstream.ReadLine()) != null)
+			string line;
+			while ((line = inputstream.ReadLine()) != null)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						string[] array = Regex.Split(text, StringResources.GetString(922884844));
-						num2 = Convert.ToInt32(array[0]);
-						if (array[1] == string.Empty)
+						string[] headerParts = Regex.Split(line, StringResources.GetString(922884844));
+						declaredCount = Convert.ToInt32(headerParts[0]);
+						if (headerParts[1] == string.Empty)
 						{
 							num = 1;
 						}
-						if (text.Contains(StringResources.GetString(923228430)))
+						if (line.Contains(StringResources.GetString(923228430)))
 						{
 							break;
 						}
@@ -119,32 +119,32 @@ internal static class MatrixIO
 					else
 					{
 						char[] separator = new char[2] { '\r', ' ' };
-						string[] array2 = text.Split(separator);
-						foreach (string text2 in (from r in array2
+						string[] tokens = line.Split(separator);
+						foreach (string token in (from r in tokens
 												  where !string.IsNullOrEmpty(r)
 												  select r).ToArray())
 						{
-							uint num3 = 0u;
+							uint value = 0u;
 							TypeConverter converter = TypeDescriptor.GetConverter(typeof(uint));
-							if (converter.CanConvertFrom(text2.GetType()))
+							if (converter.CanConvertFrom(token.GetType()))
 							{
-								num3 = (uint)converter.ConvertFrom(text2);
+								value = (uint)converter.ConvertFrom(token);
 							}
-							list.Add(num3);
+							values.Add(value);
 						}
 					}
-					if (list.Count == num * num2)
+					if (values.Count == num * declaredCount)
 					{
 						break;
 					}
 				}
 			}
 		}
-		foreach (uint item in list)
+		foreach (uint item in values)
 		{
 			v.Append(item);
 		}
-		if (list.Count != num * num2)
+		if (values.Count != num * declaredCount)
 		{
 			return -1;
 		}
@@ -158,69 +158,69 @@ internal static class MatrixIO
 	public static int ReadDoubleValues(StreamReader inputstream, IDoubleVector x, string dataformat)
 	{
 		x.Clear();
-		List<double> list = new List<double>();
-		int num = 0;
+		List<double> values = new List<double>();
+		int expectedCount = 0;
 		if (inputstream != null)
 		{
-			string text;
-			while ((text = inputstream.ReadLine()) != null)
+			string line;
+			while ((line = inputstream.ReadLine()) != null)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
 					// Without a header line the expected count stays 0.
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						num = Convert.ToInt32(Regex.Split(text, StringResources.GetString(922884844))[0]);
+						expectedCount = Convert.ToInt32(Regex.Split(line, StringResources.GetString(922884844))[0]);
 					}
 					char[] anyOf = new char[2] { '\r', ' ' };
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
 						// Keeps only the text after the first '['. A header without '[' makes the
 						// index [1] throw.
-						text = text.Split(new[] { '[' }, StringSplitOptions.None)[1];
+						line = line.Split(new[] { '[' }, StringSplitOptions.None)[1];
 					}
-					string[] array;
+					string[] pieces;
 					// On the closing line ']' is also a separator, so a value written directly
 					// against it still parses.
-					if (text.Contains(StringResources.GetString(923228430)))
+					if (line.Contains(StringResources.GetString(923228430)))
 					{
 						char[] separator = new char[3] { '\r', ' ', ']' };
-						array = text.Split(separator);
-						array = (from r in array
+						pieces = line.Split(separator);
+						pieces = (from r in pieces
 								 where !string.IsNullOrEmpty(r)
 								 select r).ToArray();
 					}
 					else
 					{
-						array = text.Split(anyOf);
-						array = (from r in array
+						pieces = line.Split(anyOf);
+						pieces = (from r in pieces
 								 where !string.IsNullOrEmpty(r)
 								 select r).ToArray();
 					}
-					string[] array2 = array;
-					foreach (string text2 in array2)
+					string[] tokens = pieces;
+					foreach (string token in tokens)
 					{
 						TypeConverter converter = TypeDescriptor.GetConverter(typeof(double));
-						if (converter.CanConvertFrom(text2.GetType()))
+						if (converter.CanConvertFrom(token.GetType()))
 						{
-							double item = (double)converter.ConvertFrom(text2);
-							list.Add(item);
+							double item = (double)converter.ConvertFrom(token);
+							values.Add(item);
 						}
 						else
 						{
-							int item2 = Convert.ToInt32(text2);
-							list.Add(item2);
+							int item2 = Convert.ToInt32(token);
+							values.Add(item2);
 						}
 					}
 					// The loop stops once the header count is reached. With no header it runs to
 					// the end of the stream.
-					if (list.Count == num)
+					if (values.Count == expectedCount)
 					{
 						break;
 					}
 				}
 			}
-			foreach (double item3 in list)
+			foreach (double item3 in values)
 			{
 				x.Add(item3);
 			}
@@ -235,62 +235,62 @@ internal static class MatrixIO
 	public static int ReadIntValues(StreamReader inputstream, IIntVector v, string dataformat)
 	{
 		v.Reset();
-		List<int> list = new List<int>();
-		int num = 0;
+		List<int> values = new List<int>();
+		int expectedCount = 0;
 		if (inputstream != null)
 		{
-			string text;
-			while ((text = inputstream.ReadLine()) != null)
+			string line;
+			while ((line = inputstream.ReadLine()) != null)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						num = Convert.ToInt32(Regex.Split(text, StringResources.GetString(922884844))[0]);
+						expectedCount = Convert.ToInt32(Regex.Split(line, StringResources.GetString(922884844))[0]);
 					}
 					char[] anyOf = new char[2] { '\r', ' ' };
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						text = text.Split(new[] { '[' }, StringSplitOptions.None)[1];
+						line = line.Split(new[] { '[' }, StringSplitOptions.None)[1];
 					}
-					string[] array;
-					if (text.Contains(StringResources.GetString(923228430)))
+					string[] pieces;
+					if (line.Contains(StringResources.GetString(923228430)))
 					{
 						char[] separator = new char[3] { '\r', ' ', ']' };
-						array = text.Split(separator);
-						array = (from r in array
+						pieces = line.Split(separator);
+						pieces = (from r in pieces
 								 where !string.IsNullOrEmpty(r)
 								 select r).ToArray();
 					}
 					else
 					{
-						array = text.Split(anyOf);
-						array = (from r in array
+						pieces = line.Split(anyOf);
+						pieces = (from r in pieces
 								 where !string.IsNullOrEmpty(r)
 								 select r).ToArray();
 					}
-					string[] array2 = array;
-					foreach (string text2 in array2)
+					string[] tokens = pieces;
+					foreach (string token in tokens)
 					{
 						TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
-						if (converter.CanConvertFrom(text2.GetType()))
+						if (converter.CanConvertFrom(token.GetType()))
 						{
-							int item = (int)converter.ConvertFrom(text2);
-							list.Add(item);
+							int item = (int)converter.ConvertFrom(token);
+							values.Add(item);
 						}
 						else
 						{
-							int item2 = Convert.ToInt32(text2);
-							list.Add(item2);
+							int item2 = Convert.ToInt32(token);
+							values.Add(item2);
 						}
 					}
-					if (list.Count == num)
+					if (values.Count == expectedCount)
 					{
 						break;
 					}
 				}
 			}
-			foreach (int item3 in list)
+			foreach (int item3 in values)
 			{
 				v.TryAppend(item3);
 			}
@@ -305,55 +305,55 @@ internal static class MatrixIO
 	public static int ReadUIntMatrix(UIntVector v, StreamReader inputstream)
 	{
 		v.Clear();
-		uint num = 0u;
-		uint num2 = 0u;
+		uint index = 0u;
+		uint expectedCount = 0u;
 		uint newvalue = 0u;
-		num2 = 0u;
+		expectedCount = 0u;
 		if (inputstream != null)
 		{
-			string text;
-			while ((text = inputstream.ReadLine()) != null)
+			string line;
+			while ((line = inputstream.ReadLine()) != null)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
 					// Trim removes ']' only at the ends of the line.
-					if (text.Contains(StringResources.GetString(923228430)))
+					if (line.Contains(StringResources.GetString(923228430)))
 					{
-						text = text.Trim(']');
+						line = line.Trim(']');
 					}
-					if (text.Contains(StringResources.GetString(923207695)))
+					if (line.Contains(StringResources.GetString(923207695)))
 					{
-						string[] array = Regex.Split(text, StringResources.GetString(922884844));
+						string[] headerParts = Regex.Split(line, StringResources.GetString(922884844));
 						// For example, rows 3 and columns 4 give 12 expected values. The product
 						// is unsigned and unchecked, so huge sizes wrap.
-						num2 = Convert.ToUInt32(array[0]) * Convert.ToUInt32(array[1]);
+						expectedCount = Convert.ToUInt32(headerParts[0]) * Convert.ToUInt32(headerParts[1]);
 					}
 					else
 					{
 						char[] separator = new char[2] { '\r', ' ' };
-						string[] array2 = (from r in text.Split(separator)
+						string[] tokens = (from r in line.Split(separator)
 										   where !string.IsNullOrEmpty(r)
 										   select r).ToArray();
-						foreach (string text2 in array2)
+						foreach (string token in tokens)
 						{
 							TypeConverter converter = TypeDescriptor.GetConverter(typeof(uint));
-							if (converter.CanConvertFrom(text2.GetType()))
+							if (converter.CanConvertFrom(token.GetType()))
 							{
-								newvalue = (uint)converter.ConvertFrom(text2);
+								newvalue = (uint)converter.ConvertFrom(token);
 							}
 							// Values are stored from index 0 upward in file order, across all
 							// lines.
-							v.SetAt(num, newvalue);
-							num++;
+							v.SetAt(index, newvalue);
+							index++;
 						}
 					}
-					if (v.GetLength() == num2)
+					if (v.GetLength() == expectedCount)
 					{
 						break;
 					}
 				}
 			}
-			if (v.GetLength() == num2)
+			if (v.GetLength() == expectedCount)
 			{
 				return 0;
 			}
@@ -368,49 +368,49 @@ internal static class MatrixIO
 	/// </summary>
 	public static void WriteUIntMatrix(StreamWriter outputstream, UIntVector v, string dataformat, uint valuesperline)
 	{
-		uint num = v.GetLength();
+		uint remaining = v.GetLength();
 		// Values are read starting from the vector's base offset, not from 0.
-		uint num2 = v.GetBaseOffset();
-		outputstream.Write(num.ToString() + StringResources.GetString(923207695));
+		uint index = v.GetBaseOffset();
+		outputstream.Write(remaining.ToString() + StringResources.GetString(923207695));
 		// Only this dataformat applies the format string to each value. Any other value writes
 		// plain ToString output.
 		if (dataformat == StringResources.GetString(922884905))
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num3 = 0u; num3 < valuesperline; num3++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					uint num4 = v.GetValueAt(num2);
-					outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-					num2++;
+					uint value = v.GetValueAt(index);
+					outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			// After the loop num has wrapped below zero, but it is not read again.
-			while (num-- > 0)
+			// After the loop remaining has wrapped below zero, but it is not read again.
+			while (remaining-- > 0)
 			{
-				uint num4 = v.GetValueAt(num2);
-				outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-				num2++;
+				uint value = v.GetValueAt(index);
+				outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		else
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num5 = 0u; num5 < valuesperline; num5++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					outputstream.Write(v.GetValueAt(num2).ToString() + StringResources.GetString(923160859));
-					num2++;
+					outputstream.Write(v.GetValueAt(index).ToString() + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			while (num-- > 0)
+			while (remaining-- > 0)
 			{
-				outputstream.Write(v.GetValueAt(num2).ToString() + StringResources.GetString(923160859));
-				num2++;
+				outputstream.Write(v.GetValueAt(index).ToString() + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		outputstream.Write(StringResources.GetString(922884805));
@@ -421,45 +421,45 @@ internal static class MatrixIO
 	/// </summary>
 	public static void WriteIntMatrix(StreamWriter outputstream, IIntVector v, string dataformat, uint valuesperline)
 	{
-		uint num = v.Size();
-		uint num2 = v.GetStartIndex();
-		outputstream.Write(num.ToString() + StringResources.GetString(923207695));
+		uint remaining = v.Size();
+		uint index = v.GetStartIndex();
+		outputstream.Write(remaining.ToString() + StringResources.GetString(923207695));
 		if (dataformat == StringResources.GetString(922884905))
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num3 = 0u; num3 < valuesperline; num3++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					int num4 = v.GetAt(num2);
-					outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-					num2++;
+					int value = v.GetAt(index);
+					outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			while (num-- > 0)
+			while (remaining-- > 0)
 			{
-				int num4 = v.GetAt(num2);
-				outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-				num2++;
+				int value = v.GetAt(index);
+				outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		else
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num5 = 0u; num5 < valuesperline; num5++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					outputstream.Write(v.GetAt(num2).ToString() + StringResources.GetString(923160859));
-					num2++;
+					outputstream.Write(v.GetAt(index).ToString() + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			while (num-- > 0)
+			while (remaining-- > 0)
 			{
-				outputstream.Write(v.GetAt(num2).ToString() + StringResources.GetString(923160859));
-				num2++;
+				outputstream.Write(v.GetAt(index).ToString() + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		outputstream.Write(StringResources.GetString(922884805));
@@ -471,45 +471,45 @@ internal static class MatrixIO
 	/// </summary>
 	public static void WriteDoubleMatrix(StreamWriter outputstream, IDoubleVector v, string dataformat, uint valuesperline)
 	{
-		uint num = v.GetLength();
-		uint num2 = v.GetStartIndex();
-		outputstream.Write(num.ToString() + StringResources.GetString(923207695));
+		uint remaining = v.GetLength();
+		uint index = v.GetStartIndex();
+		outputstream.Write(remaining.ToString() + StringResources.GetString(923207695));
 		if (dataformat == StringResources.GetString(922884905))
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num3 = 0u; num3 < valuesperline; num3++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					double num4 = v.GetAt(num2);
-					outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-					num2++;
+					double value = v.GetAt(index);
+					outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			while (num-- > 0)
+			while (remaining-- > 0)
 			{
-				double num4 = v.GetAt(num2);
-				outputstream.Write(string.Format(StringResources.GetString(923151532), num4.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
-				num2++;
+				double value = v.GetAt(index);
+				outputstream.Write(string.Format(StringResources.GetString(923151532), value.ToString(StringResources.GetString(922884834))) + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		else
 		{
-			while (num >= valuesperline)
+			while (remaining >= valuesperline)
 			{
-				num -= valuesperline;
-				for (uint num5 = 0u; num5 < valuesperline; num5++)
+				remaining -= valuesperline;
+				for (uint column = 0u; column < valuesperline; column++)
 				{
-					outputstream.Write(v.GetAt(num2).ToString() + StringResources.GetString(923160859));
-					num2++;
+					outputstream.Write(v.GetAt(index).ToString() + StringResources.GetString(923160859));
+					index++;
 				}
 				outputstream.Write(StringResources.GetString(923156690));
 			}
-			while (num-- > 0)
+			while (remaining-- > 0)
 			{
-				outputstream.Write(v.GetAt(num2).ToString() + StringResources.GetString(923160859));
-				num2++;
+				outputstream.Write(v.GetAt(index).ToString() + StringResources.GetString(923160859));
+				index++;
 			}
 		}
 		outputstream.Write(StringResources.GetString(922884805));
@@ -520,23 +520,23 @@ internal static class MatrixIO
 	/// </summary>
 	public static void PrintUIntMatrix(UIntVector v, uint valuesperline)
 	{
-		uint num = v.GetLength();
-		uint num2 = v.GetBaseOffset();
-		Console.Write(num.ToString() + StringResources.GetString(923207695));
-		while (num >= valuesperline)
+		uint remaining = v.GetLength();
+		uint index = v.GetBaseOffset();
+		Console.Write(remaining.ToString() + StringResources.GetString(923207695));
+		while (remaining >= valuesperline)
 		{
-			num -= valuesperline;
-			for (uint num3 = 0u; num3 < valuesperline; num3++)
+			remaining -= valuesperline;
+			for (uint column = 0u; column < valuesperline; column++)
 			{
-				Console.Write(v.GetValueAt(num2).ToString() + StringResources.GetString(923160859));
-				num2++;
+				Console.Write(v.GetValueAt(index).ToString() + StringResources.GetString(923160859));
+				index++;
 			}
 			Console.WriteLine();
 		}
-		while (num-- > 0)
+		while (remaining-- > 0)
 		{
-			Console.Write(v.GetValueAt(num2).ToString() + StringResources.GetString(923160859));
-			num2++;
+			Console.Write(v.GetValueAt(index).ToString() + StringResources.GetString(923160859));
+			index++;
 		}
 		Console.WriteLine(StringResources.GetString(923228430));
 	}
