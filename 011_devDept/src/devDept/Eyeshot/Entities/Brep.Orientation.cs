@@ -43,9 +43,9 @@ namespace devDept.Eyeshot.Entities
 				{
 					// The tight box of the curve is computed only when its control box pokes out,
 					// since it costs far more than the control box.
-					curve.GetTightBBox(out Point3D vector, out Point3D vector2);
+					curve.GetTightBBox(out Point3D curveMin, out Point3D curveMax);
 
-					ExpandBox(ref boxMin, ref boxMax, vector, vector2);
+					ExpandBox(ref boxMin, ref boxMax, curveMin, curveMax);
 				}
 			}
 
@@ -79,21 +79,21 @@ namespace devDept.Eyeshot.Entities
 
 				if (cornerMin.X < boxMin.X || cornerMax.X > boxMax.X || cornerMin.Y < boxMin.Y || cornerMax.Y > boxMax.Y || cornerMin.Z < boxMin.Z || cornerMax.Z > boxMax.Z)
 				{
-					List<Point3D> list = new List<Point3D>();
+					List<Point3D> loopStartPoints = new List<Point3D>();
 
 					foreach (ICurve edges in orientedTrimLoops)
 					{
-						ICurve[] array = edges.GetIndividualCurves();
+						ICurve[] loopCurves = edges.GetIndividualCurves();
 
 						int i = 0;
-						for (; i < array.Length; i++)
+						for (; i < loopCurves.Length; i++)
 						{
-							ICurve edge = array[i];
-							list.Add(edge.StartPoint);
+							ICurve edge = loopCurves[i];
+							loopStartPoints.Add(edge.StartPoint);
 						}
 					}
 
-					Utility.ComputeBoundingBox(list, out Point3D min, out Point3D max);
+					Utility.ComputeBoundingBox(loopStartPoints, out Point3D min, out Point3D max);
 
 					Size3D size3 = new Size3D(min, max);
 					// Chordal tolerance is one thousandth of the trim loops' box diagonal, e.g. a
@@ -102,13 +102,13 @@ namespace devDept.Eyeshot.Entities
 
 					foreach (ICurve edge2 in orientedTrimLoops)
 					{
-						ICurve[] array = edge2.GetIndividualCurves();
+						ICurve[] loopCurves = edge2.GetIndividualCurves();
 
-						for (int k = 0; k < array.Length; k++)
+						for (int k = 0; k < loopCurves.Length; k++)
 						{
 							// Trim curves with no tessellation yet are regenerated at this
 							// tolerance before the surface split below.
-							Entity entity = (Entity)array[k];
+							Entity entity = (Entity)loopCurves[k];
 
 							if (entity.Vertices == null)
 							{
@@ -137,13 +137,13 @@ namespace devDept.Eyeshot.Entities
 						{
 							// Edges of the outer contour are added first; they may grow the box
 							// enough that the surface's control box then fits.
-							ICurve[] array3 = surface.Trimming.ContourList[0].GetIndividualCurves();
+							ICurve[] outerCurves = surface.Trimming.ContourList[0].GetIndividualCurves();
 
-							for (int i = 0; i < array3.Length; i++)
+							for (int i = 0; i < outerCurves.Length; i++)
 							{
-								((TrimCurve)array3[i]).Edge.GetNurbsForm().GetTightBBox(out var vector6, out var vector7);
+								((TrimCurve)outerCurves[i]).Edge.GetNurbsForm().GetTightBBox(out var edgeMin, out var edgeMax);
 
-								ExpandBox(ref boxMin, ref boxMax, vector6, vector7);
+								ExpandBox(ref boxMin, ref boxMax, edgeMin, edgeMax);
 							}
 
 							surface.ControlBoundingBox(out cornerMin, out cornerMax);
@@ -155,12 +155,12 @@ namespace devDept.Eyeshot.Entities
 								// leave the box are refined.
 								Surface[,] generatedSrfs = surface.SplitIntoBezierPatches();
 
-								int num2 = generatedSrfs.GetUpperBound(0);
-								int num3 = generatedSrfs.GetUpperBound(1);
+								int lastRow = generatedSrfs.GetUpperBound(0);
+								int lastColumn = generatedSrfs.GetUpperBound(1);
 
-								for (int j = generatedSrfs.GetLowerBound(0); j <= num2; j++)
+								for (int j = generatedSrfs.GetLowerBound(0); j <= lastRow; j++)
 								{
-									for (int m = generatedSrfs.GetLowerBound(1); m <= num3; m++)
+									for (int m = generatedSrfs.GetLowerBound(1); m <= lastColumn; m++)
 									{
 										Surface surface2 = generatedSrfs[j, m];
 										surface2.ControlBoundingBox(out cornerMin, out cornerMax);
@@ -212,13 +212,13 @@ namespace devDept.Eyeshot.Entities
 
 		private bool IsTorusOutsideBox(ToroidalSurf torus, Point3D boxMin, Point3D boxMax)
 		{
-			double num;
+			double axisZ;
 
 			int i;
 			double majorRadius;
 			double minorRadius;
-			double num4;
-			double num5;
+			double axisX;
+			double axisY;
 			Point3D extremeA = new Point3D(0.0, 0.0, 0.0);
 			Point3D extremeB = new Point3D(0.0, 0.0, 0.0);
 			// Each row component of the alignment matrix gives one world axis seen in the torus's
@@ -230,43 +230,43 @@ namespace devDept.Eyeshot.Entities
 
 			for (i = 0; i < 3; i++)
 			{
-				num4 = matrix[0, i];
-				num5 = matrix[1, i];
-				num = matrix[2, i];
-				double num2 = Math.Atan2(num5, num4);
-				double num3;
+				axisX = matrix[0, i];
+				axisY = matrix[1, i];
+				axisZ = matrix[2, i];
+				double majorAngle = Math.Atan2(axisY, axisX);
+				double minorAngle;
 
 				// The three branches keep the division away from zero; when both in-plane
 				// components are zero the axis lies along the torus axis and the extreme is on top
 				// of the tube.
-				if (num4 != 0.0)
+				if (axisX != 0.0)
 				{
-					num3 = Math.Atan2(num, (num4 + num5 * num5 / num4) * Math.Cos(num2));
+					minorAngle = Math.Atan2(axisZ, (axisX + axisY * axisY / axisX) * Math.Cos(majorAngle));
 				}
-				else if (num5 != 0.0)
+				else if (axisY != 0.0)
 				{
-					num3 = Math.Atan2(num, (num5 + num4 * num4 / num5) * Math.Sin(num2));
+					minorAngle = Math.Atan2(axisZ, (axisY + axisX * axisX / axisY) * Math.Sin(majorAngle));
 				}
 				else
 				{
-					num3 = Math.PI / 2.0;
+					minorAngle = Math.PI / 2.0;
 				}
 
 				switch (i)
 				{
 					case 0:
-						extremeA.X = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2)) + (num5 * Math.Sin(num2))) + (num * minorRadius * Math.Sin(num3));
-						extremeB.X = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2 + Math.PI)) + (num5 * Math.Sin(num2 + Math.PI))) + (num * minorRadius * Math.Sin(num3 + Math.PI));
+						extremeA.X = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle)) + (axisY * Math.Sin(majorAngle))) + (axisZ * minorRadius * Math.Sin(minorAngle));
+						extremeB.X = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle + Math.PI)) + (axisY * Math.Sin(majorAngle + Math.PI))) + (axisZ * minorRadius * Math.Sin(minorAngle + Math.PI));
 						break;
 
 					case 1:
-						extremeA.Y = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2)) + (num5 * Math.Sin(num2))) + (num * minorRadius * Math.Sin(num3));
-						extremeB.Y = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2 + Math.PI)) + (num5 * Math.Sin(num2 + Math.PI))) + (num * minorRadius * Math.Sin(num3 + Math.PI));
+						extremeA.Y = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle)) + (axisY * Math.Sin(majorAngle))) + (axisZ * minorRadius * Math.Sin(minorAngle));
+						extremeB.Y = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle + Math.PI)) + (axisY * Math.Sin(majorAngle + Math.PI))) + (axisZ * minorRadius * Math.Sin(minorAngle + Math.PI));
 						break;
 
 					case 2:
-						extremeA.Z = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2)) + (num5 * Math.Sin(num2))) + (num * minorRadius * Math.Sin(num3));
-						extremeB.Z = (majorRadius + minorRadius * Math.Cos(num3)) * ((num4 * Math.Cos(num2 + Math.PI)) + (num5 * Math.Sin(num2 + Math.PI))) + (num * minorRadius * Math.Sin(num3 + Math.PI));
+						extremeA.Z = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle)) + (axisY * Math.Sin(majorAngle))) + (axisZ * minorRadius * Math.Sin(minorAngle));
+						extremeB.Z = (majorRadius + minorRadius * Math.Cos(minorAngle)) * ((axisX * Math.Cos(majorAngle + Math.PI)) + (axisY * Math.Sin(majorAngle + Math.PI))) + (axisZ * minorRadius * Math.Sin(minorAngle + Math.PI));
 						break;
 				}
 			}
@@ -329,16 +329,16 @@ namespace devDept.Eyeshot.Entities
 
 		private void OrientFaces(Face[] faces, StringBuilder log)
 		{
-			int num = faces.Length;
+			int faceCount = faces.Length;
 			StringBuilder str = log;
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < faceCount; i++)
 			{
 				Face face = faces[i];
 				if (face.Surface.GetType() == typeof(PlanarSurf))
 				{
 					PlanarSurf targetSrf = (PlanarSurf)face.Surface;
-					IList<ICurve>[] list = new IList<ICurve>[face.Loops.Length];
+					IList<ICurve>[] projectedLoops = new IList<ICurve>[face.Loops.Length];
 
 					// With several loops, the loop found to be outermost is moved to index 0,
 					// since the checks below treat loop 0 as the outer boundary and every other
@@ -347,12 +347,12 @@ namespace devDept.Eyeshot.Entities
 					{
 						for (int j = 0; j < face.Loops.Length; j++)
 						{
-							ICurve[] array = new ICurve[face.Loops[j].Segments.Length];
+							ICurve[] loopCurves = new ICurve[face.Loops[j].Segments.Length];
 
 							for (int k = 0; k < face.Loops[j].Segments.Length; k++)
 							{
 								Curve nurbsForm = face.Loops[j].Segments[k].GetOrientedCurve(edgeItems).GetNurbsForm();
-								array[k] = nurbsForm.Drop(targetSrf.Plane);
+								loopCurves[k] = nurbsForm.Drop(targetSrf.Plane);
 							}
 
 							// Loops used against their stored sense are reversed, both in order
@@ -360,17 +360,17 @@ namespace devDept.Eyeshot.Entities
 							// their true orientation.
 							if (!face.Loops[j].Sense)
 							{
-								Array.Reverse(array);
-								foreach (ICurve item in array)
+								Array.Reverse(loopCurves);
+								foreach (ICurve item in loopCurves)
 								{
 									Utility.InvertIfNurbsCurve(item, false);
 								}
 							}
 
-							list[j] = array;
+							projectedLoops[j] = loopCurves;
 						}
 
-						int outerIndex = Utility.GetOuterIndex(list);
+						int outerIndex = Utility.GetOuterIndex(projectedLoops);
 						if (outerIndex != -1 && outerIndex != 0)
 						{
 							Utility.Swap(ref face.Loops[outerIndex], ref face.Loops[0]);
@@ -381,12 +381,12 @@ namespace devDept.Eyeshot.Entities
 					ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, true);
 					if (orientedTrimLoops.Length != 0)
 					{
-						bool flag = Utility.IsLoopClockwise(orientedTrimLoops[0], ((PlanarSurf)face.Surface).Plane);
+						bool outerClockwise = Utility.IsLoopClockwise(orientedTrimLoops[0], ((PlanarSurf)face.Surface).Plane);
 
 						// The outer loop and the face sense must agree; when they do not, the face
 						// sense is flipped and its cached parametric surfaces are dropped so they
 						// are rebuilt.
-						if ((flag && face.Sense) || (!flag && !face.Sense))
+						if ((outerClockwise && face.Sense) || (!outerClockwise && !face.Sense))
 						{
 							face.Sense = !face.Sense;
 							face.SetParametric(null);
@@ -397,9 +397,9 @@ namespace devDept.Eyeshot.Entities
 						// a hole that agrees with it gets its loop sense flipped.
 						for (int l = 1; l < orientedTrimLoops.Length; l++)
 						{
-							bool flag2 = Utility.IsLoopClockwise(orientedTrimLoops[l], ((PlanarSurf)face.Surface).Plane);
+							bool holeClockwise = Utility.IsLoopClockwise(orientedTrimLoops[l], ((PlanarSurf)face.Surface).Plane);
 
-							if ((!flag2 && face.Sense) || (flag2 && !face.Sense))
+							if ((!holeClockwise && face.Sense) || (holeClockwise && !face.Sense))
 							{
 								face.Loops[l].Sense = !face.Loops[l].Sense;
 								str.AppendLine("** LOOP " + l + " OF FACE " + i + " FLIPPED");
@@ -413,28 +413,28 @@ namespace devDept.Eyeshot.Entities
 					// Curved faces are checked only when they have a single trim loop.
 					if (orientedTrimLoops2.Length == 1)
 					{
-						ICurve[] array3 = orientedTrimLoops2[0].GetIndividualCurves();
-						bool flag3 = false;
+						ICurve[] loopEdges = orientedTrimLoops2[0].GetIndividualCurves();
+						bool onSeam = false;
 
-						foreach (ICurve edge in array3)
+						foreach (ICurve edge in loopEdges)
 						{
 							if (face.Surface.LiesOnSeam(edge, out _))
 							{
-								flag3 = true;
+								onSeam = true;
 								break;
 							}
 						}
 
-						if (!flag3)
+						if (!onSeam)
 						{
-							foreach (ICurve edge2 in array3)
+							foreach (ICurve edge2 in loopEdges)
 							{
 								EdgeCurveProbe v = new EdgeCurveProbe
 								{
 									TargetCurve = edge2
 								};
 
-								if (face.Surface.LiesAlongIsocurve(v.TargetCurve, out _) && array3.Count(v.MatchesEdgeIndex) == 2)
+								if (face.Surface.LiesAlongIsocurve(v.TargetCurve, out _) && loopEdges.Count(v.MatchesEdgeIndex) == 2)
 								{
 									PlanarSurf planarSurf = (PlanarSurf)face.Surface;
 									Plane plane = planarSurf.Plane;
@@ -450,9 +450,9 @@ namespace devDept.Eyeshot.Entities
 						// The turning angle is summed around the loop, starting from the join
 						// between the last curve and the first; a net negative turn means the loop
 						// runs clockwise against the face normal and the face sense is flipped.
-						ICurve edge3 = array3.Last();
-						double num2 = 0.0;
-						bool flag4 = true;
+						ICurve previousCurve = loopEdges.Last();
+						double totalTurn = 0.0;
+						bool canFlip = true;
 						Surface surface = null;
 						// For NURBS faces a plain surface copy is built so normals are evaluated
 						// through it.
@@ -461,14 +461,14 @@ namespace devDept.Eyeshot.Entities
 							surface = new Surface(nurbsSurf.DegreeU, nurbsSurf.KnotVectorU, nurbsSurf.DegreeV, nurbsSurf.KnotVectorV, nurbsSurf.ControlPoints);
 						}
 
-						foreach (ICurve edge4 in array3)
+						foreach (ICurve edge4 in loopEdges)
 						{
 							if (face.Surface.HasSeam)
 							{
 								PlanarSurf planarSurf2 = face.Surface as PlanarSurf;
-								if (planarSurf2 != null && IsPointInPlaneHalf(planarSurf2.Plane, edge3.EndPoint) && !face.Surface.LiesOnSeam(edge4, out _) && !face.Surface.LiesOnSeam(edge3, out _))
+								if (planarSurf2 != null && IsPointInPlaneHalf(planarSurf2.Plane, previousCurve.EndPoint) && !face.Surface.LiesOnSeam(edge4, out _) && !face.Surface.LiesOnSeam(previousCurve, out _))
 								{
-									flag4 = !flag4;
+									canFlip = !canFlip;
 								}
 							}
 
@@ -476,14 +476,14 @@ namespace devDept.Eyeshot.Entities
 							{
 								// Any join or curve whose turn cannot be measured makes the total
 								// unreliable, and then no flip is made.
-								if (!TurnAngleAtJoin(line, edge3, face.Surface, face.Sense, out double joinAngle, surface))
+								if (!TurnAngleAtJoin(line, previousCurve, face.Surface, face.Sense, out double joinAngle, surface))
 								{
-									flag4 = false;
+									canFlip = false;
 									break;
 								}
 
-								num2 += joinAngle;
-								edge3 = edge4;
+								totalTurn += joinAngle;
+								previousCurve = edge4;
 
 								continue;
 							}
@@ -491,35 +491,35 @@ namespace devDept.Eyeshot.Entities
 							Curve nurbsForm2 = edge4.GetNurbsForm();
 							// Curves are split at their discontinuities so that each kink is
 							// counted as a join angle instead of being lost inside a curve.
-							ICurve[] array4 = nurbsForm2.SplitAtDiscontinuities(true);
-							ICurve[] array5 = array4;
+							ICurve[] splitCurves = nurbsForm2.SplitAtDiscontinuities(true);
+							ICurve[] pieces = splitCurves;
 							int k = 0;
 
-							while (k < array5.Length)
+							while (k < pieces.Length)
 							{
-								Curve curve = (Curve)array5[k].GetNurbsForm();
-								if (!TurnAngleAtJoin(curve, edge3, face.Surface, face.Sense, out var curveJoinAngle, surface))
+								Curve curve = (Curve)pieces[k].GetNurbsForm();
+								if (!TurnAngleAtJoin(curve, previousCurve, face.Surface, face.Sense, out var curveJoinAngle, surface))
 								{
-									flag4 = false;
+									canFlip = false;
 									break;
 								}
 
-								num2 += curveJoinAngle;
+								totalTurn += curveJoinAngle;
 								if (!SumTurnAlongCurve(curve, face.Surface, face.Sense, out var curveTurn, surface))
 								{
-									flag4 = false;
+									canFlip = false;
 									break;
 								}
 
-								num2 += curveTurn;
-								edge3 = curve;
+								totalTurn += curveTurn;
+								previousCurve = curve;
 
 								k++;
 							}
 						}
 
 						surface = null;
-						if (flag4 && num2 < -1E-12)
+						if (canFlip && totalTurn < -1E-12)
 						{
 							face.Sense = !face.Sense;
 							face.SetParametric(null);
@@ -676,34 +676,34 @@ namespace devDept.Eyeshot.Entities
 		private static bool SumTurnAlongCurve(ICurve curve, AnalyticSurf surface, bool sense, out double turn, Surface nurbsSurface)
 		{
 			Curve nurbsForm = curve.GetNurbsForm();
-			int num;
+			int sampleIndex;
 			// The curve is sampled and the tangent change between consecutive samples is added up
 			// as a signed angle around the surface normal.
-			Point3D[] array = CurveSampler.SampleCurvePoints(nurbsForm, 0.0, Math.PI / 2.0);
+			Point3D[] samples = CurveSampler.SampleCurvePoints(nurbsForm, 0.0, Math.PI / 2.0);
 			turn = 0.0;
-			Vector3D vector = nurbsForm.StartTangent;
-			Vector3D vector5;
-			double num2;
-			double num3;
-			Vector3D vector2;
+			Vector3D previousTangent = nurbsForm.StartTangent;
+			Vector3D normal;
+			double sine;
+			double cosine;
+			Vector3D tangent;
 			Vector3D startDirU;
 			Vector3D startDirV;
 			GetNormalAtPoint(nurbsForm.StartPoint, surface, nurbsSurface, out startDirU, out startDirV);
 
-			for (num = 1; num < array.Length; num++)
+			for (sampleIndex = 1; sampleIndex < samples.Length; sampleIndex++)
 			{
-				double u = ((PointTangentU)array[num]).U;
-				vector2 = curve.TangentAt(u);
-				vector5 = GetNormalAtPoint(array[num], surface, nurbsSurface, out var pointDirU, out var pointDirV);
+				double u = ((PointTangentU)samples[sampleIndex]).U;
+				tangent = curve.TangentAt(u);
+				normal = GetNormalAtPoint(samples[sampleIndex], surface, nurbsSurface, out var pointDirU, out var pointDirV);
 
-				if (vector5 == null)
+				if (normal == null)
 				{
 					return false;
 				}
 
 				if (!sense)
 				{
-					vector5.Negate();
+					normal.Negate();
 				}
 
 				// When both ends have usable surface directions, the tangent at the sample is
@@ -717,7 +717,7 @@ namespace devDept.Eyeshot.Entities
 							Transformation.CreateAlignment(new Plane(Point3D.Origin, pointDirU, pointDirV),
 								new Plane(Point3D.Origin, startDirU, startDirV));
 
-						vector2.TransformBy(transformation);
+						tangent.TransformBy(transformation);
 					}
 					catch (Exception)
 					{
@@ -727,17 +727,17 @@ namespace devDept.Eyeshot.Entities
 					}
 				}
 
-				num2 = Vector3D.Cross(vector, vector2) * vector5;
-				num3 = vector * vector2;
+				sine = Vector3D.Cross(previousTangent, tangent) * normal;
+				cosine = previousTangent * tangent;
 
 				// Zero sine and cosine give no angle, so the whole measurement is declared failed.
-				if (Math.Abs(num2) < 1E-12 && Math.Abs(num3) < 1E-12)
+				if (Math.Abs(sine) < 1E-12 && Math.Abs(cosine) < 1E-12)
 				{
 					return false;
 				}
 
-				turn += Math.Atan2(num2, num3);
-				vector = vector2;
+				turn += Math.Atan2(sine, cosine);
+				previousTangent = tangent;
 			}
 
 			return true;
@@ -746,40 +746,40 @@ namespace devDept.Eyeshot.Entities
 		private static bool TurnAngleAtJoin(ICurve curve, ICurve previous, AnalyticSurf surface, bool sense, out double angle, Surface nurbsSurface)
 		{
 			angle = 0.0;
-			Vector3D vector = previous.EndTangent;
-			Vector3D vector2 = curve.StartTangent;
+			Vector3D previousTangent = previous.EndTangent;
+			Vector3D startTangent = curve.StartTangent;
 
-			Vector3D vector3 = GetNormalAtPoint(curve.StartPoint, surface, nurbsSurface, out var dirU, out var dirV);
+			Vector3D normal = GetNormalAtPoint(curve.StartPoint, surface, nurbsSurface, out var dirU, out var dirV);
 
-			if (vector3 == null)
+			if (normal == null)
 			{
 				return false;
 			}
 
 			if (!sense)
 			{
-				vector3.Negate();
+				normal.Negate();
 			}
 
-			double num = Vector3D.Cross(vector, vector2) * vector3;
+			double sine = Vector3D.Cross(previousTangent, startTangent) * normal;
 			// Nearly parallel tangents at the join are measured again a short way, one percent of
 			// each domain, into both curves, so that a tangent join still yields a turning
 			// direction.
-			if (Math.Abs(num) < 0.01)
+			if (Math.Abs(sine) < 0.01)
 			{
-				vector = previous.TangentAt(previous.Domain.Right - (previous.Domain.Length * 0.01));
-				vector2 = curve.TangentAt(curve.Domain.Left + (curve.Domain.Length * 0.01));
-				num = Vector3D.Cross(vector, vector2) * vector3;
+				previousTangent = previous.TangentAt(previous.Domain.Right - (previous.Domain.Length * 0.01));
+				startTangent = curve.TangentAt(curve.Domain.Left + (curve.Domain.Length * 0.01));
+				sine = Vector3D.Cross(previousTangent, startTangent) * normal;
 			}
 
-			double num2 = vector * vector2;
+			double cosine = previousTangent * startTangent;
 
-			if (Math.Abs(num) < 1E-12 && Math.Abs(num2) < 1E-12)
+			if (Math.Abs(sine) < 1E-12 && Math.Abs(cosine) < 1E-12)
 			{
 				return false;
 			}
 
-			angle = Math.Atan2(num, num2);
+			angle = Math.Atan2(sine, cosine);
 
 			return true;
 		}
@@ -841,27 +841,27 @@ namespace devDept.Eyeshot.Entities
 			Brep clone = (Brep)Clone();
 			CopyTrimmedSurfaces(clone);
 
-			booleanFailureType flag = clone.CutBy(pln, out Brep[] leftOvers);
+			booleanFailureType result = clone.CutBy(pln, out Brep[] leftOvers);
 
-			if (flag == booleanFailureType.Success)
+			if (result == booleanFailureType.Success)
 			{
-				List<Brep> list = new List<Brep> { clone };
-				list.AddRange(leftOvers);
-				left = list.ToArray();
+				List<Brep> leftPieces = new List<Brep> { clone };
+				leftPieces.AddRange(leftOvers);
+				left = leftPieces.ToArray();
 
 				Brep clone2 = (Brep)Clone();
 				CopyTrimmedSurfaces(clone2);
-				flag = clone2.CutBy(pln, out leftOvers, flip: true);
+				result = clone2.CutBy(pln, out leftOvers, flip: true);
 
-				if (flag == booleanFailureType.Success)
+				if (result == booleanFailureType.Success)
 				{
-					List<Brep> list2 = new List<Brep> { clone2 };
-					list2.AddRange(leftOvers);
-					right = list2.ToArray();
+					List<Brep> rightPieces = new List<Brep> { clone2 };
+					rightPieces.AddRange(leftOvers);
+					right = rightPieces.ToArray();
 				}
 			}
 
-			return flag;
+			return result;
 		}
 
 		public booleanFailureType SplitBy(Surface G, out Brep[] left, out Brep[] right)
@@ -870,13 +870,13 @@ namespace devDept.Eyeshot.Entities
 			right = null;
 			Brep clone = (Brep)Clone();
 			CopyTrimmedSurfaces(clone);
-			booleanFailureType flag = clone.CutBy(G, out Brep[] leftOvers);
+			booleanFailureType result = clone.CutBy(G, out Brep[] leftOvers);
 
-			if (flag == booleanFailureType.Success)
+			if (result == booleanFailureType.Success)
 			{
-				List<Brep> list = new List<Brep> { clone };
-				list.AddRange(leftOvers);
-				left = list.ToArray();
+				List<Brep> leftPieces = new List<Brep> { clone };
+				leftPieces.AddRange(leftOvers);
+				left = leftPieces.ToArray();
 				foreach (Brep brep in left)
 				{
 					brep.CopyAttributes(this);
@@ -886,12 +886,12 @@ namespace devDept.Eyeshot.Entities
 				CopyTrimmedSurfaces(clone2);
 				// The right side is cut with the surface reversed in U, which turns its normal
 				// around.
-				flag = clone2.CutBy(G, out leftOvers, flip: true);
-				if (flag == booleanFailureType.Success)
+				result = clone2.CutBy(G, out leftOvers, flip: true);
+				if (result == booleanFailureType.Success)
 				{
-					List<Brep> list2 = new List<Brep> { clone2 };
-					list2.AddRange(leftOvers);
-					right = list2.ToArray();
+					List<Brep> rightPieces = new List<Brep> { clone2 };
+					rightPieces.AddRange(leftOvers);
+					right = rightPieces.ToArray();
 					foreach (Brep brep2 in right)
 					{
 						brep2.CopyAttributes(this);
@@ -899,7 +899,7 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			return flag;
+			return result;
 		}
 
 		public booleanFailureType CutBy(Plane pln, bool flip = false, Nullable<System.Drawing.Color> capColor = null)
