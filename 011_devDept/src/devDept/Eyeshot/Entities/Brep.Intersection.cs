@@ -305,12 +305,12 @@ namespace devDept.Eyeshot.Entities
 		{
 			for (int i = 0; i < edge.Parents.Length; i++)
 			{
-				List<int> list = Faces[edge.Parents[i]].adjacentFaces;
-				if (list != null)
+				List<int> adjacent = Faces[edge.Parents[i]].adjacentFaces;
+				if (adjacent != null)
 				{
-					for (int j = 0; j < list.Count; j++)
+					for (int j = 0; j < adjacent.Count; j++)
 					{
-						if (list[j] == faceIndex)
+						if (adjacent[j] == faceIndex)
 						{
 							return true;
 						}
@@ -324,7 +324,7 @@ namespace devDept.Eyeshot.Entities
 		/// A null points array adds nothing. Points are grouped by (shell, parent face, loop). Each
 		/// point is cloned and cast to InitialPoint, so plain Point3D entries would throw.
 		/// </summary>
-		private static void AddEdgePoints(Dictionary<FaceKey, List<Point3D>> pointsByFace, Point3D[]? points, Edge edge, int parentIndex, int loopIndex, int curveIndex, TrimCurve trimCurve, Surface owner, bool flag)
+		private static void AddEdgePoints(Dictionary<FaceKey, List<Point3D>> pointsByFace, Point3D[]? points, Edge edge, int parentIndex, int loopIndex, int curveIndex, TrimCurve trimCurve, Surface owner, bool ownerIsFirstSurface)
 		{
 			if (points == null)
 			{
@@ -340,15 +340,15 @@ namespace devDept.Eyeshot.Entities
 			{
 				pointsByFace.Add(key, new List<Point3D>());
 			}
-			List<Point3D> list = pointsByFace[key];
+			List<Point3D> facePoints = pointsByFace[key];
 			foreach (Point3D point in points)
 			{
 				InitialPoint initialPoint = (InitialPoint)point.Clone();
 				initialPoint.trimCurveIndex = curveIndex;
-				initialPoint.ownerIsFirstSurface = flag;
+				initialPoint.ownerIsFirstSurface = ownerIsFirstSurface;
 				initialPoint.trimCurve = trimCurve;
 				initialPoint.startPointCurveOwner = owner;
-				list.Add(initialPoint);
+				facePoints.Add(initialPoint);
 			}
 		}
 
@@ -387,37 +387,37 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		private Surface.ReparamState[][][] BuildParametricSurfaces(Vector3D direction, bool applyReparametrize, bool applyInversion)
 		{
-			Surface.ReparamState[][][] array = new Surface.ReparamState[Inners.Length + 1][][];
-			int num = Faces.Length;
-			array[0] = new Surface.ReparamState[num][];
-			for (int i = 0; i < num; i++)
+			Surface.ReparamState[][][] parametricFaces = new Surface.ReparamState[Inners.Length + 1][][];
+			int faceCount = Faces.Length;
+			parametricFaces[0] = new Surface.ReparamState[faceCount][];
+			for (int i = 0; i < faceCount; i++)
 			{
-				array[0][i] = new Surface.ReparamState[Faces[i].Parametric.Length];
-				for (int j = 0; j < array[0][i].Length; j++)
+				parametricFaces[0][i] = new Surface.ReparamState[Faces[i].Parametric.Length];
+				for (int j = 0; j < parametricFaces[0][i].Length; j++)
 				{
 					Surface parametric = Faces[i].Parametric[j];
 					Surface.ReparamState patch = CreateParametricPatch(direction, applyReparametrize, applyInversion, parametric);
 					patch.afbp = Faces[i].Surface;
-					array[0][i][j] = patch;
+					parametricFaces[0][i][j] = patch;
 				}
 			}
 			for (int k = 0; k < Inners.Length; k++)
 			{
-				num = Inners[k].Length;
-				array[k + 1] = new Surface.ReparamState[num][];
-				for (int l = 0; l < num; l++)
+				faceCount = Inners[k].Length;
+				parametricFaces[k + 1] = new Surface.ReparamState[faceCount][];
+				for (int l = 0; l < faceCount; l++)
 				{
-					array[k + 1][l] = new Surface.ReparamState[Inners[k][l].Parametric.Length];
-					for (int m = 0; m < array[k + 1][l].Length; m++)
+					parametricFaces[k + 1][l] = new Surface.ReparamState[Inners[k][l].Parametric.Length];
+					for (int m = 0; m < parametricFaces[k + 1][l].Length; m++)
 					{
 						Surface parametric2 = Inners[k][l].Parametric[m];
 						Surface.ReparamState patch2 = CreateParametricPatch(direction, applyReparametrize, applyInversion, parametric2);
 						patch2.afbp = Inners[k][l].Surface;
-						array[k + 1][l][m] = patch2;
+						parametricFaces[k + 1][l][m] = patch2;
 					}
 				}
 			}
-			return array;
+			return parametricFaces;
 		}
 
 		/// <summary>
@@ -485,14 +485,14 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// The filters run from cheap to expensive: bounding boxes, convex hulls, then face-pair
-		/// tests. flag and flag2 record whether a rebuild is still pending, so each solid is
+		/// tests. rebuildPendingF and rebuildPendingG record whether a rebuild is still pending, so each solid is
 		/// rebuilt at most once.
 		/// </summary>
 		public static bool Intersect(Brep solidF, Brep solidG, bool ignoreComplexSurfaces, out Point3D[] intersectionPoints)
 		{
 			intersectionPoints = new Point3D[0];
-			bool flag = true;
-			bool flag2 = true;
+			bool rebuildPendingF = true;
+			bool rebuildPendingG = true;
 			Point3D boxMin;
 			Point3D boxMax;
 			// A cached box is reused only when the solid needs no regeneration.
@@ -505,7 +505,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				solidF.Rebuild(0.0, true);
 				solidF.GetBoundingBox(out boxMin, out boxMax, true);
-				flag = false;
+				rebuildPendingF = false;
 			}
 			Point3D boxMin2;
 			Point3D boxMax2;
@@ -518,7 +518,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				solidG.Rebuild(0.0, true);
 				solidG.GetBoundingBox(out boxMin2, out boxMax2, true);
-				flag2 = false;
+				rebuildPendingG = false;
 			}
 			if (!Utility.DoOverlapOrTouch(boxMin, boxMax, boxMin2, boxMax2))
 			{
@@ -526,19 +526,19 @@ namespace devDept.Eyeshot.Entities
 			}
 			if (solidF.ConvexHull == null)
 			{
-				if (flag)
+				if (rebuildPendingF)
 				{
 					solidF.Rebuild(0.0, true);
-					flag = false;
+					rebuildPendingF = false;
 				}
 				solidF.ComputeConvexHull();
 			}
 			if (solidG.ConvexHull == null)
 			{
-				if (flag2)
+				if (rebuildPendingG)
 				{
 					solidG.Rebuild(0.0, true);
-					flag2 = false;
+					rebuildPendingG = false;
 				}
 				solidG.ComputeConvexHull();
 			}
@@ -548,60 +548,60 @@ namespace devDept.Eyeshot.Entities
 			}
 			// Both solids are rebuilt with the smaller merge tolerance, so they are compared at
 			// the same precision. For example, 0.01 and 0.001 rebuild the first solid at 0.001.
-			double num = Math.Min(solidF.mergeTolerance, solidG.mergeTolerance);
-			if (num < solidF.mergeTolerance)
+			double commonTolerance = Math.Min(solidF.mergeTolerance, solidG.mergeTolerance);
+			if (commonTolerance < solidF.mergeTolerance)
 			{
-				solidF.Rebuild(num, false);
+				solidF.Rebuild(commonTolerance, false);
 			}
-			else if (flag)
+			else if (rebuildPendingF)
 			{
 				solidF.Rebuild(0.0, true);
 			}
-			if (num < solidG.mergeTolerance)
+			if (commonTolerance < solidG.mergeTolerance)
 			{
-				solidG.Rebuild(num, false);
+				solidG.Rebuild(commonTolerance, false);
 			}
-			else if (flag2)
+			else if (rebuildPendingG)
 			{
 				solidG.Rebuild(0.0, true);
 			}
-			int num2 = solidF.Faces.Length;
-			FaceSurfaceData[] array = new FaceSurfaceData[num2];
-			int num3 = solidG.Faces.Length;
-			FaceSurfaceData[] array2 = new FaceSurfaceData[num3];
-			for (int i = 0; i < num2; i++)
+			int faceCountF = solidF.Faces.Length;
+			FaceSurfaceData[] surfaceDataF = new FaceSurfaceData[faceCountF];
+			int faceCountG = solidG.Faces.Length;
+			FaceSurfaceData[] surfaceDataG = new FaceSurfaceData[faceCountG];
+			for (int i = 0; i < faceCountF; i++)
 			{
 				// Only the first parametric patch of each face is classified. A null result leaves
 				// the face out of the pairwise tests.
-				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
+				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (surfaceDataF[i] = solidF.Faces[i].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidF.Faces[i].HasBooleanPlane = true;
-					solidF.Faces[i].BooleanPlane = array[i].plane;
+					solidF.Faces[i].BooleanPlane = surfaceDataF[i].plane;
 				}
 			}
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < faceCountG; j++)
 			{
-				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
+				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (surfaceDataG[j] = solidG.Faces[j].Parametric[0].GetFaceSurfaceData(ignoreComplexSurfaces)) != null)
 				{
 					solidG.Faces[j].HasBooleanPlane = true;
-					solidG.Faces[j].BooleanPlane = array2[j].plane;
+					solidG.Faces[j].BooleanPlane = surfaceDataG[j].plane;
 				}
 			}
 			HashSet<Tuple<int, int>> separateFacePairs = new HashSet<Tuple<int, int>>();
 			HashSet<Tuple<FaceKey, FaceKey>> overlappingFacePairs = new HashSet<Tuple<FaceKey, FaceKey>>();
 			for (int k = 0; k < solidF.Faces.Length; k++)
 			{
-				if (array[k] == null)
+				if (surfaceDataF[k] == null)
 				{
 					continue;
 				}
 				for (int l = 0; l < solidG.Faces.Length; l++)
 				{
-					if (array2[l] == null)
+					if (surfaceDataG[l] == null)
 					{
 						continue;
 					}
-					ssiFailureType relation = Surface.TestSeparation(array[k], array2[l], solidF.RebuildTolerance);
+					ssiFailureType relation = Surface.TestSeparation(surfaceDataF[k], surfaceDataG[l], solidF.RebuildTolerance);
 					// The default relation marks a pair as separate. Success ends the search at
 					// once with an empty point array.
 					if (relation == default(ssiFailureType))
