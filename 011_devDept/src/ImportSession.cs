@@ -706,35 +706,35 @@ internal sealed class ImportSession : LoaderBase
 
     private string GetLayerPath(GraphNode node)
     {
-        IList<string> list = new List<string>();
+        IList<string> pathParts = new List<string>();
 
         while (node != null)
         {
             if (node is WrappedNode || node is InstanceNode || node is ReferenceNode3 || node is ModelNode)
             {
-                var l = GetNodeName(node);
+                var nodeName = GetNodeName(node);
 
-                if (l != null)
+                if (nodeName != null)
                 {
-                    if (list.Count == 0 || !list[0].Equals(l))
+                    if (pathParts.Count == 0 || !pathParts[0].Equals(nodeName))
                     {
                         if (node is InstanceNode)
                         {
-                            if (l.EndsWith(StringResources.Resolve(923154292), StringComparison.Ordinal))
+                            if (nodeName.EndsWith(StringResources.Resolve(923154292), StringComparison.Ordinal))
                             {
-                                l = l[..(l.Length - 7)];
+                                nodeName = nodeName[..(nodeName.Length - 7)];
                             }
-                            else if (l.EndsWith(StringResources.Resolve(923154278), StringComparison.Ordinal))
+                            else if (nodeName.EndsWith(StringResources.Resolve(923154278), StringComparison.Ordinal))
                             {
-                                l = l[..(l.Length - 7)];
+                                nodeName = nodeName[..(nodeName.Length - 7)];
                             }
-                            else if (l.EndsWith(StringResources.Resolve(923154264), StringComparison.Ordinal))
+                            else if (nodeName.EndsWith(StringResources.Resolve(923154264), StringComparison.Ordinal))
                             {
-                                l = l[..(l.Length - 3)];
+                                nodeName = nodeName[..(nodeName.Length - 3)];
                             }
                         }
 
-                        list.Insert(0, l);
+                        pathParts.Insert(0, nodeName);
                     }
                 }
             }
@@ -744,12 +744,12 @@ internal sealed class ImportSession : LoaderBase
 
         System.Text.StringBuilder textString = new();
 
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < pathParts.Count; i++)
         {
-            string s = list[i];
+            string s = pathParts[i];
             textString.Append(s);
 
-            if (i < list.Count - 1)
+            if (i < pathParts.Count - 1)
             {
                 textString.Append('#');
             }
@@ -832,20 +832,20 @@ internal sealed class ImportSession : LoaderBase
                     var guessedTransformation2 = (devDept.Geometry.Transformation)transformation.Clone();
                     ResetTranslation(guessedTransformation2, new devDept.Geometry.Vector3D());
 
-                    int num10 = 0;
-                    int num9 = 0;
+                    int vertexCount = 0;
+                    int triangleCount = 0;
                     for (int i = 0; i < islandList.Count - 1; i++)
                     {
-                        int num8 = islandList[i];
-                        int num25 = islandList[i + 1];
-                        num10 += num25 - num8;
-                        num9 += num25 - num8 - 2;
+                        int stripStart = islandList[i];
+                        int stripEnd = islandList[i + 1];
+                        vertexCount += stripEnd - stripStart;
+                        triangleCount += stripEnd - stripStart - 2;
                     }
 
                     double[] point3DList3 = null;
                     if (colorList == null || colorList.Count == 0)
                     {
-                        point3DList3 = new double[num9 * 3];
+                        point3DList3 = new double[triangleCount * 3];
                         for (int j = 0; j < point3DList3.Length; j += 3)
                         {
                             point3DList3[j] = color.R;
@@ -862,15 +862,15 @@ internal sealed class ImportSession : LoaderBase
                         }
                     }
 
-                    devDept.Geometry.Point3D[] point3DList4 = new devDept.Geometry.Point3D[num10];
-                    double[] point3DList5 = new double[num10 * 3];
-                    var indexTriangleList2 = new devDept.Geometry.IndexTriangle[num9];
-                    int num11 = 0;
+                    devDept.Geometry.Point3D[] point3DList4 = new devDept.Geometry.Point3D[vertexCount];
+                    double[] point3DList5 = new double[vertexCount * 3];
+                    var indexTriangleList2 = new devDept.Geometry.IndexTriangle[triangleCount];
+                    int triangleIndex = 0;
                     for (int i = 0; i < islandList.Count - 1; i++)
                     {
-                        int num24 = islandList[i];
-                        int num7 = islandList[i + 1];
-                        for (int v = num24; v < num7; v++)
+                        int stripStart = islandList[i];
+                        int stripEnd = islandList[i + 1];
+                        for (int v = stripStart; v < stripEnd; v++)
                         {
                             currentPosition = v * 3;
                             var transformedControlPoint3D2 = new devDept.Geometry.Point3D(nk1[currentPosition], nk1[currentPosition + 1], nk1[currentPosition + 2]);
@@ -884,18 +884,18 @@ internal sealed class ImportSession : LoaderBase
                             point3DList5[currentPosition + 2] = transformedControlPoint3D1.Z;
                         }
 
-                        for (int k = num24; k < num7 - 2; k++)
+                        for (int k = stripStart; k < stripEnd - 2; k++)
                         {
-                            if ((k - num24) % 2 == 0)
+                            if ((k - stripStart) % 2 == 0)
                             {
-                                indexTriangleList2[num11] = new devDept.Geometry.SmoothTriangle(k, k + 1, k + 2);
+                                indexTriangleList2[triangleIndex] = new devDept.Geometry.SmoothTriangle(k, k + 1, k + 2);
                             }
                             else
                             {
-                                indexTriangleList2[num11] = new devDept.Geometry.SmoothTriangle(k, k + 2, k + 1);
+                                indexTriangleList2[triangleIndex] = new devDept.Geometry.SmoothTriangle(k, k + 2, k + 1);
                             }
 
-                            num11++;
+                            triangleIndex++;
                         }
                     }
 
@@ -949,8 +949,8 @@ internal sealed class ImportSession : LoaderBase
                     var indexTriangleList2 = new devDept.Geometry.IndexTriangle[integerCollection2.Count / 3];
                     for (int v = 0; v < indexTriangleList2.Length; v++)
                     {
-                        int num5 = v * 3;
-                        indexTriangleList2[v] = new devDept.Geometry.SmoothTriangle(integerCollection2[num5], integerCollection2[num5 + 1], integerCollection2[num5 + 2]);
+                        int firstCorner = v * 3;
+                        indexTriangleList2[v] = new devDept.Geometry.SmoothTriangle(integerCollection2[firstCorner], integerCollection2[firstCorner + 1], integerCollection2[firstCorner + 2]);
                     }
 
                     group.Links().Add(new LinkRecord2(point3DList4, indexTriangleList2, null, color));
@@ -998,13 +998,13 @@ internal sealed class ImportSession : LoaderBase
 
                     for (int i = 0; i < integerCollection2.Count - 1; i++)
                     {
-                        int num4 = integerCollection2[i];
-                        int num3 = integerCollection2[i + 1];
+                        int rowStart = integerCollection2[i];
+                        int rowEnd = integerCollection2[i + 1];
 
-                        List<double[]> list5 = [];
-                        List<double[]> list6 = [];
+                        List<double[]> polygonVertices = [];
+                        List<double[]> polygonColors = [];
 
-                        for (int i1 = num4; i1 < num3; i1++)
+                        for (int i1 = rowStart; i1 < rowEnd; i1++)
                         {
                             int index3 = indexTriangleList1_1[i1] * 3;
 
@@ -1014,11 +1014,11 @@ internal sealed class ImportSession : LoaderBase
                             var transformedControlPoint3D2 = new devDept.Geometry.Point3D(x, y, z);
                             transformedControlPoint3D2.TransformBy(transformation);
 
-                            list5.Add([transformedControlPoint3D2.X, transformedControlPoint3D2.Y, transformedControlPoint3D2.Z]);
-                            list6.Add([point3DList2[index3], point3DList2[index3 + 1], point3DList2[index3 + 2]]);
+                            polygonVertices.Add([transformedControlPoint3D2.X, transformedControlPoint3D2.Y, transformedControlPoint3D2.Z]);
+                            polygonColors.Add([point3DList2[index3], point3DList2[index3 + 1], point3DList2[index3 + 2]]);
                         }
 
-                        collector.AddPolygons(list5, list6, layerName);
+                        collector.AddPolygons(polygonVertices, polygonColors, layerName);
                     }
                 }
             }
