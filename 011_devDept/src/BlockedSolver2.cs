@@ -58,20 +58,20 @@ internal sealed class BlockedSolver2
 
 	public void ComputeBlocked(string norm, int nb, ref double[] df, int startdf, int lddf, ref double[] dh, int incdh, ref double[] scale, int incscale, ref double[] sumsq, int incsumsq, ref double[] r, int ldr, int nr, ref int info)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 0;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
-		int num9 = 0;
-		int num10 = -1 - lddf + startdf;
-		int num11 = -1 + incdh;
-		int num12 = -1 + incscale;
-		int num13 = -1 + incsumsq;
-		int num14 = -1 + ldr;
+		int panelStart = 0;
+		int blockSize = 0;
+		int minBlockSize = 0;
+		int workSize = 0;
+		int workRows = 0;
+		int unblockedCount = 0;
+		int upperColumn = 0;
+		int lowerColumn = 0;
+		int crossover = 0;
+		int dfOffset = -1 - lddf + startdf;
+		int dhOffset = -1 + incdh;
+		int scaleOffset = -1 + incscale;
+		int sumsqOffset = -1 + incsumsq;
+		int rOffset = -1 + ldr;
 		norm = norm.Substring(0, 1);
 		info = 0;
 		if (!stringMatcher.IsSameInitial(norm, StringResources.GetString(923160912)) && !stringMatcher.IsSameInitial(norm, StringResources.GetString(923160904)))
@@ -92,9 +92,9 @@ internal sealed class BlockedSolver2
 		}
 		if (info == 0)
 		{
-			num2 = bufferPool.ResolveParameter(1, StringResources.GetString(923158902), norm, nb, -1, -1, -1);
-			num4 = nb * num2;
-			r[1 + num14] = num4;
+			blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923158902), norm, nb, -1, -1, -1);
+			workSize = nb * blockSize;
+			r[1 + rOffset] = workSize;
 		}
 		if (info != 0)
 		{
@@ -107,74 +107,74 @@ internal sealed class BlockedSolver2
 		}
 		if (nb == 0)
 		{
-			r[1 + num14] = 1.0;
+			r[1 + rOffset] = 1.0;
 			return;
 		}
-		num9 = nb;
-		num = 1;
-		if (num2 > 1 && num2 < nb)
+		crossover = nb;
+		panelStart = 1;
+		if (blockSize > 1 && blockSize < nb)
 		{
-			num9 = Math.Max(num2, bufferPool.ResolveParameter(3, StringResources.GetString(923158902), norm, nb, -1, -1, -1));
-			if (num9 < nb)
+			crossover = Math.Max(blockSize, bufferPool.ResolveParameter(3, StringResources.GetString(923158902), norm, nb, -1, -1, -1));
+			if (crossover < nb)
 			{
-				num5 = nb;
-				num = num5 * num2;
-				if (nr < num)
+				workRows = nb;
+				panelStart = workRows * blockSize;
+				if (nr < panelStart)
 				{
-					num2 = Math.Max(nr / num5, 1);
-					num3 = bufferPool.ResolveParameter(2, StringResources.GetString(923158902), norm, nb, -1, -1, -1);
-					if (num2 < num3)
+					blockSize = Math.Max(nr / workRows, 1);
+					minBlockSize = bufferPool.ResolveParameter(2, StringResources.GetString(923158902), norm, nb, -1, -1, -1);
+					if (blockSize < minBlockSize)
 					{
-						num9 = nb;
+						crossover = nb;
 					}
 				}
 			}
 			else
 			{
-				num9 = nb;
+				crossover = nb;
 			}
 		}
 		else
 		{
-			num2 = 1;
+			blockSize = 1;
 		}
 		if (stringMatcher.IsSameInitial(norm, StringResources.GetString(923160912)))
 		{
-			num6 = nb - ((nb - num9 + num2 - 1) / num2 * num2 + 1) + 1;
-			num = nb - num2 + 1;
-			while ((-num2 < 0) ? (num >= num6 + 1) : (num <= num6 + 1))
+			unblockedCount = nb - ((nb - crossover + blockSize - 1) / blockSize * blockSize + 1) + 1;
+			panelStart = nb - blockSize + 1;
+			while ((-blockSize < 0) ? (panelStart >= unblockedCount + 1) : (panelStart <= unblockedCount + 1))
 			{
-				jacobianBuilder.ReducePanel(norm, num + num2 - 1, num2, ref df, startdf, lddf, ref scale, incscale, ref sumsq, incsumsq, ref r, ldr, num5);
-				rankUpdater.SymmetricRankUpdate(norm, StringResources.GetString(923160699), num - 1, num2, -1.0, df, 1 + num * lddf + num10, lddf, r, ldr, num5, 1.0, ref df, startdf, lddf);
-				num7 = num;
-				while (num7 <= num + num2 - 1)
+				jacobianBuilder.ReducePanel(norm, panelStart + blockSize - 1, blockSize, ref df, startdf, lddf, ref scale, incscale, ref sumsq, incsumsq, ref r, ldr, workRows);
+				rankUpdater.SymmetricRankUpdate(norm, StringResources.GetString(923160699), panelStart - 1, blockSize, -1.0, df, 1 + panelStart * lddf + dfOffset, lddf, r, ldr, workRows, 1.0, ref df, startdf, lddf);
+				upperColumn = panelStart;
+				while (upperColumn <= panelStart + blockSize - 1)
 				{
-					df[num7 - 1 + num7 * lddf + num10] = scale[num7 - 1 + num12];
-					dh[num7 + num11] = df[num7 + num7 * lddf + num10];
-					num7++;
+					df[upperColumn - 1 + upperColumn * lddf + dfOffset] = scale[upperColumn - 1 + scaleOffset];
+					dh[upperColumn + dhOffset] = df[upperColumn + upperColumn * lddf + dfOffset];
+					upperColumn++;
 				}
-				num += -num2;
+				panelStart += -blockSize;
 			}
-			bandReducer.ReduceBand(norm, num6, ref df, startdf, lddf, ref dh, incdh, ref scale, incscale, ref sumsq, incsumsq, ref num);
+			bandReducer.ReduceBand(norm, unblockedCount, ref df, startdf, lddf, ref dh, incdh, ref scale, incscale, ref sumsq, incsumsq, ref panelStart);
 		}
 		else
 		{
-			num = 1;
-			while ((num2 < 0) ? (num >= nb - num9) : (num <= nb - num9))
+			panelStart = 1;
+			while ((blockSize < 0) ? (panelStart >= nb - crossover) : (panelStart <= nb - crossover))
 			{
-				jacobianBuilder.ReducePanel(norm, nb - num + 1, num2, ref df, num + num * lddf + num10, lddf, ref scale, num + num12, ref sumsq, num + num13, ref r, ldr, num5);
-				rankUpdater.SymmetricRankUpdate(norm, StringResources.GetString(923160699), nb - num - num2 + 1, num2, -1.0, df, num + num2 + num * lddf + num10, lddf, r, num2 + 1 + num14, num5, 1.0, ref df, num + num2 + (num + num2) * lddf + num10, lddf);
-				num8 = num;
-				while (num8 <= num + num2 - 1)
+				jacobianBuilder.ReducePanel(norm, nb - panelStart + 1, blockSize, ref df, panelStart + panelStart * lddf + dfOffset, lddf, ref scale, panelStart + scaleOffset, ref sumsq, panelStart + sumsqOffset, ref r, ldr, workRows);
+				rankUpdater.SymmetricRankUpdate(norm, StringResources.GetString(923160699), nb - panelStart - blockSize + 1, blockSize, -1.0, df, panelStart + blockSize + panelStart * lddf + dfOffset, lddf, r, blockSize + 1 + rOffset, workRows, 1.0, ref df, panelStart + blockSize + (panelStart + blockSize) * lddf + dfOffset, lddf);
+				lowerColumn = panelStart;
+				while (lowerColumn <= panelStart + blockSize - 1)
 				{
-					df[1 + num8 + num8 * lddf + num10] = scale[num8 + num12];
-					dh[num8 + num11] = df[num8 + num8 * lddf + num10];
-					num8++;
+					df[1 + lowerColumn + lowerColumn * lddf + dfOffset] = scale[lowerColumn + scaleOffset];
+					dh[lowerColumn + dhOffset] = df[lowerColumn + lowerColumn * lddf + dfOffset];
+					lowerColumn++;
 				}
-				num += num2;
+				panelStart += blockSize;
 			}
-			bandReducer.ReduceBand(norm, nb - num + 1, ref df, num + num * lddf + num10, lddf, ref dh, num + num11, ref scale, num + num12, ref sumsq, num + num13, ref num6);
+			bandReducer.ReduceBand(norm, nb - panelStart + 1, ref df, panelStart + panelStart * lddf + dfOffset, lddf, ref dh, panelStart + dhOffset, ref scale, panelStart + scaleOffset, ref sumsq, panelStart + sumsqOffset, ref unblockedCount);
 		}
-		r[1 + num14] = num4;
+		r[1 + rOffset] = workSize;
 	}
 }
