@@ -62,28 +62,28 @@ internal sealed class CompressedGraph
 	/// </summary>
 	public int GetBandwidth()
 	{
-		int num = 0;
-		int num2 = 0;
+		int belowReach = 0;
+		int aboveReach = 0;
 		for (int i = 0; i < NodeCount; i++)
 		{
 			for (int j = offsets[i]; j < offsets[i + 1]; j++)
 			{
-				int num3 = adjacency[j];
-				num = Math.Max(num, i - num3);
-				num2 = Math.Max(num2, num3 - i);
+				int neighbour = adjacency[j];
+				belowReach = Math.Max(belowReach, i - neighbour);
+				aboveReach = Math.Max(aboveReach, neighbour - i);
 			}
 		}
-		return num + 1 + num2;
+		return belowReach + 1 + aboveReach;
 	}
 
 	private int[] CountRowOffsets(ContourData aMesh)
 	{
 		int nodeCount = NodeCount;
-		int[] array = new int[nodeCount + 1];
+		int[] rowOffsets = new int[nodeCount + 1];
 		for (int i = 0; i < nodeCount; i++)
 		{
 			// Each row starts with one slot for the node itself.
-			array[i] = 1;
+			rowOffsets[i] = 1;
 		}
 		foreach (GraphNode2 node in aMesh.Cells)
 		{
@@ -91,52 +91,52 @@ internal sealed class CompressedGraph
 			int first = node.elements[0].Id;
 			int second = node.elements[1].Id;
 			int third = node.elements[2].Id;
-			int num = node.links[2].Cell.level;
+			int neighbourLevel = node.links[2].Cell.level;
 			// An edge is counted when the neighbour's level is negative or above this node's
 			// level. It then adds one slot at each endpoint.
-			if (num < 0 || level < num)
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array[first]++;
-				array[second]++;
+				rowOffsets[first]++;
+				rowOffsets[second]++;
 			}
-			num = node.links[0].Cell.level;
-			if (num < 0 || level < num)
+			neighbourLevel = node.links[0].Cell.level;
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array[second]++;
-				array[third]++;
+				rowOffsets[second]++;
+				rowOffsets[third]++;
 			}
-			num = node.links[1].Cell.level;
-			if (num < 0 || level < num)
+			neighbourLevel = node.links[1].Cell.level;
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array[third]++;
-				array[first]++;
+				rowOffsets[third]++;
+				rowOffsets[first]++;
 			}
 		}
 		// Shifting the counts right and then summing turns counts [2,3,2] into offsets [0,2,5,7].
-		for (int num2 = nodeCount; num2 > 0; num2--)
+		for (int row = nodeCount; row > 0; row--)
 		{
-			array[num2] = array[num2 - 1];
+			rowOffsets[row] = rowOffsets[row - 1];
 		}
-		array[0] = 0;
+		rowOffsets[0] = 0;
 		for (int j = 1; j <= nodeCount; j++)
 		{
-			array[j] = array[j - 1] + array[j];
+			rowOffsets[j] = rowOffsets[j - 1] + rowOffsets[j];
 		}
-		return array;
+		return rowOffsets;
 	}
 
 	private int[] FillAdjacency(ContourData aMesh, int[] aRows)
 	{
 		int nodeCount = NodeCount;
-		int[] array = new int[nodeCount];
-		Array.Copy(aRows, array, nodeCount);
-		int[] array2 = new int[aRows[nodeCount]];
+		int[] cursors = new int[nodeCount];
+		Array.Copy(aRows, cursors, nodeCount);
+		int[] neighbours = new int[aRows[nodeCount]];
 		for (int i = 0; i < nodeCount; i++)
 		{
 			// The node itself always fills the first slot of its row. Per-row cursors then append
 			// neighbours.
-			array2[array[i]] = i;
-			array[i]++;
+			neighbours[cursors[i]] = i;
+			cursors[i]++;
 		}
 		foreach (GraphNode2 node in aMesh.Cells)
 		{
@@ -144,39 +144,39 @@ internal sealed class CompressedGraph
 			int first = node.elements[0].Id;
 			int second = node.elements[1].Id;
 			int third = node.elements[2].Id;
-			int num = node.links[2].Cell.level;
+			int neighbourLevel = node.links[2].Cell.level;
 			// This test must match the one in CountRowOffsets, or the rows overflow into each
 			// other.
-			if (num < 0 || level < num)
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array2[array[first]++] = second;
-				array2[array[second]++] = first;
+				neighbours[cursors[first]++] = second;
+				neighbours[cursors[second]++] = first;
 			}
-			num = node.links[0].Cell.level;
-			if (num < 0 || level < num)
+			neighbourLevel = node.links[0].Cell.level;
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array2[array[second]++] = third;
-				array2[array[third]++] = second;
+				neighbours[cursors[second]++] = third;
+				neighbours[cursors[third]++] = second;
 			}
-			num = node.links[1].Cell.level;
-			if (num < 0 || level < num)
+			neighbourLevel = node.links[1].Cell.level;
+			if (neighbourLevel < 0 || level < neighbourLevel)
 			{
-				array2[array[first]++] = third;
-				array2[array[third]++] = first;
+				neighbours[cursors[first]++] = third;
+				neighbours[cursors[third]++] = first;
 			}
 		}
-		return array2;
+		return neighbours;
 	}
 
 	public void SortAdjacency()
 	{
 		int nodeCount = NodeCount;
-		int[] array = adjacency;
+		int[] entries = adjacency;
 		for (int i = 0; i < nodeCount; i++)
 		{
-			int num = offsets[i];
-			int num2 = offsets[i + 1];
-			Array.Sort(array, num, num2 - num);
+			int rowStart = offsets[i];
+			int rowEnd = offsets[i + 1];
+			Array.Sort(entries, rowStart, rowEnd - rowStart);
 		}
 	}
 }
