@@ -75,15 +75,15 @@ internal sealed class SystemAssembler {
         // equal length.
         StorageProxy path = new StorageProxy (m_indexArrays.GetGraph ());
         int edgesPathListCount = path.Rank ();
-        List<int> intList = new List<int> ();
-        List<int> intList1 = new List<int> ();
+        List<int> rowIndices = new List<int> ();
+        List<int> rowValues = new List<int> ();
         for (int item = 0; item < edgesPathListCount; item ++) {
             if (path.ColumnEnd (item) >= 0) {
                 for (int innerIndex = 0; innerIndex < path.RowEnd (item); innerIndex++) {
                     int pathVertex = path.GetRowIndex (item, innerIndex);
-                    intList.Add (pathVertex);
-                    int num4 = path.GetRowOffset (item, pathVertex);
-                    intList1.Add (num4);
+                    rowIndices.Add (pathVertex);
+                    int rowOffset = path.GetRowOffset (item, pathVertex);
+                    rowValues.Add (rowOffset);
                 }
             }
 
@@ -91,10 +91,10 @@ internal sealed class SystemAssembler {
 
         // Entry 0 holds the row indices and entry 1 holds the matching values, position by
         // position.
-        List<IList<int>> periments = new List<IList<int>>();
-        periments.Add (intList);
-        periments.Add (intList1);
-        return periments;
+        List<IList<int>> result = new List<IList<int>>();
+        result.Add (rowIndices);
+        result.Add (rowValues);
+        return result;
     }
 
     /// <summary>
@@ -138,35 +138,35 @@ internal sealed class SystemAssembler {
     /// reads.
     /// </summary>
     public long ReadMask (int dataTypeInt) {
-        long num = 0;
+        long mask = 0;
         int currentListEdgeOffset = m_currentListEdgeOffset[dataTypeInt];
         if (currentListEdgeOffset < m_nodesEdgesFlags[dataTypeInt].Count)
-            num = m_nodesEdgesFlags[dataTypeInt][currentListEdgeOffset];
+            mask = m_nodesEdgesFlags[dataTypeInt][currentListEdgeOffset];
 
         if (dataTypeInt == 7) {
             // The two shifted values are added, not ORed, so equal bits carry. For example, 1 and
             // 1 give 2 << 30, which is bit 31.
-            num |= ((long)m_nodesPersistentIndexes[currentListEdgeOffset] << 30) + ((long)m_nodesEdgesFlagsOffset[currentListEdgeOffset] << 30);
+            mask |= ((long)m_nodesPersistentIndexes[currentListEdgeOffset] << 30) + ((long)m_nodesEdgesFlagsOffset[currentListEdgeOffset] << 30);
         }
         ++m_currentListEdgeOffset[dataTypeInt];
-        return num;
+        return mask;
     }
 
     /// <summary>
     /// Consumes ceil(totalLength / 32) entries; a totalLength of 33 takes 2. The block must hold
     /// that many entries from the cursor onward.
     /// </summary>
-    public void CopyBits (BitSet array, int totalLength) {
+    public void CopyBits (BitSet target, int totalLength) {
         if (m_currentPersistentIndex < m_persistentDataBlock.Length) {
-            array.AppendZeroWords (totalLength);
-            int num = (totalLength + 32 - 1) >> 5;
+            target.AppendZeroWords (totalLength);
+            int wordCount = (totalLength + 32 - 1) >> 5;
 
-            for (int index = 0; index < num; index++)
-                array[index] = m_persistentDataBlock[m_currentPersistentIndex + index];
+            for (int index = 0; index < wordCount; index++)
+                target[index] = m_persistentDataBlock[m_currentPersistentIndex + index];
 
-            m_currentPersistentIndex += num;
+            m_currentPersistentIndex += wordCount;
         } else
-            array.AppendZeroWords (0);
+            target.AppendZeroWords (0);
     }
 
     public int NextTail () {
@@ -190,40 +190,40 @@ internal sealed class SystemAssembler {
     /// 12 gives 1. With no active links both totals are 0, which gives 1 or 4.
     /// </summary>
     public int ClassifyRow (int indice, TopologyStore model) {
-        int num = model.GetNodeSection (indice);
-        int num2 = 0;
-        int num3 = 0;
-        for (int index = 0; index < num; index++) {
-            int num5 = model.GetNodeLink (indice, index);
-            if (model.IsGroupActive (num5)) {
-                num2++;
-                num3 += model.GetGroupIndex (num5);
+        int sectionCount = model.GetNodeSection (indice);
+        int activeCount = 0;
+        int valueSum = 0;
+        for (int index = 0; index < sectionCount; index++) {
+            int link = model.GetNodeLink (indice, index);
+            if (model.IsGroupActive (link)) {
+                activeCount++;
+                valueSum += model.GetGroupIndex (link);
             }
         }
-        int num6 = 0;
-        if (num == 3) {
-            if (num3 < (num2 * 6))
-                num6 = 0;
-            else if (num3 == (num2 * 6))
-                num6 = 1;
+        int kind = 0;
+        if (sectionCount == 3) {
+            if (valueSum < (activeCount * 6))
+                kind = 0;
+            else if (valueSum == (activeCount * 6))
+                kind = 1;
             else
-                num6 = 2;
+                kind = 2;
         } 
-        else if (num == 4) {
-            if (num3 < (num2 * 4))
-                num6 = 3;
-            else if (num3 == (num2 * 4))
-                num6 = 4;
+        else if (sectionCount == 4) {
+            if (valueSum < (activeCount * 4))
+                kind = 3;
+            else if (valueSum == (activeCount * 4))
+                kind = 4;
             else
-                num6 = 5;
+                kind = 5;
         } 
-        else if (num == 5) {
-            num6 = 6;
+        else if (sectionCount == 5) {
+            kind = 6;
         } 
         else {
-            num6 = 7;
+            kind = 7;
         }
-        return num6;
+        return kind;
     }
 
     private IList<int> m_elements;
