@@ -36,38 +36,38 @@ internal sealed class PercentCell : Element2
     internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> diEntities, bool exactFloat)
     {
         Visited = false;
-        string text;
-        int num;
-        string text2;
-        string text3;
+        string remaining;
+        int markerIndex;
+        string placementToken;
+        string valueToken;
         switch (Kind)
         {
             case ParseState2.Unparsed:
-                text = Text;
-                num = text.IndexOf(StringResources.GetString(923163388));
+                remaining = Text;
+                markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
                 // Drops leading characters until the first resource string no longer occurs
                 // anywhere in the text.
-                while (num > -1)
+                while (markerIndex > -1)
                 {
-                    text = text.Remove(0, 1);
-                    num = text.IndexOf(StringResources.GetString(923163388));
+                    remaining = remaining.Remove(0, 1);
+                    markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
                 }
-                num = text.IndexOf(StringResources.GetString(923163380));
+                markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
                 // Removes every occurrence of the second resource string, one character at a time
                 // at the found position.
-                while (num > -1)
+                while (markerIndex > -1)
                 {
-                    text = text.Remove(num, 1);
-                    num = text.IndexOf(StringResources.GetString(923163380));
+                    remaining = remaining.Remove(markerIndex, 1);
+                    markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
                 }
-                text2 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref text2);
-                text2 = text2.Trim();
+                placementToken = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref placementToken);
+                placementToken = placementToken.Trim();
                 // The first character of the reference token is dropped before parsing, and an
                 // unparsable id is stored as -1.
-                text2 = text2.Remove(0, 1);
+                placementToken = placementToken.Remove(0, 1);
                 int result;
-                if (int.TryParse(text2, out result))
+                if (int.TryParse(placementToken, out result))
                 {
                     placementId = result;
                 }
@@ -75,10 +75,10 @@ internal sealed class PercentCell : Element2
                 {
                     placementId = -1;
                 }
-                text3 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref text3);
-                text3 = text3.Trim();
-                offsetValue = devDept.Geometry.Utility.DoubleParse(text3);
+                valueToken = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref valueToken);
+                valueToken = valueToken.Trim();
+                offsetValue = devDept.Geometry.Utility.DoubleParse(valueToken);
                 Visited = false;
                 Kind = ParseState2.Parsed;
                 break;
@@ -104,16 +104,16 @@ internal sealed class PercentCell : Element2
     /// </summary>
     internal int WriteStep(StepExporter manager)
     {
-        int num = 0;
+        int entityId = 0;
         if (this != null)
         {
-            string text = string.Empty;
-            num = manager.WriteEntity(StringResources.GetString(923143960), ref text);
-            int num2 = geometry.WriteEntity(manager);
-            string text2 = string.Format(StringResources.GetString(923145686), (object)num2, (object)StepTranslator.ExtensionMethodsStep.ToStringStep(offsetValue));
-            text += text2;
-            manager.GetWriter().WriteLine(text);
+            string line = string.Empty;
+            entityId = manager.WriteEntity(StringResources.GetString(923143960), ref line);
+            int placementEntityId = geometry.WriteEntity(manager);
+            string arguments = string.Format(StringResources.GetString(923145686), (object)placementEntityId, (object)StepTranslator.ExtensionMethodsStep.ToStringStep(offsetValue));
+            line += arguments;
+            manager.GetWriter().WriteLine(line);
         }
-        return num;
+        return entityId;
     }
     }
