@@ -46,49 +46,49 @@ internal static partial class RegionBoolean
 		}
 		if (curve is CompositeCurve compositeCurve)
 		{
-			List<ICurve> list = compositeCurve.CurveList.Where((ICurve currentCurve) => !(currentCurve is Point) && !currentCurve.IsPoint).ToList();
-			if (list.Count == 1)
+			List<ICurve> subCurves = compositeCurve.CurveList.Where((ICurve currentCurve) => !(currentCurve is Point) && !currentCurve.IsPoint).ToList();
+			if (subCurves.Count == 1)
 			{
-				return ConvertCurveToLoop(list[0], entities);
+				return ConvertCurveToLoop(subCurves[0], entities);
 			}
 			// Each sub-curve becomes its vertices without the last one. Every vertex takes the end
 			// anchor of the vertex after it, so that the joined chain keeps its links to the
 			// source curves.
-			BulgedSegment[][] array = new BulgedSegment[list.Count][];
+			BulgedSegment[][] pieceVertices = new BulgedSegment[subCurves.Count][];
 			Contour last = null;
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < subCurves.Count; i++)
 			{
-				last = ConvertCurveToLoop(list[i], entities);
-				array[i] = new BulgedSegment[last.VerticesCopy().Count - 1];
-				for (int j = 0; j < array[i].Length; j++)
+				last = ConvertCurveToLoop(subCurves[i], entities);
+				pieceVertices[i] = new BulgedSegment[last.VerticesCopy().Count - 1];
+				for (int j = 0; j < pieceVertices[i].Length; j++)
 				{
-					array[i][j] = last.VerticesCopy()[j];
-					array[i][j].SetEndAnchor(last.VerticesCopy()[j + 1].GetEndAnchor());
+					pieceVertices[i][j] = last.VerticesCopy()[j];
+					pieceVertices[i][j].SetEndAnchor(last.VerticesCopy()[j + 1].GetEndAnchor());
 				}
 			}
 			// The composite counts as closed when its first start point and its last end point
 			// agree within Utility.alsn on both X and Y.
-			bool closed = Math.Abs(array[0][0].GetOriginX() - last.VerticesCopy()[last.VerticesCopy().Count - 1].GetOriginX()) <= Utility.alsn && Math.Abs(array[0][0].GetOriginY() - last.VerticesCopy()[last.VerticesCopy().Count - 1].GetOriginY()) <= Utility.alsn;
-			List<BulgedSegment> list2 = new List<BulgedSegment>(array.Length * 2);
-			for (int k = 0; k < array.Length; k++)
+			bool closed = Math.Abs(pieceVertices[0][0].GetOriginX() - last.VerticesCopy()[last.VerticesCopy().Count - 1].GetOriginX()) <= Utility.alsn && Math.Abs(pieceVertices[0][0].GetOriginY() - last.VerticesCopy()[last.VerticesCopy().Count - 1].GetOriginY()) <= Utility.alsn;
+			List<BulgedSegment> joinedVertices = new List<BulgedSegment>(pieceVertices.Length * 2);
+			for (int k = 0; k < pieceVertices.Length; k++)
 			{
-				list2.AddRange(array[k]);
+				joinedVertices.AddRange(pieceVertices[k]);
 			}
 			if (!closed)
 			{
-				list2.Add(last.VerticesCopy()[last.VerticesCopy().Count - 1]);
+				joinedVertices.Add(last.VerticesCopy()[last.VerticesCopy().Count - 1]);
 			}
 			else
 			{
-				int index = list2.Count - 1;
+				int index = joinedVertices.Count - 1;
 				// On a closed composite the last vertex can repeat the first one; it is dropped so
 				// that the closing segment is not counted twice.
-				if (Vector2.AreEqualWithTolerance(list2[0].GetOrigin(), list2[index].GetOrigin(), AngleMath.LinearTolerance))
+				if (Vector2.AreEqualWithTolerance(joinedVertices[0].GetOrigin(), joinedVertices[index].GetOrigin(), AngleMath.LinearTolerance))
 				{
-					list2.RemoveAt(index);
+					joinedVertices.RemoveAt(index);
 				}
 			}
-			contour = new Contour(closed, list2);
+			contour = new Contour(closed, joinedVertices);
 			// After joining, each vertex's end anchor is set to the start anchor of the vertex
 			// before it, and vertex 0 wraps round to the last vertex when the contour is closed.
 			for (int l = 1; l < contour.VerticesCopy().Count; l++)
@@ -112,8 +112,8 @@ internal static partial class RegionBoolean
 		Contour contour = new Contour();
 		contour.SetClosed(path.IsClosed);
 		// A closed path repeats its first point as its last, so that duplicate is left out.
-		int num = (contour.IsClosed() ? (path.Vertices.Length - 1) : path.Vertices.Length);
-		for (int i = 0; i < num; i++)
+		int vertexCount = (contour.IsClosed() ? (path.Vertices.Length - 1) : path.Vertices.Length);
+		for (int i = 0; i < vertexCount; i++)
 		{
 			contour.AddVertex(path.Vertices[i].X, path.Vertices[i].Y, 0.0, null, false, null, null);
 			contour.VerticesCopy()[i].SetEndAnchor(path);
@@ -169,10 +169,10 @@ internal static partial class RegionBoolean
 		// A circle turns into two half-circle segments from the start point to the domain
 		// midpoint. Their bulge is ±1 because tan(π/4) = 1, and the sign follows which way the
 		// plane normal faces.
-		double num = (Vector3D.AreOpposite(circle.Plane.AxisZ, Vector3D.AxisZ) ? (-1) : 1);
+		double bulge = (Vector3D.AreOpposite(circle.Plane.AxisZ, Vector3D.AxisZ) ? (-1) : 1);
 		Point3D point3D = circle.PointAt(circle.Domain.Mid);
-		contour.AddVertex(circle.StartPoint.X, circle.StartPoint.Y, num, null, false, null, null);
-		contour.AddVertex(point3D.X, point3D.Y, num, null, false, null, null);
+		contour.AddVertex(circle.StartPoint.X, circle.StartPoint.Y, bulge, null, false, null, null);
+		contour.AddVertex(point3D.X, point3D.Y, bulge, null, false, null, null);
 		contour.SetClosed(true);
 		contour.VerticesCopy()[0].SetStartAnchor(circle);
 		contour.VerticesCopy()[0].SetEndAnchor(circle);
@@ -183,7 +183,7 @@ internal static partial class RegionBoolean
 
 	private static Contour FromArc(Arc arc)
 	{
-		double num;
+		double bulge;
 		// Arcs longer than π are split at the domain midpoint so that each bulge stays within a
 		// half turn. The three vertices are start, mid and end, and all are anchored to the
 		// original arc.
@@ -210,16 +210,16 @@ internal static partial class RegionBoolean
 		// The bulge is tan(sweep/4). For example, a quarter arc gives tan(π/8) ≈ 0.414. Values
 		// below 1e-5 are treated as straight, and the sign is flipped for arcs whose plane faces
 		// −Z.
-		if ((num = Math.Abs(Math.Tan(sweep / 4.0))) < 1E-05)
+		if ((bulge = Math.Abs(Math.Tan(sweep / 4.0))) < 1E-05)
 		{
-			num = 0.0;
+			bulge = 0.0;
 		}
 		else if (Vector3D.AreOpposite(arc.Plane.AxisZ, Plane.XY.AxisZ))
 		{
-			num *= -1.0;
+			bulge *= -1.0;
 		}
 		Contour contour2 = new Contour();
-		contour2.AddVertex(arc.StartPoint.X, arc.StartPoint.Y, num, null, false, null, null);
+		contour2.AddVertex(arc.StartPoint.X, arc.StartPoint.Y, bulge, null, false, null, null);
 		contour2.AddVertex(arc.EndPoint.X, arc.EndPoint.Y, 0.0, null, false, null, null);
 		contour2.SetClosed(false);
 		contour2.VerticesCopy()[0].SetStartAnchor(arc);
