@@ -10,43 +10,43 @@ internal static class ProfileValidator
   /// </summary>
   public static bool ValidateEntityPoints(IDocumentModel mesh)
   {
-    int num = 0;
-    int num2 = 0;
+    int errorCount = 0;
+    int position = 0;
     IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
-    List<TaggedPlanePoint> list = mesh.GetElements();
-    int count = list.Count;
+    List<TaggedPlanePoint> points = mesh.GetElements();
+    int count = points.Count;
     // At least three points are needed; fewer is reported and fails at once.
     if (count < 3)
     {
       messages.MoveEntry(StringResources.GetString(923197270), StringResources.GetString(923197225));
       return false;
     }
-    foreach (TaggedPlanePoint arg in list)
+    foreach (TaggedPlanePoint arg in points)
     {
       if ((PlanePoint)arg == (PlanePoint)null)
       {
-        num++;
-        messages.MoveEntry(string.Format(StringResources.GetString(923197187), num2), StringResources.GetString(923197225));
+        errorCount++;
+        messages.MoveEntry(string.Format(StringResources.GetString(923197187), position), StringResources.GetString(923197225));
       }
       else if (double.IsNaN(arg.X) || double.IsNaN(arg.Y))
       {
-        num++;
-        messages.MoveEntry(string.Format(StringResources.GetString(923197162), num2), StringResources.GetString(923197225));
+        errorCount++;
+        messages.MoveEntry(string.Format(StringResources.GetString(923197162), position), StringResources.GetString(923197225));
       }
       else if (double.IsInfinity(arg.X) || double.IsInfinity(arg.Y))
       {
-        num++;
-        messages.MoveEntry(string.Format(StringResources.GetString(923197162), num2), StringResources.GetString(923197225));
+        errorCount++;
+        messages.MoveEntry(string.Format(StringResources.GetString(923197162), position), StringResources.GetString(923197225));
       }
-      num2++;
+      position++;
     }
-    num2 = 0;
+    position = 0;
     foreach (IElementSource item in mesh.GetViews())
     {
       if (item == null)
       {
-        num++;
-        messages.MoveEntry(string.Format(StringResources.GetString(923197121), num2), StringResources.GetString(923197225));
+        errorCount++;
+        messages.MoveEntry(string.Format(StringResources.GetString(923197121), position), StringResources.GetString(923197225));
         return false;
       }
       TaggedPlanePoint first = item.GetPoint(0);
@@ -54,23 +54,23 @@ internal static class ProfileValidator
       // An edge whose two ends have the same coordinates has zero length and is reported.
       if (first.X == second.X && first.Y == second.Y)
       {
-        num++;
-        messages.MoveEntry(string.Format(StringResources.GetString(923197094), num2, first.Id, second.Id), StringResources.GetString(923197225));
+        errorCount++;
+        messages.MoveEntry(string.Format(StringResources.GetString(923197094), position, first.Id, second.Id), StringResources.GetString(923197225));
       }
-      num2++;
+      position++;
     }
     // When the first two points have the same Id, the Ids are treated as indices and
     // range-checked. Otherwise they are checked for uniqueness. At least two points exist here
     // because count is at least 3.
-    if (list[0].Id == list[1].Id)
+    if (points[0].Id == points[1].Id)
     {
-      num += CountBadIndices(mesh, count);
+      errorCount += CountBadIndices(mesh, count);
     }
     else
     {
-      num += CountDuplicateIds(mesh);
+      errorCount += CountDuplicateIds(mesh);
     }
-    return num == 0;
+    return errorCount == 0;
   }
 
   public static bool HasAdjacentDuplicates(IDocumentModel mesh)
@@ -125,10 +125,10 @@ internal static class ProfileValidator
 
   private static bool IsWithinAngle(PlanePoint p0, PlanePoint p1, PlanePoint p2, double angleTolerance)
   {
-    double num = Dot(p0, p1, p2);
+    double dot = Dot(p0, p1, p2);
     // The result of atan2(cross, dot) is the signed angle between the two legs at p1, in the range
     // -π to π. For example, legs (1,0) and (1,1) give π/4.
-    return Math.Abs(Math.Atan2(Cross(p0, p1, p2), num)) <= angleTolerance;
+    return Math.Abs(Math.Atan2(Cross(p0, p1, p2), dot)) <= angleTolerance;
   }
 
   private static double Dot(PlanePoint p0, PlanePoint p1, PlanePoint p2)
