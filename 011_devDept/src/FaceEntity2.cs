@@ -33,9 +33,9 @@ internal sealed class FaceEntity2 : Entity2
         this.line.SetName(StringResources.GetString(923229361));
 
         this.children.Add(this.line);
-        int num2 = this.lines.Length;
-        this.ChildIndices = new int[num2];
-        for (int i = 0; i < num2; i++)
+        int loopCount = this.lines.Length;
+        this.ChildIndices = new int[loopCount];
+        for (int i = 0; i < loopCount; i++)
         {
             LoopRecord loop = this.lines[i];
             loop.SetSecondValue(this.Level);
@@ -57,7 +57,7 @@ internal sealed class FaceEntity2 : Entity2
     }
 
     /// <summary>
-    /// This needs ChildIndices from AssignIds or ProcessChildren. With no loops, the index num - 1
+    /// This needs ChildIndices from AssignIds or ProcessChildren. With no loops, the index loopCount - 1
     /// is out of range.
     /// </summary>
     public override void WriteFlagEntry(System.Collections.Generic.Dictionary<string, int> dic)
@@ -65,33 +65,33 @@ internal sealed class FaceEntity2 : Entity2
         base.WriteFlagEntry(dic);
 
         base.AppendNumber(this.RootId, ',');
-        int num = this.lines.Length;
-        this.AppendNumber(num, ',');
-        // The constant 1 fills the field that ProcessChildren reads and discards from array[3].
+        int loopCount = this.lines.Length;
+        this.AppendNumber(loopCount, ',');
+        // The constant 1 fills the field that ProcessChildren reads and discards from fields[3].
         this.AppendNumber(1, ',');
 
-        for (int i = 0; i < num - 1; i++)
+        for (int i = 0; i < loopCount - 1; i++)
         {
             this.AppendNumber(this.ChildIndices[i], ',');
         }
-        this.AppendNumber(this.ChildIndices[num - 1], ';');
+        this.AppendNumber(this.ChildIndices[loopCount - 1], ';');
     }
 
     public override void ProcessChildren(string s, System.Collections.Generic.List<Entity2> ao)
     {
         // The field layout mirrors WriteFlagEntry: [1] RootId, [2] loop count, [3] ignored, [4...]
         // one index per loop.
-        string[] array = Entity2.SplitFields(s);
-        this.RootId = StringCodec.ParseLengthPrefix(array[1]);
+        string[] fields = Entity2.SplitFields(s);
+        this.RootId = StringCodec.ParseLengthPrefix(fields[1]);
         this.MarkHalfway(this.RootId, ao);
 
-        int num = StringCodec.ParseLengthPrefix(array[2]);
-        this.ChildIndices = new int[num];
-        StringCodec.ParseLengthPrefix(array[3]);
+        int loopCount = StringCodec.ParseLengthPrefix(fields[2]);
+        this.ChildIndices = new int[loopCount];
+        StringCodec.ParseLengthPrefix(fields[3]);
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < loopCount; i++)
         {
-            this.ChildIndices[i] = StringCodec.ParseLengthPrefix(array[4 + i]);
+            this.ChildIndices[i] = StringCodec.ParseLengthPrefix(fields[4 + i]);
         }
     }
 }
