@@ -4,18 +4,18 @@ internal sealed class Aggregator
 {
     private StringMatcher matcher;
     private SumOfSquaresHelper sumOfSquares;
-    public Aggregator(StringMatcher ast70BlasTranslator, SumOfSquaresHelper ast4ThvHnd)
+    public Aggregator(StringMatcher stringMatcher, SumOfSquaresHelper sumOfSquaresHelper)
     {
-        matcher = ast70BlasTranslator;
-        sumOfSquares = ast4ThvHnd;
+        matcher = stringMatcher;
+        sumOfSquares = sumOfSquaresHelper;
     }
 
     public Aggregator()
     {
-        StringMatcher ast70BlasTranslator = new StringMatcher();
-        SumOfSquaresHelper ast4ThvHnd = new SumOfSquaresHelper();
-        matcher = ast70BlasTranslator;
-        sumOfSquares = ast4ThvHnd;
+        StringMatcher stringMatcher = new StringMatcher();
+        SumOfSquaresHelper sumOfSquaresHelper = new SumOfSquaresHelper();
+        matcher = stringMatcher;
+        sumOfSquares = sumOfSquaresHelper;
     }
 
     /// <summary>
@@ -25,42 +25,42 @@ internal sealed class Aggregator
     /// </summary>
     public double ComputeNorm(string norm, int n, double[] d, int e, double[] s, int f)
     {
-        int num = 0;
-        double num2 = 0.0;
-        int num3 = 0;
-        int num4 = 0;
-        double num5 = 0.0;
+        int index = 0;
+        double result = 0.0;
+        int dOffset = 0;
+        int sOffset = 0;
+        double sum = 0.0;
         double scale = 0.0;
-        num3 = -1 + e;
-        num4 = -1 + f;
+        dOffset = -1 + e;
+        sOffset = -1 + f;
         norm = norm.Substring(0, 1);
         if (n <= 0)
         {
-            num2 = 0.0;
+            result = 0.0;
         }
         else if (matcher.IsSameInitial(norm, StringResources.GetString(923160843)))
         {
-            num2 = Math.Abs(d[n + num3]);
-            for (num = 1; num <= n - 1; num += ((num >= 1) ? 1 : (-1)))
+            result = Math.Abs(d[n + dOffset]);
+            for (index = 1; index <= n - 1; index += ((index >= 1) ? 1 : (-1)))
             {
-                num2 = Math.Max(num2, Math.Abs(d[num + num3]));
-                num2 = Math.Max(num2, Math.Abs(s[num + num4]));
+                result = Math.Max(result, Math.Abs(d[index + dOffset]));
+                result = Math.Max(result, Math.Abs(s[index + sOffset]));
             }
         }
         else if (matcher.IsSameInitial(norm, StringResources.GetString(923160728)) || norm == StringResources.GetString(923159821) || matcher.IsSameInitial(norm, StringResources.GetString(923160880)))
         {
             if (n == 1)
             {
-                num2 = Math.Abs(d[1 + num3]);
+                result = Math.Abs(d[1 + dOffset]);
             }
             else
             {
                 // The end columns have only one off-diagonal neighbour, and interior columns have
                 // two.
-                num2 = Math.Max(Math.Abs(d[1 + num3]) + Math.Abs(s[1 + num4]), Math.Abs(s[n - 1 + num4]) + Math.Abs(d[n + num3]));
-                for (num = 2; num <= n - 1; num += ((num >= 1) ? 1 : (-1)))
+                result = Math.Max(Math.Abs(d[1 + dOffset]) + Math.Abs(s[1 + sOffset]), Math.Abs(s[n - 1 + sOffset]) + Math.Abs(d[n + dOffset]));
+                for (index = 2; index <= n - 1; index += ((index >= 1) ? 1 : (-1)))
                 {
-                    num2 = Math.Max(num2, Math.Abs(d[num + num3]) + Math.Abs(s[num + num4]) + Math.Abs(s[num - 1 + num4]));
+                    result = Math.Max(result, Math.Abs(d[index + dOffset]) + Math.Abs(s[index + sOffset]) + Math.Abs(s[index - 1 + sOffset]));
                 }
             }
         }
@@ -69,15 +69,15 @@ internal sealed class Aggregator
             // Scaled sum of squares. Off-diagonals count twice because each appears above and
             // below the diagonal. For d=(1,1) and s=(1), the sum is 2+2=4 and the result is 2.
             scale = 0.0;
-            num5 = 1.0;
+            sum = 1.0;
             if (n > 1)
             {
-                sumOfSquares.AccumulateSumOfSquares(n - 1, s, f, 1, ref scale, ref num5);
-                num5 *= 2.0;
+                sumOfSquares.AccumulateSumOfSquares(n - 1, s, f, 1, ref scale, ref sum);
+                sum *= 2.0;
             }
-            sumOfSquares.AccumulateSumOfSquares(n, d, e, 1, ref scale, ref num5);
-            num2 = scale * Math.Sqrt(num5);
+            sumOfSquares.AccumulateSumOfSquares(n, d, e, 1, ref scale, ref sum);
+            result = scale * Math.Sqrt(sum);
         }
-        return num2;
+        return result;
     }
 }
