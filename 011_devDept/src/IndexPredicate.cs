@@ -35,12 +35,12 @@ internal sealed class IndexPredicate : UIntHashSet {
     }
 
     public override void Clear () {
-        uint num = 1;
-        ArrayFiller.Swap<uint>(ref step, ref num);
-        // The test guarantees stamp + num ≤ uint.MaxValue. On wrap the stamp restarts at 1 and all
+        uint increment = 1;
+        ArrayFiller.Swap<uint>(ref step, ref increment);
+        // The test guarantees stamp + increment ≤ uint.MaxValue. On wrap the stamp restarts at 1 and all
         // marks are zeroed, so stale marks cannot match.
-        if (stamp < uint.MaxValue - num + 1) {
-            stamp += num;
+        if (stamp < uint.MaxValue - increment + 1) {
+            stamp += increment;
             return;
         }
         stamp = 1;
@@ -64,33 +64,33 @@ internal sealed class IndexPredicate : UIntHashSet {
     /// counts only once.
     /// </summary>
     public uint MarkSetAdding (uint startIndex, uint endIndex, uint startIndexForDuplicates, UIntVector active) {
-        uint num = marks.GetBaseOffset ();
-        uint num2 = stamp + startIndexForDuplicates;
-        uint num3 = 0;
+        uint baseOffset = marks.GetBaseOffset ();
+        uint markValue = stamp + startIndexForDuplicates;
+        uint addedCount = 0;
         for (; startIndex != endIndex; startIndex++) {
             uint item = active.GetValueAt (startIndex);
             marks.GetLength ();
-            if (marks.GetValueAt (num + active.GetValueAt (startIndex)) != num2) {
-                num3++;
+            if (marks.GetValueAt (baseOffset + active.GetValueAt (startIndex)) != markValue) {
+                addedCount++;
             }
-            marks.SetAt (num + active.GetValueAt (startIndex), num2);
+            marks.SetAt (baseOffset + active.GetValueAt (startIndex), markValue);
         }
-        return num3;
+        return addedCount;
     }
 
     public uint MarkArrayAdding (uint startIndex, uint endIndex, uint startIndexForDuplicates, uint[] active) {
-        uint num = marks.GetBaseOffset ();
-        uint num2 = stamp + startIndexForDuplicates;
-        uint num3 = 0;
+        uint baseOffset = marks.GetBaseOffset ();
+        uint markValue = stamp + startIndexForDuplicates;
+        uint addedCount = 0;
         for (; startIndex != endIndex; startIndex++) {
-            uint num4 = active[(int)startIndex];
+            uint item = active[(int)startIndex];
             marks.GetLength ();
-            if (marks.GetValueAt (num + active[(int)startIndex]) != num2) {
-                num3++;
+            if (marks.GetValueAt (baseOffset + active[(int)startIndex]) != markValue) {
+                addedCount++;
             }
-            marks.SetAt (num + active[(int)startIndex], num2);
+            marks.SetAt (baseOffset + active[(int)startIndex], markValue);
         }
-        return num3;
+        return addedCount;
     }
 
     public uint MarkSet (uint startIndex, uint endIndex, UIntVector active) {
