@@ -30,17 +30,17 @@ internal sealed class QrDecomposer
 
 	/// <summary>
 	/// Builds the explicit M×N matrix Q with orthonormal columns from K reflectors stored in A and
-	/// Tau, in the style of LAPACK dorg2r. Indices are 1-based through num2 and num3.
+	/// Tau, in the style of LAPACK dorg2r. Indices are 1-based through aOffset and tauOffset.
 	/// </summary>
 	public void ApplyQ(int M, int N, int K, ref double[] A, int IOffA, int JOffA, double[] Tau, int ITau, ref double[] Work, int WorkOffset, ref int Info)
 	{
-		int num = 0;
+		int row = 0;
 		int i = 0;
 		int j = 0;
 		int i2 = 0;
-		// num2 and num3 shift 1-based column-major indices onto the array offsets.
-		int num2 = -1 - JOffA + IOffA;
-		int num3 = -1 + ITau;
+		// aOffset and tauOffset shift 1-based column-major indices onto the array offsets.
+		int aOffset = -1 - JOffA + IOffA;
+		int tauOffset = -1 + ITau;
 		Info = 0;
 		if (M < 0)
 		{
@@ -74,15 +74,15 @@ internal sealed class QrDecomposer
 		j = K + 1;
 		while (j <= N)
 		{
-			i2 = j * JOffA + num2;
-			num = 1;
-			while (num <= M)
+			i2 = j * JOffA + aOffset;
+			row = 1;
+			while (row <= M)
 			{
-				A[num + i2] = 0.0;
-				num++;
+				A[row + i2] = 0.0;
+				row++;
 			}
 
-			A[j + j * JOffA + num2] = 1.0;
+			A[j + j * JOffA + aOffset] = 1.0;
 			j++;
 		}
 
@@ -94,22 +94,22 @@ internal sealed class QrDecomposer
 			if (i < N)
 			{
 				// Sets the implicit unit diagonal of the reflector vector before it is applied.
-				A[i + i * JOffA + num2] = 1.0;
-				updater.ApplyUpdate(StringResources.GetString(923160654), M - i + 1, N - i, A, i + i * JOffA + num2, 1, Tau[i + num3], ref A, i + (i + 1) * JOffA + num2, JOffA, ref Work, WorkOffset);
+				A[i + i * JOffA + aOffset] = 1.0;
+				updater.ApplyUpdate(StringResources.GetString(923160654), M - i + 1, N - i, A, i + i * JOffA + aOffset, 1, Tau[i + tauOffset], ref A, i + (i + 1) * JOffA + aOffset, JOffA, ref Work, WorkOffset);
 			}
 
 			if (i < M)
 			{
-				columnScaler.ScaleColumns(M - i, 0.0 - Tau[i + num3], ref A, i + 1 + i * JOffA + num2, 1);
+				columnScaler.ScaleColumns(M - i, 0.0 - Tau[i + tauOffset], ref A, i + 1 + i * JOffA + aOffset, 1);
 			}
 
-			A[i + i * JOffA + num2] = 1.0 - Tau[i + num3];
-			j = i * JOffA + num2;
-			num = 1;
-			while (num <= i - 1)
+			A[i + i * JOffA + aOffset] = 1.0 - Tau[i + tauOffset];
+			j = i * JOffA + aOffset;
+			row = 1;
+			while (row <= i - 1)
 			{
-				A[num + j] = 0.0;
-				num++;
+				A[row + j] = 0.0;
+				row++;
 			}
 
 			i--;
