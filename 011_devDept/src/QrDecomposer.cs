@@ -17,12 +17,12 @@ internal sealed class QrDecomposer
 
 	public QrDecomposer()
 	{
-		StringMatcher proceduresHandler = new StringMatcher();
+		StringMatcher matcher = new StringMatcher();
 		ErrorLog log = new ErrorLog();
 		MatrixColumnScaler scaler = new MatrixColumnScaler();
-		MatrixMultiplier proceduresInitializer = new MatrixMultiplier(proceduresHandler, log);
-		BandMatrixMultiplier proceduresInitializer2 = new BandMatrixMultiplier(log);
-		MatrixUpdater matrixUpdater = new MatrixUpdater(proceduresInitializer, proceduresInitializer2, proceduresHandler);
+		MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+		BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+		MatrixUpdater matrixUpdater = new MatrixUpdater(multiplier, bandMultiplier, matcher);
 		updater = matrixUpdater;
 		columnScaler = scaler;
 		errorLog = log;
