@@ -50,8 +50,8 @@ internal sealed class Matrix3x32 : IEnumerable<double>, IEquatable<Matrix3x32>
     /// </summary>
     public Matrix3x32 Inverse()
     {
-        var num = Determinant();
-        if (num == 0.0)
+        var determinant = Determinant();
+        if (determinant == 0.0)
         {
             return null;
         }
@@ -59,19 +59,19 @@ internal sealed class Matrix3x32 : IEnumerable<double>, IEquatable<Matrix3x32>
         // The cofactors are taken from the transpose with alternating signs, which gives the
         // adjugate; scaling it by 1/det yields the inverse.
         var matrix3D = Transpose();
-        var num2 = (matrix3D.m22 * matrix3D.m33) - (matrix3D.m23 * matrix3D.m32);
-        var num3 = ((matrix3D.m21 * matrix3D.m33) - (matrix3D.m23 * matrix3D.m31));
-        var num4 = (matrix3D.m21 * matrix3D.m32) - (matrix3D.m22 * matrix3D.m31);
-        var num5 = (matrix3D.m12 * matrix3D.m33) - (matrix3D.m13 * matrix3D.m32);
-        var num6 = (matrix3D.m11 * matrix3D.m33) - (matrix3D.m13 * matrix3D.m31);
-        var num7 = (matrix3D.m11 * matrix3D.m32) - (matrix3D.m12 * matrix3D.m31);
-        var num8 = (matrix3D.m12 * matrix3D.m23) - (matrix3D.m13 * matrix3D.m22);
-        var num9 = ((matrix3D.m11 * matrix3D.m23) - (matrix3D.m13 * matrix3D.m21));
-        var num10 = (matrix3D.m11 * matrix3D.m22) - (matrix3D.m12 * matrix3D.m21);
+        var minor11 = (matrix3D.m22 * matrix3D.m33) - (matrix3D.m23 * matrix3D.m32);
+        var minor12 = ((matrix3D.m21 * matrix3D.m33) - (matrix3D.m23 * matrix3D.m31));
+        var minor13 = (matrix3D.m21 * matrix3D.m32) - (matrix3D.m22 * matrix3D.m31);
+        var minor21 = (matrix3D.m12 * matrix3D.m33) - (matrix3D.m13 * matrix3D.m32);
+        var minor22 = (matrix3D.m11 * matrix3D.m33) - (matrix3D.m13 * matrix3D.m31);
+        var minor23 = (matrix3D.m11 * matrix3D.m32) - (matrix3D.m12 * matrix3D.m31);
+        var minor31 = (matrix3D.m12 * matrix3D.m23) - (matrix3D.m13 * matrix3D.m22);
+        var minor32 = ((matrix3D.m11 * matrix3D.m23) - (matrix3D.m13 * matrix3D.m21));
+        var minor33 = (matrix3D.m11 * matrix3D.m22) - (matrix3D.m12 * matrix3D.m21);
         // The sign pattern +,-,+ / -,+,- / +,-,+ turns the 2×2 minors into cofactors.
-        var value = new Matrix3x32(num2, -num3, num4, -num5, num6, -num7, num8, -num9, num10);
+        var value = new Matrix3x32(minor11, -minor12, minor13, -minor21, minor22, -minor23, minor31, -minor32, minor33);
 
-        return value.Scale(1.0 / num);
+        return value.Scale(1.0 / determinant);
     }
         public Matrix3x32 Scale(double factor)
     {
@@ -134,10 +134,10 @@ internal sealed class Matrix3x32 : IEnumerable<double>, IEquatable<Matrix3x32>
     /// </summary>
     private double Determinant()
     {
-        var num = (m22 * m33) - (m23 * m32);
-        var num2 = (m21 * m33) - (m23 * m31);
-        var num3 = (m21 * m32) - (m22 * m31);
-        return (m11 * num) - (m12 * num2) + (m13 * num3);
+        var minor11 = (m22 * m33) - (m23 * m32);
+        var minor12 = (m21 * m33) - (m23 * m31);
+        var minor13 = (m21 * m32) - (m22 * m31);
+        return (m11 * minor11) - (m12 * minor12) + (m13 * minor13);
     }
     #endregion
     /// <summary>
