@@ -12,41 +12,41 @@ internal static class Crc32
         Table = new uint[256];
         for (uint i = 0u; i < 256u; i++)
         {
-            uint num = i;
+            uint entry = i;
             for (int j = 0; j < 8; j++)
             {
                 // Shift right one bit, folding in the polynomial only when the bit shifted out was
                 // 1.
-                num = ((((num & 1u) != 0) ? 1u : 0u) == 0) ? (num >> 1) : ((num >> 1) ^ 0xEDB88320u);
+                entry = ((((entry & 1u) != 0) ? 1u : 0u) == 0) ? (entry >> 1) : ((entry >> 1) ^ 0xEDB88320u);
             }
 
-            Table[(int)i] = num;
+            Table[(int)i] = entry;
         }
     }
 
     public static uint Compute(byte[] data)
     {
         // Starts from all ones and inverts at the end, so empty input yields 0.
-        uint num = uint.MaxValue;
+        uint crc = uint.MaxValue;
         foreach (byte b in data)
         {
-            uint num2 = (num ^ b) & 0xFFu;
-            num = (num >> 8) ^ Table[(int)num2];
+            uint tableIndex = (crc ^ b) & 0xFFu;
+            crc = (crc >> 8) ^ Table[(int)tableIndex];
         }
 
-        return num ^ 0xFFFFFFFFu;
+        return crc ^ 0xFFFFFFFFu;
     }
 
     public static uint Compute(List<byte> data)
     {
-        uint num = uint.MaxValue;
+        uint crc = uint.MaxValue;
         foreach (byte item in data)
         {
-            uint num2 = (num ^ item) & 0xFFu;
-            num = (num >> 8) ^ Table[(int)num2];
+            uint tableIndex = (crc ^ item) & 0xFFu;
+            crc = (crc >> 8) ^ Table[(int)tableIndex];
         }
 
-        return num ^ 0xFFFFFFFFu;
+        return crc ^ 0xFFFFFFFFu;
     }
 
     /// <summary>
@@ -54,19 +54,19 @@ internal static class Crc32
     /// </summary>
     public static uint Compute(byte[] first, byte[] second)
     {
-        uint num = uint.MaxValue;
+        uint crc = uint.MaxValue;
         foreach (byte b in first)
         {
-            uint num2 = (num ^ b) & 0xFFu;
-            num = (num >> 8) ^ Table[(int)num2];
+            uint tableIndex = (crc ^ b) & 0xFFu;
+            crc = (crc >> 8) ^ Table[(int)tableIndex];
         }
 
         foreach (byte b2 in second)
         {
-            uint num3 = (num ^ b2) & 0xFFu;
-            num = (num >> 8) ^ Table[(int)num3];
+            uint tableIndex = (crc ^ b2) & 0xFFu;
+            crc = (crc >> 8) ^ Table[(int)tableIndex];
         }
 
-        return num ^ 0xFFFFFFFFu;
+        return crc ^ 0xFFFFFFFFu;
     }
 }
