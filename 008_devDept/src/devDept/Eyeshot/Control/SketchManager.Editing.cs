@@ -460,13 +460,13 @@ namespace devDept.Eyeshot.Control {
 		}
 
 		private List<Entity> GetLinkedEntities(Entity entity) {
-			List<Entity> list = new List<Entity>();
+			List<Entity> linkedEntities = new List<Entity>();
 			SketchCurve[] linkedCurves = GetSketchCurve(entity).GetLinkedCurves();
 			for (int i = 0; i < linkedCurves.Length; i++) {
-				list.Add(GetEntity(linkedCurves[i]));
+				linkedEntities.Add(GetEntity(linkedCurves[i]));
 			}
 
-			return list;
+			return linkedEntities;
 		}
 		private void LinkEntities(Entity entity1, Entity toEntity) {
 			GetSketchCurve(toEntity).AddLinkedCurve(GetSketchCurve(entity1));
@@ -508,12 +508,12 @@ namespace devDept.Eyeshot.Control {
 		/// <returns>the array of entities correspondent to referencedEntity.</returns>
 		public Entity[] GetEntities(StackedLabel stackedLabel) {
 			SketchCurve[] entities = stackedLabel.sketchConstraint.GetEntities();
-			Entity[] array = new Entity[entities.Length];
+			Entity[] labelEntities = new Entity[entities.Length];
 			for (int i = 0; i < entities.Length; i++) {
-				array[i] = GetEntity(entities[i]);
+				labelEntities[i] = GetEntity(entities[i]);
 			}
 
-			return array;
+			return labelEntities;
 		}
 		#endregion
 
@@ -672,15 +672,15 @@ namespace devDept.Eyeshot.Control {
 			data.RenderContext.SetColorWireframe(FilledRegionColor, false);
 			for (int i = 0; i < cachedPolylines.Count; i++)
 			{
-				Point3D[] array = cachedPolylines[i];
-				Point3D[] array2 = new Point3D[array.Length];
-				for (int j = 0; j < array.Length; j++)
+				Point3D[] worldPoints = cachedPolylines[i];
+				Point3D[] screenPoints = new Point3D[worldPoints.Length];
+				for (int j = 0; j < worldPoints.Length; j++)
 				{
 					// Points go to screen space because the overlay is drawn in screen
 					// coordinates; each triangle index list matches its own polyline.
-					array2[j] = data.Workspace.WorldToScreen(array[j]);
+					screenPoints[j] = data.Workspace.WorldToScreen(worldPoints[j]);
 				}
-				data.RenderContext.DrawTrianglesPlanar(array2, cachedTriangles[i], SketchPlane.AxisZ);
+				data.RenderContext.DrawTrianglesPlanar(screenPoints, cachedTriangles[i], SketchPlane.AxisZ);
 			}
 			data.RenderContext.SetState(currentBlendState);
 			data.RenderContext.SetColorWireframe(currentWireColor, false);
