@@ -537,11 +537,11 @@ namespace devDept.Eyeshot.Translators
                         // height interval's length and is then shifted up to the interval's lower
                         // bound. For an interval of [2, 7], the result is an extrusion of 5
                         // starting at 2.
-                        devDept.Eyeshot.Entities.Surface[] array = curve.ExtrudeAsSurface(plane.AxisZ * (double)heigth.length());
-                        foreach (var item in array)
+                        devDept.Eyeshot.Entities.Surface[] extrudedSurfaces = curve.ExtrudeAsSurface(plane.AxisZ * (double)heigth.length());
+                        foreach (var item in extrudedSurfaces)
                             item.Translate(plane.AxisZ * heigth.lowerBound());
 
-                        return array;
+                        return extrudedSurfaces;
                     }
                 case OdGe.EntityId.kEllipCone:
                     {
