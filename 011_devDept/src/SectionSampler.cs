@@ -42,20 +42,20 @@ internal sealed class SectionSampler : IDisposable
 	{
 		Vector32 direction = startPoint.Perpendicular2D();
 		direction.Normalize2D();
-		// Projects both box corners and the input points onto the direction; the swap leaves num as the larger bound.
-		double num = (limits.Max - basePoint).Dot(direction);
-		double num2 = (limits.Min - basePoint).Dot(direction);
-		if (num < num2)
+		// Projects both box corners and the input points onto the direction; the swap leaves highest as the larger bound.
+		double highest = (limits.Max - basePoint).Dot(direction);
+		double lowest = (limits.Min - basePoint).Dot(direction);
+		if (highest < lowest)
 		{
-			double num3 = num;
-			num = num2;
-			num2 = num3;
+			double swap = highest;
+			highest = lowest;
+			lowest = swap;
 		}
 		foreach (Vector32 item in inputPoints)
 		{
-			double num5 = (item - basePoint).Dot(direction);
-			num = Math.Max(num, num5);
-			num2 = Math.Min(num2, num5);
+			double offset = (item - basePoint).Dot(direction);
+			highest = Math.Max(highest, offset);
+			lowest = Math.Min(lowest, offset);
 		}
 		// A zero or negative step would never advance the loop.
 		if (sampleStep <= 0.0)
@@ -64,9 +64,9 @@ internal sealed class SectionSampler : IDisposable
 		}
 		// Results append to samplePoints on every call. The end bound is included only if the
 		// accumulated steps hit it: range 0..1 with step 0.25 gives 5 points.
-		for (double num4 = num2; num4 <= num; num4 += sampleStep)
+		for (double distance = lowest; distance <= highest; distance += sampleStep)
 		{
-			samplePoints.Add(basePoint + num4 * direction);
+			samplePoints.Add(basePoint + distance * direction);
 		}
 	}
 	/// <summary>
@@ -74,12 +74,12 @@ internal sealed class SectionSampler : IDisposable
 	/// </summary>
 	public List<Vector32> GetSamples()
 	{
-		List<Vector32> list = new List<Vector32>();
+		List<Vector32> copy = new List<Vector32>();
 		foreach (Vector32 item in samplePoints)
 		{
-			list.Add(item);
+			copy.Add(item);
 		}
-		return list;
+		return copy;
 	}
 	public void AddInputPoint(Vector32 point)
 	{
