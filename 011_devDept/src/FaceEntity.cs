@@ -58,33 +58,33 @@ internal sealed class FaceEntity : Element2
         switch (this.Kind)
         {
             case ParseState2.Unparsed:
-                string text = this.Text;
-                int num = text.IndexOf(StringResources.GetString(923163388));
-                while (num > -1)
+                string remaining = this.Text;
+                int markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
+                while (markerIndex > -1)
                 {
-                    text = text.Remove(0, 1);
-                    num = text.IndexOf(StringResources.GetString(923163388));
+                    remaining = remaining.Remove(0, 1);
+                    markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
                 }
-                for (num = text.IndexOf(StringResources.GetString(923163380)); num > -1; num = text.IndexOf(StringResources.GetString(923163380)))
-                    text = text.Remove(num, 1);
-                string txa1 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref txa1);
-                string str1 = txa1.Trim();
-                string txa2 = str1.Remove(0, 1);
+                for (markerIndex = remaining.IndexOf(StringResources.GetString(923163380)); markerIndex > -1; markerIndex = remaining.IndexOf(StringResources.GetString(923163380)))
+                    remaining = remaining.Remove(markerIndex, 1);
+                string bodyField = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref bodyField);
+                string trimmedBodyField = bodyField.Trim();
+                string bodyIdText = trimmedBodyField.Remove(0, 1);
                 int result;
-                if (int.TryParse(txa2, out result))
+                if (int.TryParse(bodyIdText, out result))
                     this.bodyId = result;
                 else
                     this.bodyId = -1;
-                string txa3 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref txa3);
-                string s1 = txa3.Trim();
+                string numberField = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref numberField);
+                string scaleText = numberField.Trim();
                 // Scale and offset are the second and third top-level fields, parsed without
                 // checking and unchanged.
-                this.scale = Utility.DoubleParse(s1);
-                StepValueHelper.SplitTopLevelComma(ref text, ref txa3);
-                string s2 = txa3.Trim();
-                this.offset = Utility.DoubleParse(s2);
+                this.scale = Utility.DoubleParse(scaleText);
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref numberField);
+                string offsetText = numberField.Trim();
+                this.offset = Utility.DoubleParse(offsetText);
                 this.Visited = false;
                 this.Kind = ParseState2.Parsed;
                 break;
@@ -104,14 +104,14 @@ internal sealed class FaceEntity : Element2
 
     internal int WriteEntry(StepExporter a)
     {
-        int num = this.body.WriteEntity(a);
-        string s = string.Empty;
-        int num1 = a.WriteEntity(StringResources.GetString(923144837), ref s);
+        int bodyEntityId = this.body.WriteEntity(a);
+        string header = string.Empty;
+        int entityId = a.WriteEntity(StringResources.GetString(923144837), ref header);
         // Scale and offset are formatted with the invariant culture so the decimal separator stays
         // fixed whatever the locale.
-        string txb = string.Format(StringResources.GetString(923145643), (object) num, (object) this.scale.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat), (object) this.offset.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat));
-        string txa = s + txb;
-        a.GetWriter().WriteLine(txa);
-        return num1;
+        string arguments = string.Format(StringResources.GetString(923145643), (object) bodyEntityId, (object) this.scale.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat), (object) this.offset.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat));
+        string line = header + arguments;
+        a.GetWriter().WriteLine(line);
+        return entityId;
     }
 }
