@@ -41,14 +41,14 @@ internal sealed class MapiMailer
 			mapiRecipient.Address = StringResolver.Lookup(966158616) + recipient;
 			mapiRecipient.RecipientType = 0U;
 			mapiRecipient.EntryId = IntPtr.Zero;
-			int num = Marshal.SizeOf(mapiRecipient);
-			message.Recipients = Marshal.AllocHGlobal(num);
+			int recipientSize = Marshal.SizeOf(mapiRecipient);
+			message.Recipients = Marshal.AllocHGlobal(recipientSize);
 			message.RecipientCount = 1U;
 			// The struct's strings are marshalled into unmanaged memory owned by the block at
 			// Recipients, which is released only with FreeHGlobal below.
 			Marshal.StructureToPtr(mapiRecipient, message.Recipients, false);
-			bool flag = fileName != null;
-			if (flag)
+			bool hasAttachment = fileName != null;
+			if (hasAttachment)
 			{
 				MapiMailer.MapiNative.MapiFileDescriptor descriptor = default(MapiMailer.MapiNative.MapiFileDescriptor);
 				descriptor.Reserved = 0U;
@@ -57,15 +57,15 @@ internal sealed class MapiMailer
 				descriptor.Position = -1;
 				descriptor.FileName = Path.GetFileName(fileName);
 				descriptor.FileType = 0;
-				bool flag2 = fileData != null;
-				if (flag2)
+				bool hasData = fileData != null;
+				if (hasData)
 				{
 					// With in-memory data the attachment is written to a new temp file and sent
 					// under the display name fileName. Without data, fileName must name an
 					// existing file, resolved to a full path.
-					string text = Path.GetTempFileName();
-					descriptor.PathName = text;
-					using (FileStream fileStream = new FileStream(text, FileMode.Create, FileAccess.Write, FileShare.None))
+					string tempPath = Path.GetTempFileName();
+					descriptor.PathName = tempPath;
+					using (FileStream fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
 					{
 						fileStream.Write(fileData, 0, fileData.Length);
 					}
@@ -79,16 +79,16 @@ internal sealed class MapiMailer
 				message.FileCount = 1U;
 			}
 			// Flags value 9 is passed to MAPISendMail together with a null session and window.
-			int num2 = MapiMailer.MapiNative.MAPISendMail(IntPtr.Zero, IntPtr.Zero, ref message, 9, 0);
+			int result = MapiMailer.MapiNative.MAPISendMail(IntPtr.Zero, IntPtr.Zero, ref message, 9, 0);
 			// Read immediately after the call, before any other interop can overwrite the last
 			// error.
 			int lastWin32Error = Marshal.GetLastWin32Error();
-			if (num2 != 0)
+			if (result != 0)
 			{
-				throw new COMException(null, num2);
+				throw new COMException(null, result);
 			}
-			bool flag3 = lastWin32Error != 0;
-			if (flag3)
+			bool hasError = lastWin32Error != 0;
+			if (hasError)
 			{
 				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
 			}
