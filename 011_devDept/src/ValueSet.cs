@@ -45,25 +45,25 @@ internal sealed class ValueSet
 	public static ValueSet Read(ParameterBlock execReader)
 	{
 		ByteBuffer value = execReader.GetSource();
-		int num = value.ReadAlignedByte();
-		if (num != 0 && num != 1)
+		int layout = value.ReadAlignedByte();
+		if (layout != 0 && layout != 1)
 		{
-			throw new ArgumentException(StringResources.GetString(923152429) + num.ToString());
+			throw new ArgumentException(StringResources.GetString(923152429) + layout.ToString());
 		}
-		int? num2 = null;
-		int? num3 = null;
-		int? num4 = null;
-		int? num5 = null;
+		int? c0 = null;
+		int? c1 = null;
+		int? c2 = null;
+		int? c3 = null;
 		SampleHeader first = null;
 		SampleHeader second = null;
 		SampleHeader third = null;
 		SampleHeader fourth = null;
-		if (num == 1)
+		if (layout == 1)
 		{
-			num2 = value.ReadAlignedByte();
-			num3 = value.ReadAlignedByte();
-			num4 = value.ReadAlignedByte();
-			num5 = value.ReadAlignedByte();
+			c0 = value.ReadAlignedByte();
+			c1 = value.ReadAlignedByte();
+			c2 = value.ReadAlignedByte();
+			c3 = value.ReadAlignedByte();
 		}
 		else
 		{
@@ -72,6 +72,6 @@ internal sealed class ValueSet
 			third = SampleHeader.ReadHeader(execReader);
 			fourth = SampleHeader.ReadHeader(execReader);
 		}
-		return new ValueSet(num2, num3, num4, num5, first, second, third, fourth);
+		return new ValueSet(c0, c1, c2, c3, first, second, third, fourth);
 	}
 }
