@@ -35,33 +35,33 @@ internal sealed class ElementLink : Element2
         switch (this.Kind)
         {
             case ParseState2.Unparsed:
-                string text = this.Text;
-                int num1 = text.IndexOf('(');
-                while (num1 > -1)
+                string remaining = this.Text;
+                int openIndex = remaining.IndexOf('(');
+                while (openIndex > -1)
                 {
-                    text = text.Remove(num1, 1);
-                    num1 = text.IndexOf('(');
+                    remaining = remaining.Remove(openIndex, 1);
+                    openIndex = remaining.IndexOf('(');
                 }
-                int num2;
-                for (num2 = text.IndexOf(')'); num2 > -1; num2 = text.IndexOf(')'))
-                    text = text.Remove(num2, 1);
-                string txa1 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref txa1);
-                string str1 = txa1.Trim();
-                string txa2 = str1.Remove(0, 1);
-                int result1;
+                int closeIndex;
+                for (closeIndex = remaining.IndexOf(')'); closeIndex > -1; closeIndex = remaining.IndexOf(')'))
+                    remaining = remaining.Remove(closeIndex, 1);
+                string ownerField = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref ownerField);
+                string trimmedOwnerField = ownerField.Trim();
+                string ownerIdText = trimmedOwnerField.Remove(0, 1);
+                int parsedOwnerId;
                 // An id that fails to parse becomes -1, which then fails to resolve.
-                if (int.TryParse(txa2, out result1))
-                    this.ownerId = result1;
+                if (int.TryParse(ownerIdText, out parsedOwnerId))
+                    this.ownerId = parsedOwnerId;
                 else
                     this.ownerId = -1;
-                string txa3 = string.Empty;
-                StepValueHelper.SplitTopLevelComma(ref text, ref txa3);
-                string str2 = txa3.Trim();
-                string txa4 = str2.Remove(0, 1);
-                int result2;
-                if (int.TryParse(txa4, out result2))
-                    this.targetId = result2;
+                string targetField = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref targetField);
+                string trimmedTargetField = targetField.Trim();
+                string targetIdText = trimmedTargetField.Remove(0, 1);
+                int parsedTargetId;
+                if (int.TryParse(targetIdText, out parsedTargetId))
+                    this.targetId = parsedTargetId;
                 else
                     this.targetId = -1;
                 this.Visited = false;
