@@ -240,29 +240,29 @@ internal class SegmentChain : IDisposable {
             return;
         }
 
-        List<int> list = new List<int>();
-        List<Edge2> list2 = new List<Edge2>();
-        int num = -1;
+        List<int> overlapIndices = new List<int>();
+        List<Edge2> overlapping = new List<Edge2>();
+        int index = -1;
         List<Edge2>.Enumerator enumerator = Pieces.GetEnumerator();
         while (enumerator.MoveNext()) {
-            num++;
+            index++;
             if (!enumerator.Current.IsDisjoint(piece)) {
-                list2.Add(enumerator.Current);
-                list.Add(num);
+                overlapping.Add(enumerator.Current);
+                overlapIndices.Add(index);
             }
         }
 
         // Indices are removed from highest to lowest so that each removal does not shift the
         // indices still waiting to be removed.
-        for (int num2 = list.Count - 1; num2 >= 0; num2--) {
-            Pieces.RemoveAt(list[num2]);
+        for (int position = overlapIndices.Count - 1; position >= 0; position--) {
+            Pieces.RemoveAt(overlapIndices[position]);
         }
 
-        list2.Add(piece);
+        overlapping.Add(piece);
         // The merged piece starts empty and is widened by each member's start and end together
         // with their tags, so the result spans the union of the overlapping pieces.
         Edge2 merged = new Edge2();
-        foreach (Edge2 item in list2) {
+        foreach (Edge2 item in overlapping) {
             merged.UpdateMax(item.Max, item.maxPoints);
             merged.UpdateMin(item.Min, item.minPoints);
         }
