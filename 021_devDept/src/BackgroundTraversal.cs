@@ -41,11 +41,11 @@ internal sealed class BackgroundTraversal
 		return _instance;
 	}
 
-	internal static void RunTraversal(object obj1, object obj2)
+	internal static void RunTraversal(object modelObject, object state)
 	{
 		try
 		{
-			devDept.Eyeshot.Environment model = (devDept.Eyeshot.Environment)obj1;
+			devDept.Eyeshot.Environment model = (devDept.Eyeshot.Environment)modelObject;
 
 			// Release clears data, so a worker that starts after Release returns without walking
 			// the model.
@@ -56,7 +56,7 @@ internal sealed class BackgroundTraversal
 
 			TraversalParams p = new TraversalParams(null, model);
 			IList<Point3D> vertices;
-			blockReference.GetAllVerticesParallel(p, obj2, out vertices);
+			blockReference.GetAllVerticesParallel(p, state, out vertices);
 		}
 		catch (Exception ex)
 		{
@@ -66,9 +66,9 @@ internal sealed class BackgroundTraversal
 		{
 			// On cancellation, any convex hulls built so far are cleared. Either way data is
 			// reset, so it cannot outlive the run.
-			if (obj2 != null)
+			if (state != null)
 			{
-				CancellationToken ct = (CancellationToken)obj2;
+				CancellationToken ct = (CancellationToken)state;
 				if (ct.IsCancellationRequested && data != null)
 					data.ClearConvexHulls(false);
 			}
