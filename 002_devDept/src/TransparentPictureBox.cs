@@ -42,15 +42,15 @@ internal sealed class TransparentPictureBox : PictureBox
       // no Form is found, the sum runs to the top-level parent.
       if (this.BackgroundImage != null && _alignBackgroundToForm)
 			{
-				int num = this.Left;
-				int num2 = this.Top;
+				int offsetX = this.Left;
+				int offsetY = this.Top;
 				for (Control control = this.Parent; control != null && !(control is Form); control = control.Parent)
 				{
-					num += control.Left;
-					num2 += control.Top;
+					offsetX += control.Left;
+					offsetY += control.Top;
 				}
 				// The source rectangle is the control's size at that offset, drawn at the origin.
-				pevent.Graphics.DrawImage(this.BackgroundImage, 0, 0, new System.Drawing.Rectangle(num, num2, this.Width, this.Height), GraphicsUnit.Pixel);
+				pevent.Graphics.DrawImage(this.BackgroundImage, 0, 0, new System.Drawing.Rectangle(offsetX, offsetY, this.Width, this.Height), GraphicsUnit.Pixel);
 				return;
 			}
 			base.OnPaintBackground(pevent);

@@ -92,12 +92,12 @@ internal sealed class GridTransform
 	{
 		// The decimal cast makes Math.Round use the decimal overload; like the double one, it
 		// rounds halves to even by default.
-		decimal num = (decimal)((x - this.originX) * this.scaleX);
-		xc = (int)this.gridMin.X + (int)Math.Round(num);
-		decimal num2 = (decimal)((y - this.originY) * this.scaleY);
-		yc = (int)this.gridMin.Y + (int)Math.Round(num2);
-		decimal num3 = (decimal)((z - this.originZ) * this.scaleZ);
-		zc = (int)this.gridMin.Z + (int)Math.Round(num3);
+		decimal scaledX = (decimal)((x - this.originX) * this.scaleX);
+		xc = (int)this.gridMin.X + (int)Math.Round(scaledX);
+		decimal scaledY = (decimal)((y - this.originY) * this.scaleY);
+		yc = (int)this.gridMin.Y + (int)Math.Round(scaledY);
+		decimal scaledZ = (decimal)((z - this.originZ) * this.scaleZ);
+		zc = (int)this.gridMin.Z + (int)Math.Round(scaledZ);
 	}
 
 	public void GridToWorld(int xc, int yc, int zc, out double x, out double y, out double z)

@@ -50,9 +50,9 @@ internal sealed class TriangleVertices
     public int GetCount()
     {
         int length = this.first.GetBitCount();
-        int num1 = this.second.GetBitCount();
-        int num2 = this.third.GetBitCount();
-        if (length != num1 || length != num2)
+        int secondCount = this.second.GetBitCount();
+        int thirdCount = this.third.GetBitCount();
+        if (length != secondCount || length != thirdCount)
             throw new ArgumentException(StringResources.GetString(923152398));
         return length;
     }

@@ -61,10 +61,10 @@ internal sealed class HiddenLineVertex : IVertex
 	{
 		// Maps model distance to pixels by ImageSize / Size.Max. A delta of 5 with Max 50 and
 		// ImageSize 1000 gives 100.
-		double num = (PointForSize.X - Point.X) / Size.Max * (double)ImageSize;
-		this.ScreenX = (long)Math.Round(num);
-		double num2 = (PointForSize.Y - Point.Y) / Size.Max * (double)ImageSize;
-		this.ScreenY = (long)Math.Round(num2);
+		double scaledX = (PointForSize.X - Point.X) / Size.Max * (double)ImageSize;
+		this.ScreenX = (long)Math.Round(scaledX);
+		double scaledY = (PointForSize.Y - Point.Y) / Size.Max * (double)ImageSize;
+		this.ScreenY = (long)Math.Round(scaledY);
 		this.Position = PointForSize;
 		this.SourceIndex = -1;
 	}
@@ -101,9 +101,9 @@ internal sealed class HiddenLineVertex : IVertex
 
 	public static double ScreenDistance(HiddenLineVertex FirstPixel, HiddenLineVertex SecondPixel)
 	{
-		double num = (double)(SecondPixel.ScreenX - FirstPixel.ScreenX);
-		double num2 = (double)(SecondPixel.ScreenY - FirstPixel.ScreenY);
-		return Math.Sqrt(num * num + num2 * num2);
+		double dx = (double)(SecondPixel.ScreenX - FirstPixel.ScreenX);
+		double dy = (double)(SecondPixel.ScreenY - FirstPixel.ScreenY);
+		return Math.Sqrt(dx * dx + dy * dy);
 	}
 
 	public double[] ToArray()
