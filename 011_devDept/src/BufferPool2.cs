@@ -35,29 +35,29 @@ internal sealed class BufferPool2
 
 		int next = 0;
 
-		int num2 = 0;
+		int position = 0;
 
-		int num6 = 0;
+		int charCode = 0;
 
-		string text;
+		string nameChars2To3;
 
-		string text2;
+		string nameChars5To6;
 
-		string text3;
+		string nameChars4To6;
 
-		bool flag3;
+		bool inFirstFamily;
 
-		bool flag4;
+		bool inSecondFamily;
 
-		int num10 = 0;
+		int zCode = 0;
 
 		string pattern = new string(' ', 1);
 
-		text = new string(' ', 2);
+		nameChars2To3 = new string(' ', 2);
 
-		text2 = new string(' ', 2);
+		nameChars5To6 = new string(' ', 2);
 
-		text3 = new string(' ', 3);
+		nameChars4To6 = new string(' ', 3);
 
 		string pattern2 = new string(' ', 6);
 
@@ -79,60 +79,60 @@ internal sealed class BufferPool2
 
 					MathUtil.SetMid(ref pattern2, routineName);
 
-					num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, 1, 1)));
+					charCode = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, 1, 1)));
 
-					num10 = Convert.ToInt32('Z');
+					zCode = Convert.ToInt32('Z');
 
-					if (num10 == 90 || num10 == 122)
+					if (zCode == 90 || zCode == 122)
 					{
 						// Folding happens only when the first character is a lower-case letter. It
 						// and any lower-case letters in positions 2–6 are then upper-cased. An
 						// upper-case first character leaves positions 2–6 as given.
-						if (num6 >= 97 && num6 <= 122)
+						if (charCode >= 97 && charCode <= 122)
 						{
-							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 - 32));
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(charCode - 32));
 
-							for (num2 = 2; num2 <= 6; num2++)
+							for (position = 2; position <= 6; position++)
 							{
-								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+								charCode = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, position, position)));
 
-								if (num6 >= 97 && num6 <= 122)
+								if (charCode >= 97 && charCode <= 122)
 								{
-									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 - 32));
+									MathUtil.SetMid(ref pattern2, position, position, Convert.ToChar(charCode - 32));
 								}
 							}
 						}
 					}
-					else if (num10 == 233 || num10 == 169)
+					else if (zCode == 233 || zCode == 169)
 					{
-						if ((num6 >= 129 && num6 <= 137) || (num6 >= 145 && num6 <= 153) || (num6 >= 162 && num6 <= 169))
+						if ((charCode >= 129 && charCode <= 137) || (charCode >= 145 && charCode <= 153) || (charCode >= 162 && charCode <= 169))
 						{
-							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 + 64));
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(charCode + 64));
 
-							for (num2 = 2; num2 <= 6; num2++)
+							for (position = 2; position <= 6; position++)
 							{
-								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+								charCode = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, position, position)));
 
-								if ((num6 >= 129 && num6 <= 137) || (num6 >= 145 && num6 <= 153) || (num6 >= 162 && num6 <= 169))
+								if ((charCode >= 129 && charCode <= 137) || (charCode >= 145 && charCode <= 153) || (charCode >= 162 && charCode <= 169))
 								{
-									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 + 64));
+									MathUtil.SetMid(ref pattern2, position, position, Convert.ToChar(charCode + 64));
 								}
 							}
 						}
 					}
-					else if (num10 == 218 || num10 == 250)
+					else if (zCode == 218 || zCode == 250)
 					{
-						if (num6 >= 225 && num6 <= 250)
+						if (charCode >= 225 && charCode <= 250)
 						{
-							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 - 32));
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(charCode - 32));
 
-							for (num2 = 2; num2 <= 6; num2++)
+							for (position = 2; position <= 6; position++)
 							{
-								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+								charCode = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, position, position)));
 
-								if (num6 >= 225 && num6 <= 250)
+								if (charCode >= 225 && charCode <= 250)
 								{
-									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 - 32));
+									MathUtil.SetMid(ref pattern2, position, position, Convert.ToChar(charCode - 32));
 								}
 							}
 						}
@@ -140,35 +140,35 @@ internal sealed class BufferPool2
 
 					MathUtil.SetMid(ref pattern, MathUtil.Mid(pattern2, 1, 1));
 
-					// The first character selects one of two name families, flag3 or flag4.
+					// The first character selects one of two name families, inFirstFamily or inSecondFamily.
 					// Anything else returns 1.
-					flag3 = pattern == StringResources.GetString(923160720) || pattern == StringResources.GetString(923159460);
+					inFirstFamily = pattern == StringResources.GetString(923160720) || pattern == StringResources.GetString(923159460);
 
-					flag4 = pattern == StringResources.GetString(923160612) || pattern == StringResources.GetString(923159370);
+					inSecondFamily = pattern == StringResources.GetString(923160612) || pattern == StringResources.GetString(923159370);
 
-					if (!((flag4 | flag3) ? true : false))
+					if (!((inSecondFamily | inFirstFamily) ? true : false))
 					{
 						return i;
 					}
 
-					// text holds name positions 2–3, text3 positions 4–6 and text2 positions 5–6.
+					// nameChars2To3 holds name positions 2–3, nameChars4To6 positions 4–6 and nameChars5To6 positions 5–6.
 					// All tables below match on these.
-					MathUtil.SetMid(ref text, MathUtil.Mid(pattern2, 2, 3));
+					MathUtil.SetMid(ref nameChars2To3, MathUtil.Mid(pattern2, 2, 3));
 
-					MathUtil.SetMid(ref text3, MathUtil.Mid(pattern2, 4, 6));
+					MathUtil.SetMid(ref nameChars4To6, MathUtil.Mid(pattern2, 4, 6));
 
-					MathUtil.SetMid(ref text2, MathUtil.Mid(text3, 2, 3));
+					MathUtil.SetMid(ref nameChars5To6, MathUtil.Mid(nameChars4To6, 2, 3));
 
 					// Minimum block size is 2 unless a matched name raises it to 8.
 					if (spec == 2)
 					{
 						next = 2;
 
-						if (text == StringResources.GetString(923158642))
+						if (nameChars2To3 == StringResources.GetString(923158642))
 						{
-							if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+							if (nameChars4To6 == StringResources.GetString(923158623) || nameChars4To6 == StringResources.GetString(923158613) || nameChars4To6 == StringResources.GetString(923158603) || nameChars4To6 == StringResources.GetString(923158593))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 2;
 								}
@@ -177,9 +177,9 @@ internal sealed class BufferPool2
 									next = 2;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158583))
+							else if (nameChars4To6 == StringResources.GetString(923158583))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 2;
 								}
@@ -188,9 +188,9 @@ internal sealed class BufferPool2
 									next = 2;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158573))
+							else if (nameChars4To6 == StringResources.GetString(923158573))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 2;
 								}
@@ -199,9 +199,9 @@ internal sealed class BufferPool2
 									next = 2;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158563))
+							else if (nameChars4To6 == StringResources.GetString(923158563))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 2;
 								}
@@ -211,11 +211,11 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158544))
+						else if (nameChars2To3 == StringResources.GetString(923158544))
 						{
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 8;
 								}
@@ -224,47 +224,47 @@ internal sealed class BufferPool2
 									next = 8;
 								}
 							}
-							else if (flag3 && text3 == StringResources.GetString(923158535))
+							else if (inFirstFamily && nameChars4To6 == StringResources.GetString(923158535))
 							{
 								next = 2;
 							}
 						}
-						else if (flag4 && text == StringResources.GetString(923158515))
+						else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158515))
 						{
-							if (text3 == StringResources.GetString(923158535))
+							if (nameChars4To6 == StringResources.GetString(923158535))
 							{
 								next = 2;
 							}
 						}
-						else if (flag3 && text == StringResources.GetString(923158506))
+						else if (inFirstFamily && nameChars2To3 == StringResources.GetString(923158506))
 						{
-							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 2;
 								}
 							}
-							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							else if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160843))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 2;
 								}
 							}
 						}
-						else if (flag4 && text == StringResources.GetString(923158434))
+						else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158434))
 						{
-							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 2;
 								}
 							}
-							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							else if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160843))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 2;
 								}
@@ -281,11 +281,11 @@ internal sealed class BufferPool2
 					{
 						next = 1;
 
-						if (text == StringResources.GetString(923158642))
+						if (nameChars2To3 == StringResources.GetString(923158642))
 						{
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -294,9 +294,9 @@ internal sealed class BufferPool2
 									next = 64;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+							else if (nameChars4To6 == StringResources.GetString(923158623) || nameChars4To6 == StringResources.GetString(923158613) || nameChars4To6 == StringResources.GetString(923158603) || nameChars4To6 == StringResources.GetString(923158593))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 32;
 								}
@@ -305,9 +305,9 @@ internal sealed class BufferPool2
 									next = 32;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158583))
+							else if (nameChars4To6 == StringResources.GetString(923158583))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 32;
 								}
@@ -316,9 +316,9 @@ internal sealed class BufferPool2
 									next = 32;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158573))
+							else if (nameChars4To6 == StringResources.GetString(923158573))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 32;
 								}
@@ -327,9 +327,9 @@ internal sealed class BufferPool2
 									next = 32;
 								}
 							}
-							else if (text3 == StringResources.GetString(923158563))
+							else if (nameChars4To6 == StringResources.GetString(923158563))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -339,11 +339,11 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158553))
+						else if (nameChars2To3 == StringResources.GetString(923158553))
 						{
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -353,11 +353,11 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158544))
+						else if (nameChars2To3 == StringResources.GetString(923158544))
 						{
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -366,70 +366,70 @@ internal sealed class BufferPool2
 									next = 64;
 								}
 							}
-							else if (flag3 && text3 == StringResources.GetString(923158535))
+							else if (inFirstFamily && nameChars4To6 == StringResources.GetString(923158535))
 							{
 								next = 32;
 							}
-							else if (flag3 && text3 == StringResources.GetString(923158525))
+							else if (inFirstFamily && nameChars4To6 == StringResources.GetString(923158525))
 							{
 								next = 64;
 							}
 						}
-						else if (flag4 && text == StringResources.GetString(923158515))
+						else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158515))
 						{
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
 								next = 64;
 							}
-							else if (text3 == StringResources.GetString(923158535))
+							else if (nameChars4To6 == StringResources.GetString(923158535))
 							{
 								next = 32;
 							}
-							else if (text3 == StringResources.GetString(923158525))
+							else if (nameChars4To6 == StringResources.GetString(923158525))
 							{
 								next = 64;
 							}
 						}
-						else if (flag3 && text == StringResources.GetString(923158506))
+						else if (inFirstFamily && nameChars2To3 == StringResources.GetString(923158506))
 						{
-							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 32;
 								}
 							}
-							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							else if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160843))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 32;
 								}
 							}
 						}
-						else if (flag4 && text == StringResources.GetString(923158434))
+						else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158434))
 						{
-							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 32;
 								}
 							}
-							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							else if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160843))
 							{
-								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								if (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443))
 								{
 									next = 32;
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158425))
+						else if (nameChars2To3 == StringResources.GetString(923158425))
 						{
 							// n4 above 64 selects 32, e.g. n4 = 64 gives 1 and n4 = 65 gives 32.
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									if (n4 <= 64)
 									{
@@ -450,12 +450,12 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158416))
+						else if (nameChars2To3 == StringResources.GetString(923158416))
 						{
 							// Same rule as above, keyed on n2.
-							if (text3 == StringResources.GetString(923158633))
+							if (nameChars4To6 == StringResources.GetString(923158633))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									if (n2 <= 64)
 									{
@@ -476,11 +476,11 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158452))
+						else if (nameChars2To3 == StringResources.GetString(923158452))
 						{
-							if (text3 == StringResources.GetString(923158563))
+							if (nameChars4To6 == StringResources.GetString(923158563))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -490,11 +490,11 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (text == StringResources.GetString(923158407))
+						else if (nameChars2To3 == StringResources.GetString(923158407))
 						{
-							if (text3 == StringResources.GetString(923158398))
+							if (nameChars4To6 == StringResources.GetString(923158398))
 							{
-								if (flag3)
+								if (inFirstFamily)
 								{
 									next = 64;
 								}
@@ -504,9 +504,9 @@ internal sealed class BufferPool2
 								}
 							}
 						}
-						else if (flag3 && text == StringResources.GetString(923158388))
+						else if (inFirstFamily && nameChars2To3 == StringResources.GetString(923158388))
 						{
-							if (text3 == StringResources.GetString(923158379))
+							if (nameChars4To6 == StringResources.GetString(923158379))
 							{
 								next = 1;
 							}
@@ -520,11 +520,11 @@ internal sealed class BufferPool2
 					// Crossover is 0 unless a matched name sets 32 or 128.
 					next = 0;
 
-					if (text == StringResources.GetString(923158642))
+					if (nameChars2To3 == StringResources.GetString(923158642))
 					{
-						if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+						if (nameChars4To6 == StringResources.GetString(923158623) || nameChars4To6 == StringResources.GetString(923158613) || nameChars4To6 == StringResources.GetString(923158603) || nameChars4To6 == StringResources.GetString(923158593))
 						{
-							if (flag3)
+							if (inFirstFamily)
 							{
 								next = 128;
 							}
@@ -533,9 +533,9 @@ internal sealed class BufferPool2
 								next = 128;
 							}
 						}
-						else if (text3 == StringResources.GetString(923158583))
+						else if (nameChars4To6 == StringResources.GetString(923158583))
 						{
-							if (flag3)
+							if (inFirstFamily)
 							{
 								next = 128;
 							}
@@ -544,9 +544,9 @@ internal sealed class BufferPool2
 								next = 128;
 							}
 						}
-						else if (text3 == StringResources.GetString(923158573))
+						else if (nameChars4To6 == StringResources.GetString(923158573))
 						{
-							if (flag3)
+							if (inFirstFamily)
 							{
 								next = 128;
 							}
@@ -556,30 +556,30 @@ internal sealed class BufferPool2
 							}
 						}
 					}
-					else if (text == StringResources.GetString(923158544))
+					else if (nameChars2To3 == StringResources.GetString(923158544))
 					{
-						if (flag3 && text3 == StringResources.GetString(923158535))
+						if (inFirstFamily && nameChars4To6 == StringResources.GetString(923158535))
 						{
 							next = 32;
 						}
 					}
-					else if (flag4 && text == StringResources.GetString(923158515))
+					else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158515))
 					{
-						if (text3 == StringResources.GetString(923158535))
+						if (nameChars4To6 == StringResources.GetString(923158535))
 						{
 							next = 32;
 						}
 					}
-					else if (flag3 && text == StringResources.GetString(923158506))
+					else if (inFirstFamily && nameChars2To3 == StringResources.GetString(923158506))
 					{
-						if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835) && (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443)))
+						if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835) && (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443)))
 						{
 							next = 128;
 						}
 					}
-					else if (flag4 && text == StringResources.GetString(923158434))
+					else if (inSecondFamily && nameChars2To3 == StringResources.GetString(923158434))
 					{
-						if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835) && (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443)))
+						if (MathUtil.Mid(nameChars4To6, 1, 1) == StringResources.GetString(923160835) && (nameChars5To6 == StringResources.GetString(923158497) || nameChars5To6 == StringResources.GetString(923158488) || nameChars5To6 == StringResources.GetString(923158479) || nameChars5To6 == StringResources.GetString(923158470) || nameChars5To6 == StringResources.GetString(923158461) || nameChars5To6 == StringResources.GetString(923158452) || nameChars5To6 == StringResources.GetString(923158443)))
 						{
 							next = 128;
 						}
