@@ -85,9 +85,9 @@ namespace devDept.Eyeshot.Entities
             // since the box at line 51 was computed.
             data.TargetSurface.ControlBoundingBox(out data.BoxMin, out data.BoxMax);
             var hashSet = new HashSet<Tuple<int, int>>();
-            var list = new List<ICurve>();
-            var list2 = new List<TrimCurve>();
-            var list3 = new List<TrimCurve>();
+            var directCurves = new List<ICurve>();
+            var directFaceTrims = new List<TrimCurve>();
+            var directTargetTrims = new List<TrimCurve>();
             for (int i = 0; i < data.Patches.GetLength(0); i++)
             {
                 for (int j = 0; j < data.Patches[i].GetLength(0); j++)
@@ -134,8 +134,8 @@ namespace devDept.Eyeshot.Entities
                             continue;
                         }
 
-                        ICurve[] array = new ICurve[0];
-                        ICurve[] array2 = new ICurve[0];
+                        ICurve[] faceTrims = new ICurve[0];
+                        ICurve[] targetTrims = new ICurve[0];
                         surface4.ControlBoundingBox(out var boxMin2, out var boxMax2);
                         // The tolerance scales with the overlap of the two control boxes. For
                         // example, an overlap diagonal of 10 gives a tolerance of 10 times
@@ -143,14 +143,14 @@ namespace devDept.Eyeshot.Entities
                         double tolerance = Utility.IntersectionBox(boxMin, boxMax, boxMin2, boxMax2, out var _, out var _).Diagonal * Utility.alsn;
                         if (surface4 is PlanarSurface)
                         {
-                            nullable = Surface.IntersectPlanar(surface2, surface4, plane, invertTrimmingCurves: false, tolerance, out array, out array2);
+                            nullable = Surface.IntersectPlanar(surface2, surface4, plane, invertTrimmingCurves: false, tolerance, out faceTrims, out targetTrims);
                         }
                         else if (surface2 is PlanarSurface)
                         {
                             // The roles are swapped so the planar side is always passed second.
-                            // invertTrimmingCurves and the swapped outputs keep array on the face
-                            // and array2 on the target.
-                            nullable = Surface.IntersectPlanar(surface4, surface2, ((PlanarSurface)surface2).Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                            // invertTrimmingCurves and the swapped outputs keep faceTrims on the face
+                            // and targetTrims on the target.
+                            nullable = Surface.IntersectPlanar(surface4, surface2, ((PlanarSurface)surface2).Plane, invertTrimmingCurves: true, tolerance, out targetTrims, out faceTrims);
                         }
 
                         PlanarSurface transformX = null;
@@ -168,15 +168,15 @@ namespace devDept.Eyeshot.Entities
                             transformedY = data.TargetSurface is TabulatedSurface && data.TargetSurface.TryGetPlanarProfile(out transformY, out transformationY);
                             if (transformedX & transformedY)
                             {
-                                nullable = Surface.IntersectPlanar(transformY, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                                nullable = Surface.IntersectPlanar(transformY, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out targetTrims, out faceTrims);
                             }
                             else if (transformedX)
                             {
-                                nullable = Surface.IntersectPlanar(data.TargetSurface, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                                nullable = Surface.IntersectPlanar(data.TargetSurface, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out targetTrims, out faceTrims);
                             }
                             else if (transformedY)
                             {
-                                nullable = Surface.IntersectPlanar(surface2, transformY, transformY.Plane, invertTrimmingCurves: false, tolerance, out array, out array2);
+                                nullable = Surface.IntersectPlanar(surface2, transformY, transformY.Plane, invertTrimmingCurves: false, tolerance, out faceTrims, out targetTrims);
                             }
                         }
 
@@ -188,7 +188,7 @@ namespace devDept.Eyeshot.Entities
                         // A face that gave a direct result is recorded in the skip set, so its
                         // edges are not traced again as initial points.
                         hashSet.Add(Tuple.Create(j, -1));
-                        if (array.Length == 0)
+                        if (faceTrims.Length == 0)
                         {
                             continue;
                         }
@@ -203,10 +203,10 @@ namespace devDept.Eyeshot.Entities
                             transformationY.Invert();
                         }
 
-                        for (int l2 = 0; l2 < array.Length; l2++)
+                        for (int l2 = 0; l2 < faceTrims.Length; l2++)
                         {
-                            TrimCurve trimCurve = (TrimCurve)array[l2];
-                            TrimCurve trimCurve2 = (TrimCurve)array2[l2];
+                            TrimCurve trimCurve = (TrimCurve)faceTrims[l2];
+                            TrimCurve trimCurve2 = (TrimCurve)targetTrims[l2];
                             ICurve curve = trimCurve != null ? trimCurve.Edge : null;
                             if (trimCurve != null && trimCurve2 != null)
                             {
@@ -238,36 +238,36 @@ namespace devDept.Eyeshot.Entities
                                 trimCurve2.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
                                 trimCurve2.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
                                 LinkTrimCurves(surface2, j, -1, trimCurve, trimCurve2);
-                                list.Add(curve);
-                                list2.Add(trimCurve);
-                                list3.Add(trimCurve2);
+                                directCurves.Add(curve);
+                                directFaceTrims.Add(trimCurve);
+                                directTargetTrims.Add(trimCurve2);
                             }
                         }
                     }
                 }
             }
 
-            var list4 = new List<ICurve>();
+            var coincidentCurves = new List<ICurve>();
             data.Curves = new List<ICurve>();
-            var list5 = new List<ICurve>();
-            var list6 = new List<Tuple<FaceKey, FaceKey>>();
+            var coincidentSecondTrims = new List<ICurve>();
+            var coincidentKeyPairs = new List<Tuple<FaceKey, FaceKey>>();
             // Finds where the solid's edges cross the target surface and groups those crossings by
-            // face. Coincident edge curves are also collected into list4, data.Curves and list5,
+            // face. Coincident edge curves are also collected into coincidentCurves, data.Curves and coincidentSecondTrims,
             // and faces in hashSet are left out.
-            BuildTrimCurves(data.TargetSurface, null, -1, data.Patches, data.Offset, out var dictionary, onlyInvalidNotMatching: true, isSelfIntersection: false, hashSet, -1, -1, reparam.AnalyticSurface, reparam.OriginalSurface, list4, data.Curves, list5, list6, null);
+            BuildTrimCurves(data.TargetSurface, null, -1, data.Patches, data.Offset, out var dictionary, onlyInvalidNotMatching: true, isSelfIntersection: false, hashSet, -1, -1, reparam.AnalyticSurface, reparam.OriginalSurface, coincidentCurves, data.Curves, coincidentSecondTrims, coincidentKeyPairs, null);
             data.InitialPoints = dictionary.ToArray();
-            int num3 = data.InitialPoints.Length;
+            int groupCount = data.InitialPoints.Length;
             // Nothing was found on any face and no edge crossing was found, so there is nothing to
             // chain.
-            if (num3 == 0 && list.Count == 0)
+            if (groupCount == 0 && directCurves.Count == 0)
             {
                 return new ICurve[0];
             }
 
-            data.IntersectionCurves = new List<ICurve>[num3];
-            data.TrimCurves1 = new List<ICurve>[num3];
-            data.TrimCurves2 = new List<ICurve>[num3];
-            if (num3 != 0)
+            data.IntersectionCurves = new List<ICurve>[groupCount];
+            data.TrimCurves1 = new List<ICurve>[groupCount];
+            data.TrimCurves2 = new List<ICurve>[groupCount];
+            if (groupCount != 0)
             {
                 for (int m2 = 0; m2 < data.InitialPoints.Length; m2++)
                 {
@@ -310,9 +310,9 @@ namespace devDept.Eyeshot.Entities
                     Surface.RefineInitialPoints(s3, data.TargetSurface, plane2, mergeTolerance, value, diagonal);
                     if (value.Count > 0)
                     {
-                        List<Point3D> list7 = new List<Point3D>();
-                        ResolveInitialPoints(value, s3, data.TargetSurface, diagonal, data.Offset, null, list7);
-                        data.InitialPoints[m2] = new KeyValuePair<FaceKey, List<Point3D>>(keyValuePair.Key, list7);
+                        List<Point3D> sortedPoints = new List<Point3D>();
+                        ResolveInitialPoints(value, s3, data.TargetSurface, diagonal, data.Offset, null, sortedPoints);
+                        data.InitialPoints[m2] = new KeyValuePair<FaceKey, List<Point3D>>(keyValuePair.Key, sortedPoints);
                     }
                 }
 
@@ -323,37 +323,37 @@ namespace devDept.Eyeshot.Entities
                 // Each face group writes only to its own index m2 of IntersectionCurves,
                 // TrimCurves1 and TrimCurves2. This is why those arrays are sized and filled
                 // before the parallel loop starts.
-                Parallel.For(0, num3, new Action<int, ParallelLoopState>(data.ProcessEdgeGroup));
+                Parallel.For(0, groupCount, new Action<int, ParallelLoopState>(data.ProcessEdgeGroup));
                 RegenMode = regenMode;
             }
 
-            var list8 = new List<ICurve>();
-            var list9 = new List<ICurve>();
-            var list10 = new List<ICurve>();
+            var allCurves = new List<ICurve>();
+            var allFirstTrims = new List<ICurve>();
+            var allSecondTrims = new List<ICurve>();
             // Moves the directly computed and edge-coincident results back from the shifted frame
             // into model coordinates.
             var transformation = new Translation(data.Offset);
-            for (int n2 = 0; n2 < list2.Count; n2++)
+            for (int n2 = 0; n2 < directFaceTrims.Count; n2++)
             {
-                ((Entity)list2[n2].Edge).TransformBy(transformation);
-                ((Entity)list3[n2].Edge).TransformBy(transformation);
-                list2[n2].OwnerSurface.TransformBy(transformation);
-                list3[n2].OwnerSurface.TransformBy(transformation);
+                ((Entity)directFaceTrims[n2].Edge).TransformBy(transformation);
+                ((Entity)directTargetTrims[n2].Edge).TransformBy(transformation);
+                directFaceTrims[n2].OwnerSurface.TransformBy(transformation);
+                directTargetTrims[n2].OwnerSurface.TransformBy(transformation);
             }
 
-            list8.AddRange(list);
-            list9.AddRange(list2);
-            list10.AddRange(list3);
-            for (int num4 = 0; num4 < list4.Count; num4++)
+            allCurves.AddRange(directCurves);
+            allFirstTrims.AddRange(directFaceTrims);
+            allSecondTrims.AddRange(directTargetTrims);
+            for (int curveIndex = 0; curveIndex < coincidentCurves.Count; curveIndex++)
             {
-                ((Entity)list4[num4]).TransformBy(transformation);
-                ((Entity)((TrimCurve)data.Curves[num4]).Edge).TransformBy(transformation);
-                ((Entity)((TrimCurve)list5[num4]).Edge).TransformBy(transformation);
+                ((Entity)coincidentCurves[curveIndex]).TransformBy(transformation);
+                ((Entity)((TrimCurve)data.Curves[curveIndex]).Edge).TransformBy(transformation);
+                ((Entity)((TrimCurve)coincidentSecondTrims[curveIndex]).Edge).TransformBy(transformation);
             }
 
-            list8.AddRange(list4);
-            list9.AddRange(data.Curves);
-            list10.AddRange(list5);
+            allCurves.AddRange(coincidentCurves);
+            allFirstTrims.AddRange(data.Curves);
+            allSecondTrims.AddRange(coincidentSecondTrims);
             for (int n3 = 0; n3 < data.IntersectionCurves.Length; n3++)
             {
                 if (data.IntersectionCurves[n3] == null)
@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Entities
 
                 for (int n4 = 0; n4 < data.IntersectionCurves[n3].Count; n4++)
                 {
-                    list8.Add(data.IntersectionCurves[n3][n4]);
+                    allCurves.Add(data.IntersectionCurves[n3][n4]);
                     // Traced curves get their trims only when the group produced trims. The trims
                     // are indexed in parallel with the curves, so the two lists must stay the same
                     // length.
@@ -375,51 +375,51 @@ namespace devDept.Eyeshot.Entities
                         ((Entity)trimCurve4.Edge).TransformBy(transformation);
                         trimCurve3.OwnerSurface.TransformBy(transformation);
                         trimCurve4.OwnerSurface.TransformBy(transformation);
-                        list9.Add(trimCurve3);
-                        list10.Add(trimCurve4);
+                        allFirstTrims.Add(trimCurve3);
+                        allSecondTrims.Add(trimCurve4);
                     }
                 }
             }
-            if (list8.Count <= 0)
+            if (allCurves.Count <= 0)
             {
                 return new ICurve[0];
             }
 
             // Merging can join curves together. When the trim lists no longer match in count, the
             // trims are dropped and firstTrims and secondTrims stay empty.
-            MergeCurveLoops(ref list8, ref list9, ref list10, mergeTolerance);
-            if (list9.Count == list10.Count)
+            MergeCurveLoops(ref allCurves, ref allFirstTrims, ref allSecondTrims, mergeTolerance);
+            if (allFirstTrims.Count == allSecondTrims.Count)
             {
-                firstTrims = list9.ToArray();
-                secondTrims = list10.ToArray();
+                firstTrims = allFirstTrims.ToArray();
+                secondTrims = allSecondTrims.ToArray();
             }
 
-            List<List<ICurve>> list11 = UtilityEx.ChainCurves(list8, mergeTolerance, false, false);
-            ICurve[] array3 = new ICurve[list11.Count];
-            for (int n5 = 0; n5 < list11.Count; n5++)
+            List<List<ICurve>> chains = UtilityEx.ChainCurves(allCurves, mergeTolerance, false, false);
+            ICurve[] chainedCurves = new ICurve[chains.Count];
+            for (int n5 = 0; n5 < chains.Count; n5++)
             {
-                List<ICurve> list12 = list11[n5];
+                List<ICurve> chain = chains[n5];
                 // A group with a single curve is returned as it is. Larger groups are flattened
                 // into a composite curve.
-                if (list12.Count == 1)
+                if (chain.Count == 1)
                 {
-                    array3[n5] = list12[0];
+                    chainedCurves[n5] = chain[0];
                     continue;
                 }
 
-                List<ICurve> list13 = new List<ICurve>();
-                foreach (ICurve item in list12)
+                List<ICurve> chainPieces = new List<ICurve>();
+                foreach (ICurve item in chain)
                 {
                     foreach (ICurve individualCurve in item.GetIndividualCurves())
                     {
-                        list13.Add(individualCurve);
+                        chainPieces.Add(individualCurve);
                     }
                 }
 
-                array3[n5] = new CompositeCurve(list13, false);
+                chainedCurves[n5] = new CompositeCurve(chainPieces, false);
             }
 
-            return array3;
+            return chainedCurves;
         }
 
         /// <summary>
@@ -453,42 +453,42 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private void ResolveInitialPoints(List<Point3D> points, Surface surf, Surface tsurface, double approxCrvLen, Vector3D sum, bool? direction, List<Point3D> pointsSorted)
         {
-            List<Point3D> list = new List<Point3D>();
+            List<Point3D> tracedPoints = new List<Point3D>();
             for (int i = 0; i < points.Count; i++)
             {
                 InitialPoint initialPoint = (InitialPoint)points[i];
-                bool flag = true;
+                bool singleFace = true;
                 if (initialPoint.EdgeIndex > -1)
                 {
                     Edge edge = Edges[initialPoint.EdgeIndex];
-                    // flag is true for points with no edge, and for points on an edge whose two
+                    // singleFace is true for points with no edge, and for points on an edge whose two
                     // parents are the same face, such as a seam.
-                    flag = edge.Parents.Length > 1 && edge.Parents[0] == edge.Parents[1];
+                    singleFace = edge.Parents.Length > 1 && edge.Parents[0] == edge.Parents[1];
                 }
 
                 // An explicit direction overrides the direction stored on each point. The stored
                 // value is used negated.
-                bool flag2 = (direction.HasValue ? direction.Value : (!initialPoint.isoDirOfTrim));
+                bool alongU = (direction.HasValue ? direction.Value : (!initialPoint.isoDirOfTrim));
                 // Only a point's first visit classifies it. Later visits are treated as on the
                 // boundary.
                 if (!initialPoint.Processed)
                 {
-                    bool onBoundary = flag2
+                    bool onBoundary = alongU
                         ? Surface.ClassifyAlongU(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary
                         : Surface.ClassifyAlongV(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary;
-                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, onBoundary, flag);
+                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, tracedPoints, approxCrvLen, alongU, onBoundary, singleFace);
                     initialPoint.Processed = true;
                 }
                 else
                 {
-                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, true, flag);
+                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, tracedPoints, approxCrvLen, alongU, true, singleFace);
                 }
 
                 Surface.SnapInitialPoint(initialPoint, surf, isPoint1: true, approxCrvLen);
                 Surface.SnapInitialPoint(initialPoint, tsurface, isPoint1: false, approxCrvLen);
             }
 
-            Surface.SortInitialPoints(surf, tsurface, approxCrvLen, list, sum, orderByGeometryPos: true, ref pointsSorted);
+            Surface.SortInitialPoints(surf, tsurface, approxCrvLen, tracedPoints, sum, orderByGeometryPos: true, ref pointsSorted);
         }
 
         /// <summary>
