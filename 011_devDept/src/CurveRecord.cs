@@ -414,17 +414,17 @@ internal sealed partial class CurveRecord : Element2
     /// </summary>
     private void SetKnots(List<double> knots)
     {
-        List<WeightedValue> list = new List<WeightedValue>();
-        this.BuildRuns(knots, ref list);
-        List<int> list2 = new List<int>();
-        List<double> list3 = new List<double>();
-        foreach (WeightedValue current in list)
+        List<WeightedValue> knotRuns = new List<WeightedValue>();
+        this.BuildRuns(knots, ref knotRuns);
+        List<int> multiplicities = new List<int>();
+        List<double> distinctKnots = new List<double>();
+        foreach (WeightedValue current in knotRuns)
         {
-            list3.Add(current.Weight);
-            list2.Add(current.Order);
+            distinctKnots.Add(current.Weight);
+            multiplicities.Add(current.Order);
         }
-        this.knotValues = list3;
-        this.knotMultiplicities = list2;
+        this.knotValues = distinctKnots;
+        this.knotMultiplicities = multiplicities;
     }
 
     /// <summary>
@@ -455,31 +455,31 @@ internal sealed partial class CurveRecord : Element2
     /// </summary>
     internal int WriteRecord(StepExporter exporter)
     {
-        string text = System.Convert.ToString(this.declaredCount);
-        string text2 = string.Empty;
-        this.AppendPointReferences(ref text2, exporter);
+        string countText = System.Convert.ToString(this.declaredCount);
+        string pointRefs = string.Empty;
+        this.AppendPointReferences(ref pointRefs, exporter);
         string str = StringResources.GetString(923168371);
         string text3 = string.Empty;
         text3 = StringResources.GetString(923168351);
         string text4 = string.Empty;
         text4 = StringResources.GetString(923168351);
-        string text5 = string.Empty;
+        string recordLine = string.Empty;
         // The id is reserved before the body is built, so the coordinate association written later
         // can refer to it.
-        int id = exporter.WriteEntity(StringResources.GetString(923168341), ref text5);
-        string text6 = string.Empty;
+        int id = exporter.WriteEntity(StringResources.GetString(923168341), ref recordLine);
+        string recordBody = string.Empty;
         if (!this.IsAlternateForm())
         {
             if (this.isReferenceForm)
             {
                 int value = -1;
-                string text7 = string.Empty;
+                string referenceBody = string.Empty;
                 ArrayCell cell = this.referenceItem as ArrayCell;
                 if (cell != null)
                 {
                     value = cell.WriteDimension(exporter);
                 }
-                List<int> list = new List<int>();
+                List<int> linkIds = new List<int>();
                 foreach (Element2 current in this.referenceItems)
                 {
                     ReportingLink link = current as ReportingLink;
@@ -487,14 +487,14 @@ internal sealed partial class CurveRecord : Element2
                     if (link != null)
                     {
                         linkId = link.WriteCountReport(exporter);
-                        list.Add(linkId);
+                        linkIds.Add(linkId);
                     }
                 }
-                string text8 = string.Empty;
-                StepValueHelper.AppendEntityReferences(list, ref text8);
-                string text9 = string.Format(StringResources.GetString(923168318), value, text8);
-                text7 += StringResources.GetString(923168290) + text9;
-                text6 += text7;
+                string linkRefs = string.Empty;
+                StepValueHelper.AppendEntityReferences(linkIds, ref linkRefs);
+                string referencePart = string.Format(StringResources.GetString(923168318), value, linkRefs);
+                referenceBody += StringResources.GetString(923168290) + referencePart;
+                recordBody += referenceBody;
             }
             else
             {
@@ -502,10 +502,10 @@ internal sealed partial class CurveRecord : Element2
                 this.AppendWeights(ref propStr);
                 string propStr2 = string.Empty;
                 this.AppendKnotData(ref propStr2);
-                text6 = string.Format(StringResources.GetString(923168205), new object[]
+                recordBody = string.Format(StringResources.GetString(923168205), new object[]
                 {
-                    text,
-                    text2,
+                    countText,
+                    pointRefs,
                     str,
                     text3,
                     text4,
@@ -518,33 +518,33 @@ internal sealed partial class CurveRecord : Element2
         {
             string propStr3 = string.Empty;
             this.AppendWeights(ref propStr3);
-            text6 = string.Format(StringResources.GetString(923168044), new object[]
+            recordBody = string.Format(StringResources.GetString(923168044), new object[]
             {
-                text,
-                text2,
+                countText,
+                pointRefs,
                 str,
                 text3,
                 text4,
                 propStr3
             });
         }
-        text6 += StringResources.GetString(923167892);
-        text5 += text6;
+        recordBody += StringResources.GetString(923167892);
+        recordLine += recordBody;
         System.IO.StreamWriter streamWriter = exporter.GetWriter();
-        streamWriter.WriteLine(text5);
+        streamWriter.WriteLine(recordLine);
         // Only loaded records also write their coordinate system and an association linking it to
         // this curve.
         if (this.IsLoaded)
         {
             int callerLevelNum = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
             int associationId = this.WriteAssociation(ref callerLevelNum, ref id, exporter);
-            string text10 = string.Empty;
-            string text11 = string.Empty;
-            exporter.WriteEntity(StringResources.GetString(923167883), ref text10);
-            text11 = string.Format(StringResources.GetString(923167818), associationId, -1);
-            text10 += text11;
-            text10 += StringResources.GetString(923167892);
-            streamWriter.WriteLine(text10);
+            string associationLine = string.Empty;
+            string associationBody = string.Empty;
+            exporter.WriteEntity(StringResources.GetString(923167883), ref associationLine);
+            associationBody = string.Format(StringResources.GetString(923167818), associationId, -1);
+            associationLine += associationBody;
+            associationLine += StringResources.GetString(923167892);
+            streamWriter.WriteLine(associationLine);
         }
         return id;
     }
@@ -556,64 +556,64 @@ internal sealed partial class CurveRecord : Element2
         {
             return 0;
         }
-        string text = string.Empty;
-        string text2 = string.Empty;
-        int id = exporter.WriteEntity(StringResources.GetString(923167802), ref text2);
-        text = string.Format(StringResources.GetString(923167780), first, second);
-        text2 += text;
-        text2 += StringResources.GetString(923167892);
-        streamWriter.WriteLine(text2);
+        string body = string.Empty;
+        string line = string.Empty;
+        int id = exporter.WriteEntity(StringResources.GetString(923167802), ref line);
+        body = string.Format(StringResources.GetString(923167780), first, second);
+        line += body;
+        line += StringResources.GetString(923167892);
+        streamWriter.WriteLine(line);
         return id;
     }
 
     private void AppendPointReferences(ref string output, StepExporter exporter)
     {
-        List<int> list = new List<int>();
+        List<int> pointIds = new List<int>();
         int count = this.points.Count;
         for (int i = 0; i < count; i = (i + 1))
         {
             int id = CartesianPointData.Write(this.points[i].GetPoint(), exporter);
-            list.Add(id);
+            pointIds.Add(id);
         }
-        string text = string.Empty;
-        StepValueHelper.AppendEntityReferences(list, ref text);
-        output += text;
+        string pointRefs = string.Empty;
+        StepValueHelper.AppendEntityReferences(pointIds, ref pointRefs);
+        output += pointRefs;
     }
 
     private void AppendKnotData(ref string output)
     {
-        List<WeightedValue> list = new List<WeightedValue>();
+        List<WeightedValue> knotRuns = new List<WeightedValue>();
         List<double> propList = this.ExpandKnots();
         // Knots are expanded and then compressed again, so runs of equal values are merged before
         // writing.
-        this.BuildRuns(propList, ref list);
-        List<int> list2 = new List<int>();
-        List<double> list3 = new List<double>();
-        foreach (WeightedValue current in list)
+        this.BuildRuns(propList, ref knotRuns);
+        List<int> multiplicities = new List<int>();
+        List<double> distinctKnots = new List<double>();
+        foreach (WeightedValue current in knotRuns)
         {
-            list3.Add(current.Weight);
-            list2.Add(current.Order);
+            distinctKnots.Add(current.Weight);
+            multiplicities.Add(current.Order);
         }
-        string text = string.Empty;
-        StepValueHelper.AppendIntList(list2, ref text);
-        output += text;
-        string text2 = string.Empty;
-        StepValueHelper.AppendDoubleList(list3, ref text2);
-        output = output + StringResources.GetString(923167762) + text2;
+        string multiplicityText = string.Empty;
+        StepValueHelper.AppendIntList(multiplicities, ref multiplicityText);
+        output += multiplicityText;
+        string knotText = string.Empty;
+        StepValueHelper.AppendDoubleList(distinctKnots, ref knotText);
+        output = output + StringResources.GetString(923167762) + knotText;
         output += StringResources.GetString(923167754);
     }
 
     private void AppendWeights(ref string output)
     {
-        List<double> list = new List<double>();
+        List<double> weightValues = new List<double>();
         int count = this.weights.Count;
         foreach (double current in this.weights)
         {
-            list.Add(current);
+            weightValues.Add(current);
         }
-        string text = string.Empty;
-        StepValueHelper.AppendDoubleList(list, ref text);
-        output += text;
+        string weightText = string.Empty;
+        StepValueHelper.AppendDoubleList(weightValues, ref weightText);
+        output += weightText;
     }
 
     /// <summary>
