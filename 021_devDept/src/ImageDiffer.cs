@@ -278,8 +278,8 @@ internal sealed class ImageDiffer
 	{
 		// Bytes are indexed by one width for both images, so differing sizes would misalign or
 		// overrun.
-		bool flag = this.GetSourceImage().Size != this.GetCompareImage().Size;
-		if (flag)
+		bool sizesDiffer = this.GetSourceImage().Size != this.GetCompareImage().Size;
+		if (sizesDiffer)
 		{
 			throw new Exception(StringResolver.Lookup(965898977));
 		}
@@ -301,8 +301,8 @@ internal sealed class ImageDiffer
 		differ.bounds = box;
 		// Sparse sampling applies only in neighbour-checking mode on images over 1200 pixels on a
 		// side. Pixels whose row or column is a multiple of 6 are then skipped.
-		bool flag2 = this.maxFullSize > 0 && this.checkNeighbours && (this.width > this.maxFullSize || this.height > this.maxFullSize);
-		if (flag2)
+		bool useSampling = this.maxFullSize > 0 && this.checkNeighbours && (this.width > this.maxFullSize || this.height > this.maxFullSize);
+		if (useSampling)
 		{
 			this.sampleStep = 6;
 		}
@@ -313,45 +313,45 @@ internal sealed class ImageDiffer
 		this.ForEachPixel(this.height, this.width, new ImageDiffer.PixelAction(this.ComparePixel));
 		// Percentage of the counted area. For example, 100x100 with 500 transparent pixels skipped
 		// and 95 differing gives 95 / 9500 * 100 = 1.00.
-		double num = (double)this.height * (double)this.width;
+		double countedArea = (double)this.height * (double)this.width;
 		bool skip = this.SkipTransparent;
 		if (skip)
 		{
-			num -= (double)this.transparentCount;
+			countedArea -= (double)this.transparentCount;
 		}
-		double num2 = (double)this.differentCount / num * 100.0;
-		this.SetDifferencePercent(Math.Round(num2, 2));
+		double percent = (double)this.differentCount / countedArea * 100.0;
+		this.SetDifferencePercent(Math.Round(percent, 2));
 		this.SetResultImage(ImageDiffer.FromBytes(this.resultBytes, this.width, this.height));
 	}
 
 	private void ComparePixel(int Y, int X)
 	{
-		bool flag = this.sampleStep > 0;
-		if (flag)
+		bool isSampling = this.sampleStep > 0;
+		if (isSampling)
 		{
 			// Skipped pixels are neither counted nor written, so they stay zero (transparent
 			// black) in the result.
-			bool flag2 = Y % this.sampleStep == 0 || X % this.sampleStep == 0;
-			if (flag2)
+			bool onSkippedLine = Y % this.sampleStep == 0 || X % this.sampleStep == 0;
+			if (onSkippedLine)
 			{
 				return;
 			}
 		}
 		// Byte offset of the RGBA quad in the row-major buffer. For example, (y=2, x=3) in width
 		// 10 gives (2*10+3)*4 = 92.
-		int num = (Y * this.width + X) * 4;
-		ImageDiffer.PixelColor first = this.ReadPixel(this.sourceBytes, num, 1);
-		ImageDiffer.PixelColor second = this.ReadPixel(this.compareBytes, num, 2);
+		int byteOffset = (Y * this.width + X) * 4;
+		ImageDiffer.PixelColor first = this.ReadPixel(this.sourceBytes, byteOffset, 1);
+		ImageDiffer.PixelColor second = this.ReadPixel(this.compareBytes, byteOffset, 2);
 		// Counted as transparent only when both alphas are 0. The count still grows when
 		// SkipTransparent is false, but the percentage only subtracts it when the flag is set.
-		bool flag3 = first.GetAlpha() == 0 && first.GetAlpha() == second.GetAlpha();
-		if (flag3)
+		bool bothTransparent = first.GetAlpha() == 0 && first.GetAlpha() == second.GetAlpha();
+		if (bothTransparent)
 		{
 			this.transparentCount++;
 			bool skip = this.SkipTransparent;
 			if (skip)
 			{
-				this.WritePixel(this.resultBytes, num, first);
+				this.WritePixel(this.resultBytes, byteOffset, first);
 				return;
 			}
 		}
@@ -370,15 +370,15 @@ internal sealed class ImageDiffer
 			bool close = this.IsSimilarColor(first, second);
 			if (close)
 			{
-				this.WritePixel(this.resultBytes, num, first);
+				this.WritePixel(this.resultBytes, byteOffset, first);
 				return;
 			}
 			// UpdateLuminance always returns true. It sits in the && chain only to fill luminance
 			// before the edge tests, and only when checkNeighbours is set.
-			bool flag4 = this.checkNeighbours && (this.UpdateLuminance(first) && this.UpdateLuminance(second) && (this.IsEdgePixel(first, this.sourceBytes, 1, Y, X, this.width) || this.IsEdgePixel(second, this.compareBytes, 2, Y, X, this.width)));
-			if (!flag4)
+			bool onEdge = this.checkNeighbours && (this.UpdateLuminance(first) && this.UpdateLuminance(second) && (this.IsEdgePixel(first, this.sourceBytes, 1, Y, X, this.width) || this.IsEdgePixel(second, this.compareBytes, 2, Y, X, this.width)));
+			if (!onEdge)
 			{
-				this.WriteDifference(this.resultBytes, num, first, second);
+				this.WriteDifference(this.resultBytes, byteOffset, first, second);
 				this.differentCount++;
 				this.UpdateBounds(X, Y);
 				return;
@@ -389,11 +389,11 @@ internal sealed class ImageDiffer
 		}
 		if (similar)
 		{
-			this.WriteGrayPixel(this.resultBytes, num, second);
+			this.WriteGrayPixel(this.resultBytes, byteOffset, second);
 		}
 		else
 		{
-			this.WriteDifference(this.resultBytes, num, first, second);
+			this.WriteDifference(this.resultBytes, byteOffset, first, second);
 			this.differentCount++;
 			this.UpdateBounds(X, Y);
 		}
@@ -425,37 +425,37 @@ internal sealed class ImageDiffer
 		{
 			for (int j = -range; j <= range; j++)
 			{
-				bool flag = i == 0 && j == 0;
-				if (!flag)
+				bool isCentre = i == 0 && j == 0;
+				if (!isCentre)
 				{
 					// Here i offsets the column and j offsets the row.
 					int pixelPosition = ((Row + j) * ImageWidth + (Column + i)) * 4;
 					ImageDiffer.PixelColor neighbour = this.ReadPixel(SecondImage, pixelPosition, ImagePosition);
 					// ReadPixel returns null outside the buffer, so at the first and last rows
 					// fewer neighbours are counted.
-					bool flag2 = neighbour == null;
-					if (!flag2)
+					bool noNeighbour = neighbour == null;
+					if (!noNeighbour)
 					{
 						this.UpdateLuminance(neighbour);
 						this.UpdateHue(neighbour);
-						bool flag3 = this.IsLuminanceFar(OriginalPixel, neighbour);
-						if (flag3)
+						bool luminanceFar = this.IsLuminanceFar(OriginalPixel, neighbour);
+						if (luminanceFar)
 						{
 							luminanceChanges++;
 						}
-						bool flag4 = this.IsSameColor(OriginalPixel, neighbour);
-						if (flag4)
+						bool sameColor = this.IsSameColor(OriginalPixel, neighbour);
+						if (sameColor)
 						{
 							equalNeighbours++;
 						}
 						// Hue is on a 0..1 scale, so 0.3 is roughly a third of the colour wheel.
-						bool flag5 = Math.Abs(neighbour.GetHue() - OriginalPixel.GetHue()) > 0.3;
-						if (flag5)
+						bool hueFar = Math.Abs(neighbour.GetHue() - OriginalPixel.GetHue()) > 0.3;
+						if (hueFar)
 						{
 							hueChanges++;
 						}
-						bool flag6 = hueChanges > 1 || luminanceChanges > 1;
-						if (flag6)
+						bool isEdge = hueChanges > 1 || luminanceChanges > 1;
+						if (isEdge)
 						{
 							return true;
 						}
@@ -556,26 +556,26 @@ internal sealed class ImageDiffer
 
 	private bool IsSimilarLuminance(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
 	{
-		bool flag = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
-		bool flag2 = this.IsWithinTolerance(FirstPixel.GetLuminance(), SecondPixel.GetLuminance(), StringResolver.Lookup(965899017));
-		return flag2 && flag;
+		bool alphaClose = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
+		bool luminanceClose = this.IsWithinTolerance(FirstPixel.GetLuminance(), SecondPixel.GetLuminance(), StringResolver.Lookup(965899017));
+		return luminanceClose && alphaClose;
 	}
 
 	private bool IsSameColor(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
 	{
-		bool flag = FirstPixel.GetRed() == SecondPixel.GetRed();
-		bool flag2 = FirstPixel.GetGreen() == SecondPixel.GetGreen();
-		bool flag3 = FirstPixel.GetBlue() == SecondPixel.GetBlue();
-		return flag && flag2 && flag3;
+		bool sameRed = FirstPixel.GetRed() == SecondPixel.GetRed();
+		bool sameGreen = FirstPixel.GetGreen() == SecondPixel.GetGreen();
+		bool sameBlue = FirstPixel.GetBlue() == SecondPixel.GetBlue();
+		return sameRed && sameGreen && sameBlue;
 	}
 
 	private bool IsSimilarColor(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
 	{
-		bool flag = this.IsWithinTolerance(FirstPixel.GetRed(), SecondPixel.GetRed(), StringResolver.Lookup(966213741));
-		bool flag2 = this.IsWithinTolerance(FirstPixel.GetGreen(), SecondPixel.GetGreen(), StringResolver.Lookup(966213735));
-		bool flag3 = this.IsWithinTolerance(FirstPixel.GetBlue(), SecondPixel.GetBlue(), StringResolver.Lookup(966213747));
-		bool flag4 = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
-		return flag && flag2 && flag3 && flag4;
+		bool redClose = this.IsWithinTolerance(FirstPixel.GetRed(), SecondPixel.GetRed(), StringResolver.Lookup(966213741));
+		bool greenClose = this.IsWithinTolerance(FirstPixel.GetGreen(), SecondPixel.GetGreen(), StringResolver.Lookup(966213735));
+		bool blueClose = this.IsWithinTolerance(FirstPixel.GetBlue(), SecondPixel.GetBlue(), StringResolver.Lookup(966213747));
+		bool alphaClose = this.IsWithinTolerance(FirstPixel.GetAlpha(), SecondPixel.GetAlpha(), StringResolver.Lookup(965899069));
+		return redClose && greenClose && blueClose && alphaClose;
 	}
 
 	private bool IsLuminanceFar(ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
@@ -591,37 +591,37 @@ internal sealed class ImageDiffer
 	private double ComputeHue(int R, int G, int B)
 	{
 		double h;
-		double num = R / 255f;
-		double num2 = G / 255f;
-		double num3 = B / 255f;
-		double num4 = Math.Max(num, num2);
-		num4 = Math.Max(num4, num3);
-		double num5 = Math.Min(num, num2);
-		num5 = Math.Min(num5, num3);
-		bool flag = num4 == num5;
-		if (flag)
+		double redValue = R / 255f;
+		double greenValue = G / 255f;
+		double blueValue = B / 255f;
+		double maxValue = Math.Max(redValue, greenValue);
+		maxValue = Math.Max(maxValue, blueValue);
+		double minValue = Math.Min(redValue, greenValue);
+		minValue = Math.Min(minValue, blueValue);
+		bool isGray = maxValue == minValue;
+		if (isGray)
 		{
 			h = 0.0;
 		}
 		else
 		{
-			double num6 = num4 - num5;
-			bool flag2 = num4 == num;
-			if (flag2)
+			double delta = maxValue - minValue;
+			bool redIsMax = maxValue == redValue;
+			if (redIsMax)
 			{
 				// Adding 6 wraps a negative red-sector value into range before the divide by 6.
-				h = (num2 - num3) / num6 + ((num2 < num3) ? 6.0 : 0.0);
+				h = (greenValue - blueValue) / delta + ((greenValue < blueValue) ? 6.0 : 0.0);
 			}
 			else
 			{
-				bool flag3 = num4 == num2;
-				if (flag3)
+				bool greenIsMax = maxValue == greenValue;
+				if (greenIsMax)
 				{
-					h = (num3 - num) / num6 + 2.0;
+					h = (blueValue - redValue) / delta + 2.0;
 				}
 				else
 				{
-					h = (num - num2) / num6 + 4.0;
+					h = (redValue - greenValue) / delta + 4.0;
 				}
 			}
 			h /= 6.0;
@@ -631,20 +631,20 @@ internal sealed class ImageDiffer
 
 	private bool IsWithinTolerance(double FirstValue, double SecondValue, string Difference)
 	{
-		double num = Math.Abs(FirstValue - SecondValue);
+		double gap = Math.Abs(FirstValue - SecondValue);
 		// The equality check is needed because a tolerance of 0 fails the strict less-than for
 		// every value.
-		bool flag = FirstValue == SecondValue;
+		bool equal = FirstValue == SecondValue;
 		bool result;
-		if (flag)
+		if (equal)
 		{
 			result = true;
 		}
 		else
 		{
 			// Throws KeyNotFoundException if the key is not in tolerances.
-			bool flag2 = num < (double)this.tolerances[Difference];
-			if (flag2)
+			bool withinTolerance = gap < (double)this.tolerances[Difference];
+			if (withinTolerance)
 			{
 				result = true;
 			}
