@@ -265,53 +265,53 @@ namespace devDept.Geometry
 			int verticesCount;
 			int trianglesCount;
 			Dictionary<Type, int> entitiesStats = GetEntitiesStats(entityList, blocks, out entitiesCount, out verticesCount, out trianglesCount, dictionary);
-			string text = global::StringResolver.Lookup(965898326);
+			string separator = global::StringResolver.Lookup(965898326);
 			StringBuilder stringBuilder = new StringBuilder();
-			stringBuilder.AppendLine(text);
+			stringBuilder.AppendLine(separator);
 			AppendTypeCounts(entitiesStats, stringBuilder);
 			if (showTotals)
 			{
-				stringBuilder.AppendLine(text);
+				stringBuilder.AppendLine(separator);
 				stringBuilder.AppendLine(global::StringResolver.Lookup(965898240));
 				stringBuilder.AppendLine(string.Format(global::StringResolver.Lookup(965898270), global::StringResolver.Lookup(966227912), entitiesCount));
 				stringBuilder.AppendLine(string.Format(global::StringResolver.Lookup(965898270), global::StringResolver.Lookup(965874608), verticesCount));
 				stringBuilder.AppendLine(string.Format(global::StringResolver.Lookup(965898270), global::StringResolver.Lookup(965881299), trianglesCount));
 			}
 
-			stringBuilder.Append(text);
+			stringBuilder.Append(separator);
 			if (showCollectionsItems)
 			{
 				stringBuilder.AppendLine();
-				AppendCollectionSection(global::StringResolver.Lookup(965885216), materials, stringBuilder, text);
-				AppendCollectionSection(global::StringResolver.Lookup(965899236), textStyles, stringBuilder, text);
-				AppendCollectionSection(global::StringResolver.Lookup(965899254), lineTypes, stringBuilder, text);
+				AppendCollectionSection(global::StringResolver.Lookup(965885216), materials, stringBuilder, separator);
+				AppendCollectionSection(global::StringResolver.Lookup(965899236), textStyles, stringBuilder, separator);
+				AppendCollectionSection(global::StringResolver.Lookup(965899254), lineTypes, stringBuilder, separator);
 				stringBuilder.AppendLine();
 				// layers is read without a null check, so it must not be null when
 				// showCollectionsItems is true. The older overload passes null here.
 				stringBuilder.AppendLine(string.Format(global::StringResolver.Lookup(965899207), layers.Count));
-				stringBuilder.AppendLine(text);
+				stringBuilder.AppendLine(separator);
 				foreach (Layer layer in layers)
 				{
-					string text2 = string.Format(global::StringResolver.Lookup(965899178), layer.Name, layer.Color);
+					string layerLine = string.Format(global::StringResolver.Lookup(965899178), layer.Name, layer.Color);
 					if (!string.IsNullOrEmpty(layer.MaterialName))
 					{
-						text2 = text2 + global::StringResolver.Lookup(965899192) + layer.MaterialName;
+						layerLine = layerLine + global::StringResolver.Lookup(965899192) + layer.MaterialName;
 					}
 
 					if (!string.IsNullOrEmpty(layer.LineTypeName))
 					{
-						text2 = text2 + global::StringResolver.Lookup(965899146) + layer.LineTypeName;
+						layerLine = layerLine + global::StringResolver.Lookup(965899146) + layer.LineTypeName;
 					}
 
-					text2 = string.Format(global::StringResolver.Lookup(965899164), text2, layer.LineWeight);
-					stringBuilder.AppendLine(text2);
+					layerLine = string.Format(global::StringResolver.Lookup(965899164), layerLine, layer.LineWeight);
+					stringBuilder.AppendLine(layerLine);
 				}
 
 				// Blocks are listed by name only when the detailed block section below will not
 				// already cover them.
 				if (!showBlocksDetails)
 				{
-					AppendCollectionSection(global::StringResolver.Lookup(965885254), blocks, stringBuilder, text);
+					AppendCollectionSection(global::StringResolver.Lookup(965885254), blocks, stringBuilder, separator);
 				}
 			}
 
@@ -320,14 +320,14 @@ namespace devDept.Geometry
 				stringBuilder.AppendLine();
 				stringBuilder.AppendLine();
 				stringBuilder.AppendLine(string.Format(global::StringResolver.Lookup(965899110), blocks.Count));
-				stringBuilder.AppendLine(text);
+				stringBuilder.AppendLine(separator);
 				if (dictionary != null)
 				{
 					foreach (KeyValuePair<Block, Dictionary<Type, int>> item in dictionary)
 					{
 						stringBuilder.AppendLine(global::StringResolver.Lookup(965899081) + item.Key.Name);
 						AppendTypeCounts(item.Value, stringBuilder);
-						stringBuilder.AppendLine(text);
+						stringBuilder.AppendLine(separator);
 					}
 				}
 			}
@@ -661,29 +661,29 @@ namespace devDept.Geometry
 				Point3D other3 = segment.PointAt(segment.ClosestPointTo(segment2.P0));
 				Point3D other4 = segment.PointAt(segment.ClosestPointTo(segment2.P1));
 				// Each flag says whether one segment's endpoint lies on the other segment within
-				// the tolerance. flag and flag2 test the first curve's ends, flag3 and flag4 the
-				// second curve's ends.
-				bool flag = Point3D.Distance(segment.P0, other) < tolerance;
-				bool flag2 = Point3D.Distance(segment.P1, other2) < tolerance;
-				bool flag3 = Point3D.Distance(segment2.P0, other3) < tolerance;
-				bool flag4 = Point3D.Distance(segment2.P1, other4) < tolerance;
+				// the tolerance. firstStartOnSecond and firstEndOnSecond test the first curve's ends,
+				// secondStartOnFirst and secondEndOnFirst the second curve's ends.
+				bool firstStartOnSecond = Point3D.Distance(segment.P0, other) < tolerance;
+				bool firstEndOnSecond = Point3D.Distance(segment.P1, other2) < tolerance;
+				bool secondStartOnFirst = Point3D.Distance(segment2.P0, other3) < tolerance;
+				bool secondEndOnFirst = Point3D.Distance(segment2.P1, other4) < tolerance;
 				// All four ends lying on the other segment means the two share both endpoints, in
 				// either direction.
-				if (flag && flag2 && flag3 && flag4)
+				if (firstStartOnSecond && firstEndOnSecond && secondStartOnFirst && secondEndOnFirst)
 				{
 					return CurveOverlap.Coincident;
 				}
 
-				if (flag)
+				if (firstStartOnSecond)
 				{
-					if (flag2)
+					if (firstEndOnSecond)
 					{
 						return CurveOverlap.FirstInsideSecond;
 					}
 
-					if (flag3)
+					if (secondStartOnFirst)
 					{
-						if (flag4)
+						if (secondEndOnFirst)
 						{
 							return CurveOverlap.SecondInsideFirst;
 						}
@@ -698,17 +698,17 @@ namespace devDept.Geometry
 						}
 					}
 
-					if (flag4 && !(Point3D.Distance(other, other4) < tolerance))
+					if (secondEndOnFirst && !(Point3D.Distance(other, other4) < tolerance))
 					{
 						return CurveOverlap.PartialOverlap;
 					}
 				}
 
-				if (flag2)
+				if (firstEndOnSecond)
 				{
-					if (flag3)
+					if (secondStartOnFirst)
 					{
-						if (flag4)
+						if (secondEndOnFirst)
 						{
 							return CurveOverlap.SecondInsideFirst;
 						}
@@ -719,7 +719,7 @@ namespace devDept.Geometry
 						}
 					}
 
-					if (flag4 && !(Point3D.Distance(other2, other4) < tolerance))
+					if (secondEndOnFirst && !(Point3D.Distance(other2, other4) < tolerance))
 					{
 						return CurveOverlap.PartialOverlap;
 					}
@@ -727,7 +727,7 @@ namespace devDept.Geometry
 
 				// Checked last so that any case where an end of the first curve lies on the second
 				// is decided by the branches above.
-				if (flag3 && flag4)
+				if (secondStartOnFirst && secondEndOnFirst)
 				{
 					return CurveOverlap.SecondInsideFirst;
 				}
@@ -739,9 +739,9 @@ namespace devDept.Geometry
 		/// <summary>
 		/// Passes through to GetCurveOverlapState and discards its out values.
 		/// </summary>
-		internal static int GetOverlapCount(ICurve first, ICurve second, double tolerance, ref bool flag)
+		internal static int GetOverlapCount(ICurve first, ICurve second, double tolerance, ref bool bothMatch)
 		{
-			return GetCurveOverlapState(first, second, tolerance, ref flag, out var _, out var _, out var _);
+			return GetCurveOverlapState(first, second, tolerance, ref bothMatch, out var _, out var _, out var _);
 		}
 	}
 
