@@ -82,9 +82,9 @@ internal sealed class ModelWriter : Element2
 	/// </summary>
 	internal void WriteSections(string name, List<int> sectionIds, ref int lastId, linearUnitsType linearUnits, angularUnitsType angularUnits, StepExporter exporter)
 	{
-		List<int> list = new List<int>();
-		int num = 0;
-		int num5 = 0;
+		List<int> itemIds = new List<int>();
+		int rootId = 0;
+		int shellId = 0;
 		StreamWriter writer = exporter.GetWriter();
 		try
 		{
@@ -97,38 +97,38 @@ internal sealed class ModelWriter : Element2
 				this.WriteAttributes(this.Attributes, this.edgeIds, exporter);
 				if (this.Nodes.Count != 0)
 				{
-					this.WriteNodes(ref num5, ref num, exporter);
+					this.WriteNodes(ref shellId, ref rootId, exporter);
 				}
 				else
 				{
-					this.WriteRootNode(ref num, exporter);
+					this.WriteRootNode(ref rootId, exporter);
 				}
-				// num is the root or node id from the write above; num5 is nonzero only when
+				// rootId is the root or node id from the write above; shellId is nonzero only when
 				// WriteNodes ran.
-				list.Add(num);
-				if (num5 != 0)
+				itemIds.Add(rootId);
+				if (shellId != 0)
 				{
-					string text3 = string.Empty;
-					int key3 = exporter.WriteEntity(StringResources.GetString(923145855), ref text3);
+					string shellLine = string.Empty;
+					int key3 = exporter.WriteEntity(StringResources.GetString(923145855), ref shellLine);
 					string value4 = this.Tag ?? name;
-					string value5 = string.Format(StringResources.GetString(923141784), value4, num, num5);
-					text3 += value5;
-					writer.WriteLine(text3);
+					string value5 = string.Format(StringResources.GetString(923141784), value4, rootId, shellId);
+					shellLine += value5;
+					writer.WriteLine(shellLine);
 					lastId = key3;
 					sectionIds.Add(key3);
 				}
 				else
 				{
-					foreach (int num6 in list)
+					foreach (int nodeListId in itemIds)
 					{
-						string text4 = string.Empty;
-						int key4 = exporter.WriteEntity(StringResources.GetString(923145882), ref text4);
-						// Tag takes priority; otherwise the label ends with num, which is 0 in the
-						// branches where num is never set.
-						string label = this.Tag ?? (StringResources.GetString(923141758) + Convert.ToString(num));
-						string value6 = string.Format(StringResources.GetString(923166476), label, num6);
-						text4 += value6;
-						writer.WriteLine(text4);
+						string sectionLine = string.Empty;
+						int key4 = exporter.WriteEntity(StringResources.GetString(923145882), ref sectionLine);
+						// Tag takes priority; otherwise the label ends with rootId, which is 0 in the
+						// branches where rootId is never set.
+						string label = this.Tag ?? (StringResources.GetString(923141758) + Convert.ToString(rootId));
+						string value6 = string.Format(StringResources.GetString(923166476), label, nodeListId);
+						sectionLine += value6;
+						writer.WriteLine(sectionLine);
 						lastId = key4;
 						sectionIds.Add(key4);
 					}
@@ -141,16 +141,16 @@ internal sealed class ModelWriter : Element2
 				{
 					int elm = 0;
 					this.WriteSecondaryVertexList(ref elm, exporter);
-					list.Add(elm);
+					itemIds.Add(elm);
 				}
-				foreach (int num2 in list)
+				foreach (int secondaryListId in itemIds)
 				{
 					// Writes the units entity once per section, and the section refers to its id.
-					int num3 = UnitsReport.WriteUnits(linearUnits, angularUnits, exporter);
+					int unitsId = UnitsReport.WriteUnits(linearUnits, angularUnits, exporter);
 					string value = string.Empty;
 					int key = exporter.WriteEntity(StringResources.GetString(923141745), ref value);
-					string text = StringResources.GetString(923141758) + Convert.ToString(num);
-					string value2 = string.Format(StringResources.GetString(923141687), text, num2, num3);
+					string sectionLabel = StringResources.GetString(923141758) + Convert.ToString(rootId);
+					string value2 = string.Format(StringResources.GetString(923141687), sectionLabel, secondaryListId, unitsId);
 					value += value2;
 					writer.WriteLine(value);
 					lastId = key;
@@ -163,14 +163,14 @@ internal sealed class ModelWriter : Element2
 				{
 					int elm2 = 0;
 					this.WriteVertexList(ref elm2, exporter);
-					list.Add(elm2);
+					itemIds.Add(elm2);
 				}
-				foreach (int num4 in list)
+				foreach (int vertexListId in itemIds)
 				{
 					string arg = string.Empty;
 					int key2 = exporter.WriteEntity(StringResources.GetString(923145882), ref arg);
-					string label2 = this.Tag ?? (StringResources.GetString(923141758) + Convert.ToString(num));
-					string value3 = string.Format(StringResources.GetString(923166476), label2, num4);
+					string label2 = this.Tag ?? (StringResources.GetString(923141758) + Convert.ToString(rootId));
+					string value3 = string.Format(StringResources.GetString(923166476), label2, vertexListId);
 					arg += value3;
 					writer.WriteLine(arg);
 					lastId = key2;
@@ -216,26 +216,26 @@ internal sealed class ModelWriter : Element2
 
 	private void WriteAttributes(List<SectionRecord> records, Hashtable edgeMap, StepExporter exporter)
 	{
-		int num = -1;
+		int edgeId = -1;
 		foreach (SectionRecord record in records)
 		{
 			// Every record's LayerNumber must be a key of edgeMap; a missing key makes the
 			// unboxing cast throw.
-			num = (int)edgeMap[record.LayerNumber];
-			string text = string.Empty;
+			edgeId = (int)edgeMap[record.LayerNumber];
+			string primaryText = string.Empty;
 			if (record.IsPrimary)
 			{
-				text = StringResources.GetString(923167562);
+				primaryText = StringResources.GetString(923167562);
 			}
 			else
 			{
-				text = StringResources.GetString(923168351);
+				primaryText = StringResources.GetString(923168351);
 			}
 			string value = string.Empty;
 			int key = exporter.WriteEntity(StringResources.GetString(923143629), ref value);
-			string text2 = StringResources.GetString(923145686);
-			string text4 = string.Format(text2, num, text);
-			value += text4;
+			string attributeFormat = StringResources.GetString(923145686);
+			string attributeBody = string.Format(attributeFormat, edgeId, primaryText);
+			value += attributeBody;
 			// Keyed by ParentId, which the later node writes pass on through attributeIds.
 			this.attributeIds.Add(record.ParentId, key);
 			exporter.GetWriter().WriteLine(value);
@@ -244,18 +244,18 @@ internal sealed class ModelWriter : Element2
 
 	private void WriteVertexList(ref int entityId, StepExporter exporter)
 	{
-		List<int> list = new List<int>();
-		int num = 0;
+		List<int> elementIds = new List<int>();
+		int elementId = 0;
 		foreach (ModelWrapper wrapper in this.GetVertices())
 		{
-			// Each wrapper sets num to the id it wrote, and that id is collected as a reference.
-			wrapper.WriteElements(ref num, exporter);
-			list.Add(num);
+			// Each wrapper sets elementId to the id it wrote, and that id is collected as a reference.
+			wrapper.WriteElements(ref elementId, exporter);
+			elementIds.Add(elementId);
 		}
 		string value = string.Empty;
 		entityId = exporter.WriteEntity(StringResources.GetString(923166457), ref value);
 		string value2 = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value2);
+		StepValueHelper.AppendEntityReferences(elementIds, ref value2);
 		value += value2;
 		value += StringResources.GetString(923167892);
 		exporter.GetWriter().WriteLine(value);
@@ -263,17 +263,17 @@ internal sealed class ModelWriter : Element2
 
 	private void WriteSecondaryVertexList(ref int entityId, StepExporter exporter)
 	{
-		List<int> list = new List<int>();
-		int num = 0;
+		List<int> elementIds = new List<int>();
+		int elementId = 0;
 		foreach (ModelWrapper wrapper in this.SecondaryVertices)
 		{
-			wrapper.WriteSection(ref num, exporter);
-			list.Add(num);
+			wrapper.WriteSection(ref elementId, exporter);
+			elementIds.Add(elementId);
 		}
 		string value = string.Empty;
 		entityId = exporter.WriteEntity(StringResources.GetString(923141661), ref value);
 		string value2 = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value2);
+		StepValueHelper.AppendEntityReferences(elementIds, ref value2);
 		value += value2;
 		value += StringResources.GetString(923167892);
 		exporter.GetWriter().WriteLine(value);
@@ -285,32 +285,32 @@ internal sealed class ModelWriter : Element2
 	/// </summary>
 	private void WriteNodes(ref int shellId, ref int rootId, StepExporter exporter)
 	{
-		List<int> list = new List<int>();
+		List<int> listIds = new List<int>();
 		this.WriteRootNode(ref rootId, exporter);
 		foreach (FaceData node in this.Nodes)
 		{
-			List<int> list2 = new List<int>();
-			List<ModelWrapper> list3 = node.GetMarkers();
-			int num = 0;
-			foreach (ModelWrapper wrapper in list3)
+			List<int> elementIds = new List<int>();
+			List<ModelWrapper> markers = node.GetMarkers();
+			int elementId = 0;
+			foreach (ModelWrapper wrapper in markers)
 			{
-				wrapper.WriteElements(ref num, this.attributeIds, exporter);
-				// list2 is created per node, so each node's list holds only its own ids.
-				list2.Add(num);
+				wrapper.WriteElements(ref elementId, this.attributeIds, exporter);
+				// elementIds is created per node, so each node's list holds only its own ids.
+				elementIds.Add(elementId);
 			}
 			string value = string.Empty;
-			int num2 = exporter.WriteEntity(StringResources.GetString(923166457), ref value);
-			list.Add(num2);
+			int listId = exporter.WriteEntity(StringResources.GetString(923166457), ref value);
+			listIds.Add(listId);
 			string arg = string.Empty;
-			StepValueHelper.AppendEntityReferences(list2, ref arg);
+			StepValueHelper.AppendEntityReferences(elementIds, ref arg);
 			value += arg;
 			value += StringResources.GetString(923167892);
 			StreamWriter streamWriter = exporter.GetWriter();
 			streamWriter.WriteLine(value);
 			string value2 = string.Empty;
 			shellId = exporter.WriteEntity(StringResources.GetString(923145805), ref value2);
-			// Refers to num2, this node's own list entity.
-			string s = string.Format(StringResources.GetString(923145776), num2);
+			// Refers to listId, this node's own list entity.
+			string s = string.Format(StringResources.GetString(923145776), listId);
 			value2 += s;
 			value2 += StringResources.GetString(923167892);
 			streamWriter.WriteLine(value2);
@@ -319,17 +319,17 @@ internal sealed class ModelWriter : Element2
 
 	private void WriteRootNode(ref int entityId, StepExporter exporter)
 	{
-		List<int> list = new List<int>();
-		int num = 0;
+		List<int> elementIds = new List<int>();
+		int elementId = 0;
 		foreach (ModelWrapper wrapper in this.RootNode.GetMarkers())
 		{
-			wrapper.WriteElements(ref num, this.attributeIds, exporter);
-			list.Add(num);
+			wrapper.WriteElements(ref elementId, this.attributeIds, exporter);
+			elementIds.Add(elementId);
 		}
 		string value = string.Empty;
 		entityId = exporter.WriteEntity(StringResources.GetString(923166457), ref value);
 		string value2 = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value2);
+		StepValueHelper.AppendEntityReferences(elementIds, ref value2);
 		value += value2;
 		value += StringResources.GetString(923167892);
 		exporter.GetWriter().WriteLine(value);
