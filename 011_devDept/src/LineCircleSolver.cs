@@ -14,35 +14,35 @@ internal sealed class LineCircleSolver
 	{
 		LineCircleResult result = new LineCircleResult();
 		double x = Pnt.GetX();
-		double num = Pnt.GetY();
-		double num2 = Qnt.GetX() - Pnt.GetX();
-		double val = Qnt.GetY() - Pnt.GetY();
-		double x2 = Cnt.GetX();
-		double num3 = Cnt.GetY();
+		double y = Pnt.GetY();
+		double dx = Qnt.GetX() - Pnt.GetX();
+		double dy = Qnt.GetY() - Pnt.GetY();
+		double centerX = Cnt.GetX();
+		double centerY = Cnt.GetY();
 		// Swaps the roles of x and y when the line is steeper than 45 degrees, so the slope used
 		// below always has magnitude at most 1.
-		if (Math.Abs(num2) < Math.Abs(val))
+		if (Math.Abs(dx) < Math.Abs(dy))
 		{
-			double num4 = val;
-			val = num2;
-			num2 = num4;
-			double num5 = num3;
-			num3 = x2;
-			x2 = num5;
-			double num6 = num;
-			num = x;
-			x = num6;
+			double swapDelta = dy;
+			dy = dx;
+			dx = swapDelta;
+			double swapCenter = centerY;
+			centerY = centerX;
+			centerX = swapCenter;
+			double swapY = y;
+			y = x;
+			x = swapY;
 		}
 
-		double num7 = val / num2;
-		double num8 = num - num7 * x;
-		double num9 = 1.0 + num7 * num7;
-		// Since num9 is 1 + m*m, it is always at least 1, so this branch cannot be taken for
+		double slope = dy / dx;
+		double intercept = y - slope * x;
+		double quadA = 1.0 + slope * slope;
+		// Since quadA is 1 + m*m, it is always at least 1, so this branch cannot be taken for
 		// finite input.
-		if (Math.Abs(num9) < 1E-08)
+		if (Math.Abs(quadA) < 1E-08)
 		{
-			double val2 = x - x2;
-			double val3 = num - num3;
+			double val2 = x - centerX;
+			double val3 = y - centerY;
 			if (AngleMath.AreEqual(val2 * val2 + val3 * val3, R * R))
 			{
 				result.Index = 1;
@@ -55,27 +55,27 @@ internal sealed class LineCircleSolver
 		}
 		else
 		{
-			double num10 = 2.0 * num7 * num8 - 2.0 * x2 - 2.0 * num7 * num3;
-			double val4 = x2 * x2 + num3 * num3 + num8 * num8 - 2.0 * num8 * num3 - R * R;
-			double num11 = num10 * num10 - 4.0 * num9 * val4;
-			if (Math.Abs(num11) < 1E-08)
+			double quadB = 2.0 * slope * intercept - 2.0 * centerX - 2.0 * slope * centerY;
+			double quadC = centerX * centerX + centerY * centerY + intercept * intercept - 2.0 * intercept * centerY - R * R;
+			double discriminant = quadB * quadB - 4.0 * quadA * quadC;
+			if (Math.Abs(discriminant) < 1E-08)
 			{
 				result.Index = 1;
-				double num12 = (0.0 - num10) / (2.0 * num9);
+				double root = (0.0 - quadB) / (2.0 * quadA);
 				// Turns the root x back into a parameter along the segment. For example, a root at
 				// x=3 with Pnt.x=1 and dx=4 gives 0.5.
-				result.Offset = (num12 - x) / num2;
+				result.Offset = (root - x) / dx;
 			}
-			else if (num11 < 0.0)
+			else if (discriminant < 0.0)
 			{
 				result.Index = 0;
 			}
 			else
 			{
 				result.Index = 2;
-				var (num13, num14) = AngleMath.SolveQuadratic(num9, num10, val4, num11);
-				result.Offset = (num13 - x) / num2;
-				result.Weight = (num14 - x) / num2;
+				var (root1, root2) = AngleMath.SolveQuadratic(quadA, quadB, quadC, discriminant);
+				result.Offset = (root1 - x) / dx;
+				result.Weight = (root2 - x) / dx;
 			}
 		}
 
