@@ -40,32 +40,32 @@ internal sealed class TargetObject : Element2
 	{
 		checked
 		{
-			int num = 0;
+			int count = 0;
 			if (source.Contains(value))
 			{
-				int num2 = 0;
-				int num3 = source.Length - 1;
-				int num4 = num2;
+				int startIndex = 0;
+				int lastIndex = source.Length - 1;
+				int position = startIndex;
 				while (true)
 				{
-					int num5 = num4;
-					int num6 = num3;
-					if (num5 > num6)
+					int current = position;
+					int limit = lastIndex;
+					if (current > limit)
 					{
 						break;
 					}
-					string text = source.Substring(num4);
-					int length = text.Length;
+					string tail = source.Substring(position);
+					int length = tail.Length;
 					string anotherString = value;
 					int length2 = anotherString.Length;
-					if (length >= length2 && text.Substring(0, length2).Equals(anotherString))
+					if (length >= length2 && tail.Substring(0, length2).Equals(anotherString))
 					{
-						num++;
-						num4 += value.Length - 1;
+						count++;
+						position += value.Length - 1;
 					}
-					num4++;
+					position++;
 				}
-				return num;
+				return count;
 			}
 			return 0;
 		}
@@ -108,78 +108,78 @@ internal sealed class TargetObject : Element2
 		string source = base.Text;
 		// The argument list lies between the first opening marker and the first of three closing
 		// markers, tried in order.
-		int num = source.IndexOf(StringResources.GetString(923163388));
-		int num2 = source.IndexOf(StringResources.GetString(923144092));
-		if (num2 < 0)
+		int markerIndex = source.IndexOf(StringResources.GetString(923163388));
+		int closeIndex = source.IndexOf(StringResources.GetString(923144092));
+		if (closeIndex < 0)
 		{
-			num2 = source.IndexOf(StringResources.GetString(923144037));
-			if (num2 < 0)
+			closeIndex = source.IndexOf(StringResources.GetString(923144037));
+			if (closeIndex < 0)
 			{
-				num2 = source.IndexOf(StringResources.GetString(923163380));
+				closeIndex = source.IndexOf(StringResources.GetString(923163380));
 			}
 		}
-		string asrRef = source.Substring(checked(num + 1), checked(num2 - (num + 1)));
-		int num3 = CountOccurrences(asrRef, StringResources.GetString(923167762));
-		string text = string.Empty;
+		string asrRef = source.Substring(checked(markerIndex + 1), checked(closeIndex - (markerIndex + 1)));
+		int separatorCount = CountOccurrences(asrRef, StringResources.GetString(923167762));
+		string field = string.Empty;
 		int result = -1;
 		// More than four occurrences selects the layout with two quoted fields to skip; otherwise
 		// two comma-separated fields are skipped.
-		if (num3 > 4)
+		if (separatorCount > 4)
 		{
-			StepValueHelper.SplitAtQuote(ref asrRef, ref text);
-			StepValueHelper.SplitAtQuote(ref asrRef, ref text);
-			text = text.Trim();
+			StepValueHelper.SplitAtQuote(ref asrRef, ref field);
+			StepValueHelper.SplitAtQuote(ref asrRef, ref field);
+			field = field.Trim();
 			// Each field drops its first character before use; an empty field makes Remove throw.
-			text = text.Remove(0, 1);
-			StepValueHelper.SplitAtQuote(ref asrRef, ref text);
-			StepValueHelper.SplitAtQuote(ref asrRef, ref text);
-			text = text.Trim();
-			text = text.Remove(0, 1);
-			StepValueHelper.SplitTopLevelComma(ref asrRef, ref text);
+			field = field.Remove(0, 1);
+			StepValueHelper.SplitAtQuote(ref asrRef, ref field);
+			StepValueHelper.SplitAtQuote(ref asrRef, ref field);
+			field = field.Trim();
+			field = field.Remove(0, 1);
+			StepValueHelper.SplitTopLevelComma(ref asrRef, ref field);
 		}
 		else
 		{
-			StepValueHelper.SplitTopLevelComma(ref asrRef, ref text);
-			text = text.Trim();
-			text = text.Remove(0, 1);
-			StepValueHelper.SplitTopLevelComma(ref asrRef, ref text);
-			text = text.Trim();
-			text = text.Remove(0, 1);
+			StepValueHelper.SplitTopLevelComma(ref asrRef, ref field);
+			field = field.Trim();
+			field = field.Remove(0, 1);
+			StepValueHelper.SplitTopLevelComma(ref asrRef, ref field);
+			field = field.Trim();
+			field = field.Remove(0, 1);
 		}
-		StepValueHelper.SplitTopLevelComma(ref asrRef, ref text);
-		text = text.Trim();
-		text = text.Remove(0, 1);
+		StepValueHelper.SplitTopLevelComma(ref asrRef, ref field);
+		field = field.Trim();
+		field = field.Remove(0, 1);
 		// A failed TryParse leaves result at 0, so an unreadable id becomes 0, not -1.
-		int.TryParse(text, out result);
+		int.TryParse(field, out result);
 		SetAttributeId(result);
-		StepValueHelper.SplitTopLevelComma(ref asrRef, ref text);
-		text = text.Trim();
-		text = text.Remove(0, 1);
-		int.TryParse(text, out result);
+		StepValueHelper.SplitTopLevelComma(ref asrRef, ref field);
+		field = field.Trim();
+		field = field.Remove(0, 1);
+		int.TryParse(field, out result);
 		SetGroupId(result);
-		num = source.IndexOf(StringResources.GetString(923144092));
-		if (num < 0)
+		markerIndex = source.IndexOf(StringResources.GetString(923144092));
+		if (markerIndex < 0)
 		{
-			num = source.IndexOf(StringResources.GetString(923163380));
+			markerIndex = source.IndexOf(StringResources.GetString(923163380));
 		}
-		source = source.Remove(0, checked(num + 1));
+		source = source.Remove(0, checked(markerIndex + 1));
 		source = source.Trim();
-		int num4 = source.IndexOf(StringResources.GetString(923163380));
-		asrRef = source.Substring(0, checked(num4 + 1));
+		int segmentEnd = source.IndexOf(StringResources.GetString(923163380));
+		asrRef = source.Substring(0, checked(segmentEnd + 1));
 		// The paired id is read only when one of these markers appears in the next segment;
 		// otherwise it stays -1.
 		if (asrRef.Contains(StringResources.GetString(923144025)) || asrRef.Contains(StringResources.GetString(923143971)))
 		{
-			int num5 = asrRef.IndexOf(StringResources.GetString(923163388));
-			int num6 = asrRef.IndexOf(StringResources.GetString(923163380));
-			asrRef = asrRef.Substring(checked(num5 + 1), checked(num6 - (num5 + 1)));
+			int innerOpen = asrRef.IndexOf(StringResources.GetString(923163388));
+			int innerClose = asrRef.IndexOf(StringResources.GetString(923163380));
+			asrRef = asrRef.Substring(checked(innerOpen + 1), checked(innerClose - (innerOpen + 1)));
 			asrRef = asrRef.Trim();
 			asrRef = asrRef.Remove(0, 1);
 			int.TryParse(asrRef, out result);
 			pairedId = result;
 		}
-		num = source.IndexOf(StringResources.GetString(923163380));
-		source = source.Remove(0, checked(num + 1));
+		markerIndex = source.IndexOf(StringResources.GetString(923163380));
+		source = source.Remove(0, checked(markerIndex + 1));
 		source = source.Trim();
 		source.Contains(StringResources.GetString(923170686));
 		base.Visited = false;
