@@ -7,51 +7,51 @@ internal sealed class VectorMath4
     }
 
     /// <summary>
-    /// Euclidean norm of a elements taken with stride d. c is a 1-based start index. Scaling by the
+    /// Euclidean norm of n elements of x taken with stride incX. xOffset is a 1-based start index. Scaling by the
     /// running maximum avoids overflow. For elements 3 and 4, the result is 4*sqrt(1+(3/4)²)=5.
     /// </summary>
-    public double ComputeNorm(int a, double[] b, int c, int d)
+    public double ComputeNorm(int n, double[] x, int xOffset, int incX)
     {
-        int num = 0;
-        double num3;
-        double num2 = 0.0;
-        double num4 = 0.0;
-        num3 = 0.0;
-        double num6 = 0.0;
-        int num7 = c - 1;
+        int ix = 0;
+        double scale;
+        double absValue = 0.0;
+        double norm = 0.0;
+        scale = 0.0;
+        double sumOfSquares = 0.0;
+        int baseIndex = xOffset - 1;
         // Non-positive counts or strides return 0.
-        if (a < 1 || d < 1)
+        if (n < 1 || incX < 1)
         {
-            num4 = 0.0;
+            norm = 0.0;
         }
-        else if (a == 1)
+        else if (n == 1)
         {
-            num4 = Math.Abs(b[1 + num7]);
+            norm = Math.Abs(x[1 + baseIndex]);
         }
         else
         {
-            num3 = 0.0;
-            num6 = 1.0;
-            num = 1;
-            while (d < 0 ? num >= 1 + (a - 1) * d : num <= 1 + (a - 1) * d)
+            scale = 0.0;
+            sumOfSquares = 1.0;
+            ix = 1;
+            while (incX < 0 ? ix >= 1 + (n - 1) * incX : ix <= 1 + (n - 1) * incX)
             {
-                if (b[num + num7] != 0.0)
+                if (x[ix + baseIndex] != 0.0)
                 {
-                    num2 = Math.Abs(b[num + num7]);
-                    if (num3 < num2)
+                    absValue = Math.Abs(x[ix + baseIndex]);
+                    if (scale < absValue)
                     {
-                        num6 = 1.0 + num6 * Math.Pow(num3 / num2, 2.0);
-                        num3 = num2;
+                        sumOfSquares = 1.0 + sumOfSquares * Math.Pow(scale / absValue, 2.0);
+                        scale = absValue;
                     }
                     else
                     {
-                        num6 += Math.Pow(num2 / num3, 2.0);
+                        sumOfSquares += Math.Pow(absValue / scale, 2.0);
                     }
                 }
-                num += d;
+                ix += incX;
             }
-            num4 = num3 * Math.Sqrt(num6);
+            norm = scale * Math.Sqrt(sumOfSquares);
         }
-        return num4;
+        return norm;
     }
 }
