@@ -22,70 +22,70 @@ internal sealed class AuxiliaryRoutines
 	/// </summary>
 	public void FillBand(string uplo, int rows, int columns, double offValue, double diagonalValue, ref double[] matrix, int offset, int leadingDimension)
 	{
-		int num = 0;
-		int num2 = 0;
+		int row = 0;
+		int column = 0;
 		int index = 0;
-		int num3 = -1 - leadingDimension + offset;
+		int baseOffset = -1 - leadingDimension + offset;
 		uplo = uplo.Substring(0, 1);
 		if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912)))
 		{
 			// Above the diagonal; column 1 has no such entries. For 3x3 it sets (1,2), (1,3) and
 			// (2,3).
-			num2 = 2;
-			while (num2 <= columns)
+			column = 2;
+			while (column <= columns)
 			{
-				index = num2 * leadingDimension + num3;
-				num = 1;
-				while (num <= System.Math.Min(num2 - 1, rows))
+				index = column * leadingDimension + baseOffset;
+				row = 1;
+				while (row <= System.Math.Min(column - 1, rows))
 				{
-					matrix[num + index] = offValue;
-					num++;
+					matrix[row + index] = offValue;
+					row++;
 				}
 
-				num2++;
+				column++;
 			}
 		}
 		else if (matcher.IsSameInitial(uplo, StringResources.GetString(923160904)))
 		{
 			// Below the diagonal, rows j+1 to rows.
-			num2 = 1;
-			while (num2 <= System.Math.Min(rows, columns))
+			column = 1;
+			while (column <= System.Math.Min(rows, columns))
 			{
-				index = num2 * leadingDimension + num3;
-				num = num2 + 1;
-				while (num <= rows)
+				index = column * leadingDimension + baseOffset;
+				row = column + 1;
+				while (row <= rows)
 				{
-					matrix[num + index] = offValue;
-					num++;
+					matrix[row + index] = offValue;
+					row++;
 				}
 
-				num2++;
+				column++;
 			}
 		}
 		else
 		{
 			// Any other letter fills the whole matrix.
-			num2 = 1;
-			while (num2 <= columns)
+			column = 1;
+			while (column <= columns)
 			{
-				index = num2 * leadingDimension + num3;
-				num = 1;
-				while (num <= rows)
+				index = column * leadingDimension + baseOffset;
+				row = 1;
+				while (row <= rows)
 				{
-					matrix[num + index] = offValue;
-					num++;
+					matrix[row + index] = offValue;
+					row++;
 				}
 
-				num2++;
+				column++;
 			}
 		}
 
 		// The diagonal is written last, so it overrides offValue in the full case.
-		num = 1;
-		while (num <= System.Math.Min(rows, columns))
+		row = 1;
+		while (row <= System.Math.Min(rows, columns))
 		{
-			matrix[num + num * leadingDimension + num3] = diagonalValue;
-			num++;
+			matrix[row + row * leadingDimension + baseOffset] = diagonalValue;
+			row++;
 		}
 	}
 }
