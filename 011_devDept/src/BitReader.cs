@@ -64,26 +64,26 @@ internal sealed class BitReader
 	}
 	public string ToBitString(long count)
 	{
-		long num = bitPosition;
+		long savedPosition = bitPosition;
 		StringBuilder stringBuilder = new StringBuilder();
-		long num2 = bitPosition;
-		count += num2;
+		long start = bitPosition;
+		count += start;
 		if (count == -1)
 		{
 			count = bitLength;
-			num2 = 0L;
+			start = 0L;
 		}
-		for (long num3 = num2; num3 < count; num3++)
+		for (long bitIndex = start; bitIndex < count; bitIndex++)
 		{
-			if (num3 > 0 && (num3 - num2) % 8 == 0)
+			if (bitIndex > 0 && (bitIndex - start) % 8 == 0)
 			{
 				stringBuilder.Append(' ');
 			}
-			stringBuilder.Append((ReadIntBits(num3, 1, 1) == 1) ? StringResources.Resolve(923159821) : StringResources.Resolve(923162260));
+			stringBuilder.Append((ReadIntBits(bitIndex, 1, 1) == 1) ? StringResources.Resolve(923159821) : StringResources.Resolve(923162260));
 		}
 		// ReadIntBits advances bitPosition, so the saved position is restored and the dump doesn't
 		// consume bits.
-		bitPosition = num;
+		bitPosition = savedPosition;
 		return stringBuilder.ToString();
 	}
 	private int IntMask(int count)
@@ -153,41 +153,41 @@ internal sealed class BitReader
 	/// </summary>
 	private int ReadInt(int byteCount, int offset)
 	{
-		int num = 0;
-		int num2 = 0;
+		int value = 0;
+		int byteValue = 0;
 		for (int i = 0; i < byteCount; i++)
 		{
 			buffer.SetPosition(offset++);
-			num2 = 0xFF & buffer.ReadByte();
+			byteValue = 0xFF & buffer.ReadByte();
 			if (byteOrder == ByteBuffer.ByteOrder.LittleEndian)
 			{
-				num |= num2 << i * 8;
+				value |= byteValue << i * 8;
 			}
 			else
 			{
-				num = (num2 << (byteCount - i - 1) * 8) | num;
+				value = (byteValue << (byteCount - i - 1) * 8) | value;
 			}
 		}
-		return num;
+		return value;
 	}
 	private long ReadLong(int byteCount, int offset)
 	{
-		long num = 0L;
-		long num2 = 0L;
+		long value = 0L;
+		long byteValue = 0L;
 		for (int i = 0; i < byteCount; i++)
 		{
 			buffer.SetPosition(offset++);
-			num2 = 0xFF & buffer.ReadByte();
+			byteValue = 0xFF & buffer.ReadByte();
 			if (byteOrder == ByteBuffer.ByteOrder.LittleEndian)
 			{
-				num |= num2 << i * 8;
+				value |= byteValue << i * 8;
 			}
 			else
 			{
-				num = num2 << (byteCount - i - 1) * 8 | num;
+				value = byteValue << (byteCount - i - 1) * 8 | value;
 			}
 		}
-		return num;
+		return value;
 	}
 	private int ReadIntBits(long position, int count, int width)
 	{
