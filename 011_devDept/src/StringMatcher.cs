@@ -11,8 +11,8 @@ internal sealed class StringMatcher
 	public bool IsSameInitial(string first, string second)
 	{
 		bool result = false;
-		int num = 0;
-		int num2 = 0;
+		int firstCode = 0;
+		int secondCode = 0;
 		first = first.Substring(0, 1);
 		second = second.Substring(0, 1);
 		result = first == second;
@@ -20,45 +20,45 @@ internal sealed class StringMatcher
 		{
 			return result;
 		}
-		int num3 = Convert.ToInt32('Z');
-		num = Convert.ToInt32(Convert.ToChar(first));
-		num2 = Convert.ToInt32(Convert.ToChar(second));
-		if (num3 == 90 || num3 == 122)
+		int zCode = Convert.ToInt32('Z');
+		firstCode = Convert.ToInt32(Convert.ToChar(first));
+		secondCode = Convert.ToInt32(Convert.ToChar(second));
+		if (zCode == 90 || zCode == 122)
 		{
 			// ASCII a–z are folded to upper case by subtracting 32: 'b' (98) becomes 'B' (66).
 			// Other characters must match exactly.
-			if (num >= 97 && num <= 122)
+			if (firstCode >= 97 && firstCode <= 122)
 			{
-				num -= 32;
+				firstCode -= 32;
 			}
-			if (num2 >= 97 && num2 <= 122)
+			if (secondCode >= 97 && secondCode <= 122)
 			{
-				num2 -= 32;
+				secondCode -= 32;
 			}
 		}
-		else if (num3 == 233 || num3 == 169)
+		else if (zCode == 233 || zCode == 169)
 		{
-			if (num >= 129 && num <= 137 || (num >= 145 && num <= 153) || (num >= 162 && num <= 169))
+			if (firstCode >= 129 && firstCode <= 137 || (firstCode >= 145 && firstCode <= 153) || (firstCode >= 162 && firstCode <= 169))
 			{
-				num += 64;
+				firstCode += 64;
 			}
-			if (num2 >= 129 && num2 <= 137 || (num2 >= 145 && num2 <= 153) || (num2 >= 162 && num2 <= 169))
+			if (secondCode >= 129 && secondCode <= 137 || (secondCode >= 145 && secondCode <= 153) || (secondCode >= 162 && secondCode <= 169))
 			{
-				num2 += 64;
+				secondCode += 64;
 			}
 		}
-		else if (num3 == 218 || num3 == 250)
+		else if (zCode == 218 || zCode == 250)
 		{
-			if (num >= 225 && num <= 250)
+			if (firstCode >= 225 && firstCode <= 250)
 			{
-				num -= 32;
+				firstCode -= 32;
 			}
-			if (num2 >= 225 && num2 <= 250)
+			if (secondCode >= 225 && secondCode <= 250)
 			{
-				num2 -= 32;
+				secondCode -= 32;
 			}
 		}
-		result = num == num2;
+		result = firstCode == secondCode;
 		return result;
 	}
 }
