@@ -2,7 +2,7 @@ using System;
 
 #nullable disable
 /// <summary>
-/// Applies elementary reflectors to the columns in the range b through c, following the LAPACK
+/// Applies elementary reflectors to the columns in the range ilo through ihi, following the LAPACK
 /// argument convention.
 /// </summary>
 internal sealed class ReflectorSolver
@@ -40,53 +40,53 @@ internal sealed class ReflectorSolver
     }
 
     public void ApplyReflector(
-      int a,
-      int b,
-      int c,
-      ref double[] d,
-      int e,
-      int f,
-      ref double[] g,
-      int h,
-      ref double[] i,
-      int j,
-      ref int k)
+      int n,
+      int ilo,
+      int ihi,
+      ref double[] matrix,
+      int matrixOffset,
+      int lda,
+      ref double[] tau,
+      int tauOffset,
+      ref double[] work,
+      int workOffset,
+      ref int info)
     {
-        double num = 0.0;
-        int num1 = -1 - f + e;
-        int num2 = -1 + h;
-        k = 0;
+        double savedSubdiagonal = 0.0;
+        int matrixBase = -1 - lda + matrixOffset;
+        int tauBase = -1 + tauOffset;
+        info = 0;
         // The error codes are the negated argument position, and argument 4 is not checked. On
-        // error it logs and returns without touching d.
-        if (a < 0)
-            k = -1;
-        else if (b < 1 || b > System.Math.Max(1, a))
-            k = -2;
-        else if (c < System.Math.Min(b, a) || c > a)
-            k = -3;
-        else if (f < System.Math.Max(1, a))
-            k = -5;
-        if (k != 0)
+        // error it logs and returns without touching matrix.
+        if (n < 0)
+            info = -1;
+        else if (ilo < 1 || ilo > System.Math.Max(1, n))
+            info = -2;
+        else if (ihi < System.Math.Min(ilo, n) || ihi > n)
+            info = -3;
+        else if (lda < System.Math.Max(1, n))
+            info = -5;
+        if (info != 0)
         {
-            this.errorLog.ReportIllegalValue(StringResources.GetString(923160445), -k);
+            this.errorLog.ReportIllegalValue(StringResources.GetString(923160445), -info);
         }
         else
         {
-            int num3;
-            for (num3 = b; num3 <= c - 1; ++num3)
+            int column;
+            for (column = ilo; column <= ihi - 1; ++column)
             {
-                // Builds the reflector below the subdiagonal. Min(num3+2, a) keeps the start row
+                // Builds the reflector below the subdiagonal. Min(column+2, n) keeps the start row
                 // inside the matrix for the last column.
-                this.dispatcher.GenerateReflector(c - num3, ref d[num3 + 1 + num3 * f + num1], ref d, System.Math.Min(num3 + 2, a) + num3 * f + num1, 1, ref g[num3 + num2]);
-                num = d[num3 + 1 + num3 * f + num1];
+                this.dispatcher.GenerateReflector(ihi - column, ref matrix[column + 1 + column * lda + matrixBase], ref matrix, System.Math.Min(column + 2, n) + column * lda + matrixBase, 1, ref tau[column + tauBase]);
+                savedSubdiagonal = matrix[column + 1 + column * lda + matrixBase];
                 // The subdiagonal is set to 1 temporarily so it serves as the reflector head, and
                 // restored after both updates.
-                d[num3 + 1 + num3 * f + num1] = 1.0;
-                // One update is applied from the right to rows 1 through c and one from the left
-                // to the trailing block. i is the shared workspace.
-                this.updater.ApplyUpdate(StringResources.GetString(923160509), c, c - num3, d, num3 + 1 + num3 * f + num1, 1, g[num3 + num2], ref d, 1 + (num3 + 1) * f + num1, f, ref i, j);
-                this.updater.ApplyUpdate(StringResources.GetString(923160654), c - num3, a - num3, d, num3 + 1 + num3 * f + num1, 1, g[num3 + num2], ref d, num3 + 1 + (num3 + 1) * f + num1, f, ref i, j);
-                d[num3 + 1 + num3 * f + num1] = num;
+                matrix[column + 1 + column * lda + matrixBase] = 1.0;
+                // One update is applied from the right to rows 1 through ihi and one from the left
+                // to the trailing block. work is the shared workspace.
+                this.updater.ApplyUpdate(StringResources.GetString(923160509), ihi, ihi - column, matrix, column + 1 + column * lda + matrixBase, 1, tau[column + tauBase], ref matrix, 1 + (column + 1) * lda + matrixBase, lda, ref work, workOffset);
+                this.updater.ApplyUpdate(StringResources.GetString(923160654), ihi - column, n - column, matrix, column + 1 + column * lda + matrixBase, 1, tau[column + tauBase], ref matrix, column + 1 + (column + 1) * lda + matrixBase, lda, ref work, workOffset);
+                matrix[column + 1 + column * lda + matrixBase] = savedSubdiagonal;
             }
         }
     }
