@@ -43,18 +43,18 @@ internal sealed class SingleEntity : Element2
 				return;
 			case ParseState2.Unparsed:
 				{
-					string text = Text;
-					string text2 = string.Empty;
+					string remaining = Text;
+					string field = string.Empty;
 					int result = -1;
-					StepValueHelper.SplitTopLevelComma(ref text, ref text2);
-					text2 = text2.Trim();
-					text2 = text2.Remove(0, 1);
-					int.TryParse(text2, out result);
+					StepValueHelper.SplitTopLevelComma(ref remaining, ref field);
+					field = field.Trim();
+					field = field.Remove(0, 1);
+					int.TryParse(field, out result);
 					firstIndex = result;
-					StepValueHelper.SplitTopLevelComma(ref text, ref text2);
-					text2 = text2.Trim();
-					text2 = text2.Remove(0, 1);
-					int.TryParse(text2, out result);
+					StepValueHelper.SplitTopLevelComma(ref remaining, ref field);
+					field = field.Trim();
+					field = field.Remove(0, 1);
+					int.TryParse(field, out result);
 					SecondIndex = result;
 					Visited = false;
 					Kind = ParseState2.Parsed;
