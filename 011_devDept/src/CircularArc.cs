@@ -73,27 +73,27 @@ using System;
 		/// <summary>
 		/// Returns a signed angle in (-2pi, 2pi]. Nearly parallel vectors give 0, so a full circle
 		/// with coincident start and end has length 0. The cross term picks whether the short or
-		/// long way is taken for direction c.
+		/// long way is taken for the given direction.
 		/// </summary>
-		public double ComputeAngle(Vector32 v1, Vector32 v2, bool c)
+		public double ComputeAngle(Vector32 v1, Vector32 v2, bool clockwise)
         {
-			int num = c ? 1 : -1;
-			double num2 = v1.Dot(v2);
-			if (num2 > 0.9999999999)
+			int sign = clockwise ? 1 : -1;
+			double angle = v1.Dot(v2);
+			if (angle > 0.9999999999)
 				return 0.0;
-			if (num2 < -0.9999999999)
-				num2 = Math.PI;
+			if (angle < -0.9999999999)
+				angle = Math.PI;
 			else
             {
 				// Guards Acos against dot products just above 1 caused by rounding.
-				if (num2 > 1.0)
-					num2 = 1.0;
-				num2 = Math.Acos(num2);
-				double num3 = v1.X * v2.Y - v1.Y * v2.X;
-				if ((double)num * num3 < 0.0)
-					num2 = Math.PI * 2.0 - num2;
+				if (angle > 1.0)
+					angle = 1.0;
+				angle = Math.Acos(angle);
+				double cross = v1.X * v2.Y - v1.Y * v2.X;
+				if ((double)sign * cross < 0.0)
+					angle = Math.PI * 2.0 - angle;
 			}
-			return (double)num * num2;
+			return (double)sign * angle;
 		}
 
 		private void UpdateLength()
