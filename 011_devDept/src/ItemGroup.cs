@@ -75,14 +75,14 @@ internal sealed class ItemGroup : Element2
         switch (this.Kind)
         {
             case ParseState2.Unparsed:
-                string text1 = this.Text;
-                int startIndex1 = text1.IndexOf(StringResources.GetString(923163388));
-                int num1 = text1.IndexOf(StringResources.GetString(923163380));
+                string recordText = this.Text;
+                int startIndex1 = recordText.IndexOf(StringResources.GetString(923163388));
+                int closeIndex = recordText.IndexOf(StringResources.GetString(923163380));
                 this.itemIds = new List<int>();
                 // The id list is the text between the first opening and closing delimiter strings.
                 // Each comma-separated item has its leading character dropped before parsing, and
                 // an item that fails to parse is stored as -1.
-                string str1 = text1.Substring(startIndex1 + 1, num1 - startIndex1 - 1);
+                string str1 = recordText.Substring(startIndex1 + 1, closeIndex - startIndex1 - 1);
                 string txa = string.Empty;
                 int result1 = -1;
                 for (; str1.Length > 0; this.itemIds.Add(int.TryParse(txa, out result1) ? result1 : -1))
@@ -93,9 +93,9 @@ internal sealed class ItemGroup : Element2
                 }
                 // After the list, the record skips to the next separator. The next top-level field
                 // is then compared with a resource string to set the marked flag.
-                string text2 = text1.Remove(0, num1 + 1);
-                string text3 = text2.Remove(0, text2.IndexOf(StringResources.GetString(923167762)) + 1);
-                string str2 = text3.Trim();
+                string afterList = recordText.Remove(0, closeIndex + 1);
+                string afterSeparator = afterList.Remove(0, afterList.IndexOf(StringResources.GetString(923167762)) + 1);
+                string str2 = afterSeparator.Trim();
                 string txa1 = txa;
                 StepValueHelper.SplitTopLevelComma(ref str2, ref txa1);
                 string str3 = txa1.Trim();
@@ -131,18 +131,18 @@ internal sealed class ItemGroup : Element2
     internal static int WriteSummary(List<GeometryEntry> a, StepExporter b)
     {
         List<int> intList = new List<int>();
-        int num = -1;
+        int entryId = -1;
         foreach (GeometryEntry entry in a)
         {
-            num = entry.WriteDimension(b);
-            intList.Add(num);
+            entryId = entry.WriteDimension(b);
+            intList.Add(entryId);
         }
         string txa1 = string.Empty;
-        int num1 = b.WriteEntity(StringResources.GetString(923166674), ref txa1);
+        int summaryId = b.WriteEntity(StringResources.GetString(923166674), ref txa1);
         string txa2 = string.Empty;
         StepValueHelper.AppendEntityReferences(intList, ref txa2);
         string txa3 = txa1 + txa2 + StringResources.GetString(923166648);
         b.GetWriter().WriteLine(txa3 + StringResources.GetString(923167892));
-        return num1;
+        return summaryId;
     }
 }

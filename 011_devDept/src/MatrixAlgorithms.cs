@@ -117,7 +117,7 @@ internal static class MatrixAlgorithms
 	public static int SolveBounded(Geometry2 c, UIntVector init, IDoubleVector tol, IDoubleVector prev, bool closed, uint maxIterations, uint historySize, double minTBoundary, double maxTBoundary, UIntVector result, IDoubleVector errors, IDoubleVector derivs)
 	{
 		uint dim = c.GetRows();
-		uint num = init.GetLength();
+		uint indexCount = init.GetLength();
 		UIntVector result2 = new UIntVector();
 		IDoubleVector errors2 = new IDoubleVector();
 		int status = 0;
@@ -126,11 +126,11 @@ internal static class MatrixAlgorithms
 		{
 			return -1;
 		}
-		if (num < 2)
+		if (indexCount < 2)
 		{
 			return -2;
 		}
-		if (tol.GetLength() != num)
+		if (tol.GetLength() != indexCount)
 		{
 			return -3;
 		}
@@ -138,11 +138,11 @@ internal static class MatrixAlgorithms
 		{
 			return -3;
 		}
-		if (prev.GetLength() < num)
+		if (prev.GetLength() < indexCount)
 		{
 			return -4;
 		}
-		if (!RangeChecker.AllValid(prev.Slice(0u, num)))
+		if (!RangeChecker.AllValid(prev.Slice(0u, indexCount)))
 		{
 			return -4;
 		}
@@ -162,7 +162,7 @@ internal static class MatrixAlgorithms
 		}
 		if (dim == 2)
 		{
-			IDoubleVector prevSlice = prev.Slice(0u, num);
+			IDoubleVector prevSlice = prev.Slice(0u, indexCount);
 			DimensionTag p = new DimensionTag(dim);
 			DimensionTag a = new DimensionTag(dim);
 			BoundedWork initPrev = new BoundedWork(prevSlice, p);
@@ -172,7 +172,7 @@ internal static class MatrixAlgorithms
 		}
 		else if (dim == 3)
 		{
-			IDoubleVector prevSlice2 = prev.Slice(0u, num);
+			IDoubleVector prevSlice2 = prev.Slice(0u, indexCount);
 			DimensionTag p2 = new DimensionTag(dim);
 			DimensionTag a2 = new DimensionTag(dim);
 			BoundedWork initPrev2 = new BoundedWork(prevSlice2, p2);
@@ -353,12 +353,12 @@ internal static class MatrixAlgorithms
 	{
 		uint pointCount = c.GetColumns();
 		uint dim = c.GetRows();
-		uint num = init.GetLength();
+		uint indexCount = init.GetLength();
 		uint offset = init.GetBaseOffset();
-		double[] array = new double[3];
-		double[] array2 = new double[3];
+		double[] previousDirection = new double[3];
+		double[] direction = new double[3];
 		prev.Clear();
-		if (num == 0)
+		if (indexCount == 0)
 		{
 			return 0;
 		}
@@ -370,39 +370,39 @@ internal static class MatrixAlgorithms
 		{
 			return -2;
 		}
-		if (!prev.ResizeFill(num, 0.0))
+		if (!prev.ResizeFill(indexCount, 0.0))
 		{
 			return -199;
 		}
 		// With fewer than 3 indices there is no interior point, so all weights stay 0.
-		if (num < 3)
+		if (indexCount < 3)
 		{
 			return 0;
 		}
 		uint index = init.GetValueAt(offset);
 		uint next = init.GetValueAt(offset + 1u);
-		VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, array2, dim);
-		double length = VectorMath.Normalize(array2);
-		for (uint i = 1u; i < num - 1; i++)
+		VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, direction, dim);
+		double length = VectorMath.Normalize(direction);
+		for (uint i = 1u; i < indexCount - 1; i++)
 		{
 			index = next;
 			next = init.GetValueAt(offset + 2u);
-			ArrayOps.CopyInto(array, array2);
+			ArrayOps.CopyInto(previousDirection, direction);
 			double previousLength = length;
-			VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, array2, dim);
-			length = VectorMath.Normalize(array2);
+			VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, direction, dim);
+			length = VectorMath.Normalize(direction);
 			// A zero-length edge leaves that weight at 0, avoiding a division by a normalised zero
 			// vector.
 			if (previousLength > 0.0 && length > 0.0)
 			{
-				prev.SetAt(i, 2.0 * (VectorKernels.DistanceAll(array, array2) / (previousLength + length)));
+				prev.SetAt(i, 2.0 * (VectorKernels.DistanceAll(previousDirection, direction) / (previousLength + length)));
 			}
 			offset++;
 		}
 		// The end weights copy their nearest interior neighbours, because an end point has only
 		// one edge.
 		prev.SetAt(0u, prev.GetAt(1u));
-		prev.SetAt(num - 1, prev.GetAt(num - 2));
+		prev.SetAt(indexCount - 1, prev.GetAt(indexCount - 2));
 		return 0;
 	}
 }

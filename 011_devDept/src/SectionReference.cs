@@ -40,20 +40,20 @@ internal sealed class SectionReference : Element2
 		case default(ParseState2):
 		{
 			string keyAndValueCollection = Text;
-			int num3 = keyAndValueCollection.IndexOf(StringResources.GetString(923163388));
-			while (num3 > -1)
+			int markerIndex = keyAndValueCollection.IndexOf(StringResources.GetString(923163388));
+			while (markerIndex > -1)
 			{
 				// Drops the leading character while the marker is still present. This strips the
 				// prefix up to and including the marker's last occurrence.
 				keyAndValueCollection = keyAndValueCollection.Remove(0, 1);
-				num3 = keyAndValueCollection.IndexOf(StringResources.GetString(923163388));
+				markerIndex = keyAndValueCollection.IndexOf(StringResources.GetString(923163388));
 			}
 
-			num3 = keyAndValueCollection.IndexOf(StringResources.GetString(923163380));
-			while (num3 > -1)
+			markerIndex = keyAndValueCollection.IndexOf(StringResources.GetString(923163380));
+			while (markerIndex > -1)
 			{
-				keyAndValueCollection = keyAndValueCollection.Remove(num3, 1);
-				num3 = keyAndValueCollection.IndexOf(StringResources.GetString(923163380));
+				keyAndValueCollection = keyAndValueCollection.Remove(markerIndex, 1);
+				markerIndex = keyAndValueCollection.IndexOf(StringResources.GetString(923163380));
 			}
 
 			string valueRef = string.Empty;
