@@ -17,27 +17,27 @@ internal sealed class SumOfSquaresHelper
 	public void AccumulateSumOfSquares(int m, double[] x, int xOffset, int xStride, ref double scale, ref double ssq)
 	{
 		int i = 0;
-		double num4 = 0;
-		int num5 = -1 + xOffset;
+		double absValue = 0;
+		int baseIndex = -1 + xOffset;
 
 		if (m > 0)
 		{
 			i = 1;
 			while ((xStride >= 0) ? (i <= 1 + (m - 1) * xStride) : (i >= 1 + (m - 1) * xStride))
 			{
-				if (x[i + num5] != 0.0)
+				if (x[i + baseIndex] != 0.0)
 				{
-					num4 = Math.Abs(x[i + num5]);
-					if (scale < num4)
+					absValue = Math.Abs(x[i + baseIndex]);
+					if (scale < absValue)
 					{
 						// A new largest magnitude rescales the sum built so far to the new scale
 						// before counting this element as 1.
-						ssq = 1.0 + ssq * Math.Pow(scale / num4, 2);
-						scale = num4;
+						ssq = 1.0 + ssq * Math.Pow(scale / absValue, 2);
+						scale = absValue;
 					}
 					else
 					{
-						ssq = ssq + Math.Pow(num4 / scale, 2);
+						ssq = ssq + Math.Pow(absValue / scale, 2);
 					}
 				}
 				i += xStride;

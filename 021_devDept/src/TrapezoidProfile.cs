@@ -38,10 +38,10 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		Coord3 vector = p2 - p1;
 		bool result = false;
 		SilhouetteFinder finder = default( SilhouetteFinder );
-		double num = new Coord3( vector ).Length2D();
-		// Both guards are needed because the later steps divide by the plan length (num) and by
+		double planLength = new Coord3( vector ).Length2D();
+		// Both guards are needed because the later steps divide by the plan length (planLength) and by
 		// vector.Z.
-		if( NumericHelpers.IsNearZero( num ) )
+		if( NumericHelpers.IsNearZero( planLength ) )
 		{
 			return false;
 		}
@@ -51,18 +51,18 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		}
 		// This is the parameter along p1→p2 at which the segment reaches Radius2 above the tangent
 		// segment's start height.
-		double num2 = ( tangentPoint.Start.Z + this.Radius2 - p1.Z ) / vector.Z;
-		Coord3 basePoint = p1 + num2 * vector;
+		double baseParameter = ( tangentPoint.Start.Z + this.Radius2 - p1.Z ) / vector.Z;
+		Coord3 basePoint = p1 + baseParameter * vector;
 		Coord3 direction = new Coord3( vector );
 		direction.Z = 0.0;
 		direction.Normalize2D();
 		Coord3 normal = direction.Perpendicular();
-		double num3 = System.Math.Atan( vector.Z / num );
+		double elevation = System.Math.Atan( vector.Z / planLength );
 		// The radius is stretched by 1/|sin| of the segment's elevation angle. A shallower segment
 		// gives a longer cross-section.
-		double num4 = System.Math.Abs( this.Radius2 / System.Math.Sin( num3 ) );
-		double num5 = this.Radius2;
-		finder = new SilhouetteFinder( basePoint, num4, num5, this.Offset, direction, normal );
+		double stretchedRadius = System.Math.Abs( this.Radius2 / System.Math.Sin( elevation ) );
+		double crossRadius = this.Radius2;
+		finder = new SilhouetteFinder( basePoint, stretchedRadius, crossRadius, this.Offset, direction, normal );
 		if( finder.ClipSegment( tangentPoint ) )
 		{
 			Coord3 tangentPoint2 = finder.GetCurrentPosition();

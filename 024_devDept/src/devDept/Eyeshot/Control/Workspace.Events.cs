@@ -138,17 +138,17 @@ namespace devDept.Eyeshot.Control
 		}
 
 		private
-			static void DrawFpsBar(PaintEventArgs e, int num, int num2, int num3, int num4, int num5)
+			static void DrawFpsBar(PaintEventArgs e, int barTop, int value, int maxValue, int barLeft, int barWidth)
 		{
-			// The bar's fill width is num5*num2/num3 in integer arithmetic, so num3 must be
+			// The bar's fill width is barWidth*value/maxValue in integer arithmetic, so maxValue must be
 			// nonzero. For example, 60*30/60 gives 30 pixels.
-			e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(140, Color.White)), num4 + 1, num + 1 + 1, num5 + 2, 11);
+			e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(140, Color.White)), barLeft + 1, barTop + 1 + 1, barWidth + 2, 11);
 			e.Graphics.FillRectangle(new LinearGradientBrush(
-					new System.Drawing.Point(num4 + 1, 0), new System.Drawing.Point(num4 + num5 * 2, 0),
+					new System.Drawing.Point(barLeft + 1, 0), new System.Drawing.Point(barLeft + barWidth * 2, 0),
 					Color.FromArgb(220, Color.Green), Color.FromArgb(220, Color.LawnGreen)),
-				num4 + 1 + 1, num + 1 + 2, num5 * num2 / num3, 9);
+				barLeft + 1 + 1, barTop + 1 + 2, barWidth * value / maxValue, 9);
 			e.Graphics.DrawRectangle(new Pen(Color.FromArgb(240, Color.Green)),
-				num4 + 1 + 1, num + 1 + 2, num5 * num2 / num3 - 1, 8);
+				barLeft + 1 + 1, barTop + 1 + 2, barWidth * value / maxValue - 1, 8);
 		}
 	}
 #pragma warning restore 1591
