@@ -30,25 +30,25 @@ internal sealed class ChildNode : Element2
 		{
 		case ParseState2.Unparsed:
 		{
-			string text = Text;
+			string remainingText = Text;
 			string word = string.Empty;
-			int num = -1;
-			int num2 = text.IndexOf(StringResources.GetString(923163388));
-			int num3 = text.IndexOf(StringResources.GetString(923163380));
+			int parsedId = -1;
+			int openIndex = remainingText.IndexOf(StringResources.GetString(923163388));
+			int closeIndex = remainingText.IndexOf(StringResources.GetString(923163380));
 			segmentIndices = new List<int>();
-			string rest = text.Substring(num2 + 1, num3 - num2 - 1);
+			string rest = remainingText.Substring(openIndex + 1, closeIndex - openIndex - 1);
 			while (rest.Length > 0)
 			{
 				StepValueHelper.SplitTopLevelComma(ref rest, ref word);
 				word = word.Trim();
 				word = word.Remove(0, 1);
-				int value = (int.TryParse(word, out num) ? num : (-1));
+				int value = (int.TryParse(word, out parsedId) ? parsedId : (-1));
 				segmentIndices.Add(value);
 			}
-			text = text.Remove(0, num3 + 1);
-			text = text.Remove(0, 1);
-			text = text.Trim();
-			if (text == StringResources.GetString(923167562))
+			remainingText = remainingText.Remove(0, closeIndex + 1);
+			remainingText = remainingText.Remove(0, 1);
+			remainingText = remainingText.Trim();
+			if (remainingText == StringResources.GetString(923167562))
 			{
 				boundFlag = true;
 			}

@@ -41,38 +41,38 @@ internal sealed partial class StepModelLoader
 
 	private static void PruneChildren(List<ModelBuilder> rootShapeRepresentationProxies0, Dictionary<string, ModelBuilder> collection)
 	{
-		List<ModelBuilder> list = new List<ModelBuilder>();
+		List<ModelBuilder> emptyModels = new List<ModelBuilder>();
 		foreach (ModelBuilder item in rootShapeRepresentationProxies0)
 		{
 			if (item.Groups == null || item.Groups.Count <= 0)
 			{
 				continue;
 			}
-			List<CoordinateSystemInfo> list2 = new List<CoordinateSystemInfo>();
+			List<CoordinateSystemInfo> missingGroups = new List<CoordinateSystemInfo>();
 			foreach (CoordinateSystemInfo pItemProxy in item.Groups)
 			{
 				if (!collection.TryGetValue(pItemProxy.GetName(), out _))
 				{
-					list2.Add(pItemProxy);
+					missingGroups.Add(pItemProxy);
 				}
 			}
-			if (list2.Count > 0)
+			if (missingGroups.Count > 0)
 			{
-				foreach (CoordinateSystemInfo item2 in list2)
+				foreach (CoordinateSystemInfo item2 in missingGroups)
 				{
 					item.Groups.Remove(item2);
 				}
 			}
 			if (!HasContent(item))
 			{
-				list.Add(item);
+				emptyModels.Add(item);
 			}
 		}
-		if (list.Count <= 0)
+		if (emptyModels.Count <= 0)
 		{
 			return;
 		}
-		foreach (ModelBuilder item3 in list)
+		foreach (ModelBuilder item3 in emptyModels)
 		{
 			rootShapeRepresentationProxies0.Remove(item3);
 			collection.Remove(item3.GetName());

@@ -42,14 +42,14 @@ internal sealed partial class EncodedText : IValueProvider<string>, Expression2,
             case TextEncoding.Unicode:
                 return Encoding.Unicode.GetBytes(MaybeInvalidBase64);
             case TextEncoding.Utf16BigEndian:
-                byte[] array = Encoding.BigEndianUnicode.GetBytes(MaybeInvalidBase64);
-                byte[] array2 = new byte[array.Length + 2];
+                byte[] textBytes = Encoding.BigEndianUnicode.GetBytes(MaybeInvalidBase64);
+                byte[] markedBytes = new byte[textBytes.Length + 2];
                 // FE FF is the UTF-16 big-endian byte order mark, placed before the text bytes, so
                 // an empty string still yields two bytes.
-                array2[0] = 0xfe;
-                array2[1] = 0xff;
-                Array.Copy(array, 0, array2, 2, array.Length);
-                return array2;
+                markedBytes[0] = 0xfe;
+                markedBytes[1] = 0xff;
+                Array.Copy(textBytes, 0, markedBytes, 2, textBytes.Length);
+                return markedBytes;
             default:
                 return ByteEncoder.GetBytes(MaybeInvalidBase64);
         }

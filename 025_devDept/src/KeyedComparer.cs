@@ -26,23 +26,23 @@ internal sealed class KeyedComparer<T0, T1> : IComparer<T0>
     /// </summary>
     public int Compare(T0 a, T0 b)
     {
-        bool flag = a == null && b == null;
+        bool bothNull = a == null && b == null;
         int result;
-        if (flag)
+        if (bothNull)
         {
             result = 0;
         }
         else
         {
-            bool flag2 = a == null;
-            if (flag2)
+            bool firstIsNull = a == null;
+            if (firstIsNull)
             {
                 result = -1;
             }
             else
             {
-                bool flag3 = b == null;
-                if (flag3)
+                bool secondIsNull = b == null;
+                if (secondIsNull)
                 {
                     result = 1;
                 }
