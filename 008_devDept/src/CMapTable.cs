@@ -92,13 +92,13 @@ internal sealed class CMapTable : INamedNode, IStreamWriter
 
     public void Write(System.IO.Stream aDestinationOutput)
     {
-        int num = 0;
+        int recordIndex = 0;
         int i;
         // Subtable offsets are stored relative to this start position, not to the stream origin.
         long position = aDestinationOutput.Position;
         StreamWriteExtensions.WriteUInt16BigEndian(aDestinationOutput, GetFormat());
         StreamWriteExtensions.WriteUInt16FromInt32(aDestinationOutput, GetEncodingRecords().Count);
-        long[] array = new long[GetEncodingRecords().Count];
+        long[] offsetSlots = new long[GetEncodingRecords().Count];
 
         for (i = 0; i < GetEncodingRecords().Count; i++)
         {
@@ -107,11 +107,11 @@ internal sealed class CMapTable : INamedNode, IStreamWriter
             StreamWriteExtensions.WriteUInt16FromInt32(aDestinationOutput, record.GetFlags());
             // Remembers where each record's offset slot sits so it can be filled once the
             // subtables are written.
-            array[i] = aDestinationOutput.Position;
+            offsetSlots[i] = aDestinationOutput.Position;
             StreamWriteExtensions.WriteUInt32BigEndian(aDestinationOutput, 0u);
         }
 
-        long[] array2 = new long[GetEncodingRecords().Count];
+        long[] subtableOffsets = new long[GetEncodingRecords().Count];
 
         for (int j = 0; j < GetEncodingRecords().Count; j++)
         {
@@ -122,7 +122,7 @@ internal sealed class CMapTable : INamedNode, IStreamWriter
             if (!(record2 is IStreamWriter))
                 throw new InvalidOperationException(ResourceStrings.GetString(984709609) + record2.GetType().Name + ResourceStrings.GetString(984722594));
 
-            array2[j] = aDestinationOutput.Position - position;
+            subtableOffsets[j] = aDestinationOutput.Position - position;
             writer.Write(aDestinationOutput);
         }
 
@@ -130,12 +130,12 @@ internal sealed class CMapTable : INamedNode, IStreamWriter
         // next writer appends after it.
         long position2 = aDestinationOutput.Position;
 
-        while (num < array.Length)
+        while (recordIndex < offsetSlots.Length)
         {
-            long value = array2[num];
-            aDestinationOutput.Seek(array[num], SeekOrigin.Begin);
+            long value = subtableOffsets[recordIndex];
+            aDestinationOutput.Seek(offsetSlots[recordIndex], SeekOrigin.Begin);
             StreamWriteExtensions.WriteInt64BigEndian(aDestinationOutput, value);
-            num++;
+            recordIndex++;
         }
 
         aDestinationOutput.Seek(position2, SeekOrigin.Begin);

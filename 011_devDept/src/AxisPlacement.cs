@@ -107,16 +107,16 @@ using StepTranslator;
             double[] vD = Direction.components;
             // The point and direction are written first because the axis line references their
             // ids.
-            int num = CartesianPointData.Write(PosOnCur, owriter);
-            int num2 = 0;
-            WriteDirection(vD, ref num2, owriter);
+            int pointId = CartesianPointData.Write(PosOnCur, owriter);
+            int directionId = 0;
+            WriteDirection(vD, ref directionId, owriter);
 
             string t_str = string.Empty;
             int ret = owriter.WriteEntity(StringResources.GetString(923146257), ref t_str);
 
             System.Collections.Generic.List<int> refl = new System.Collections.Generic.List<int>();
-            refl.Add(num);
-            refl.Add(num2);
+            refl.Add(pointId);
+            refl.Add(directionId);
             string str = string.Empty;
             StepValueHelper.AppendEntityReferences(refl, ref str);
 
@@ -132,16 +132,16 @@ using StepTranslator;
             return ret;
         }
 
-		private void WriteDirection(double[] D, ref int num, StepExporter wh)
+		private void WriteDirection(double[] D, ref int directionId, StepExporter wh)
         {
 			double x = D[0];
 			double y = D[1];
 			double z = D[2];
-			// Takes a fresh id before writing, so num is the id of the direction line that
+			// Takes a fresh id before writing, so directionId is the id of the direction line that
 			// follows.
-			num = wh.NextId();
+			directionId = wh.NextId();
 
-			string str = string.Format(StringResources.GetString(923146206), num, x.ToStringStep(), y.ToStringStep(), z.ToStringStep());
+			string str = string.Format(StringResources.GetString(923146206), directionId, x.ToStringStep(), y.ToStringStep(), z.ToStringStep());
 			wh.GetWriter().WriteLine(str);
 		}
 	}

@@ -33,13 +33,13 @@ internal static class VectorMath3
     /// </summary>
     public static double SignedAngle(devDept.Geometry.Vector3D v, devDept.Geometry.Vector3D u, bool u205Clockwise)
     {
-        double num = u.X * v.X + u.Y * v.Y;
-        double num2 = v.X * u.Y - v.Y * u.X;
+        double dot = u.X * v.X + u.Y * v.Y;
+        double cross = v.X * u.Y - v.Y * u.X;
         if (u205Clockwise)
         {
-            return Math.PI - Math.Atan2(num2, -num);
+            return Math.PI - Math.Atan2(cross, -dot);
         }
-        return Math.Atan2(num2, num);
+        return Math.Atan2(cross, dot);
     }
 
     /// <summary>

@@ -41,10 +41,10 @@ internal static class RelativeLineToCommand
     {
         double x,
             y;
-        double num = arg.GetStack().PopBottom();
-        double num2 = arg.GetStack().PopBottom();
-        x = arg.GetCurrentPoint().GetX() + num;
-        y = arg.GetCurrentPoint().GetY() + num2;
+        double dx = arg.GetStack().PopBottom();
+        double dy = arg.GetStack().PopBottom();
+        x = arg.GetCurrentPoint().GetX() + dx;
+        y = arg.GetCurrentPoint().GetY() + dy;
         arg.GetPaths()[arg.GetPaths().Count - 1].LineTo(x, y);
         arg.SetCurrentPoint(new DoublePoint(x, y));
         arg.GetStack().Clear();
