@@ -899,7 +899,7 @@ namespace devDept.Eyeshot.Entities
         private static List<Mesh.BoundaryPoint[]> JoinSectionLoops(List<Mesh.BoundaryPoint[]> segments)
         {
             List<Mesh.BoundaryPoint[]> sectionEdgeArrayList = new List<Mesh.BoundaryPoint[]>(segments.Count);
-            List<Mesh.BoundaryPoint[]> list = new List<Mesh.BoundaryPoint[]>();
+            List<Mesh.BoundaryPoint[]> openChains = new List<Mesh.BoundaryPoint[]>();
             // Chains whose first and last points are equal are already closed loops and are passed
             // through unchanged.
             for (int index = 0; index < segments.Count; ++index)
@@ -908,37 +908,37 @@ namespace devDept.Eyeshot.Entities
                 if (sectionEdgeArray[0] == sectionEdgeArray[sectionEdgeArray.Length - 1])
                     sectionEdgeArrayList.Add(sectionEdgeArray);
                 else
-                    list.Add(sectionEdgeArray);
+                    openChains.Add(sectionEdgeArray);
             }
-            if (list.Count == 0)
+            if (openChains.Count == 0)
                 return sectionEdgeArrayList;
             // Open chains are merged into the first one until no other chain shares an endpoint
             // with it. It is then stored as it is, possibly still open.
             do
             {
-                Mesh.BoundaryPoint[] second = list[0];
-                bool flag = false;
-                for (int index = 1; index < list.Count; ++index)
+                Mesh.BoundaryPoint[] second = openChains[0];
+                bool merged = false;
+                for (int index = 1; index < openChains.Count; ++index)
                 {
-                    Mesh.BoundaryPoint[] source = list[index];
+                    Mesh.BoundaryPoint[] source = openChains[index];
                     if (second[0] == source[0] || second[0] == source[source.Length - 1] || (second[second.Length - 1] == source[0] || second[second.Length - 1] == source[source.Length - 1]))
                     {
                         // This call is made only after an endpoint match, so MergeSectionChains
                         // returns a non-null chain here.
-                        Mesh.BoundaryPoint[] array = Mesh.MergeSectionChains(second, source);
-                        list.RemoveAt(index);
-                        list[0] = array;
-                        flag = true;
+                        Mesh.BoundaryPoint[] mergedChain = Mesh.MergeSectionChains(second, source);
+                        openChains.RemoveAt(index);
+                        openChains[0] = mergedChain;
+                        merged = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!merged)
                 {
-                    sectionEdgeArrayList.Add(list[0]);
-                    list.RemoveAt(0);
+                    sectionEdgeArrayList.Add(openChains[0]);
+                    openChains.RemoveAt(0);
                 }
             }
-            while (list.Count > 0);
+            while (openChains.Count > 0);
             return sectionEdgeArrayList;
         }
 
@@ -946,10 +946,10 @@ namespace devDept.Eyeshot.Entities
         /// Joins two chains at a shared endpoint and keeps that point once. For example, [a,b,c]
         /// and [c,d] give [a,b,c,d]. Chains may be reversed to line up.
         /// </summary>
-        private static Mesh.BoundaryPoint[] MergeSectionChains(Mesh.BoundaryPoint[] list1, Mesh.BoundaryPoint[] list2)
+        private static Mesh.BoundaryPoint[] MergeSectionChains(Mesh.BoundaryPoint[] firstChain, Mesh.BoundaryPoint[] secondChain)
         {
-            List<Mesh.BoundaryPoint> SectionEdges1 = new List<Mesh.BoundaryPoint>((IEnumerable<Mesh.BoundaryPoint>)list1);
-            List<Mesh.BoundaryPoint> SectionEdges2 = new List<Mesh.BoundaryPoint>((IEnumerable<Mesh.BoundaryPoint>)list2);
+            List<Mesh.BoundaryPoint> SectionEdges1 = new List<Mesh.BoundaryPoint>((IEnumerable<Mesh.BoundaryPoint>)firstChain);
+            List<Mesh.BoundaryPoint> SectionEdges2 = new List<Mesh.BoundaryPoint>((IEnumerable<Mesh.BoundaryPoint>)secondChain);
             if (SectionEdges1[0] == SectionEdges2[0])
             {
                 SectionEdges2.Reverse();
