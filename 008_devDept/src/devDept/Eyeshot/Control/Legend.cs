@@ -156,24 +156,24 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty ColorTableProperty = DependencyProperty.Register(">ix\"GI-E8*;8$p4-q\"tsvV>@:0\"Fk\"==60R9a/q−4Hu'G:-0oY_", typeof(ObservableCollection<System.Windows.Media.Brush>), typeof(Legend), new FrameworkPropertyMetadata(DefaultColorTable, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             ObservableCollection<System.Windows.Media.Brush> newValue = (ObservableCollection<System.Windows.Media.Brush>)e.NewValue;
             // The old collection is unhooked first, so edits to a collection that is no longer
             // assigned cannot reset this legend's range.
             if (e.OldValue != null)
-                ((ObservableCollection<System.Windows.Media.Brush>)e.OldValue).CollectionChanged -= obj.ColorTable_CollectionChanged;
+                ((ObservableCollection<System.Windows.Media.Brush>)e.OldValue).CollectionChanged -= legend.ColorTable_CollectionChanged;
 
-            obj._colorTable = newValue;
+            legend._colorTable = newValue;
 
             if (newValue != null)
             {
                 // Resizes values to the new color count and keeps the current first and last value
                 // as the range.
-                obj.SetRange(obj.values[0], obj.values[obj.values.Length - 1]);
-                newValue.CollectionChanged += obj.ColorTable_CollectionChanged;
+                legend.SetRange(legend.values[0], legend.values[legend.values.Length - 1]);
+                newValue.CollectionChanged += legend.ColorTable_CollectionChanged;
             }
 
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -319,14 +319,14 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty MinProperty = DependencyProperty.Register(">ix\"GI-E8*::s", typeof(double), typeof(Legend), new FrameworkPropertyMetadata(0.0, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             double newValue = (double)e.NewValue;
             // This compares against the values array rather than e.OldValue. When SetRange pushes
             // the value itself, the check finds no change and SetRange is not entered again.
-            if (obj.values[0] != newValue)
+            if (legend.values[0] != newValue)
             {
-                obj.SetRange(newValue, obj.values[obj.values.Length - 1]);
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.SetRange(newValue, legend.values[legend.values.Length - 1]);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -359,12 +359,12 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty MaxProperty = DependencyProperty.Register(">ix\"GI-E8*;9=", typeof(double), typeof(Legend), new FrameworkPropertyMetadata(0.0, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             double newValue = (double)e.NewValue;
-            if (obj.values[obj.values.Length - 1] != newValue)
+            if (legend.values[legend.values.Length - 1] != newValue)
             {
-                obj.SetRange(obj.values[0], newValue);
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.SetRange(legend.values[0], newValue);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -397,13 +397,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(">ix\"GI-E8*;>-{", typeof(string), typeof(Legend), new FrameworkPropertyMetadata(DefaultTitle, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             string newValue = (string)e.NewValue;
-            if (obj._title != newValue)
+            if (legend._title != newValue)
             {
-                obj.dirty = true;
-                obj._title = newValue;
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._title = newValue;
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -436,13 +436,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty SubtitleProperty = DependencyProperty.Register(">ix\"GI-E8*=!aq", typeof(string), typeof(Legend), new FrameworkPropertyMetadata(DefaultSubtitle, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             string newValue = (string)e.NewValue;
-            if (obj._subTitle != newValue)
+            if (legend._subTitle != newValue)
             {
-                obj.dirty = true;
-                obj._subTitle = newValue;
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._subTitle = newValue;
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -475,13 +475,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty IsSlaveProperty = DependencyProperty.Register(">ix\"GI-E8*=\"&", typeof(bool), typeof(Legend), new FrameworkPropertyMetadata(DefaultIsSlave, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             bool newValue = (bool)e.NewValue;
-            if (obj._isSlave != newValue)
+            if (legend._isSlave != newValue)
             {
-                obj.dirty = true;
-                obj._isSlave = newValue;
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._isSlave = newValue;
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -554,12 +554,12 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty ItemSizeProperty = DependencyProperty.Register(">ix\"GI-E8*;=.6<t", typeof(Size), typeof(Legend), new FrameworkPropertyMetadata(DefaultItemSize, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             Size newValue = (Size)e.NewValue;
             // No dirty flag is set here. The textures hold only text, so a new swatch size needs
             // no rebuild.
-            obj._itemSize = newValue;
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            legend._itemSize = newValue;
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -594,14 +594,14 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(">ix\"GI-E8*;9.1q", typeof(bool), typeof(Legend), new FrameworkPropertyMetadata(DefaultVisible, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             bool isVisible = (bool)e.NewValue;
 
             if ((bool)e.OldValue != isVisible)
             {
-                obj._visible = isVisible;
+                legend._visible = isVisible;
 
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -632,14 +632,14 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty FormatStringProperty = DependencyProperty.Register(">ix\"GI-E8*>97b", typeof(string), typeof(Legend), new FrameworkPropertyMetadata(DefaultFormatString, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             string newValue = (string)e.NewValue;
 
             // This is set unconditionally, because every value label is formatted with this
             // string.
-            obj.dirty = true;
-            obj._formatString = newValue;
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            legend.dirty = true;
+            legend._formatString = newValue;
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -680,11 +680,11 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty AlignValuesRightProperty = DependencyProperty.Register(">ix\"GI-E8*=!&kM-+Mu6o0:Drf7bP", typeof(bool), typeof(Legend), new FrameworkPropertyMetadata(DefaultAlignValuesRight, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             bool newValue = (bool)e.NewValue;
-            obj.dirty = true;
-            obj._alignValuesRight = newValue;
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            legend.dirty = true;
+            legend._alignValuesRight = newValue;
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         ///<summary>If false, value are left aligned at position. If true, value are right aligned and positioned near the border color rectangle.</summary>
@@ -730,12 +730,12 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty AlignValuesVerticalMiddleProperty = DependencyProperty.Register(">ix\"GI-E8*=!&kM-+Mu6/7l5y9jo1&eCgAx;Rq'botx", typeof(bool), typeof(Legend), new FrameworkPropertyMetadata(DefaultAlignValuesVerticalMiddle, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             bool newValue = (bool)e.NewValue;
 
-            obj.dirty = true;
-            obj._alignValuesVerticalMiddle = newValue;
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            legend.dirty = true;
+            legend._alignValuesVerticalMiddle = newValue;
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         private bool ShouldSerializeAlignValuesVerticalMiddle()
@@ -753,15 +753,15 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty TextBackgroundColorProperty = DependencyProperty.Register(">ix\"GI-E8*;8$p4-Az;L>'96rlYCm", typeof(System.Windows.Media.Brush), typeof(Legend), new FrameworkPropertyMetadata(RenderContextUtility.ConvertColor(DefaultTextBackgroundColor), (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             System.Windows.Media.Brush newValue = (System.Windows.Media.Brush)e.NewValue;
             // Colors are compared after conversion, so a new brush of the same color neither
             // dirties the textures nor raises a change.
-            if (obj._textBackgroundColor != RenderContextUtility.ConvertColor(newValue))
+            if (legend._textBackgroundColor != RenderContextUtility.ConvertColor(newValue))
             {
-                obj.dirty = true;
-                obj._textBackgroundColor = RenderContextUtility.ConvertColor(newValue);
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._textBackgroundColor = RenderContextUtility.ConvertColor(newValue);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -797,13 +797,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty TextColorProperty = DependencyProperty.Register(">ix\"GI-E8*;8$a<;4=", typeof(System.Windows.Media.Brush), typeof(Legend), new FrameworkPropertyMetadata(RenderContextUtility.ConvertColor(DefaultTextColor), (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             System.Windows.Media.Brush newValue = (System.Windows.Media.Brush)e.NewValue;
-            if (obj._textColor != RenderContextUtility.ConvertColor(newValue))
+            if (legend._textColor != RenderContextUtility.ConvertColor(newValue))
             {
-                obj.dirty = true;
-                obj._textColor = RenderContextUtility.ConvertColor(newValue);
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._textColor = RenderContextUtility.ConvertColor(newValue);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -839,13 +839,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty TitleColorProperty = DependencyProperty.Register(">ix\"GI-E8*;>-zc<;4=", typeof(System.Windows.Media.Brush), typeof(Legend), new FrameworkPropertyMetadata(RenderContextUtility.ConvertColor(DefaultTitleColor), (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             System.Windows.Media.Brush newValue = (System.Windows.Media.Brush)e.NewValue;
-            if (obj._titleColor != RenderContextUtility.ConvertColor(newValue))
+            if (legend._titleColor != RenderContextUtility.ConvertColor(newValue))
             {
-                obj.dirty = true;
-                obj._titleColor = RenderContextUtility.ConvertColor(newValue);
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend.dirty = true;
+                legend._titleColor = RenderContextUtility.ConvertColor(newValue);
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -1001,9 +1001,9 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty FontFamilyProperty = DependencyProperty.Register(">ix\"GI-E8*;+>)yf", typeof(FontFamily), typeof(Legend), new FrameworkPropertyMetadata(new FontFamily(DefaultTextFont.FontFamily.Name), (d, e) =>
         {
-            Legend obj = (Legend)d;
-            UpdateTextFont(obj);
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            Legend legend = (Legend)d;
+            UpdateTextFont(legend);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -1011,9 +1011,9 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty FontStyleProperty = DependencyProperty.Register(">ix\"GI-E8*;+?jdr=", typeof(FontStyle), typeof(Legend), new FrameworkPropertyMetadata(new FontStyle(), (d, e) =>
         {
-            Legend obj = (Legend)d;
-            UpdateTextFont(obj);
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            Legend legend = (Legend)d;
+            UpdateTextFont(legend);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -1021,9 +1021,9 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Register(">ix\"GI-E8*;-.lkzw", typeof(FontWeight), typeof(Legend), new FrameworkPropertyMetadata(new FontWeight(), (d, e) =>
         {
-            Legend obj = (Legend)d;
-            UpdateTextFont(obj);
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            Legend legend = (Legend)d;
+            UpdateTextFont(legend);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -1031,9 +1031,9 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register(">ix\"GI-E8*;+>)c9ERe{;", typeof(double), typeof(Legend), new FrameworkPropertyMetadata(10.0, (d, e) =>
         {
-            Legend obj = (Legend)d;
-            UpdateTextFont(obj);
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            Legend legend = (Legend)d;
+            UpdateTextFont(legend);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
@@ -1041,25 +1041,25 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty TitleFontSizeProperty = DependencyProperty.Register(">ix\"GI-E8*;>-{Ak>Eh:ds", typeof(double), typeof(Legend), new FrameworkPropertyMetadata(double.NaN, (d, e) =>
         {
-            Legend obj = (Legend)d;
-            UpdateTitleFont(obj);
-            obj.RaisePropertyChangedEvent(obj, e.Property);
+            Legend legend = (Legend)d;
+            UpdateTitleFont(legend);
+            legend.RaisePropertyChangedEvent(legend, e.Property);
         }));
 
         /// <summary>
         /// Calling ResetInternalTextFont first disposes and clears _userTextFont. The branch below
         /// therefore always runs, and the internal font is rebuilt from the effective settings.
         /// </summary>
-        internal static void UpdateTextFont(Legend obj)
+        internal static void UpdateTextFont(Legend legend)
         {
-            obj.ResetInternalTextFont();
+            legend.ResetInternalTextFont();
 
-            if (obj._userTextFont == null)
+            if (legend._userTextFont == null)
             {
-                var font = Geometry.UtilityEx.GetFont(obj.GetEffectiveFontFamily(), obj.GetEffectiveFontStyle(), obj.GetEffectiveFontWeight(), obj.GetEffectiveFontSize(), obj.GetScalingLevelRatio());
-                if (UpdateIfFontChanged(font, ref obj._internalTextFont))
+                var font = Geometry.UtilityEx.GetFont(legend.GetEffectiveFontFamily(), legend.GetEffectiveFontStyle(), legend.GetEffectiveFontWeight(), legend.GetEffectiveFontSize(), legend.GetScalingLevelRatio());
+                if (UpdateIfFontChanged(font, ref legend._internalTextFont))
                 {
-                    obj.dirty = true;
+                    legend.dirty = true;
                 }
                 font.Dispose();
             }
@@ -1149,18 +1149,18 @@ namespace devDept.Eyeshot.Control
             return FontSize * _titleSizeFactor;
         }
 
-        internal static void UpdateTitleFont(Legend obj)
+        internal static void UpdateTitleFont(Legend legend)
         {
             // As with the text font, _userTitleFont is cleared here, so the title font is always
             // rebuilt from the effective settings.
-            obj.ResetInternalTitleFont();
+            legend.ResetInternalTitleFont();
 
-            if (obj._userTitleFont == null)
+            if (legend._userTitleFont == null)
             {
-                var font = Geometry.UtilityEx.GetFont(obj.GetEffectiveFontFamily(), obj.GetEffectiveFontStyle(), obj.GetEffectiveFontWeight(), obj.GetEffectiveTitleFontSize(), obj.GetScalingLevelRatio());
-                if (UpdateIfFontChanged(font, ref obj._internalTitleFont))
+                var font = Geometry.UtilityEx.GetFont(legend.GetEffectiveFontFamily(), legend.GetEffectiveFontStyle(), legend.GetEffectiveFontWeight(), legend.GetEffectiveTitleFontSize(), legend.GetScalingLevelRatio());
+                if (UpdateIfFontChanged(font, ref legend._internalTitleFont))
                 {
-                    obj.dirty = true;
+                    legend.dirty = true;
                 }
                 font.Dispose();
             }
@@ -1185,13 +1185,13 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public static readonly DependencyProperty LightingProperty = DependencyProperty.Register(">ix\"GI-E8*>g3K<9l", typeof(bool), typeof(Legend), new FrameworkPropertyMetadata(true, (d, e) =>
         {
-            Legend obj = (Legend)d;
+            Legend legend = (Legend)d;
             bool newValue = (bool)e.NewValue;
-            if (obj._lighting != newValue)
+            if (legend._lighting != newValue)
             {
-                obj._lighting = newValue;
-                obj.dirty = true;
-                obj.RaisePropertyChangedEvent(obj, e.Property);
+                legend._lighting = newValue;
+                legend.dirty = true;
+                legend.RaisePropertyChangedEvent(legend, e.Property);
             }
         }));
 
@@ -1460,18 +1460,18 @@ namespace devDept.Eyeshot.Control
                 l += maxTextWidth;   // shift of the legend to make room for the number
 
                 float maxWidth = 0;
-                int num1 = 0;
+                int firstLabelIndex = 0;
                 // When labels sit in the middle of each swatch, index 0 has no swatch of its own.
                 // The loop stops at 1 and the labels shift down by one index, so the last value
                 // (Max) is never labelled.
                 if (_alignValuesVerticalMiddle)
-                    num1++;
+                    firstLabelIndex++;
 
                 // Draws Color Rectangles and printed numbers.
                 var textBounds = Rectangle.Empty;
                 // The loop walks from the last value (Max) down to the first, so Max is drawn at
                 // the top and each pass moves one band lower on screen.
-                for (int i = values.Length - 1; i >= num1; i--)
+                for (int i = values.Length - 1; i >= firstLabelIndex; i--)
                 {
                     if (i > 0)
                     {
