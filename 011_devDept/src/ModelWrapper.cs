@@ -479,14 +479,14 @@ internal sealed class ModelWrapper : Element2
 			d = record.GetExpandedSecond();
 			for (int l = 0; l < record.GetItemGroups().Count; l++)
 			{
-				List<HomogeneousPoint> list = new List<HomogeneousPoint>();
-				List<CartesianPointData> list2 = record.GetItemGroups()[l];
-				for (int num2 = 0; num2 < list2.Count; num2++)
+				List<HomogeneousPoint> pointRow = new List<HomogeneousPoint>();
+				List<CartesianPointData> sourceRow = record.GetItemGroups()[l];
+				for (int column = 0; column < sourceRow.Count; column++)
 				{
-					HomogeneousPoint item = new HomogeneousPoint(list2[num2]);
-					list.Add(item);
+					HomogeneousPoint homogeneousPoint = new HomogeneousPoint(sourceRow[column]);
+					pointRow.Add(homogeneousPoint);
 				}
-				e.Add(list);
+				e.Add(pointRow);
 			}
 		}
 		else if (Model is PatchData)
@@ -500,18 +500,18 @@ internal sealed class ModelWrapper : Element2
 				b = patch.GetDegreeV();
 				c = patch.GetExpandedKnotsU();
 				d = patch.GetExpandedKnotsV();
-				for (int num = 0; num < patch.GetControlPoints().Count; num++)
+				for (int row = 0; row < patch.GetControlPoints().Count; row++)
 				{
-					List<HomogeneousPoint> list3 = new List<HomogeneousPoint>();
-					List<CartesianPointData> list4 = patch.GetControlPoints()[num];
-					List<double> list5 = patch.GetWeights()[num];
-					for (int i = 0; i < list4.Count; i++)
+					List<HomogeneousPoint> pointRow = new List<HomogeneousPoint>();
+					List<CartesianPointData> controlRow = patch.GetControlPoints()[row];
+					List<double> weightRow = patch.GetWeights()[row];
+					for (int i = 0; i < controlRow.Count; i++)
 					{
-						HomogeneousPoint point = new HomogeneousPoint(list4[i]);
-						point.GetCoordinates()[3] = list5[i];
-						list3.Add(point);
+						HomogeneousPoint point = new HomogeneousPoint(controlRow[i]);
+						point.GetCoordinates()[3] = weightRow[i];
+						pointRow.Add(point);
 					}
-					e.Add(list3);
+					e.Add(pointRow);
 				}
 			}
 			else
@@ -520,16 +520,16 @@ internal sealed class ModelWrapper : Element2
 				b = patch.GetDegreeV();
 				for (int j = 0; j < patch.GetControlPoints().Count; j++)
 				{
-					List<HomogeneousPoint> list6 = new List<HomogeneousPoint>();
-					List<CartesianPointData> list7 = patch.GetControlPoints()[j];
-					List<double> list8 = patch.GetWeights()[j];
-					for (int k = 0; k < list7.Count; k++)
+					List<HomogeneousPoint> pointRow = new List<HomogeneousPoint>();
+					List<CartesianPointData> controlRow = patch.GetControlPoints()[j];
+					List<double> weightRow = patch.GetWeights()[j];
+					for (int k = 0; k < controlRow.Count; k++)
 					{
-						HomogeneousPoint point2 = new HomogeneousPoint(list7[k]);
-						point2.GetCoordinates()[3] = list8[k];
-						list6.Add(point2);
+						HomogeneousPoint point = new HomogeneousPoint(controlRow[k]);
+						point.GetCoordinates()[3] = weightRow[k];
+						pointRow.Add(point);
 					}
-					e.Add(list6);
+					e.Add(pointRow);
 				}
 			}
 		}
@@ -555,14 +555,14 @@ internal sealed class ModelWrapper : Element2
 			for (int i = 0; i < record.GetItemGroups().Count; i++)
 			{
 				int j;
-				List<HomogeneousPoint> list = new List<HomogeneousPoint>();
-				List<CartesianPointData> list2 = record.GetItemGroups()[i];
-				for (j = 0; j < list2.Count; j++)
+				List<HomogeneousPoint> pointRow = new List<HomogeneousPoint>();
+				List<CartesianPointData> sourceRow = record.GetItemGroups()[i];
+				for (j = 0; j < sourceRow.Count; j++)
 				{
-					HomogeneousPoint item = new HomogeneousPoint(list2[j]);
-					list.Add(item);
+					HomogeneousPoint homogeneousPoint = new HomogeneousPoint(sourceRow[j]);
+					pointRow.Add(homogeneousPoint);
 				}
-				c.Add(list);
+				c.Add(pointRow);
 			}
 		}
 		return true;
@@ -575,22 +575,22 @@ internal sealed class ModelWrapper : Element2
 	{
 		SetKind(ModelKind.WeightedGroup);
 		int i;
-		List<List<CartesianPointData>> list = new List<List<CartesianPointData>>();
-		List<CartesianPointData> item;
-		List<HomogeneousPoint> list2;
+		List<List<CartesianPointData>> rows = new List<List<CartesianPointData>>();
+		List<CartesianPointData> row;
+		List<HomogeneousPoint> sourceRow;
 		int j;
 		for (i = 0; i < e.Count; i++)
 		{
-			item = new List<CartesianPointData>();
-			list2 = e[i];
-			for (j = 0; j < list2.Count; j++)
+			row = new List<CartesianPointData>();
+			sourceRow = e[i];
+			for (j = 0; j < sourceRow.Count; j++)
 			{
-				CartesianPointData item2 = new CartesianPointData(list2[j].GetCoordinates());
-				item.Add(item2);
+				CartesianPointData point = new CartesianPointData(sourceRow[j].GetCoordinates());
+				row.Add(point);
 			}
-			list.Add(item);
+			rows.Add(row);
 		}
-		WeightedGroupRecord record = new WeightedGroupRecord(a, b, c, d, list);
+		WeightedGroupRecord record = new WeightedGroupRecord(a, b, c, d, rows);
 		Model = record;
 	}
 
@@ -598,22 +598,22 @@ internal sealed class ModelWrapper : Element2
 	{
 		SetKind(ModelKind.IndexedGroup);
 		int i;
-		List<List<CartesianPointData>> list = new List<List<CartesianPointData>>();
-		List<CartesianPointData> item;
-		List<HomogeneousPoint> list2;
+		List<List<CartesianPointData>> rows = new List<List<CartesianPointData>>();
+		List<CartesianPointData> row;
+		List<HomogeneousPoint> sourceRow;
 		int j;
 		for (i = 0; i < c.Count; i++)
 		{
-			item = new List<CartesianPointData>();
-			list2 = c[i];
-			for (j = 0; j < list2.Count; j++)
+			row = new List<CartesianPointData>();
+			sourceRow = c[i];
+			for (j = 0; j < sourceRow.Count; j++)
 			{
-				CartesianPointData item2 = new CartesianPointData(list2[j].GetCoordinates());
-				item.Add(item2);
+				CartesianPointData point = new CartesianPointData(sourceRow[j].GetCoordinates());
+				row.Add(point);
 			}
-			list.Add(item);
+			rows.Add(row);
 		}
-		IndexedGroupRecord record = new IndexedGroupRecord(a, b, list);
+		IndexedGroupRecord record = new IndexedGroupRecord(a, b, rows);
 		Model = record;
 	}
 
@@ -621,22 +621,22 @@ internal sealed class ModelWrapper : Element2
 	{
 		SetKind(ModelKind.Patch);
 		int i;
-		List<List<CartesianPointData>> list = new List<List<CartesianPointData>>();
-		List<CartesianPointData> item;
-		List<HomogeneousPoint> list2;
+		List<List<CartesianPointData>> rows = new List<List<CartesianPointData>>();
+		List<CartesianPointData> row;
+		List<HomogeneousPoint> sourceRow;
 		int j;
 		for (i = 0; i < e.Count; i++)
 		{
-			item = new List<CartesianPointData>();
-			list2 = e[i];
-			for (j = 0; j < list2.Count; j++)
+			row = new List<CartesianPointData>();
+			sourceRow = e[i];
+			for (j = 0; j < sourceRow.Count; j++)
 			{
-				CartesianPointData item2 = new CartesianPointData(list2[j].GetCoordinates());
-				item.Add(item2);
+				CartesianPointData point = new CartesianPointData(sourceRow[j].GetCoordinates());
+				row.Add(point);
 			}
-			list.Add(item);
+			rows.Add(row);
 		}
-		PatchData patch = new PatchData(a, b, c, d, list);
+		PatchData patch = new PatchData(a, b, c, d, rows);
 		Model = patch;
 	}
 
@@ -933,7 +933,7 @@ internal sealed class ModelWrapper : Element2
 		for (int i = 0; i < a.members.Count; i++)
 		{
 			StepMemberEntry entry = a.members[i] as StepMemberEntry;
-			List<GeometryEntry> list = new List<GeometryEntry>();
+			List<GeometryEntry> entries = new List<GeometryEntry>();
 			List<bool> flags = new List<bool>();
 			ElementFlags.Add(entry.GetEnabled());
 			BoundaryProvider provider = entry.Target as BoundaryProvider;
@@ -947,13 +947,13 @@ internal sealed class ModelWrapper : Element2
 					// all-true flag.
 					if (shape.thirdRef != null)
 					{
-						GeometryEntry item = new GeometryEntry(shape);
-						item.IsSelected = entry.GetEnabled();
-						list.Add(item);
+						GeometryEntry geometryEntry = new GeometryEntry(shape);
+						geometryEntry.IsSelected = entry.GetEnabled();
+						entries.Add(geometryEntry);
 					}
 				}
 			}
-			Results.Add(list);
+			Results.Add(entries);
 			// When several members are enabled, the last one becomes the selected index.
 			if (entry.GetEnabled())
 			{
@@ -979,23 +979,23 @@ internal sealed class ModelWrapper : Element2
 		_outputFlag = a.IsClosed();
 		for (int i = 0; i < a.Children.Count; i++)
 		{
-			List<GeometryEntry> list = new List<GeometryEntry>();
-			List<bool> list2 = new List<bool>();
+			List<GeometryEntry> entries = new List<GeometryEntry>();
+			List<bool> flags = new List<bool>();
 			ChildNode child = a.Children[i];
-			List<EntityReference> list3 = child.Segments;
-			if (list3.Count <= 0)
+			List<EntityReference> segmentReferences = child.Segments;
+			if (segmentReferences.Count <= 0)
 			{
 				continue;
 			}
-			foreach (EntityReference reference in list3)
+			foreach (EntityReference reference in segmentReferences)
 			{
 				CurveRecord record = reference.Target as CurveRecord;
 				Segments.Add(record);
-				list.Add(new GeometryEntry(record.referenceItem));
-				list2.Add(item: true);
+				entries.Add(new GeometryEntry(record.referenceItem));
+				flags.Add(item: true);
 			}
-			Results.Add(list);
-			FlagGroups.Add(list2);
+			Results.Add(entries);
+			FlagGroups.Add(flags);
 		}
 	}
 
@@ -1017,34 +1017,34 @@ internal sealed class ModelWrapper : Element2
 		for (int i = 0; i < a.children.Count; i++)
 		{
 			StepMemberEntry entry = (StepMemberEntry)a.children[i];
-			List<CartesianPointData> list = new List<CartesianPointData>();
-			List<GeometryEntry> list2 = new List<GeometryEntry>();
-			List<bool> list3 = new List<bool>();
+			List<CartesianPointData> points = new List<CartesianPointData>();
+			List<GeometryEntry> entries = new List<GeometryEntry>();
+			List<bool> flags = new List<bool>();
 			ElementFlags.Add(entry.GetEnabled());
 			IndexedNode node = entry.Target as IndexedNode;
 			if (node != null)
 			{
 				node.GetChildren(out CartesianPointData[] children);
-				foreach (CartesianPointData item in children)
+				foreach (CartesianPointData childPoint in children)
 				{
-					CartesianPointData item2 = new CartesianPointData(item.GetPoint());
-					list.Add(item2);
+					CartesianPointData point = new CartesianPointData(childPoint.GetPoint());
+					points.Add(point);
 				}
-				NodeGroups.Add(list);
+				NodeGroups.Add(points);
 				continue;
 			}
 			BoundaryProvider provider = (BoundaryProvider)entry.Target;
 			if (provider != null)
 			{
-				provider.CollectEntities(out ElementShape[] shapes, ref list3);
+				provider.CollectEntities(out ElementShape[] shapes, ref flags);
 				foreach (ElementShape shape in shapes)
 				{
-					GeometryEntry item3 = new GeometryEntry(shape);
-					list2.Add(item3);
+					GeometryEntry geometryEntry = new GeometryEntry(shape);
+					entries.Add(geometryEntry);
 				}
 			}
-			Results.Add(list2);
-			FlagGroups.Add(list3);
+			Results.Add(entries);
+			FlagGroups.Add(flags);
 		}
 	}
 
@@ -1079,19 +1079,19 @@ internal sealed class ModelWrapper : Element2
 	internal void WriteElements(ref int index, StepExporter exporter)
 	{
 		bool isPrimary = false;
-		List<int> list = new List<int>();
-		List<List<GeometryEntry>> list2 = new List<List<GeometryEntry>>();
-		List<List<bool>> list3 = new List<List<bool>>();
-		// list3 stays empty unless FlagGroups was set, and that choice selects the path below.
+		List<int> groupIds = new List<int>();
+		List<List<GeometryEntry>> entryGroups = new List<List<GeometryEntry>>();
+		List<List<bool>> flagLists = new List<List<bool>>();
+		// flagLists stays empty unless FlagGroups was set, and that choice selects the path below.
 		// Wrappers filled from a composite or a reference link take the first path.
-		GetFlagGroups(ref list3);
+		GetFlagGroups(ref flagLists);
 		string p;
-		if (list3.Count > 0)
+		if (flagLists.Count > 0)
 		{
-			// When Results is null, list2 stays empty and only the model and element records are
+			// When Results is null, entryGroups stays empty and only the model and element records are
 			// written, with no groups.
-			GetElementLoads(ref list2);
-			for (int i = 0; i < list2.Count; i++)
+			GetElementLoads(ref entryGroups);
+			for (int i = 0; i < entryGroups.Count; i++)
 			{
 				if (i == 0)
 				{
@@ -1101,85 +1101,85 @@ internal sealed class ModelWrapper : Element2
 				{
 					isPrimary = false;
 				}
-				List<GeometryEntry> list4 = list2[i];
-				List<bool> isTrimmedList = list3[i];
+				List<GeometryEntry> entries = entryGroups[i];
+				List<bool> isTrimmedList = flagLists[i];
 				int groupId = 0;
 				// ElementFlags is indexed by the same position as the group, so it must hold at
 				// least as many items as Results. Wrappers filled from a reference link leave
 				// ElementFlags null and would fail here.
-				WriteGroup(list4, isPrimary, ref groupId, isTrimmedList, ElementFlags[i], exporter);
-				list.Add(groupId);
+				WriteGroup(entries, isPrimary, ref groupId, isTrimmedList, ElementFlags[i], exporter);
+				groupIds.Add(groupId);
 			}
 			// The model is written after the groups, so its record number is higher than theirs.
 			// It is also written before the element record, which must refer to an id that already
 			// exists.
-			int num = WriteModel(exporter);
-			string text = string.Empty;
-			text = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
+			int modelId = WriteModel(exporter);
+			string flagText = string.Empty;
+			flagText = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
 			p = string.Empty;
 			// index receives the element record's number so the caller can refer to it.
 			index = exporter.WriteEntity(StringResources.GetString(923143932) + label + StringResources.GetString(923147986), ref p);
 			string value = string.Empty;
-			StepValueHelper.AppendEntityReferences(list, ref value);
+			StepValueHelper.AppendEntityReferences(groupIds, ref value);
 			p += value;
-			string text2 = string.Format(StringResources.GetString(923143910), num, text);
-			p += text2;
+			string suffix = string.Format(StringResources.GetString(923143910), modelId, flagText);
+			p += suffix;
 			StreamWriter writer = exporter.GetWriter();
 			writer.WriteLine(p);
-			int num2 = -1;
+			int coordinateRecordId = -1;
 			// The first coordinate is -1 only while the constructor's default is unchanged; any
 			// other value means coordinates were loaded, and only then is a coordinate record
 			// written.
 			if (this.Coordinates[0] != -1.0)
 			{
-				int num3 = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
-				// num2 stays -1 when no coordinates exist, and that -1 is written into the
+				int coordinatesId = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
+				// coordinateRecordId stays -1 when no coordinates exist, and that -1 is written into the
 				// trailing record as is.
-				num2 = WriteCoordinateRecord(num3, index, exporter);
+				coordinateRecordId = WriteCoordinateRecord(coordinatesId, index, exporter);
 			}
 			p = string.Empty;
 			exporter.WriteEntity(StringResources.GetString(923166892), ref p);
-			string p2 = string.Format(StringResources.GetString(923143892), num2);
+			string p2 = string.Format(StringResources.GetString(923143892), coordinateRecordId);
 			p += p2;
 			p += StringResources.GetString(923167892);
 			writer.WriteLine(p);
 			return;
 		}
-		if (list3.Count == 0)
+		if (flagLists.Count == 0)
 		{
-			List<List<CartesianPointData>> list6 = new List<List<CartesianPointData>>();
+			List<List<CartesianPointData>> pointGroups = new List<List<CartesianPointData>>();
 			// Node groups are written as point lists. ElementFlags may be null here, in which case
 			// each group is treated as primary.
-			int num4 = GetNodeGroupCount(ref list6);
-			if (num4 > 0)
+			int nodeGroupCount = GetNodeGroupCount(ref pointGroups);
+			if (nodeGroupCount > 0)
 			{
-				for (int j = 0; j < num4; j++)
+				for (int j = 0; j < nodeGroupCount; j++)
 				{
-					List<CartesianPointData> list7 = list6[j];
+					List<CartesianPointData> points = pointGroups[j];
 					int groupId2 = 0;
 					bool isPrimary2 = ((ElementFlags == null) ? true : ElementFlags[j]);
 					// isPrimary is never changed on this path, so it is always false when it is
 					// passed in.
-					WriteGroup(list7, isPrimary, ref groupId2, isPrimary2, exporter);
-					list.Add(groupId2);
+					WriteGroup(points, isPrimary, ref groupId2, isPrimary2, exporter);
+					groupIds.Add(groupId2);
 				}
-				int num5 = WriteModel(exporter);
-				string text3 = string.Empty;
-				text3 = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
+				int nodeModelId = WriteModel(exporter);
+				string nodeFlagText = string.Empty;
+				nodeFlagText = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
 				p = string.Empty;
 				index = exporter.WriteEntity(StringResources.GetString(923143871), ref p);
 				string value2 = string.Empty;
-				StepValueHelper.AppendEntityReferences(list, ref value2);
+				StepValueHelper.AppendEntityReferences(groupIds, ref value2);
 				p += value2;
-				string text4 = string.Format(StringResources.GetString(923143910), num5, text3);
-				p += text4;
+				string nodeSuffix = string.Format(StringResources.GetString(923143910), nodeModelId, nodeFlagText);
+				p += nodeSuffix;
 				exporter.GetWriter().WriteLine(p);
 				return;
 			}
 			// Last path: no flags and no nodes. Each entry is written with the same fixed flag
 			// resource.
-			GetElementLoads(ref list2);
-			for (int k = 0; k < list2.Count; k++)
+			GetElementLoads(ref entryGroups);
+			for (int k = 0; k < entryGroups.Count; k++)
 			{
 				if (k == 0)
 				{
@@ -1189,21 +1189,21 @@ internal sealed class ModelWrapper : Element2
 				{
 					isPrimary = false;
 				}
-				List<GeometryEntry> list8 = list2[k];
+				List<GeometryEntry> entries = entryGroups[k];
 				int groupId3 = 0;
-				WriteGroup(list8, isPrimary, ref groupId3, exporter);
-				list.Add(groupId3);
+				WriteGroup(entries, isPrimary, ref groupId3, exporter);
+				groupIds.Add(groupId3);
 			}
-			int num6 = WriteModel(exporter);
-			string text5 = string.Empty;
-			text5 = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
+			int modelId = WriteModel(exporter);
+			string flagText = string.Empty;
+			flagText = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
 			p = string.Empty;
 			index = exporter.WriteEntity(StringResources.GetString(923143848) + label + StringResources.GetString(923147986), ref p);
 			string value3 = string.Empty;
-			StepValueHelper.AppendEntityReferences(list, ref value3);
+			StepValueHelper.AppendEntityReferences(groupIds, ref value3);
 			p += value3;
-			string text6 = string.Format(StringResources.GetString(923143910), num6, text5);
-			p += text6;
+			string suffix = string.Format(StringResources.GetString(923143910), modelId, flagText);
+			p += suffix;
 			exporter.GetWriter().WriteLine(p);
 		}
 	}
@@ -1214,25 +1214,25 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	internal void WriteSection(ref int index, StepExporter exporter)
 	{
-		int num = 0;
-		List<int> list = new List<int>();
-		// The loop runs exactly once because num is set to 1, so the list holds a single
+		int segmentSetCount = 0;
+		List<int> segmentSetIds = new List<int>();
+		// The loop runs exactly once because segmentSetCount is set to 1, so the list holds a single
 		// segment-set id.
-		num = 1;
-		for (int i = 0; i < num; i++)
+		segmentSetCount = 1;
+		for (int i = 0; i < segmentSetCount; i++)
 		{
 			int segmentsId = 0;
 			WriteSegments(ref segmentsId, exporter);
-			list.Add(segmentsId);
+			segmentSetIds.Add(segmentsId);
 		}
-		int num2 = WriteModel(exporter);
-		string text = string.Empty;
-		text = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
+		int modelId = WriteModel(exporter);
+		string flagText = string.Empty;
+		flagText = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
 		string p = string.Empty;
 		index = exporter.WriteEntity(StringResources.GetString(923143827), ref p);
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
-		string p2 = string.Format(StringResources.GetString(923145643), num2, value, text);
+		StepValueHelper.AppendEntityReferences(segmentSetIds, ref value);
+		string p2 = string.Format(StringResources.GetString(923145643), modelId, value, flagText);
 		p += p2;
 		exporter.GetWriter().WriteLine(p);
 	}
@@ -1246,23 +1246,23 @@ internal sealed class ModelWrapper : Element2
 	{
 		string p;
 		StreamWriter writer = exporter.GetWriter();
-		List<int> list = new List<int>();
+		List<int> wrapperIds = new List<int>();
 		// Segments is set only by Initialize(ReferenceLink3); for any other wrapper it is null and
 		// this loop throws.
 		foreach (CurveRecord segment in this.Segments)
 		{
-			int num = -1;
-			num = segment.WriteRecord(exporter);
+			int segmentId = -1;
+			segmentId = segment.WriteRecord(exporter);
 			p = string.Empty;
-			int item = -1;
-			item = exporter.WriteEntity(StringResources.GetString(923143795), ref p);
-			string p2 = string.Format(StringResources.GetString(923145522), num);
+			int wrapperId = -1;
+			wrapperId = exporter.WriteEntity(StringResources.GetString(923143795), ref p);
+			string p2 = string.Format(StringResources.GetString(923145522), segmentId);
 			p += p2;
 			writer.WriteLine(p);
-			list.Add(item);
+			wrapperIds.Add(wrapperId);
 		}
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
+		StepValueHelper.AppendEntityReferences(wrapperIds, ref value);
 		p = string.Empty;
 		index = exporter.WriteEntity(StringResources.GetString(923143761), ref p);
 		p += value;
@@ -1281,39 +1281,39 @@ internal sealed class ModelWrapper : Element2
 		// The model is written before the groups here, unlike the other WriteElements, so its
 		// record number is lower than theirs.
 		int modelId = WriteModel(c);
-		List<int> list = new List<int>();
+		List<int> groupIds = new List<int>();
 		int groupId = 0;
 		for (int i = 0; i < Elements.Count; i++)
 		{
 			BoundaryProvider provider = Elements[i];
-			List<int> list2 = new List<int>();
-			int item;
-			foreach (int item2 in provider.Indices)
+			List<int> pointIds = new List<int>();
+			int pointId;
+			foreach (int pointIndex in provider.Indices)
 			{
-				item = (int)b[item2];
-				list2.Add(item);
+				pointId = (int)b[pointIndex];
+				pointIds.Add(pointId);
 			}
 			// The argument order differs from the call at 1023: the element flag comes second and
 			// the is-first flag third. Only the first boundary gets the other outer record name.
-			WriteGroup(list2, ElementFlags[i], i == 0, ref groupId, c);
-			list.Add(groupId);
+			WriteGroup(pointIds, ElementFlags[i], i == 0, ref groupId, c);
+			groupIds.Add(groupId);
 		}
-		string text = string.Empty;
-		text = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
+		string flagText = string.Empty;
+		flagText = ((!GetOutputFlag()) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
 		string p = string.Empty;
 		a = c.WriteEntity(StringResources.GetString(923143932) + label + StringResources.GetString(923147986), ref p);
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
+		StepValueHelper.AppendEntityReferences(groupIds, ref value);
 		p += value;
-		string text2 = string.Format(StringResources.GetString(923143910), modelId, text);
-		p += text2;
+		string suffix = string.Format(StringResources.GetString(923143910), modelId, flagText);
+		p += suffix;
 		c.GetWriter().WriteLine(p);
-		int num;
+		int coordinatesId;
 		// The coordinate record id is not kept, so nothing in this path refers to it.
 		if (this.Coordinates[0] != -1.0)
 		{
-			num = ValueReader.WriteSummaryReport(this.Coordinates, c);
-			WriteCoordinateRecord(num, a, c);
+			coordinatesId = ValueReader.WriteSummaryReport(this.Coordinates, c);
+			WriteCoordinateRecord(coordinatesId, a, c);
 		}
 	}
 
@@ -1324,61 +1324,61 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private int WriteModel(StepExporter exporter)
 	{
-		int num = 0;
+		int recordId = 0;
 		ModelKind kind = GetKind();
 		if (kind == ModelKind.WeightedGroup)
 		{
-			num = (Model as WeightedGroupRecord).WriteRecord(exporter);
+			recordId = (Model as WeightedGroupRecord).WriteRecord(exporter);
 		}
 		else if (kind == ModelKind.Patch)
 		{
 			PatchData patch = Model as PatchData;
 			if (patch != null)
 			{
-				num = patch.WriteSurface(exporter);
+				recordId = patch.WriteSurface(exporter);
 			}
 		}
 		else if (kind == ModelKind.Section)
 		{
-			num = (Model as SectionReference).PrintValue(exporter);
+			recordId = (Model as SectionReference).PrintValue(exporter);
 		}
 		else if (kind == ModelKind.ParsedEntity)
 		{
-			num = (Model as StepParsedEntity).WriteValue(exporter);
+			recordId = (Model as StepParsedEntity).WriteValue(exporter);
 		}
 		else if (kind == ModelKind.IndexedTerm)
 		{
-			num = (Model as IndexedTermBinding).ResolveAndReport(exporter);
+			recordId = (Model as IndexedTermBinding).ResolveAndReport(exporter);
 		}
 		else if (kind == ModelKind.IndexedGroup)
 		{
-			num = (Model as IndexedGroupRecord).WriteRecord(exporter);
+			recordId = (Model as IndexedGroupRecord).WriteRecord(exporter);
 		}
 		else if (kind == ModelKind.PointLoad)
 		{
-			num = (Model as PointLoad).EvaluateAndLog(exporter);
+			recordId = (Model as PointLoad).EvaluateAndLog(exporter);
 		}
 		else if (kind == ModelKind.Beam)
 		{
-			num = (Model as BeamElement).WriteEntity(exporter);
+			recordId = (Model as BeamElement).WriteEntity(exporter);
 		}
 		else if (kind == ModelKind.HingedBeam)
 		{
-			num = (Model as HingedBeam).WriteBeam(exporter);
+			recordId = (Model as HingedBeam).WriteBeam(exporter);
 		}
 		else if (kind == ModelKind.PercentCell)
 		{
-			num = (Model as PercentCell).WriteStep(exporter);
+			recordId = (Model as PercentCell).WriteStep(exporter);
 		}
 		else if (kind == ModelKind.CurveElement)
 		{
-			num = (Model as ParsedCurveElement).WriteDescription(exporter);
+			recordId = (Model as ParsedCurveElement).WriteDescription(exporter);
 		}
 		else if (kind == ModelKind.SubModel)
 		{
-			num = (Model as SubModel).WriteResult(exporter);
+			recordId = (Model as SubModel).WriteResult(exporter);
 		}
-		return num;
+		return recordId;
 	}
 
 	/// <summary>
@@ -1388,41 +1388,41 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private void WriteGroup(List<GeometryEntry> a, bool b, ref int c, List<bool> d, bool e, StepExporter f)
 	{
-		List<int> list = new List<int>();
-		int count = a.Count;
-		int count2 = d.Count;
-		int num = 0;
+		List<int> entryIds = new List<int>();
+		int entryCount = a.Count;
+		int flagCount = d.Count;
+		int position = 0;
 		// A flag list whose length differs from the entry list is ignored as a whole rather than
 		// matched by position, so a short flag list never throws.
-		if (count == count2)
+		if (entryCount == flagCount)
 		{
-			foreach (GeometryEntry item in a)
+			foreach (GeometryEntry entry in a)
 			{
-				int item2 = 0;
-				WriteEntry(item, ref item2, d[num], f);
-				num++;
-				list.Add(item2);
+				int entryId = 0;
+				WriteEntry(entry, ref entryId, d[position], f);
+				position++;
+				entryIds.Add(entryId);
 			}
 		}
 		else
 		{
-			foreach (GeometryEntry item3 in a)
+			foreach (GeometryEntry entry in a)
 			{
-				int item4 = 0;
-				WriteEntry(item3, ref item4, true, f);
-				num++;
-				list.Add(item4);
+				int entryId = 0;
+				WriteEntry(entry, ref entryId, true, f);
+				position++;
+				entryIds.Add(entryId);
 			}
 		}
-		string text = string.Empty;
-		int profileId = f.WriteEntity(StringResources.GetString(923143717), ref text);
+		string listRecord = string.Empty;
+		int profileId = f.WriteEntity(StringResources.GetString(923143717), ref listRecord);
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
-		text += value;
-		text += StringResources.GetString(923167892);
+		StepValueHelper.AppendEntityReferences(entryIds, ref value);
+		listRecord += value;
+		listRecord += StringResources.GetString(923167892);
 		StreamWriter writer = f.GetWriter();
-		writer.WriteLine(text);
-		string text2 = string.Empty;
+		writer.WriteLine(listRecord);
+		string groupRecord = string.Empty;
 		string p = string.Empty;
 		if (e)
 		{
@@ -1434,10 +1434,10 @@ internal sealed class ModelWrapper : Element2
 		}
 		// b chooses which of the two outer record names is used; callers pass true only for the
 		// first group, so the first group gets the other name.
-		c = ((!b) ? f.WriteEntity(StringResources.GetString(923143670), ref text2) : f.WriteEntity(StringResources.GetString(923143697), ref text2));
+		c = ((!b) ? f.WriteEntity(StringResources.GetString(923143670), ref groupRecord) : f.WriteEntity(StringResources.GetString(923143697), ref groupRecord));
 		string p2 = string.Format(StringResources.GetString(923145686), profileId, p);
-		text2 += p2;
-		writer.WriteLine(text2);
+		groupRecord += p2;
+		writer.WriteLine(groupRecord);
 	}
 
 	/// <summary>
@@ -1446,21 +1446,21 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private void WriteGroup(List<CartesianPointData> a, bool b, ref int c, bool d, StepExporter e)
 	{
-		List<int> list = new List<int>();
-		foreach (CartesianPointData item in a)
+		List<int> pointIds = new List<int>();
+		foreach (CartesianPointData point in a)
 		{
-			int num = CartesianPointData.Write(item.GetPoint(), e);
-			list.Add(num);
+			int pointId = CartesianPointData.Write(point.GetPoint(), e);
+			pointIds.Add(pointId);
 		}
-		string text = string.Empty;
-		int surfaceId = e.WriteEntity(StringResources.GetString(923143649), ref text);
+		string listRecord = string.Empty;
+		int surfaceId = e.WriteEntity(StringResources.GetString(923143649), ref listRecord);
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
-		text += value;
-		text += StringResources.GetString(923167892);
+		StepValueHelper.AppendEntityReferences(pointIds, ref value);
+		listRecord += value;
+		listRecord += StringResources.GetString(923167892);
 		StreamWriter writer = e.GetWriter();
-		writer.WriteLine(text);
-		string text2 = string.Empty;
+		writer.WriteLine(listRecord);
+		string groupRecord = string.Empty;
 		string p = string.Empty;
 		if (d)
 		{
@@ -1470,10 +1470,10 @@ internal sealed class ModelWrapper : Element2
 		{
 			p = StringResources.GetString(923168351);
 		}
-		c = ((!b) ? e.WriteEntity(StringResources.GetString(923143670), ref text2) : e.WriteEntity(StringResources.GetString(923143697), ref text2));
+		c = ((!b) ? e.WriteEntity(StringResources.GetString(923143670), ref groupRecord) : e.WriteEntity(StringResources.GetString(923143697), ref groupRecord));
 		string p2 = string.Format(StringResources.GetString(923145686), surfaceId, p);
-		text2 += p2;
-		writer.WriteLine(text2);
+		groupRecord += p2;
+		writer.WriteLine(groupRecord);
 	}
 
 	/// <summary>
@@ -1482,35 +1482,35 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private void WriteGroup(List<int> a, bool b, bool c, ref int d, StepExporter e)
 	{
-		string text = string.Empty;
-		int num = e.WriteEntity(StringResources.GetString(923143717), ref text);
+		string listRecord = string.Empty;
+		int listId = e.WriteEntity(StringResources.GetString(923143717), ref listRecord);
 		string value = string.Empty;
 		StepValueHelper.AppendEntityReferences(a, ref value);
-		text += value;
-		text += StringResources.GetString(923167892);
+		listRecord += value;
+		listRecord += StringResources.GetString(923167892);
 		StreamWriter writer = e.GetWriter();
-		writer.WriteLine(text);
-		string text2 = string.Empty;
+		writer.WriteLine(listRecord);
+		string groupRecord = string.Empty;
 		if (c)
 		{
-			d = e.WriteEntity(StringResources.GetString(923143697), ref text2);
+			d = e.WriteEntity(StringResources.GetString(923143697), ref groupRecord);
 		}
 		else
 		{
-			d = e.WriteEntity(StringResources.GetString(923143670), ref text2);
+			d = e.WriteEntity(StringResources.GetString(923143670), ref groupRecord);
 		}
-		string text3 = string.Empty;
+		string flagText = string.Empty;
 		if (b)
 		{
-			text3 = StringResources.GetString(923167562);
+			flagText = StringResources.GetString(923167562);
 		}
 		else
 		{
-			text3 = StringResources.GetString(923168351);
+			flagText = StringResources.GetString(923168351);
 		}
-		string p = string.Format(StringResources.GetString(923145686), num, text3);
-		text2 += p;
-		writer.WriteLine(text2);
+		string p = string.Format(StringResources.GetString(923145686), listId, flagText);
+		groupRecord += p;
+		writer.WriteLine(groupRecord);
 	}
 
 	/// <summary>
@@ -1519,26 +1519,26 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private void WriteGroup(List<GeometryEntry> a, bool b, ref int c, StepExporter d)
 	{
-		List<int> list = new List<int>();
-		foreach (GeometryEntry item in a)
+		List<int> entryIds = new List<int>();
+		foreach (GeometryEntry entry in a)
 		{
-			int item2 = 0;
-			WriteEntry(item, ref item2, d);
-			list.Add(item2);
+			int entryId = 0;
+			WriteEntry(entry, ref entryId, d);
+			entryIds.Add(entryId);
 		}
-		string text = string.Empty;
-		int profileId = d.WriteEntity(StringResources.GetString(923143717), ref text);
+		string listRecord = string.Empty;
+		int profileId = d.WriteEntity(StringResources.GetString(923143717), ref listRecord);
 		string value = string.Empty;
-		StepValueHelper.AppendEntityReferences(list, ref value);
-		text += value;
-		text += StringResources.GetString(923167892);
+		StepValueHelper.AppendEntityReferences(entryIds, ref value);
+		listRecord += value;
+		listRecord += StringResources.GetString(923167892);
 		StreamWriter writer = d.GetWriter();
-		writer.WriteLine(text);
-		string text2 = string.Empty;
-		c = ((!b) ? d.WriteEntity(StringResources.GetString(923143670), ref text2) : d.WriteEntity(StringResources.GetString(923143697), ref text2));
+		writer.WriteLine(listRecord);
+		string groupRecord = string.Empty;
+		c = ((!b) ? d.WriteEntity(StringResources.GetString(923143670), ref groupRecord) : d.WriteEntity(StringResources.GetString(923143697), ref groupRecord));
 		string p2 = string.Format(StringResources.GetString(923145686), profileId, StringResources.GetString(923167562));
-		text2 += p2;
-		writer.WriteLine(text2);
+		groupRecord += p2;
+		writer.WriteLine(groupRecord);
 	}
 
 	/// <summary>
@@ -1547,25 +1547,25 @@ internal sealed class ModelWrapper : Element2
 	/// </summary>
 	private void WriteEntry(GeometryEntry a, ref int b, bool c, StepExporter d)
 	{
-		int num = a.WriteDescriptionFlagged(a.IsReversed, d);
+		int geometryId = a.WriteDescriptionFlagged(a.IsReversed, d);
 		string p = string.Empty;
 		p = ((!c) ? StringResources.GetString(923168351) : StringResources.GetString(923167562));
-		string text = string.Empty;
-		b = d.WriteEntity(StringResources.GetString(923143629), ref text);
-		string p2 = string.Format(StringResources.GetString(923145686), num, p);
-		text += p2;
-		d.GetWriter().WriteLine(text);
+		string record = string.Empty;
+		b = d.WriteEntity(StringResources.GetString(923143629), ref record);
+		string p2 = string.Format(StringResources.GetString(923145686), geometryId, p);
+		record += p2;
+		d.GetWriter().WriteLine(record);
 	}
 
 	private void WriteEntry(GeometryEntry a, ref int b, StepExporter c)
 	{
-		int num = a.WriteDescription(c);
-		string text = string.Empty;
-		text = StringResources.GetString(923167562);
-		string text2 = string.Empty;
-		b = c.WriteEntity(StringResources.GetString(923143629), ref text2);
-		string p = string.Format(StringResources.GetString(923145686), num, text);
-		text2 += p;
-		c.GetWriter().WriteLine(text2);
+		int geometryId = a.WriteDescription(c);
+		string flagText = string.Empty;
+		flagText = StringResources.GetString(923167562);
+		string record = string.Empty;
+		b = c.WriteEntity(StringResources.GetString(923143629), ref record);
+		string p = string.Format(StringResources.GetString(923145686), geometryId, flagText);
+		record += p;
+		c.GetWriter().WriteLine(record);
 	}
 }
