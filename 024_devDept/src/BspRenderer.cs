@@ -444,14 +444,14 @@ internal sealed partial class BspRenderer
 
 	private void StorePolygon(GfxAttributesColorAndMaterial a, Vertex b, Plane c, Entity d, bool e)
 	{
-		bool flag = false;
+		bool addedToColorList = false;
 		// A polygon can go into both lists. Colour alpha below 255 puts it in the colour list, and
 		// rendered alpha below 255 or a transparent material puts it in the environment list.
 		Color color = a.GetColor();
 		if (color.A != byte.MaxValue)
 		{
 			Append(ref colorPolygonsHead, ref colorPolygonsTail, new BspPolygon(color, b, c, d, e));
-			flag = true;
+			addedToColorList = true;
 		}
 		if (a.RenderedColor.A != byte.MaxValue || a.IsMaterialTransparent())
 		{
@@ -459,7 +459,7 @@ internal sealed partial class BspRenderer
 			// Partition and SplitPolygon rewrite the Next links of vertices in place. If both
 			// lists share one vertex chain, splitting it in one tree would corrupt the polygon in
 			// the other, so the second list gets its own copy.
-			if (flag)
+			if (addedToColorList)
 			{
 				vertices = CopyVertices(b);
 			}
@@ -832,33 +832,33 @@ internal sealed partial class BspRenderer
 	private void ApplyEnvironment(Color a, bool b, float c, IEnvironment d, Color e)
 	{
 		Color color;
-		float num;
+		float environmentLevel;
 		if (b)
 		{
 			color = Color.FromArgb(a.A, e);
-			num = 0f;
+			environmentLevel = 0f;
 		}
 		else
 		{
 			color = a;
-			num = c;
+			environmentLevel = c;
 		}
 		if (color.ToArgb() != currentColor.ToArgb())
 		{
 			frontColorSetter(color);
 			currentColor = color;
 		}
-		if (num != currentEnvironmentLevel || d != currentEnvironment)
+		if (environmentLevel != currentEnvironmentLevel || d != currentEnvironment)
 		{
 			renderContext.DrawCurrentBuffer();
-			renderContext.SetEnvironment(d, num);
-			material.Environment = num;
+			renderContext.SetEnvironment(d, environmentLevel);
+			material.Environment = environmentLevel;
 			currentEnvironment = d;
 			if (renderContext.CurrentShaderTechnique != null)
 			{
-				((IShader)renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(num);
+				((IShader)renderContext.CurrentShaderTechnique).SetEnvironmentIntensity(environmentLevel);
 			}
-			currentEnvironmentLevel = num;
+			currentEnvironmentLevel = environmentLevel;
 			renderContext.GLBeginDrawTriangles();
 		}
 	}
@@ -982,34 +982,34 @@ internal sealed partial class BspRenderer
 		/// </summary>
 		public virtual void DrawTriangleFan(RenderContextBase a)
 		{
-			int num = 0;
+			int cornerCount = 0;
 			for (Vertex vertex = Vertices; vertex.Next != null; vertex = vertex.Next)
 			{
-				num++;
+				cornerCount++;
 			}
-			Point3D[] array = new Point3D[num];
-			Vector3D[] array2 = new Vector3D[num];
+			Point3D[] points = new Point3D[cornerCount];
+			Vector3D[] normals = new Vector3D[cornerCount];
 			Vertex vertex2 = Vertices;
-			int num2 = 0;
-			while (num2 < num)
+			int corner = 0;
+			while (corner < cornerCount)
 			{
-				array[num2] = new Point3D(vertex2.X, vertex2.Y, vertex2.Z);
-				array2[num2] = new Vector3D(vertex2.NormalX, vertex2.NormalY, vertex2.NormalZ);
+				points[corner] = new Point3D(vertex2.X, vertex2.Y, vertex2.Z);
+				normals[corner] = new Vector3D(vertex2.NormalX, vertex2.NormalY, vertex2.NormalZ);
 				vertex2 = vertex2.Next;
-				num2++;
+				corner++;
 			}
-			for (int i = 1; i < num - 1; i++)
+			for (int i = 1; i < cornerCount - 1; i++)
 			{
 				a.DrawTrianglesPartialWithMaterialColor(new Point3D[3]
 				{
-					array[0],
-					array[i],
-					array[i + 1]
+					points[0],
+					points[i],
+					points[i + 1]
 				}, new Vector3D[3]
 				{
-					array2[0],
-					array2[i],
-					array2[i + 1]
+					normals[0],
+					normals[i],
+					normals[i + 1]
 				}, false);
 			}
 		}
@@ -1072,10 +1072,10 @@ internal sealed partial class BspRenderer
 		protected override Vertex Interpolate(float a, Vertex b, float c, float d, float e)
 		{
 			TexturedVertex other = (TexturedVertex)b;
-			float num = other.TextureCoord.X - TextureCoord.X;
-			float num2 = other.TextureCoord.Y - TextureCoord.Y;
+			float deltaU = other.TextureCoord.X - TextureCoord.X;
+			float deltaV = other.TextureCoord.Y - TextureCoord.Y;
 			// Texture coordinates are interpolated with the same t as the position.
-			return new TexturedVertex(X + a * c, Y + a * d, Z + a * e, 0f, 0f, 0f, new PointF(TextureCoord.X + a * num, TextureCoord.Y + a * num2));
+			return new TexturedVertex(X + a * c, Y + a * d, Z + a * e, 0f, 0f, 0f, new PointF(TextureCoord.X + a * deltaU, TextureCoord.Y + a * deltaV));
 		}
 	}
 
@@ -1140,13 +1140,13 @@ internal sealed partial class BspRenderer
 		/// </summary>
 		internal PlaneSide ComputeIntersection(Vertex a, Plane b, out Vertex c)
 		{
-			float num = b.NormalX * X + b.NormalY * Y + b.NormalZ * Z + b.Distance;
+			float distance = b.NormalX * X + b.NormalY * Y + b.NormalZ * Z + b.Distance;
 			int side;
-			if (num < 0f - tolerance)
+			if (distance < 0f - tolerance)
 			{
 				side = -1;
 			}
-			else if (num > tolerance)
+			else if (distance > tolerance)
 			{
 				side = 1;
 			}
@@ -1155,13 +1155,13 @@ internal sealed partial class BspRenderer
 				c = null;
 				return PlaneSide.OnPlane;
 			}
-			float num2 = b.NormalX * a.X + b.NormalY * a.Y + b.NormalZ * a.Z + b.Distance;
+			float otherDistance = b.NormalX * a.X + b.NormalY * a.Y + b.NormalZ * a.Z + b.Distance;
 			int otherSide;
-			if (num2 < 0f - tolerance)
+			if (otherDistance < 0f - tolerance)
 			{
 				otherSide = -1;
 			}
-			else if (num2 > tolerance)
+			else if (otherDistance > tolerance)
 			{
 				otherSide = 1;
 			}
@@ -1172,12 +1172,12 @@ internal sealed partial class BspRenderer
 			}
 			if (side != otherSide)
 			{
-				float num3 = a.X - X;
-				float num4 = a.Y - Y;
-				float num5 = a.Z - Z;
-				float num6 = b.NormalX * num3 + b.NormalY * num4 + b.NormalZ * num5;
-				float num7 = (0f - (b.NormalX * X + b.NormalY * Y + b.NormalZ * Z + b.Distance)) / num6;
-				c = Interpolate(num7, a, num3, num4, num5);
+				float dx = a.X - X;
+				float dy = a.Y - Y;
+				float dz = a.Z - Z;
+				float denominator = b.NormalX * dx + b.NormalY * dy + b.NormalZ * dz;
+				float t = (0f - (b.NormalX * X + b.NormalY * Y + b.NormalZ * Z + b.Distance)) / denominator;
+				c = Interpolate(t, a, dx, dy, dz);
 				return (side != -1) ? PlaneSide.Positive : PlaneSide.Negative;
 			}
 			c = null;
@@ -1286,41 +1286,41 @@ internal sealed partial class BspRenderer
 		/// </summary>
 		public override void DrawTriangleFan(RenderContextBase a)
 		{
-			int num = 0;
+			int cornerCount = 0;
 			for (Vertex vertex = Vertices; vertex.Next != null; vertex = vertex.Next)
 			{
-				num++;
+				cornerCount++;
 			}
-			Point3D[] array = new Point3D[num];
-			Vector3D[] array2 = new Vector3D[num];
-			PointF[] array3 = new PointF[num];
+			Point3D[] points = new Point3D[cornerCount];
+			Vector3D[] normals = new Vector3D[cornerCount];
+			PointF[] textureCoords = new PointF[cornerCount];
 			TexturedVertex texturedVertex = (TexturedVertex)Vertices;
-			int num2 = 0;
-			while (num2 < num)
+			int corner = 0;
+			while (corner < cornerCount)
 			{
-				array[num2] = new Point3D(texturedVertex.X, texturedVertex.Y, texturedVertex.Z);
-				array2[num2] = new Vector3D(texturedVertex.NormalX, texturedVertex.NormalY, texturedVertex.NormalZ);
-				array3[num2] = texturedVertex.TextureCoord;
+				points[corner] = new Point3D(texturedVertex.X, texturedVertex.Y, texturedVertex.Z);
+				normals[corner] = new Vector3D(texturedVertex.NormalX, texturedVertex.NormalY, texturedVertex.NormalZ);
+				textureCoords[corner] = texturedVertex.TextureCoord;
 				texturedVertex = (TexturedVertex)texturedVertex.Next;
-				num2++;
+				corner++;
 			}
-			for (int i = 1; i < num - 1; i++)
+			for (int i = 1; i < cornerCount - 1; i++)
 			{
 				a.DrawTrianglesPartialWithTexture(new Point3D[3]
 				{
-					array[0],
-					array[i],
-					array[i + 1]
+					points[0],
+					points[i],
+					points[i + 1]
 				}, new Vector3D[3]
 				{
-					array2[0],
-					array2[i],
-					array2[i + 1]
+					normals[0],
+					normals[i],
+					normals[i + 1]
 				}, new PointF[3]
 				{
-					array3[0],
-					array3[i],
-					array3[i + 1]
+					textureCoords[0],
+					textureCoords[i],
+					textureCoords[i + 1]
 				}, false);
 			}
 		}
