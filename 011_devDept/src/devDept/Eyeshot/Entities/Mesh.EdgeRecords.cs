@@ -103,19 +103,19 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		}
 		// Whether colour is appended to vertex lines is decided from the first vertex only, and
 		// the cast below assumes every vertex has the same type as the first one.
-		bool flag = Vertices[0] is PointRGB;
+		bool hasColors = Vertices[0] is PointRGB;
 		Point3D[] vertices = Vertices;
 		foreach (Point3D point3D in vertices)
 		{
 			string value = StringResources.GetString(923198080) + point3D.X.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + point3D.Y.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + point3D.Z.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat);
-			if (flag)
+			if (hasColors)
 			{
 				PointRGB pointRGB = (PointRGB)point3D;
 				// Colour channels are scaled from 0..255 to 0..1, for example R = 51 gives 0.2.
-				double num = pointRGB.R / 255f;
-				double num2 = pointRGB.G / 255f;
-				double num3 = pointRGB.B / 255f;
-				value = value + StringResources.GetString(923160859) + num.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + num2.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + num3.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat);
+				double red = pointRGB.R / 255f;
+				double green = pointRGB.G / 255f;
+				double blue = pointRGB.B / 255f;
+				value = value + StringResources.GetString(923160859) + red.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + green.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat) + StringResources.GetString(923160859) + blue.ToString(StringResources.GetString(923161942), CultureInfo.InvariantCulture.NumberFormat);
 			}
 			objFileSw.WriteLine(value);
 		}
@@ -139,33 +139,33 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		{
 		case natureType.ColorPlain:
 		{
-			List<Color> list2 = new List<Color>();
-			Color empty2 = Color.Empty;
-			for (int num8 = 0; num8 < Triangles.Length; num8++)
+			List<Color> writtenColors = new List<Color>();
+			Color currentColor = Color.Empty;
+			for (int triangleIndex = 0; triangleIndex < Triangles.Length; triangleIndex++)
 			{
-				ColorTriangle colorTriangle = (ColorTriangle)Triangles[num8];
+				ColorTriangle colorTriangle = (ColorTriangle)Triangles[triangleIndex];
 				Color color = Color.FromArgb(colorTriangle.R, colorTriangle.G, colorTriangle.B);
 				// A colour change line is written only when the colour differs from the previous
 				// triangle, so runs of equal colour share one material switch. Because the tracker
 				// starts at Color.Empty, the first triangle always emits one.
-				if (color != empty2)
+				if (color != currentColor)
 				{
 					// The material definition is written to the MTL stream once per distinct
 					// colour within this entity, and later triangles with that colour only
 					// reference it. The name combines objGroupsCounter and the colour name, so
 					// equal colours in different groups get different material names.
-					if (!list2.Contains(color))
+					if (!writtenColors.Contains(color))
 					{
 						new Material(string.Empty, color).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color.Name, mtlFileSw, null);
-						list2.Add(color);
+						writtenColors.Add(color);
 					}
 					objFileSw.WriteLine(StringResources.GetString(923181889) + objGroupsCounter + StringResources.GetString(923181906) + color.Name);
-					empty2 = color;
+					currentColor = color;
 				}
 				// Each face uses the triangle index as its normal index, which assumes this nature
 				// stores one normal per triangle. For example, with normalsCounter 10, triangle 0
 				// refers to normal 11.
-				objFileSw.WriteLine(StringResources.GetString(923198071) + (colorTriangle.V1 + objCounter + 1) + StringResources.GetString(923186080) + (num8 + normalsCounter + 1) + StringResources.GetString(923160859) + (colorTriangle.V2 + objCounter + 1) + StringResources.GetString(923186080) + (num8 + normalsCounter + 1) + StringResources.GetString(923160859) + (colorTriangle.V3 + objCounter + 1) + StringResources.GetString(923186080) + (num8 + normalsCounter + 1));
+				objFileSw.WriteLine(StringResources.GetString(923198071) + (colorTriangle.V1 + objCounter + 1) + StringResources.GetString(923186080) + (triangleIndex + normalsCounter + 1) + StringResources.GetString(923160859) + (colorTriangle.V2 + objCounter + 1) + StringResources.GetString(923186080) + (triangleIndex + normalsCounter + 1) + StringResources.GetString(923160859) + (colorTriangle.V3 + objCounter + 1) + StringResources.GetString(923186080) + (triangleIndex + normalsCounter + 1));
 			}
 			break;
 		}
@@ -181,21 +181,21 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		}
 		case natureType.ColorSmooth:
 		{
-			List<Color> list = new List<Color>();
-			Color empty = Color.Empty;
+			List<Color> writtenColors = new List<Color>();
+			Color currentColor = Color.Empty;
 			for (int j = 0; j < Triangles.Length; j++)
 			{
 				ColorSmoothTriangle colorSmoothTriangle = (ColorSmoothTriangle)Triangles[j];
 				Color color2 = Color.FromArgb(colorSmoothTriangle.R, colorSmoothTriangle.G, colorSmoothTriangle.B);
-				if (color2 != empty)
+				if (color2 != currentColor)
 				{
-					if (!list.Contains(color2))
+					if (!writtenColors.Contains(color2))
 					{
 						new Material(string.Empty, color2).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color2.Name, mtlFileSw, null);
-						list.Add(color2);
+						writtenColors.Add(color2);
 					}
 					objFileSw.WriteLine(StringResources.GetString(923181889) + objGroupsCounter + StringResources.GetString(923181906) + color2.Name);
-					empty = color2;
+					currentColor = color2;
 				}
 				// Smooth natures carry per-corner normal indices (N1..N3), each shifted by
 				// normalsCounter plus 1 for OBJ's 1-based numbering.
