@@ -94,13 +94,13 @@ internal sealed class CameraMotionController
 				// 0, 0}.
 				if (workspace.Mouse3D.SingleAxisFilter)
 				{
-					int num = 0;
+					int dominantAxis = 0;
 					for (int i = 1; i < 6; i++)
 					{
-						if (Math.Abs(motion[i]) > Math.Abs(motion[num]))
+						if (Math.Abs(motion[i]) > Math.Abs(motion[dominantAxis]))
 						{
-							motion[num] = 0f;
-							num = i;
+							motion[dominantAxis] = 0f;
+							dominantAxis = i;
 						}
 						else
 						{
@@ -135,26 +135,26 @@ internal sealed class CameraMotionController
 		/// </summary>
 		private void RTMConvertTranslationRotation(float[] twistOrTranslation)
 		{
-			double[] array = new double[] { twistOrTranslation[0], twistOrTranslation[1], twistOrTranslation[2], 1 };
-			double[] numArray2 = new double[] { twistOrTranslation[3], twistOrTranslation[4], twistOrTranslation[5], 1 };
+			double[] translation = new double[] { twistOrTranslation[0], twistOrTranslation[1], twistOrTranslation[2], 1 };
+			double[] rotation = new double[] { twistOrTranslation[3], twistOrTranslation[4], twistOrTranslation[5], 1 };
 			// Here the halving happens before the degree-to-radian conversion; the other methods
 			// halve the radians, which gives the same value.
-			numArray2[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
-			numArray2[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
-			array[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
-			array[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
+			rotation[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
+			rotation[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
+			translation[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
+			translation[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView / 2.0));
 			if (workspace.Mouse3D.LockHorizon)
 			{
-				numArray2 = RTMLockHorizon(numArray2);
+				rotation = RTMLockHorizon(rotation);
 			}
-			Transformation objectNewWorld = M3DMotionConvertRotationToNewWorldCoordinates(new Vector3D(numArray2));
-			M3DMotionSetTranslation(objectNewWorld, new Vector3D(array));
+			Transformation objectNewWorld = M3DMotionConvertRotationToNewWorldCoordinates(new Vector3D(rotation));
+			M3DMotionSetTranslation(objectNewWorld, new Vector3D(translation));
 			Transformation cameraTransform = workspace.GetActiveViewport().Camera.GetCameraTransform(out _, out _, out _, false);
 			cameraTransform *= objectNewWorld;
 			workspace.GetActiveViewport().Camera.SetSceneTransformation(cameraTransform);
 			if (workspace.GetActiveViewport().Camera.ProjectionMode != projectionType.Orthographic)
 			{
-				M3DMotionApplyZoom(array[0]);
+				M3DMotionApplyZoom(translation[0]);
 			}
 		}
 
@@ -168,9 +168,9 @@ internal sealed class CameraMotionController
 		/// </summary>
 		private Transformation M3DMotionConvertRotationToNewWorldCoordinates(Vector3D rotation)
 		{
-			Vector3D vector = (Vector3D)rotation.Clone();
-			vector.Normalize();
-			return M3DMotionConvertRotationToNewWorldCoordinates(rotation.Length, vector);
+			Vector3D axis = (Vector3D)rotation.Clone();
+			axis.Normalize();
+			return M3DMotionConvertRotationToNewWorldCoordinates(rotation.Length, axis);
 		}
 
 		private Transformation M3DMotionConvertRotationToNewWorldCoordinates(double angle, Vector3D axis)
@@ -181,15 +181,15 @@ internal sealed class CameraMotionController
 			{
 				return new Identity();
 			}
-			double num = axis.X;
-			double num2 = axis.Y;
-			double num3 = axis.Z;
-			double num4 = Math.Cos(angle);
+			double x = axis.X;
+			double y = axis.Y;
+			double z = axis.Z;
+			double cos = Math.Cos(angle);
 			double a = Math.Sin(angle);
-			double num5 = 1.0 - num4;
+			double oneMinusCos = 1.0 - cos;
 			// Rodrigues' rotation matrix for a unit axis; the translation column stays zero until
 			// M3DMotionSetTranslation fills it.
-			return new Transformation(new double[,] { { num * num * num5 + num4, num * num2 * num5 - num3 * a, num * num3 * num5 + num2 * a, 0.0 }, { num2 * num * num5 + num3 * a, num2 * num2 * num5 + num4, num2 * num3 * num5 - num * a, 0.0 }, { num3 * num * num5 - num2 * a, num3 * num2 * num5 + num * a, num3 * num3 * num5 + num4, 0.0 }, { 0.0, 0.0, 0.0, 1.0 } });
+			return new Transformation(new double[,] { { x * x * oneMinusCos + cos, x * y * oneMinusCos - z * a, x * z * oneMinusCos + y * a, 0.0 }, { y * x * oneMinusCos + z * a, y * y * oneMinusCos + cos, y * z * oneMinusCos - x * a, 0.0 }, { z * x * oneMinusCos - y * a, z * y * oneMinusCos + x * a, z * z * oneMinusCos + cos, 0.0 }, { 0.0, 0.0, 0.0, 1.0 } });
 		}
 
 		private void M3DMotionSetTranslation(Transformation objectTransform, Vector3D translation)
@@ -202,12 +202,12 @@ internal sealed class CameraMotionController
 		private void RTMConvertPanZoom(float[] panOrZoom)
 		{
 			// Y is negated for both pan and rotation so device up maps to screen up.
-			double[] array2 = new double[] { panOrZoom[0], -panOrZoom[1], panOrZoom[2], 1.0 };
-			double[] array = new double[] { 0.0, -panOrZoom[4], panOrZoom[5], 1.0 };
-			array[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
-			array[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
-			array2[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
-			array2[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			double[] pan = new double[] { panOrZoom[0], -panOrZoom[1], panOrZoom[2], 1.0 };
+			double[] rotation = new double[] { 0.0, -panOrZoom[4], panOrZoom[5], 1.0 };
+			rotation[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			rotation[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			pan[0] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			pan[1] *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
 			Transformation cameraTransform = M3DMotionGetCameraTransform();
 			((Transformation)cameraTransform.Clone()).Invert();
 			Vector3D v = new Vector3D(cameraTransform[2, 0], cameraTransform[2, 1], cameraTransform[2, 2]);
@@ -221,18 +221,18 @@ internal sealed class CameraMotionController
 			Vector3D vB = Vector3D.Cross(vA, v);
 			// The columns are world X, X crossed with the view direction, and the view direction;
 			// pan and rotation are expressed in this frame.
-			Transformation transformation2 = new Transformation(new double[] { vA.X, vB.X, v.X, 0.0, vA.Y, vB.Y, v.Y, 0.0, vA.Z, vB.Z, v.Z, 0.0, 0.0, 0.0, 0.0, 1.0 });
-			double[] numArray = Matrix.Multiply4x(transformation2.Matrix, array);
-			double[] numArray2 = Matrix.Multiply4x(transformation2.Matrix, array2);
-			double num = M3DMotionGetMotionScale();
-			numArray2 = new double[] { num * numArray2[0], num * numArray2[1], num * numArray2[2], numArray2[3] };
-			Transformation cameraTransform2 = M3DMotionConvertRotationToNewWorldCoordinates(new Vector3D(numArray));
-			M3DMotionSetTranslation(cameraTransform2, new Vector3D(numArray2));
+			Transformation frame = new Transformation(new double[] { vA.X, vB.X, v.X, 0.0, vA.Y, vB.Y, v.Y, 0.0, vA.Z, vB.Z, v.Z, 0.0, 0.0, 0.0, 0.0, 1.0 });
+			double[] frameRotation = Matrix.Multiply4x(frame.Matrix, rotation);
+			double[] frameTranslation = Matrix.Multiply4x(frame.Matrix, pan);
+			double motionScale = M3DMotionGetMotionScale();
+			frameTranslation = new double[] { motionScale * frameTranslation[0], motionScale * frameTranslation[1], motionScale * frameTranslation[2], frameTranslation[3] };
+			Transformation cameraTransform2 = M3DMotionConvertRotationToNewWorldCoordinates(new Vector3D(frameRotation));
+			M3DMotionSetTranslation(cameraTransform2, new Vector3D(frameTranslation));
 			cameraTransform *= cameraTransform2;
 			workspace.GetActiveViewport().Camera.UpdateTarget(cameraTransform);
 			if (workspace.GetActiveViewport().Camera.ProjectionMode != projectionType.Orthographic)
 			{
-				M3DMotionApplyZoom(numArray2[0]);
+				M3DMotionApplyZoom(frameTranslation[0]);
 			}
 		}
 
@@ -253,41 +253,41 @@ internal sealed class CameraMotionController
 		/// </summary>
 		private void M3DMotionConvertToCameraCoordinates(float[] translationAndRotation)
 		{
-			Vector3D vector2 = new Vector3D((double)(-translationAndRotation[0]), (double)(-translationAndRotation[1]), (double)(-translationAndRotation[2]));
-			double[] numArray;
-			Vector3D vector = new Vector3D((double)(-translationAndRotation[3]), (double)(-translationAndRotation[4]), (double)(-translationAndRotation[5]));
-			vector2.X *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
-			vector2.Y *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			Vector3D translation = new Vector3D((double)(-translationAndRotation[0]), (double)(-translationAndRotation[1]), (double)(-translationAndRotation[2]));
+			double[] centerInCamera;
+			Vector3D rotation = new Vector3D((double)(-translationAndRotation[3]), (double)(-translationAndRotation[4]), (double)(-translationAndRotation[5]));
+			translation.X *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
+			translation.Y *= Math.Tan(Utility.DegToRad(workspace.GetActiveViewport().Camera.HorizontalAngleOfView) / 2.0);
 			Transformation objectWorld = M3DMotionGetCameraTransform();
-			double[] numArray2 = M3DMotionGetWorldTransformation(objectWorld);
-			Transformation transformation2 = (Transformation)objectWorld.Clone();
-			transformation2.Invert();
+			double[] cameraPosition = M3DMotionGetWorldTransformation(objectWorld);
+			Transformation inverseCamera = (Transformation)objectWorld.Clone();
+			inverseCamera.Invert();
 			// With no scene transformation, identity is used so the center is taken as is.
-			double[] numArray3 = Matrix.Multiply4x((workspace.GetActiveViewport().Camera.SceneTransformation?.Clone() as Transformation ?? new Identity()).Matrix, GetCenter());
-			double[] numArray4 = M3DMotionCalculateAbsolutePoint(numArray3, numArray2);
+			double[] center = Matrix.Multiply4x((workspace.GetActiveViewport().Camera.SceneTransformation?.Clone() as Transformation ?? new Identity()).Matrix, GetCenter());
+			double[] centerOffset = M3DMotionCalculateAbsolutePoint(center, cameraPosition);
 			// Only the 3x3 rotation of the inverse is used, since the camera position was already
 			// subtracted.
-			numArray = Matrix.Multiply4x(M3DMotionConvertTransformation(transformation2), numArray4);
+			centerInCamera = Matrix.Multiply4x(M3DMotionConvertTransformation(inverseCamera), centerOffset);
 			Transformation object2New = new Identity();
-			M3DMotionSetTranslation(object2New, new Vector3D(numArray[0], numArray[1], numArray[2]));
+			M3DMotionSetTranslation(object2New, new Vector3D(centerInCamera[0], centerInCamera[1], centerInCamera[2]));
 			// Translation grows with the distance to the rotation center, so panning feels the
 			// same near and far.
-			vector2 *= M3DMotionGetMotionScaleAtDistance(new Vector3D(numArray[0], numArray[1], numArray[2]).Length);
+			translation *= M3DMotionGetMotionScaleAtDistance(new Vector3D(centerInCamera[0], centerInCamera[1], centerInCamera[2]).Length);
 			if (workspace.Mouse3D.LockHorizon)
 			{
-				vector = new Vector3D(RTMLockHorizon(new double[] { vector[0], vector[1], vector[2], 1 }));
+				rotation = new Vector3D(RTMLockHorizon(new double[] { rotation[0], rotation[1], rotation[2], 1 }));
 			}
-			Transformation object1 = M3DMotionConvertRotationToNewWorldCoordinates(vector);
-			M3DMotionSetTranslation(object1, vector2);
-			Transformation transformation3 = (Transformation)object2New.Clone();
-			transformation3.Invert();
+			Transformation object1 = M3DMotionConvertRotationToNewWorldCoordinates(rotation);
+			M3DMotionSetTranslation(object1, translation);
+			Transformation inverseCenterShift = (Transformation)object2New.Clone();
+			inverseCenterShift.Invert();
 			// T * M * T⁻¹ makes the rotation turn about the center instead of the camera origin.
-			object1 = object2New * object1 * transformation3;
+			object1 = object2New * object1 * inverseCenterShift;
 			objectWorld *= object1;
 			workspace.GetActiveViewport().Camera.UpdateTarget(objectWorld);
 			if (workspace.GetActiveViewport().Camera.ProjectionMode != projectionType.Orthographic)
 			{
-				M3DMotionApplyZoom(vector2[2]);
+				M3DMotionApplyZoom(translation[2]);
 			}
 		}
 
@@ -303,21 +303,21 @@ internal sealed class CameraMotionController
 		/// </summary>
 		private double[] M3DMotionCalculateAbsolutePoint(double[] p, double[] C)
 		{
-			double[] numArray = (double[])p.Clone();
-			if (numArray[3] != C[3])
+			double[] difference = (double[])p.Clone();
+			if (difference[3] != C[3])
 			{
-				numArray[0] = (numArray[0] * C[3]) - (C[0] * numArray[3]);
-				numArray[1] = (numArray[1] * C[3]) - (C[1] * numArray[3]);
-				numArray[2] = (numArray[2] * C[3]) - (C[2] * numArray[3]);
+				difference[0] = (difference[0] * C[3]) - (C[0] * difference[3]);
+				difference[1] = (difference[1] * C[3]) - (C[1] * difference[3]);
+				difference[2] = (difference[2] * C[3]) - (C[2] * difference[3]);
 			}
 			else
 			{
-				numArray[0] -= C[0];
-				numArray[1] -= C[1];
-				numArray[2] -= C[2];
+				difference[0] -= C[0];
+				difference[1] -= C[1];
+				difference[2] -= C[2];
 			}
-			numArray[3] *= C[3];
-			return numArray;
+			difference[3] *= C[3];
+			return difference;
 		}
 
 		private static double[,] M3DMotionConvertTransformation(Transformation transformation)
@@ -379,41 +379,41 @@ internal sealed class CameraMotionController
 			{
 				double[,] matrix = Matrix.Inverse4(objectTransform.Matrix);
 				double[] original = Matrix.Multiply4x(matrix, newPosition);
-				Vector3D vector = new Vector3D(0.0, matrix[1, 2], matrix[2, 2]);
+				Vector3D forward = new Vector3D(0.0, matrix[1, 2], matrix[2, 2]);
 				// A degenerate forward vector falls back to +Z so normalizing never divides by
 				// zero.
-				if (vector.Length < 1E-05)
+				if (forward.Length < 1E-05)
 				{
-					vector.Z = 1.0;
+					forward.Z = 1.0;
 				}
-				vector.Normalize();
-				Vector3D vector2 = new Vector3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
-				vector2.Normalize();
-				Vector3D vector3 = Vector3D.Cross(vector2, vector);
-				if (vector3.Length < 1E-05)
+				forward.Normalize();
+				Vector3D up = new Vector3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
+				up.Normalize();
+				Vector3D side = Vector3D.Cross(up, forward);
+				if (side.Length < 1E-05)
 				{
-					vector3 = new Vector3D(1.0, 0.0, 0.0);
+					side = new Vector3D(1.0, 0.0, 0.0);
 				}
 				else
 				{
-					vector3.Normalize();
+					side.Normalize();
 				}
-				vector2 = Vector3D.Cross(vector, vector3);
-				matrix[0, 0] = vector3.X;
-				matrix[1, 0] = vector3.Y;
-				matrix[2, 0] = vector3.Z;
-				matrix[0, 1] = vector2.X;
-				matrix[1, 1] = vector2.Y;
-				matrix[2, 1] = vector2.Z;
-				matrix[0, 2] = vector.X;
-				matrix[1, 2] = vector.Y;
-				matrix[2, 2] = vector.Z;
-				double[] numArray3 = Matrix.Multiply4x(matrix, newPosition.ToArray<double>());
+				up = Vector3D.Cross(forward, side);
+				matrix[0, 0] = side.X;
+				matrix[1, 0] = side.Y;
+				matrix[2, 0] = side.Z;
+				matrix[0, 1] = up.X;
+				matrix[1, 1] = up.Y;
+				matrix[2, 1] = up.Z;
+				matrix[0, 2] = forward.X;
+				matrix[1, 2] = forward.Y;
+				matrix[2, 2] = forward.Z;
+				double[] realigned = Matrix.Multiply4x(matrix, newPosition.ToArray<double>());
 				// Moves the rebuilt frame so newPosition lands where it was before the axes were
 				// replaced.
-				matrix[0, 3] += original[0] - numArray3[0];
-				matrix[1, 3] += original[1] - numArray3[1];
-				matrix[2, 3] += original[2] - numArray3[2];
+				matrix[0, 3] += original[0] - realigned[0];
+				matrix[1, 3] += original[1] - realigned[1];
+				matrix[2, 3] += original[2] - realigned[2];
 				objectTransform.Matrix = Matrix.Inverse4(matrix);
 			}
 		}
@@ -424,7 +424,7 @@ internal sealed class CameraMotionController
 		/// </summary>
 		private double[] RTMLockHorizon(double[] rot)
 		{
-			Vector3D vector = new Vector3D(rot);
+			Vector3D rotation = new Vector3D(rot);
 			Transformation cameraTransform = M3DMotionGetCameraTransform();
 			cameraTransform.Invert();
 			Vector3D u = new Vector3D(cameraTransform[0, 2], cameraTransform[1, 2], cameraTransform[2, 2]);
@@ -433,11 +433,11 @@ internal sealed class CameraMotionController
 			{
 				v = Vector3D.Cross(u, new Vector3D(1.0, 0.0, 1.0));
 			}
-			Quaternion left = new Quaternion(u, Vector3D.Dot(u, vector));
-			Quaternion right = new Quaternion(v, Vector3D.Dot(v, vector));
-			(left * right).ToAxisAngle(out Vector3D axis, out double num);
-			Vector3D vector6 = axis * num;
-			return new double[] { vector6[0], vector6[1], vector6[2], 1.0 };
+			Quaternion left = new Quaternion(u, Vector3D.Dot(u, rotation));
+			Quaternion right = new Quaternion(v, Vector3D.Dot(v, rotation));
+			(left * right).ToAxisAngle(out Vector3D axis, out double angle);
+			Vector3D lockedRotation = axis * angle;
+			return new double[] { lockedRotation[0], lockedRotation[1], lockedRotation[2], 1.0 };
 		}
 	}
 }
