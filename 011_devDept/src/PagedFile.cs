@@ -86,9 +86,9 @@ internal sealed partial class PagedFile
 	/// </summary>
 	public ulong PhysicalOffset(ulong page)
 	{
-		ulong num = page / 1020;
-		ulong num2 = page - num * 1020;
-		return num * 1024 + num2;
+		ulong pageIndex = page / 1020;
+		ulong pageOffset = page - pageIndex * 1020;
+		return pageIndex * 1024 + pageOffset;
 	}
 
 	/// <summary>
@@ -97,32 +97,32 @@ internal sealed partial class PagedFile
 	/// </summary>
 	public ulong LogicalOffset(ulong block_addr)
 	{
-		ulong num = block_addr >> 10;
-		ulong num2 = block_addr & 0x3FF;
-		return num * 1020 + Math.Min(num2, 1020uL);
+		ulong pageIndex = block_addr >> 10;
+		ulong pageOffset = block_addr & 0x3FF;
+		return pageIndex * 1020 + Math.Min(pageOffset, 1020uL);
 	}
 
 	public void ReadHeader(ref VolumeHeader rhsTree, int numOfNodes, int anchor)
 	{
-		ulong num = CurrentOffset(AddressSpace.Logical) + (ulong)numOfNodes;
+		ulong endOffset = CurrentOffset(AddressSpace.Logical) + (ulong)numOfNodes;
 		GetLength(AddressSpace.Logical);
 		ulong page = 0uL;
 		long offset = 0L;
 		SplitOffset(ref page, ref offset, AddressSpace.Logical);
 		// This first-page chunk is computed but the pages read here are not copied anywhere.
-		long num2 = Math.Min(numOfNodes, 1020L - offset);
-		byte[] array = new byte[1024];
+		long chunkLength = Math.Min(numOfNodes, 1020L - offset);
+		byte[] pageBuffer = new byte[1024];
 		while (numOfNodes > 0)
 		{
-			ReadPage(ref array, page);
-			numOfNodes -= (int)num2;
+			ReadPage(ref pageBuffer, page);
+			numOfNodes -= (int)chunkLength;
 			offset = 0L;
 			page++;
-			num2 = Math.Min(numOfNodes, 1020);
+			chunkLength = Math.Min(numOfNodes, 1020);
 		}
 
 		ReadHeaderFields(ref rhsTree, FileHandle, anchor);
-		TouchPage(num, AddressSpace.Logical, FileHandle);
+		TouchPage(endOffset, AddressSpace.Logical, FileHandle);
 	}
 
 	/// <summary>
@@ -140,12 +140,12 @@ internal sealed partial class PagedFile
 	/// </summary>
 	public static void VerifyPage(byte[] data, ulong page)
 	{
-		uint num = Crc32C.Compute(0u, data, 0, 1020);
-		num = ReverseWordBytes(num);
-		uint num2 = BitConverter.ToUInt32(data, 1020);
-		if (num != num2)
+		uint computedCrc = Crc32C.Compute(0u, data, 0, 1020);
+		computedCrc = ReverseWordBytes(computedCrc);
+		uint storedCrc = BitConverter.ToUInt32(data, 1020);
+		if (computedCrc != storedCrc)
 		{
-			throw new Exception($"{StringResources.GetString(922957742)}{num}{StringResources.GetString(922957707)}{num2}{StringResources.GetString(922957691)}{page}");
+			throw new Exception($"{StringResources.GetString(922957742)}{computedCrc}{StringResources.GetString(922957707)}{storedCrc}{StringResources.GetString(922957691)}{page}");
 		}
 	}
 
@@ -221,16 +221,16 @@ internal sealed partial class PagedFile
 
 	public void SplitOffset(ref ulong page, ref long offset, AddressSpace flag)
 	{
-		ulong num = CurrentOffset(flag);
+		ulong position = CurrentOffset(flag);
 		if (flag == AddressSpace.Physical)
 		{
-			page = num >> 10;
-			offset = (long)num & 0x3FFL;
+			page = position >> 10;
+			offset = (long)position & 0x3FFL;
 		}
 		else
 		{
-			page = num / 1020;
-			offset = (long)num - (long)page * 1020L;
+			page = position / 1020;
+			offset = (long)position - (long)page * 1020L;
 		}
 	}
 
@@ -245,9 +245,9 @@ internal sealed partial class PagedFile
 
 			// Leaves the stream at position 0 after measuring the length.
 			FileHandle.Seek(0L, SeekOrigin.Current);
-			long num = FileHandle.Seek(0L, SeekOrigin.End);
+			long fileLength = FileHandle.Seek(0L, SeekOrigin.End);
 			FileHandle.Seek(0L, SeekOrigin.Begin);
-			return (ulong)num;
+			return (ulong)fileLength;
 		}
 
 		return logicalLength;
@@ -255,13 +255,13 @@ internal sealed partial class PagedFile
 
 	private ulong CurrentOffset(AddressSpace no)
 	{
-		ulong num = (ulong)FileHandle.Seek(0L, SeekOrigin.Current);
+		ulong physicalPosition = (ulong)FileHandle.Seek(0L, SeekOrigin.Current);
 		if (no == AddressSpace.Physical)
 		{
-			return num;
+			return physicalPosition;
 		}
 
-		return LogicalOffset(num);
+		return LogicalOffset(physicalPosition);
 	}
 
 	public void SeekTo(ulong pageOrBlock_Addr, AddressSpace pibFlag)
@@ -276,9 +276,9 @@ internal sealed partial class PagedFile
 	/// </summary>
 	public void ReadBytes(ref byte[] readBuffer, long tailKeySize, long numOfNodes)
 	{
-		long num = (long)(CurrentOffset(AddressSpace.Logical) + (ulong)tailKeySize);
-		ulong num2 = GetLength(AddressSpace.Logical);
-		if (num > (long)num2)
+		long endOffset = (long)(CurrentOffset(AddressSpace.Logical) + (ulong)tailKeySize);
+		ulong totalLength = GetLength(AddressSpace.Logical);
+		if (endOffset > (long)totalLength)
 		{
 			throw new Exception();
 		}
@@ -286,25 +286,25 @@ internal sealed partial class PagedFile
 		ulong page = 0uL;
 		long offset = 0L;
 		SplitOffset(ref page, ref offset, AddressSpace.Logical);
-		long num3 = Math.Min(tailKeySize, 1020L - offset);
-		byte[] array = new byte[1024];
-		int num4 = 0;
+		long chunkLength = Math.Min(tailKeySize, 1020L - offset);
+		byte[] pageBuffer = new byte[1024];
+		int copiedCount = 0;
 		while (tailKeySize > 0)
 		{
-			ReadPage(ref array, page);
+			ReadPage(ref pageBuffer, page);
 			switch (checkPercent)
 			{
 			case 100:
-				VerifyPage(array, page);
+				VerifyPage(pageBuffer, page);
 				break;
 			default:
 			{
 				// Checks about one in every round(100/percent) pages, plus the final partial page.
 				// For example, 25% checks every 4th page.
-				uint num5 = (uint)Math.Round(100.0 / (double)checkPercent);
-				if (page % num5 == 0L || tailKeySize < 1024)
+				uint checkInterval = (uint)Math.Round(100.0 / (double)checkPercent);
+				if (page % checkInterval == 0L || tailKeySize < 1024)
 				{
-					VerifyPage(array, page);
+					VerifyPage(pageBuffer, page);
 				}
 
 				break;
@@ -315,14 +315,14 @@ internal sealed partial class PagedFile
 
 			// Only the first page starts at a non-zero offset. After that, offset resets and up to
 			// 1020 bytes are copied per page.
-			Array.Copy(array, (int)offset, readBuffer, num4, (int)num3);
-			num4 += (int)num3;
-			tailKeySize -= num3;
+			Array.Copy(pageBuffer, (int)offset, readBuffer, copiedCount, (int)chunkLength);
+			copiedCount += (int)chunkLength;
+			tailKeySize -= chunkLength;
 			offset = 0L;
 			page++;
-			num3 = Math.Min(tailKeySize, 1020L);
+			chunkLength = Math.Min(tailKeySize, 1020L);
 		}
 
-		SeekTo((ulong)num, AddressSpace.Logical);
+		SeekTo((ulong)endOffset, AddressSpace.Logical);
 	}
 }
