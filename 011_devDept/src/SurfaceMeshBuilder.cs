@@ -36,48 +36,48 @@ using System.Collections.Generic;
         {
 			uint V1 = outMesh.GetHeight();
 			uint count = inMesh.GetHeight();
-			uint num = (uint)vertexMap.Count;
-			uint num2 = V1;
+			uint layerSize = (uint)vertexMap.Count;
+			uint triangleRow = V1;
 			if (!outMesh.ResizeAndFill(Convert.ToUInt32(3), Convert.ToUInt32(V1 + 2U * count * levels), 0U))
 				return -199;
-			for (uint num3 = 0U; num3 < count; num3 += 1U)
+			for (uint edge = 0U; edge < count; edge += 1U)
             {
-				uint num4 = inMesh.ElementIndex(0U, num3);
-				uint num5 = inMesh.ElementIndex(1U, num3);
-				uint num6 = vertexMap[num5];
-				uint num7 = vertexMap[num4];
-				uint num8 = 0U;
-				while (num8 < levels)
+				uint bottomStart = inMesh.ElementIndex(0U, edge);
+				uint bottomEnd = inMesh.ElementIndex(1U, edge);
+				uint topEnd = vertexMap[bottomEnd];
+				uint topStart = vertexMap[bottomStart];
+				uint level = 0U;
+				while (level < levels)
                 {
 					// m selects the quad diagonal: 0 always uses one split, 2 alternates by the
 					// parity of edge plus level, and any other value uses the other split.
-					bool flag = Convert.ToBoolean((num3 + num8) & 1U);
-					if (m == 0 || (m == 2 && flag))
+					bool oddParity = Convert.ToBoolean((edge + level) & 1U);
+					if (m == 0 || (m == 2 && oddParity))
                     {
-						outMesh.SetElement(0U, num2, num4);
-						outMesh.SetElement(1U, num2, num5);
-						outMesh.SetElement(2U, num2, num7);
-						outMesh.SetElement(0U, num2 + 1U, num5);
-						outMesh.SetElement(1U, num2 + 1U, num6);
-						outMesh.SetElement(2U, num2 + 1U, num7);
+						outMesh.SetElement(0U, triangleRow, bottomStart);
+						outMesh.SetElement(1U, triangleRow, bottomEnd);
+						outMesh.SetElement(2U, triangleRow, topStart);
+						outMesh.SetElement(0U, triangleRow + 1U, bottomEnd);
+						outMesh.SetElement(1U, triangleRow + 1U, topEnd);
+						outMesh.SetElement(2U, triangleRow + 1U, topStart);
 					}
                     else
                     {
-						outMesh.SetElement(0U, num2, num4);
-						outMesh.SetElement(1U, num2, num5);
-						outMesh.SetElement(2U, num2, num6);
-						outMesh.SetElement(0U, num2 + 1U, num4);
-						outMesh.SetElement(1U, num2 + 1U, num6);
-						outMesh.SetElement(2U, num2 + 1U, num7);
+						outMesh.SetElement(0U, triangleRow, bottomStart);
+						outMesh.SetElement(1U, triangleRow, bottomEnd);
+						outMesh.SetElement(2U, triangleRow, topEnd);
+						outMesh.SetElement(0U, triangleRow + 1U, bottomStart);
+						outMesh.SetElement(1U, triangleRow + 1U, topEnd);
+						outMesh.SetElement(2U, triangleRow + 1U, topStart);
 					}
 					// The top of this level becomes the bottom of the next, and the top ids step
 					// up one whole layer.
-					num4 = num7;
-					num5 = num6;
-					num6 += num;
-					num7 += num;
-					num8 += 1U;
-					num2 += 2U;
+					bottomStart = topStart;
+					bottomEnd = topEnd;
+					topEnd += layerSize;
+					topStart += layerSize;
+					level += 1U;
+					triangleRow += 2U;
 				}
 			}
 			return 0;
@@ -90,30 +90,30 @@ using System.Collections.Generic;
 		/// </summary>
 		public static int SweepVertices(Dictionary<uint, uint> vertexMap, double[] D, uint levels, double n1, double n2, Geometry2 outMesh)
         {
-			uint num = outMesh.GetColumns();
-			uint num2 = Convert.ToUInt32(vertexMap.Count);
-			uint num3 = num + levels * num2;
+			uint firstColumn = outMesh.GetColumns();
+			uint mapCount = Convert.ToUInt32(vertexMap.Count);
+			uint columnCount = firstColumn + levels * mapCount;
 			// Empty maps and zero levels return success with no change, and the check comes before
 			// any resize.
 			if (vertexMap.Count == 0 || levels == 0U)
 				return 0;
-			if (!outMesh.ReshapeFill((uint)D.Length, num3, 0.0))
+			if (!outMesh.ReshapeFill((uint)D.Length, columnCount, 0.0))
 				return -199;
-			double num4 = 1.0 / (double)levels;
-			for (uint num5 = 0U; num5 < levels; num5 += 1U)
+			double step = 1.0 / (double)levels;
+			for (uint level = 0U; level < levels; level += 1U)
             {
-				double num6;
-				double num7 = num6 = (double)(num5 + 1U) * num4;
+				double linearFraction;
+				double fraction = linearFraction = (double)(level + 1U) * step;
 				if (n1 > 0.0 && n2 > 0.0)
-					num7 = InterpolationMath.GrowthFactor(num6, n1, n2);
+					fraction = InterpolationMath.GrowthFactor(linearFraction, n1, n2);
 				foreach (KeyValuePair<uint, uint> item in vertexMap)
                 {
 					uint key = item.Key;
-					uint val = item.Value + num5 * num2;
-					uint num8 = outMesh.ToOffset(key);
+					uint val = item.Value + level * mapCount;
+					uint sourcePos = outMesh.ToOffset(key);
 					uint pos = outMesh.ToOffset(val);
-					VectorKernels.CopyStrided(num8, outMesh, pos, outMesh, (uint)D.Length);
-					double p = num7;
+					VectorKernels.CopyStrided(sourcePos, outMesh, pos, outMesh, (uint)D.Length);
+					double p = fraction;
 					pos = outMesh.ToOffset(val);
 					VectorKernels.AxpyBlock(p, 0U, D, pos, outMesh, (uint)D.Length);
 				}
@@ -130,38 +130,38 @@ using System.Collections.Generic;
         {
 			uint V1 = outMesh.GetColumns();
 			uint count = Convert.ToUInt32(vertexMap.Count);
-			uint num3 = V1 + levels * count;
+			uint columnCount = V1 + levels * count;
 
 			uint V2 = 0U;
 			uint V3 = 0U;
 
-			double[] array = new double[3];
-			double[] array2 = new double[3];
-			double[] array3 = new double[3];
+			double[] offset = new double[3];
+			double[] angleVector = new double[3];
+			double[] rotated = new double[3];
 			Frame a = new Frame();
 
 			if (vertexMap.Count == 0 || levels == 0U)
 				return 0;
-			if (!outMesh.ReshapeFill(3U, num3, 0.0))
+			if (!outMesh.ReshapeFill(3U, columnCount, 0.0))
 				return -199;
-			double num4 = 1.0 / (double)levels;
+			double step = 1.0 / (double)levels;
 			for (uint i = 0U; i < levels; i += 1U)
             {
-				double num5;
-				double val = num5 = (double)(i + 1U) * num4;
+				double linearFraction;
+				double val = linearFraction = (double)(i + 1U) * step;
 				if (n1 > 0.0 && n2 > 0.0)
-					val = InterpolationMath.GrowthFactor(num5, n1, n2);
-				VectorKernels.ScaleAll(val, d, array2);
-				a.SetFromAngleVector(array2);
+					val = InterpolationMath.GrowthFactor(linearFraction, n1, n2);
+				VectorKernels.ScaleAll(val, d, angleVector);
+				a.SetFromAngleVector(angleVector);
 				foreach (KeyValuePair<uint, uint> item in vertexMap)
                 {
 					V2 = item.Key;
 					V3 = item.Value + i * count;
-					VectorKernels.DiffTriple(outMesh.ToOffset(V2), outMesh, 0U, T1, 0U, array);
-					VectorKernels.CopyVectorAll(T1, array3);
-					ArrayMath.AccumulateUnitProduct(a.RotationPlusIdentity, array, array3, 1);
+					VectorKernels.DiffTriple(outMesh.ToOffset(V2), outMesh, 0U, T1, 0U, offset);
+					VectorKernels.CopyVectorAll(T1, rotated);
+					ArrayMath.AccumulateUnitProduct(a.RotationPlusIdentity, offset, rotated, 1);
 					uint pos = outMesh.ToOffset(Convert.ToUInt32(V3));
-					VectorKernels.CopyThree(0U, array3, pos, outMesh);
+					VectorKernels.CopyThree(0U, rotated, pos, outMesh);
 				}
 			}
 			return 0;
@@ -195,9 +195,9 @@ using System.Collections.Generic;
 		/// </summary>
 		public static void AssembleQuad8Vector3(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 tcp)
         {
-			double[] array;
-			double num = i / (double)m;
-			double num2 = j / (double)p;
+			double[] blended;
+			double u = i / (double)m;
+			double v = j / (double)p;
 			uint pos = GetNodeIndex(0U, 0U, m, p, baseIdx, Ov);
 			uint pos2 = GetNodeIndex(m, 0U, m, p, baseIdx, Ov);
 			uint pos3 = GetNodeIndex(m, p, m, p, baseIdx, Ov);
@@ -207,23 +207,23 @@ using System.Collections.Generic;
 			uint pos7 = GetNodeIndex(i, p, m, p, baseIdx, Ov);
 			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
 			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
-			array = new double[3];
-			VectorKernels.AxpyTriple(1.0 - num2, tcp.ToOffset(pos5), tcp, 0U, array);
-			VectorKernels.AxpyTriple(num, tcp.ToOffset(pos6), tcp, 0U, array);
-			VectorKernels.AxpyTriple(num2, tcp.ToOffset(pos7), tcp, 0U, array);
-			VectorKernels.AxpyTriple(1.0 - num, tcp.ToOffset(pos8), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-(1.0 - num) * (1.0 - num2), tcp.ToOffset(pos), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-num * (1.0 - num2), tcp.ToOffset(pos2), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-num * num2, tcp.ToOffset(pos3), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-(1.0 - num) * num2, tcp.ToOffset(pos4), tcp, 0U, array);
-			VectorKernels.CopyThree(0U, array, tcp.ToOffset(pos9), tcp);
+			blended = new double[3];
+			VectorKernels.AxpyTriple(1.0 - v, tcp.ToOffset(pos5), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(u, tcp.ToOffset(pos6), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(v, tcp.ToOffset(pos7), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(1.0 - u, tcp.ToOffset(pos8), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(-(1.0 - u) * (1.0 - v), tcp.ToOffset(pos), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(-u * (1.0 - v), tcp.ToOffset(pos2), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(-u * v, tcp.ToOffset(pos3), tcp, 0U, blended);
+			VectorKernels.AxpyTriple(-(1.0 - u) * v, tcp.ToOffset(pos4), tcp, 0U, blended);
+			VectorKernels.CopyThree(0U, blended, tcp.ToOffset(pos9), tcp);
 		}
 
 		public static void AssembleQuad8Vector2(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 surface)
         {
-			double[] array;
-			double num = i / (double)m;
-			double num2 = j / (double)p;
+			double[] blended;
+			double u = i / (double)m;
+			double v = j / (double)p;
 			uint pos = GetNodeIndex(0U, 0U, m, p, baseIdx, Ov);
 			uint pos2 = GetNodeIndex(m, 0U, m, p, baseIdx, Ov);
 			uint pos3 = GetNodeIndex(m, p, m, p, baseIdx, Ov);
@@ -233,16 +233,16 @@ using System.Collections.Generic;
 			uint pos7 = GetNodeIndex(i, p, m, p, baseIdx, Ov);
 			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
 			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
-			array = new double[2];
-			VectorKernels.AxpyPair(1.0 - num2, surface.ToOffset(pos5), surface, 0U, array);
-			VectorKernels.AxpyPair(num, surface.ToOffset(pos6), surface, 0U, array);
-			VectorKernels.AxpyPair(num2, surface.ToOffset(pos7), surface, 0U, array);
-			VectorKernels.AxpyPair(1.0 - num, surface.ToOffset(pos8), surface, 0U, array);
-			VectorKernels.AxpyPair(-(1.0 - num) * (1.0 - num2), surface.ToOffset(pos), surface, 0U, array);
-			VectorKernels.AxpyPair(-num * (1.0 - num2), surface.ToOffset(pos2), surface, 0U, array);
-			VectorKernels.AxpyPair(-num * num2, surface.ToOffset(pos3), surface, 0U, array);
-			VectorKernels.AxpyPair(-(1.0 - num) * num2, surface.ToOffset(pos4), surface, 0U, array);
-            VectorKernels.CopyPair(0U, array, surface.ToOffset(pos9), surface);
+			blended = new double[2];
+			VectorKernels.AxpyPair(1.0 - v, surface.ToOffset(pos5), surface, 0U, blended);
+			VectorKernels.AxpyPair(u, surface.ToOffset(pos6), surface, 0U, blended);
+			VectorKernels.AxpyPair(v, surface.ToOffset(pos7), surface, 0U, blended);
+			VectorKernels.AxpyPair(1.0 - u, surface.ToOffset(pos8), surface, 0U, blended);
+			VectorKernels.AxpyPair(-(1.0 - u) * (1.0 - v), surface.ToOffset(pos), surface, 0U, blended);
+			VectorKernels.AxpyPair(-u * (1.0 - v), surface.ToOffset(pos2), surface, 0U, blended);
+			VectorKernels.AxpyPair(-u * v, surface.ToOffset(pos3), surface, 0U, blended);
+			VectorKernels.AxpyPair(-(1.0 - u) * v, surface.ToOffset(pos4), surface, 0U, blended);
+            VectorKernels.CopyPair(0U, blended, surface.ToOffset(pos9), surface);
 		}
 
 		/// <summary>
