@@ -207,9 +207,9 @@ namespace devDept.Eyeshot
             if (ent1 is BlockReference || ent2 is BlockReference)
                 return;
 
-            CollisionTupleItem item1 = ent1.EntityData as CollisionTupleItem ?? new CollisionTupleItem { Entity = ent1, Transformation = null, ParentName = string.Empty };
-            CollisionTupleItem item2 = ent2.EntityData as CollisionTupleItem ?? new CollisionTupleItem { Entity = ent2, Transformation = null, ParentName = string.Empty };
-            collisionResults.Add(new CollisionResult { CollidedEntities = new Tuple<CollisionTupleItem, CollisionTupleItem>(item1, item2), CollisionItems = intersectionData });
+            CollisionTupleItem firstItem = ent1.EntityData as CollisionTupleItem ?? new CollisionTupleItem { Entity = ent1, Transformation = null, ParentName = string.Empty };
+            CollisionTupleItem secondItem = ent2.EntityData as CollisionTupleItem ?? new CollisionTupleItem { Entity = ent2, Transformation = null, ParentName = string.Empty };
+            collisionResults.Add(new CollisionResult { CollidedEntities = new Tuple<CollisionTupleItem, CollisionTupleItem>(firstItem, secondItem), CollisionItems = intersectionData });
         }
 
         /// <summary>
