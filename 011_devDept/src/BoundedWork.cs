@@ -75,8 +75,8 @@ internal sealed class BoundedWork : IDoubleVector
     {
         for (uint i = indices.GetBaseOffset(); i != indices.GetEndOffset(); i++)
         {
-            uint indices2 = indices.GetValueAt(i);
-            SetValue(indices2, val);
+            uint targetIndex = indices.GetValueAt(i);
+            SetValue(targetIndex, val);
         }
     }
 
@@ -111,17 +111,17 @@ internal sealed class BoundedWork : IDoubleVector
     /// </summary>
     public void CopyFrom(IDoubleVector src, BoundedWork dst)
     {
-        uint num = Math.Min(src.GetLength(), dst.GetLength());
+        uint length = Math.Min(src.GetLength(), dst.GetLength());
         uint dstIndex = dst.GetStartIndex();
         uint srcIndex = src.GetStartIndex();
-        uint num2 = 0u;
-        while (num2 < num)
+        uint position = 0u;
+        while (position < length)
         {
             if (src.GetAt(srcIndex) > 0.0)
             {
                 dst.SetAt(dstIndex, src.GetAt(srcIndex));
             }
-            num2++;
+            position++;
             srcIndex++;
             dstIndex++;
         }
@@ -206,21 +206,21 @@ internal sealed class BoundedWork : IDoubleVector
     public void AssignFromSelection(UIntVector indices, uint endpoints)
     {
         uint ub = indices.GetBaseOffset();
-        uint num = GetStartIndex();
-        uint num2 = 0u;
+        uint sourceIndex = GetStartIndex();
+        uint slot = 0u;
         if (!IsEmpty())
         {
             while (ub < indices.GetEndOffset())
             {
                 uint target = indices.GetValueAt(ub);
-                if (target != uint.MaxValue && target != num2)
+                if (target != uint.MaxValue && target != slot)
                 {
                     uint _ix = indices.GetValueAt(ub);
-                    SetAt(_ix, GetAt(num));
+                    SetAt(_ix, GetAt(sourceIndex));
                 }
                 ub++;
-                num++;
-                num2++;
+                sourceIndex++;
+                slot++;
             }
             ClearAt(endpoints);
         }
@@ -235,16 +235,16 @@ internal sealed class BoundedWork : IDoubleVector
         min = double.MaxValue;
         max = double.MinValue;
         avg = 0.0;
-        uint num = mesh.GetHeight();
-        for (uint num2 = 0u; num2 < num; num2++)
+        uint rowCount = mesh.GetHeight();
+        for (uint row = 0u; row < rowCount; row++)
         {
-            uint num3 = mesh.ElementIndex(0u, num2);
-            uint num4 = mesh.ElementIndex(1u, num2);
-            double num5 = ComputeCorrelation(_d, num3, num4, bSigned);
-            min = Math.Min(min, num5);
-            max = Math.Max(max, num5);
-            avg += num5;
+            uint firstIndex = mesh.ElementIndex(0u, row);
+            uint secondIndex = mesh.ElementIndex(1u, row);
+            double correlation = ComputeCorrelation(_d, firstIndex, secondIndex, bSigned);
+            min = Math.Min(min, correlation);
+            max = Math.Max(max, correlation);
+            avg += correlation;
         }
-        avg /= (double)num;
+        avg /= (double)rowCount;
     }
 }
