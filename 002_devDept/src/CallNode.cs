@@ -30,110 +30,110 @@ internal sealed class CallNode
 		value = value.Trim();
 		// The scan starts just past the first 'm'; with none present, IndexOf gives -1 and the
 		// scan starts at 0.
-		int num = value.IndexOf("m") + 1;
-		int num2 = value.Length - 1;
-		while (num != num2) {
-			string text = string.Empty;
+		int position = value.IndexOf("m") + 1;
+		int lastIndex = value.Length - 1;
+		while (position != lastIndex) {
+			string group = string.Empty;
 			// Each balanced "(...)" group found becomes a child when it contains '('.
-			int num3 = FindClosing(value, num, ref text);
-			if (num3 < 0) {
+			int closeIndex = FindClosing(value, position, ref group);
+			if (closeIndex < 0) {
 				break;
 			}
-			int num4 = text.IndexOf('(');
-			if (num4 > -1) {
-				string value2 = text.Substring(0, num4);
-				value2 = value2.Trim();
-				ArgumentText.MapTypeName(ref value2);
-				CallNode t = new CallNode(value2);
-				t.ParseArguments(text);
+			int parenIndex = group.IndexOf('(');
+			if (parenIndex > -1) {
+				string callName = group.Substring(0, parenIndex);
+				callName = callName.Trim();
+				ArgumentText.MapTypeName(ref callName);
+				CallNode t = new CallNode(callName);
+				t.ParseArguments(group);
 				AddChild(t);
 			}
-			num = num3 + 1;
+			position = closeIndex + 1;
 		}
 	}
 
 	internal void ParseArguments(string value)
 	{
-		int num;
-		int num2 = value.IndexOf('\'');
-		int num3 = value.IndexOf('(');
+		int position;
+		int quoteIndex = value.IndexOf('\'');
+		int parenIndex = value.IndexOf('(');
 		// A quote appearing before the '(' means the arguments start at that quote.
-		num = ((num2 <= 0 || num3 <= num2) ? num3 : num2);
-		List<double> list = new List<double>();
-		List<int> list2 = new List<int>();
-		for (; num < value.Length && value[num] != ';'; num++) {
-			string text = string.Empty;
-			if (value[num] == '\'') {
+		position = ((quoteIndex <= 0 || parenIndex <= quoteIndex) ? parenIndex : quoteIndex);
+		List<double> numberList = new List<double>();
+		List<int> integerList = new List<int>();
+		for (; position < value.Length && value[position] != ';'; position++) {
+			string token = string.Empty;
+			if (value[position] == '\'') {
 				// The text between quotes is kept as a single string argument.
-				while (num < value.Length - 1 && value[num + 1] != '\'') {
-					text += value[num + 1];
-					num++;
+				while (position < value.Length - 1 && value[position + 1] != '\'') {
+					token += value[position + 1];
+					position++;
 				}
-				num++;
-				if (text.Length > 0) {
-					AddString(text);
-					text = text.Remove(0);
-					if (num == value.Length) {
+				position++;
+				if (token.Length > 0) {
+					AddString(token);
+					token = token.Remove(0);
+					if (position == value.Length) {
 						break;
 					}
 				}
 			}
 			// A '#' marks an integer argument, and anything else is parsed as a number, a flag or
 			// a string.
-			if (value[num] != '#') {
+			if (value[position] != '#') {
 				// When no delimiter follows, IndexOfAny gives -1 and Substring throws.
-				int num4 = value.IndexOfAny(new[] { ',', '#', ' ', '(', ')', '\n', '\'', ';' }, num);
-				text = value.Substring(num, num4 - num);
-				num += num4 - num;
-				if (text.Length > 0) {
-					if (devDept.Geometry.Utility.DoubleTryParse(text, out double result)) {
-						list.Add(result);
+				int delimiterIndex = value.IndexOfAny(new[] { ',', '#', ' ', '(', ')', '\n', '\'', ';' }, position);
+				token = value.Substring(position, delimiterIndex - position);
+				position += delimiterIndex - position;
+				if (token.Length > 0) {
+					if (devDept.Geometry.Utility.DoubleTryParse(token, out double result)) {
+						numberList.Add(result);
 					}
-					else if (text.Contains("<"))
+					else if (token.Contains("<"))
 					{
 						AddFlag(false);
 					}
-					else if (text.Contains("/"))
+					else if (token.Contains("/"))
 					{
 						AddFlag(false);
 					}
-					else if (text.Contains(">"))
+					else if (token.Contains(">"))
 					{
 						AddFlag(true);
 					}
-					else if (text.Contains("["))
+					else if (token.Contains("["))
 					{
-						AddString(text);
+						AddString(token);
 					}
-					else if (text.Contains("("))
+					else if (token.Contains("("))
 					{
-						AddString(text);
+						AddString(token);
 					}
 					else
 					{
-						AddString(text);
+						AddString(token);
 					}
 				}
 			}
 			else {
-				int num5 = value.IndexOfAny(new[] { ',', ' ', ')' }, num + 1);
-				text = value.Substring(num + 1, num5 - (num + 1));
-				num += num5 - (num + 1);
-				text = text.Trim();
-				if (int.TryParse(text, out int number)) {
-					list2.Add(number);
+				int integerEnd = value.IndexOfAny(new[] { ',', ' ', ')' }, position + 1);
+				token = value.Substring(position + 1, integerEnd - (position + 1));
+				position += integerEnd - (position + 1);
+				token = token.Trim();
+				if (int.TryParse(token, out int number)) {
+					integerList.Add(number);
 				}
 			}
 			// Each parenthesis closes a group, so "(1,2)(3)" yields the number lists [1,2] and
 			// [3].
-			if (value[num] == ')' || value[num] == '(') {
-				if (list.Count > 0) {
-					AddNumbers(list);
-					list.Clear();
+			if (value[position] == ')' || value[position] == '(') {
+				if (numberList.Count > 0) {
+					AddNumbers(numberList);
+					numberList.Clear();
 				}
-				if (list2.Count > 0) {
-					AddIntegers(list2);
-					list2.Clear();
+				if (integerList.Count > 0) {
+					AddIntegers(integerList);
+					integerList.Clear();
 				}
 			}
 		}
@@ -171,28 +171,28 @@ internal sealed class CallNode
 	{
 		// The depth begins at -1, so the first '(' brings it to 0, and the ')' matching it at
 		// depth 0 closes the group.
-		int num = -1;
-		int num2 = -1;
+		int closeIndex = -1;
+		int depth = -1;
 		for (int i = start + 1; i < str.Length; i++) {
 			char c = str[i];
 			if (c == '(') {
-				num2++;
+				depth++;
 			}
 			if (c == ')') {
-				if (num2 == 0) {
-					num = i;
+				if (depth == 0) {
+					closeIndex = i;
 					break;
 				}
-				num2--;
+				depth--;
 			}
 		}
-		int num3 = num + 1 - start;
-		// When nothing closes, num is -1, snip is left untouched and -1 is returned.
-		if (num3 > 0) {
-			snip = str.Substring(start, num3);
+		int length = closeIndex + 1 - start;
+		// When nothing closes, closeIndex is -1, snip is left untouched and -1 is returned.
+		if (length > 0) {
+			snip = str.Substring(start, length);
 			snip = snip.Trim();
 		}
-		return num;
+		return closeIndex;
 	}
 
 	internal string GetStringArg(int index)
