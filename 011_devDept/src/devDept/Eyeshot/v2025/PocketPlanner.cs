@@ -16,94 +16,94 @@ internal sealed class PocketPlanner
 {
 	public static ToolpathBase[] CreatePocketToolPaths(Tuple<double, Point2D[][]> machiningAreaResult, EndMill endMillDataForCalcs, Region machiningArea, PolyRegion2D excludingArea, Point2D machiningAreaMinimumCorner, Point2D machiningAreaMaximumCorner, double zMinimumValue, double toolDiameter, double effectiveToolHeight, double overlapPercentage, bool climb, string outputFile, WorkUnit workUnit, BackgroundWorker backgroundWorker, DoWorkEventArgs doWorkEventArgs)
 	{
-		List<ToolpathBase> list = new List<ToolpathBase>();
+		List<ToolpathBase> toolpaths = new List<ToolpathBase>();
 		Stopwatch stopwatch = new Stopwatch();
 		stopwatch.Start();
 		Region[] regions;
 		if (excludingArea == null)
 		{
 			// zMinimumValue serves as both the first offset and the offset step here.
-			IEnumerable<ToolpathBase> collection = CreateOffsetToolPaths(machiningAreaResult, machiningAreaMinimumCorner, machiningAreaMaximumCorner, zMinimumValue, zMinimumValue, effectiveToolHeight, machiningArea, pocketRegion: true, climb, out regions);
-			list.AddRange(collection);
+			IEnumerable<ToolpathBase> offsetToolpaths = CreateOffsetToolPaths(machiningAreaResult, machiningAreaMinimumCorner, machiningAreaMaximumCorner, zMinimumValue, zMinimumValue, effectiveToolHeight, machiningArea, pocketRegion: true, climb, out regions);
+			toolpaths.AddRange(offsetToolpaths);
 		}
 		else
 		{
-			ICurve[] array = new ICurve[machiningAreaResult.Item2.Length];
-			int num = 0;
+			ICurve[] contours = new ICurve[machiningAreaResult.Item2.Length];
+			int firstContour = 0;
 			checked
 			{
-				int num2 = machiningAreaResult.Item2.Length - 1;
-				for (int i = num; i <= num2; i++)
+				int lastContour = machiningAreaResult.Item2.Length - 1;
+				for (int i = firstContour; i <= lastContour; i++)
 				{
-					array[i] = new LinearPath(Plane.XY, machiningAreaResult.Item2[i]);
+					contours[i] = new LinearPath(Plane.XY, machiningAreaResult.Item2[i]);
 				}
-				Region[] array2 = UtilityEx.DetectRegionsFromContours(array, 0.0, Plane.XY, false);
-				PolyRegion2D[] array3 = new PolyRegion2D[array2.Length - 1 + 1];
-				int num3 = 0;
-				int num4 = array2.Length - 1;
-				for (int j = num3; j <= num4; j++)
+				Region[] detectedRegions = UtilityEx.DetectRegionsFromContours(contours, 0.0, Plane.XY, false);
+				PolyRegion2D[] polyRegions = new PolyRegion2D[detectedRegions.Length - 1 + 1];
+				int firstRegion = 0;
+				int lastRegion = detectedRegions.Length - 1;
+				for (int j = firstRegion; j <= lastRegion; j++)
 				{
-					array3[j] = Machining.FromRegion(array2[j]);
+					polyRegions[j] = Machining.FromRegion(detectedRegions[j]);
 				}
 				// Regions come from ahak over the excluding area and the regions detected from the
 				// contours.
-				PolyRegion2D[] polyRegion2D = Enumerable.ToArray(Machining.IntersectWithBoundary(excludingArea, array3));
+				PolyRegion2D[] polyRegion2D = Enumerable.ToArray(Machining.IntersectWithBoundary(excludingArea, polyRegions));
 				regions = new Region[polyRegion2D.Length - 1 + 1];
-				int num5 = 0;
-				int num6 = polyRegion2D.Length - 1;
-				for (int k = num5; k <= num6; k++)
+				int firstPolyRegion = 0;
+				int lastPolyRegion = polyRegion2D.Length - 1;
+				for (int k = firstPolyRegion; k <= lastPolyRegion; k++)
 				{
-					PolyRegion2D polyRegion2D2 = polyRegion2D[k];
-					regions[k] = polyRegion2D2.ToRegion(Plane.XY);
+					PolyRegion2D polyRegion = polyRegion2D[k];
+					regions[k] = polyRegion.ToRegion(Plane.XY);
 				}
 			}
 		}
-		Region[] array4 = regions;
-		for (int l = 0; l < array4.Length; l++)
+		Region[] allRegions = regions;
+		for (int l = 0; l < allRegions.Length; l++)
 		{
-			Region region = array4[l];
+			Region region = allRegions[l];
 			// Each region gets its own offsets and toolpaths, appended after any produced above.
 			Point3D[][] offsets = Machining.ApproximateContours(region.ContourList, overlapPercentage);
-			IEnumerable<ToolpathBase> collection2 = RegionToolpath.BuildToolPaths(region, offsets, endMillDataForCalcs, zMinimumValue, toolDiameter, effectiveToolHeight, true, !climb, outputFile, workUnit, backgroundWorker, doWorkEventArgs);
-			list.AddRange(collection2);
+			IEnumerable<ToolpathBase> regionToolpaths = RegionToolpath.BuildToolPaths(region, offsets, endMillDataForCalcs, zMinimumValue, toolDiameter, effectiveToolHeight, true, !climb, outputFile, workUnit, backgroundWorker, doWorkEventArgs);
+			toolpaths.AddRange(regionToolpaths);
 		}
 		stopwatch.Stop();
-		return list.ToArray();
+		return toolpaths.ToArray();
 	}
 
 	public static ToolpathBase[] CreateOffsetToolPaths(Tuple<double, Point2D[][]> machiningAreaResult, Point2D machiningAreaMinimumCorner, Point2D machiningAreaMaximumCorner, double firstOffset, double offsetStep, double cutHeight, Region machiningArea, bool pocketRegion, bool climb, out Region[] excludingRegions)
 	{
 		IntegerGrid integerGrid = new IntegerGrid(524288, machiningAreaMinimumCorner, machiningAreaMaximumCorner);
-		int num = machiningAreaResult.Item2.Length;
-		double num4 = integerGrid.Scale;
+		int contourCount = machiningAreaResult.Item2.Length;
+		double scale = integerGrid.Scale;
 		checked
 		{
-			ContourNode[] array = new ContourNode[num - 1 + 1];
+			ContourNode[] contourNodes = new ContourNode[contourCount - 1 + 1];
 			// Every other contour is tested against this start point, so n contours cost n(n-1)
 			// point-in-polygon tests.
-			for (int i = 0; i <= num - 1; i++)
+			for (int i = 0; i <= contourCount - 1; i++)
 			{
 				LinearPath linearPath = new LinearPath(Plane.XY, machiningAreaResult.Item2[i]);
-				array[i] = new ContourNode
+				contourNodes[i] = new ContourNode
 				{
 					Parents = new List<int>(),
 					Path = linearPath
 				};
-				int num2 = 0;
-				int num3 = num - 1;
-				for (int j = num2; j <= num3; j++)
+				int firstContour = 0;
+				int lastContour = contourCount - 1;
+				for (int j = firstContour; j <= lastContour; j++)
 				{
 					if (j != i && Utility.PointInPolygon(linearPath.StartPoint, machiningAreaResult.Item2[j]))
 					{
-						array[i].Parents.Add(j);
+						contourNodes[i].Parents.Add(j);
 					}
 				}
 			}
-			List<Point3D[][]> list = new List<Point3D[][]>();
-			List<ICurve> list2 = new List<ICurve>(num);
-			ClipperUtility clipperUtility = new ClipperUtility(offsetStep, num4 * offsetStep / 100.0);
-			ContourNode[] array2 = array;
-			foreach (ContourNode contourNode in array2)
+			List<Point3D[][]> passes = new List<Point3D[][]>();
+			List<ICurve> childContours = new List<ICurve>(contourCount);
+			ClipperUtility clipperUtility = new ClipperUtility(offsetStep, scale * offsetStep / 100.0);
+			ContourNode[] nodes = contourNodes;
+			foreach (ContourNode contourNode in nodes)
 			{
 				if (contourNode.Parents.Count == 0)
 				{
@@ -114,88 +114,88 @@ internal sealed class PocketPlanner
 						{
 							Array.Reverse(vertices);
 						}
-						Point3D[][] item = new Point3D[][]
+						Point3D[][] outerLoops = new Point3D[][]
 						{
 							vertices
 						};
-						list.Add(item);
+						passes.Add(outerLoops);
 					}
 					clipperUtility.AddContour(integerGrid, contourNode.Path.Vertices);
 				}
 				else
 				{
-					list2.Add(contourNode.Path);
+					childContours.Add(contourNode.Path);
 				}
 			}
 			// Contours with a parent become the excluding regions returned to the caller.
-			excludingRegions = UtilityEx.DetectRegionsFromContours(list2, 0.0, Plane.XY, false);
+			excludingRegions = UtilityEx.DetectRegionsFromContours(childContours, 0.0, Plane.XY, false);
 			int w = 0;
 			int length;
-			Point3D[][] array3;
+			Point3D[][] passLoops;
 			do
 			{
 				// The offset grows by one step per pass. Example: firstOffset 2, step 2 gives 2,
 				// 4, 6, ...
 				double offset = firstOffset + offsetStep * w;
-				array3 = clipperUtility.Execute(offset * num4, integerGrid, cutHeight, climb);
-				length = array3.GetLength(0);
-				list.Add(array3);
+				passLoops = clipperUtility.Execute(offset * scale, integerGrid, cutHeight, climb);
+				length = passLoops.GetLength(0);
+				passes.Add(passLoops);
 				w++;
 			}
-			while (length > 1 || !IsOutside(list.Last()[0], machiningAreaMinimumCorner, machiningAreaMaximumCorner));
+			while (length > 1 || !IsOutside(passes.Last()[0], machiningAreaMinimumCorner, machiningAreaMaximumCorner));
 			// After reversing, the last pass comes first and the earliest entries, the outer
 			// contours when pocketRegion is set, come last.
-			list.Reverse();
-			List<ToolpathBase> list3 = new List<ToolpathBase>();
-			List<Point3D[]> list4 = new List<Point3D[]>();
-			int num5 = 0;
-			int num6 = list.Count - 1;
-			for (int l = num5; l <= num6; l++)
+			passes.Reverse();
+			List<ToolpathBase> toolpaths = new List<ToolpathBase>();
+			List<Point3D[]> holePaths = new List<Point3D[]>();
+			int firstPass = 0;
+			int lastPass = passes.Count - 1;
+			for (int l = firstPass; l <= lastPass; l++)
 			{
-				Point3D[][] array4 = list[l];
-				List<ToolpathBase> list5 = new List<ToolpathBase>(array4.Length);
-				Point3D[][] array5 = array4;
-				foreach (Point3D[] path in array5)
+				Point3D[][] passPaths = passes[l];
+				List<ToolpathBase> passToolpaths = new List<ToolpathBase>(passPaths.Length);
+				Point3D[][] passPathArray = passPaths;
+				foreach (Point3D[] path in passPathArray)
 				{
-					Point3D[][] array6 = global::SegmentSplitter.SplitPolylineByRegion(path, machiningArea);
-					Point3D[][] array7 = array6;
-					foreach (Point3D[] array8 in array7)
+					Point3D[][] pieces = global::SegmentSplitter.SplitPolylineByRegion(path, machiningArea);
+					Point3D[][] pieceArray = pieces;
+					foreach (Point3D[] piece in pieceArray)
 					{
-						Point3D[] array9 = array8;
-						foreach (Point3D point3D in array9)
+						Point3D[] piecePoints = piece;
+						foreach (Point3D point3D in piecePoints)
 						{
 							// Every split piece is flattened to the cut height in place.
 							point3D.Z = cutHeight;
 						}
-						if (Machining.IsClosed(array8))
+						if (Machining.IsClosed(piece))
 						{
-							list5.Add(new PocketToolPath(array8, Machining.AddZ(machiningAreaResult.Item2, machiningAreaResult.Item1), true));
+							passToolpaths.Add(new PocketToolPath(piece, Machining.AddZ(machiningAreaResult.Item2, machiningAreaResult.Item1), true));
 						}
 						else
 						{
-							list5.Add(new ClosedPointChain(array8, false));
+							passToolpaths.Add(new ClosedPointChain(piece, false));
 						}
 					}
 					// Without pocketRegion, the paths of the first offset pass are collected and
 					// attached to every PocketToolPath below.
-					if (!pocketRegion && l == list.Count - 1)
+					if (!pocketRegion && l == passes.Count - 1)
 					{
-						list4.Add(path);
+						holePaths.Add(path);
 					}
 				}
-				list3.AddRange(list5.ToArray());
+				toolpaths.AddRange(passToolpaths.ToArray());
 			}
-			Point3D[][] array10 = list4.ToArray();
+			Point3D[][] holes = holePaths.ToArray();
 			if (!pocketRegion)
 			{
-				PocketToolPath[] array11 = list3.OfType<PocketToolPath>().ToArray();
-				PocketToolPath[] array12 = array11;
-				foreach (PocketToolPath pocketToolPath in array12)
+				PocketToolPath[] pocketToolPaths = toolpaths.OfType<PocketToolPath>().ToArray();
+				PocketToolPath[] pocketToolPathArray = pocketToolPaths;
+				foreach (PocketToolPath pocketToolPath in pocketToolPathArray)
 				{
-					pocketToolPath.holesPoints = array10;
+					pocketToolPath.holesPoints = holes;
 				}
 			}
-			return list3.ToArray();
+			return toolpaths.ToArray();
 		}
 	}
 
@@ -207,8 +207,8 @@ internal sealed class PocketPlanner
 		Point3D[] array = loop;
 		checked
 		{
-			int num = array.Length - 1;
-			for (int i = 0; i <= num; i++)
+			int lastIndex = array.Length - 1;
+			for (int i = 0; i <= lastIndex; i++)
 			{
 				if (Utility.PointInRect(array[i], machiningAreaMinimumCorner, machiningAreaMaximumCorner))
 				{
