@@ -38,12 +38,12 @@ internal sealed class DimensionRecord : Element2
 	/// </summary>
 	public DimensionRecord(double[] origin, double radius, double[] yAxisDir, double[] xAxisDir)
 	{
-		double[] array = new double[3];
-		array[0] = yAxisDir[1] * xAxisDir[2] - yAxisDir[2] * xAxisDir[1];
-		array[1] = yAxisDir[2] * xAxisDir[0] - yAxisDir[0] * xAxisDir[2];
-		array[2] = yAxisDir[0] * xAxisDir[1] - yAxisDir[1] * xAxisDir[0];
+		double[] normal = new double[3];
+		normal[0] = yAxisDir[1] * xAxisDir[2] - yAxisDir[2] * xAxisDir[1];
+		normal[1] = yAxisDir[2] * xAxisDir[0] - yAxisDir[0] * xAxisDir[2];
+		normal[2] = yAxisDir[0] * xAxisDir[1] - yAxisDir[1] * xAxisDir[0];
 		// yAxisDir, not xAxisDir, is passed as the reference direction of the placement.
-		this.Plane = new PlacementEntity(origin, array, yAxisDir);
+		this.Plane = new PlacementEntity(origin, normal, yAxisDir);
 		this.Scale = radius;
 	}
 
@@ -65,51 +65,51 @@ internal sealed class DimensionRecord : Element2
 		{
 			case ParseState2.Unparsed:
 				{
-					string text0 = this.Text;
+					string remaining = this.Text;
 					// While this marker is found anywhere, one character is removed from the
 					// front. The loop therefore strips leading characters until the marker is gone
 					// entirely.
-					int num = text0.IndexOf(StringResources.GetString(923163388));
-					while (num > -1)
+					int markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
+					while (markerIndex > -1)
 					{
-						text0 = text0.Remove(0, 1);
-						num = text0.IndexOf(StringResources.GetString(923163388));
+						remaining = remaining.Remove(0, 1);
+						markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
 					}
 					// Every occurrence of this marker is removed, one character at a time,
 					// wherever it appears.
-					num = text0.IndexOf(StringResources.GetString(923163380));
-					while (num > -1)
+					markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
+					while (markerIndex > -1)
 					{
-						text0 = text0.Remove(num, 1);
-						num = text0.IndexOf(StringResources.GetString(923163380));
+						remaining = remaining.Remove(markerIndex, 1);
+						markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
 					}
-					string text = string.Empty;
+					string referenceField = string.Empty;
 					// The first top-level field is the reference. Its first character is dropped
 					// before parsing the number; a value that does not parse leaves referenceId at
 					// -1, which never links.
-					StepValueHelper.SplitTopLevelComma(ref text0, ref text);
-					text = text.Trim();
+					StepValueHelper.SplitTopLevelComma(ref remaining, ref referenceField);
+					referenceField = referenceField.Trim();
 					// Remove throws on an empty field, because the field must have at least one
 					// character to drop.
-					text = text.Remove(0, 1);
-					int num2;
-					if (int.TryParse(text, out num2))
+					referenceField = referenceField.Remove(0, 1);
+					int parsedReference;
+					if (int.TryParse(referenceField, out parsedReference))
 					{
-						this.referenceId = num2;
+						this.referenceId = parsedReference;
 					}
 					else
 					{
 						this.referenceId = -1;
 					}
-					string text2 = string.Empty;
-					StepValueHelper.SplitTopLevelComma(ref text0, ref text2);
-					text2 = text2.Trim();
-					double num3;
+					string scaleField = string.Empty;
+					StepValueHelper.SplitTopLevelComma(ref remaining, ref scaleField);
+					scaleField = scaleField.Trim();
+					double parsedScale;
 					// A missing or malformed second field gives Scale = 0 rather than failing the
 					// whole record.
-					if (Utility.DoubleTryParse(text2, out num3))
+					if (Utility.DoubleTryParse(scaleField, out parsedScale))
 					{
-						this.Scale = num3;
+						this.Scale = parsedScale;
 					}
 					else
 					{
@@ -149,19 +149,19 @@ internal sealed class DimensionRecord : Element2
 	/// </summary>
 	internal int Report(StepExporter a)
 	{
-		double num = this.Scale;
-		int num2 = -1;
+		double scaleValue = this.Scale;
+		int referenceRecordId = -1;
 		if (this.Plane != null)
 		{
-			num2 = this.Plane.WriteEntity(a);
+			referenceRecordId = this.Plane.WriteEntity(a);
 		}
 		else if (this.Circle != null)
 		{
-			num2 = this.Circle.WriteRecord(a);
+			referenceRecordId = this.Circle.WriteRecord(a);
 		}
 		string empty = string.Empty;
 		int result = a.WriteEntity(StringResources.GetString(923145703), ref empty);
-		string str = string.Format(StringResources.GetString(923145686), num2, StepTranslator.ExtensionMethodsStep.ToStringStep(num));
+		string str = string.Format(StringResources.GetString(923145686), referenceRecordId, StepTranslator.ExtensionMethodsStep.ToStringStep(scaleValue));
 		empty += str;
 		a.GetWriter().WriteLine(empty);
 		return result;
