@@ -52,43 +52,43 @@ internal sealed class FunctionCell : Element2
 		{
 		case ParseState2.Unparsed:
 		{
-			string str = Text;
+			string remaining = Text;
 			// Characters are dropped from the front until the first marker is gone, so the text up
 			// to its last occurrence is removed.
-			int num = str.IndexOf(StringResources.GetString(923163388));
-			while (num > -1)
+			int markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
+			while (markerIndex > -1)
 			{
-				str = str.Remove(0, 1);
-				num = str.IndexOf(StringResources.GetString(923163388));
+				remaining = remaining.Remove(0, 1);
+				markerIndex = remaining.IndexOf(StringResources.GetString(923163388));
 			}
 			// Every occurrence of the second marker is removed, one character at a time.
-			num = str.IndexOf(StringResources.GetString(923163380));
-			while (num > -1)
+			markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
+			while (markerIndex > -1)
 			{
-				str = str.Remove(num, 1);
-				num = str.IndexOf(StringResources.GetString(923163380));
+				remaining = remaining.Remove(markerIndex, 1);
+				markerIndex = remaining.IndexOf(StringResources.GetString(923163380));
 			}
 			string token = string.Empty;
-			StepValueHelper.SplitTopLevelComma(ref str, ref token);
+			StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
 			token = token.Trim();
 			// The first character of the field is dropped before parsing. A non-numeric id gives
 			// -1, so the lookup fails and Kind stays Parsed.
 			token = token.Remove(0, 1);
-			int result;
-			if (int.TryParse(token, out result))
+			int parsedIndex;
+			if (int.TryParse(token, out parsedIndex))
 			{
-				leftIndex = result;
+				leftIndex = parsedIndex;
 			}
 			else
 			{
 				leftIndex = -1;
 			}
-			StepValueHelper.SplitTopLevelComma(ref str, ref token);
+			StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
 			token = token.Trim();
 			token = token.Remove(0, 1);
-			if (int.TryParse(token, out result))
+			if (int.TryParse(token, out parsedIndex))
 			{
-				rightIndex = result;
+				rightIndex = parsedIndex;
 			}
 			else
 			{
@@ -135,17 +135,17 @@ internal sealed class FunctionCell : Element2
 		}
 		else
 		{
-			string text = string.Empty;
-			int intValue = -1;
-			double[] array = new double[3];
-			ComputeDirection(startPoint, endPoint, ref array);
-			DirectionStepEntity.Export(array, ref intValue, exporter);
-			int num = CartesianPointData.Write(startPoint, exporter);
-			text = string.Empty;
-			result = exporter.WriteEntity(StringResources.GetString(923144817), ref text);
-			string str = string.Format(StringResources.GetString(923165189), num, intValue);
-			text += str;
-			exporter.GetWriter().WriteLine(text);
+			string record = string.Empty;
+			int directionId = -1;
+			double[] directionComponents = new double[3];
+			ComputeDirection(startPoint, endPoint, ref directionComponents);
+			DirectionStepEntity.Export(directionComponents, ref directionId, exporter);
+			int pointId = CartesianPointData.Write(startPoint, exporter);
+			record = string.Empty;
+			result = exporter.WriteEntity(StringResources.GetString(923144817), ref record);
+			string str = string.Format(StringResources.GetString(923165189), pointId, directionId);
+			record += str;
+			exporter.GetWriter().WriteLine(record);
 		}
 		return result;
 	}
@@ -155,11 +155,11 @@ internal sealed class FunctionCell : Element2
 	/// </summary>
 	private void ComputeDirection(double[] start, double[] end, ref double[] direction)
 	{
-		double num = end[0] - start[0];
-		double num2 = end[1] - start[1];
-		double num3 = end[2] - start[2];
-		direction[0] = num;
-		direction[1] = num2;
-		direction[2] = num3;
+		double dx = end[0] - start[0];
+		double dy = end[1] - start[1];
+		double dz = end[2] - start[2];
+		direction[0] = dx;
+		direction[1] = dy;
+		direction[2] = dz;
 	}
 }
