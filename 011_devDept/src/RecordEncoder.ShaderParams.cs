@@ -99,18 +99,18 @@ internal sealed partial class RecordEncoder {
 	}
 
 	/// <summary>
-	/// Frames picks the layout: 0 and 1 each write an Attack and Release pair under different
-	/// codes, 2 writes a mode-dependent tail, and any other value writes nothing after Frames.
+	/// ProceduralType picks the layout: 0 and 1 each write a Color1 and Color2 pair under different
+	/// codes, 2 writes a mode-dependent tail, and any other value writes nothing after ProceduralType.
 	/// </summary>
 	public static void WriteSliceGroups(WriteContext buf, EnvelopeRecord ceHeader, ShaderParams p, int tableEntryVersion, WriteContext handleContext) {
-		ServiceResolver.ReadUShortField(buf, ref ceHeader.Frames, 277);
-		if (ceHeader.Frames == 0) {
-			WriteScalingPair(buf, ref ceHeader.Attack, 278, 460, 95);
-			WriteScalingPair(buf, ref ceHeader.Release, 279, 461, 96);
-		} else if (ceHeader.Frames == 1) {
-			WriteScalingPair(buf, ref ceHeader.Attack, 280, 465, 97);
-			WriteScalingPair(buf, ref ceHeader.Release, 281, 466, 98);
-		} else if (ceHeader.Frames == 2) {
+		ServiceResolver.ReadUShortField(buf, ref ceHeader.ProceduralType, 277);
+		if (ceHeader.ProceduralType == 0) {
+			WriteScalingPair(buf, ref ceHeader.Color1, 278, 460, 95);
+			WriteScalingPair(buf, ref ceHeader.Color2, 279, 461, 96);
+		} else if (ceHeader.ProceduralType == 1) {
+			WriteScalingPair(buf, ref ceHeader.Color1, 280, 465, 97);
+			WriteScalingPair(buf, ref ceHeader.Color2, 281, 466, 98);
+		} else if (ceHeader.ProceduralType == 2) {
 			ServiceResolver.ReadUShortField(buf, ref p.Mode, 0);
 			// Modes 1 to 4 write a single field and return; only mode 6 goes on to the link list,
 			// and other modes write nothing more.
@@ -156,24 +156,24 @@ internal sealed partial class RecordEncoder {
 	}
 
 	public static void WriteQuantMatrix(WriteContext buf, ref EnvelopeRecord ceHeader, ObjectRecord model, int versionIndex, int argsOffsetIndex, int argsIndex, int nominateByArrowIndex) {
-		ServiceResolver.ReadCharValue(buf, ref ceHeader.Pan, versionIndex);
-		ServiceResolver.ReadCharValue(buf, ref ceHeader.Gain, argsOffsetIndex);
-		ServiceResolver.ReadCharValue(buf, ref ceHeader.Kind, argsIndex);
-		// Samples is replaced by a fresh 16-element array before it is written, so any earlier
-		// contents of Samples are not kept.
-		ceHeader.Samples = new double[16];
-		ServiceResolver.ReadDoubleArray(buf, ref ceHeader.Samples, StringResources.GetString(922894092), 16, model, nominateByArrowIndex);
+		ServiceResolver.ReadCharValue(buf, ref ceHeader.ProjectionMethod, versionIndex);
+		ServiceResolver.ReadCharValue(buf, ref ceHeader.TilingMethod, argsOffsetIndex);
+		ServiceResolver.ReadCharValue(buf, ref ceHeader.AutoTransformMethod, argsIndex);
+		// TransformMatrix is replaced by a fresh 16-element array before it is written, so any earlier
+		// contents of TransformMatrix are not kept.
+		ceHeader.TransformMatrix = new double[16];
+		ServiceResolver.ReadDoubleArray(buf, ref ceHeader.TransformMatrix, StringResources.GetString(922894092), 16, model, nominateByArrowIndex);
 	}
 
 	public static void WriteLayerBlock(WriteContext buf, WriteContext handleBuf, ShaderParams p, ref EnvelopeRecord lDimHeader, ObjectRecord model, int alignmentFlag, int endingArrowIndexFlag, int alignedArrowIndexFlag, int versionIndex, int offsetIndex, int argsIndex, int alignmentArgundex) {
-		ServiceResolver.ReadRangedDouble(ref lDimHeader.Volume, alignmentFlag, buf);
+		ServiceResolver.ReadRangedDouble(ref lDimHeader.BlendFactor, alignmentFlag, buf);
 		WriteQuantMatrix(buf, ref lDimHeader, model, versionIndex, offsetIndex, argsIndex, alignmentArgundex);
-		ServiceResolver.ReadCharValue(buf, ref lDimHeader.Channel, endingArrowIndexFlag);
-		// Channel 1 adds a reference and channel 2 adds the slice groups; other channel values end
-		// the block after the channel field.
-		if (lDimHeader.Channel == 1) {
-			ServiceResolver.ReadReference(buf, ref lDimHeader.Sound, model, handleBuf, alignedArrowIndexFlag);
-		} else if (lDimHeader.Channel == 2) {
+		ServiceResolver.ReadCharValue(buf, ref lDimHeader.Source, endingArrowIndexFlag);
+		// Source 1 adds a reference and source 2 adds the slice groups; other source values end
+		// the block after the source field.
+		if (lDimHeader.Source == 1) {
+			ServiceResolver.ReadReference(buf, ref lDimHeader.FileName, model, handleBuf, alignedArrowIndexFlag);
+		} else if (lDimHeader.Source == 2) {
 			WriteSliceGroups(buf, lDimHeader, p, 0, handleBuf);
 		}
 	}

@@ -356,56 +356,56 @@ internal sealed partial class RecordEncoder
 	}
 
 	/// <summary>
-	/// The samples array is written with a fixed element code of 16 and the caller-supplied code;
+	/// The transform matrix is written with a fixed element code of 16 and the caller-supplied code;
 	/// the three chars use the other codes in order.
 	/// </summary>
 	public static void WriteRangeFields(WriteContext bufferIn, dje_zJKSNNERY6XGCRQNA667WGJQ6VMH22M7KUS_ejd local, int version, int version2, int version3, int version4)
 	{
-		BlockEncoder.WriteChar(bufferIn, local.Pan, StringResources.GetString(922894083), version);
-		BlockEncoder.WriteChar(bufferIn, local.Gain, StringResources.GetString(922894083), version2);
-		BlockEncoder.WriteChar(bufferIn, local.Kind, StringResources.GetString(922894083), version3);
-		BlockEncoder.DumpDoubleArray(bufferIn, local.Samples, StringResources.GetString(922894092), 16, version4);
+		BlockEncoder.WriteChar(bufferIn, local.ProjectionMethod, StringResources.GetString(922894083), version);
+		BlockEncoder.WriteChar(bufferIn, local.TilingMethod, StringResources.GetString(922894083), version2);
+		BlockEncoder.WriteChar(bufferIn, local.AutoTransformMethod, StringResources.GetString(922894083), version3);
+		BlockEncoder.DumpDoubleArray(bufferIn, local.TransformMatrix, StringResources.GetString(922894092), 16, version4);
 	}
 
 	/// <summary>
-	/// The channel value decides the body: 1 appends a sound string, 2 a variant body, and any
-	/// other value writes nothing after the channel.
+	/// The source value decides the body: 1 appends a file name string, 2 a variant body, and any
+	/// other value writes nothing after the source.
 	/// </summary>
 	public static void WriteEntry(WriteContext bufferIn, WriteContext dataPackage, ShaderParams sketchRef, dje_zJKSNNERY6XGCRQNA667WGJQ6VMH22M7KUS_ejd local, int L0, int L1, int version1, int L2, int L3, int L4, int L5)
 	{
-		BlockEncoder.WriteDoubleAlt(bufferIn, local.Volume, StringResources.GetString(922894092), L0);
+		BlockEncoder.WriteDoubleAlt(bufferIn, local.BlendFactor, StringResources.GetString(922894092), L0);
 		WriteRangeFields(bufferIn, local, L2, L3, L4, L5);
-		BlockEncoder.WriteChar(bufferIn, local.Channel, StringResources.GetString(922894083), L1);
-		if (local.Channel == 1)
+		BlockEncoder.WriteChar(bufferIn, local.Source, StringResources.GetString(922894083), L1);
+		if (local.Source == 1)
 		{
-			BlockEncoder.WriteStringTo(bufferIn, local.Sound, dataPackage, version1);
+			BlockEncoder.WriteStringTo(bufferIn, local.FileName, dataPackage, version1);
 		}
-		else if (local.Channel == 2)
+		else if (local.Source == 2)
 		{
 			WriteVariantBody(bufferIn, local, sketchRef, 0);
 		}
 	}
 
 	/// <summary>
-	/// The frame count selects the layout: 0 and 1 write attack and release subrecords with
+	/// The procedural type selects the layout: 0 and 1 write first and second colour subrecords with
 	/// different code sets, 2 writes a typed value from sketchRef, and larger counts write nothing
 	/// more.
 	/// </summary>
 	public static void WriteVariantBody(WriteContext bufferIn, dje_zJKSNNERY6XGCRQNA667WGJQ6VMH22M7KUS_ejd local, ShaderParams sketchRef, int L0)
 	{
-		BlockEncoder.WriteUInt16Alt(bufferIn, local.Frames, StringResources.GetString(922894110), 277);
+		BlockEncoder.WriteUInt16Alt(bufferIn, local.ProceduralType, StringResources.GetString(922894110), 277);
 		WriteContext imbed = new WriteContext();
-		if (local.Frames == 0)
+		if (local.ProceduralType == 0)
 		{
-			WriteSubrecord(bufferIn, local.Attack, 278, 460, 95);
-			WriteSubrecord(bufferIn, local.Release, 279, 461, 96);
+			WriteSubrecord(bufferIn, local.Color1, 278, 460, 95);
+			WriteSubrecord(bufferIn, local.Color2, 279, 461, 96);
 		}
-		else if (local.Frames == 1)
+		else if (local.ProceduralType == 1)
 		{
-			WriteSubrecord(bufferIn, local.Attack, 280, 465, 97);
-			WriteSubrecord(bufferIn, local.Release, 281, 466, 98);
+			WriteSubrecord(bufferIn, local.Color1, 280, 465, 97);
+			WriteSubrecord(bufferIn, local.Color2, 281, 466, 98);
 		}
-		else if (local.Frames == 2)
+		else if (local.ProceduralType == 2)
 		{
 			BlockEncoder.WriteUInt16Alt(bufferIn, sketchRef.dje_zK5CSQMVK4N42UQ9LCXAUF_ejd, StringResources.GetString(922894110), 0);
 			ushort @ushort = sketchRef.dje_zK5CSQMVK4N42UQ9LCXAUF_ejd;

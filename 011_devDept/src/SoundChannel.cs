@@ -14,29 +14,29 @@ internal sealed class SoundChannel : ISurfaceKeyAccessor
 {
     private ChunkData handle;
 
-    public double Volume;
+    public double BlendFactor;
 
-    public char Channel;
+    public char Source;
 
-    public string Sound;
+    public string FileName;
 
-    public char Pan;
+    public char ProjectionMethod;
 
-    public char Gain;
+    public char TilingMethod;
 
-    public char Kind;
+    public char AutoTransformMethod;
 
-    public double[] Samples;
+    public double[] TransformMatrix;
 
-    public ushort Frames;
+    public ushort ProceduralType;
 
     /// <summary>
-    /// Attack and Release each start as their own Marker2 instance, so they are non-null after
+    /// Color1 and Color2 each start as their own Marker2 instance, so they are non-null after
     /// construction.
     /// </summary>
-    public Marker2 Attack = new Marker2();
+    public Marker2 Color1 = new Marker2();
 
-    public Marker2 Release = new Marker2();
+    public Marker2 Color2 = new Marker2();
 
     public SoundChannel()
     {
