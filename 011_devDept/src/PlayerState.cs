@@ -36,13 +36,13 @@ internal sealed class PlayerState : MarkerBase
 
     public Point2D3 UpperRight;
 
-    public char Mode;
+    public char UcsFollow;
 
     public ushort CircleZoom;
 
     public char FastZoom;
 
-    public char Phase;
+    public char UcsIcon;
 
     public char GridOn;
 
@@ -62,19 +62,19 @@ internal sealed class PlayerState : MarkerBase
 
     public char Shading;
 
-    public char Tint;
+    public char UcsPerViewport;
 
-    public Vector33 Offset;
+    public Vector33 UcsOrigin;
 
-    public Vector33 Offset2;
+    public Vector33 UcsXAxis;
 
-    public Vector33 Offset3;
+    public Vector33 UcsYAxis;
 
     public double Elevation;
 
     public ushort OrthographicType;
 
-    public ushort Bonus;
+    public ushort GridFlags;
 
     public ushort GridMajor;
 
@@ -89,10 +89,10 @@ internal sealed class PlayerState : MarkerBase
     public Frame2 BaseUcs;
 
     /// <summary>
-    /// Each instance gets its own TextStyle2, so Settings is never null after construction and is
+    /// Each instance gets its own TextStyle2, so AmbientColor is never null after construction and is
     /// never shared between viewport records.
     /// </summary>
-    public TextStyle2 Settings = new TextStyle2();
+    public TextStyle2 AmbientColor = new TextStyle2();
 
     public PlayerState()
     {

@@ -32,23 +32,23 @@ internal sealed partial class RecordEncoder
             BlockEncoder.WriteDouble(context, state.BackClip, (StringResources.GetString(922927708)), 44);
             BlockEncoder.WriteDouble(context, state.SnapRotation, (StringResources.GetString(922927708)), 50);
             BlockEncoder.WriteDouble(context, state.TwistAngle, (StringResources.GetString(922927708)), 51);
-            // Releases up to 13 write Mode as a char under group 71. Later releases pack Mode and
-            // Tint into the ViewMode flag bits under the same group.
+            // Releases up to 13 write UcsFollow as a char under group 71. Later releases pack UcsFollow
+            // and UcsPerViewport into the ViewMode flag bits under the same group.
             if (TextUtilities.CheckLimit(FormatVersion.Release13, context))
             {
-                BlockEncoder.WriteChar(context, state.Mode, (StringResources.GetString(922894083)), 71);
+                BlockEncoder.WriteChar(context, state.UcsFollow, (StringResources.GetString(922894083)), 71);
             }
             else
             {
-                // Mode is shifted left two bits and ORed with Tint into ViewMode, so Mode=1 and
-                // Tint=2 add 1<<2|2 = 6. Any bits already set in ViewMode are kept, because this is
-                // an OR and not an assignment.
-                state.ViewMode |= System.Convert.ToChar(state.Mode << 2 | state.Tint);
+                // UcsFollow is shifted left two bits and ORed with UcsPerViewport into ViewMode, so
+                // UcsFollow=1 and UcsPerViewport=2 add 1<<2|2 = 6. Any bits already set in ViewMode are
+                // kept, because this is an OR and not an assignment.
+                state.ViewMode |= System.Convert.ToChar(state.UcsFollow << 2 | state.UcsPerViewport);
                 BlockEncoder.DumpFlagBits(context, state.ViewMode, 71);
             }
             BlockEncoder.WriteUInt16(context, state.CircleZoom, (StringResources.GetString(922893993)), 72);
             BlockEncoder.WriteChar(context, state.FastZoom, (StringResources.GetString(922894083)), 73);
-            BlockEncoder.WriteChar(context, state.Style, (StringResources.GetString(922894083)), 74);
+            BlockEncoder.WriteChar(context, state.UcsIcon, (StringResources.GetString(922894083)), 74);
             BlockEncoder.WriteChar(context, state.GridOn, (StringResources.GetString(922894083)), 76);
             BlockEncoder.WriteObjectCore(context, state.SnapOn, (StringResources.GetString(922893993)), 75);
             BlockEncoder.WriteChar(context, state.SnapStyle, (StringResources.GetString(922894083)), 77);
@@ -61,9 +61,9 @@ internal sealed partial class RecordEncoder
             }
             if (FeatureFlags.SupportsVersion(FormatVersion.Release2000, context))
             {
-                BlockEncoder.WriteTriple(context, state.Offset, 110);
-                BlockEncoder.WriteTriple(context, state.AxisX, 111);
-                BlockEncoder.WriteTriple(context, state.AxisY, 112);
+                BlockEncoder.WriteTriple(context, state.UcsOrigin, 110);
+                BlockEncoder.WriteTriple(context, state.UcsXAxis, 111);
+                BlockEncoder.WriteTriple(context, state.UcsYAxis, 112);
                 BlockEncoder.WriteRecordForward(context, state.NamedUcs, (StringResources.GetString(922936254)), 5, 345);
                 // The BaseUcs record is written only when OrthographicType is nonzero.
                 // OrthographicType is written right after it either way.
@@ -77,7 +77,7 @@ internal sealed partial class RecordEncoder
             if (CodeTables.IsAtOrAboveCopy(FormatVersion.Release2007, context))
             {
                 BlockEncoder.WriteRecordForward(context, state.VisualStyle, (StringResources.GetString(922938332)), 5, 348);
-                BlockEncoder.WriteUInt16Alt(context, state.Intensity, (StringResources.GetString(922894110)), 60);
+                BlockEncoder.WriteUInt16Alt(context, state.GridFlags, (StringResources.GetString(922894110)), 60);
                 BlockEncoder.WriteUInt16Alt(context, state.GridMajor, (StringResources.GetString(922894110)), 61);
                 BlockEncoder.WriteRecordForward(context, state.Background, (StringResources.GetString(922918823)), 4, 332);
                 BlockEncoder.WriteRecordForward(context, state.Sun, (StringResources.GetString(922918833)), 5, 361);
@@ -89,13 +89,13 @@ internal sealed partial class RecordEncoder
                 {
                     state.DefaultLighting = System.Convert.ToChar(1);
                     state.DefaultLightingType = System.Convert.ToChar(1);
-                    state.Settings.Checksum = 250;
+                    state.AmbientColor.Checksum = 250;
                 }
                 BlockEncoder.WriteCharAlt(context, state.DefaultLighting, (StringResources.GetString(923160805)), 292);
                 BlockEncoder.WriteChar(context, state.DefaultLightingType, (StringResources.GetString(922894083)), 282);
                 BlockEncoder.WriteDoubleAlt(context, state.LightBrightness, (StringResources.GetString(922894092)), 141);
                 BlockEncoder.WriteDoubleAlt(context, state.Contrast, (StringResources.GetString(922894092)), 142);
-                BlockEncoder.WriteHeader(context, output, state.Settings, 63);
+                BlockEncoder.WriteHeader(context, output, state.AmbientColor, 63);
             }
             // Name entries are emitted before the version tag, and both come last in the text-mode
             // record.
@@ -122,10 +122,10 @@ internal sealed partial class RecordEncoder
             BlockEncoder.WriteObjectCore(context, state.ViewMode, (StringResources.GetString(922893993)), 71);
             BlockEncoder.WritePair(context, state.LowerLeft, 10);
             BlockEncoder.WritePair(context, state.UpperRight, 11);
-            BlockEncoder.WriteChar(context, state.Mode, (StringResources.GetString(922894083)), 71);
+            BlockEncoder.WriteChar(context, state.UcsFollow, (StringResources.GetString(922894083)), 71);
             BlockEncoder.WriteUInt16(context, state.CircleZoom, (StringResources.GetString(922893993)), 72);
             BlockEncoder.WriteChar(context, state.FastZoom, (StringResources.GetString(922894083)), 73);
-            BlockEncoder.WriteChar(context, state.Style, (StringResources.GetString(922894083)), 74);
+            BlockEncoder.WriteChar(context, state.UcsIcon, (StringResources.GetString(922894083)), 74);
             BlockEncoder.WriteChar(context, state.GridOn, (StringResources.GetString(922894083)), 76);
             BlockEncoder.WritePair(context, state.GridSpacing, 15);
             BlockEncoder.WriteObjectCore(context, state.SnapOn, (StringResources.GetString(922893993)), 75);
@@ -172,7 +172,7 @@ internal sealed partial class RecordEncoder
                 {
                     state.DefaultLighting = System.Convert.ToChar(1);
                     state.DefaultLightingType = System.Convert.ToChar(1);
-                    state.Settings.Checksum = 250;
+                    state.AmbientColor.Checksum = 250;
                 }
                 // Sun is written here only within the Release13 to Release2004 range. The later
                 // block writes it again only for 2007 and up.
@@ -190,15 +190,15 @@ internal sealed partial class RecordEncoder
                 BlockEncoder.WriteChar(context, state.DefaultLightingType, (StringResources.GetString(922894083)), 282);
                 BlockEncoder.WriteDoubleAlt(context, state.LightBrightness, (StringResources.GetString(922894092)), 141);
                 BlockEncoder.WriteDoubleAlt(context, state.Contrast, (StringResources.GetString(922894092)), 142);
-                BlockEncoder.WriteHeader(context, output, state.Settings, 63);
+                BlockEncoder.WriteHeader(context, output, state.AmbientColor, 63);
             }
             BlockEncoder.WritePair(context, state.LowerLeft, 10);
             BlockEncoder.WritePair(context, state.UpperRight, 11);
-            BlockEncoder.WriteCharAlt(context, state.Mode, (StringResources.GetString(923160805)), 0);
+            BlockEncoder.WriteCharAlt(context, state.UcsFollow, (StringResources.GetString(923160805)), 0);
 
             BlockEncoder.WriteUInt16Alt(context, state.CircleZoom, (StringResources.GetString(922894110)), 72);
             BlockEncoder.WriteCharAlt(context, state.FastZoom, (StringResources.GetString(923160805)), 73);
-            BlockEncoder.LogCharacter(context, state.Style, (StringResources.GetString(922928128)), 74);
+            BlockEncoder.LogCharacter(context, state.UcsIcon, (StringResources.GetString(922928128)), 74);
             BlockEncoder.WriteCharAlt(context, state.GridOn, (StringResources.GetString(923160805)), 76);
             BlockEncoder.WritePair(context, state.GridSpacing, 15);
             BlockEncoder.WriteCharAlt(context, state.SnapOn, (StringResources.GetString(923160805)), 75);
@@ -216,16 +216,16 @@ internal sealed partial class RecordEncoder
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
             {
                 BlockEncoder.WriteCharAlt(context, state.Marker, (StringResources.GetString(923160805)), 0);
-                BlockEncoder.WriteCharAlt(context, state.Tint, (StringResources.GetString(923160805)), 65);
-                BlockEncoder.WriteTriple(context, state.Offset, 110);
-                BlockEncoder.WriteTriple(context, state.AxisX, 111);
-                BlockEncoder.WriteTriple(context, state.AxisY, 112);
+                BlockEncoder.WriteCharAlt(context, state.UcsPerViewport, (StringResources.GetString(923160805)), 65);
+                BlockEncoder.WriteTriple(context, state.UcsOrigin, 110);
+                BlockEncoder.WriteTriple(context, state.UcsXAxis, 111);
+                BlockEncoder.WriteTriple(context, state.UcsYAxis, 112);
                 BlockEncoder.WriteDoubleAlt(context, state.Elevation, (StringResources.GetString(922894092)), 146);
                 BlockEncoder.WriteUInt16Alt(context, state.OrthographicType, (StringResources.GetString(922894110)), 79);
             }
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2007, context))
             {
-                BlockEncoder.WriteUInt16Alt(context, state.Intensity, (StringResources.GetString(922894110)), 60);
+                BlockEncoder.WriteUInt16Alt(context, state.GridFlags, (StringResources.GetString(922894110)), 60);
                 BlockEncoder.WriteUInt16Alt(context, state.GridMajor, (StringResources.GetString(922894110)), 61);
             }
             // Diagnostics are written before the NamedUcs and BaseUcs references, so those references

@@ -53,11 +53,11 @@ internal sealed partial class RecordEncoder
             ServiceResolver.ReadShortCode(ref viewport.LowerLeft, inputStream, 10);
             ServiceResolver.ReadShortCode(ref viewport.UpperRight, inputStream, 11);
 
-            ServiceResolver.ReadCharValue(inputStream, ref viewport.Mode, (int)71);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.UcsFollow, (int)71);
             ServiceResolver.ReadUShortTyped(inputStream, ref viewport.CircleZoom, (int)72);
             ServiceResolver.ReadCharValue(inputStream, ref viewport.FastZoom, (int)73);
 
-            ServiceResolver.ReadCharValue(inputStream, ref viewport.Associativity, 74);
+            ServiceResolver.ReadCharValue(inputStream, ref viewport.UcsIcon, 74);
             ServiceResolver.ReadCharValue(inputStream, ref viewport.GridOn, 76);
             ServiceResolver.ReadShortCode(ref viewport.GridSpacing, inputStream, (int)15);
             ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref viewport.SnapOn, 71);
@@ -93,7 +93,7 @@ internal sealed partial class RecordEncoder
                 {
                     viewport.DefaultLighting = (char)1;
                     viewport.DefaultLightingType = (char)1;
-                    viewport.Settings.Checksum = 250;
+                    viewport.AmbientColor.Checksum = 250;
                 }
                 // This range check sits inside a Release2007-or-later block. It therefore reads
                 // Sun only when IsBetween also accepts Release2007 or later, in which case
@@ -114,14 +114,14 @@ internal sealed partial class RecordEncoder
                 ServiceResolver.ReadCharValue(inputStream, ref viewport.DefaultLightingType, 282);
                 ServiceResolver.ReadRangedDouble(ref viewport.LightBrightness, 141, inputStream);
                 ServiceResolver.ReadRangedDouble(ref viewport.Contrast, 142, inputStream);
-                ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.Settings, 63);
+                ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.AmbientColor, 63);
             }
             ServiceResolver.ReadShortCode(ref viewport.LowerLeft, inputStream, (int)10);
             ServiceResolver.ReadShortCode(ref viewport.UpperRight, inputStream, (int)11);
-            ServiceResolver.ReadCharCode(inputStream, ref viewport.Mode, 0);
+            ServiceResolver.ReadCharCode(inputStream, ref viewport.UcsFollow, 0);
             ServiceResolver.ReadUShortField(inputStream, ref viewport.CircleZoom, (int)72);
             ServiceResolver.ReadCharCode(inputStream, ref viewport.FastZoom, (int)73);
-            ServiceResolver.ReadCharFlag(inputStream, ref viewport.Associativity, (int)74);
+            ServiceResolver.ReadCharFlag(inputStream, ref viewport.UcsIcon, (int)74);
             ServiceResolver.ReadCharCode(inputStream, ref viewport.GridOn, (int)76);
             ServiceResolver.ReadShortCode(ref viewport.GridSpacing, inputStream, (int)15);
             ServiceResolver.ReadCharCode(inputStream, ref viewport.SnapOn, (int)75);
@@ -138,17 +138,17 @@ internal sealed partial class RecordEncoder
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
             {
                 ServiceResolver.ReadCharCode(inputStream, ref viewport.ZeroFeet, 0);
-                ServiceResolver.ReadCharCode(inputStream, ref viewport.Tint, 71);
-                ServiceResolver.ReadPoint3DChecked(ref viewport.Offset, 110, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref viewport.AngleEnd, 111, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref viewport.CenterLine, 112, inputStream);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.UcsPerViewport, 71);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsOrigin, 110, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsXAxis, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsYAxis, 112, inputStream);
                 ServiceResolver.ReadRangedDouble(ref viewport.Elevation, 146, inputStream);
                 ServiceResolver.ReadUShortField(inputStream, ref viewport.OrthographicType, (int)79);
 
             }
             if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
             {
-                ServiceResolver.ReadUShortField(inputStream, ref viewport.ExtensionStart, (int)60);
+                ServiceResolver.ReadUShortField(inputStream, ref viewport.GridFlags, (int)60);
                 ServiceResolver.ReadUShortField(inputStream, ref viewport.GridMajor, (int)61);
             }
 

@@ -78,10 +78,10 @@ internal sealed partial class RecordEncoder
                 Emitter.WriteFormatted(StringResources.GetString(922935488), state.ViewMode, context, StringResources.GetString(922893993), 71);
                 Emitter.WritePoint2D(context, state.LowerLeft, StringResources.GetString(922935473), 10);
                 Emitter.WritePoint2D(context, state.UpperRight, StringResources.GetString(922935456), 11);
-                Emitter.WriteInt16(StringResources.GetString(922935438), state.Mode, context, 71);
+                Emitter.WriteInt16(StringResources.GetString(922935438), state.UcsFollow, context, 71);
                 Emitter.WriteLegacyBitShort(StringResources.GetString(922935422), state.CircleZoom, context, 72);
                 Emitter.WriteInt16(StringResources.GetString(922935404), state.FastZoom, context, 73);
-                Emitter.WriteInt16(StringResources.GetString(922935389), state.Indicator, context, 74);
+                Emitter.WriteInt16(StringResources.GetString(922935389), state.UcsIcon, context, 74);
                 Emitter.WriteInt16(StringResources.GetString(922935375), state.GridOn, context, 76);
                 Emitter.WritePoint2D(context, state.GridSpacing, StringResources.GetString(922935360), 15);
                 Emitter.WriteFormatted(StringResources.GetString(922935345), state.SnapOn, context, StringResources.GetString(922893993), 75);
@@ -125,7 +125,7 @@ internal sealed partial class RecordEncoder
                     {
                         state.DefaultLighting = Convert.ToChar(1);
                         state.DefaultLightingType = Convert.ToChar(1);
-                        state.Settings.Checksum = 250;
+                        state.AmbientColor.Checksum = 250;
                     }
                     if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, context))
                     {
@@ -143,18 +143,18 @@ internal sealed partial class RecordEncoder
                     Emitter.WriteInt16(StringResources.GetString(922918781), state.DefaultLightingType, context, 282);
                     Emitter.WriteReal(context, StringResources.GetString(922918752), state.LightBrightness, 141);
                     Emitter.WriteReal(context, StringResources.GetString(922918735), state.Contrast, 142);
-                    // The colour is written from state.Settings after its checksum may have been
+                    // The colour is written from state.AmbientColor after its checksum may have been
                     // set to 250 above.
-                    Emitter.WriteColor(context, StringResources.GetString(922942753), state.Settings, 63);
+                    Emitter.WriteColor(context, StringResources.GetString(922942753), state.AmbientColor, 63);
                 }
                 Emitter.WritePoint2D(context, state.LowerLeft, StringResources.GetString(922935473), 10);
                 Emitter.WritePoint2D(context, state.UpperRight, StringResources.GetString(922935456), 11);
-                // Mode goes out as a byte with group code 0 here, whereas the legacy branch writes
+                // UcsFollow goes out as a byte with group code 0 here, whereas the legacy branch writes
                 // it as Int16 with code 71.
-                Emitter.WriteByte(StringResources.GetString(922935438), state.Mode, context, 0);
+                Emitter.WriteByte(StringResources.GetString(922935438), state.UcsFollow, context, 0);
                 Emitter.WriteBitShort(StringResources.GetString(922935422), state.CircleZoom, context, 72);
                 Emitter.WriteByte(StringResources.GetString(922935404), state.FastZoom, context, 73);
-                Emitter.WriteRawShort(StringResources.GetString(922935389), state.Indicator, context, 74);
+                Emitter.WriteRawShort(StringResources.GetString(922935389), state.UcsIcon, context, 74);
                 Emitter.WriteByte(StringResources.GetString(922935375), state.GridOn, context, 76);
                 Emitter.WritePoint2D(context, state.GridSpacing, StringResources.GetString(922935360), 15);
                 Emitter.WriteByte(StringResources.GetString(922935345), state.SnapOn, context, 75);
@@ -168,23 +168,23 @@ internal sealed partial class RecordEncoder
                     Emitter.WritePoint2D(context, state.SnapBase, StringResources.GetString(922918898), 13);
                 }
                 Emitter.WritePoint2D(context, state.SnapSpacing, StringResources.GetString(922918883), 14);
-                // From Release 2000 on, the visibility flag, the tint, the UCS origin and axis
-                // points (110 to 112), the elevation and OrthographicType are appended after
+                // From Release 2000 on, the visibility flag, the UCS-per-viewport flag, the UCS origin
+                // and axis points (110 to 112), the elevation and OrthographicType are appended after
                 // SnapSpacing.
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
                 {
                     Emitter.WriteByte(StringResources.GetString(922918720), state.Hidden, context, 0);
-                    Emitter.WriteByte(StringResources.GetString(922918700), state.Tint, context, 65);
-                    Emitter.WritePoint3D(context, state.Offset, StringResources.GetString(922918688), 110);
-                    Emitter.WritePoint3D(context, state.AxisX, StringResources.GetString(922918675), 111);
-                    Emitter.WritePoint3D(context, state.AxisY, StringResources.GetString(922918661), 112);
+                    Emitter.WriteByte(StringResources.GetString(922918700), state.UcsPerViewport, context, 65);
+                    Emitter.WritePoint3D(context, state.UcsOrigin, StringResources.GetString(922918688), 110);
+                    Emitter.WritePoint3D(context, state.UcsXAxis, StringResources.GetString(922918675), 111);
+                    Emitter.WritePoint3D(context, state.UcsYAxis, StringResources.GetString(922918661), 112);
                     Emitter.WriteReal(context, StringResources.GetString(922936395), state.Elevation, 146);
                     Emitter.WriteBitShort(StringResources.GetString(922936375), state.OrthographicType, context, 79);
                 }
-                // Brightness (60) and GridMajor (61) go last, and only from 2007 on.
+                // GridFlags (60) and GridMajor (61) go last, and only from 2007 on.
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 {
-                    Emitter.WriteBitShort(StringResources.GetString(922918647), state.Brightness, context, 60);
+                    Emitter.WriteBitShort(StringResources.GetString(922918647), state.GridFlags, context, 60);
                     Emitter.WriteBitShort(StringResources.GetString(922918630), state.GridMajor, context, 61);
                 }
             }
