@@ -198,8 +198,8 @@ internal sealed partial class RecordEncoder
             ServiceResolver.ReadRangedDouble(ref viewport.Height, 41, inputStream);
         }
 
-        // When skipping, the vector and viewport fields are passed over, but RawColor, StatusFlags,
-        // PlotStyleSheet and RenderMode below are still read for Release2000 or later.
+        // When skipping, the vector and viewport fields are passed over, but FrozenLayerCount,
+        // StatusFlags, PlotStyleSheet and RenderMode below are still read for Release2000 or later.
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream) && !FeatureFlags.IsSkipping())
         {
 
@@ -231,20 +231,20 @@ internal sealed partial class RecordEncoder
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
         {
-            // RawColor has to be read here, before the color references further down, because they
-            // take it as their value.
-            ServiceResolver.ReadUIntValue(inputStream, ref viewport.RawColor, 0);
+            // FrozenLayerCount has to be read here, before the frozen-layer references further down,
+            // because they take it as their count.
+            ServiceResolver.ReadUIntValue(inputStream, ref viewport.FrozenLayerCount, 0);
             ServiceResolver.ReadUIntValue(inputStream, ref viewport.StatusFlags, 90);
 
             ServiceResolver.ReadLabelPoint(inputStream, ref viewport.PlotStyleSheet, document, initialOutputStream, 1);
             ServiceResolver.ReadCharValue(inputStream, ref viewport.RenderMode, 281);
             if (!FeatureFlags.IsSkipping())
             {
-                ServiceResolver.ReadCharCode(inputStream, ref viewport.ZeroFeet, 74);
+                ServiceResolver.ReadCharCode(inputStream, ref viewport.UcsAtOrigin, 74);
                 ServiceResolver.ReadCharCode(inputStream, ref viewport.UcsPerViewport, 71);
                 ServiceResolver.ReadPoint3DChecked(ref viewport.UcsOrigin, 110, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref viewport.AngleEnd, 111, inputStream);
-                ServiceResolver.ReadPoint3DChecked(ref viewport.CenterLine, 112, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsXAxis, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref viewport.UcsYAxis, 112, inputStream);
                 ServiceResolver.ReadRangedDouble(ref viewport.Elevation, 146, inputStream);
                 ServiceResolver.ReadUShortField(inputStream, ref viewport.OrthographicType, (int)79);
                 if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
@@ -258,32 +258,32 @@ internal sealed partial class RecordEncoder
             ServiceResolver.ReadCharValue(inputStream, ref viewport.DefaultLightingType, 282);
             ServiceResolver.ReadRangedDouble(ref viewport.Brightness, 141, inputStream);
             ServiceResolver.ReadRangedDouble(ref viewport.Contrast, 142, inputStream);
-            ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.History, 63);
+            ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, viewport.AmbientColor, 63);
         }
         ServiceResolver.ReadVersion13Data(inputStream, document);
-        // Parent comes from this read for Release13 through Release14. For Release2000 it comes
-        // from the read further down, after ClipBoundary, because in that release it follows
-        // ClipBoundary in the handle stream.
+        // ViewportEntityHeader comes from this read for Release13 through Release14. For Release2000
+        // it comes from the read further down, after ClipBoundary, because in that release it
+        // follows ClipBoundary in the handle stream.
         if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, inputStream))
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Parent, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ViewportEntityHeader, 0);
         // Release2000 reads FrozenLayers with mode 5, while Release2004 and later use mode 4. In both
         // cases ClipBoundary follows FrozenLayers.
         if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
         {
-            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.RawColor, 5, handle, document);
+            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.FrozenLayerCount, 5, handle, document);
             ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ClipBoundary, 340);
 
         }
 
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
         {
-            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.RawColor, 4, handle, document);
+            ServiceResolver.ReadColorReference(outputStream, ref viewport.FrozenLayers, (int)viewport.FrozenLayerCount, 4, handle, document);
             ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ClipBoundary, 340);
         }
 
         if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
         {
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Parent, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.ViewportEntityHeader, 0);
 
         }
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
@@ -292,12 +292,12 @@ internal sealed partial class RecordEncoder
             ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.BaseUcs, 346);
         }
 
-        // The order Background, Carrier2, ShadePlot, Sun is the order in the handle stream for
+        // The order Background, VisualStyle, ShadePlot, Sun is the order in the handle stream for
         // Release2007 or later.
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
         {
             ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref viewport.Background, 332);
-            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.Carrier2, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref viewport.VisualStyle, 0);
             ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref viewport.ShadePlot, 333);
             ServiceResolver.ReadHandleReference(outputStream, (int)3, handle, document, ref viewport.Sun, 361);
         }

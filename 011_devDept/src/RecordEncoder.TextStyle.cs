@@ -254,13 +254,13 @@ internal sealed partial class RecordEncoder
 			Emitter.moe(StringResources.GetString(922923146), entry.DefaultLightingType, context, 282);
 			Emitter.mpr(context, StringResources.GetString(922918752), entry.Brightness, 141);
 			Emitter.mpr(context, StringResources.GetString(922918735), entry.Contrast, 142);
-			Emitter.mrm(context, StringResources.GetString(922942753), entry.History, 63);
+			Emitter.mrm(context, StringResources.GetString(922942753), entry.AmbientColor, 63);
 		}
-		// Parent goes before the frozen layers for Release13 through Release14 and after them from
-		// Release2000 on, so each release sees it exactly once in its own place.
+		// ViewportEntityHeader goes before the frozen layers for Release13 through Release14 and after
+		// them from Release2000 on, so each release sees it exactly once in its own place.
 		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
 		{
-			Emitter.mna(context, entry.Parent, StringResources.GetString(922923118), 5, 0);
+			Emitter.mna(context, entry.ViewportEntityHeader, StringResources.GetString(922923118), 5, 0);
 		}
 		// Both Release2000 checks take different branches: the first writes children with handle
 		// code 5 and the second, for Release2004 on, with code 4; each is followed by ClipBoundary.
@@ -276,7 +276,7 @@ internal sealed partial class RecordEncoder
 		}
 		if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
 		{
-			Emitter.mna(context, entry.Parent, StringResources.GetString(922923118), 5, 0);
+			Emitter.mna(context, entry.ViewportEntityHeader, StringResources.GetString(922923118), 5, 0);
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
@@ -288,7 +288,7 @@ internal sealed partial class RecordEncoder
 			// Release2007 adds four handles, two with code 4 and distinct group numbers, after the
 			// reviewer and approver handles.
 			Emitter.mna(context, entry.Background, StringResources.GetString(922918823), 4, 332);
-			Emitter.mna(context, entry.Carrier2, StringResources.GetString(922938332), 5, 0);
+			Emitter.mna(context, entry.VisualStyle, StringResources.GetString(922938332), 5, 0);
 			Emitter.mna(context, entry.ShadePlot, StringResources.GetString(922923052), 4, 333);
 			Emitter.mna(context, entry.Sun, StringResources.GetString(922918833), 3, 361);
 		}

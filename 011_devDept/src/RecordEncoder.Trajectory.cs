@@ -299,14 +299,14 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WriteChar(bufferIn, local.DefaultLightingType, StringResources.GetString(922894083), 282);
 			BlockEncoder.WriteDoubleAlt(bufferIn, local.Brightness, StringResources.GetString(922894092), 141);
 			BlockEncoder.WriteDoubleAlt(bufferIn, local.Contrast, StringResources.GetString(922894092), 142);
-			BlockEncoder.WriteHeader(bufferIn, bufferOut, local.History, 63);
+			BlockEncoder.WriteHeader(bufferIn, bufferOut, local.AmbientColor, 63);
 		}
 		BlockEncoder.ReportIfDiagnostic(bufferIn, dataPackage, bufferOut, propertyData, internalData, returnedValue);
 		// For Release13 to Release14 the parent handle precedes the others; for the releases
 		// checked by IsAbove it is written after ClipBoundary instead.
 		if ( ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, bufferIn) )
 		{
-			BlockEncoder.WriteRecordForward(bufferIn, local.Parent, StringResources.GetString(922923118), 5, 0);
+			BlockEncoder.WriteRecordForward(bufferIn, local.ViewportEntityHeader, StringResources.GetString(922923118), 5, 0);
 		}
 		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
@@ -321,7 +321,7 @@ internal sealed partial class RecordEncoder
 		}
 		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
-			BlockEncoder.WriteRecordForward(bufferIn, local.Parent, StringResources.GetString(922923118), 5, 0);
+			BlockEncoder.WriteRecordForward(bufferIn, local.ViewportEntityHeader, StringResources.GetString(922923118), 5, 0);
 		}
 		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) )
 		{
@@ -333,7 +333,7 @@ internal sealed partial class RecordEncoder
 			// Each handle is written with its own reference type (the second integer), so changing
 			// one alters how a reader resolves it.
 			BlockEncoder.WriteRecordForward(bufferIn, local.Background, StringResources.GetString(922918823), 4, 332);
-			BlockEncoder.WriteRecordForward(bufferIn, local.Carrier2, StringResources.GetString(922938332), 5, 0);
+			BlockEncoder.WriteRecordForward(bufferIn, local.VisualStyle, StringResources.GetString(922938332), 5, 0);
 			BlockEncoder.WriteRecordForward(bufferIn, local.ShadePlot, StringResources.GetString(922923052), 4, 333);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Sun, StringResources.GetString(922918833), 3, 361);
 		}

@@ -44,7 +44,7 @@ internal sealed class ShipmentRecord
 
 	public ushort GridMajor;
 
-	public uint Count;
+	public uint FrozenLayerCount;
 
 	public uint StatusFlags;
 
@@ -52,15 +52,15 @@ internal sealed class ShipmentRecord
 
 	public char RenderMode;
 
-	public char Separator;
+	public char UcsAtOrigin;
 
 	public char UcsPerViewport;
 
 	public Vector33 UcsOrigin;
 
-	public Vector33 Target;
+	public Vector33 UcsXAxis;
 
-	public Vector33 Direction;
+	public Vector33 UcsYAxis;
 
 	public double Elevation;
 
@@ -76,10 +76,10 @@ internal sealed class ShipmentRecord
 
 	public double Contrast;
 
-	public Frame2 Parent;
+	public Frame2 ViewportEntityHeader;
 
 	/// <summary>
-	/// Starts null, unlike History; check before indexing.
+	/// Starts null, unlike AmbientColor; check before indexing.
 	/// </summary>
 	public Frame2[] FrozenLayers;
 
@@ -91,16 +91,17 @@ internal sealed class ShipmentRecord
 
 	public Frame2 Background;
 
-	public Frame2 Carrier2;
+	public Frame2 VisualStyle;
 
 	public Frame2 ShadePlot;
 
 	public Frame2 Sun;
 
 	/// <summary>
-	/// Each instance creates its own TextStyle2, so history is not shared between viewport records.
+	/// Each instance creates its own TextStyle2, so the ambient colour is not shared between viewport
+	/// records.
 	/// </summary>
-	public TextStyle2 History = new TextStyle2();
+	public TextStyle2 AmbientColor = new TextStyle2();
 
 	public ChannelData GetLink()
 	{
