@@ -35,50 +35,50 @@ internal sealed class VisibilityTracer
 	{
 		Edge3 next = default(Edge3);
 		CursorState cursor = default(CursorState);
-		TaggedPlanePoint vertex = avlEdge.GetNextVertex();
-		TaggedPlanePoint vertex2 = avlEdge.GetPreviousVertex();
-		TaggedPlanePoint vertex3 = avlEdge.GetVertex();
+		TaggedPlanePoint nextVertex = avlEdge.GetNextVertex();
+		TaggedPlanePoint previousVertex = avlEdge.GetPreviousVertex();
+		TaggedPlanePoint originVertex = avlEdge.GetVertex();
 		while (true)
 		{
-			if (vertex3.X == target.X && vertex3.Y == target.Y)
+			if (originVertex.X == target.X && originVertex.Y == target.Y)
 			{
 				avlEdge.RotatePrevious();
 				return LocateResult.OnVertex;
 			}
-			double num = geometry.TriangleArea(vertex, vertex3, target);
-			double num2 = geometry.TriangleArea(vertex3, vertex2, target);
-			bool flag;
-			if (num > 0.0)
+			double nextSideArea = geometry.TriangleArea(nextVertex, originVertex, target);
+			double previousSideArea = geometry.TriangleArea(originVertex, previousVertex, target);
+			bool rotateToPrevious;
+			if (nextSideArea > 0.0)
 			{
-				flag = ((num2 > 0.0) ? ((vertex3.X - target.X) * (vertex2.X - vertex.X) + (vertex3.Y - target.Y) * (vertex2.Y - vertex.Y) > 0.0) : true);
+				rotateToPrevious = ((previousSideArea > 0.0) ? ((originVertex.X - target.X) * (previousVertex.X - nextVertex.X) + (originVertex.Y - target.Y) * (previousVertex.Y - nextVertex.Y) > 0.0) : true);
 			}
-			else if (num2 > 0.0)
+			else if (previousSideArea > 0.0)
 			{
-				flag = false;
+				rotateToPrevious = false;
 			}
 			else
 			{
-				if (num == 0.0)
+				if (nextSideArea == 0.0)
 				{
 					avlEdge.RotatePrevious();
 					return LocateResult.OnEdge;
 				}
-				if (num2 == 0.0)
+				if (previousSideArea == 0.0)
 				{
 					avlEdge.RotateNext();
 					return LocateResult.OnEdge;
 				}
 				return LocateResult.InTriangle;
 			}
-			if (flag)
+			if (rotateToPrevious)
 			{
 				avlEdge.RotatePrevious(ref next);
-				vertex2 = vertex3;
+				previousVertex = originVertex;
 			}
 			else
 			{
 				avlEdge.RotateNext(ref next);
-				vertex = vertex3;
+				nextVertex = originVertex;
 			}
 			next.MoveToTwin(ref avlEdge);
 			if (contour.HasConstraints & ignoreFrameEdges)
@@ -95,25 +95,25 @@ internal sealed class VisibilityTracer
 				next.CopyTo(ref avlEdge);
 				return LocateResult.Outside;
 			}
-			vertex3 = avlEdge.GetVertex();
+			originVertex = avlEdge.GetVertex();
 		}
 	}
 
 	public LocateResult ComputeVisibility(PlanePoint target, ref Edge3 avlEdge)
 	{
 		Edge3 candidate = default(Edge3);
-		TaggedPlanePoint vertex = avlEdge.GetNextVertex();
-		double bestDistance = (target.X - vertex.X) * (target.X - vertex.X) + (target.Y - vertex.Y) * (target.Y - vertex.Y);
+		TaggedPlanePoint nextVertex = avlEdge.GetNextVertex();
+		double bestDistance = (target.X - nextVertex.X) * (target.X - nextVertex.X) + (target.Y - nextVertex.Y) * (target.Y - nextVertex.Y);
 		double num;
 		if (bestPath.Cell != null && !Edge3.IsBoundaryCell(bestPath.Cell))
 		{
-			vertex = bestPath.GetNextVertex();
-			if (vertex.X == target.X && vertex.Y == target.Y)
+			nextVertex = bestPath.GetNextVertex();
+			if (nextVertex.X == target.X && nextVertex.Y == target.Y)
 			{
 				bestPath.CopyTo(ref avlEdge);
 				return LocateResult.OnVertex;
 			}
-			num = (target.X - vertex.X) * (target.X - vertex.X) + (target.Y - vertex.Y) * (target.Y - vertex.Y);
+			num = (target.X - nextVertex.X) * (target.X - nextVertex.X) + (target.Y - nextVertex.Y) * (target.Y - nextVertex.Y);
 			if (num < bestDistance)
 			{
 				bestPath.CopyTo(ref avlEdge);
@@ -126,8 +126,8 @@ internal sealed class VisibilityTracer
 			candidate.Cell = item;
 			if (!Edge3.IsBoundaryCell(candidate.Cell))
 			{
-				vertex = candidate.GetNextVertex();
-				num = (target.X - vertex.X) * (target.X - vertex.X) + (target.Y - vertex.Y) * (target.Y - vertex.Y);
+				nextVertex = candidate.GetNextVertex();
+				num = (target.X - nextVertex.X) * (target.X - nextVertex.X) + (target.Y - nextVertex.Y) * (target.Y - nextVertex.Y);
 				if (num < bestDistance)
 				{
 					candidate.CopyTo(ref avlEdge);
@@ -135,23 +135,23 @@ internal sealed class VisibilityTracer
 				}
 			}
 		}
-		vertex = avlEdge.GetNextVertex();
-		TaggedPlanePoint vertex2 = avlEdge.GetPreviousVertex();
-		if (vertex.X == target.X && vertex.Y == target.Y)
+		nextVertex = avlEdge.GetNextVertex();
+		TaggedPlanePoint previousVertex = avlEdge.GetPreviousVertex();
+		if (nextVertex.X == target.X && nextVertex.Y == target.Y)
 		{
 			return LocateResult.OnVertex;
 		}
-		if (vertex2.X == target.X && vertex2.Y == target.Y)
+		if (previousVertex.X == target.X && previousVertex.Y == target.Y)
 		{
 			avlEdge.RotateNext();
 			return LocateResult.OnVertex;
 		}
-		num = geometry.TriangleArea(vertex, vertex2, target);
+		num = geometry.TriangleArea(nextVertex, previousVertex, target);
 		if (num < 0.0)
 		{
 			avlEdge.MoveToTwin();
 		}
-		else if (num == 0.0 && (vertex.X < target.X) == (target.X < vertex2.X) && (vertex.Y < target.Y) == (target.Y < vertex2.Y))
+		else if (num == 0.0 && (nextVertex.X < target.X) == (target.X < previousVertex.X) && (nextVertex.Y < target.Y) == (target.Y < previousVertex.Y))
 		{
 			return LocateResult.OnEdge;
 		}
