@@ -42,40 +42,40 @@ internal sealed class BandCalc
     }
 
     /// <summary>
-    /// Arrays use 1-based indices shifted by the num6, num7 and num9 offsets. A negative info marks
+    /// Arrays use 1-based indices shifted by the dOffset, abOffset and aOffset offsets. A negative info marks
     /// the first failed argument check, and nbl == -1 asks only for the workspace size, reported in
     /// d[eigvals].
     /// </summary>
     public void FactorBlocks(int m, int n, ref double[] a, int lda, int kd, ref double[] ab, int ldab, ref double[] d, int eigvals, int nbl, ref int info)
     {
         int k2 = 0;
-        int imaxval = 0;
-        int num = 0;
-        int length = 0;
-        int num2 = 0;
-        int num3 = 0;
-        int num4 = 0;
-        int num5 = 0;
-        int num6 = 0;
-        int num7 = 0;
-        int num8 = 0;
-        int num9 = 0;
-        int num10 = 0;
-        bool qUICK = false;
+        int panelWidth = 0;
+        int blockSize = 0;
+        int panelInfo = 0;
+        int minBlockSize = 0;
+        int workStride = 0;
+        int workspaceSize = 0;
+        int crossover = 0;
+        int dOffset = 0;
+        int abOffset = 0;
+        int optimalWorkspace = 0;
+        int aOffset = 0;
+        int minDimension = 0;
+        bool sizeQuery = false;
         k2 = 0;
-        length = 0;
-        // Element (i,j) of a sits at a[i + j*kd + num9]. For example, with lda=1 and kd=3, (1,1)
+        panelInfo = 0;
+        // Element (i,j) of a sits at a[i + j*kd + aOffset]. For example, with lda=1 and kd=3, (1,1)
         // maps to 1+3-4 = 0.
-        num9 = -1 - kd + lda;
-        num7 = -1 + ldab;
-        num6 = -1 + eigvals;
+        aOffset = -1 - kd + lda;
+        abOffset = -1 + ldab;
+        dOffset = -1 + eigvals;
         info = 0;
-        // The block size comes from the pool. The suggested workspace n*num is stored before
+        // The block size comes from the pool. The suggested workspace n*blockSize is stored before
         // validation so that a size query still receives it.
-        num = parameterPool.ResolveParameter(1, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1);
-        num8 = n * num;
-        d[1 + num6] = num8;
-        qUICK = nbl == -1;
+        blockSize = parameterPool.ResolveParameter(1, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1);
+        optimalWorkspace = n * blockSize;
+        d[1 + dOffset] = optimalWorkspace;
+        sizeQuery = nbl == -1;
         if (m < 0)
         {
             info = -1;
@@ -88,7 +88,7 @@ internal sealed class BandCalc
         {
             info = -4;
         }
-        else if (nbl < Math.Max(1, n) && !qUICK)
+        else if (nbl < Math.Max(1, n) && !sizeQuery)
         {
             info = -7;
         }
@@ -97,52 +97,52 @@ internal sealed class BandCalc
             errorLog.ReportIllegalValue(StringResources.GetString(923160361), -info);
             return;
         }
-        if (qUICK)
+        if (sizeQuery)
         {
             return;
         }
-        num10 = Math.Min(m, n);
+        minDimension = Math.Min(m, n);
         // An empty matrix reports a workspace of 1 and does no work.
-        if (num10 == 0)
+        if (minDimension == 0)
         {
-            d[1 + num6] = 1.0;
+            d[1 + dOffset] = 1.0;
             return;
         }
-        num2 = 2;
-        num5 = 0;
-        num4 = n;
-        // Blocking is used only for 1 < num < min(m,n). If nbl cannot hold n*num, the block
-        // shrinks to nbl/n, and the minimum block width num2 comes from parameter 2.
-        if (num > 1 && num < num10)
+        minBlockSize = 2;
+        crossover = 0;
+        workspaceSize = n;
+        // Blocking is used only for 1 < blockSize < min(m,n). If nbl cannot hold n*blockSize, the block
+        // shrinks to nbl/n, and the minimum block width minBlockSize comes from parameter 2.
+        if (blockSize > 1 && blockSize < minDimension)
         {
-            num5 = Math.Max(0, parameterPool.ResolveParameter(3, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1));
-            if (num5 < num10)
+            crossover = Math.Max(0, parameterPool.ResolveParameter(3, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1));
+            if (crossover < minDimension)
             {
-                num3 = n;
-                num4 = num3 * num;
-                if (nbl < num4)
+                workStride = n;
+                workspaceSize = workStride * blockSize;
+                if (nbl < workspaceSize)
                 {
-                    num = nbl / num3;
-                    num2 = Math.Max(2, parameterPool.ResolveParameter(2, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1));
+                    blockSize = nbl / workStride;
+                    minBlockSize = Math.Max(2, parameterPool.ResolveParameter(2, StringResources.GetString(923160361), StringResources.GetString(923160859), m, n, -1, -1));
                 }
             }
         }
-        // If the block is below the minimum, or the crossover num5 covers the whole matrix, k2
+        // If the block is below the minimum, or the crossover covers the whole matrix, k2
         // stays 1 and the unblocked call below factors everything.
-        if (num >= num2 && num < num10 && num5 < num10)
+        if (blockSize >= minBlockSize && blockSize < minDimension && crossover < minDimension)
         {
-            // Each step factors a panel of imaxval columns and then updates the columns to its
-            // right. With num10=10, num=4 and num5=3, panels start at 1 and 5, and columns 9 and
+            // Each step factors a panel of panelWidth columns and then updates the columns to its
+            // right. With minDimension=10, blockSize=4 and crossover=3, panels start at 1 and 5, and columns 9 and
             // 10 go to the unblocked call below.
-            for (k2 = 1; num >= 0 ? k2 <= num10 - num5 : k2 >= num10 - num5; k2 += num)
+            for (k2 = 1; blockSize >= 0 ? k2 <= minDimension - crossover : k2 >= minDimension - crossover; k2 += blockSize)
             {
-                imaxval = Math.Min(num10 - k2 + 1, num);
-                factorizer.FactorizeBand(m - k2 + 1, imaxval, ref a, k2 + k2 * kd + num9, kd, ref ab, k2 + num7, ref d, eigvals, ref length);
+                panelWidth = Math.Min(minDimension - k2 + 1, blockSize);
+                factorizer.FactorizeBand(m - k2 + 1, panelWidth, ref a, k2 + k2 * kd + aOffset, kd, ref ab, k2 + abOffset, ref d, eigvals, ref panelInfo);
                 // The trailing update runs only when columns remain to the right of the panel.
-                if (k2 + imaxval <= n)
+                if (k2 + panelWidth <= n)
                 {
-                    columnSolver.SolveTriangular(StringResources.GetString(923160432), StringResources.GetString(923160418), m - k2 + 1, imaxval, ref a, k2 + k2 * kd + num9, kd, ab, k2 + num7, ref d, eigvals, num3);
-                    panelUpdater.ApplyPanelUpdate(StringResources.GetString(923160654), StringResources.GetString(923160564), StringResources.GetString(923160432), StringResources.GetString(923160418), m - k2 + 1, n - k2 - imaxval + 1, imaxval, a, k2 + k2 * kd + num9, kd, d, eigvals, num3, ref a, k2 + (k2 + imaxval) * kd + num9, kd, ref d, imaxval + 1 + num6, num3);
+                    columnSolver.SolveTriangular(StringResources.GetString(923160432), StringResources.GetString(923160418), m - k2 + 1, panelWidth, ref a, k2 + k2 * kd + aOffset, kd, ab, k2 + abOffset, ref d, eigvals, workStride);
+                    panelUpdater.ApplyPanelUpdate(StringResources.GetString(923160654), StringResources.GetString(923160564), StringResources.GetString(923160432), StringResources.GetString(923160418), m - k2 + 1, n - k2 - panelWidth + 1, panelWidth, a, k2 + k2 * kd + aOffset, kd, d, eigvals, workStride, ref a, k2 + (k2 + panelWidth) * kd + aOffset, kd, ref d, panelWidth + 1 + dOffset, workStride);
                 }
             }
         }
@@ -150,11 +150,11 @@ internal sealed class BandCalc
         {
             k2 = 1;
         }
-        if (k2 <= num10)
+        if (k2 <= minDimension)
         {
-            factorizer.FactorizeBand(m - k2 + 1, n - k2 + 1, ref a, k2 + k2 * kd + num9, kd, ref ab, k2 + num7, ref d, eigvals, ref length);
+            factorizer.FactorizeBand(m - k2 + 1, n - k2 + 1, ref a, k2 + k2 * kd + aOffset, kd, ref ab, k2 + abOffset, ref d, eigvals, ref panelInfo);
         }
         // The final workspace report is n, or n times the block size chosen before any shrinking.
-        d[1 + num6] = num4;
+        d[1 + dOffset] = workspaceSize;
     }
 }
