@@ -46,43 +46,43 @@ internal sealed class IndexedTermBinding : Element2
         {
             case ParseState2.Unparsed:
                 {
-                    string text = Text;
-                    int index = text.IndexOf(StringResources.GetString(923163388));
+                    string recordText = Text;
+                    int index = recordText.IndexOf(StringResources.GetString(923163388));
                     while (index > -1)
                     {
-                        text = text.Remove(0, 1);
-                        index = text.IndexOf(StringResources.GetString(923163388));
+                        recordText = recordText.Remove(0, 1);
+                        index = recordText.IndexOf(StringResources.GetString(923163388));
                     }
-                    index = text.IndexOf(StringResources.GetString(923163380));
+                    index = recordText.IndexOf(StringResources.GetString(923163380));
                     while (index > -1)
                     {
-                        text = text.Remove(index, 1);
-                        index = text.IndexOf(StringResources.GetString(923163380));
+                        recordText = recordText.Remove(index, 1);
+                        index = recordText.IndexOf(StringResources.GetString(923163380));
                     }
-                    string text2 = string.Empty;
-                    StepValueHelper.SplitTopLevelComma(ref text, ref text2);
-                    text2 = text2.Trim();
+                    string idText = string.Empty;
+                    StepValueHelper.SplitTopLevelComma(ref recordText, ref idText);
+                    idText = idText.Trim();
                     // Drops the leading reference sigil before parsing the number. An unparsable
                     // id becomes -1, which Find will not match.
-                    text2 = text2.Remove(0, 1);
-                    if (!int.TryParse(text2, out var result))
+                    idText = idText.Remove(0, 1);
+                    if (!int.TryParse(idText, out var parsedId))
                     {
                         _targetId = -1;
                     }
                     else
                     {
-                        _targetId = result;
+                        _targetId = parsedId;
                     }
-                    StepValueHelper.SplitTopLevelComma(ref text, ref text2);
-                    text2 = text2.Trim();
-                    text2 = text2.Remove(0, 1);
-                    if (!int.TryParse(text2, out result))
+                    StepValueHelper.SplitTopLevelComma(ref recordText, ref idText);
+                    idText = idText.Trim();
+                    idText = idText.Remove(0, 1);
+                    if (!int.TryParse(idText, out parsedId))
                     {
                         _bindingId = -1;
                     }
                     else
                     {
-                        _bindingId = result;
+                        _bindingId = parsedId;
                     }
                     Visited = false;
                     Kind = ParseState2.Parsed;

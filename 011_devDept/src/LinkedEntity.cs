@@ -43,34 +43,34 @@ internal sealed class LinkedEntity : Element2
 				return;
 			case ParseState2.Unparsed:
 				{
-					string text = Text;
+					string recordText = Text;
 					// The first parenthesised list holds the child ids. Each item has its leading
 					// character removed before parsing, and an item that fails to parse is stored
 					// as 0.
-					int open = text.IndexOf(StringResources.GetString(923163388));
-					int close = text.IndexOf(StringResources.GetString(923163380));
+					int open = recordText.IndexOf(StringResources.GetString(923163388));
+					int close = recordText.IndexOf(StringResources.GetString(923163380));
 					NodeIndices = new List<int>();
-					string text2 = text.Substring(open + 1, close - open - 1);
-					string text3 = string.Empty;
-					int result = -1;
-					while (text2.Length > 0)
+					string idList = recordText.Substring(open + 1, close - open - 1);
+					string idText = string.Empty;
+					int childId = -1;
+					while (idList.Length > 0)
 					{
-						StepValueHelper.SplitTopLevelComma(ref text2, ref text3);
-						text3 = text3.Trim();
-						text3 = text3.Remove(0, 1);
-						int.TryParse(text3, out result);
-						NodeIndices.Add(result);
+						StepValueHelper.SplitTopLevelComma(ref idList, ref idText);
+						idText = idText.Trim();
+						idText = idText.Remove(0, 1);
+						int.TryParse(idText, out childId);
+						NodeIndices.Add(childId);
 					}
 					// Everything after the list and the next separator is dropped; the next value
 					// is the owner id.
-					text = text.Remove(0, close + 1);
-					int separator = text.IndexOf(StringResources.GetString(923167762));
-					text = text.Remove(0, separator + 1);
-					text = text.Trim();
-					StepValueHelper.SplitTopLevelComma(ref text, ref text3);
-					text3 = text3.Trim();
-					text3 = text3.Remove(0, 1);
-					int.TryParse(text3, out OwnerId);
+					recordText = recordText.Remove(0, close + 1);
+					int separator = recordText.IndexOf(StringResources.GetString(923167762));
+					recordText = recordText.Remove(0, separator + 1);
+					recordText = recordText.Trim();
+					StepValueHelper.SplitTopLevelComma(ref recordText, ref idText);
+					idText = idText.Trim();
+					idText = idText.Remove(0, 1);
+					int.TryParse(idText, out OwnerId);
 					Visited = false;
 					Kind = ParseState2.Parsed;
 					break;
