@@ -67,34 +67,34 @@ internal sealed class MeshEntity : Element2
 		PointListLoader.ReadToken(ref this.Text);
 		PointListLoader.ReadGroup(ref this.Text);
 		PointListLoader.ReadToken(ref this.Text);
-		string text = PointListLoader.ReadGroup(ref this.Text);
-		int[] array = null;
+		string remapGroup = PointListLoader.ReadGroup(ref this.Text);
+		int[] remap = null;
 		// An empty group means no remap, and triangle indices point straight at the points.
-		if (text != string.Empty)
+		if (remapGroup != string.Empty)
 		{
-			array = Enumerable.ToArray<int>(Enumerable.Select<string, int>(text.Split(','), (string s) => int.Parse(s, CultureInfo.InvariantCulture)));
+			remap = Enumerable.ToArray<int>(Enumerable.Select<string, int>(remapGroup.Split(','), (string s) => int.Parse(s, CultureInfo.InvariantCulture)));
 		}
-		string p = PointListLoader.ReadGroup(ref this.Text);
-		List<IndexTriangle> list = new List<IndexTriangle>();
-		foreach (string text2 in PointListLoader.MatchTuples(p))
+		string tupleGroup = PointListLoader.ReadGroup(ref this.Text);
+		List<IndexTriangle> triangleList = new List<IndexTriangle>();
+		foreach (string tuple in PointListLoader.MatchTuples(tupleGroup))
 		{
-			string[] array2 = PointListLoader.SplitFields(text2);
+			string[] fields = PointListLoader.SplitFields(tuple);
 			// Converts to 0-based: a field of 1 becomes 0.
-			int num = int.Parse(array2[0], CultureInfo.InvariantCulture) - 1;
-			int num2 = int.Parse(array2[1], CultureInfo.InvariantCulture) - 1;
-			int num3 = int.Parse(array2[2], CultureInfo.InvariantCulture) - 1;
-			if (array == null || array.Length == 0)
+			int firstIndex = int.Parse(fields[0], CultureInfo.InvariantCulture) - 1;
+			int secondIndex = int.Parse(fields[1], CultureInfo.InvariantCulture) - 1;
+			int thirdIndex = int.Parse(fields[2], CultureInfo.InvariantCulture) - 1;
+			if (remap == null || remap.Length == 0)
 			{
-				list.Add(new IndexTriangle(num, num2, num3));
+				triangleList.Add(new IndexTriangle(firstIndex, secondIndex, thirdIndex));
 			}
 			else
 			{
 				// With a remap, the 0-based index selects an entry, which is itself 1-based; for
 				// example, a field of 2 with remap [5,9,4] gives 9-1=8.
-				list.Add(new IndexTriangle(array[num] - 1, array[num2] - 1, array[num3] - 1));
+				triangleList.Add(new IndexTriangle(remap[firstIndex] - 1, remap[secondIndex] - 1, remap[thirdIndex] - 1));
 			}
 		}
-		return new ValueTuple<Point3D[], List<IndexTriangle>>(loader.GetPoints(), list);
+		return new ValueTuple<Point3D[], List<IndexTriangle>>(loader.GetPoints(), triangleList);
 	}
 
 	private Point3D[] vertices;
