@@ -32,10 +32,10 @@ internal sealed class BitBlock
 		this.codingBlocks = codingBlocks;
 		// The bytes are copied into a new buffer and rewound so the reader starts at bit 0.
 		// bitLength must have a value, or .Value throws here.
-		ByteBuffer val = ByteBuffer.Create(bitData.Length, null);
-		val.WriteBytes(bitData, 0, bitData.Length);
-		val.Rewind();
-		reader = new BitReader(val, (long)this.bitLength.Value);
+		ByteBuffer buffer = ByteBuffer.Create(bitData.Length, null);
+		buffer.WriteBytes(bitData, 0, bitData.Length);
+		buffer.Rewind();
+		reader = new BitReader(buffer, (long)this.bitLength.Value);
 		bitPosition = 0;
 		table = cachedResult;
 	}
@@ -60,17 +60,17 @@ internal sealed class BitBlock
 	public int[] ReadBits()
 	{
 		// Near the end of the block, only the bits that are left get read.
-		int num = Math.Min(32, bitLength.Value - bitPosition);
-		int num2 = reader.ReadBits(num);
-		if (num < 32)
+		int bitCount = Math.Min(32, bitLength.Value - bitPosition);
+		int bits = reader.ReadBits(bitCount);
+		if (bitCount < 32)
 		{
 			// A short final read is moved to the high end of the int. For example, with 5 bits
 			// left the value is shifted left by 27. The second element of the result is the number
 			// of bits actually read.
-			num2 <<= 32 - num;
+			bits <<= 32 - bitCount;
 		}
-		bitPosition += num;
-		return new int[2] { num2, num };
+		bitPosition += bitCount;
+		return new int[2] { bits, bitCount };
 	}
 
 	public BitReader GetReader()
