@@ -22,29 +22,29 @@ internal static class AssemblyInfoHelper
 	/// </summary>
 	private static string[] MergeResourceNames(System.Reflection.Assembly assembly)
 	{
-		var flag = assembly == ownAssembly;
-		var array = assembly.GetManifestResourceNames();
-		if (!flag)
+		var isOwnAssembly = assembly == ownAssembly;
+		var names = assembly.GetManifestResourceNames();
+		if (!isOwnAssembly)
 		{
-			return array;
+			return names;
 		}
-		string[] array2;
-		int num;
-		int num2;
+		string[] extraNames;
+		int realCount;
+		int extraCount;
 		{
-			var array3 = ResourceStrings.GetString(984958252 /*0x3ae85ccc*/).Split('|');
-			array2 = array3;
-			num = array.Length;
-			num2 = array2.Length;
-			// Growing in place keeps the real names at indexes 0..num-1. With 3 real and 2 extra
+			var splitNames = ResourceStrings.GetString(984958252 /*0x3ae85ccc*/).Split('|');
+			extraNames = splitNames;
+			realCount = names.Length;
+			extraCount = extraNames.Length;
+			// Growing in place keeps the real names at indexes 0..realCount-1. With 3 real and 2 extra
 			// names, the new length is 5 and the extras land at 3 and 4.
-			Array.Resize(ref array, num + num2);
+			Array.Resize(ref names, realCount + extraCount);
 		}
-		for (var i = 0; i != num2; i++)
+		for (var i = 0; i != extraCount; i++)
 		{
-			array[num + i] = array2[i];
+			names[realCount + i] = extraNames[i];
 		}
-		return array;
+		return names;
 	}
 
 	internal static string[] GetResourceNames(System.Reflection.Assembly assembly)
@@ -60,38 +60,38 @@ internal static class AssemblyInfoHelper
 	/// </summary>
 	internal static System.Reflection.AssemblyName[] GetReferencedAssemblyNames(System.Reflection.Assembly assembly)
 	{
-		var flag = assembly == ownAssembly;
+		var isOwnAssembly = assembly == ownAssembly;
 		var referencedAssemblies = assembly.GetReferencedAssemblies();
-		if (!flag)
+		if (!isOwnAssembly)
 		{
 			return referencedAssemblies;
 		}
-		var array = ResourceStrings.GetString(984958241 /*0x3ae85c9f*/).Split('|');
-		var list = new List<string>(referencedAssemblies.Length + array.Length);
-		var array2 = array;
-		foreach (var item in array2)
+		var extraNames = ResourceStrings.GetString(984958241 /*0x3ae85c9f*/).Split('|');
+		var fullNames = new List<string>(referencedAssemblies.Length + extraNames.Length);
+		var extras = extraNames;
+		foreach (var item in extras)
 		{
-			list.Add(item);
+			fullNames.Add(item);
 		}
-		var array3 = referencedAssemblies;
-		foreach (var assemblyName in array3)
+		var references = referencedAssemblies;
+		foreach (var assemblyName in references)
 		{
 			var fullName = assemblyName.FullName;
 			// List.Contains compares whole strings, ordinally, so a full name that differs only in
 			// case or spacing still counts as new.
-			if (!list.Contains(fullName))
+			if (!fullNames.Contains(fullName))
 			{
-				list.Add(fullName);
+				fullNames.Add(fullName);
 			}
 		}
-		var count = list.Count;
-		var array4 = new System.Reflection.AssemblyName[count];
+		var count = fullNames.Count;
+		var assemblyNames = new System.Reflection.AssemblyName[count];
 		for (var j = 0; j != count; j++)
 		{
 			// Each entry is parsed back into an AssemblyName; an extra name that is not a valid
 			// display name throws here.
-			array4[j] = new System.Reflection.AssemblyName(list[j]);
+			assemblyNames[j] = new System.Reflection.AssemblyName(fullNames[j]);
 		}
-		return array4;
+		return assemblyNames;
 	}
 }
