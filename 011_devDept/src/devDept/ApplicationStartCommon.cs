@@ -20,34 +20,34 @@ internal static class ApplicationStartCommon
 		{
 			return referencedAssemblies;
 		}
-		string[] array = StringResources.GetString(922952616).Split('|');
-		List<string> list = new List<string>(referencedAssemblies.Length + array.Length);
-		string[] array2 = array;
-		foreach (string item in array2)
+		string[] extraNames = StringResources.GetString(922952616).Split('|');
+		List<string> fullNames = new List<string>(referencedAssemblies.Length + extraNames.Length);
+		string[] extras = extraNames;
+		foreach (string item in extras)
 		{
-			list.Add(item);
+			fullNames.Add(item);
 		}
-		AssemblyName[] array3 = referencedAssemblies;
-		foreach (AssemblyName assemblyName in array3)
+		AssemblyName[] references = referencedAssemblies;
+		foreach (AssemblyName assemblyName in references)
 		{
 			string fullName = assemblyName.FullName;
-			if (!list.Contains(fullName))
+			if (!fullNames.Contains(fullName))
 			{
-				list.Add(fullName);
+				fullNames.Add(fullName);
 			}
 		}
-		int count = list.Count;
+		int count = fullNames.Count;
 		checked
 		{
-			AssemblyName[] array4 = new AssemblyName[count - 1 + 1];
-			int num = 0;
-			int count2 = list.Count;
-			while (num != count2)
+			AssemblyName[] assemblyNames = new AssemblyName[count - 1 + 1];
+			int index = 0;
+			int nameCount = fullNames.Count;
+			while (index != nameCount)
 			{
-				array4[num] = new AssemblyName(list[num]);
-				num++;
+				assemblyNames[index] = new AssemblyName(fullNames[index]);
+				index++;
 			}
-			return array4;
+			return assemblyNames;
 		}
 	}
 }
