@@ -13,70 +13,70 @@ internal sealed class PairReference : Element2
     internal Element2 secondTarget;
 
     internal PairReference(
-      int a,
-      string b,
-      string c,
-      Dictionary<int, Element2> d,
-      ref int e,
-      bool f)
-      : base(a, b, c, d, ref e, f)
+      int id,
+      string title,
+      string text,
+      Dictionary<int, Element2> elements,
+      ref int nextId,
+      bool flag)
+      : base(id, title, text, elements, ref nextId, flag)
     {
         this.firstId = -1;
         this.secondId = -1;
         this.firstTarget = (ReferenceResolver) null;
-        this.Reset(d, f);
+        this.Reset(elements, flag);
     }
 
     internal override void Reset(
-      Dictionary<int, Element2> a,
-      bool b)
+      Dictionary<int, Element2> elements,
+      bool flag)
     {
         this.Visited = false;
         switch (this.Kind)
         {
             case ParseState2.Unparsed:
-                string text1 = this.Text;
-                string txa1 = string.Empty;
-                int result = -1;
-                StepValueHelper.SplitTopLevelComma(ref text1, ref txa1);
-                string str1 = txa1.Trim();
+                string remainingText = this.Text;
+                string skippedField = string.Empty;
+                int parsedId = -1;
+                StepValueHelper.SplitTopLevelComma(ref remainingText, ref skippedField);
+                string trimmedSkipped = skippedField.Trim();
                 // The first field is dropped; for each later field the leading character is
                 // removed before parsing.
-                string txa2 = str1.Remove(0, 1);
-                StepValueHelper.SplitTopLevelComma(ref text1, ref txa2);
-                string str2 = txa2.Trim();
-                string txa3 = str2.Remove(0, 1);
-                int.TryParse(txa3, out result);
+                string nextField = trimmedSkipped.Remove(0, 1);
+                StepValueHelper.SplitTopLevelComma(ref remainingText, ref nextField);
+                string trimmedField = nextField.Trim();
+                string idText = trimmedField.Remove(0, 1);
+                int.TryParse(idText, out parsedId);
                 // A zero parse, whether a failed parse or a literal 0, keeps reading further
                 // fields until a nonzero id appears. If no later field ever parses to a nonzero
                 // id, this loop does not finish.
-                if (result != 0)
+                if (parsedId != 0)
                 {
-                    this.firstId = result;
+                    this.firstId = parsedId;
                 }
                 else
                 {
                     do
                     {
-                        StepValueHelper.SplitTopLevelComma(ref text1, ref txa3);
-                        txa3 = txa3.Trim();
-                        txa3 = txa3.Remove(0, 1);
-                        int.TryParse(txa3, out result);
+                        StepValueHelper.SplitTopLevelComma(ref remainingText, ref idText);
+                        idText = idText.Trim();
+                        idText = idText.Remove(0, 1);
+                        int.TryParse(idText, out parsedId);
                     }
-                    while (result.Equals(0));
-                    this.firstId = result;
+                    while (parsedId.Equals(0));
+                    this.firstId = parsedId;
                 }
-                StepValueHelper.SplitTopLevelComma(ref text1, ref txa3);
-                string str3 = txa3.Trim();
-                string txa4 = str3.Remove(0, 1);
-                int.TryParse(txa4, out result);
-                this.secondId = result;
+                StepValueHelper.SplitTopLevelComma(ref remainingText, ref idText);
+                string trimmedSecond = idText.Trim();
+                string secondIdText = trimmedSecond.Remove(0, 1);
+                int.TryParse(secondIdText, out parsedId);
+                this.secondId = parsedId;
                 this.Visited = false;
                 this.Kind = ParseState2.Parsed;
                 break;
             case ParseState2.Parsed:
-                this.firstTarget = Element2.Find(this.firstId, a) as ReferenceResolver;
-                this.secondTarget = Element2.Find(this.secondId, a);
+                this.firstTarget = Element2.Find(this.firstId, elements) as ReferenceResolver;
+                this.secondTarget = Element2.Find(this.secondId, elements);
                 // Moves to fxy only when both targets resolve with the right types; otherwise the
                 // next pass tries again.
                 if (this.firstTarget == null || this.secondTarget == null)
