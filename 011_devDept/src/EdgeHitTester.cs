@@ -32,7 +32,7 @@ internal class EdgeHitTester : SegmentChain
     /// </summary>
     public bool TryFindNearest(double value, double x, double y, double width, double height, devDept.Geometry.Point2D reference, out devDept.Geometry.Point3D nearest)
     {
-        global::System.Collections.Generic.List<devDept.Geometry.Point3D> list = new global::System.Collections.Generic.List<devDept.Geometry.Point3D>();
+        global::System.Collections.Generic.List<devDept.Geometry.Point3D> hits = new global::System.Collections.Generic.List<devDept.Geometry.Point3D>();
         foreach (Edge2 item in this.Pieces)
         {
             Vector32 start = this.PointAt(item.Min);
@@ -41,32 +41,32 @@ internal class EdgeHitTester : SegmentChain
             devDept.Geometry.Point3D endPoint = new devDept.Geometry.Point3D(end.X, end.Y, end.Z);
             if (this.IsInside(startPoint, new devDept.Geometry.Point2D(x, y), new devDept.Geometry.Point2D(x + width, y + height)))
             {
-                list.Add(startPoint);
+                hits.Add(startPoint);
             }
             if (this.IsInside(endPoint, new devDept.Geometry.Point2D(x, y), new devDept.Geometry.Point2D(x + width, y + height)))
             {
-                list.Add(endPoint);
+                hits.Add(endPoint);
             }
         }
         nearest = null;
-        if (list.Count == 2)
+        if (hits.Count == 2)
         {
-            double num = devDept.Geometry.Point2D.DistanceSquared(reference, list[0]);
-            double num2 = devDept.Geometry.Point2D.DistanceSquared(reference, list[1]);
+            double firstDistance = devDept.Geometry.Point2D.DistanceSquared(reference, hits[0]);
+            double secondDistance = devDept.Geometry.Point2D.DistanceSquared(reference, hits[1]);
             // On equal distances the second point is taken.
-            if (num < num2)
+            if (firstDistance < secondDistance)
             {
-                nearest = list[0];
+                nearest = hits[0];
             }
             else
             {
-                nearest = list[1];
+                nearest = hits[1];
             }
             return true;
         }
-        if (list.Count == 1)
+        if (hits.Count == 1)
         {
-            nearest = list[0];
+            nearest = hits[0];
             return true;
         }
         return false;

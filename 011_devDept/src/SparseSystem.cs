@@ -59,13 +59,13 @@ internal sealed class SparseSystem {
     /// read misaligns every field that follows.
     /// </summary>
     public static SparseSystem ReadFrom(ParameterBlock block) {
-        int num;
-        int num2;
+        int groupIndex;
+        int blockGroupIndex;
         ByteBuffer buffer = block.GetSource();
-        IList<IList<int>> list;
-        list = new List<IList<int>>();
-        for (num = 0; num < 8; num++) {
-            list.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        IList<IList<int>> groupList;
+        groupList = new List<IList<int>>();
+        for (groupIndex = 0; groupIndex < 8; groupIndex++) {
+            groupList.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
         }
 
         IList<int> rowIndices = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
@@ -73,10 +73,10 @@ internal sealed class SparseSystem {
         // Node indices and markers are stored as bytes, while the other lists are stored as 32-bit
         // values.
         IList<int> nodeIndices = IndexReader.ReadMappedIndices(block, ElementKind.Byte);
-        IList<IList<int>> list3;
-        list3 = new List<IList<int>>();
-        for (num2 = 0; num2 < 8; num2++) {
-            list3.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        IList<IList<int>> blockGroupList;
+        blockGroupList = new List<IList<int>>();
+        for (blockGroupIndex = 0; blockGroupIndex < 8; blockGroupIndex++) {
+            blockGroupList.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
         }
 
         IList<int> blockRows = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
@@ -87,6 +87,6 @@ internal sealed class SparseSystem {
         // The size is read only to move the stream past it; the constructor does not keep it.
         long size = buffer.ReadAlignedUInt();
         SystemHeader header = SystemHeader.Read(block);
-        return new SparseSystem(list, rowIndices, columnIndices, nodeIndices, list3, blockRows, blockColumns, offsets, markers, levels, size, header);
+        return new SparseSystem(groupList, rowIndices, columnIndices, nodeIndices, blockGroupList, blockRows, blockColumns, offsets, markers, levels, size, header);
     }
 }
