@@ -30,49 +30,49 @@ internal sealed class BezierPatchEntity : ElementBase2
 	/// <summary>
 	/// Hands out the internal arrays themselves, and they are null unless ReadParameters read type 3.
 	/// </summary>
-	public void GetData(out int bits4, out double[] widths, out Vector3D[][] worldSpaceCoordinates)
+	public void GetData(out int patchType, out double[] knots, out Vector3D[][] points)
 	{
-		bits4 = m_type;
-		widths = m_knots;
-		worldSpaceCoordinates = m_points;
+		patchType = m_type;
+		knots = m_knots;
+		points = m_points;
 	}
 
-	public override void ReadParameters(string string1, List<ElementBase2> paths)
+	public override void ReadParameters(string text, List<ElementBase2> elements)
 	{
-		string[] array = ElementBase2.SplitFields(string1);
-		m_type = SerialHelper.ParseLeadingInt(array[1]);
+		string[] fields = ElementBase2.SplitFields(text);
+		m_type = SerialHelper.ParseLeadingInt(fields[1]);
 		// Only type 3 carries knots and points. Other types keep just the type and leave the
 		// arrays untouched.
 		if (m_type != 3)
 		{
 			return;
 		}
-		m_first = SerialHelper.ParseLeadingInt(array[2]);
-		m_second = SerialHelper.ParseLeadingInt(array[3]);
-		int num = SerialHelper.ParseLeadingInt(array[4]);
+		m_first = SerialHelper.ParseLeadingInt(fields[2]);
+		m_second = SerialHelper.ParseLeadingInt(fields[3]);
+		int segmentCount = SerialHelper.ParseLeadingInt(fields[4]);
 		// Field count needed is 5 header fields, n+1 knots and 12 values per segment. With n=2
 		// that is 5+3+24=32. The long arithmetic keeps a huge n from overflowing the check.
-		if (num < 0 || 5L + (num + 1L) + 12L * num > array.Length)
+		if (segmentCount < 0 || 5L + (segmentCount + 1L) + 12L * segmentCount > fields.Length)
 		{
 			throw new FormatException();
 		}
-		m_knots = new double[num + 1];
-		int num2 = 5;
-		for (int i = 0; i < num + 1; i++)
+		m_knots = new double[segmentCount + 1];
+		int fieldIndex = 5;
+		for (int i = 0; i < segmentCount + 1; i++)
 		{
-			m_knots[i] = Utility.DoubleParse(array[num2++]);
+			m_knots[i] = Utility.DoubleParse(fields[fieldIndex++]);
 		}
-		m_points = new Vector3D[num][];
-		for (int j = 0; j < num; j++)
+		m_points = new Vector3D[segmentCount][];
+		for (int j = 0; j < segmentCount; j++)
 		{
 			m_points[j] = new Vector3D[4];
 			// Each 12-value block is four x values, then four y values, then four z values. Point
 			// k takes its x, y and z from offsets k, k+4 and k+8.
-			m_points[j][0] = new Vector3D(Utility.DoubleParse(array[num2]), Utility.DoubleParse(array[num2 + 4]), Utility.DoubleParse(array[num2 + 8]));
-			m_points[j][1] = new Vector3D(Utility.DoubleParse(array[num2 + 1]), Utility.DoubleParse(array[num2 + 5]), Utility.DoubleParse(array[num2 + 9]));
-			m_points[j][2] = new Vector3D(Utility.DoubleParse(array[num2 + 2]), Utility.DoubleParse(array[num2 + 6]), Utility.DoubleParse(array[num2 + 10]));
-			m_points[j][3] = new Vector3D(Utility.DoubleParse(array[num2 + 3]), Utility.DoubleParse(array[num2 + 7]), Utility.DoubleParse(array[num2 + 11]));
-			num2 += 12;
+			m_points[j][0] = new Vector3D(Utility.DoubleParse(fields[fieldIndex]), Utility.DoubleParse(fields[fieldIndex + 4]), Utility.DoubleParse(fields[fieldIndex + 8]));
+			m_points[j][1] = new Vector3D(Utility.DoubleParse(fields[fieldIndex + 1]), Utility.DoubleParse(fields[fieldIndex + 5]), Utility.DoubleParse(fields[fieldIndex + 9]));
+			m_points[j][2] = new Vector3D(Utility.DoubleParse(fields[fieldIndex + 2]), Utility.DoubleParse(fields[fieldIndex + 6]), Utility.DoubleParse(fields[fieldIndex + 10]));
+			m_points[j][3] = new Vector3D(Utility.DoubleParse(fields[fieldIndex + 3]), Utility.DoubleParse(fields[fieldIndex + 7]), Utility.DoubleParse(fields[fieldIndex + 11]));
+			fieldIndex += 12;
 		}
 	}
 }
