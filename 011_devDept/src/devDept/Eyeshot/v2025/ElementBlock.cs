@@ -29,17 +29,17 @@ internal sealed class ElementBlock : Entity2
 	public override void WriteFlagEntry(Dictionary<string, int> entries)
 	{
 		base.WriteFlagEntry(entries);
-		int num = Indices.Length;
-		AppendNumber(num, ',');
+		int count = Indices.Length;
+		AppendNumber(count, ',');
 		checked
 		{
-			for (int i = 0; i < num - 1; i++)
+			for (int i = 0; i < count - 1; i++)
 			{
 				AppendNumber(Indices[i], ',');
 				AppendFlag(Flags[i], ',');
 			}
-			AppendNumber(Indices[num - 1], ',');
-			AppendFlag(Flags[num - 1], ';');
+			AppendNumber(Indices[count - 1], ',');
+			AppendFlag(Flags[count - 1], ';');
 		}
 	}
 
@@ -49,18 +49,18 @@ internal sealed class ElementBlock : Entity2
 	/// </summary>
 	public override void ProcessChildren(string line, List<Entity2> entities)
 	{
-		string[] array = Entity2.SplitFields(line);
-		int num = StringCodec.ParseLengthPrefix(array[1]);
-		Indices = new int[checked(num - 1 + 1)];
-		Flags = new bool[checked(num - 1 + 1)];
-		int num2 = 0;
+		string[] fields = Entity2.SplitFields(line);
+		int count = StringCodec.ParseLengthPrefix(fields[1]);
+		Indices = new int[checked(count - 1 + 1)];
+		Flags = new bool[checked(count - 1 + 1)];
+		int firstIndex = 0;
 		checked
 		{
-			int num3 = num - 1;
-			for (int i = num2; i <= num3; i++)
+			int lastIndex = count - 1;
+			for (int i = firstIndex; i <= lastIndex; i++)
 			{
-				Indices[i] = StringCodec.ParseLengthPrefix(array[2 + i * 2]);
-				Flags[i] = StringCodec.ParseLengthPrefix(array[3 + i * 2]) == 1;
+				Indices[i] = StringCodec.ParseLengthPrefix(fields[2 + i * 2]);
+				Flags[i] = StringCodec.ParseLengthPrefix(fields[3 + i * 2]) == 1;
 			}
 		}
 	}
