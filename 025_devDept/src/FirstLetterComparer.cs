@@ -9,57 +9,57 @@ internal sealed class FirstLetterComparer
 	/// <returns>True if characters are the same (using a case insensitive rule), false otherwise.</returns>
 	public bool CompareFirstLetter(string a, string b)
 	{
-		bool flag = false;
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		bool isSame = false;
+		int codeA = 0;
+		int codeB = 0;
+		int zCode = 0;
 		a = a.Substring(0, 1);
 		b = b.Substring(0, 1);
-		flag = a == b;
-		if (flag)
+		isSame = a == b;
+		if (isSame)
 		{
-			return flag;
+			return isSame;
 		}
-		num3 = Convert.ToInt32('Z');
-		num = Convert.ToInt32(Convert.ToChar(a));
-		num2 = Convert.ToInt32(Convert.ToChar(b));
+		zCode = Convert.ToInt32('Z');
+		codeA = Convert.ToInt32(Convert.ToChar(a));
+		codeB = Convert.ToInt32(Convert.ToChar(b));
 		// Maps ASCII lowercase to uppercase by subtracting 32. Example: 'b' is 98, becomes 66, and
 		// matches 'B'.
-		if (num3 == 90 || num3 == 122)
+		if (zCode == 90 || zCode == 122)
 		{
-			if (num >= 97 && num <= 122)
+			if (codeA >= 97 && codeA <= 122)
 			{
-				num -= 32;
+				codeA -= 32;
 			}
-			if (num2 >= 97 && num2 <= 122)
+			if (codeB >= 97 && codeB <= 122)
 			{
-				num2 -= 32;
+				codeB -= 32;
 			}
 		}
-		else if (num3 == 233 || num3 == 169)
+		else if (zCode == 233 || zCode == 169)
 		{
-			if ((num >= 129 && num <= 137) || (num >= 145 && num <= 153) || (num >= 162 && num <= 169))
+			if ((codeA >= 129 && codeA <= 137) || (codeA >= 145 && codeA <= 153) || (codeA >= 162 && codeA <= 169))
 			{
-				num += 64;
+				codeA += 64;
 			}
-			if ((num2 >= 129 && num2 <= 137) || (num2 >= 145 && num2 <= 153) || (num2 >= 162 && num2 <= 169))
+			if ((codeB >= 129 && codeB <= 137) || (codeB >= 145 && codeB <= 153) || (codeB >= 162 && codeB <= 169))
 			{
-				num2 += 64;
+				codeB += 64;
 			}
 		}
-		else if (num3 == 218 || num3 == 250)
+		else if (zCode == 218 || zCode == 250)
 		{
-			if (num >= 225 && num <= 250)
+			if (codeA >= 225 && codeA <= 250)
 			{
-				num -= 32;
+				codeA -= 32;
 			}
-			if (num2 >= 225 && num2 <= 250)
+			if (codeB >= 225 && codeB <= 250)
 			{
-				num2 -= 32;
+				codeB -= 32;
 			}
 		}
 		// Characters outside the handled ranges match only when their codes are equal.
-		flag = (num == num2);
-		return flag;
+		isSame = (codeA == codeB);
+		return isSame;
 	}
 }
