@@ -17,16 +17,16 @@ internal sealed class ScaledNormCalculator
     {
         int ix = 0;
         double absxi = 0.0;
-        int num1 = -1 + ofsx;
+        int xOffset = -1 + ofsx;
         if (n > 0)
         {
             ix = 1;
             while (incx >= 0 ? ix <= 1 + (n - 1) * incx : ix >= 1 + (n - 1) * incx)
             {
                 // Zero elements are skipped, so scale is never divided by zero.
-                if (x[ix + num1] != 0.0)
+                if (x[ix + xOffset] != 0.0)
                 {
-                    absxi = System.Math.Abs(x[ix + num1]);
+                    absxi = System.Math.Abs(x[ix + xOffset]);
                     // A larger element becomes the new scale. For example, scale 1, sumsq 1 and
                     // element 2 give sumsq 1.25 and scale 2, and 2² × 1.25 = 5 = 1 + 4.
                     if (scale < absxi)
