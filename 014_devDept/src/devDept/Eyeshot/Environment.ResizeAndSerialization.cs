@@ -656,6 +656,7 @@ namespace devDept.Eyeshot
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new SceneBinder();
                 this.Blocks = (BlockKeyedCollection)formatter.Deserialize(stream);
                 SetMaterials((MaterialKeyedCollection)formatter.Deserialize(stream));
                 this.EntityList = (EntityList)formatter.Deserialize(stream);
@@ -673,6 +674,24 @@ namespace devDept.Eyeshot
             finally
             {
                 RestoreCursor2(oldCursorWpf);
+            }
+        }
+
+        private sealed class SceneBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            /// <summary>
+            /// Types are resolved only from the library and System.Drawing, or from the core library when they are
+            /// primitives, strings, arrays, string comparers or generic collections. Anything else throws, which ends the load.
+            /// </summary>
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeof(Environment).Assembly.GetType(typeName, false) ?? typeof(Color).Assembly.GetType(typeName, false);
+                if (type != null)
+                    return type;
+                type = typeof(object).Assembly.GetType(typeName, false);
+                if (type != null && (type.IsPrimitive || type.IsArray || type == typeof(string) || typeof(StringComparer).IsAssignableFrom(type) || (type.IsGenericType && type.Namespace.StartsWith("System.Collections", StringComparison.Ordinal))))
+                    return type;
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in scene: " + typeName);
             }
         }
 
