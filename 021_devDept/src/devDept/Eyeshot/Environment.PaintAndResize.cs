@@ -1011,6 +1011,7 @@ namespace devDept.Eyeshot
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new SceneBinder();
 
                 this.Materials2 = (MaterialKeyedCollection)bf.Deserialize(stream);
                 this.Layers = (LayerKeyedCollection)bf.Deserialize(stream);
@@ -1026,6 +1027,24 @@ namespace devDept.Eyeshot
             finally
             {
                 RestoreCursors(oldModelCursor);
+            }
+        }
+
+        private sealed class SceneBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            /// <summary>
+            /// Types are resolved only from the library and System.Drawing, or from the core library when they are
+            /// primitives, strings, arrays, string comparers or generic collections. Anything else throws, which ends the load.
+            /// </summary>
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeof(Environment).Assembly.GetType(typeName, false) ?? typeof(Color).Assembly.GetType(typeName, false);
+                if (type != null)
+                    return type;
+                type = typeof(object).Assembly.GetType(typeName, false);
+                if (type != null && (type.IsPrimitive || type.IsArray || type == typeof(string) || typeof(StringComparer).IsAssignableFrom(type) || (type.IsGenericType && type.Namespace.StartsWith("System.Collections", StringComparison.Ordinal))))
+                    return type;
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in scene: " + typeName);
             }
         }
         #endregion
