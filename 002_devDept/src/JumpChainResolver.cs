@@ -425,8 +425,9 @@ internal sealed class JumpChainResolver
 				}
 			}
 
-			// The step back equals the window length of 5 bytes.
-			backwardsOffset -= window.Length;
+			// The step back is one byte less than the window length of 5 bytes, so each pair of
+			// adjacent windows shares a byte and a pair straddling their edge is still tested.
+			backwardsOffset -= WINDOW_SIZE;
 			if (backwardsOffset < 0)
 			{
 				break;
