@@ -61,9 +61,9 @@ internal sealed class ListBoxFormField : NamedItemBase
     }
 
     /// <summary>
-    /// True only when the style equals cdv.MultiSelect.
+    /// True whenever MultiSelect is set, even alongside other flags.
     /// </summary>
     public bool IsCompactStyle() {
-        return this.GetStyle().Equals(cdv.MultiSelect);
+        return (this.GetStyle() & cdv.MultiSelect) == cdv.MultiSelect;
     }
 }
