@@ -111,6 +111,19 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void WriteObjMadeFromAnEntityListWritesTheGivenMaterials()
+		{
+			string path = Path.Combine(folder, "listed.obj");
+			WriteParamsWithMaterials lineOnWalls = LineOnLayer("Walls");
+			var materials = new Dictionary<string, Material> { { "Steel", new Material("Steel", Color.Gray) } };
+			new WriteOBJ(lineOnWalls.Entities, lineOnWalls.Layers, new Dictionary<string, Block>(), materials, path, linearUnitsType.Millimeters).DoWork();
+
+			string mtl = File.ReadAllText(Path.Combine(folder, "listed.mtl"));
+			Assert.Contains("newmtl Steel", mtl);
+			Assert.Contains("newmtl ByLayerWalls", mtl);
+		}
+
+		[Fact]
 		public void Read3dsStopsAtItsHiddenStep()
 		{
 			string path = Path.Combine(folder, "empty.3ds");

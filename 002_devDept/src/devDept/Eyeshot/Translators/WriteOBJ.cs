@@ -13,7 +13,7 @@ namespace devDept.Eyeshot.Translators
 	public class WriteOBJ : WriteFileAsyncWithUnits
 	{
 		/// <summary>IDictionary{string, Material} containing the materials to assign to the layers. Usable key values are layer names. </summary>
-		protected readonly MaterialKeyedCollection materials;
+		protected readonly MaterialKeyedCollection materials = new MaterialKeyedCollection();
 
 		///<summary>Exports the content currently displayed in the *Environment* as a OBJ file.</summary>
 		///<param name="environment">*Environment* containing the 3D objects to export.</param>
