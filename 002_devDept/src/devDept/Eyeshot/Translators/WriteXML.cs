@@ -85,7 +85,7 @@ namespace devDept.Eyeshot.Translators
         {
             try
             {
-                XmlTextWriter xw = new XmlTextWriter(Stream ?? File.Open(FileName, FileMode.Create, FileAccess.Write), Encoding.ASCII);
+                XmlTextWriter xw = new XmlTextWriter(Stream ?? File.Open(FileName, FileMode.Create, FileAccess.Write), Encoding.UTF8);
 
                 xw.Formatting = Formatting.Indented;
 

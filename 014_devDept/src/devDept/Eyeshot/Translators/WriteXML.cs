@@ -84,7 +84,7 @@ namespace devDept.Eyeshot.Translators {
         }
 
         private void DoWorkForXML(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs) {
-			var tw = new XmlTextWriter(Stream?? File.Open(FileName, FileMode.Create, FileAccess.Write), Encoding.ASCII);
+			var tw = new XmlTextWriter(Stream?? File.Open(FileName, FileMode.Create, FileAccess.Write), Encoding.UTF8);
             tw.Formatting = Formatting.Indented;
             SetWriter(tw);
 

@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Translators
 		{
 			try
 			{
-				var textWriter = new XmlTextWriter(Stream ?? File.Open(FilePath, FileMode.Create, FileAccess.Write), Encoding.ASCII);
+				var textWriter = new XmlTextWriter(Stream ?? File.Open(FilePath, FileMode.Create, FileAccess.Write), Encoding.UTF8);
 				textWriter.Formatting = Formatting.Indented;
 
 				SetWriter(textWriter);
