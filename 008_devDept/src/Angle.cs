@@ -135,7 +135,7 @@ internal struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IFor
     /// <returns>Angle in Gradians.</returns>
     public float GetGradians()
     {
-        return FloatMath.RadiansToTurns(this.angle);
+        return FloatMath.RadiansToGradians(this.angle);
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ internal struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IFor
     /// <param name="angle">Angle in Gradians.</param>
     public void SetGradians(float angle)
     {
-        this.angle = FloatMath.TurnsToRadians(angle);
+        this.angle = FloatMath.GradiansToRadians(angle);
     }
 
     /// <summary>
@@ -300,7 +300,7 @@ internal struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IFor
     /// <returns>Angle in revolutions.</returns>
     public float GetRevolutions()
     {
-        return FloatMath.RadiansToGradians(this.angle);
+        return FloatMath.RadiansToTurns(this.angle);
     }
 
     /// <summary>
@@ -309,7 +309,7 @@ internal struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IFor
     /// <param name="angle">Angle in revolutions.</param>
     public void SetRevolutions(float angle)
     {
-        this.angle = FloatMath.GradiansToRadians(angle);
+        this.angle = FloatMath.TurnsToRadians(angle);
     }
 
     #endregion Radian
