@@ -89,8 +89,8 @@ internal sealed class PageXmlExporter : ReportBase
 
     /// <summary>
     /// Scales and rounds each coordinate, flipping y so it counts down from the top edge, then
-    /// clamps both to 1..extent-1. With height 100 and scale 1, the point (0, 20) gives x 1 and y
-    /// 80. The upper clamp runs last, so it wins when an extent is under 2.
+    /// clamps both to 1..scaled extent-1. With height 100 and scale 1, the point (0, 20) gives x 1
+    /// and y 80. The upper clamp runs last, so it wins when a scaled extent is under 2.
     /// </summary>
     public static string FormatPoint(Point2D2 point, double width, double height, double scale)
     {
@@ -98,8 +98,8 @@ internal sealed class PageXmlExporter : ReportBase
         var y = System.Math.Round((height - point.aaqh()) * scale);
         x = x > 1 ? x : 1;
         y = y > 1 ? y : 1;
-        x = x < width - 1 ? x : width - 1;
-        y = y < height - 1 ? y : height - 1;
+        x = x < width * scale - 1 ? x : width * scale - 1;
+        y = y < height * scale - 1 ? y : height * scale - 1;
 
         return x.ToString(ResourceStrings.GetString(984735507)) + ResourceStrings.GetString(984741302) +
                 y.ToString(ResourceStrings.GetString(984735507));
