@@ -269,12 +269,11 @@ class FrameBufferObject : FrameBufferObjectBase
         OpenGL.gl.BindFramebufferEXT.Invoke(Framebuffer, 0u);
     }
     /// <summary>
-    /// The mask argument is ignored; this overload always copies the depth buffer over the full
-    /// size.
+    /// Copies the buffers named by mask over the full size.
     /// </summary>
     public void BlitTo(RenderContextBase renCtx, int mask, FrameBufferObject dst)
     {
-        BlitTo(renCtx, 0, 0, this.GetWidth(), this.GetHeight(), DepthBufferBit, dst);
+        BlitTo(renCtx, 0, 0, this.GetWidth(), this.GetHeight(), mask, dst);
     }
     public void BlitTo(RenderContextBase renCtx, int x0, int y0, int x1, int y1, int mask, FrameBufferObject dst)
     {
