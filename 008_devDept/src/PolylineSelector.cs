@@ -277,9 +277,9 @@ internal sealed class PolylineSelector
 
     /// <summary>
     /// Writes the polygon's inside into the stencil buffer without touching color. Every pixel
-    /// covered by the fan is incremented once per triangle, so for a concave shape the overlapping
-    /// triangles leave a non-zero count inside, and the outline is then decremented. Without
-    /// stencil support nothing is masked.
+    /// covered by the fan is toggled once per triangle, so for a concave shape the overlapping
+    /// triangles leave an odd, non-zero count inside and an even, zero count outside, and the
+    /// outline is then decremented. Without stencil support nothing is masked.
     /// </summary>
     private void WriteStencilMask(RenderContextBase renderContext, Point2D cursor)
     {
@@ -290,7 +290,7 @@ internal sealed class PolylineSelector
         renderContext.SetColorMask(colorMaskFlags.None);
         // Clears the stencil to 0 so each frame's count starts fresh.
         renderContext.ClearDepthStencil(false, true, 0);
-        renderContext.SetState(depthStencilStateType.AlwaysStencilIncrement);
+        renderContext.SetState(depthStencilStateType.StencilAlwaysToggleCnd);
         renderContext.PushRasterizerState();
         // Triangles are drawn double-sided because a fan over a concave polygon has both windings;
         // culling would drop half of them.
