@@ -68,8 +68,8 @@ namespace devDept.Eyeshot.Control
 			bool backgroundIsDark = viewport.Background.IsDark;
 
 			// Flat themes always use the black icon and Plain themes the ghost-white one. Every
-			// other theme chooses by the background brightness: dark backgrounds get the black
-			// icon and light ones the ghost-white one.
+			// other theme chooses by the background brightness: dark backgrounds get the
+			// ghost-white icon and light ones the black one.
 			switch (viewport.Background.ColorTheme)
 			{
 				case colorThemeType.Flat:
@@ -81,11 +81,11 @@ namespace devDept.Eyeshot.Control
 				default:
 					if (backgroundIsDark)
 					{
-						DrawImage(g, ConstraintImageLoader.StartSketchBlackFlat(), x, y, width, height);
+						DrawImage(g, ConstraintImageLoader.StartSketchGhostWhite(), x, y, width, height);
 					}
 					else
 					{
-						DrawImage(g, ConstraintImageLoader.StartSketchGhostWhite(), x, y, width, height);
+						DrawImage(g, ConstraintImageLoader.StartSketchBlackFlat(), x, y, width, height);
 					}
 					break;
 			}
