@@ -142,20 +142,23 @@ internal sealed partial class ContourBooleanOps
         return b.Value.GridX == c.Value.GridX && b.Value.GridY == c.Value.GridY;
     }
 
+    // The Boolean below takes Union and Intersection the other way round: its Intersection branches
+    // keep what lies outside the other contour (the union's outline, both inputs when they are
+    // apart), its Union branches what lies inside both.
     internal static IList<Contour> ComputeUnion(Contour a, Contour b, IntegerGrid c, double d, out ResultKind e)
     {
-        return RunBoolean(a, b, c, BooleanOperation2.Difference, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Intersection, d, out e);
     }
 
     internal static IList<Contour> ComputeIntersection(Contour a, Contour b, IntegerGrid c, double d, out ResultKind e)
     {
-        return RunBoolean(a, b, c, BooleanOperation2.Intersection, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Union, d, out e);
     }
 
     internal static IList<Contour> ComputeDifference(Contour a, Contour b, IntegerGrid c, double d)
     {
         ResultKind e;
-        return RunBoolean(a, b, c, BooleanOperation2.Union, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Difference, d, out e);
     }
 
     /// <summary>
