@@ -315,7 +315,7 @@ internal class Entity2
             // Commas inside a counted string cut it up during Split, so the pieces are rejoined
             // until the declared length is reached; i is moved back because the for loop will
             // increment it again.
-            if (strings[i].Length < linecount)
+            if (datastr.Length < linecount)
             {
                 i++;
                 while (datastr.Length < linecount && i < strings.Length)
