@@ -100,8 +100,8 @@ internal sealed class ContourMesher : IDrawableNode
         {
             edge.Cell = node;
             projected = this.geometry.Project(edge.GetNextVertex(), edge.GetPreviousVertex(), edge.GetVertex(), ref first, ref second);
-            projected.Id = node.Id;
-            this.points[node.Id] = projected;
+            projected.Id = node.level;
+            this.points[node.level] = projected;
         }
     }
 
@@ -180,7 +180,7 @@ internal sealed class ContourMesher : IDrawableNode
         TaggedPlanePoint apex = edge.GetVertex();
         lineStart = cursor.GetFaceVertex();
         lineEnd = cursor.GetOppositeFaceVertex();
-        center = this.points[edge.Cell.Id];
+        center = this.points[edge.Cell.level];
         PlanePoint intersection;
         if (this.TryIntersect(lineStart, lineEnd, center, origin, out intersection, true))
         {
@@ -233,8 +233,8 @@ internal sealed class ContourMesher : IDrawableNode
         start.RotatePreviousTwin(ref next);
         do
         {
-            current = this.points[edge.Cell.Id];
-            following = this.points[next.Cell.Id];
+            current = this.points[edge.Cell.level];
+            following = this.points[next.Cell.level];
             // An unmarked node is kept as an outline point. A step that enters or leaves a marked
             // area adds the crossing with that contour.
             if (!edge.Cell.isMarked)
@@ -337,7 +337,7 @@ internal sealed class ContourMesher : IDrawableNode
         this.AddExtraPoint(point, baseCount, children);
         do
         {
-            current = this.points[edge.Cell.Id];
+            current = this.points[edge.Cell.level];
             // A hull neighbor ends the open fan with the midpoint toward the apex.
             if (next.Cell.Id == -1)
             {
@@ -351,7 +351,7 @@ internal sealed class ContourMesher : IDrawableNode
                 this.AddExtraPoint(point, baseCount, children);
                 break;
             }
-            following = this.points[next.Cell.Id];
+            following = this.points[next.Cell.level];
             if (!edge.Cell.isMarked)
             {
                 children.Add(current);
