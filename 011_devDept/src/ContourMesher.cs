@@ -143,11 +143,11 @@ internal sealed class ContourMesher : IDrawableNode
             {
                 edge.Cell = pending.Pop();
                 edge.Edge = 0;
-                if (this.IntersectsNode(ref edge, ref cursor))
+                if (!edge.Cell.isMarked && this.IntersectsNode(ref edge, ref cursor))
                 {
                     edge.Cell.isMarked = true;
-                    // Add throws on a duplicate key. The Visited check before a push, plus the
-                    // setting here, keeps each node from being added twice within a contour.
+                    // Add throws on a duplicate key. A node can be pushed twice before its first
+                    // pop, so the Visited check after the pop keeps it from being added twice.
                     this.contourByNode.Add(edge.Cell.Id, cursor.Edge);
                     edge.Edge = 0;
                     while (edge.Edge < 3)

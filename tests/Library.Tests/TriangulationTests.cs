@@ -95,5 +95,26 @@ namespace Library.Tests
 			// maximum; the first draw is MT19937's for that seed.
 			Assert.Equal(882641946u, new BoundedRandom(7974u).Next());
 		}
+
+		[Fact]
+		public void ContourMesherMarksACellReachedTwiceOnlyOnce()
+		{
+			// A flat point set whose hull edges are constrained; one cell is pushed twice in the fill.
+			double[] xy = { 3.9, 1.2, 0.7, 0.8, 4.2, 2.8, 9.5, 1.5, 0.3, 0.6, 9.1, 1.6, 4.7, 2.7 };
+			var points = new List<TaggedPlanePoint>();
+			for (int i = 0; i < xy.Length; i += 2)
+				points.Add(new TaggedPlanePoint(xy[i], xy[i + 1]));
+			var data = (ContourData)new Triangulator2().Create(points, new ConstraintSet());
+			Edge3 edge = default(Edge3), twin = default(Edge3);
+			foreach (GraphNode2 cell in data.GetShells())
+				for (edge.Cell = cell, edge.Edge = 0; edge.Edge < 3; edge.Edge++)
+				{
+					edge.MoveToTwin(ref twin);
+					if (twin.Cell.Id == -1)
+						data.SetEdgeCriterion(ref edge, 1);
+				}
+
+			Assert.Equal(7, new ContourMesher(data).GetSections().Count);
+		}
 	}
 }
