@@ -54,8 +54,7 @@ internal sealed partial class DimensionProvider : AnalysisKernelBase
     {
         Sample j = new Sample();
         Sample k = new Sample();
-        // The difference vector is sized from the instance dimension, while UpdateCell uses the
-        // static dimensionCount.
+        // The difference vector is sized from the instance dimension, as in UpdateCell.
         double[] values = new double[base.dimensionTag.SampleCount];
 
         // values receives the coordinates of node d minus those of node c, the edge vector from c
@@ -75,9 +74,9 @@ internal sealed partial class DimensionProvider : AnalysisKernelBase
     {
         Sample j = new Sample();
         Sample k = new Sample();
-        double[] values = new double[DimensionProvider.dimensionCount];
+        double[] values = new double[base.dimensionTag.SampleCount];
 
-        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, DimensionProvider.dimensionCount);
+        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, base.dimensionTag.SampleCount);
 
         nodesMap.CopyValueTo(a, j);
         nodesMap.CopyValueTo(b, k);

@@ -89,6 +89,32 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void CellScoreUsesTheProvidersOwnDimension()
+		{
+			uint shared = DimensionTag.DefaultSampleCount;
+			try
+			{
+				// Values 1 and 3 at (0,0,0) and (0,0,4), and at (0,0) and (0,4): the edge is 4 long
+				// in both, so the score is 1 - 0.25 * 4 / 2.
+				var values = new BoundedWork();
+				values.Add(1.0, 3.0);
+				foreach (uint dimension in new uint[] { 2u, 3u })
+				{
+					var points = new Geometry2(dimension, 2);
+					points.SetAt(2 * dimension - 1, 4.0);
+					int direction = 0;
+					double score = 0;
+					new DimensionProvider(new DimensionTag(dimension)).UpdateCell(points, values, 0u, 1u, 0.25, ref direction, ref score);
+					Assert.Equal(0.5, score, 9);
+				}
+			}
+			finally
+			{
+				DimensionTag.DefaultSampleCount = shared;
+			}
+		}
+
+		[Fact]
 		public void RandomSourceSeededWith7974GivesTheMersenneTwisterSequence()
 		{
 			// Seeding 7974 meets, at state word 609, a wrapped product within 609 of the 32-bit
