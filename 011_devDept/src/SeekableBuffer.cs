@@ -41,8 +41,8 @@ internal sealed class SeekableBuffer
             idx = max - off;
         }
 
-        // Any Current seek ends by moving to max and returning false, whatever off was.
-        if (whence == ReadKind.ModeOne)
+        // A seek past max ends by moving to max and returning false.
+        if (idx > max)
         {
             idx = max;
             return false;

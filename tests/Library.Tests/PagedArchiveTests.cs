@@ -32,4 +32,16 @@ public class PagedArchiveTests
         // An address inside a trailer clamps to the end of the page's data.
         Assert.Equal(1020uL, file.LogicalOffset(1022));
     }
+
+    [Fact]
+    public void BufferSeeksRelativeToTheCurrentPosition()
+    {
+        SeekableBuffer buffer = new SeekableBuffer("abcdef".ToCharArray(), 6);
+        Assert.True(buffer.Seek(1, ReadKind.ModeNone));
+        Assert.True(buffer.Seek(2, ReadKind.ModeOne));
+        Assert.Equal(3uL, buffer.GetPosition());
+        byte[] read = new byte[1];
+        buffer.Read(read, 1);
+        Assert.Equal((byte)'d', read[0]);
+    }
 }
