@@ -69,8 +69,8 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		{
 			edge.Cell = vertex;
 			point = projector.Project(edge.GetNextVertex(), edge.GetPreviousVertex(), edge.GetVertex(), ref u, ref v);
-			point.Id = vertex.Id;
-			points[vertex.Id] = point;
+			point.Id = vertex.level;
+			points[vertex.level] = point;
 			bounds.Extend(point);
 		}
 		// Bounds grow by a tenth of the larger side on each axis, e.g. a 50 by 20 box grows by 5
@@ -114,8 +114,8 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		// and complete.
 		while (next.Cell.Id != -1)
 		{
-			ring.Add(points[current.Cell.Id]);
-			section.RegisterChild(current.Cell.Id, sections[current.GetVertex().Id]);
+			ring.Add(points[current.Cell.level]);
+			section.RegisterChild(current.Cell.level, sections[current.GetVertex().Id]);
 			if (next.IsSameEdge(start))
 			{
 				section.AddChildren(ring);
@@ -132,8 +132,8 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		current.RotatePrevious(ref next);
 		next.GetAttribute(ref cursor);
 		key = cursor.Edge.hashValue;
-		ring.Add(points[current.Cell.Id]);
-		section.RegisterChild(current.Cell.Id, sections[current.GetVertex().Id]);
+		ring.Add(points[current.Cell.level]);
+		section.RegisterChild(current.Cell.level, sections[current.GetVertex().Id]);
 		// Boundary points are shared per cursor entry id so two neighbouring regions reuse the
 		// same point and index.
 		if (!boundaryPoints.TryGetValue(key, out boundaryPoint))
@@ -142,7 +142,7 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 			third = current.GetVertex();
 			// Direction is the edge normal (first.Y - third.Y, third.X - first.X), pointing away
 			// from the open side.
-			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.Id], first.Y - third.Y, third.X - first.X);
+			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.level], first.Y - third.Y, third.X - first.X);
 			boundaryPoint.Id = vertexCount + extraCount;
 			points[vertexCount + extraCount] = boundaryPoint;
 			extraCount++;
@@ -156,8 +156,8 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		current.TwinThenNext(ref previous);
 		while (previous.Cell.Id != -1)
 		{
-			ring.Add(points[previous.Cell.Id]);
-			section.RegisterChild(previous.Cell.Id, sections[previous.GetVertex().Id]);
+			ring.Add(points[previous.Cell.level]);
+			section.RegisterChild(previous.Cell.level, sections[previous.GetVertex().Id]);
 			previous.CopyTo(ref current);
 			previous.TwinThenNext();
 		}
@@ -168,7 +168,7 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		{
 			first = current.GetNextVertex();
 			second = current.GetPreviousVertex();
-			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.Id], second.Y - first.Y, first.X - second.X);
+			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.level], second.Y - first.Y, first.X - second.X);
 			boundaryPoint.Id = vertexCount + extraCount;
 			boundaryPoints.Add(key, boundaryPoint);
 			points[vertexCount + extraCount] = boundaryPoint;

@@ -122,11 +122,9 @@ namespace Library.Tests
 			Assert.Equal(882641946u, new BoundedRandom(7974u).Next());
 		}
 
-		[Fact]
-		public void ContourMesherMarksACellReachedTwiceOnlyOnce()
+		// The triangulation of the points (x, y pairs) with its hull edges constrained.
+		private static ContourData WithHullSegments(params double[] xy)
 		{
-			// A flat point set whose hull edges are constrained; one cell is pushed twice in the fill.
-			double[] xy = { 3.9, 1.2, 0.7, 0.8, 4.2, 2.8, 9.5, 1.5, 0.3, 0.6, 9.1, 1.6, 4.7, 2.7 };
 			var points = new List<TaggedPlanePoint>();
 			for (int i = 0; i < xy.Length; i += 2)
 				points.Add(new TaggedPlanePoint(xy[i], xy[i + 1]));
@@ -139,8 +137,24 @@ namespace Library.Tests
 					if (twin.Cell.Id == -1)
 						data.SetEdgeCriterion(ref edge, 1);
 				}
+			return data;
+		}
 
+		[Fact]
+		public void ContourMesherMarksACellReachedTwiceOnlyOnce()
+		{
+			// (9.5,1.5), (9.1,1.6) and (4.7,2.7) lie on one hull line: the sliver cell's centre lies
+			// far out, and the fill reaches one cell twice.
+			ContourData data = WithHullSegments(3.9, 1.2, 0.7, 0.8, 4.2, 2.8, 9.5, 1.5, 0.3, 0.6, 9.1, 1.6, 4.7, 2.7);
 			Assert.Equal(7, new ContourMesher(data).GetSections().Count);
+		}
+
+		[Fact]
+		public void EdgeGraphBuilderNumbersCellPointsFromZero()
+		{
+			PlanePoint[] points = new EdgeGraphBuilder(WithHullSegments(0, 0, 2, 0, 2, 2, 0, 2, 0.5, 1.5)).GetPoints();
+			for (int i = 0; i < points.Length; i++)
+				Assert.Equal(i, points[i].Id);
 		}
 	}
 }
