@@ -938,12 +938,12 @@ internal sealed partial class StepModelLoader : LoaderBase
 					info.Id = target.Id;
 					info.Code = nodeId;
 					info.SetDescription(target.Tag);
-					// When the tag is blank, the registered description comes back with a counter
-					// suffix or an exception, because a blank name never registers directly.
+					// The link name falls back to the instance's model name when blank.
 					if (info.GetDescription().Trim() == string.Empty)
 					{
-						info.SetDescription(RegisterCoordinateSystem(info));
+						info.SetDescription(info.Name);
 					}
+					info.SetDescription(RegisterCoordinateSystem(info));
 					double[] targetLocation = link.targetRef.Location.GetPoint();
 					double[] targetAxis = link.targetRef.Axis.components;
 					double[] targetDirection = link.targetRef.RefDirection.components;
