@@ -53,7 +53,7 @@ internal sealed partial class TetraElement : ConfigHost
 	/// </summary>
 	public TetraElement(Triangle4 c0, uint c1)
 	{
-		// Nodes is not allocated here before the copy, unlike in the other constructors.
+		this.Nodes = new uint[4];
 		VectorKernels.CopyThree(0u, c0.GetIndices(), 0u, this.Nodes);
 		this.Nodes[3] = c1;
 	}

@@ -89,6 +89,13 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void TetrahedronMadeFromATriangleAndAFourthNodeKeepsAllFour()
+		{
+			var element = new TetraElement(new Triangle4(5u, 6u, 7u), 8u);
+			Assert.Equal(new uint[] { 5, 6, 7, 8 }, new[] { element.GetIndex(0), element.GetIndex(1), element.GetIndex(2), element.GetIndex(3) });
+		}
+
+		[Fact]
 		public void RandomSourceSeededWith7974GivesTheMersenneTwisterSequence()
 		{
 			// Seeding 7974 meets, at state word 609, a wrapped product within 609 of the 32-bit
