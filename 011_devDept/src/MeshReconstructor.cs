@@ -534,7 +534,7 @@ internal sealed class MeshReconstructor {
                 uint slot = uint.MaxValue;
                 count = 0u;
                 for (size = 1u; size <= available; size++) {
-                    EvaluateGrowth(solver, points, values, squared, center, centerValue, neighbors, size, score, grown, grownValue, slot);
+                    EvaluateGrowth(solver, points, values, squared, center, centerValue, neighbors, size, ref score, ref grown, grownValue, ref slot);
                     if (!(score > bestScore)) {
                         break;
                     }
@@ -564,7 +564,7 @@ internal sealed class MeshReconstructor {
         values.jie(keptValues);
     }
 
-    protected void EvaluateGrowth(PathSolver solver, Geometry2 points, BoundedWork values, double squared, double[] center, Sample centerValue, UIntVector neighbors, uint size, double score, double[] grown, Sample grownValue, uint slot) {
+    protected void EvaluateGrowth(PathSolver solver, Geometry2 points, BoundedWork values, double squared, double[] center, Sample centerValue, UIntVector neighbors, uint size, ref double score, ref double[] grown, Sample grownValue, ref uint slot) {
         bool valid;
         uint step, position;
         BoundedSearcher path = solver.GetActivePath();
@@ -575,7 +575,7 @@ internal sealed class MeshReconstructor {
         uint neighbor;
         double weight;
         uint neighborSlot = uint.MaxValue;
-        grown = center;
+        grown = ArrayOps.zzd(0u, center);
         step = 0u;
         position = neighbors.GetBaseOffset();
         while (step < size) {
