@@ -98,8 +98,9 @@ internal class SearchBase
         samples.CopyValueTo(grid.GetValueAt(offset + 1U), second);
         samples.CopyValueTo(grid.GetValueAt(offset + 2U), third);
         samples.CopyValueTo(grid.GetValueAt(offset + 3U), fourth);
-        // Three weights select triangle interpolation. Any other length uses the tetrahedron form.
-        if (weights.Length == 3)
+        // Two weights select triangle interpolation. Any other length uses the tetrahedron form: the
+        // pick gives a tetrahedron's three local coordinates, the fourth being 1 minus their sum.
+        if (weights.Length == 2)
         {
             return Sample.InterpolateTriangle(weights, first, second, third, fourth, result);
         }
