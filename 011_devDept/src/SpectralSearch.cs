@@ -60,6 +60,12 @@ internal sealed partial class SpectralSearch
         }
 
         ComputeSearchBox(point, ax, ints, outs);
+        hits.Clear();
+        mshIn.Reindex(ints, outs, uint.MaxValue, hits);
+        for (i1 = hits.GetBaseOffset(); i1 != hits.GetEndOffset(); i1++)
+        {
+            res.Append(new CandidateEntry(new(0d, hits.GetValueAt(i1))));
+        }
 
         // Entries from the start index up to the end index are scanned, and qualifying ones are
         // moved down to position j; j counts the kept entries from the start index.
