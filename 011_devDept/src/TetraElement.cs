@@ -86,8 +86,7 @@ internal sealed partial class TetraElement : ConfigHost
 	/// <param name="c0">index array</param>
 	public TetraElement(uint c, uint[] c0)
 	{
-		// The array takes the full length of c0 rather than four entries.
-		this.Nodes = new uint[c0.Length];
+		this.Nodes = new uint[4];
 		VectorKernels.CopyStrided(c, c0, 0u, this.Nodes, (uint)this.Nodes.Length);
 	}
 

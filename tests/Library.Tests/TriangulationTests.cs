@@ -96,6 +96,14 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void TetrahedronReadFromAPositionInAnIndexArrayTakesFourNodes()
+		{
+			// The second element of a list of two.
+			var element = new TetraElement(4u, new uint[] { 0, 1, 2, 3, 4, 5, 6, 7 });
+			Assert.Equal(new uint[] { 4, 5, 6, 7 }, new[] { element.GetIndex(0), element.GetIndex(1), element.GetIndex(2), element.GetIndex(3) });
+		}
+
+		[Fact]
 		public void RandomSourceSeededWith7974GivesTheMersenneTwisterSequence()
 		{
 			// Seeding 7974 meets, at state word 609, a wrapped product within 609 of the 32-bit
