@@ -53,7 +53,7 @@ internal sealed partial class TetraElement : ConfigHost
 	/// </summary>
 	public TetraElement(Triangle4 c0, uint c1)
 	{
-		// Nodes is not allocated here before the copy, unlike in the other constructors.
+		this.Nodes = new uint[4];
 		VectorKernels.CopyThree(0u, c0.GetIndices(), 0u, this.Nodes);
 		this.Nodes[3] = c1;
 	}
@@ -86,8 +86,7 @@ internal sealed partial class TetraElement : ConfigHost
 	/// <param name="c0">index array</param>
 	public TetraElement(uint c, uint[] c0)
 	{
-		// The array takes the full length of c0 rather than four entries.
-		this.Nodes = new uint[c0.Length];
+		this.Nodes = new uint[4];
 		VectorKernels.CopyStrided(c, c0, 0u, this.Nodes, (uint)this.Nodes.Length);
 	}
 
