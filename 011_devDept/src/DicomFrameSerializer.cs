@@ -67,13 +67,9 @@ internal sealed class DicomFrameSerializer
             ServiceResolver.ReadTrimmedString(a, ref c.Properties[i].Value, 0);
         }
 
-        // The two trailing values are read only when there is at least one property. WriteFrame
-        // writes them in every case.
-        if (c.PropertyCount > 0)
-        {
-            ServiceResolver.ReadUInt32Checked(a, ref c.Unknown1, StringResources.GetString(922893828), 0);
-            ServiceResolver.ReadUInt32Checked(a, ref c.Unknown2, StringResources.GetString(922893828), 0);
-        }
+        // The two trailing values are read in every case, as WriteFrame writes them.
+        ServiceResolver.ReadUInt32Checked(a, ref c.Unknown1, StringResources.GetString(922893828), 0);
+        ServiceResolver.ReadUInt32Checked(a, ref c.Unknown2, StringResources.GetString(922893828), 0);
 
         return 0;
     }
