@@ -1156,7 +1156,13 @@ partial class DomainGraph
         catalog.PointCount = catalog.NodeData.GetCount();
         catalog.NodeCount = catalog.gxa.GetHeight();
         if (!catalog.gxf.IsEmpty())
-            catalog.TagCount = VectorMath.Min(catalog.gxf) + 1;
+        {
+            // The tag count is the highest tag plus one; removed and pending nodes carry negative tags.
+            int maxTag = catalog.gxf.GetAt(0u);
+            for (uint tagPosition = 1u; tagPosition < catalog.gxf.GetLength(); tagPosition++)
+                maxTag = Math.Max(maxTag, catalog.gxf.GetAt(tagPosition));
+            catalog.TagCount = maxTag + 1;
+        }
         catalog.ScoreSink.ClearBins();
         catalog.ScoreSink.AddRange(catalog.Scores);
         return saved;
