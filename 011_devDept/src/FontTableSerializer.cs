@@ -33,9 +33,6 @@ internal sealed class FontTableSerializer {
 			ServiceResolver.ReadStringValue(context, ref table.Records[ idx ].Label, StringResources.GetString(922948568), 0);
 			ServiceResolver.ReadStringValue(context, ref table.Records[ idx ].Comment, StringResources.GetString(922893403), 0);
 			ServiceResolver.ReadUInt32Checked(context, ref table.Records[ idx ].Id, StringResources.GetString(922893828), 0);
-			if ( table.Records[ idx ].Id == 0 ) {
-				ServiceResolver.ReadUInt32Checked(context, ref table.Records[ idx ].Id, StringResources.GetString(922893828), 0);
-			}
 			ServiceResolver.ReadUInt32Checked(context, ref table.Records[ idx ].Length, StringResources.GetString(922893828), 0);
 			ServiceResolver.ReadUInt32Checked(context, ref table.Records[ idx ].Size, StringResources.GetString(922893828), 0);
 			ServiceResolver.ReadShortValue(context, ref table.Records[ idx ].Kind, 0);
