@@ -192,10 +192,6 @@ internal static class ShapeFileReader
 
 			if (code >= 16)
 			{
-				// Vector bytes before the first special code are dropped.
-				if (shapeSymbol.Items.Count == 0) // the first definition should always start with a special code
-					continue;
-
 				// Low nibble is the length and high nibble the direction. For example, 0x4A gives
 				// length 10 and octalcode 4.
 				int length = code & 0x0F;

@@ -135,11 +135,7 @@ internal static class ShapeFileReader
             // length, so 0x3A gives direction 10 and length 3.
             if (code > 15)
             {
-                // A vector byte seen before any other item is dropped.
-                if (symbol.Items.Count != 0)
-                {
-                    symbol.Items.Add(new ShapeSymbolRegularLine(code & 15, code >> 4));
-                }
+                symbol.Items.Add(new ShapeSymbolRegularLine(code & 15, code >> 4));
             }
             else
             {

@@ -144,14 +144,10 @@ internal static class ShapeFileReader
     {
       byte value = reader.ReadByte();
       // A byte above 15 packs a vector, with the length in the high nibble and the direction in
-      // the low nibble. For example, 0x24 is length 2 in direction 4. Such a vector is dropped
-      // while the symbol has no items yet.
+      // the low nibble. For example, 0x24 is length 2 in direction 4.
       if (value > 15)
       {
-        if (symbol.Items.Count != 0)
-        {
-          symbol.Items.Add(new ShapeSymbolRegularLine(value & 15, value >> 4));
-        }
+        symbol.Items.Add(new ShapeSymbolRegularLine(value & 15, value >> 4));
       }
       else
       {
