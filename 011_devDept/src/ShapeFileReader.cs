@@ -11,12 +11,12 @@ using System.Text.RegularExpressions;
 /// </summary>
 internal static class ShapeFileReader
 {
-    private static readonly string[] ShapeFileTypeNames = new string[] { "UnifontCompiled", "ShapesCompiled", "BigFontCompiled" };
+    private static readonly string[] ShapeFileTypeNames = new string[] { "shapes", "unifont", "bigfont" };
     /// <summary>
     /// Group 1 captures the file type name and its position in ShapeFileTypeNames gives the enum
     /// value, so the array order must match ShapeFileType.
     /// </summary>
-    private static readonly Regex HeaderRegex = new Regex(@"^AutoCAD-86 (" + string.Join("|", ShapeFileTypeNames) + @")1\.0\r\n(.{0,47})\r\n\032.*$");
+    private static readonly Regex HeaderRegex = new Regex(@"^AutoCAD-86 (" + string.Join("|", ShapeFileTypeNames) + @") 1\.0");
 
     public static ShapeFile Load(string name, Stream stream)
     {
