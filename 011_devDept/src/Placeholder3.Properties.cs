@@ -419,8 +419,7 @@ internal sealed partial class Placeholder3
             Emitter.mnt(StringResources.GetString(922911701), header.Text07, context, 1);
             Emitter.mnt(StringResources.GetString(922911686), header.Text10, context, 1);
             Emitter.mnt(StringResources.GetString(922911671), header.Text11, context, 1);
-            // This line writes Text11 a second time, under a different key.
-            Emitter.mnt(StringResources.GetString(922911655), header.Text11, context, 1);
+            Emitter.mnt(StringResources.GetString(922911655), header.Text12, context, 1);
         }
         // These are the Release2000-and-later positions for Real50, Char36–Char40 and UShort43.
         // Several of them share keys with the Release13–Release14 block above, so only one of the
