@@ -236,7 +236,7 @@ internal sealed partial class RecordEncoder
         }
         else
         {
-            BlockEncoder.WriteUInt32Alt(context, empty.Common.Count, StringResources.GetString(922894101), 70);
+            BlockEncoder.WriteUInt32Alt(context, empty.Common.Count, StringResources.GetString(922894101), 0);
         }
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, empty.Common.Items, empty.Common.Count, 2, 0);
