@@ -240,9 +240,8 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadUShortField(context, ref section.Stride, 286);
 			ServiceResolver.ReadCharCode(context, ref section.Escape, 288);
 			ServiceResolver.ReadUShortField(context, ref section.Depth, 289);
-			// PrimaryRef is written here for the releases that pass this check. It can be written
-			// again at 244 for releases after Release14, so both positions in the field order are
-			// kept.
+			// PrimaryRef is written here for the releases that pass this check. Release13 and
+			// Release14 write it after the end marker below instead.
 			ServiceResolver.WriteObjectReference(record, 5, font, document, ref section.PrimaryRef, 0);
 		}
 		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
@@ -275,7 +274,7 @@ internal sealed partial class RecordEncoder
 			// The end marker follows the grade, so any field added after this line lands past the
 			// marker.
 			ServiceResolver.WriteEndMarker(context, document);
-			if (ServiceResolver.IsAbove(FormatVersion.Release14, context))
+			if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
 			{
 				ServiceResolver.WriteObjectReference(record, 5, font, document, ref section.PrimaryRef, 0);
 			}
