@@ -154,43 +154,43 @@ internal sealed partial class RecordEncoder
 						FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Ranges[paramIndex].Segments[segmentIndex].Flags, 95);
 					}
 				}
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Size, 91);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].ExportCount, 90);
-				if (document.Envelope.Body.Modules[moduleIndex].ExportCount > 0u)
-				{
-					document.Envelope.Body.Modules[moduleIndex].Exports = new SignatureBlock[document.Envelope.Body.Modules[moduleIndex].ExportCount];
-					for (int i = 0; i < document.Envelope.Body.Modules[moduleIndex].ExportCount; i++)
-					{
-						document.Envelope.Body.Modules[moduleIndex].Exports[i] = new SignatureBlock();
-					}
-				}
-				for (int exportIndex = 0; exportIndex < document.Envelope.Body.Modules[moduleIndex].ExportCount; exportIndex++)
-				{
-					FeatureFlags.ReadText(context, ref document.Envelope.Body.Modules[moduleIndex].Exports[exportIndex].Label, textContext, state, 300);
-					ApplyFlags(context, referenceContext, textContext, state, fontFile, document.Envelope.Body.Modules[moduleIndex].Exports[exportIndex].Instruction);
-				}
-				WriteAttributes(document.Envelope.Body.Modules[moduleIndex].Attributes, context, referenceContext, textContext, fontFile, state);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Checksum, 90);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Weight, 40);
 			}
-			ServiceResolver.ReadUIntValue(context, ref document.Envelope.Body.TrailerLength, 0);
-			ServiceResolver.ReadBytes(referenceContext, ref document.Envelope.Body.Trailer, (int)document.Envelope.Body.TrailerLength, 3, fontFile, state);
-			ServiceResolver.ReadUIntValue(context, ref document.Envelope.Index.RangeCount, 90);
-			if (document.Envelope.Index.RangeCount > 0u)
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Size, 91);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].ExportCount, 90);
+			if (document.Envelope.Body.Modules[moduleIndex].ExportCount > 0u)
 			{
-				document.Envelope.Index.Bounds = new RangeBounds2[document.Envelope.Index.RangeCount];
-				for (int i = 0; i < document.Envelope.Index.RangeCount; i++)
+				document.Envelope.Body.Modules[moduleIndex].Exports = new SignatureBlock[document.Envelope.Body.Modules[moduleIndex].ExportCount];
+				for (int i = 0; i < document.Envelope.Body.Modules[moduleIndex].ExportCount; i++)
 				{
-					document.Envelope.Index.Bounds[i] = new RangeBounds2();
+					document.Envelope.Body.Modules[moduleIndex].Exports[i] = new SignatureBlock();
 				}
 			}
-			for (int rangeIndex = 0; rangeIndex < document.Envelope.Index.RangeCount; rangeIndex++)
+			for (int exportIndex = 0; exportIndex < document.Envelope.Body.Modules[moduleIndex].ExportCount; exportIndex++)
 			{
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].LowerIndex, 91);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].UpperIndex, 92);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].LowerStep, 93);
-				FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].UpperStep, 94);
+				FeatureFlags.ReadText(context, ref document.Envelope.Body.Modules[moduleIndex].Exports[exportIndex].Label, textContext, state, 300);
+				ApplyFlags(context, referenceContext, textContext, state, fontFile, document.Envelope.Body.Modules[moduleIndex].Exports[exportIndex].Instruction);
 			}
+			WriteAttributes(document.Envelope.Body.Modules[moduleIndex].Attributes, context, referenceContext, textContext, fontFile, state);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Checksum, 90);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Body.Modules[moduleIndex].Weight, 40);
+		}
+		ServiceResolver.ReadUIntValue(context, ref document.Envelope.Body.TrailerLength, 0);
+		ServiceResolver.ReadBytes(referenceContext, ref document.Envelope.Body.Trailer, (int)document.Envelope.Body.TrailerLength, 3, fontFile, state);
+		ServiceResolver.ReadUIntValue(context, ref document.Envelope.Index.RangeCount, 90);
+		if (document.Envelope.Index.RangeCount > 0u)
+		{
+			document.Envelope.Index.Bounds = new RangeBounds2[document.Envelope.Index.RangeCount];
+			for (int i = 0; i < document.Envelope.Index.RangeCount; i++)
+			{
+				document.Envelope.Index.Bounds[i] = new RangeBounds2();
+			}
+		}
+		for (int rangeIndex = 0; rangeIndex < document.Envelope.Index.RangeCount; rangeIndex++)
+		{
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].LowerIndex, 91);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].UpperIndex, 92);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].LowerStep, 93);
+			FeatureFlags.ReadUInt(context, ref document.Envelope.Index.Bounds[rangeIndex].UpperStep, 94);
 		}
 		return result;
 	}
