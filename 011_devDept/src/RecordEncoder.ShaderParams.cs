@@ -14,10 +14,9 @@ internal sealed partial class RecordEncoder {
 			}
 
 			ServiceResolver.ReadUShortField(context, ref memento.Left, 179);
-			// Unless the version value compares equal to 10, the version is cleared and 64 is
-			// returned before any further header field is written, so the section is never ended
-			// or finished on this path.
-			if (FeatureFlags.Compare(memento.Left, 10) != 0) {
+			// A version value over 10 is cleared and 64 is returned before any further header
+			// field is written, so the section is never ended or finished on this path.
+			if (FeatureFlags.ExceedsLimit(memento.Left, 10) != 0) {
 				memento.Left = 0;
 				return 64;
 			}
