@@ -41,7 +41,7 @@ internal sealed partial class RecordEncoder
 			// Both flags are written first because they decide whether the start and end points
 			// below are present at all.
 			BlockEncoder.WriteCharAlt(context, entity.Options.Sides[item1].StartFlag, StringResources.GetString(923160805), 290);
-			BlockEncoder.WriteCharAlt(context, entity.Options.Sides[item1].EndFlag, StringResources.GetString(923160805), 290);
+			BlockEncoder.WriteCharAlt(context, entity.Options.Sides[item1].EndFlag, StringResources.GetString(923160805), 291);
 
 			if (entity.Options.Sides[item1].StartFlag != 0)
 				BlockEncoder.WriteTriple(context, entity.Options.Sides[item1].StartPoint, 10);
@@ -55,7 +55,7 @@ internal sealed partial class RecordEncoder
 			{
 				var data = entity.Options.Sides[item1].Cells[item2];
 				BlockEncoder.WriteTriple(context, data.First, 11);
-				BlockEncoder.WriteTriple(context, data.Second, 11);
+				BlockEncoder.WriteTriple(context, data.Second, 12);
 			}
 
 			BlockEncoder.WriteUInt32Alt(context, entity.Options.Sides[item1].HoleKind, StringResources.GetString(922894101), 90);
@@ -80,7 +80,7 @@ internal sealed partial class RecordEncoder
 				{
 					var data2 = data.Shapes[item3];
 					BlockEncoder.WriteTriple(context, data2.First, 11);
-					BlockEncoder.WriteTriple(context, data2.Second, 11);
+					BlockEncoder.WriteTriple(context, data2.Second, 12);
 				}
 
 				BlockEncoder.WriteUInt32Alt(context, data.ShapeCount, StringResources.GetString(922894101), 91);
