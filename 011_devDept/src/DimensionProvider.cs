@@ -8,16 +8,9 @@ using Math = System.Math;
 /// </summary>
 internal sealed partial class DimensionProvider : AnalysisKernelBase
 {
-    private static uint dimensionCount;
-
     public DimensionProvider(DimensionTag e) : base()
     {
         dimensionTag = e;
-    }
-
-    static DimensionProvider()
-    {
-        dimensionCount = DimensionTag.DefaultSampleCount;
     }
 
     public double ComputeRelativeDifference(Sample a, Sample b, double[] c, double d)
