@@ -25,7 +25,7 @@ internal sealed class TriangularSolver2
 	/// leading dimension leadingDimension, and x is read with stride increment. On a parameter
 	/// error, the error is reported and vector is left untouched.
 	/// </summary>
-	public void SolveTriangular(string trans, string uplo, string diag, int n, double[] matrix, int matrixOffset, int leadingDimension, ref double[] vector, int vectorOffset, int increment)
+	public void SolveTriangular(string uplo, string trans, string diag, int n, double[] matrix, int matrixOffset, int leadingDimension, ref double[] vector, int vectorOffset, int increment)
 	{
 		double temp = 0.0;
 		int row = 0;
@@ -45,11 +45,11 @@ internal sealed class TriangularSolver2
 		diag = diag.Substring(0, 1);
 		bool useDiagonal = false;
 		int errors = 0;
-		if (!matcher.IsSameInitial(trans, "N") && !matcher.IsSameInitial(trans, "n"))
+		if (!matcher.IsSameInitial(uplo, "U") && !matcher.IsSameInitial(uplo, "L"))
 		{
 			errors = 1;
 		}
-		else if (!matcher.IsSameInitial(uplo, "U") && !matcher.IsSameInitial(uplo, "L") && !matcher.IsSameInitial(uplo, "l"))
+		else if (!matcher.IsSameInitial(trans, "N") && !matcher.IsSameInitial(trans, "T") && !matcher.IsSameInitial(trans, "C"))
 		{
 			errors = 2;
 		}
@@ -78,8 +78,8 @@ internal sealed class TriangularSolver2
 			// n == 0 leaves the vector unchanged.
 			if (n != 0)
 			{
-				// The diagonal factor is multiplied in only when diag is "U".
-				useDiagonal = matcher.IsSameInitial(diag, "U");
+				// The diagonal factor is multiplied in only when diag is "N".
+				useDiagonal = matcher.IsSameInitial(diag, "N");
 				if (increment <= 0)
 				{
 					// A negative increment starts from the far end. For example, n = 3 and
@@ -93,9 +93,9 @@ internal sealed class TriangularSolver2
 						start = 1;
 					}
 				}
-				if (matcher.IsSameInitial(uplo, "U"))
+				if (matcher.IsSameInitial(trans, "N"))
 				{
-					if (matcher.IsSameInitial(trans, "N"))
+					if (matcher.IsSameInitial(uplo, "U"))
 					{
 						if (increment == 1)
 						{
@@ -195,7 +195,7 @@ internal sealed class TriangularSolver2
 						}
 					}
 				}
-				else if (matcher.IsSameInitial(trans, "N"))
+				else if (matcher.IsSameInitial(uplo, "U"))
 				{
 					if (increment == 1)
 					{

@@ -227,6 +227,22 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void TriangularProductTakesTriangleTransposeAndDiagonalOptionsInThatOrder()
+		{
+			// Column-major upper [[2,3],[0,4]] and lower [[2,0],[5,4]], each times (1,1).
+			Func<string, string, string, double[], double[]> product = (uplo, trans, diag, a) =>
+			{
+				double[] x = { 1.0, 1.0 };
+				new TriangularSolver2().SolveTriangular(uplo, trans, diag, 2, a, 0, 2, ref x, 0, 1);
+				return x;
+			};
+			Assert.Equal(new[] { 5.0, 4.0 }, product("U", "N", "N", new[] { 2.0, 0.0, 3.0, 4.0 }));
+			Assert.Equal(new[] { 2.0, 7.0 }, product("U", "T", "N", new[] { 2.0, 0.0, 3.0, 4.0 }));
+			Assert.Equal(new[] { 1.0, 4.0 }, product("U", "T", "U", new[] { 2.0, 0.0, 3.0, 4.0 }));
+			Assert.Equal(new[] { 2.0, 9.0 }, product("L", "N", "N", new[] { 2.0, 5.0, 0.0, 4.0 }));
+		}
+
+		[Fact]
 		public void PairMergeJoinsCloseCornersOfDifferentTriangles()
 		{
 			// Two triangles of a square; the second one's copies of corners 1 and 2 lie 1e-4 away.
