@@ -1070,9 +1070,9 @@ static class VectorKernels
 
 	public static void DiffTriple(double m, uint i, Geometry2 b, uint j, Geometry2 c, uint k, double[] d)
 	{
-		d[k] = m * b.GetAt(i) - c.GetAt(j);
-		d[k + 1] = m * b.GetAt(i + 1) - c.GetAt(j + 1);
-		d[k + 2] = m * b.GetAt(i + 2) - c.GetAt(j + 2);
+		d[k] = m * (b.GetAt(i) - c.GetAt(j));
+		d[k + 1] = m * (b.GetAt(i + 1) - c.GetAt(j + 1));
+		d[k + 2] = m * (b.GetAt(i + 2) - c.GetAt(j + 2));
 
 		return;
 	}

@@ -243,6 +243,19 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void HalfDifferenceOfTwo3DPointsScalesTheWholeDifference()
+		{
+			// Points (1,2,3) and (5,8,11): half of the second minus the first is (2,3,4).
+			double[] xyz = { 1, 2, 3, 5, 8, 11 };
+			Geometry2 points = new Geometry2(3, 2);
+			for (uint i = 0; i < xyz.Length; i++)
+				points.SetAt(i, xyz[i]);
+			double[] half = new double[3];
+			VectorKernels.ScaledDiffBlock(0.5, 3u, points, 0u, points, 0u, half, 3u);
+			Assert.Equal(new[] { 2.0, 3.0, 4.0 }, half);
+		}
+
+		[Fact]
 		public void PairMergeJoinsCloseCornersOfDifferentTriangles()
 		{
 			// Two triangles of a square; the second one's copies of corners 1 and 2 lie 1e-4 away.
