@@ -1744,7 +1744,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             h = d;
             k = ComputeNormSquared(a, b, c, d);    // To boundaries
         }
-        else if (g >= 1.0)
+        else if (g >= 1.0 && !hitCheck)
         {
             g = 1.0;
             h = e;
@@ -1757,12 +1757,12 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             if (k < dA)
             {
                 g = 0.0;
-                h = ArrayOps.CopyFrom(Convert.ToUInt32(d.Length), d);
+                h = ArrayOps.CopyFrom(0u, d);
             }
             else
             {
                 g = 1.0;
-                h = ArrayOps.CopyFrom(Convert.ToUInt32(e.Length), e);
+                h = ArrayOps.CopyFrom(0u, e);
                 k = dA;
             }
         }

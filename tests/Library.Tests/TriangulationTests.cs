@@ -115,6 +115,27 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void SegmentAlongATrianglesPlaneTakesItsEndNearerThePlane()
+		{
+			// Triangle (0,0,0) (1,0,0) (0,1,0); the segment runs 0.001 above it from (0.2,0.2) to
+			// (3,3), its end rising 1e-12 more, so its start lies nearer the plane.
+			double[] xyz = { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
+			Geometry2 points = new Geometry2(3, 3);
+			for (uint i = 0; i < xyz.Length; i++)
+				points.SetAt(i, xyz[i]);
+			double[] start = { 0.2, 0.2, 0.001 };
+			double[] end = { 3, 3, 0.001 + 1e-12 };
+			double[] barycentric = new double[2];
+			double[] nearest = null;
+			double t = 0, distance = 0;
+			bool inside = false, inRange = false, crosses = false;
+			Triangle4.ClipToSegment(points, 0u, new uint[] { 0, 1, 2 }, start, end, ref barycentric, ref t, ref nearest, 0.01, false, ref distance, ref inside, ref inRange, ref crosses);
+			Assert.Equal(0.0, t);
+			Assert.Equal(start, nearest);
+			Assert.True(inside);
+		}
+
+		[Fact]
 		public void TetrahedronMadeFromATriangleAndAFourthNodeKeepsAllFour()
 		{
 			var element = new TetraElement(new Triangle4(5u, 6u, 7u), 8u);
