@@ -298,10 +298,10 @@ internal class Vector32
 		double xIntercept = -deltaX;
 		double xFinal = X - a.X;
 		double yFinal = Y - a.Y;
-		// The value is the negated Z of (b-a)×(this-a). Example: a=(0,0), b=(1,0) and this=(0,-1)
-		// give 1, so the result is true; (0,1) gives -1 and false. Points within 1e-14 of the line
+		// The value is the negated Z of (b-a)×(this-a). Example: a=(0,0), b=(1,0) and this=(0,1)
+		// give -1, so the result is true; (0,-1) gives 1 and false. Points within 1e-14 of the line
 		// are false.
-		if (deltaY * xFinal + xIntercept * yFinal > 1e-14)
+		if (deltaY * xFinal + xIntercept * yFinal < -1e-14)
 			return true;
 		else
 			return false;

@@ -417,6 +417,14 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void PointAboveALineAlongXIsLeftOfIt()
+		{
+			Vector32 a = new Vector32(0, 0, 0), b = new Vector32(1, 0, 0);
+			Assert.True(new Vector32(0.5, 1, 0).IsLeftOf(a, b));
+			Assert.False(new Vector32(0.5, -1, 0).IsLeftOf(a, b));
+		}
+
+		[Fact]
 		public void SweepSamplesSpanThePointsAcrossADiagonalDirection()
 		{
 			// The points' box corners (0,0) and (1,1) both lie on the line through the origin along (1,1).
