@@ -372,9 +372,9 @@ namespace devDept.Eyeshot.Entities
 			switch ( MeshNature )
 			{
 				case natureType.Plain:
-				case natureType.Smooth:
+				case natureType.ColorPlain:
+				case natureType.MulticolorPlain:
 				case natureType.RichPlain:
-				case natureType.RichSmooth:
 					data.RenderContext.DrawNormals( Vertices, Triangles, Normals, length );
 					break;
 

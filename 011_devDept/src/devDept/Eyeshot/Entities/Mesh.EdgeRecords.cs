@@ -283,11 +283,11 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 			switch (MeshNature)
 			{
 			case natureType.Plain:
-			case natureType.Smooth:
+			case natureType.ColorPlain:
+			case natureType.MulticolorPlain:
 			case natureType.RichPlain:
-			case natureType.RichSmooth:
-				// These natures read the normal by triangle index, which assumes Normals has at
-				// least Triangles.Length entries. Other natures compute a face normal from the
+				// Plain natures store one normal per triangle, read by triangle index. Smooth
+				// natures store their normals per corner, so a face normal is computed from the
 				// three vertices.
 				vector3D = Normals[i];
 				break;
