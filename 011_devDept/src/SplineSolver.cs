@@ -80,12 +80,12 @@ internal sealed class ObservableHistory<T0> : CircularBuffer<T0>
 
     public bool CanStepBack()
     {
-        return Position() > 0;
+        return Depth() > 1;
     }
 
     public bool CanStepForward()
     {
-        return Depth() > 1;
+        return Position() > 0;
     }
 
     /// <summary>
