@@ -141,10 +141,9 @@ internal sealed partial class RecordEncoder
       // Existing SampleContext objects are reused, so a header read twice keeps any fields the
       // second read does not overwrite.
       if (header.Samples[i] == null) header.Samples[i] = new SolverContext();
-      // The extra RowCount field with code 95 is read only when the flag is on and the current
-      // RowCount is already nonzero, i.e. from a previous read or default; this mirrors the
-      // writer's condition.
-      if (FeatureFlags.ugf() && header.Samples[i].RowCount != 0u) FeatureFlags.uij(data, ref header.Samples[i].RowCount, 95);
+      // The extra RowCount field with code 95 is read whenever the flag is on, as the writer emits
+      // it: the reader cannot learn the RowCount before this field.
+      if (FeatureFlags.ugf()) FeatureFlags.uij(data, ref header.Samples[i].RowCount, 95);
       FeatureFlags.uij(data, ref header.Samples[i].RowCount, 0);
       // A zero RowCount marks an empty sample: none of its remaining fields are stored, on either
       // the read or write side.
@@ -201,7 +200,7 @@ internal sealed partial class RecordEncoder
        // Each sample is wrapped in its own group; the matching close follows even when RowCount is
        // zero.
        Emitter.moq(context);
-       if (FeatureFlags.ugf() && header.Samples[i].RowCount != 0u) FeatureFlags.uij(context, header.Samples[i].RowCount, StringResources.GetString(922968048), 95);
+       if (FeatureFlags.ugf()) FeatureFlags.uij(context, header.Samples[i].RowCount, StringResources.GetString(922968048), 95);
        FeatureFlags.uij(context, header.Samples[i].RowCount, StringResources.GetString(922968048), 0);
        if (header.Samples[i].RowCount != 0u)
        {
@@ -282,7 +281,7 @@ internal sealed partial class RecordEncoder
      // writer never allocates them.
      for (int i = 0; (long)(ulong)i < (long)(ulong)header.Timestamp; i++)
      {
-      if (FeatureFlags.ugf() && header.Samples[i].RowCount != 0u) BlockEncoder.WriteObjectValue(data, header.Samples[i].RowCount, StringResources.GetString(922894101), 95);
+      if (FeatureFlags.ugf()) BlockEncoder.WriteObjectValue(data, header.Samples[i].RowCount, StringResources.GetString(922894101), 95);
       BlockEncoder.WriteObjectValue(data, header.Samples[i].RowCount, StringResources.GetString(922894101), 0);
       if (header.Samples[i].RowCount != 0u)
       {
