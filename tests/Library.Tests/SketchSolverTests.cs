@@ -179,6 +179,26 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void EllipsePointsLieOnTheEllipseOfItsRadii()
+		{
+			// The constructors name the radii's unknowns from the hidden-string table, so the ellipse
+			// is put together field by field: center (1, 2), radii 4 and 9 along the sketch axes.
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchEllipse ellipse = (SketchEllipse)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SketchEllipse));
+			ellipse.center = sketch.AddPoint(new devDept.Geometry.Point2D(1, 2));
+			ellipse.radiusX = new Param("rx", 4.0);
+			ellipse.radiusY = new Param("ry", 9.0);
+			ellipse.basis = new ExpBasis2d();
+
+			foreach (double t in new[] { 0, 0.125, 0.25, 0.6 })
+			{
+				ExpVector point = ellipse.EvaluateAt(t);
+				double x = (point.x.Evaluate() - 1) / 4, y = (point.y.Evaluate() - 2) / 9;
+				Assert.Equal(1, x * x + y * y, 12);
+			}
+		}
+
+		[Fact]
 		public void ClonedSketchStaysOnItsPlane()
 		{
 			Sketch sketch = new Sketch(devDept.Geometry.Plane.YZ);

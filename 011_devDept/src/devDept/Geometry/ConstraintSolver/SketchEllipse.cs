@@ -134,7 +134,7 @@ namespace devDept.Geometry.ConstraintSolver {
             // The origin is re-bound to the center's current X and Y before every evaluation, so
             // points follow the center even when the basis was cloned or loaded separately.
             basis.SetOrigin(center.X, center.Y);
-            return basis.Value(new ExpVector(Scalar.Sin(angle) * Scalar.Sqrt(radiusX), Scalar.Cos(angle) * Scalar.Sqrt(radiusY), 0));
+            return basis.Value(new ExpVector(Scalar.Sin(angle) * radiusX, Scalar.Cos(angle) * radiusY, 0));
         }
         /// <summary>
         /// A closed curve has no start or end, so these return null.
