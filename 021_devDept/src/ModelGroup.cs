@@ -814,7 +814,7 @@ internal sealed class ModelGroup : Element2
 						FillValueGroup(group, frame);
 				}
 
-				if (record.TextList.Count > 0)
+				if (record.TextList.Count > 0 && !sharedGroups.Contains(depth))
 				{
 					groups.Add(group);
 					Configure(group, depth, groupName, linearUnits, angularUnits, usedNames, namedGroups, record.lps);
@@ -824,7 +824,8 @@ internal sealed class ModelGroup : Element2
 					AddSharedResolvedGroup(groups, linearUnits, angularUnits, usedNames, namedGroups, sharedGroups, depth, groupName, block);
 
 				// The match is on groupName as passed in. A group that Register renamed no longer
-				// matches, so a new group is configured instead.
+				// matches, so the record's own group is used, configured here unless the frames or
+				// texts above already listed it.
 				if (record.GroupList.Count > 0)
 				{
 					ModelGroup existing = null;
@@ -841,7 +842,7 @@ internal sealed class ModelGroup : Element2
 					{
 						group = existing;
 					}
-					else
+					else if (!groups.Contains(group))
 					{
 						groups.Add(group);
 						Configure(group, depth, groupName, linearUnits, angularUnits, usedNames, namedGroups, record.lps);
