@@ -239,10 +239,8 @@ namespace devDept.Eyeshot.Translators
 
 					string offsetWarning;
 					string vlrWarning;
-					if (ptOff(br, hdr.OffsetToPointData, hdr.VariableRecordCount, hdr.HeaderSize, out offsetWarning, out vlrWarning))
-					{
-						throw new EyeshotException("Superflous data within LAS file.");
-					}
+					// a projection record only geo-references the points: it is no error, and is skipped with the other records below
+					ptOff(br, hdr.OffsetToPointData, hdr.VariableRecordCount, hdr.HeaderSize, out offsetWarning, out vlrWarning);
 					// skip the variable length records up to the point data
 					if ((hdr.OffsetToPointData - hdr.HeaderSize) > 0)
 					{
