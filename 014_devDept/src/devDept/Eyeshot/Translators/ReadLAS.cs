@@ -251,7 +251,7 @@ namespace devDept.Eyeshot.Translators
 					{
 						int classificationPos = 15;
 						if (hdr.PointFormatId >= 6 && hdr.PointFormatId <= 10)
-							classificationPos = 17;
+							classificationPos = 16;
 
 						int redPos = 0;
 						int greenPos = 0;
