@@ -401,8 +401,9 @@ namespace devDept.Eyeshot
             }
 
 
-            // Deletes all groups concerned
-            for (int i = groupsInvolved.Count - 1; i >= 0; i--, i--)
+            // Deletes all groups concerned, the highest index first so the lower ones stay valid
+            groupsInvolved.Sort();
+            for (int i = groupsInvolved.Count - 1; i >= 0; i--)
             {
                 RemoveGroupAt(groupsInvolved[i]);
                 groupCount--;
