@@ -405,7 +405,7 @@ namespace devDept.Eyeshot
             groupsInvolved.Sort();
             for (int i = groupsInvolved.Count - 1; i >= 0; i--)
             {
-                RemoveGroupAt(groupsInvolved[i]);
+                Ungroup(groupsInvolved[i]);
                 groupCount--;
             }
 
