@@ -874,8 +874,6 @@ namespace devDept.Eyeshot.Entities
 				switch (_meshNature)
 				{
 					case natureType.Plain:
-					case natureType.Smooth:
-					case natureType.MulticolorSmooth:
 					case natureType.MulticolorPlain:
 						// These natures index normals by triangle, so _normals is expected to hold
 						// at least one entry per triangle.
