@@ -85,9 +85,9 @@ namespace devDept.Eyeshot
                 default:
                     {
                         if (isDark)
-                            DrawImage(g, BitmapResources.GetBitmap01(), x, y, width, height);
-                        else
                             DrawImage(g, BitmapResources.GetBitmap02(), x, y, width, height);
+                        else
+                            DrawImage(g, BitmapResources.GetBitmap01(), x, y, width, height);
                     }
                     break;
             }

@@ -80,9 +80,9 @@ namespace devDept.Eyeshot
                 case colorThemeType.Dark: DrawImage(g, ImageResources3.GetBitmap02(), x, y, width, height); break;
                 default:
                     if (backgroundDark)
-                        DrawImage(g, ImageResources3.GetBitmap01(), x, y, width, height);
-                    else
                         DrawImage(g, ImageResources3.GetBitmap02(), x, y, width, height);
+                    else
+                        DrawImage(g, ImageResources3.GetBitmap01(), x, y, width, height);
                     break;
             }
 		}
