@@ -177,6 +177,24 @@ namespace SimplificadorIFC.Tests
         }
 
         [Fact]
+        public void TriangleConversionOfAnIfc2x3ModelWritesAFacetedBrep()
+        {
+            var input = Path.Combine(work, "tetra2x3.ifc");
+            File.WriteAllText(input, File.ReadAllText(tetra).Replace("FILE_SCHEMA(('IFC4'));", "FILE_SCHEMA(('IFC2X3'));"));
+            var model = IfcStore.Open(input);
+
+            Assert.True(new ConversorParaTriangulos().ConverteGeometria(model, TwoTriangles(Product(model, 30)), null));
+            var output = Path.Combine(work, "triangulos2x3.ifc");
+            model.SaveAs(output);
+
+            // IFC2x3 has no triangulated face set nor point list.
+            Assert.DoesNotContain("IFCTRIANGULATEDFACESET", File.ReadAllText(output));
+            var representation = Product(IfcStore.Open(output), 30).Representation.Representations.Single();
+            Assert.Equal("Brep", representation.RepresentationType.ToString());
+            Assert.Equal(2, ((IIfcFacetedBrep)representation.Items.Single()).Outer.CfsFaces.Count);
+        }
+
+        [Fact]
         public void ProductsWithUnknownGeometryOrMarkedByRelationsAreConverted()
         {
             var model = IfcStore.Open(tetra);

@@ -11,7 +11,8 @@ using AppSimplificadorIFC;
 namespace SimplificadorIFC
 {
     /// <summary>
-    /// Always creates IFC4 entity types, whatever the schema version of the model.
+    /// Creates IFC4 entity types. IFC2x3 has no triangulated face set, so an IFC2x3 model gets
+    /// the same triangles as a faceted brep of its own schema.
     /// </summary>
     public class ConversorParaTriangulos : ConversorParaGeometriaSimplificada
     {
@@ -19,6 +20,11 @@ namespace SimplificadorIFC
 
         public override IIfcRepresentation GeraNovaRepresentacaoGeometrica(IfcStore modelo, ObjetoIFC entidadeIFC)
         {
+            if (modelo.SchemaVersion == XbimSchemaVersion.Ifc2X3)
+            {
+                return new ConversorParaBreps().GeraNovaRepresentacaoGeometrica(modelo, entidadeIFC);
+            }
+
             var ifcCartesianPointList3D = GetListaDePontosCartesianos(modelo, entidadeIFC);
 
             var ifcTriangulatedFaceSet = GetFacesTriangulares(modelo, ifcCartesianPointList3D);
