@@ -853,9 +853,9 @@ internal sealed class BitmapDiffer
 		                                   PixelColor origColor,
 		                                   PixelColor target)
 		{
-			int r = (target.GetRed()*(def.GetRed()/255) + def.GetRed())/2;
-			int g = (target.GetGreen()*(def.GetGreen()/255) + def.GetGreen())/2;
-			int b = (target.GetBlue()*(def.GetBlue()/255) + def.GetBlue())/2;
+			int r = (int)((target.GetRed()*(def.GetRed()/255.0) + def.GetRed())/2);
+			int g = (int)((target.GetGreen()*(def.GetGreen()/255.0) + def.GetGreen())/2);
+			int b = (int)((target.GetBlue()*(def.GetBlue()/255.0) + def.GetBlue())/2);
 			int alpha = target.GetAlpha();
 			return new PixelColor(r,g,b,alpha);
 		}
@@ -872,10 +872,10 @@ internal sealed class BitmapDiffer
 		                                       PixelColor origColor,
 		                                       PixelColor target)
 		{
-			double num = BitmapDiffer.GetColorDifference(origColor, target)/255*0.8;
-			int num2 = Convert.ToInt32((1.0 - num)*(target.GetRed()*(def.GetRed()/255)) + num*def.GetRed());
-			int num3 = Convert.ToInt32((1.0 - num)*(target.GetGreen()*(def.GetGreen()/255)) + num*def.GetGreen());
-			int num4 = Convert.ToInt32((1.0 - num)*(target.GetBlue()*(def.GetBlue()/255)) + num*def.GetBlue());
+			double num = BitmapDiffer.GetColorDifference(origColor, target)/255.0*0.8;
+			int num2 = Convert.ToInt32((1.0 - num)*(target.GetRed()*(def.GetRed()/255.0)) + num*def.GetRed());
+			int num3 = Convert.ToInt32((1.0 - num)*(target.GetGreen()*(def.GetGreen()/255.0)) + num*def.GetGreen());
+			int num4 = Convert.ToInt32((1.0 - num)*(target.GetBlue()*(def.GetBlue()/255.0)) + num*def.GetBlue());
 			int num5 = target.GetAlpha();
 			return new PixelColor(num2,
 			                      num3, num4, num5);

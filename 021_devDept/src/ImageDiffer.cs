@@ -806,10 +806,10 @@ internal sealed class ImageDiffer
 
 		public static ImageDiffer.PixelColor BlendLight(ImageDiffer.PixelColor ColorARGB, ImageDiffer.PixelColor FirstPixel, ImageDiffer.PixelColor SecondPixel)
 		{
-			// The tint channel / 255 is integer division.
-			int red = (SecondPixel.GetRed() * (ColorARGB.GetRed() / 255) + ColorARGB.GetRed()) / 2;
-			int green = (SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255) + ColorARGB.GetGreen()) / 2;
-			int blue = (SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255) + ColorARGB.GetBlue()) / 2;
+			// The second pixel's channel is scaled by the tint channel as a share of 255.
+			int red = (int)((SecondPixel.GetRed() * (ColorARGB.GetRed() / 255.0) + ColorARGB.GetRed()) / 2);
+			int green = (int)((SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255.0) + ColorARGB.GetGreen()) / 2);
+			int blue = (int)((SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255.0) + ColorARGB.GetBlue()) / 2);
 			int alpha = SecondPixel.GetAlpha();
 			return new ImageDiffer.PixelColor(red, green, blue, alpha);
 		}
@@ -826,9 +826,9 @@ internal sealed class ImageDiffer
 		{
 			// Mix factor runs 0..0.8. Distance 255 gives 0.8 tint and 0.2 of the other term.
 			double num = (double)ImageDiffer.ColorDistance(FirstPixel, SecondPixel) / 255.0 * 0.8;
-			int red = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetRed() * (ColorARGB.GetRed() / 255)) + num * (double)ColorARGB.GetRed());
-			int green = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255)) + num * (double)ColorARGB.GetGreen());
-			int blue = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255)) + num * (double)ColorARGB.GetBlue());
+			int red = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetRed() * (ColorARGB.GetRed() / 255.0)) + num * (double)ColorARGB.GetRed());
+			int green = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetGreen() * (ColorARGB.GetGreen() / 255.0)) + num * (double)ColorARGB.GetGreen());
+			int blue = Convert.ToInt32((1.0 - num) * (double)(SecondPixel.GetBlue() * (ColorARGB.GetBlue() / 255.0)) + num * (double)ColorARGB.GetBlue());
 			int alpha = SecondPixel.GetAlpha();
 			return new ImageDiffer.PixelColor(red, green, blue, alpha);
 		}

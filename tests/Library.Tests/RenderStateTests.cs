@@ -37,4 +37,19 @@ public class RenderStateTests
         Assert.Equal(64, PixelFormatInfo.GetBitsPerPixel(Format.X32_Typeless_G8X24_UInt));
         Assert.Equal(8, PixelFormatInfo.GetBytesPerPixel(Format.D32_Float_S8X24_UInt));
     }
+
+    [Fact]
+    public void ImageDifferMarksScaleTheSecondPixelByTheTintChannelShare()
+    {
+        // A tint of (128, 255, 0) over a second pixel of 200 grey: 128/255 of 200 is about 100.4.
+        var tint = new ImageDiffer.PixelColor(128, 255, 0, 255);
+        var pixel = new ImageDiffer.PixelColor(200, 200, 200, 255);
+
+        ImageDiffer.PixelColor light = ImageDiffer.PixelBlender.BlendLight(tint, pixel, pixel);
+        Assert.Equal(new[] { 114, 227, 0 }, new[] { light.GetRed(), light.GetGreen(), light.GetBlue() });
+
+        // Equal pixels are at distance 0, so the mark is the scaled second pixel alone.
+        ImageDiffer.PixelColor difference = ImageDiffer.PixelBlender.BlendByDifference(tint, pixel, pixel);
+        Assert.Equal(new[] { 100, 200, 0 }, new[] { difference.GetRed(), difference.GetGreen(), difference.GetBlue() });
+    }
 }
