@@ -124,7 +124,7 @@ public static int HighInt(long value)
 return (int)( value >>  32 );
 }
 
-public static ushort AngleToUShort(ushort value)
+public static ushort AngleToUShort(double value)
 {
 // Maps the range -2π..2π onto 0..0xFFFF, e.g. an input of 0 gives 0.5 * 65535, truncated to 32767.
 return (ushort)( ( (value + 6.2831853) / 12.5663706) * 0xFFFF );

@@ -116,7 +116,7 @@ internal static partial class NativeUser32
 	/// Maps -2π..2π onto 0..65535. Zero encodes to about 32767, and DecodeAngle(32767) gives back
 	/// about 0.
 	/// </summary>
-	public static ushort EncodeAngle(ushort value)
+	public static ushort EncodeAngle(double value)
 	{
 		return (ushort)((value + 6.2831853) / 12.5663706 * 65535.0);
 	}

@@ -66,10 +66,9 @@ internal static partial class NativeMethods2
         ((int) (a >> 0x20));
 
     /// <summary>
-    /// Maps -2π..2π onto 0..65535 for gesture rotation angles. The argument is a ushort, so only
-    /// values from 0 up can be passed in.
+    /// Maps -2π..2π onto 0..65535 for gesture rotation angles given in radians.
     /// </summary>
-    public static ushort EncodeAngle(ushort a) =>
+    public static ushort EncodeAngle(double a) =>
         ((ushort) ((((a) + 6.2831853) / 12.5663706) * 65535.0));
 
     /// <summary>

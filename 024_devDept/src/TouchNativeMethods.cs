@@ -123,10 +123,9 @@ internal static partial class TouchNativeMethods
         return unchecked((Int32)(a >> 32));
     }
 
-    public static UInt16 EncodeAngle(UInt16 a)
+    public static UInt16 EncodeAngle(double a)
     {
-        // The argument is treated as a raw value rather than radians, so small inputs land near
-        // the middle of the range. For example, 0 gives (2π / 4π) * 65535 = 32767.
+        // Maps -2π..+2π radians onto 0..65535. For example, 0 gives (2π / 4π) * 65535 = 32767.
         return (UInt16)((a + 2 * 3.14159265) / (4 * 3.14159265) * UInt16.MaxValue);
     }
 
