@@ -670,7 +670,7 @@ namespace devDept.Eyeshot.Translators
 				return Color.FromArgb(255, r, g, b);
 			}
 
-			_readUnsupportedChunk(reader, chunkLen);
+			_readUnsupportedChunk(reader, chunkLen - 6);
 			return Color.Transparent;
 		}
 
@@ -687,7 +687,7 @@ namespace devDept.Eyeshot.Translators
 				pct = 255 - pct;
 			}
 			else
-				_readUnsupportedChunk(reader, rlen);
+				_readUnsupportedChunk(reader, rlen - 6);
 
 			return pct;
 		}
@@ -701,7 +701,7 @@ namespace devDept.Eyeshot.Translators
 			if (id == ChunkId.INT_PERCENTAGE || id == ChunkId.FLOAT_PERCENTAGE)
 				pct = reader.ReadUInt16();
 			else
-				_readUnsupportedChunk(reader, rlen);
+				_readUnsupportedChunk(reader, rlen - 6);
 
 			return pct;
 		}
