@@ -562,6 +562,8 @@ namespace devDept.Eyeshot.Translators
                         else
                         {
                             verticesPack.AdvanceCursor();
+                            appliedMaterial = string.Empty;
+                            meshGroup = new MeshGroup(currentMaterial, verticesPack.FaceCount);
                         }
                     }
                     else if (sar[0] == "f")
