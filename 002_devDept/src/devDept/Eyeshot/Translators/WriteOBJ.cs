@@ -268,6 +268,7 @@ namespace devDept.Eyeshot.Translators
                                 {
                                     objStreamWriter.WriteLine(string.Empty);
                                     objStreamWriter.WriteLine("# Entity index " + count + ent.Id());
+                                    rb = null;
                                 }
                                 else rb = blocks[((BlockReference)ent).BlockName];
 

@@ -225,6 +225,7 @@ namespace devDept.Eyeshot.Translators
 									{
 										writer.WriteLine(string.Empty);
 										writer.WriteLine("# Entity " + itemCounter);
+										block = null;
 									}
 									else
 									{
