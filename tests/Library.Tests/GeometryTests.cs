@@ -447,5 +447,18 @@ namespace Library.Tests
 			section.GenerateSamples();
 			Assert.Equal(6, section.GetSamples().Count);
 		}
+
+		[Fact]
+		public void TrianglesCrossingEachOtherOverlapAndOnesTouchingAtAVertexDoNot()
+		{
+			// The edge from (1,1,-1) to (1,1,2) pierces the flat triangle at (1,1,0), inside it.
+			Point3D[] flat = { new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(0, 4, 0) };
+			Point3D[] crossing = { new Point3D(1, 1, -1), new Point3D(1, 1, 2), new Point3D(1, 5, 0.5) };
+			Point3D[] touching = { new Point3D(1, 1, 0), new Point3D(1, 1, 2), new Point3D(1, 5, 1) };
+			IndexTriangle[] one = { new IndexTriangle(0, 1, 2) };
+			Assert.True(UtilityEx.OverlapTriangles(crossing, flat, one, one));
+			Assert.False(UtilityEx.OverlapTriangles(touching, flat, one, one));
+			Assert.True(UtilityEx.OverlapOrTouchTriangles(touching, flat, one, one));
+		}
 	}
 }

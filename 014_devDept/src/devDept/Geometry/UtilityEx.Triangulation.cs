@@ -392,18 +392,18 @@ namespace devDept.Geometry
                 {
                     if (seg.IntersectWith(second[tc2[i].V1], second[tc2[i].V2], second[tc2[i].V3], out Point3D p))
                     {
-                        // In strict mode a hit that lies on the tested segment or on an edge of
-                        // the hit triangle counts as touching and is skipped.
+                        // In strict mode a hit that lies at an end of the tested segment or on an
+                        // edge of the hit triangle counts as touching and is skipped.
                         if (!considerTouching)
                         {
                             Segment3D seg1, seg2, seg3;
                             seg1 = new Segment3D(second[tc2[i].V1], second[tc2[i].V2]);
                             seg2 = new Segment3D(second[tc2[i].V2], second[tc2[i].V3]);
                             seg3 = new Segment3D(second[tc2[i].V3], second[tc2[i].V1]);
-                            if (Point3D.AreEqual(p, seg.PointAt(seg.ClosestPointTo(p)), seg.Length) ||
-                                Point3D.AreEqual(p, seg1.PointAt(seg1.ClosestPointTo(p)), seg1.Length) ||
-                                Point3D.AreEqual(p, seg2.PointAt(seg2.ClosestPointTo(p)), seg2.Length) ||
-                                Point3D.AreEqual(p, seg3.PointAt(seg3.ClosestPointTo(p)), seg3.Length))
+                            if (Point3D.AreEqual(p, seg.P0, seg.Length * 1e-6) || Point3D.AreEqual(p, seg.P1, seg.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg1.PointAt(seg1.ClosestPointTo(p)), seg1.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg2.PointAt(seg2.ClosestPointTo(p)), seg2.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg3.PointAt(seg3.ClosestPointTo(p)), seg3.Length * 1e-6))
                                 continue;
                         }
                         // The first crossing found ends the search.
@@ -427,10 +427,10 @@ namespace devDept.Geometry
                             seg1 = new Segment3D(first[tc1[i].V1], first[tc1[i].V2]);
                             seg2 = new Segment3D(first[tc1[i].V2], first[tc1[i].V3]);
                             seg3 = new Segment3D(first[tc1[i].V3], first[tc1[i].V1]);
-                            if (Point3D.AreEqual(p, seg.PointAt(seg.ClosestPointTo(p)), seg.Length) ||
-                                Point3D.AreEqual(p, seg1.PointAt(seg1.ClosestPointTo(p)), seg1.Length) ||
-                                Point3D.AreEqual(p, seg2.PointAt(seg2.ClosestPointTo(p)), seg2.Length) ||
-                                Point3D.AreEqual(p, seg3.PointAt(seg3.ClosestPointTo(p)), seg3.Length))
+                            if (Point3D.AreEqual(p, seg.P0, seg.Length * 1e-6) || Point3D.AreEqual(p, seg.P1, seg.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg1.PointAt(seg1.ClosestPointTo(p)), seg1.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg2.PointAt(seg2.ClosestPointTo(p)), seg2.Length * 1e-6) ||
+                                Point3D.AreEqual(p, seg3.PointAt(seg3.ClosestPointTo(p)), seg3.Length * 1e-6))
                                 continue;
                         }
                         return true;

@@ -709,8 +709,8 @@ namespace devDept.Geometry
 				{
 					if (seg1.IntersectWith(vert2[tris2[j].V1], vert2[tris2[j].V2], vert2[tris2[j].V3], false, out interPt, out _, out _))
 					{
-						// In strict mode a hit is skipped when it matches a point on the tested
-						// edge or on any edge of the other triangle. Each tolerance equals that
+						// In strict mode a hit is skipped when it lies at an end of the tested
+						// edge or on any edge of the other triangle, within a millionth of that
 						// edge's length.
 						if (!tolerant)
 						{
@@ -719,10 +719,10 @@ namespace devDept.Geometry
 							Segment3D seg1c = new Segment3D(vert2[tris2[j].V3], vert2[tris2[j].V1]);
 
 							// don't consider intersections with vertexes of other triangles
-							if (Point3D.AreEqual(interPt, seg1.PointAt(seg1.ClosestPointTo(interPt)), seg1.Length)
-								|| Point3D.AreEqual(interPt, seg1a.PointAt(seg1a.ClosestPointTo(interPt)), seg1a.Length)
-								|| Point3D.AreEqual(interPt, seg1b.PointAt(seg1b.ClosestPointTo(interPt)), seg1b.Length)
-								|| Point3D.AreEqual(interPt, seg1c.PointAt(seg1c.ClosestPointTo(interPt)), seg1c.Length))
+							if (Point3D.AreEqual(interPt, seg1.P0, seg1.Length * 1e-6) || Point3D.AreEqual(interPt, seg1.P1, seg1.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg1a.PointAt(seg1a.ClosestPointTo(interPt)), seg1a.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg1b.PointAt(seg1b.ClosestPointTo(interPt)), seg1b.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg1c.PointAt(seg1c.ClosestPointTo(interPt)), seg1c.Length * 1e-6))
 							{
 								continue;
 							}
@@ -754,10 +754,10 @@ namespace devDept.Geometry
 							Segment3D seg2c = new Segment3D(vert1[tris1[j].V3], vert1[tris1[j].V1]);
 
 							// don't consider intersections with vertexes of other triangles
-							if (Point3D.AreEqual(interPt, seg2.PointAt(seg2.ClosestPointTo(interPt)), seg2.Length)
-								|| Point3D.AreEqual(interPt, seg2a.PointAt(seg2a.ClosestPointTo(interPt)), seg2a.Length)
-								|| Point3D.AreEqual(interPt, seg2b.PointAt(seg2b.ClosestPointTo(interPt)), seg2b.Length)
-								|| Point3D.AreEqual(interPt, seg2c.PointAt(seg2c.ClosestPointTo(interPt)), seg2c.Length))
+							if (Point3D.AreEqual(interPt, seg2.P0, seg2.Length * 1e-6) || Point3D.AreEqual(interPt, seg2.P1, seg2.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg2a.PointAt(seg2a.ClosestPointTo(interPt)), seg2a.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg2b.PointAt(seg2b.ClosestPointTo(interPt)), seg2b.Length * 1e-6)
+								|| Point3D.AreEqual(interPt, seg2c.PointAt(seg2c.ClosestPointTo(interPt)), seg2c.Length * 1e-6))
 							{
 								continue;
 							}
