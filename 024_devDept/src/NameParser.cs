@@ -78,9 +78,9 @@ internal sealed class NameParser : IValueReader
                         encoder.Add((byte)chArray[0]);
                     }
 
-                    // Whitespace still ends the token inside a broken escape, and the whitespace
-                    // byte is not stored.
-                    if (CharClass.IsSpace(b1))
+                    // Whitespace or a delimiter still ends the token inside a broken escape, and
+                    // that byte is not stored.
+                    if (CharClass.IsDelimiter(b1))
                     {
                         break;
                     }
@@ -92,7 +92,7 @@ internal sealed class NameParser : IValueReader
             }
             else
             {
-                if (CharClass.IsSpace(b1))
+                if (CharClass.IsDelimiter(b1))
                 {
                     break;
                 }
