@@ -23,8 +23,8 @@ internal partial class DocumentHandle2 : SharpDX.ComObject
             return;
         }
         var pointer = StringMarshaller.abtb(a);
-        // The length passed is the character count, not a byte count.
-        aizh(cop.aevf, a.Length, pointer);
+        // The length passed is the byte count of the ANSI copy, not the character count.
+        aizh(cop.aevf, System.Text.Encoding.Default.GetByteCount(a), pointer);
     }
 
     /// <summary>

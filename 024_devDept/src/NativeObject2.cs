@@ -40,7 +40,7 @@ internal partial class NativeObject2 : ComObjectBase
             return;
         }
         var intPtr = NativeMemory.ToAnsiPointer(value);
-        SetStringValue(NativeKeys.StringValue, value.Length, intPtr);
+        SetStringValue(NativeKeys.StringValue, System.Text.Encoding.Default.GetByteCount(value), intPtr);
         Marshal.FreeHGlobal(intPtr);
     }
 

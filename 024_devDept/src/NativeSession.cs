@@ -291,7 +291,7 @@ internal partial class NativeSession : ComObjectBase
         }
 
         nint pointer = NativeMemory.ToAnsiPointer(text);
-        SetPrivateData(NativeKeys.DebugName, text.Length, pointer);
+        SetPrivateData(NativeKeys.DebugName, System.Text.Encoding.Default.GetByteCount(text), pointer);
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ internal partial class NativeText : NativeModuleHandle
 			return;
 		}
 		nint intPtr = NativeMemory.ToAnsiPointer(text);
-		nub(NativeKeys.abhu, text.Length, intPtr);
+		nub(NativeKeys.abhu, System.Text.Encoding.Default.GetByteCount(text), intPtr);
 	}
 
 	public static explicit operator NativeText?(nint a)
