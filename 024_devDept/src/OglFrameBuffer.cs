@@ -264,14 +264,14 @@ internal class OglFrameBuffer : FrameBufferObjectBase
     public void BlitFrom(RenderContextBase context, int x0, int y0, int x1, int y1, int mask, OglFrameBuffer other)
     {
         context.PushCurrentFBO();
-        BindFramebuffer(36008);
+        BindFramebuffer(36009);
         if (other != null)
         {
-            other.BindFramebuffer(36009);
+            other.BindFramebuffer(36008);
         }
         else
         {
-            gl.BindFramebufferEXT(36009, 0u);
+            gl.BindFramebufferEXT(36008, 0u);
         }
         Blit(context, x0, y0, x1, y1, mask);
         context.RestoreFBO();
@@ -289,14 +289,14 @@ internal class OglFrameBuffer : FrameBufferObjectBase
     public void BlitTo(RenderContextBase context, int x0, int y0, int x1, int y1, int mask, OglFrameBuffer other)
     {
         context.PushCurrentFBO();
-        BindFramebuffer(36009);
+        BindFramebuffer(36008);
         if (other != null)
         {
-            other.BindFramebuffer(36008);
+            other.BindFramebuffer(36009);
         }
         else
         {
-            gl.BindFramebufferEXT(36008, 0u);
+            gl.BindFramebufferEXT(36009, 0u);
         }
         Blit(context, x0, y0, x1, y1, mask);
         context.RestoreFBO();
