@@ -98,11 +98,11 @@ internal sealed class LabColorSpace : BindingResult
     {
         var bytes = new List<byte>();
 
-        // Input is packed as three bytes per pixel; each byte is scaled to 0..1 before conversion,
-        // so L also arrives in 0..1 here.
+        // Input is packed as three bytes per pixel; each byte is mapped from 0..255 onto its
+        // component's range before conversion: L onto 0..100, a and b onto their Ranges() bounds.
         for (int i = 0; i < sourceBytes.Count; i += 3)
         {
-            var rgb = ApplyCurve((sourceBytes[i + 0] / 255.0), (sourceBytes[i + 1] / 255.0), (sourceBytes[i + 2] / 255.0));
+            var rgb = ApplyCurve((sourceBytes[i + 0] * 100 / 255.0), Ranges()[0] + (sourceBytes[i + 1] * (Ranges()[1] - Ranges()[0]) / 255.0), Ranges()[2] + (sourceBytes[i + 2] * (Ranges()[3] - Ranges()[2]) / 255.0));
             bytes.Add(ToByteScale(rgb[0]));
             bytes.Add(ToByteScale(rgb[1]));
             bytes.Add(ToByteScale(rgb[2]));

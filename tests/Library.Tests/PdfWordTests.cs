@@ -57,4 +57,16 @@ public class PdfWordTests
 
         Assert.Equal(new byte[] { 10, 10, 10, 20, 20, 20, 30, 30, 30, 40, 40, 40 }, converted);
     }
+
+    [Fact]
+    public void LabImageBytesSpanTheFullLightnessAndAbRanges()
+    {
+        // D65 white; bytes 255, 128, 128 are L = 100 with a and b near 0 in the default -100..100 ranges.
+        var space = new LabColorSpace(new[] { 0.9505, 1.0, 1.089 }, null, null);
+
+        byte[] converted = space.TransformBytes(new byte[] { 255, 128, 128 }).ToArray();
+
+        Assert.Equal(3, converted.Length);
+        Assert.All(converted, channel => Assert.InRange(channel, (byte)250, (byte)255));
+    }
 }
